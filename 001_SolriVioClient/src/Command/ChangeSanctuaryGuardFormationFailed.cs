@@ -1,0 +1,17 @@
+using SolriVio.Client.GameModule.Equipment;
+using SolriVio.Client.GameModule.PVP;
+
+
+namespace SolriVio.Client.Command
+{
+    public class ChangeSanctuaryGuardFormationFailed
+    {
+        /// <summary>
+        /// Server rejected the sanctuary guard formation change.
+        /// </summary>
+        public static void Execute()
+        {
+            GameWorld.Instance.CurrentCharacter.ChangeSanctuaryGuardFormationFailed();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using SolriVio.Client.GameModule.Equipment;
+using SolriVio.Client.GameModule.PVP;
+
+namespace SolriVio.Client.Command
+{
+    public class ChangeSanctuaryGuardFormationSucceed
+    {
+        /// <summary>
+        /// Server confirmed the sanctuary guard formation change.
+        /// </summary>
+        public static void Execute()
+        {
+            GameWorld.Instance.CurrentCharacter.ChangeSanctuaryGuardFormationSucceed();
+        }
+    }
+}

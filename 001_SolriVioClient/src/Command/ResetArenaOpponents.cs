@@ -1,0 +1,14 @@
+namespace SolriVio.Client.Command
+{
+    /// <summary>
+    /// Reset the arena opponents.
+    /// </summary>
+    public class ResetArenaOpponents
+    {
+        public static void Execute ()
+        {
+            // Assumes a current character exists; otherwise this throws.
+            GameWorld.Instance.CurrentCharacter.ResetArenaOpponents ();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using SolriVio.Base;
+using SolriVio.Client.Data;
+
+namespace SolriVio.Client.Command
+{
+    public class SanctuaryReward
+    {
+        public static void Execute(Dictionary<RewardType, int> rewards)
+        {
+            // The rewards are keyed by RewardType.
+            GameWorld.Instance.CurrentCharacter.DoSanctuaryReward(rewards);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using SolriVio.Client.GameModule.Titan;
+
+namespace SolriVio.Client.Command
+{
+    public class TitanOpponentFormationForPVPGuard
+    {
+        /// <summary>
+        /// The formation dictionary is passed to the character unchanged.
+        /// </summary>
+        public static void Execute(Dictionary<string, int> formationInfo)
+        {
+            GameWorld.Instance.CurrentCharacter.RefreshTitanOpponentFormationForPVPGuard(formationInfo);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace SolriVio.Client
+{
+    /// <summary>
+    /// Tells why equipment levels were refreshed.
+    /// </summary>
+    public enum EquipmentLVRefreshType
+    {
+        Normal,
+        Strengthen,
+        OneKeyStrengthen
+    }
+}

@@ -1,0 +1,20 @@
+namespace SolriVio.Message
+{
+    /// <summary>
+    /// A request with no payload; the message code alone carries it.
+    /// </summary>
+    public static class MissionEventRewardsInfoStart
+    {
+        public static byte[] Build()
+        {
+            byte[] data = new byte[0];
+            return Message.MessageCore.Instance.BuildWithCode(typeof(MissionEventRewardsInfoStart), data);
+        }
+
+        public static object[] Unpack(byte[] data)
+        {
+            return new object[0];
+        }
+    }
+
+}

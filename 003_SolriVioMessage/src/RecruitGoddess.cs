@@ -1,0 +1,28 @@
+using System;
+namespace SolriVio.Message
+{
+    /// <summary>
+    /// Packs the goddess id as a single 4-byte int.
+    /// </summary>
+    public static class RecruitGoddess
+    {
+        public static byte[] Build(int goddessID)
+        {
+            int dataLength = 4;
+
+            byte[] data = new byte[dataLength];
+
+            Buffer.BlockCopy(new int[1] { goddessID }, 0, data, 0, Message.MessageCore.kInt32Size);
+
+            return Message.MessageCore.Instance.BuildWithCode(typeof(RecruitGoddess), data);
+        }
+
+        public static object[] Unpack(byte[] data)
+        {
+            int position = 0;
+            // The value read is the goddess id Build wrote, though the local is named nodeLevel.
+            int nodeLevel = BitConverter.ToInt32(data, 0); position += Message.MessageCore.kInt32Size;
+            return new object[] { nodeLevel };
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace SolriVio.Message
+{
+    /// <summary>
+    /// A request with no payload; the message code alone carries it.
+    /// </summary>
+    public static class SubmitStoryTask
+    {
+        public static byte[] Build()
+        {
+            return MessageCore.Instance.BuildWithCode(typeof(SubmitStoryTask), new byte[0]);
+        }
+
+        public static object[] Unpack(byte[] data)
+        {
+            return new object[0];
+        }
+    }
+}

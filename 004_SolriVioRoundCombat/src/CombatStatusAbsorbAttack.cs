@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SolriVio.RoundCombat
+{
+    /// <summary>
+    /// Shield that absorbs only physical hits and never acts on an owner with PhysicalImmune.
+    /// </summary>
+    public class CombatStatusAbsorbAttack : CombatStatusAbsorb
+    {
+        public CombatStatusAbsorbAttack(Dictionary<string, object> statusInfo, CombatActor owner)
+            : base(statusInfo, owner)
+        {
+        }
+
+        public override string GetStatusAlias()
+        {
+            return "护盾";
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+        }
+
+        public override void ApplyImmediately()
+        {
+            
+        }
+
+        protected override bool handleFixReceivedDamage(ref int damage, string targetUID)
+        {
+            CombatActor target = owner.CombatOb.GetCombatActor(targetUID);
+            List<string> abilities = new List<string>(owner.Abilities);
+            // Returning true without calling the base leaves the damage and the pool unchanged.
+            if (abilities.Contains("PhysicalImmune"))
+            {
+                return true;
+            }
+            // Magic attackers pass through without draining the pool.
+            if (target.AttackType == Base.AttackType.Magic)
+            {
+                return true;
+            }
+            return base.handleFixReceivedDamage(ref damage, targetUID);
+        }
+
+        protected override void handleRoundEnded(int round)
+        {
+            base.handleRoundEnded(round);
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using UnityEngine;
+
+namespace SolriVio.Client.Olympus
+{
+    /// <summary>
+    /// Guide on the Task panel that points at the go-to button of a task.
+    /// </summary>
+    public class Guide_Go_To_Mission : NewbieGuide
+    {
+		public Guide_Go_To_Mission()
+        {
+
+        }
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+        }
+
+        /// <summary>
+        /// Removes the finished callback from the Task panel's GUINewbieGuide if both exist.
+        /// </summary>
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+
+            TaskPanelGUIBehaviour instancePanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
+            if (instancePanel != null)
+            {
+                GUINewbieGuide guiNewbieGuide = instancePanel.gameObject.GetComponent<GUINewbieGuide>();
+                if (guiNewbieGuide != null)
+                {
+                    guiNewbieGuide.OnGUIGuideFinished -= handleOnGuideFinished;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Needs only the Task module unlocked and the Task panel active.
+        /// </summary>
+        protected override bool canDisplayNewbieGuide()
+        {
+
+            if (!ModuleUnlockCore.Instance.IsModuleUnlocked("Task"))
+            {
+                return false;
+            }
+
+            // 必须要当前在TaskPanel上，才能完成认知引导
+            TaskPanelGUIBehaviour instancePanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
+            if (instancePanel == null || instancePanel.gameObject.activeSelf == false)
+            {
+                return false;
+            }
+			
+			
+            return true;
+        }
+
+        protected override void displayNewbieGuide()
+        {
+            TaskPanelGUIBehaviour taskPanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
+
+
+            GUINewbieGuide guiNewbieGuide = taskPanel.gameObject.GetComponent<GUINewbieGuide>();
+            if (guiNewbieGuide == null)
+            {
+                guiNewbieGuide = taskPanel.gameObject.AddComponent<GUINewbieGuide>();
+            }
+
+            GameObjectRef gameObjectRef = taskPanel.gameObject.GetComponent<GameObjectRef>();
+			// Button_Background is the target looked up by name; its hint reads as a go-to button.
+			GameObject button_Instance = gameObjectRef["Button_Background"];
+            guiNewbieGuide.AddGuideTarget(ID, button_Instance, GuideDirection.Right, Vector3.zero, "点击前往");
+
+            guiNewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;
+            guiNewbieGuide.StartGuide();
+        }
+        
+
+        private void handleOnGuideFinished()
+        {
+            // A finish after disable must not finish this guide.
+            if (!enabled)
+            {
+                return;
+            }
+            finishNewbieGuide();
+        }
+    }
+}

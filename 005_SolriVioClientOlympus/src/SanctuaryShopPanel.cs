@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+
+using SolriVio.Base;
+using SolriVio.Client;
+using SolriVio.Message;
+
+namespace SolriVio.Client.Olympus
+{
+    /// <summary>
+    /// Shop panel for the sanctuary shop; every lookup is keyed by SSHOP_TYPE_SANCTUARY in the
+    /// current character's per-shop dictionaries.
+    /// </summary>
+    public class SanctuaryShopPanel : BaseShopPanel
+    {
+        protected override void onClickRefresh()
+        {
+            Character currentCharacter = GameWorld.Instance.CurrentCharacter;
+
+            // The refresh price depends on how many times the shop has been bought or refreshed so
+            // far, and is paid in sanctuary points.
+            int cost = Formulas.CalcRefreshSanctuaryShopCostSanctuaryPoint( currentCharacter.SanctuaryShopBuyTimes );
+            // Only a client-side check; when points fall short no request is sent and a notice is
+            // shown.
+            if( cost > currentCharacter.SanctuaryPoint ) {
+                NotifyCore.DisplayTextNotify( "冠军点数不足" );
+                return;
+            }
+
+            var Request = RefreshShopItems.Build( (int)ShopType.SSHOP_TYPE_SANCTUARY );
+            NetworkCore.Instance.Send( Request );
+        }
+
+        protected override Dictionary<int, ShopItemInfo> getShopSellItems()
+        {
+            Character currentCharacter = GameWorld.Instance.CurrentCharacter;
+
+            // Returns null when the character has no data for this shop yet, so callers must
+            // handle null.
+            if( !currentCharacter.ShopSellItems.ContainsKey( ShopType.SSHOP_TYPE_SANCTUARY ) ) {
+                return null;
+            }
+
+            return currentCharacter.ShopSellItems[ ShopType.SSHOP_TYPE_SANCTUARY ];
+        }
+
+        protected override List<int> getShopBuyItems()
+        {
+            Character currentCharacter = GameWorld.Instance.CurrentCharacter;
+
+            if( !currentCharacter.ShopBuyItems.ContainsKey( ShopType.SSHOP_TYPE_SANCTUARY ) ) {
+                return null;
+            }
+
+            return currentCharacter.ShopBuyItems[ ShopType.SSHOP_TYPE_SANCTUARY ];
+        }
+
+        protected override ShopType getShopType()
+        {
+            return ShopType.SSHOP_TYPE_SANCTUARY;
+        }
+
+        /// <summary>
+        /// Returns 0 when no refresh time is recorded for this shop.
+        /// </summary>
+        protected override int getShopNextRefreshTime()
+        {
+            Character currentCharacter = GameWorld.Instance.CurrentCharacter;
+
+            if( !currentCharacter.ShopNextRefreshTime.ContainsKey( ShopType.SSHOP_TYPE_SANCTUARY ) ) {
+                return 0;
+            }
+
+            return currentCharacter.ShopNextRefreshTime[ ShopType.SSHOP_TYPE_SANCTUARY ];
+        }
+
+        protected override void redrawShopRemainRefreshTime()
+        {
+            Character currentCharacter = GameWorld.Instance.CurrentCharacter;
+            spriteRes.spriteName = "Icon_SanctuaryPoint";
+            labelRemainRefresh.gameObject.SetActive( false );
+            // The shown cost comes from the arena formula, while the gate in onClickRefresh uses
+            // the sanctuary formula.
+            labelShopCostGem.text = Formulas.CalcRefreshArenaShopCostExploit( currentCharacter.SanctuaryShopBuyTimes ).ToString();
+            labelShopRemainGem.text = string.Format( "(现有{0})", currentCharacter.SanctuaryPoint );
+            labelShopCostGem.transform.parent.gameObject.GetComponent<ResourceAlignment>().Reposition();
+        }
+    }
+}
