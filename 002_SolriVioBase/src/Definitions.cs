@@ -1,5 +1,4 @@
 using System;
-using JsonFx.Json;
 using System.Text.RegularExpressions;
 
 namespace SolriVio.Base

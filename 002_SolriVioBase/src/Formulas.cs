@@ -1815,7 +1815,7 @@ namespace SolriVio.Base
         ///<param name="lv">恶魔之魂的等级</param>
         public static int CalcOutputDemonSoul(DemonSoulType type, int lv)
         {
-            if(type == DemonSoulType.BlueSoul)
+            if(type == DemonSoulType.Blue)
             {
                 return lv * 10;
             }

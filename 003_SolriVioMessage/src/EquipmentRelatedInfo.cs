@@ -23,8 +23,8 @@ namespace SolriVio.Message
 
             offset = MessageCore.BuildASCIIString(petUID, buildBytes, offset);
             // The cast keeps only the low 8 bits, so equipment types above 255 wrap (256 is sent
-            // as 0); the first byte of GetBytes on a byte is the byte itself.
-            Buffer.BlockCopy(BitConverter.GetBytes((byte)equipmentType), 0, buildBytes, offset, 1);
+            // as 0).
+            Buffer.BlockCopy(new byte[] { (byte)equipmentType }, 0, buildBytes, offset, 1);
             offset += 1;
             // The id is written last, so offset is not advanced afterwards; a new field appended
             // here must first add 4 to offset.

@@ -29,6 +29,10 @@ namespace SolriVio.Message
         private const int ONE_BYTE_MAX = 0x80;
         private const int TWO_BYTE_MAX = 0x4000;
 
+        public const int kInt32Size = 4;
+        public const int kByteSize = 1;
+        public const int kBoolSize = 1;
+
         private Dictionary<Type, short> _allMessages;
         private Dictionary<short, Type> _allMessageCodes;
         private Dictionary<Type, UnpackMethod> _allUnpackMethods;
