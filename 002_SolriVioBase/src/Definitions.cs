@@ -918,7 +918,15 @@ namespace SolriVio.Base
         /// <summary>
         /// 萨坦
         /// </summary>
-        BossSaTan = 5
+        BossSaTan = 5,
+        /// <summary>
+        /// 召唤物
+        /// </summary>
+        Summon = 6,
+        /// <summary>
+        /// 建筑
+        /// </summary>
+        Building = 7
     }
 
     /// <summary>
@@ -1565,7 +1573,11 @@ namespace SolriVio.Base
         /// <summary>
         /// 减益
         /// </summary>
-        Debuff = 2
+        Debuff = 2,
+        /// <summary>
+        /// 任意类型（仅用于筛选）
+        /// </summary>
+        All = 3
     }
 
     /// <summary>

@@ -39,7 +39,7 @@ namespace SolriVio.RoundCombat
             {
                 return false;
             }
-            if (attacker.CombatantType == CombatantType.Boss)
+            if (attacker.CombatantType == CombatantType.BossSaTan)
             {
                 return true;
             }

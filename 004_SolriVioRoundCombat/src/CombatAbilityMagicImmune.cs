@@ -33,7 +33,7 @@ namespace SolriVio.RoundCombat
         {
             var source = owner.CombatOb.GetCombatActor(sourceUID);
             // Immunity depends on the attacker's AttackType, not on the skill used.
-            if (source.AttackType != AttackType.Magic)
+            if (source.AttackType != AttackType.MagicAttack)
             {
                 return false;
             }

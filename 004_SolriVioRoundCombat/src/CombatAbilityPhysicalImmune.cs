@@ -33,7 +33,7 @@ namespace SolriVio.RoundCombat
         {
             var source = owner.CombatOb.GetCombatActor(sourceUID);
             // Immunity depends on the attacker's AttackType, not on the skill used.
-            if (source.AttackType != AttackType.Physical)
+            if (source.AttackType != AttackType.PhysicalAttack)
             {
                 return false;
             }

@@ -694,7 +694,7 @@ namespace SolriVio.RoundCombat
             foreach (string name in allStatus.Keys)
             {
                 CombatStatus status = allStatus[name];
-                if (status.BuffType == buffType)
+                if (buffType == BuffType.All || status.BuffType == buffType)
                 {
                     list.Add(name);
                 }
@@ -875,8 +875,8 @@ namespace SolriVio.RoundCombat
 
         public List<CombatActor> GetAttackableEnemies()
         {
-            // Any camp that is not Red targets Red.
-            CampType targetCamp = CampType == CampType.Red ? CampType.Blue : CampType.Red;
+            // Any camp that is not Attacker targets Attacker.
+            CampType targetCamp = CampType == CampType.Attacker ? CampType.Defender : CampType.Attacker;
             List<CombatActor> list = CombatOb.GetAliveActors(targetCamp);
             return list;
         }
@@ -896,10 +896,10 @@ namespace SolriVio.RoundCombat
             string type = string.Empty;
             switch (CombatantType)
             {
-                case CombatantType.Person:
+                case CombatantType.Character:
                     type = "主角";
                     break;
-                case CombatantType.Master:
+                case CombatantType.Pet:
                     type = "英雄";
                     break;
                 case CombatantType.Monster:
@@ -1033,7 +1033,7 @@ namespace SolriVio.RoundCombat
             CombatActor dealer = CombatOb.GetCombatActor(sourceUID);
             // Being hit grants rage unless the attacker is a Goddess or this actor is a Boss.
             // skillID must exist in the skill config, otherwise skillConfig is null here.
-            if(dealer.CombatantType != CombatantType.Goddess && CombatantType != CombatantType.Boss)
+            if(dealer.CombatantType != CombatantType.Goddess && CombatantType != CombatantType.BossSaTan)
             {
                 Config.Skill[] skills = ConfigManager.Instance.GetConfig<Config.Skill[]>();
                 Config.Skill skillConfig = skills.Where(c => c.ID == skillID).FirstOrDefault();
@@ -1478,8 +1478,7 @@ namespace SolriVio.RoundCombat
                                                         HallowPowerLv,
                                                         StarLevel,
                                                         FormationIndex,
-                                                        Position.X,
-                                                        Position.Y);
+                                                        new float[2] { Position.X, Position.Y });
             CombatOb.SendCombatMessageToClient(msg);
         }
         #endregion

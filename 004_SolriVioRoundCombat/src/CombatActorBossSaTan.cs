@@ -35,8 +35,8 @@ namespace SolriVio.RoundCombat
         public CombatActorBossSaTan(int skill, CampType campType, bool isBoss)
             :base(campType)
         {
-            Common config = ConfigManager.Instance.GetConfig<Common>();
-            CombatantType = CombatantType.Boss;
+            Base.Config.Common config = ConfigManager.Instance.GetConfig<Base.Config.Common>();
+            CombatantType = CombatantType.BossSaTan;
             SaTanSkill = skill;
             Round = config.SatanRound;
             IsBoss = isBoss;
@@ -68,7 +68,7 @@ namespace SolriVio.RoundCombat
 
         protected override void handleRoundEnded(int roundIndex)
         {
-            Common config = ConfigManager.Instance.GetConfig<Common>();
+            Base.Config.Common config = ConfigManager.Instance.GetConfig<Base.Config.Common>();
             // Rage is added every round, including rounds before the special skill starts.
             AddRage(config.SatanRoundRage);
 

@@ -12,7 +12,7 @@ namespace SolriVio.RoundCombat
         public CombatActorCharacter(CampType campType)
             : base(campType)
         {
-            CombatantType = CombatantType.PERSON;
+            CombatantType = CombatantType.Character;
         }
     }
 }

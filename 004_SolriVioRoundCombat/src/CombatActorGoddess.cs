@@ -27,7 +27,7 @@ namespace SolriVio.RoundCombat
         public CombatActorGoddess(CampType campType, int auraSkill, int auraSkillLevel)
             : base(campType)
         {
-            CombatantType = CombatantType.GODDESS;
+            CombatantType = CombatantType.Goddess;
             AuraSkill = auraSkill;
             AuraSkillLevel = auraSkillLevel;
         }
@@ -42,7 +42,7 @@ namespace SolriVio.RoundCombat
             // Base handling runs first so shared round-start work is done before rage is added or
             // the aura fires.
             base.handleRoundStarted(roundIndex);
-            Common config = ConfigManager.Instance.GetConfig<Common>();
+            Base.Config.Common config = ConfigManager.Instance.GetConfig<Base.Config.Common>();
 
             // Rage is added every round, including round one, before the aura check.
             AddRage(config.GoddessRoundRage);

@@ -24,7 +24,7 @@ namespace SolriVio.RoundCombat
         public CombatActorMonster(CampType campType, bool isBoss)
             : base(campType)
         {
-            CombatantType = CombatantType.MONSTER;
+            CombatantType = CombatantType.Monster;
             IsBoss = isBoss;
         }
         #endregion

@@ -18,7 +18,7 @@ namespace SolriVio.RoundCombat
         public CombatActorPet(CampType campType)
             : base(campType)
         {
-            CombatantType = CombatantType.PET;
+            CombatantType = CombatantType.Pet;
         }
         #endregion
     }

@@ -94,42 +94,42 @@ namespace SolriVio.RoundCombat
 			}
 			AttributeType attributeType = attributeTypes[actorIndex-1];
 			//增加攻击力
-			if(attributeType == AttributeType.ATTACK)
+			if(attributeType == AttributeType.Attack)
 			{
-				// The attack bonus applies only to physical attackers. TRICK gives the same attack
+				// The attack bonus applies only to physical attackers. MagicAttack gives the same attack
 				// bonus, but only to magical attackers.
-				if(actor.AttackType == AttackType.PHYSICAL)
+				if(actor.AttackType == AttackType.PhysicalAttack)
 				{
 					actor.ExtraAttackRefreshers += refreshExtraAttack;
 					actor.RefreshAttack();
 				}
 			}
 			//增加格挡
-			else if(attributeType == AttributeType.BLOCK)
+			else if(attributeType == AttributeType.Block)
 			{
 				actor.ExtraBlockRefreshers += refreshExtraBlock;
 				actor.RefreshBlock();
 			}
 			//增加暴击
-			else if(attributeType == AttributeType.CRITICAL_HIT)
+			else if(attributeType == AttributeType.CriticalHit)
 			{
 				actor.ExtraCriticalHitRefreshers += refreshExtraCriticalHit;
 				actor.RefreshCriticalHit();
 			}
 			//增加防御
-			else if(attributeType == AttributeType.DEFENSE)
+			else if(attributeType == AttributeType.Defence)
 			{
 				actor.ExtraDefenseRefreshers += refreshExtraDefense;
 				actor.RefreshDefense();
 			}
 			//增加闪避
-			else if(attributeType == AttributeType.DODGE)
+			else if(attributeType == AttributeType.Dodge)
 			{
 				actor.ExtraDodgeRefreshers += refreshExtraDodge;
 				actor.RefreshDodge();
 			}
 			//增加生命
-			else if (attributeType == AttributeType.HP)
+			else if (attributeType == AttributeType.Hp)
 			{
 				actor.ExtraHpRefreshers += refreshExtraHp;
 				actor.RefreshHp();
@@ -139,21 +139,21 @@ namespace SolriVio.RoundCombat
 				actor.CombatOb.SendCombatMessageToClient(ActorUpdated.Build(actor.UID, "Hp", actor.Hp));
 			}
 			//增加反击
-			else if (attributeType == AttributeType.HIT_BACK)
+			else if (attributeType == AttributeType.HitBack)
 			{
 				actor.ExtraHitBackRefreshers += refreshExtraHitBack;
 				actor.RefreshHitBack();
 			}
 			//增加法术免抗
-			else if(attributeType == AttributeType.MAGIC_ACTACK)
+			else if(attributeType == AttributeType.MagicDefence)
 			{
 				actor.ExtraMagicDefRefreshers += refreshExtraMagicDef;
 				actor.RefreshMagicDefense();
 			}
 			//增加法攻
-			else if(attributeType == AttributeType.TRICK)
+			else if(attributeType == AttributeType.MagicAttack)
 			{
-				if(actor.AttackType == AttackType.MAGICAL)
+				if(actor.AttackType == AttackType.MagicAttack)
 				{
 					actor.ExtraAttackRefreshers += refreshExtraAttack;
 					actor.RefreshAttack();

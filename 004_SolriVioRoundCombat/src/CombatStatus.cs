@@ -56,7 +56,7 @@ namespace SolriVio.RoundCombat
 			BuffStatus[] buffConfig = ConfigManager.Instance.GetConfig<BuffStatus[]>();
 			var currentBuff = buffConfig.Where(c => c.Name == statusName).FirstOrDefault();
 			// Statuses with no config entry default to debuff.
-			this.BuffType = BuffType.deBuff;
+			this.BuffType = BuffType.Debuff;
 			if(currentBuff != null)
 			{
 				//buff类型赋值

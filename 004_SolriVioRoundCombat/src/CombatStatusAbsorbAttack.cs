@@ -39,7 +39,7 @@ namespace SolriVio.RoundCombat
                 return true;
             }
             // Magic attackers pass through without draining the pool.
-            if (target.AttackType == Base.AttackType.Magic)
+            if (target.AttackType == Base.AttackType.MagicAttack)
             {
                 return true;
             }

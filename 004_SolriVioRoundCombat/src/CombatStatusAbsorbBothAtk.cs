@@ -34,11 +34,11 @@ namespace SolriVio.RoundCombat
         {
             List<string> abilities = new List<string>(owner.Abilities);
             // When the owner is immune to the attack's type, the pool is left untouched.
-            if (abilities.Contains("PhysicalImmune") && source.AttackType == Base.AttackType.Physical)
+            if (abilities.Contains("PhysicalImmune") && source.AttackType == Base.AttackType.PhysicalAttack)
             {
                 return true;
             }
-            if (abilities.Contains("MagicImmune") && source.AttackType == Base.AttackType.Magic)
+            if (abilities.Contains("MagicImmune") && source.AttackType == Base.AttackType.MagicAttack)
             {
                 return true;
             }

@@ -36,7 +36,7 @@ namespace SolriVio.RoundCombat
                 return true;
             }
             // Physical attackers pass through without draining the pool.
-            if (target.AttackType == Base.AttackType.Physical)
+            if (target.AttackType == Base.AttackType.PhysicalAttack)
             {
                 return true;
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using SolriVio.Base;
 
 namespace SolriVio.RoundCombat

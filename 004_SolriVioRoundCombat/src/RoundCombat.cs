@@ -46,7 +46,7 @@ namespace SolriVio.RoundCombat
 		/// Set once in the constructor and never changed, so the same side acts first in every
 		/// round.
 		/// </summary>
-		private InitiativeType initiativetype = InitiativeType.ATTACKER_FIRST;   //先手类型
+		private InitiativeType initiativetype = InitiativeType.AttackerFirst;   //先手类型
 		//战斗统计
 		protected CombatSummary combatSummary;                      //战斗记录
 
@@ -137,7 +137,7 @@ namespace SolriVio.RoundCombat
 				// A goddess is kept apart from the hero lists, so she never counts toward death
 				// counts, win checks or aura targets. If a side has several goddesses, the last
 				// one in formation order wins.
-				if(actor.CombatantType == CombatantType.GODDESS)
+				if(actor.CombatantType == CombatantType.Goddess)
 				{
 					attackerGoddess = actor;
 					continue;
@@ -153,7 +153,7 @@ namespace SolriVio.RoundCombat
 				PointF initialPos = defender.InitialPos;
 				defender.MoveTo(initialPos);
 
-				if(defender.CombatantType == CombatantType.GODDESS)
+				if(defender.CombatantType == CombatantType.Goddess)
 				{
 					defenderGoddess = defender;
 					continue;
@@ -173,7 +173,7 @@ namespace SolriVio.RoundCombat
 			// means the attacker moves first.
 			int attackerInitiativeScore = rawAttackers.Select((a) => a.Speed).Sum();//进攻方先手值
 			int defenderInitiativeScores = rawDefenders.Select((d) => d.Speed).Sum();//防守方先手值
-			initiativetype = attackerInitiativeScore >= defenderInitiativeScores ? InitiativeType.ATTACKER_FIRST : InitiativeType.DEFENDER_FIRST;
+			initiativetype = attackerInitiativeScore >= defenderInitiativeScores ? InitiativeType.AttackerFirst : InitiativeType.DefenderFirst;
 		}
 
 		/// <summary>
@@ -223,7 +223,7 @@ namespace SolriVio.RoundCombat
 		{
 			List<CombatActor> result = new List<CombatActor>(6);
 			// Any camp other than ATTACKER is treated as defenders. Goddesses are never returned.
-			List<CombatActor> all = type == CampType.ATTACKER ? attackers : defenders;
+			List<CombatActor> all = type == CampType.Attacker ? attackers : defenders;
 			foreach (var actor in all)
 			{
 				if (actor.IsDead)
@@ -422,12 +422,12 @@ namespace SolriVio.RoundCombat
 			}
 			// If no heroes are alive on either side, or both sides have none, the result stays
 			// DRAW.
-			CombatResult combatResult = CombatResult.DRAW;
+			CombatResult combatResult = CombatResult.DrawGame;
 			foreach (var actor in attackers)
 			{
 				if (actor.IsDead)
 					continue;
-				combatResult = CombatResult.ATTACKER_WIN;
+				combatResult = CombatResult.AttackerWin;
 				break;
 			}
 			foreach (var actor in defenders)
@@ -436,13 +436,13 @@ namespace SolriVio.RoundCombat
 					continue;
 				// In the arena, survivors on both sides give a draw. Elsewhere, surviving
 				// defenders win even when attackers also survive.
-				if(combatResult ==  CombatResult.ATTACKER_WIN && this.CombatSource == CombatSource.ARENA)
+				if(combatResult ==  CombatResult.AttackerWin && this.CombatSource == CombatSource.Arena)
 				{
-					combatResult = CombatResult.DRAW;
+					combatResult = CombatResult.DrawGame;
 				}
 				else
 				{
-					combatResult = CombatResult.DEFENDER_WIN;
+					combatResult = CombatResult.DefenserWin;
 				}
 				break;
 			}
@@ -455,13 +455,13 @@ namespace SolriVio.RoundCombat
 		/// <returns></returns>
 		protected List<CombatActor> rebuildRoundActorList()
 		{
-			List<CombatActor> attackerActors = GetAliveActors(CampType.ATTACKER);
-			List<CombatActor> defenderActors = GetAliveActors(CampType.DEFENDER);
+			List<CombatActor> attackerActors = GetAliveActors(CampType.Attacker);
+			List<CombatActor> defenderActors = GetAliveActors(CampType.Defender);
 			List<CombatActor> initiative;           //先手
 			List<CombatActor> opponent;             //对手
 			List<CombatActor> result = new List<CombatActor>();
 
-			if (initiativetype == InitiativeType.ATTACKER_FIRST)
+			if (initiativetype == InitiativeType.AttackerFirst)
 			{
 				//进攻方女神上场
 				if(attackerGoddess != null)

@@ -35,7 +35,7 @@ namespace SolriVio.RoundCombat
             }
             else
             {
-                buffType = BuffType.DEBUFF;
+                buffType = BuffType.Debuff;
             }
             // 2. 伤害值
             damageValue = getSkillEffectValue("EffectValue");

@@ -29,7 +29,7 @@ namespace SolriVio.RoundCombat
             else
             {
                 // With no "BuffType" given, debuffs are cleared.
-                buffType = BuffType.DEBUFF;
+                buffType = BuffType.Debuff;
             }
         }
 

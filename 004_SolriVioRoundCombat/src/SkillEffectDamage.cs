@@ -37,7 +37,7 @@ namespace SolriVio.RoundCombat
 
             // Only attack skills scale damage by percent and add a fixed bonus; other types use
             // plain normal attack with no fixed damage.
-            if (skill.SkillType == SkillType.ATTACK)
+            if (skill.SkillType != SkillType.Basic)
             {
                 // 原始伤害:普通攻击
                 originDamage = skill.Owner.NormalAttack;
@@ -164,13 +164,13 @@ namespace SolriVio.RoundCombat
                 skill.Owner.FixAppliedDamage(ref damage, targetUID, skill.SkillID);
 
                 // 7.2 第二步：通过防守者的防御值计算最终伤害
-                if (skill.Owner.AttackType == AttackType.PHYSICS)
+                if (skill.Owner.AttackType == AttackType.PhysicalAttack)
                 {
                     // Defence is used only for PHYSICS or MAGIC attack types; any other type keeps
                     // the attacker-adjusted damage.
                     damage = Formulas.CalcSkillDamage(skill.Owner.Level, damage, target.Defense);
                 }
-                else if (skill.Owner.AttackType == AttackType.MAGIC)
+                else if (skill.Owner.AttackType == AttackType.MagicAttack)
                 {
                     damage = Formulas.CalcSkillDamage(skill.Owner.Level, damage, target.MagicDefense);
                 }

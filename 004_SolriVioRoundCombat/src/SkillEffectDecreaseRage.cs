@@ -42,7 +42,7 @@ namespace SolriVio.RoundCombat
             foreach (CombatActor actor in targets)
             {
                 // Summons and dodging targets keep their rage and send no message.
-                if (actor.CombatantType == CombatantType.SUMMON)
+                if (actor.CombatantType == CombatantType.Summon)
                 {
                     continue;
                 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Windows;
 using SolriVio.Base;
 using SolriVio.RoundCombat;
 

@@ -48,29 +48,29 @@ namespace SolriVio.RoundCombat
                         castTarget = chooseRandomTargets(actor, applyType, range);
                         break;
                     // Nearest also acts as the fallback for any strategy value not listed here.
-                    case SkillStrategy.Nearest:
+                    case SkillStrategy.NearFirst:
                     default:
                         castTarget = chooseNearTargets(actor, applyType, range);
                         break;
-                    case SkillStrategy.Weakest:  //血最少
+                    case SkillStrategy.WeakFirst:  //血最少
                         castTarget = chooseWeakestTargets(actor, applyType, range);
                         break;
-                    case SkillStrategy.LowestHP: // 血最少 
+                    case SkillStrategy.LowHpFirst: // 血最少 
                         castTarget = chooseLowHpTargets(actor, applyType, range);
                         break;
-                    case SkillStrategy.HighestAttack:
+                    case SkillStrategy.HighAtkFirst:
                         castTarget = chooseHighAtkTargets(actor, applyType, range);
                         break;
-                    case SkillStrategy.HighestDefnese:
+                    case SkillStrategy.HighDefFirst:
                         castTarget = chooseHighDefTargets(actor, applyType, range);
                         break;
-                    case SkillStrategy.Buffed:  // 随身有buff的
+                    case SkillStrategy.BuffFirst:  // 随身有buff的
                         castTarget = chooseBuffTargets(actor, applyType, range);
                         break;
-                    case SkillStrategy.Debuffed:   
+                    case SkillStrategy.DebuffFirst:   
                         castTarget = chooseDebuffTargets(actor, applyType, range);
                         break;
-                    case SkillStrategy.Frantic: // 怒气
+                    case SkillStrategy.FranticFirst: // 怒气
                         castTarget = chooseFranticTargets(actor, applyType, range);
                         break;
                 }
