@@ -222,7 +222,7 @@ namespace SolriVio.RoundCombat
 		public List<CombatActor> GetAliveActors(CampType type)
 		{
 			List<CombatActor> result = new List<CombatActor>(6);
-			// Any camp other than ATTACKER is treated as defenders. Goddesses are never returned.
+			// Any camp other than Attacker is treated as defenders. Goddesses are never returned.
 			List<CombatActor> all = type == CampType.Attacker ? attackers : defenders;
 			foreach (var actor in all)
 			{
@@ -421,7 +421,7 @@ namespace SolriVio.RoundCombat
 				kv.Value.ActorCastUniqueSkill -= handleActorCastUniqueSkill;
 			}
 			// If no heroes are alive on either side, or both sides have none, the result stays
-			// DRAW.
+			// DrawGame.
 			CombatResult combatResult = CombatResult.DrawGame;
 			foreach (var actor in attackers)
 			{

@@ -35,9 +35,9 @@ namespace SolriVio.RoundCombat
         {
             this.skill = skill;
 
-            // Only attack skills scale damage by percent and add a fixed bonus; other types use
-            // plain normal attack with no fixed damage.
-            if (skill.SkillType != SkillType.Basic)
+            // Attack skills (normal and unique) scale damage by percent and add a fixed bonus; other
+            // types (basic attack, hit-back, rush) use plain normal attack with no fixed damage.
+            if (skill.SkillType == SkillType.Normal || skill.SkillType == SkillType.Unique)
             {
                 // 原始伤害:普通攻击
                 originDamage = skill.Owner.NormalAttack;
@@ -166,7 +166,7 @@ namespace SolriVio.RoundCombat
                 // 7.2 第二步：通过防守者的防御值计算最终伤害
                 if (skill.Owner.AttackType == AttackType.PhysicalAttack)
                 {
-                    // Defence is used only for PHYSICS or MAGIC attack types; any other type keeps
+                    // Defence is used only for PhysicalAttack or MagicAttack types; any other type keeps
                     // the attacker-adjusted damage.
                     damage = Formulas.CalcSkillDamage(skill.Owner.Level, damage, target.Defense);
                 }
