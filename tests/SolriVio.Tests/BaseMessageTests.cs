@@ -58,7 +58,7 @@ namespace SolriVio.Tests
         [Fact]
         public void ConfigManagerFillsPrivateSettersFromJson()
         {
-            ConfigManager.Instance.ParseConfig("Common",
+            TestConfig.Use("Common",
                 "{\"MaxCharacterLevel\": 80, \"BossModelScale\": 1.25, \"CloseServerNoticeTimes\": [30, 10]}");
             var common = ConfigManager.Instance.GetConfig<SolriVio.Base.Config.Common>();
 

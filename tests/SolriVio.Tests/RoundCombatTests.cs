@@ -37,16 +37,12 @@ namespace SolriVio.Tests
   {""Name"": ""Freeze"", ""Alias"": ""眩晕"", ""StatusType"": 2, ""ForbidAction"": true}
 ]";
 
-        static RoundCombatTests()
-        {
-            ConfigManager.Instance.CacheConfigContent("Skills", Skills);
-            ConfigManager.Instance.CacheConfigContent("SkillEffects", SkillEffects);
-            ConfigManager.Instance.CacheConfigContent("BuffStatus", BuffStatus);
-            ConfigManager.Instance.CacheConfigContent("SkillOffsets", "[]");
-        }
-
         public RoundCombatTests()
         {
+            TestConfig.Use("Skills", Skills);
+            TestConfig.Use("SkillEffects", SkillEffects);
+            TestConfig.Use("BuffStatus", BuffStatus);
+            TestConfig.Use("SkillOffsets", "[]");
             MessageCore.Instance.Init();
         }
 
