@@ -190,7 +190,7 @@ namespace SolriVio.Client.Olympus
 			}
 			else
 			{
-                OperationCore.Instance.DoOnlineOperation(OperationType.ViewTitan, RequestTitanInfo.Build(), false);
+                OperationCore.Instance.DoOnlineOperation(OperationType.RequestTitanInfo, RequestTitanInfo.Build(), false);
 			}
 		}
 
@@ -207,7 +207,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
-	        OperationCore.Instance.DoOnlineOperation(OperationType.Explore, RequestExploreInfo.Build(), false);
+	        OperationCore.Instance.DoOnlineOperation(OperationType.RequestExploreInfo, RequestExploreInfo.Build(), false);
 	    }
 
         private void handleExpeditionStart()
@@ -222,13 +222,13 @@ namespace SolriVio.Client.Olympus
 
 		private void handleOnTitanInfoEnded()
 		{
-		    OperationCore.Instance.CompleteOnlineOperation(OperationType.ViewTitan);
+		    OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestTitanInfo);
 			GameStageManager.Instance.ChangeStage(StageTag.Titan);
 		}
 
 	    private void handleOnExploreInfoEnd()
 	    {
-		    OperationCore.Instance.CompleteOnlineOperation(OperationType.Explore);
+		    OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestExploreInfo);
 			GameStageManager.Instance.ChangeStage(StageTag.Explore);
 	    }
 	}

@@ -1,8 +1,3 @@
-using SolriVio.Base.Olympus;
-using SolriVio.Base.Olympus.Arena;
-using SolriVio.Client.Arena;
-using SolriVio.Message.Olympus;
-using SolriVio.RoundCombat.Olympus;
 using UnityEngine;
 
 namespace SolriVio.Client.Olympus

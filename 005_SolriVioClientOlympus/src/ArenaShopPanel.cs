@@ -20,7 +20,7 @@ namespace SolriVio.Client.Olympus
 			if (refreshCost > character.Exploit) {
 				NotifyCore.DisplayTextNotify("战绩不足");
 			} else {
-				NetworkCore.Instance.Send(SolriVio.Message.RefreshShopItems.Build((int)ShopType.ArenaShop));
+				NetworkCore.Instance.Send(SolriVio.Message.RefreshShopItems.Build((int)ShopType.Arena));
 			}
 		}
 		
@@ -30,24 +30,24 @@ namespace SolriVio.Client.Olympus
 		/// </summary>
 		protected override Dictionary<int, ShopItemInfo> getShopSellItems() {
 			Character character = GameWorld.Instance.CurrentCharacter;
-			if (!character.ShopSellItems.ContainsKey(ShopType.ArenaShop)) {
+			if (!character.ShopSellItems.ContainsKey(ShopType.Arena)) {
 				return null;
 			} else {
-				return character.ShopSellItems[ShopType.ArenaShop];
+				return character.ShopSellItems[ShopType.Arena];
 			}
 		}
 		
 		protected override List<int> getShopBuyItems() {
 			Character character = GameWorld.Instance.CurrentCharacter;
-			if (!character.ShopBuyItems.ContainsKey(ShopType.ArenaShop)) {
+			if (!character.ShopBuyItems.ContainsKey(ShopType.Arena)) {
 				return null;
 			} else {
-				return character.ShopBuyItems[ShopType.ArenaShop];
+				return character.ShopBuyItems[ShopType.Arena];
 			}
 		}
 		
 		protected override ShopType getShopType() {
-			return ShopType.ArenaShop;
+			return ShopType.Arena;
 		}
 		
 		/// <summary>
@@ -55,10 +55,10 @@ namespace SolriVio.Client.Olympus
 		/// </summary>
 		protected override int getShopNextRefreshTime() {
 			Character character = GameWorld.Instance.CurrentCharacter;
-			if (!character.ShopNextRefreshTime.ContainsKey(ShopType.ArenaShop)) {
+			if (!character.ShopNextRefreshTime.ContainsKey(ShopType.Arena)) {
 				return 0;
 			} else {
-				return character.ShopNextRefreshTime[ShopType.ArenaShop];
+				return character.ShopNextRefreshTime[ShopType.Arena];
 			}
 		}
 		

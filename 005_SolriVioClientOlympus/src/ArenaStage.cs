@@ -931,9 +931,9 @@ namespace SolriVio.Client.Olympus
 
         private void handleOnPreStartCombat(Action todo)
         {
-            if (CombatMonitor.Instance.CombatSource == CombatSource.ChallengeArena)
+            if (CombatMonitor.Instance.CombatSource == CombatSource.Arena)
             {
-                OperationCore.Instance.CompleteOnlineOperation(OperationType.ArenaFormation);
+                OperationCore.Instance.CompleteOnlineOperation(OperationType.ArenaChallengeStart);
                 // 隐藏阵型面板
                 GUIManager.Instance.CloseGUI(GUIPanel.ArenaFormation);
                 showActiveModels(false);
@@ -945,7 +945,7 @@ namespace SolriVio.Client.Olympus
 
         private void handleCombatEnded(CombatSource source, CombatResult result)
         {
-            if (result == CombatResult.Fail)
+            if (result == CombatResult.DefenserWin)
             {
                 GUIManager.Instance.OpenGUI(GUITab.ForceComparison);
             }
@@ -954,7 +954,7 @@ namespace SolriVio.Client.Olympus
                 NoticeCore.Instance.AddArenaWinningStreakNotice();
             }
 
-            if (CombatMonitor.Instance.CombatSource != CombatSource.ChallengeArena)
+            if (CombatMonitor.Instance.CombatSource != CombatSource.Arena)
                 return;
 
             // 挑战结束，请求刷新对手信息

@@ -925,7 +925,7 @@ namespace SolriVio.Client.Olympus
                 else
                 {
                     redrawGoddessAuraSkillEffects(goGoddessSkillAttacker, isAttackerGoddessSkillActive, 
-                                            0, 0, AttackType.Physical, 0);
+                                            0, 0, AttackType.PhysicalAttack, 0);
                 }
             }
         }
@@ -1282,7 +1282,7 @@ namespace SolriVio.Client.Olympus
                 case AttributeType.CriticalHit:
                     attrAddition = string.Format("暴击 +{0}", Formulas.CalcAuraCriticalHitIncrement(lv));
                     break;
-                case AttributeType.Defense:
+                case AttributeType.Defence:
                     attrAddition = string.Format("物防 +{0}", Formulas.CalcAuraDefenseIncrement(lv));
                     break;
                 case AttributeType.Dodge:
@@ -1291,10 +1291,10 @@ namespace SolriVio.Client.Olympus
                 case AttributeType.HitBack:
                     attrAddition = string.Format("反击 +{0}", Formulas.CalcAuraHitBackIncrement(lv));
                     break;
-                case AttributeType.HP:
+                case AttributeType.Hp:
                     attrAddition = string.Format("生命 +{0}", Formulas.CalcAuraHealthIncrement(lv));
                     break;
-                case AttributeType.MagicDef:
+                case AttributeType.MagicDefence:
                     attrAddition = string.Format("魔防 +{0}", Formulas.CalcAuraMagicDefIncrement(lv));
                     break;
                 case AttributeType.MagicAttack:

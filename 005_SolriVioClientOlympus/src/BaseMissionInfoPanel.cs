@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ClientData;
 using SolriVio.Base;
 
 namespace SolriVio.Client.Olympus

@@ -172,7 +172,7 @@ namespace SolriVio.Client.Olympus
                 else if (moneyType == ShopCostType.Exploit && character.Exploit >= cost * item.ItemAmount)
                 {
                 }
-                else if (moneyType == ShopCostType.SanctuaryPoint && character.SanctuaryPoint >= cost * item.ItemAmount)
+                else if (moneyType == ShopCostType.Sanctuary && character.SanctuaryPoint >= cost * item.ItemAmount)
                 {
                 }
                 else
@@ -193,7 +193,7 @@ namespace SolriVio.Client.Olympus
                         case ShopCostType.Exploit:
                             NotifyCore.DisplayTextNotify("战绩不足");
                             break;
-                        case ShopCostType.SanctuaryPoint:
+                        case ShopCostType.Sanctuary:
                             NotifyCore.DisplayTextNotify("冠军点数不足");
                             break;
                     }
@@ -202,7 +202,7 @@ namespace SolriVio.Client.Olympus
 
                 // The slot index, not the shop id, identifies the offer in the request; the result
                 // comes back through OnShopItemBuyed, handled by handleOnShopItemBuyed.
-                OperationCore.Instance.DoOnlineOperation(OperationType.BuyShopItem, BuyItem.Build(selectIndex, (int)getShopType()), false);
+                OperationCore.Instance.DoOnlineOperation(OperationType.BuyItem, BuyItem.Build(selectIndex, (int)getShopType()), false);
             }
         }
 
@@ -268,7 +268,7 @@ namespace SolriVio.Client.Olympus
                 case ShopCostType.Exploit:
                     moneyIcon.spriteName = "Icon_Exploit";
                     break;
-                case ShopCostType.SanctuaryPoint:
+                case ShopCostType.Sanctuary:
                     moneyIcon.spriteName = "Icon_SanctuaryPoint";
                     break;
             }
@@ -353,7 +353,7 @@ namespace SolriVio.Client.Olympus
 
             // The pet and marrow function texts are format strings: pets take cost, action, pet
             // name and star word as {0} to {3}; marrow takes only the cost as {0}.
-            if (type == ItemType.Pet)
+            if (type == ItemType.SoulOfHero)
             {
                 int petId = ItemCore.Instance.GetMonsterId(itemID);
                 int cost = 0;
@@ -379,25 +379,25 @@ namespace SolriVio.Client.Olympus
                 
                 itemFunc = string.Format(itemFunc, cost, opType, petName, starString);
             }
-            else if (type == ItemType.Marrow)
+            else if (type == ItemType.SoulOfCharacter)
             {
                 Character character = GameWorld.Instance.CurrentCharacter;
                 int cost = Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(character.StarLevel + 1);
                 itemFunc = string.Format(itemFunc, cost);
             }
-            else if (type == ItemType.Equipment && !ModuleUnlockCore.Instance.IsModuleUnlocked("UpgradeEquipment"))
+            else if (type == ItemType.EquipMaterial && !ModuleUnlockCore.Instance.IsModuleUnlocked("UpgradeEquipment"))
             {
                 int taskId = ModuleUnlockCore.Instance.GetUnlockTaskIDByModuleName("UpgradeEquipment");
                 string suf = string.Format("\n\n[ff0000]■ 用于【装备升阶】\n通关副本【{0}】后开启【升阶系统】[-]", Utils.GetTaskMissionShortCaptionAndName(taskId));
                 itemDesc = itemDesc + suf;
             }
-            else if (type == ItemType.HellowPower && !ModuleUnlockCore.Instance.IsModuleUnlocked("HallowPower"))
+            else if (type == ItemType.HallowPower && !ModuleUnlockCore.Instance.IsModuleUnlocked("HallowPower"))
             {
                 int taskId = ModuleUnlockCore.Instance.GetUnlockTaskIDByModuleName("HallowPower");
                 string suf = string.Format("\n\n[ff0000]■ 用于【神力注入】\n通关副本【{0}】后开启【神力系统】[-]", Utils.GetTaskMissionShortCaptionAndName(taskId));
                 itemDesc = itemDesc + suf;
             }
-            else if (type == ItemType.Material && !ModuleUnlockCore.Instance.IsModuleUnlocked("Exchange"))
+            else if (type == ItemType.ExchangeMoney && !ModuleUnlockCore.Instance.IsModuleUnlocked("Exchange"))
             {
                 int taskId = ModuleUnlockCore.Instance.GetUnlockTaskIDByModuleName("Exchange");
                 string suf = string.Format("\n\n[ff0000]■ 用于【兑换金钱】\n通关副本【{0}】后开启【兑换系统】[-]", Utils.GetTaskMissionShortCaptionAndName(taskId));
@@ -414,7 +414,7 @@ namespace SolriVio.Client.Olympus
         {
             // Completes the pending BuyShopItem operation before any early return, so the
             // operation is closed even if the offer list is gone.
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.BuyShopItem);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.BuyItem);
             var sell = getShopSellItems();
             if (sell == null)
                 return;

@@ -16,14 +16,6 @@ namespace SolriVio.Client.Olympus
         private const int maxCombatSpeed = 2;
         private const int defaultCombatSpeed = 1;
 
-        enum SkillItemState
-        {
-            Init = 0,
-            Casted,
-            WaitCast,
-            Forzen
-        }
-
         public event Action CombatBeginTweenFinished;
 
         private float skillButtonOffsetX = -140.0f;
@@ -247,7 +239,7 @@ namespace SolriVio.Client.Olympus
             totalGodTrialDamageNumbers.SetEndNumber(0, 0, false);
             totalGodTrialExpNumbers.SetEndNumber(0, 0, false);
 
-            List<CombatActor> chars = scenarioPlayer.GetCombatActorsByCampType(CampType.Offense);
+            List<CombatActor> chars = scenarioPlayer.GetCombatActorsByCampType(CampType.Attacker);
             foreach (CombatActor charItem in chars)
             {
                 if (charItem.CombatantType == CombatantType.Goddess)
@@ -967,7 +959,7 @@ namespace SolriVio.Client.Olympus
             }
 
             CombatActor sourceActor = scenarioPlayer.GetCombatActorByActorUID(sourceUID);
-            if (sourceActor.CampType == CampType.Offense)
+            if (sourceActor.CampType == CampType.Attacker)
             {
                 // Only negative HP changes caused by the offense side count as damage. Heals and
                 // damage from the defense side are ignored.
@@ -1006,7 +998,7 @@ namespace SolriVio.Client.Olympus
             CombatActor sourceActor = scenarioPlayer.GetCombatActorByActorUID(sourceUID);
             // Extra damage accumulates per combo like normal damage. The extra panel shows from
             // the first non-zero value, with no first-hit reset.
-            if (sourceActor.CampType == CampType.Offense && extraDamageValue != 0)
+            if (sourceActor.CampType == CampType.Attacker && extraDamageValue != 0)
             {
                 totalExtraDamage += extraDamageValue;
                 goTotalExtraDamage.SetActive(true);

@@ -307,7 +307,7 @@ namespace SolriVio.Client.Olympus {
 
          var gameObjectRef = gui.GetComponent<GameObjectRef>();
          GameObject actorInfoTemplate = null;
-         if( actor.CampType == CampType.Player ) {
+         if( actor.CampType == CampType.Attacker ) {
             actorInfoTemplate = gameObjectRef[ "AttackerInfoTemplate" ];
          } else {
             actorInfoTemplate = gameObjectRef[ "DefenderInfoTemplate" ];
@@ -494,14 +494,14 @@ namespace SolriVio.Client.Olympus {
          // for a server verification callback registered in FinishInit. Every other source reports
          // the result at once.
          switch (this.combatSource) {
-            case CombatSource.Trial:
+            case CombatSource.TrialSite:
                gui.SetActive(false);
 
                GUIManager.Instance.OpenGUI(SolriVio.Client.GUITab.CombatReward, true);
                this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
                this.combatRewardPanelGUIBehaviour.OnConfirm += onConfirmCombatReward;
 
-               if (result == CombatResult.Fail) {
+               if (result == CombatResult.DefenserWin) {
                   // The cooling delay sent is the whole seconds elapsed since the character's
                   // challenge cooling started; for example, 95.8 seconds becomes 95 after
                   // truncation.
@@ -517,7 +517,7 @@ namespace SolriVio.Client.Olympus {
 
                // Arena only reports the cooling delay when the character is actually in arena
                // cooling, unlike Trial, which reports on every failure.
-               if (result == CombatResult.Fail && SolriVio.Client.GameWorld.Instance.CurrentCharacter.IsInArenaCooling) {
+               if (result == CombatResult.DefenserWin && SolriVio.Client.GameWorld.Instance.CurrentCharacter.IsInArenaCooling) {
                   System.TimeSpan cd = System.DateTime.Now - SolriVio.Client.GameWorld.Instance.CurrentCharacter.ArenaCoolingStartTime;
                   int time = (int)cd.TotalSeconds;
                   var msg = SolriVio.Message.ArenaCoolingDelay.Build(time);
@@ -534,11 +534,11 @@ namespace SolriVio.Client.Olympus {
                   PlayerCombatEnded(combatSource, result);
                }
                break;
-            case CombatSource.DevelopmentDungeon:
+            case CombatSource.Sanctuary:
                gui.SetActive(false);
                combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
                GUIManager.Instance.OpenGUI(SolriVio.Client.GUITab.CombatReward, true);
-               this.combatRewardPanelGUIBehaviour.SetResult(result == CombatResult.Success);
+               this.combatRewardPanelGUIBehaviour.SetResult(result == CombatResult.AttackerWin);
                this.combatRewardPanelGUIBehaviour.OnConfirm += onConfirmSanctuaryCombatReward;
                break;
             case CombatSource.Mission:
@@ -557,10 +557,10 @@ namespace SolriVio.Client.Olympus {
             case CombatSource.Dragon:
                SolriVio.Client.DragonCore.Instance.VerifyCombatResult();
                break;
-            case CombatSource.GotTrial:
+            case CombatSource.GodTrial:
                SolriVio.Client.GodTrialCore.Instance.VerifyCombatResult();
                break;
-            case CombatSource.Abyss:
+            case CombatSource.Titan:
                SolriVio.Client.TitanCore.Instance.VerifyCombatResult();
                break;
             default:
@@ -623,7 +623,7 @@ namespace SolriVio.Client.Olympus {
 
       private void handleComboStart( string actorUID, string skillName, SkillType skillType ) {
          // The skill name banner is shown only for Unique and Destroyer skills.
-         if( skillType == SkillType.Unique || skillType == SkillType.Destroyer ) {
+         if( skillType == SkillType.Unique || skillType == SkillType.Rush ) {
             goSkillName.SetActive( true );
             var lbSkillName = goSkillName.GetComponentInChildren<UILabel>();
             lbSkillName.text = skillName;
@@ -780,7 +780,7 @@ namespace SolriVio.Client.Olympus {
          OlympusDebug.Assert(GameStageManager.Instance.CurrentStage is BattlefieldStage);
          // On a failure or a draw, no reward panel is shown and the outcome is reported straight
          // away.
-         if (this.combatResult == CombatResult.Fail || this.combatResult == CombatResult.Draw) {
+         if (this.combatResult == CombatResult.DefenserWin || this.combatResult == CombatResult.DrawGame) {
             if (this.PlayerCombatEnded != null) {
                this.PlayerCombatEnded(combatSource, combatResult);
             }
@@ -883,7 +883,7 @@ namespace SolriVio.Client.Olympus {
       private string getCombatMapName() {
          string mapName = null;
          switch (this.combatSource) {
-            case CombatSource.Trial:
+            case CombatSource.TrialSite:
                mapName = "TrialSite01";
                break;
             case CombatSource.Arena:
@@ -907,13 +907,13 @@ namespace SolriVio.Client.Olympus {
                var character = SolriVio.Client.GameWorld.Instance.CurrentCharacter;
                mapName = SolriVio.Client.DragonCore.Instance.GetDragonMapName(character.DragonType);
                break;
-            case CombatSource.GotTrial:
+            case CombatSource.GodTrial:
                mapName = SolriVio.Client.GodTrialCore.Instance.MapName;
                break;
-            case CombatSource.Abyss:
+            case CombatSource.Titan:
                mapName = SolriVio.Client.TitanCore.Instance.BattlefieldName;
                break;
-            case CombatSource.DevelopmentDungeon:
+            case CombatSource.Sanctuary:
                mapName = "Arena01";
                break;
             default:

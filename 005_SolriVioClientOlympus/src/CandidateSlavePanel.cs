@@ -269,11 +269,11 @@ namespace SolriVio.Client.Olympus
             SlavePanelGUIBehaviour panel = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
             if (panel.ActionType == SlavePanelGUIBehaviour.E_SLAVE_PANEL_ACTION_TYPE.RECEIVE_REWARD)
             {
-                OperationCore.Instance.DoOnlineOperation(OperationType.RequestPVPOppoentInfo, RequestPVPOppoentInfo.Build(targetUID, CombatSource.Capture), false);
+                OperationCore.Instance.DoOnlineOperation(OperationType.RequestPVPOppoentInfo, RequestPVPOppoentInfo.Build(targetUID, CombatSource.Slave), false);
             }
             else
             {
-                OperationCore.Instance.DoOnlineOperation(OperationType.RequestPVPOppoentInfo, RequestPVPOppoentInfo.Build(targetUID, CombatSource.Rob), false);
+                OperationCore.Instance.DoOnlineOperation(OperationType.RequestPVPOppoentInfo, RequestPVPOppoentInfo.Build(targetUID, CombatSource.SlaveRob), false);
             }
         }
 
@@ -328,7 +328,7 @@ namespace SolriVio.Client.Olympus
             SlaveAttribute candidateSlave = GameWorld.Instance.CurrentCharacter.GetCandidateSlave(candidateSlaveIndex);
             OlympusDebug.Assert(candidateSlave != null);
 
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.CaptureSlave);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.StartCaptureSlave);
             NotifyCore.DisplayTextNotify("■ 本次抓捕不合法 ■");
         }
 
@@ -342,7 +342,7 @@ namespace SolriVio.Client.Olympus
 
             // Rob failures also complete the CaptureSlave operation, the same operation type
             // capture uses.
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.CaptureSlave);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.StartCaptureSlave);
             NotifyCore.DisplayTextNotify("■ 本次抢夺不合法 ■");
         }
 
@@ -355,7 +355,7 @@ namespace SolriVio.Client.Olympus
             SlaveAttribute candidateSlave = GameWorld.Instance.CurrentCharacter.GetCandidateSlave(candidateSlaveIndex);
             OlympusDebug.Assert(candidateSlave != null);
 
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.CaptureSlave);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.StartCaptureSlave);
             NotifyCore.DisplayTextNotify("■ 奴隶正在受保护中 ■");
         }
 
@@ -368,7 +368,7 @@ namespace SolriVio.Client.Olympus
             SlaveAttribute robSlave = GameWorld.Instance.CurrentCharacter.GetRobSlave(robSlaveIndex);
             OlympusDebug.Assert(robSlave != null);
 
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.CaptureSlave);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.StartCaptureSlave);
             NotifyCore.DisplayTextNotify("■ 奴隶正在受保护中 ■");
         }
 
@@ -378,13 +378,13 @@ namespace SolriVio.Client.Olympus
         private void handleOnSlaveHasRobbed(int index)
         {
 
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.CaptureSlave);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.StartCaptureSlave);
             NotifyCore.DisplayTextNotify("■ 奴隶被别人抓捕了 ■");
         }
 
         private void handleOnSlaveIsExpired(int index)
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.CaptureSlave);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.StartCaptureSlave);
             NotifyCore.DisplayTextNotify("■ 奴隶被释放了 ■");
         }
 

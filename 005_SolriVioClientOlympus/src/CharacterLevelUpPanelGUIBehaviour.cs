@@ -158,7 +158,7 @@ namespace SolriVio.Client.Olympus
             }
             this.labelVitalityRecover.text = string.Format("体力恢复{0}点",
                 addVitality);
-            if (Formulas.CalcAttackTypeByFightingMode(character.FightingMode) == AttackType.Physics)
+            if (Formulas.CalcAttackTypeByFightingMode(character.FightingMode) == AttackType.PhysicalAttack)
                 this.labelAtkName.text = "主角物攻";
             else
                 this.labelAtkName.text = "主角魔攻";

@@ -1,12 +1,8 @@
 using UnityEngine;
-using STGame;
 using System;
 using System.Collections.Generic;
 using SolriVio.Base;
-using SolriVio.Client.Helper;
 using SolriVio.Client.Command;
-using OlympusClient;
-using Sociality = Common.Protocol.Sociality;
 using SolriVio.Message;
 
 namespace SolriVio.Client.Olympus
@@ -522,7 +518,7 @@ namespace SolriVio.Client.Olympus
         
         private void handleOnLoginCharacterResult(SolriVio.Base.LoginErrorCode result)
         {
-            if (result == LoginErrorCode.SUCCESS)
+            if (result == LoginErrorCode.Success)
             {
                 setCharacterShowConfig();
             }

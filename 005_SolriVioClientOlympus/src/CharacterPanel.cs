@@ -234,9 +234,9 @@ namespace SolriVio.Client.Olympus
         {
             this.attributeTypeList = new List<AttributeType>();
             this.attributeTypeList.Add(AttributeType.Attack);
-            this.attributeTypeList.Add(AttributeType.Blood);
-            this.attributeTypeList.Add(AttributeType.Defense);
-            this.attributeTypeList.Add(AttributeType.MagicDefense);
+            this.attributeTypeList.Add(AttributeType.Hp);
+            this.attributeTypeList.Add(AttributeType.Defence);
+            this.attributeTypeList.Add(AttributeType.MagicDefence);
 
             GameObjectRef starLevelUp = this.goStarLevelUp.GetComponent<GameObjectRef>();
             GameObject goTemplate = starLevelUp["AttributeTemplate"];
@@ -273,7 +273,7 @@ namespace SolriVio.Client.Olympus
             if (monsterId == -1)
             {
                 costForNextUpgrade = Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(curchar.StarLevel + 1);
-                List<int> soulIdList = ItemCore.Instance.GetItemIdsFromType(ItemType.Soul);
+                List<int> soulIdList = ItemCore.Instance.GetItemIdsFromType(ItemType.SoulOfHero);
                 OlympusDebug.Assert(soulIdList!=null && soulIdList.Count == 1);
                 soulId = soulIdList[0];
             }
@@ -327,7 +327,7 @@ namespace SolriVio.Client.Olympus
                 }
                 else
                 {
-                    List<int> soulIdList = ItemCore.Instance.GetItemIdsFromType(ItemType.Soul);
+                    List<int> soulIdList = ItemCore.Instance.GetItemIdsFromType(ItemType.SoulOfHero);
                     if( soulIdList == null || soulIdList.Count <= 0 )
                     {
                         return;
@@ -340,7 +340,7 @@ namespace SolriVio.Client.Olympus
                     int itemCount = Character.GetItemCount(soulId);
                     if (itemCount < costForNextUpgrade)
                     {
-                        GUIHelper.ResourceAcquireAppear(Resource.SoulMaterial);
+                        GUIHelper.ResourceAcquireAppear(Resource.SoulOfHero);
                         return;
                     }
                     // Set before the request goes out, so IsUpgradeOrConjurePet reports busy until
@@ -372,12 +372,12 @@ namespace SolriVio.Client.Olympus
                     int itemCount = Character.GetItemCount(soulId);
                     if (itemCount < costForNextUpgrade)
                     {
-                        GUIHelper.ResourceAcquireAppear(Resource.SoulMaterial);
+                        GUIHelper.ResourceAcquireAppear(Resource.SoulOfHero);
                         return;
                     }
                     this.isPlayingUpgradeOrConjureAni = true;
                     //发送升星请求
-                    OperationCore.Instance.DoOnlineOperation(OperationType.UpgradeCharacterStarLevel, SolriVio.Message.UpgradePetStarLevel.Build(curPet.UID), false);
+                    OperationCore.Instance.DoOnlineOperation(OperationType.UpgradePetStarLevel, SolriVio.Message.UpgradePetStarLevel.Build(curPet.UID), false);
                 }
             }
             else if (this.currentUnconjuredPetID != -1)
@@ -402,7 +402,7 @@ namespace SolriVio.Client.Olympus
                 this.isPlayingUpgradeOrConjureAni = true;
                 // The reply comes back through ObtainedPet.OnExecute, which is handled by
                 // handleOnObtainedPet.
-                OperationCore.Instance.DoOnlineOperation(OperationType.ObtainedPet, SolriVio.Message.SynthesizeHero.Build(this.currentUnconjuredPetID), false);
+                OperationCore.Instance.DoOnlineOperation(OperationType.SynthesizeHero, SolriVio.Message.SynthesizeHero.Build(this.currentUnconjuredPetID), false);
             }
             // Runs right after the request is queued and before any reply handler redraws. This
             // captures the "before" force and attribute values shown in the star level up
@@ -832,7 +832,7 @@ namespace SolriVio.Client.Olympus
             int soulId = -1;
             if (this.currentPetID == -1 && this.currentUnconjuredPetID == -1)
             {
-                var soulIdList = ItemCore.Instance.GetItemIdsFromType(ItemType.Soul);
+                var soulIdList = ItemCore.Instance.GetItemIdsFromType(ItemType.SoulOfHero);
                 if( soulIdList == null || soulIdList.Count <= 0)
                 {
                     return soulId;
@@ -1054,7 +1054,7 @@ namespace SolriVio.Client.Olympus
         {
             Character character = GameWorld.Instance.CurrentCharacter;
             int cost = Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(character.StarLevel + 1);
-            List<int> soulIdList = ItemCore.Instance.GetItemIdsFromType(ItemType.Soul);
+            List<int> soulIdList = ItemCore.Instance.GetItemIdsFromType(ItemType.SoulOfHero);
             if( soulIdList == null || soulIdList.Count <= 0)
             {
                 return;
@@ -1285,16 +1285,16 @@ namespace SolriVio.Client.Olympus
             switch (attributeType)
             {
                 case AttributeType.Attack:
-                case AttributeType.Magic:
+                case AttributeType.MagicAttack:
                     text = character.TotalAtk.ToString();
                     break;
-                case AttributeType.Defense:
+                case AttributeType.Defence:
                     text = character.TotalDef.ToString();
                     break;
-                case AttributeType.Blood:
+                case AttributeType.Hp:
                     text = character.TotalHp.ToString();
                     break;
-                case AttributeType.MagicDefense:
+                case AttributeType.MagicDefence:
                     text = character.TotalMagicDef.ToString();
                     break;
                 case AttributeType.HitBack:
@@ -1324,16 +1324,16 @@ namespace SolriVio.Client.Olympus
             switch (attributeType)
             {
                 case AttributeType.Attack:
-                case AttributeType.Magic:
+                case AttributeType.MagicAttack:
                     text = pet.TotalAtk.ToString();
                     break;
-                case AttributeType.Defense:
+                case AttributeType.Defence:
                     text = pet.TotalDef.ToString();
                     break;
-                case AttributeType.Blood:
+                case AttributeType.Hp:
                     text = pet.TotalHp.ToString();
                     break;
-                case AttributeType.MagicDefense:
+                case AttributeType.MagicDefence:
                     text = pet.TotalMagicDef.ToString();
                     break;
                 case AttributeType.HitBack:
@@ -1370,7 +1370,7 @@ namespace SolriVio.Client.Olympus
             {
                 return AttributeType.Attack;
             }
-            FightingMode fightingMode = FightingMode.None;
+            FightingMode fightingMode = FightingMode.MeleeAttack;
             if (this.currentPetID == -1 && this.currentUnconjuredPetID == -1)
             {
                 fightingMode = character.FightingMode;
@@ -1380,7 +1380,7 @@ namespace SolriVio.Client.Olympus
                 Pet curPet = character.GetPetByID(this.currentPetID);
                 fightingMode = curPet.FightingMode;
             }
-            // With no mode resolved, for example for an unconjured pet, FightingMode.None is
+            // With no mode resolved, for example for an unconjured pet, FightingMode.MeleeAttack is
             // passed through.
             return Utils.GetAttackAttributeTypeByFightingMode(fightingMode);
         }
@@ -1469,25 +1469,25 @@ namespace SolriVio.Client.Olympus
             string result = string.Empty;
             switch (strategy)
             {
-                case SkillStrategy.LowestHp:
+                case SkillStrategy.LowHpFirst:
                     result = "虚弱";
                     break;
-                case SkillStrategy.LowestHpRate:
+                case SkillStrategy.WeakFirst:
                     result = "虚弱";
                     break;
-                case SkillStrategy.FullEp:
+                case SkillStrategy.FranticFirst:
                     result = "怒高";
                     break;
-                case SkillStrategy.Buffer:
+                case SkillStrategy.BuffFirst:
                     result = "增益";
                     break;
-                case SkillStrategy.Debuffer:
+                case SkillStrategy.DebuffFirst:
                     result = "减益";
                     break;
-                case SkillStrategy.HighestAtk:
+                case SkillStrategy.HighAtkFirst:
                     result = "攻高";
                     break;
-                case SkillStrategy.HighestDef:
+                case SkillStrategy.HighDefFirst:
                     result = "防高";
                     break;
                 case SkillStrategy.Random:
@@ -1505,25 +1505,25 @@ namespace SolriVio.Client.Olympus
             string result = string.Empty;
             switch (strategy)
             {
-                case SkillStrategy.LowestHp:
+                case SkillStrategy.LowHpFirst:
                     result = "血量最低";
                     break;
-                case SkillStrategy.LowestHpRate:
+                case SkillStrategy.WeakFirst:
                     result = "血量百分比最低";
                     break;
-                case SkillStrategy.FullEp:
+                case SkillStrategy.FranticFirst:
                     result = "怒气最高";
                     break;
-                case SkillStrategy.Buffer:
+                case SkillStrategy.BuffFirst:
                     result = "拥有增益状态";
                     break;
-                case SkillStrategy.Debuffer:
+                case SkillStrategy.DebuffFirst:
                     result = "拥有减益状态";
                     break;
-                case SkillStrategy.HighestAtk:
+                case SkillStrategy.HighAtkFirst:
                     result = "攻击（物攻/魔攻）最高";
                     break;
-                case SkillStrategy.HighestDef:
+                case SkillStrategy.HighDefFirst:
                     result = "防御（物防/魔防）最高";
                     break;
                 case SkillStrategy.Random:
@@ -1578,7 +1578,7 @@ namespace SolriVio.Client.Olympus
         }
         private void handleOnPetStarLevelChanged(string petUID)
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.UpgradeCharacterStarLevel);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.UpgradePetStarLevel);
 
             if (this.OnPetStarLevelChanged != null)
             {
@@ -1591,7 +1591,7 @@ namespace SolriVio.Client.Olympus
 
         private void handleOnObtainedPet(string petUID)
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.ObtainedPet);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.SynthesizeHero);
 
             if (this.OnObtainedPet != null)
             {

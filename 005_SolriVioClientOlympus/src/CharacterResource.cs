@@ -45,7 +45,7 @@ namespace SolriVio.Client.Olympus
 
         public static string GetDefaultCharacterModelName(RoleType role)
         {
-            return EquipmentCore.Instance.GetEquipmentModelByModelIndex(role, EquipmentType.Body, 0);
+            return EquipmentCore.Instance.GetEquipmentModelByModelIndex(role, EquipmentType.Armour, 0);
         }
 
         public static string GetDefaultWeaponName(RoleType role)
@@ -75,7 +75,7 @@ namespace SolriVio.Client.Olympus
                 }
                 else
                 {
-                    characterModelName = EquipmentCore.Instance.GetEquipmentModelByModelIndex(role, EquipmentType.Body, modelIndex);
+                    characterModelName = EquipmentCore.Instance.GetEquipmentModelByModelIndex(role, EquipmentType.Armour, modelIndex);
                 }
             }
 

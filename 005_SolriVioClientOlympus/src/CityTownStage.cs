@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using SolriVio.Base;
 using SolriVio.Client.Command;
-using SolriVio.Client.GUI;
 using SolriVio.Message;
 using SolriVio.RoundCombat;
 
@@ -306,9 +305,8 @@ namespace SolriVio.Client.Olympus
 		
 		private void handleCombatEnded(CombatSource source, CombatResult result)
 		{
-			// Only wins whose source is not World open the comparison tab; losses and world fights
-			// return without opening it.
-			if (result == CombatResult.Win && CombatMonitor.Instance.CombatSource != CombatSource.World)
+			// Only wins open the comparison tab; losses return without opening it.
+			if (result == CombatResult.AttackerWin)
 			{
 				GUIManager.Instance.OpenGUI(GUITab.ForceComparison);
 			}

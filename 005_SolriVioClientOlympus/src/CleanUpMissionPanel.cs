@@ -70,7 +70,7 @@ namespace SolriVio.Client.Olympus
         {
             Character character = GameWorld.Instance.CurrentCharacter;
 
-            int missionStepReward = Formulas.CalcTotalMissionStepReward(RewardType.EXP, SelectedStage);
+            int missionStepReward = Formulas.CalcTotalMissionStepReward(RewardType.Exp, SelectedStage);
             // Remaining exp needed to level up; falls back to 1 when exp is already at max.
             int missionStepExp = character.Exp < character.MaxExp ? character.MaxExp - character.Exp : 1;
 
@@ -152,7 +152,7 @@ namespace SolriVio.Client.Olympus
                 //calc showed default value
                 Character c = GameWorld.Instance.CurrentCharacter;
 
-                int missionStepReward = Formulas.CalcTotalMissionStepReward(RewardType.EXP, SelectedStage);
+                int missionStepReward = Formulas.CalcTotalMissionStepReward(RewardType.Exp, SelectedStage);
                 int missionStepExp = c.Exp < c.MaxExp ? c.MaxExp - c.Exp : 1;
 
                 // Uses the runs needed to level up when they fit within maxTimes; otherwise the

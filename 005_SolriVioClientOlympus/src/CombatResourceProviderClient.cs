@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using SolriVio.Base;
 using SolriVio.Client;
-using SolriVio.Client.UI;
 using SolriVio.Client.Config;
 
 namespace SolriVio.Client.Olympus
@@ -224,7 +223,7 @@ namespace SolriVio.Client.Olympus
 			// with nothing loaded.
 			switch (combatSource) 
 			{
-			case CombatSource.Adventure:
+			case CombatSource.Mission:
 				{
 					var missionStage = GameWorld.Instance.CurrentCharacter.CurrentMission;
 					preloadResourceForMissionCombat (missionStage, MissionDungeonMovement.Instance.CombatStep, () => {
@@ -258,7 +257,7 @@ namespace SolriVio.Client.Olympus
 				}
 
 				break;
-			case CombatSource.DragonRaid:
+			case CombatSource.Dragon:
 				{
 					preloadResourceForDragonCombat (() => {
 							if (todo != null) {
@@ -280,7 +279,7 @@ namespace SolriVio.Client.Olympus
 				}
 
 				break;
-			case CombatSource.TitanTrial:
+			case CombatSource.Titan:
 				{
 					// The callback is passed as is, since the Titan path checks for null itself
 					// before calling it.

@@ -99,8 +99,8 @@ namespace SolriVio.Client.Olympus
             CombatResult combatResult = (currentStage as BattlefieldStage).CombatResult;
 
             // Any result other than Win or Lose hides both objects.
-            goWin.SetActive(combatResult == CombatResult.Win);
-            goLose.SetActive(combatResult == CombatResult.Lose);
+            goWin.SetActive(combatResult == CombatResult.AttackerWin);
+            goLose.SetActive(combatResult == CombatResult.DefenserWin);
         }
 
         private void redrawRewardInfo()

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using SolriVio.Base;
-using SolriVio.RoundCombat.Object;
 
 namespace SolriVio.Client.Olympus
 {

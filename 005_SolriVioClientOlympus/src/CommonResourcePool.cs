@@ -483,7 +483,7 @@ namespace SolriVio.Client.Olympus {
             /////////////////
             // 1. collect combo names
             var character = GameWorld.Instance.CurrentCharacter;
-            var surface2ComboNames = CollectComboNames(character, character.GetFormationGoddess(FormationType.AtkFmt), character.GetFormationPets(FormationType.AtkFmt));
+            var surface2ComboNames = CollectComboNames(character, character.GetFormationGoddess(FormationType.Mission), character.GetFormationPets(FormationType.Mission));
 
             /////////////////
             // 2. load model to know animationCfg

@@ -924,7 +924,7 @@ namespace SolriVio.Client.Olympus
         {
             int modelIndex = Character.GetModelIndexBySurface(character.Surface);
 
-            string modelPrefabName = EquipmentCore.Instance.GetEquipmentModelByModelIndex(character.Role, Base.EquipmentType.Body, modelIndex);
+            string modelPrefabName = EquipmentCore.Instance.GetEquipmentModelByModelIndex(character.Role, Base.EquipmentType.Armour, modelIndex);
             CharacterResource heroResource = new CharacterResource(modelPrefabName);
             heroResource.AddAnimationClip("Combat_Idle", false);
             heroResources.Add(heroResource);

@@ -63,9 +63,9 @@ namespace SolriVio.Client.Olympus
 
 
 			role2Button = new Dictionary<RoleType, GameObject>();
-			role2Button.Add(RoleType.ASSASSIN, goAssassinSelected);
-			role2Button.Add(RoleType.SORCERESS, goSorceressSelected);
-			role2Button.Add(RoleType.WARRIOR, goWarriorSelected);
+			role2Button.Add(RoleType.Assassin, goAssassinSelected);
+			role2Button.Add(RoleType.Sorceress, goSorceressSelected);
+			role2Button.Add(RoleType.Warrior, goWarriorSelected);
 				
 			goAnchorClassDisplay = gor["Anchor_Class_Display"];
 			goAnchorRight = gor["Anchor_Right"];			
@@ -177,17 +177,17 @@ namespace SolriVio.Client.Olympus
 
 		private void onClickWarriorButton()
 		{
-			SelectRole(RoleType.WARRIOR);
+			SelectRole(RoleType.Warrior);
 		}
 
 		private void onClickAssassinButton()
 		{
-			SelectRole(RoleType.ASSASSIN);
+			SelectRole(RoleType.Assassin);
 		}
 
 		private void onClickSorceressButton()
 		{
-			SelectRole(RoleType.SORCERESS);
+			SelectRole(RoleType.Sorceress);
 		}
 
 		private void onClickBackButton()
@@ -232,7 +232,7 @@ namespace SolriVio.Client.Olympus
 
 			// The final true is passed to DoOnlineOperation; the operation is closed in
 			// handleCreateCharacterResult through CompleteOnlineOperation.
-			OperationCore.Instance.DoOnlineOperation(OperationType.CREATE_CHARACTER, CreateAndLogin.Build(LoginCharacter.Instance.Account, inputName.value, string.Empty,
+			OperationCore.Instance.DoOnlineOperation(OperationType.CreateCharacter, CreateAndLogin.Build(LoginCharacter.Instance.Account, inputName.value, string.Empty,
 			                                                                                              SystemInfoCollector.Instance.MacAddress, SystemInfoCollector.Instance.Platform, 
 			                                                                                              SystemInfoCollector.Instance.OSVersion, currentRole), true);
         }
@@ -246,9 +246,9 @@ namespace SolriVio.Client.Olympus
 
 		private void redrawRole()
 		{
-			setClassDisplayActive(goAnchorWarrior, RoleType.WARRIOR);
-			setClassDisplayActive(goAnchorAssassin, RoleType.ASSASSIN);
-			setClassDisplayActive(goAnchorSorceress, RoleType.SORCERESS);
+			setClassDisplayActive(goAnchorWarrior, RoleType.Warrior);
+			setClassDisplayActive(goAnchorAssassin, RoleType.Assassin);
+			setClassDisplayActive(goAnchorSorceress, RoleType.Sorceress);
 		}
 
 		/// <summary>
@@ -283,9 +283,9 @@ namespace SolriVio.Client.Olympus
 		private void handleCreateCharacterResult(CreateCharacterErrorCode result)
 		{
 			// 角色创建已经完成
-			OperationCore.Instance.CompleteOnlineOperation(OperationType.CREATE_CHARACTER);
+			OperationCore.Instance.CompleteOnlineOperation(OperationType.CreateCharacter);
 
-			if (result == CreateCharacterErrorCode.OLYMPUS_SUCCEEDED)
+			if (result == CreateCharacterErrorCode.Success)
 			{
 				// After success, later clicks on the create button are ignored until the screen is
 				// enabled again.
@@ -295,11 +295,11 @@ namespace SolriVio.Client.Olympus
 			else
 			{
 				string text;
-				if (result == CreateCharacterErrorCode.OLYMPUS_NAME_INVALID)
+				if (result == CreateCharacterErrorCode.InvalidName)
 				{
 					text = "■ 哎呦！该名字无法使用 ■";
 				}
-				else if (result == CreateCharacterErrorCode.OLYMPUS_NAME_OCCUPIED)
+				else if (result == CreateCharacterErrorCode.DuplicatedName)
 				{
 					text = "■ 此名称已被使用 ■";
 				}

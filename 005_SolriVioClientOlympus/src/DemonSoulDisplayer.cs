@@ -112,16 +112,16 @@ namespace SolriVio.Client.Olympus
             // If any Node effect is missing both types are requested, but loadDemonSoulEffects
             // skips a type that already has an entry; display then happens from the load
             // callbacks.
-            if (!this.effectResources.ContainsKey(DemonSoulType.Gray) ||
-                !this.effectResources[DemonSoulType.Gray].ContainsKey(DemonSoulEffectType.Node) ||
-                this.effectResources[DemonSoulType.Gray][DemonSoulEffectType.Node] == null ||
+            if (!this.effectResources.ContainsKey(DemonSoulType.Blue) ||
+                !this.effectResources[DemonSoulType.Blue].ContainsKey(DemonSoulEffectType.Node) ||
+                this.effectResources[DemonSoulType.Blue][DemonSoulEffectType.Node] == null ||
 
-                !this.effectResources.ContainsKey(DemonSoulType.Gray) ||
-                !this.effectResources[DemonSoulType.White].ContainsKey(DemonSoulEffectType.Node) ||
-                this.effectResources[DemonSoulType.White][DemonSoulEffectType.Node] == null)
+                !this.effectResources.ContainsKey(DemonSoulType.Blue) ||
+                !this.effectResources[DemonSoulType.Purple].ContainsKey(DemonSoulEffectType.Node) ||
+                this.effectResources[DemonSoulType.Purple][DemonSoulEffectType.Node] == null)
             {
-                this.loadDemonSoulEffects(DemonSoulType.Gray);
-                this.loadDemonSoulEffects(DemonSoulType.White);
+                this.loadDemonSoulEffects(DemonSoulType.Blue);
+                this.loadDemonSoulEffects(DemonSoulType.Purple);
             }
             else
             {
@@ -139,13 +139,13 @@ namespace SolriVio.Client.Olympus
         {
             // This indexes every key directly, so it throws unless both types have been loaded,
             // which loadDemonSoulEffects does for all three effects at once.
-            return this.effectResources[DemonSoulType.Gray][DemonSoulEffectType.Node].Resource != null &&
-                   this.effectResources[DemonSoulType.Gray][DemonSoulEffectType.Grow].Resource != null &&
-                   this.effectResources[DemonSoulType.Gray][DemonSoulEffectType.Overflow].Resource != null &&
+            return this.effectResources[DemonSoulType.Blue][DemonSoulEffectType.Node].Resource != null &&
+                   this.effectResources[DemonSoulType.Blue][DemonSoulEffectType.Grow].Resource != null &&
+                   this.effectResources[DemonSoulType.Blue][DemonSoulEffectType.Overflow].Resource != null &&
 
-                   this.effectResources[DemonSoulType.White][DemonSoulEffectType.Node].Resource != null &&
-                   this.effectResources[DemonSoulType.White][DemonSoulEffectType.Grow].Resource != null &&
-                   this.effectResources[DemonSoulType.White][DemonSoulEffectType.Overflow].Resource != null &&
+                   this.effectResources[DemonSoulType.Purple][DemonSoulEffectType.Node].Resource != null &&
+                   this.effectResources[DemonSoulType.Purple][DemonSoulEffectType.Grow].Resource != null &&
+                   this.effectResources[DemonSoulType.Purple][DemonSoulEffectType.Overflow].Resource != null &&
                    this.planeResource.Resource != null;
         }
 
@@ -627,20 +627,20 @@ namespace SolriVio.Client.Olympus
         private void readAllDemonSoulResourceName()
         {
             // Gray
-            if (!this.demonSoulResourceName.ContainsKey(DemonSoulType.Gray))
+            if (!this.demonSoulResourceName.ContainsKey(DemonSoulType.Blue))
             {
-                this.demonSoulResourceName.Add(DemonSoulType.Gray, new Dictionary<DemonSoulEffectType, string>());
-                this.demonSoulResourceName[DemonSoulType.Gray].Add(DemonSoulEffectType.Node, "Effect_UI_007_01");
-                this.demonSoulResourceName[DemonSoulType.Gray].Add(DemonSoulEffectType.Grow, "Effect_UI_007_04");
-                this.demonSoulResourceName[DemonSoulType.Gray].Add(DemonSoulEffectType.Overflow, "Effect_UI_007_05");
+                this.demonSoulResourceName.Add(DemonSoulType.Blue, new Dictionary<DemonSoulEffectType, string>());
+                this.demonSoulResourceName[DemonSoulType.Blue].Add(DemonSoulEffectType.Node, "Effect_UI_007_01");
+                this.demonSoulResourceName[DemonSoulType.Blue].Add(DemonSoulEffectType.Grow, "Effect_UI_007_04");
+                this.demonSoulResourceName[DemonSoulType.Blue].Add(DemonSoulEffectType.Overflow, "Effect_UI_007_05");
             }
 
-            if (!this.demonSoulResourceName.ContainsKey(DemonSoulType.White))
+            if (!this.demonSoulResourceName.ContainsKey(DemonSoulType.Purple))
             {
-                this.demonSoulResourceName.Add(DemonSoulType.White, new Dictionary<DemonSoulEffectType, string>());
-                this.demonSoulResourceName[DemonSoulType.White].Add(DemonSoulEffectType.Node, "Effect_UI_007_01_01");
-                this.demonSoulResourceName[DemonSoulType.White].Add(DemonSoulEffectType.Grow, "Effect_UI_007_04_01");
-                this.demonSoulResourceName[DemonSoulType.White].Add(DemonSoulEffectType.Overflow, "Effect_UI_007_05_01");
+                this.demonSoulResourceName.Add(DemonSoulType.Purple, new Dictionary<DemonSoulEffectType, string>());
+                this.demonSoulResourceName[DemonSoulType.Purple].Add(DemonSoulEffectType.Node, "Effect_UI_007_01_01");
+                this.demonSoulResourceName[DemonSoulType.Purple].Add(DemonSoulEffectType.Grow, "Effect_UI_007_04_01");
+                this.demonSoulResourceName[DemonSoulType.Purple].Add(DemonSoulEffectType.Overflow, "Effect_UI_007_05_01");
             }
         }
     }

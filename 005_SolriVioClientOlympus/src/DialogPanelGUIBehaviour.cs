@@ -340,7 +340,7 @@ namespace SolriVio.Client.Olympus
         private void redrawBonusItem(GameObject item, string bonusType, int bonusValue, ref int labelWidth, ref int spriteWidth)
         {
             // Keys that do not parse as RewardType stay FAKE, and that entry is hidden.
-            RewardType rewardType = RewardType.FAKE;
+            RewardType rewardType = RewardType.None;
             try
             {
                 rewardType = (RewardType)Enum.Parse(typeof(RewardType), bonusType);
@@ -349,7 +349,7 @@ namespace SolriVio.Client.Olympus
             {
             }
             
-            if (rewardType == RewardType.FAKE)
+            if (rewardType == RewardType.None)
             {
                 item.SetActive(false);
                 return;
@@ -377,7 +377,7 @@ namespace SolriVio.Client.Olympus
             ItemType itemType = ItemCore.Instance.GetItemType(itemID);
             // Only pet eggs are filled in; other items keep the template icon and text, and the
             // width from the previous entry.
-            if (itemType != ItemType.PET_EGG)
+            if (itemType != ItemType.SoulOfHero)
             {
                 return;
             }

@@ -1126,11 +1126,11 @@ namespace SolriVio.Client.Olympus
 					Character character = GameWorld.Instance.CurrentCharacter;
 					FightingMode fightingMode = (currentPet != null) ? currentPet.FightingMode : character.FightingMode;
 					AttackType petAtkType = Formulas.CalcAttackTypeByFightingMode(fightingMode);
-					if (petAtkType == AttackType.Physical)
+					if (petAtkType == AttackType.PhysicalAttack)
 					{
 						desc = "物攻 +{0}";
 					}
-					else if (petAtkType == AttackType.Magic)
+					else if (petAtkType == AttackType.MagicAttack)
 					{
 						desc = "魔攻 +{0}";
 					}

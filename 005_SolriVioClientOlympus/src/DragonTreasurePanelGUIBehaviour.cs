@@ -441,7 +441,7 @@ namespace SolriVio.Client.Olympus
 
             // The refresh is offered only while tries remain and a known dragon type is set.
             if (character.DragonChallengeTimes >= DragonCore.Instance.DragonChallengeTimes
-                || character.DragonType == DragonType.Unknown)
+                || !Enum.IsDefined(typeof(DragonType), character.DragonType))
             {
                 goButtonRefresh.SetActive(false);
                 goRewardGem.SetActive(false);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SolriVio.Scripts;
 
 namespace SolriVio.Client.Olympus
 {

@@ -288,7 +288,7 @@ namespace SolriVio.Client.Olympus
 
 			targetLabel.gameObject.SetActive(true);
 			
-			string goalDesc = MissionCore.Instance.GetMissionGoalDesc(SelectedStage, missionGoalAlias, MissionType.Elite);
+			string goalDesc = MissionCore.Instance.GetMissionGoalDesc(SelectedStage, missionGoalAlias, MissionType.EliteMission);
 			if (!isMissionGoalCompleted)
 			{
 				targetLabel.text = goalDesc;
@@ -404,7 +404,7 @@ namespace SolriVio.Client.Olympus
 			// then opens the formation screen.
 			if (currentChar.FormationForMission == null)
 			{
-				OperationCore.Instance.DoOnlineOperation(OperationType.PrepareFormationForMission, RequestFormationForMission.Build(), false);
+				OperationCore.Instance.DoOnlineOperation(OperationType.RequestFormationForMission, RequestFormationForMission.Build(), false);
 			}
 			else
 			{
@@ -442,7 +442,7 @@ namespace SolriVio.Client.Olympus
 			int goldNeeded = currentChar.GetCostForResetingEliteMission(SelectedStage);
 			if (currentChar.Gem < goldNeeded)
 			{
-				GUIHelper.ResourceAcquireAppear(Resource.GEM);
+				GUIHelper.ResourceAcquireAppear(Resource.Gem);
 				return;
 			}
 			
@@ -518,7 +518,7 @@ namespace SolriVio.Client.Olympus
 		{
 			// Answer to the formation request sent from OnStartMissionClick; opens team setup for
 			// the currently selected stage.
-			OperationCore.Instance.CompleteOnlineOperation(OperationType.PrepareFormationForMission);
+			OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestFormationForMission);
 
 			CombatFormationPanelGUIBehaviour combatFormation = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
 			combatFormation.PrepareForEliteMission(SelectedStage);

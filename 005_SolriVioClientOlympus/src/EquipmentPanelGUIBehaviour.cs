@@ -1008,8 +1008,8 @@ namespace SolriVio.Client.Olympus
             // block (HP, then attack, defense, magic defense) decides what is shown.
             if (equipment.Hp != 0 || attributesNextLevel.Hp != 0)
             {
-                labelAttr.text = Utils.GetAttributeTypeAlias(AttributeType.HP);
-                spriteAttr.spriteName = Utils.GetAttributeTypeSpriteName(AttributeType.HP);
+                labelAttr.text = Utils.GetAttributeTypeAlias(AttributeType.Hp);
+                spriteAttr.spriteName = Utils.GetAttributeTypeSpriteName(AttributeType.Hp);
                 labelFrom.text = equipment.Hp.ToString();
                 labelTo.text = attributesNextLevel.Hp.ToString();
             }
@@ -1017,7 +1017,7 @@ namespace SolriVio.Client.Olympus
             {
                 // The attack label depends on the owner's fighting mode: the hero's when no pet is
                 // selected, otherwise the pet's.
-                FightingMode fightingModeToJudge = FightingMode.Strength;
+                FightingMode fightingModeToJudge = FightingMode.MeleeAttack;
                 if (currentPet == null)
                 {
                     fightingModeToJudge = character.FightingMode;
@@ -1034,15 +1034,15 @@ namespace SolriVio.Client.Olympus
             }
             if (equipment.Def != 0 || attributesNextLevel.Def != 0)
             {
-                labelAttr.text = Utils.GetAttributeTypeAlias(AttributeType.DEF);
-                spriteAttr.spriteName = Utils.GetAttributeTypeSpriteName(AttributeType.DEF);
+                labelAttr.text = Utils.GetAttributeTypeAlias(AttributeType.Defence);
+                spriteAttr.spriteName = Utils.GetAttributeTypeSpriteName(AttributeType.Defence);
                 labelFrom.text = equipment.Def.ToString();
                 labelTo.text = attributesNextLevel.Def.ToString();
             }
             if (equipment.MagicDef != 0 || attributesNextLevel.MagicDef != 0)
             {
-                labelAttr.text = Utils.GetAttributeTypeAlias(AttributeType.MDEF);
-                spriteAttr.spriteName = Utils.GetAttributeTypeSpriteName(AttributeType.MDEF);
+                labelAttr.text = Utils.GetAttributeTypeAlias(AttributeType.MagicDefence);
+                spriteAttr.spriteName = Utils.GetAttributeTypeSpriteName(AttributeType.MagicDefence);
                 labelFrom.text = equipment.MagicDef.ToString();
                 labelTo.text = attributesNextLevel.MagicDef.ToString();
             }
@@ -1483,8 +1483,8 @@ namespace SolriVio.Client.Olympus
             if (character == null)
                 return string.Empty;
 
-            WeaponIconType weaponIconType = WeaponIconType.Blade;
-            ArmorIconType armorIconType = ArmorIconType.Blade;
+            WeaponIconType weaponIconType = WeaponIconType.Sword;
+            ArmorIconType armorIconType = ArmorIconType.Heavy;
             if (currentPet == null)
             {
                 weaponIconType =
@@ -1627,7 +1627,7 @@ namespace SolriVio.Client.Olympus
         private void handleEquipmentLevelChanged(Equipment equipment, EquipmentLVRefreshType freshType)
         {
             // None means no visible change, so neither the effect nor the notice is shown.
-            if (freshType == EquipmentLVRefreshType.None)
+            if (!Enum.IsDefined(typeof(EquipmentLVRefreshType), freshType))
                 return;
 
             if (equipment == currentEquipment && currentTab == Tab.Strengthen)
@@ -1651,7 +1651,7 @@ namespace SolriVio.Client.Olympus
 
         private void handlePetEquipmentLevelChanged(string petUID, Equipment equipment, EquipmentLVRefreshType refreshType)
         {
-            if (refreshType == EquipmentLVRefreshType.None)
+            if (!Enum.IsDefined(typeof(EquipmentLVRefreshType), refreshType))
                 return;
             
             if (equipment == currentEquipment && currentTab == Tab.Strengthen)

@@ -217,7 +217,7 @@ namespace SolriVio.Client.Olympus
         public override void Init()
         {
             // 向服务器申请兑换信息
-            NetworkCore.Instance.Send(RequestExchangeInfo.Build(ExchangeType.Gem));
+            NetworkCore.Instance.Send(RequestExchangeInfo.Build(ExchangeType.Money));
 
 
             var character = GameWorld.Instance.CurrentCharacter;
@@ -308,7 +308,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
             costGem = character.ExchangeMoneyCostGem;
-            NetworkCore.Instance.Send(Exchange.Build(ExchangeType.Gem));
+            NetworkCore.Instance.Send(Exchange.Build(ExchangeType.Money));
         }
 
         public void OnClickContinuousExchangeButton()
@@ -579,7 +579,7 @@ namespace SolriVio.Client.Olympus
             enableExchange = Formulas.CalcCurrentExchangeMoneyCost(character.VipExchangeMoneyTimes) <= 0;
 
             // 计算是否有足够的表示上限为1的道具
-            List<int> itemList = ItemCore.Instance.GetItemIdsFromType(ItemType.Consumable);
+            List<int> itemList = ItemCore.Instance.GetItemIdsFromType(ItemType.ExchangeMoney);
 
             // Checks every consumable item, not only the eight bound ones, so the item tip can
             // light without a usable button.

@@ -165,7 +165,7 @@ namespace SolriVio.Client.Olympus
 
             if (character.CurrentExpedition > character.MaxRewardedExpedition)
             {
-                OperationCore.Instance.DoOnlineOperation(OperationType.Expedition, RequestExpeditionBonus.Build());
+                OperationCore.Instance.DoOnlineOperation(OperationType.RequestExpeditionBonus, RequestExpeditionBonus.Build());
                 NewbieGuideMonitor.Instance.FireRequestExpeditionBonusEvent();
             }
             else if (character.ExchangeStrengthOfFaithRemainTimes > 0)

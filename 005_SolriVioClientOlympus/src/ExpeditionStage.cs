@@ -72,7 +72,7 @@ namespace SolriVio.Client.Olympus
 
 			// Exchange info arrives later through OnExchangeInfoUpdated, which redraws the
 			// exchange button.
-			NetworkCore.Instance.Send(RequestExchangeInfo.Build(ExchangeType.Expedition), null);
+			NetworkCore.Instance.Send(RequestExchangeInfo.Build(ExchangeType.StrengthOfFaith), null);
 		}
 
 		public override void Dispose()
@@ -135,7 +135,7 @@ namespace SolriVio.Client.Olympus
 			// Only one reward effect type is loaded here, so the count is one.
 			rewardEffectResourcesCount = 1;
 
-			RewardType type = RewardType.StrengOfFaith;
+			RewardType type = RewardType.StrengthOfFaith;
 			string name = getRewardEffectName(type);
 			EffectResource effectResource = new EffectResource(name);
 			effectResource.OnComplete += () =>
@@ -161,7 +161,7 @@ namespace SolriVio.Client.Olympus
             for (int step = firstStep; step < sceneConfig.StepToGridCell.Count; step++)
             {
                 int tmpStep = step;
-                RewardType type = RewardType.StrengOfFaith;
+                RewardType type = RewardType.StrengthOfFaith;
 				GameObject prefab = rewardEffectResources[type].Resource;
 				GameObject go = Object.Instantiate(prefab) as GameObject;
 				rewardEffects.Add(tmpStep, go);
@@ -248,7 +248,7 @@ namespace SolriVio.Client.Olympus
 		protected override void handleCombatEnded(CombatSource source, CombatResult result)
 		{
             //播放战斗统计面板
-			if(result == CombatResult.PlayerLose)
+			if(result == CombatResult.DefenserWin)
                 GUIManager.Instance.OpenGUI(GUITab.ForceComparison);
                       
 			// The force comparison panel opens for any lost combat, before the source check.
@@ -256,7 +256,7 @@ namespace SolriVio.Client.Olympus
 			{
 				return;
 			}
-			if (result == CombatResult.PlayerWin)
+			if (result == CombatResult.AttackerWin)
 			{
 				// A win marks the step as occupied so its monster is not loaded again.
 				GameWorld.Instance.CurrentCharacter.OccupyExpeditionStep(missionDungeonMovement.CombatStep);
@@ -282,11 +282,11 @@ namespace SolriVio.Client.Olympus
 		{
 			OlympusDebug.Assert(step > 0);
 
-			playStepRewardEffectOnTaken(step, RewardType.StrengOfFaith, strengthOfFaith);
+			playStepRewardEffectOnTaken(step, RewardType.StrengthOfFaith, strengthOfFaith);
 			// Each step is rewarded once; a second bonus for the same step would make Add throw.
 			OlympusDebug.Assert(!stepToRewards.ContainsKey(step));
 			List<Reward> rewards = new List<Reward>();
-			rewards.Add(new Reward(RewardType.StrengOfFaith, strengthOfFaith));
+			rewards.Add(new Reward(RewardType.StrengthOfFaith, strengthOfFaith));
 			stepToRewards.Add(step, rewards);
 		}
 
@@ -295,7 +295,7 @@ namespace SolriVio.Client.Olympus
 			OlympusDebug.Log("Expedition", "You got strengthOfFaith reward for the expedition: +{0}", strengthOfFaith);
 
 			// Closes the pending pickup operation before the number is shown.
-			OperationCore.Instance.CompleteOnlineOperation(OperationType.PickupExpeditionBonus);
+			OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestExpeditionBonus);
 
 			showSweepingSpriteNumber(strengthOfFaith);
 		}
@@ -314,7 +314,7 @@ namespace SolriVio.Client.Olympus
         {
             OlympusDebug.Log("Expedition", "You exchange strengthOfFaith for the expedition: +{0}", strengthOfFaith);
 
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.ExchangeStrengPerfection);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.Exchange);
 
             showSweepingSpriteNumber(strengthOfFaith);
         }
@@ -325,7 +325,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         private void handleOnFormationForMissionEnd()
         {
-			OperationCore.Instance.CompleteOnlineOperation(OperationType.CheckFormationForMission);
+			OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestFormationForMission);
 
 			CombatFormationPanelGUIBehaviour combatFormationPanelGUIBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
 			combatFormationPanelGUIBehaviour.PrepareForExpedition(currentCombatStep);
@@ -341,7 +341,7 @@ namespace SolriVio.Client.Olympus
 		private void showSweepingSpriteNumber(int strengthOfFaith)
 		{
 			List<SweepingSpriteInfo> spriteInfoes = new List<SweepingSpriteInfo>();
-			SweepingSpriteInfo stepRewardInfo = new SweepingSpriteInfo(RewardType.StrengOfFaith, strengthOfFaith);
+			SweepingSpriteInfo stepRewardInfo = new SweepingSpriteInfo(RewardType.StrengthOfFaith, strengthOfFaith);
 			spriteInfoes.Add(stepRewardInfo);
 			SweepingSpriteNumberGUIBehaviour.Instance.Redraw(spriteInfoes);
 		}
@@ -368,7 +368,7 @@ namespace SolriVio.Client.Olympus
 			}
 			if (character.FormationForMission == null)
 			{
-                OperationCore.Instance.DoOnlineOperation(OperationType.CheckFormationForMission, RequestFormationForMission.Build());
+                OperationCore.Instance.DoOnlineOperation(OperationType.RequestFormationForMission, RequestFormationForMission.Build());
                 // Saved for the reply handler.
                 currentCombatStep = combatStep;
 			}

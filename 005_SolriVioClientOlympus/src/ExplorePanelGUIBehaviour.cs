@@ -100,7 +100,7 @@ namespace SolriVio.Client.Olympus
             }
 
             // 请求开始探索
-            OperationCore.Instance.DoOnlineOperation(OperationType.Explore, StartExplore.Build(), false);
+            OperationCore.Instance.DoOnlineOperation(OperationType.StartExplore, StartExplore.Build(), false);
 
         }
 
@@ -188,7 +188,7 @@ namespace SolriVio.Client.Olympus
         void handleOnExploreSucceed()
         {
             // 一次在线操作完成
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.Explore);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.StartExplore);
 
             // The button stays hidden during the run and comes back in handleOnRewardClosed.
             goButtonCleanUp.SetActive(false);
@@ -202,7 +202,7 @@ namespace SolriVio.Client.Olympus
         void handleOnExploreFailed()
         {
             // 一次在线操作完成
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.Explore);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.StartExplore);
 
             NotifyCore.DisplayTextNotify("请求闯荡奖励失败");
         }

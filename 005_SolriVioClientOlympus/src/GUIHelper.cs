@@ -1,5 +1,4 @@
 using UnityEngine;
-using Engine.Utility;
 using SolriVio.Base;
 using SolriVio.Client;
 
@@ -113,7 +112,7 @@ namespace SolriVio.Client.Olympus
 				ResourceAcquireAppear(Resource.Gem);
 				return; 
 			}
-			OperationCore.Instance.DoOnlineOperation(OperationType.ExchangeStrengthOfFaith, Exchange.Build(ExchangeType.ExchangeStrengthOfFaith));
+			OperationCore.Instance.DoOnlineOperation(OperationType.Exchange, Exchange.Build(ExchangeType.StrengthOfFaith));
 		}
 		
 		private static void handleOnEffectTriggered(AnimationEventBase e)

@@ -2,18 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 
-/// <summary>
-/// One tutorial step: the object to highlight plus where and what hint text to show.
-/// </summary>
-public struct GUIGuideInfo
-{
-    public int ID;
-    public GameObject target;
-    public GuideDirection direction;
-    public Vector3 offset;
-    public string text;
-}
-
 namespace SolriVio.Client.Olympus
 {
     /// <summary>

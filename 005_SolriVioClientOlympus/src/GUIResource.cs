@@ -396,7 +396,7 @@ namespace SolriVio.Client.Olympus
 
                 GUIPanel guiPanel = GUIManager.Instance.GetGUIPanel(goName);
 
-                if(guiPanel != GUIPanel.InvalidPanel)
+                if(guiPanel != GUIPanel.None)
                 {
                      // Adding the same panel twice throws, so a panel must be registered by only
                      // one loaded screen.

@@ -280,7 +280,7 @@ namespace SolriVio.Client.Olympus
             // formation panel when it arrives.
             if (character.FormationForMission == null)
             {
-                OperationCore.Instance.DoOnlineOperation(OperationType.GodTrial, Message.RequestFormationForMission.Build(), false);
+                OperationCore.Instance.DoOnlineOperation(OperationType.RequestFormationForMission, Message.RequestFormationForMission.Build(), false);
 			}
             else
             {
@@ -326,7 +326,7 @@ namespace SolriVio.Client.Olympus
         {
             // Closes the operation opened in onClickChallenge before moving to the formation
             // panel.
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.GodTrial);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestFormationForMission);
             CombatFormationPanelGUIBehaviour combatFormationPanel = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
             combatFormationPanel.PrepareForGodTrial();
             GUIManager.Instance.OpenGUI(GUITab.CombatFormation, true);

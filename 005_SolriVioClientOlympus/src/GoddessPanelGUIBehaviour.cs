@@ -354,7 +354,7 @@ namespace SolriVio.Client.Olympus
             }
 
             OperationCore.Instance.DoOnlineOperation(
-                OperationType.GoddessUpgradeQualityLv,
+                OperationType.UpgradeGoddessQualityLv,
                 UpgradeGoddessQualityLv.Build(goddess.UID),
                 false);
         }
@@ -397,7 +397,7 @@ namespace SolriVio.Client.Olympus
             isPlayingUpgradeAni = true;
 
             OperationCore.Instance.DoOnlineOperation(
-                OperationType.GoddessGainExp,
+                OperationType.UpgradeGoddess,
                 UpgradeGoddess.Build(goddess.UID),
                 false);
         }
@@ -443,7 +443,7 @@ namespace SolriVio.Client.Olympus
             isPlayingUpgradeAni = true;
 
             OperationCore.Instance.DoOnlineOperation(
-                OperationType.GoddessUpgradeByOneKey,
+                OperationType.UpgradeGoddessByOneKey,
                 UpgradeGoddessByOneKey.Build(goddess.UID),
                 false);
         }
@@ -474,14 +474,14 @@ namespace SolriVio.Client.Olympus
             int value = info.Progress;
             // Level-type achievements compare against the completion value from AchievementCore
             // instead of the raw progress.
-            if (info.CompleteType == AchievementCompleteType.Level)
+            if (info.CompleteType == AchievementCompleteType.Finish)
             {
                 value = AchievementCore.Instance.GetCompleteValue(info.Id);
             }
             // For this task type a lower progress value is better, so recruiting fails when the
             // value exceeds the config's target. Every other type needs the value to reach the
             // target.
-            if (info.TaskType == AchievementTaskType.RequireHonorLvGoddessRecruit)
+            if (info.TaskType == AchievementTaskType.ArenaRanking)
             {
                 if (value > goddess.CompleteValue)
                 {
@@ -641,7 +641,7 @@ namespace SolriVio.Client.Olympus
                 labelAttack.text = goddess.Attack.ToString();
                 labelCriticalHit.text = string.Format("{0}", goddess.CriticalHit);
                 labelCriticalHitDamage.text = string.Format("{0}%", goddess.CriticalHitDamage*100);
-                labelAttackType.text = goddess.AttackType == AttackType.Magical ? "魔法攻击" : "物理攻击";
+                labelAttackType.text = goddess.AttackType == AttackType.MagicAttack ? "魔法攻击" : "物理攻击";
                 labelForceNum.text = "" + goddess.GoddessForce;
 
                 if (goddess.Level == GoddessCore.Instance.MaxGoddessLevel &&
@@ -676,7 +676,7 @@ namespace SolriVio.Client.Olympus
                 labelCriticalHit.text = string.Format("{0}", Formulas.CalcGoddessCriticalHit(1));
                 labelCriticalHitDamage.text = string.Format("{0}%", Formulas.CalcGoddessCriticalHitDamage(1) * 100);
                 AttackType attackType = (AttackType) GoddessCore.Instance.GetGoddessConfig(selectedGoddessID).AttackType;
-                labelAttackType.text = attackType == AttackType.Magical ? "魔法攻击" : "物理攻击";
+                labelAttackType.text = attackType == AttackType.MagicAttack ? "魔法攻击" : "物理攻击";
                 
                 bool show = character.DidGoddessRecruitable(selectedGoddessID);
                 this.buttonConjure.SetActive(show);
@@ -822,7 +822,7 @@ namespace SolriVio.Client.Olympus
         {
             // Closes the pending online operation first, so this runs even if the goddess is no
             // longer found below.
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.GoddessGainExp);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.UpgradeGoddess);
 
             Character character = GameWorld.Instance.CurrentCharacter;
             Goddess goddess = character.GetGoddessByID(this.selectedGoddessID);
@@ -867,7 +867,7 @@ namespace SolriVio.Client.Olympus
         }
         private void handleOnGoddessGainExpByOneKey(int[] allMultipleTimes, int gainedExp)
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.GoddessUpgradeByOneKey);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.UpgradeGoddessByOneKey);
 
             Character character = GameWorld.Instance.CurrentCharacter;
             Goddess goddess = character.GetGoddessByID(this.selectedGoddessID);
@@ -1111,7 +1111,7 @@ namespace SolriVio.Client.Olympus
                 }
 
                 this.luLabelAtk.text = goddess.Attack.ToString();
-                this.luLabelAtkType.text = goddess.AttackType == AttackType.Magical ? "魔法攻击" : "物理攻击";
+                this.luLabelAtkType.text = goddess.AttackType == AttackType.MagicAttack ? "魔法攻击" : "物理攻击";
                 this.luLabelCrit.text = goddess.CriticalHit.ToString();
                 this.luLabelCritDamage.text = string.Format("{0}%", goddess.CriticalHitDamage * 100);
                 this.luLabelLv.text = string.Format("Lv. {0}", goddess.Level);
@@ -1174,7 +1174,7 @@ namespace SolriVio.Client.Olympus
         {
             // Completes the pending operation before any early return, so the request never stays
             // open.
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.GoddessUpgradeQualityLv);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.UpgradeGoddessQualityLv);
 
             goQualityPanel.SetActive(true);
             Character character = GameWorld.Instance.CurrentCharacter;

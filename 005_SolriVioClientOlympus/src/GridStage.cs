@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SolriVio.RoundCombat.Core;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Client.Command;
@@ -340,14 +339,14 @@ namespace SolriVio.Client.Olympus {
             string name = string.Empty;
             switch (type)
             {
-                case RewardType.CARD_POINT:
+                case RewardType.Exp:
                     name = "Effect_Other_012_03"; break;
-                case RewardType.MONEY:
+                case RewardType.Money:
                     name = "Effect_Other_012_01"; break;
-                case RewardType.NIMBUS:
+                case RewardType.StrengthOfFaith:
                     name = "Effect_Other_012_04"; break;
-                case RewardType.SOUL_POINT:
-                case RewardType.STUFF:
+                case RewardType.BlueSoul:
+                case RewardType.Item:
                 default:
                     name = "Effect_Other_012_02"; break;
             }
@@ -563,7 +562,7 @@ namespace SolriVio.Client.Olympus {
                 rewards.Add(info);
 
                 // Each MONEY entry raises one money-changed notification.
-                if (reward.Type == RewardType.MONEY)
+                if (reward.Type == RewardType.Money)
                 {
                     Character c = GameWorld.Instance.CurrentCharacter;
                     c.TriggerMoneyChanged();
@@ -623,7 +622,7 @@ namespace SolriVio.Client.Olympus {
             GameObject monster = monsters[step];
             base.handleCombatEnded(source, result);
 
-            if(result == CombatResult.WIN)
+            if(result == CombatResult.AttackerWin)
             {
                 monster.animation.Play(dieAniAlias);
                 enableMovement(false);

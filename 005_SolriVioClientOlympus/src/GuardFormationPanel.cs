@@ -47,7 +47,7 @@ namespace SolriVio.Client.Olympus
           goddess.AuraSkill, goddess.AttackType, goddess.Attack);
       }
       else
-      { redrawGoddessAuraSkillEffects(goGoddessSkillOneSideAttacker, active, 0, 0, AttackType.Physical, 0); }
+      { redrawGoddessAuraSkillEffects(goGoddessSkillOneSideAttacker, active, 0, 0, AttackType.PhysicalAttack, 0); }
     }
     
     protected override void redrawPetPortraitItemStatus(Pet pet)

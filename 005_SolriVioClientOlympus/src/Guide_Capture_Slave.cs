@@ -77,7 +77,7 @@ namespace SolriVio.Client.Olympus
 
             GameObjectRef goRef = guiBehaviour.gameObject.GetComponent<GameObjectRef>();
             GameObject guideTarget = goRef["Button_Capture"];
-            guide.AddGuideTarget( ID, guideTarget, GuideDirection.TopRight, Vector3.zero, "点击抓捕奴隶" );
+            guide.AddGuideTarget( ID, guideTarget, GuideDirection.UpRight, Vector3.zero, "点击抓捕奴隶" );
             guide.OnGUIGuideFinished += handleOnGuideFinished;
             guide.StartGuide();
         }

@@ -54,7 +54,7 @@ namespace SolriVio.Client.Olympus
             CombatScenarioPlayer combatPlayer = stage.GetComponent<CombatScenarioPlayer>();
             // The index [0] used below relies on exactly one player-controlled actor on the left
             // side. The assert documents that rule.
-            List<CombatActor> heros = combatPlayer.GetCombatActors(CampType.Left, CombatantType.Player);
+            List<CombatActor> heros = combatPlayer.GetCombatActors(CampType.Attacker, CombatantType.Character);
             OlympusDebug.Assert(heros.Count == 1);
 
             Character hero = GameWorld.Instance.CurrentCharacter;
@@ -86,7 +86,7 @@ namespace SolriVio.Client.Olympus
 
             GameObjectRef goRef = guiBehaviour.gameObject.GetComponent<GameObjectRef>();
             GameObject icon = goRef["Skill1"];
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide( ID, icon, GuideDirection.BottomLeft, Vector3.zero, "怒气已经满啦，速度戳这里释放技能", true );
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide( ID, icon, GuideDirection.DownLeft, Vector3.zero, "怒气已经满啦，速度戳这里释放技能", true );
         }
 
         /******************************** Event Handlers ********************************/

@@ -82,7 +82,7 @@ namespace SolriVio.Client.Olympus
 
             GameObjectRef goRef = guiBehaviour.gameObject.GetComponent<GameObjectRef>();
             GameObject guideTarget = goRef["Button_Challenge"];
-            guide.AddGuideTarget( ID, guideTarget, GuideDirection.BottomLeft, Vector3.zero, "别怕！他们只是看起来个头大而已！" );
+            guide.AddGuideTarget( ID, guideTarget, GuideDirection.DownLeft, Vector3.zero, "别怕！他们只是看起来个头大而已！" );
             guide.OnGUIGuideFinished += handleOnGuideFinished;
             guide.StartGuide();
         }

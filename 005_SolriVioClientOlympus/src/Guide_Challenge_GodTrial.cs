@@ -73,7 +73,7 @@ namespace SolriVio.Client.Olympus
 
             GameObjectRef goRef = guiBehaviour.gameObject.GetComponent<GameObjectRef>();
             GameObject guideTarget = goRef["Button_Combat_Background"];
-            guide.AddGuideTarget( ID, guideTarget, GuideDirection.TopRight, Vector3.zero, "戳这里开启试炼" );
+            guide.AddGuideTarget( ID, guideTarget, GuideDirection.UpRight, Vector3.zero, "戳这里开启试炼" );
             guide.OnGUIGuideFinished += handleOnGuideFinished;
             guide.StartGuide();
         }

@@ -96,7 +96,7 @@ namespace SolriVio.Client.Olympus
             OlympusDebug.Assert( npc != null, "Npc for Dragon not found!" );
 
             // The 200-unit Y offset places the arrow above the NPC rather than on it.
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide( ID, npc, GuideDirection.Top, 
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide( ID, npc, GuideDirection.Up, 
                 new Vector3(0.0f, 200.0f, 0.0f), "入口在这儿！" );
         }
 

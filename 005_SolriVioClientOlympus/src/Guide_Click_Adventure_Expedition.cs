@@ -96,7 +96,7 @@ namespace SolriVio.Client.Olympus
             OlympusDebug.Assert( npc != null, "Npc for Expedition not found!" );
 
             // The 200-unit upward offset keeps the pointer clear of the NPC model.
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide( ID, npc, GuideDirection.Top, 
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide( ID, npc, GuideDirection.Up, 
                 new Vector3(0.0f, 200.0f, 0.0f), "戳这里进入试炼之门" );
         }
 

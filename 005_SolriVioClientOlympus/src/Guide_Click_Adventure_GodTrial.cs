@@ -94,7 +94,7 @@ namespace SolriVio.Client.Olympus
             OlympusDebug.Assert( npc != null, "Npc for GodTrial not found!" );
 
             // The Y offset of 200 lifts the pointer above the NPC.
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide( ID, npc, GuideDirection.Top, 
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide( ID, npc, GuideDirection.Up, 
                 new Vector3(0.0f, 200.0f, 0.0f), "戳这里进入试炼之门" );
         }
 

@@ -67,7 +67,7 @@ namespace SolriVio.Client.Olympus
 
             GameObjectRef goRef = guiBehaviour.gameObject.GetComponent<GameObjectRef>();
             GameObject guideTarget = goRef["Button_Arena"];
-            guide.AddGuideTarget( ID, guideTarget, GuideDirection.Top, Vector3.zero, "戳这里开启众神之战" );
+            guide.AddGuideTarget( ID, guideTarget, GuideDirection.Up, Vector3.zero, "戳这里开启众神之战" );
             guide.OnGUIGuideFinished += handleOnGuideFinished;
             guide.StartGuide();
         }

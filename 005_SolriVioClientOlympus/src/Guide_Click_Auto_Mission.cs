@@ -121,7 +121,7 @@ namespace SolriVio.Client.Olympus
 
             GameObjectRef goRef = guiBehaviour.gameObject.GetComponent<GameObjectRef>();
             UnityEngine.GameObject iconAutoTask = goRef["Button_AutoTask"];
-            guide.AddGuideTarget( ID, iconAutoTask, GuideDirection.Bottom, UnityEngine.Vector3.zero, "带上新伙伴跟我来！" );
+            guide.AddGuideTarget( ID, iconAutoTask, GuideDirection.Down, UnityEngine.Vector3.zero, "带上新伙伴跟我来！" );
             guide.OnGUIGuideFinished += handleOnGuideFinished;
             guide.StartGuide();
         }

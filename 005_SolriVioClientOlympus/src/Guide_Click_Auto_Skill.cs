@@ -72,7 +72,7 @@ namespace SolriVio.Client.Olympus
             GameObjectRef goRef = guiBehaviour.gameObject.GetComponent<GameObjectRef>();
             GameObject iconAutoSkill = goRef["AutoSkill"];
 
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide( ID, iconAutoSkill, GuideDirection.TopRight, Vector3.zero, "■ 亲自动施放技能功能已经开启啦，戳这里即可体验 ■" );
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide( ID, iconAutoSkill, GuideDirection.UpRight, Vector3.zero, "■ 亲自动施放技能功能已经开启啦，戳这里即可体验 ■" );
         }
 
         /******************************** Event Handlers ********************************/

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using SolriVio.Client;
 using SolriVio.Message;
-using SolriVio.PVRZCode;
-using SolriVio.Client.RoundCombat;
 
 namespace SolriVio.Client.Olympus
 {

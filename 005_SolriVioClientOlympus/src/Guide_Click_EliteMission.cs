@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using SolriVio.Client;
 using SolriVio.Message;
-using SolriVio.PVRZCode;
 
 namespace SolriVio.Client.Olympus
 {

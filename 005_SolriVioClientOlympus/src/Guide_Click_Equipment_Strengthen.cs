@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using SolriVio.Client;
 using SolriVio.Message;
-using SolriVio.PVRZCode;
 
 namespace SolriVio.Client.Olympus
 {
@@ -91,7 +90,7 @@ namespace SolriVio.Client.Olympus
             // check ran.
             GameObject Button = mainButtonPanel.GetFunctionButton("StrengthenEquipment");
             OlympusDebug.Assert(Button != null);
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(this.ID, Button, GuideDirection.TopLeft, Vector3.zero, "戳这里强化装备");
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(this.ID, Button, GuideDirection.UpLeft, Vector3.zero, "戳这里强化装备");
         }
 
         /// <summary>

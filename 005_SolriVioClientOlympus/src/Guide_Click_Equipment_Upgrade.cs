@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using SolriVio.Client;
 using SolriVio.Message;
-using SolriVio.PVRZCode;
 
 namespace SolriVio.Client.Olympus
 {
@@ -91,7 +90,7 @@ namespace SolriVio.Client.Olympus
             // check ran.
             GameObject divinityButton = mainButtonPanel.GetFunctionButton("UpgradeEquipment");
             OlympusDebug.Assert(divinityButton != null);
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(this.ID, divinityButton, GuideDirection.TopLeft, Vector3.zero, "戳这里升阶装备");
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(this.ID, divinityButton, GuideDirection.UpLeft, Vector3.zero, "戳这里升阶装备");
         }
 
         /// <summary>

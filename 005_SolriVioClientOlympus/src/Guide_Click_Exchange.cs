@@ -104,7 +104,7 @@ namespace SolriVio.Client.Olympus
            OlympusDebug.Assert(npc != null, "Npc for Exchange not found!");
 
             // The pointer is lifted 80 units above the NPC position.
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, npc, GuideDirection.DOWN, new Vector3(0, 80, 0), "点击商人");
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, npc, GuideDirection.Down, new Vector3(0, 80, 0), "点击商人");
         }
 
         private void handleGUIPanelAppeared (GUIPanel guiPanel)

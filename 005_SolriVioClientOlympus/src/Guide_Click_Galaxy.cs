@@ -96,7 +96,7 @@ namespace SolriVio.Client.Olympus
             // Valid only because canDisplayNewbieGuide already checked this button.
             OlympusDebug.Assert(functionButton != null);
 
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, functionButton, GuideDirection.DOWN, Vector3.zero, "点击星辰");
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, functionButton, GuideDirection.Down, Vector3.zero, "点击星辰");
         }
 
         private void handleGUIPanelAppeared (GUIPanel guiPanel)

@@ -73,7 +73,7 @@ namespace SolriVio.Client.Olympus
             GameObjectRef objRef = conjurePanelBehaviour.gameObject.GetComponent<GameObjectRef>();
             GameObject gemConjureButton = objRef["Button_Gem_Conjure"];
 
-            guiNewbieGuide.AddGuideTarget(ID, gemConjureButton, GuideDirection.UP, Vector3.zero, "【钻石召唤】能够召唤出更好的东西呦，戳它戳它");
+            guiNewbieGuide.AddGuideTarget(ID, gemConjureButton, GuideDirection.Up, Vector3.zero, "【钻石召唤】能够召唤出更好的东西呦，戳它戳它");
 
             // Paired with the removal in OnDisable; a repeated display before a disable would
             // subscribe twice.

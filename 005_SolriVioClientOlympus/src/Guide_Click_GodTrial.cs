@@ -76,7 +76,7 @@ namespace SolriVio.Client.Olympus
 
             // The target is registered under this guide's ID on the shared component, alongside
             // any other guides' targets.
-            guiNewbieGuide.AddGuideTarget(ID, bagButton, GuideDirection.UP, Vector3.zero, "戳这里开启女神试炼");
+            guiNewbieGuide.AddGuideTarget(ID, bagButton, GuideDirection.Up, Vector3.zero, "戳这里开启女神试炼");
 
             // Must be removed in OnDisable; repeated display calls stack subscriptions.
             guiNewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;

@@ -108,7 +108,7 @@ namespace SolriVio.Client.Olympus
             // Relies on canDisplayNewbieGuide having confirmed this button.
             OlympusDebug.Assert(functionButton != null);
 
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, functionButton, GuideDirection.DOWN, Vector3.zero, "点击女神");
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, functionButton, GuideDirection.Down, Vector3.zero, "点击女神");
         }
 
         private void handleGUIPanelAppeared(GUIPanel guiPanel)

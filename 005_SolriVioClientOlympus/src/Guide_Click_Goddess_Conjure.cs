@@ -103,7 +103,7 @@ namespace SolriVio.Client.Olympus
             GameObject functionButton = mainButtonGUIBehaviour.GetFunctionButton("Goddess");
             OlympusDebug.Assert(functionButton != null);
 
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, functionButton, GuideDirection.DOWN, Vector3.zero, "点击这里召唤我");
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, functionButton, GuideDirection.Down, Vector3.zero, "点击这里召唤我");
         }
 
         private void handleGUIPanelAppeared(GUIPanel guiPanel)

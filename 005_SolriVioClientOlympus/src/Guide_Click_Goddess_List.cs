@@ -85,7 +85,7 @@ namespace SolriVio.Client.Olympus
             // The target is the mask object that the panel exposes, not the list itself.
             GameObject goddessListMask = formationGUIBehaviour.GetGoMaskGoddess();
 
-            guiNewbieGuide.AddGuideTarget(ID, goddessListMask, GuideDirection.RIGHT_UP, Vector3.zero, "点击打开女神");
+            guiNewbieGuide.AddGuideTarget(ID, goddessListMask, GuideDirection.UpRight, Vector3.zero, "点击打开女神");
 
             // Paired with the removal in OnDisable.
             guiNewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;

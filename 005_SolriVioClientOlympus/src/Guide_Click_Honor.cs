@@ -44,7 +44,7 @@ namespace SolriVio.Client.Olympus
             // The button was never checked beforehand; this assert is the only guard.
             OlympusDebug.Assert(functionButton != null);
 
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, functionButton, GuideDirection.UP, Vector3.zero, "荣誉系统开启了，我们可以得到更多的女神了！");
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, functionButton, GuideDirection.Up, Vector3.zero, "荣誉系统开启了，我们可以得到更多的女神了！");
         }
 
         private void handleGUIPanelAppeared (GUIPanel guiPanel)

@@ -71,7 +71,7 @@ namespace SolriVio.Client.Olympus
             GameObjectRef objRef = missionRewardPanelBehaviour.gameObject.GetComponent<GameObjectRef>();
             GameObject btnNextStage = objRef["Button_NextStage_Background"];
 
-            guiNewbieGuide.AddGuideTarget(ID, btnNextStage, GuideDirection.UP, Vector3.zero, "戳这里继续");
+            guiNewbieGuide.AddGuideTarget(ID, btnNextStage, GuideDirection.Up, Vector3.zero, "戳这里继续");
 
             // Paired with the removal in OnDisable; a repeated display stacks subscriptions.
             guiNewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;

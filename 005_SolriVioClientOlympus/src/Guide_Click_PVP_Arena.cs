@@ -99,7 +99,7 @@ namespace SolriVio.Client.Olympus
             OlympusDebug.Assert(npc != null, "Npc for PVP not found!");
 
             // The offset is 250 units, higher than the Exchange guide's 80.
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, npc, GuideDirection.DOWN, new Vector3(0, 250, 0), "点击战争之神，进入众神之战");
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, npc, GuideDirection.Down, new Vector3(0, 250, 0), "点击战争之神，进入众神之战");
         }
 
         private void handleGUIPanelAppeared (GUIPanel guiPanel)

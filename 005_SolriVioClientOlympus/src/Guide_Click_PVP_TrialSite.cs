@@ -101,7 +101,7 @@ namespace SolriVio.Client.Olympus
             OlympusDebug.Assert(npc != null, "Npc for PVP not found!");
 
             // Same offset and target as the Arena guide; only the text differs.
-            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, npc, GuideDirection.DOWN, new Vector3(0, 250, 0), "点击战争之神，进入圣域之战");
+            NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, npc, GuideDirection.Down, new Vector3(0, 250, 0), "点击战争之神，进入圣域之战");
         }
 
         private void handleGUIPanelAppeared(GUIPanel guiPanel)

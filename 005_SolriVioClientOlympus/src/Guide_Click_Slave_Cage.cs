@@ -57,7 +57,7 @@ namespace SolriVio.Client.Olympus
             }
 
             GameObject goCage = becBehaviour.GetFirstCage();
-            guiGuide.AddGuideTarget(ID, goCage, GuideDirection.RightDown, Vector3.zero, "点击开始抓捕奴隶");
+            guiGuide.AddGuideTarget(ID, goCage, GuideDirection.DownRight, Vector3.zero, "点击开始抓捕奴隶");
             guiGuide.OnGUIGuideFinished += handleOnGuideFinished;
             guiGuide.StartGuide();
         }

@@ -56,7 +56,7 @@ namespace SolriVio.Client.Olympus
             }
 			
 			// Only the PetList tab shows the button this guide targets.
-			if (petPanel.CurrentPetListSouce != PetPanelGUIBehaviour.PetPanelTab.PetList)
+			if (petPanel.CurrentPetListSouce != PetPanelGUIBehaviour.PetPanelTab.Character)
 			{
 				return false;
 			}

@@ -87,7 +87,7 @@ public class Guide_Mission_Combat : NewbieGuide
         // The monster step doubles as an index into gridCells, so the scene needs more cells than
         // that step number.
         OlympusDebug.Assert(sceneConfig.gridCells.Length > firstMonsterStep);
-        NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, sceneConfig.gridCells[firstMonsterStep], GuideDirection.Top, Vector3.zero, "戳这只怪物进入战斗");
+        NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, sceneConfig.gridCells[firstMonsterStep], GuideDirection.Up, Vector3.zero, "戳这只怪物进入战斗");
         return;
     }
 

@@ -61,7 +61,7 @@ public class Guide_Rob_Slave : NewbieGuide
         }
         GameObjectRef objRef = slaveFunctionPanel.gameObject.GetComponent<GameObjectRef>();
         GameObject hideButtonObj = objRef["Button_Rob"];
-        GUINewbieGuide.AddGuideTarget(ID, hideButtonObj, GuideDirection.LeftBottom, Vector3.zero, "点击开始抢夺奴隶");
+        GUINewbieGuide.AddGuideTarget(ID, hideButtonObj, GuideDirection.DownLeft, Vector3.zero, "点击开始抢夺奴隶");
         // Subscribed on each display; OnDisable removes one.
         GUINewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;
         GUINewbieGuide.StartGuide();

@@ -79,7 +79,7 @@ public class Guide_Synthesize_DemonSoul_Collect : NewbieGuide
         }
         GameObjectRef objRef = demonSoulPanel.gameObject.GetComponent<GameObjectRef>();
         GameObject collectObj = objRef["Sprite_Collect_Background"];
-        GUINewbieGuide.AddGuideTarget(ID, collectObj, GuideDirection.BottomLeft, Vector3.zero, "快收集它们去升级技能吧！");
+        GUINewbieGuide.AddGuideTarget(ID, collectObj, GuideDirection.DownLeft, Vector3.zero, "快收集它们去升级技能吧！");
         // Added on every display; OnDisable removes one subscription.
         GUINewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;
         GUINewbieGuide.StartGuide();

@@ -71,7 +71,7 @@ public class Guide_Synthesize_DemonSoul_Open : NewbieGuide
         }
         GameObjectRef objRef = demonSoulPanel.gameObject.GetComponent<GameObjectRef>();
         GameObject openObj = objRef["Sprite_Open_Background"];
-        GUINewbieGuide.AddGuideTarget(ID, openObj, GuideDirection.BottomLeft, Vector3.zero, "点击开启聚魂");
+        GUINewbieGuide.AddGuideTarget(ID, openObj, GuideDirection.DownLeft, Vector3.zero, "点击开启聚魂");
         // Subscribed on each display; OnDisable removes one subscription.
         GUINewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;
         GUINewbieGuide.StartGuide();

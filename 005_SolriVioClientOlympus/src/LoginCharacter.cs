@@ -230,11 +230,11 @@ public class LoginCharacter : MonoBehaviour
         GameStageManager.Instance.ChangeStage(StageTag.Login);
         CharacterManager.Instance.ClearAllCharacters();
 
-        if (type == KickoutType.BY_OTHER_CLIENT)
+        if (type == KickoutType.Replaced)
         {
             MessageBox.Instance.Show("■ 您的账号已经在其他设备登录，请注意账号安全! ■");
         }
-        else if (type == KickoutType.EXPIRED)
+        else if (type == KickoutType.TokenPastDue)
         {
             MessageBox.Instance.Show("■ 登录过期，请重新登录 ■");
         }
@@ -266,13 +266,13 @@ public class LoginCharacter : MonoBehaviour
     {
         switch (result)
         {
-            case LoginErrorCode.LOGIN_SUCCEED:
+            case LoginErrorCode.Success:
                 break;
-            case LoginErrorCode.FROZEN_ACCOUNT:
+            case LoginErrorCode.CharacterFrozen:
                 NotifyCore.DisplayTextNotify("■ 此角色被冻结，登录失败 ■");
                 break;
-            case LoginErrorCode.ALREADY_HAS_ROLE:
-            case LoginErrorCode.NO_ROLE:
+            case LoginErrorCode.AccountNotExist:
+            case LoginErrorCode.CharacterNotExist:
                 break;
             default:
                 NotifyCore.DisplayTextNotify("■ 登录失败 ■");

@@ -60,14 +60,14 @@ namespace SolriVio.Client.Olympus
       this.labelQQGroup = goRef["Label_QQGroup"].GetComponent<UILabel>();
       this.labelQQGroup.text = string.Empty;
       
-      goAccountLogin.SetActive(this.distType == DistType.TestAccount || 
-                               this.distType == DistType.Account);
-      goExpressLogin.SetActive(this.distType == DistType.Anonymous);
-      goTencentLogin.SetActive(this.distType == DistType.QQ ||
-                               this.distType == DistType.WX);
+      goAccountLogin.SetActive(this.distType == DistType.Lab || 
+                               this.distType == DistType.CloseTest);
+      goExpressLogin.SetActive(this.distType == DistType.LeiTing);
+      goTencentLogin.SetActive(this.distType == DistType.Tencent ||
+                               this.distType == DistType.TencentLab);
       
-      if (this.distType == DistType.TestAccount || 
-          this.distType == DistType.Account)
+      if (this.distType == DistType.Lab || 
+          this.distType == DistType.CloseTest)
       {
         string account = PlayerPrefs.GetString(Utils.PREFS_KEY_LOGIN_ACCOUNT);
         if (account != null && account.Length > 0)
@@ -80,10 +80,10 @@ namespace SolriVio.Client.Olympus
           this.inputPassword.value = password;
         }
       }
-      else if (this.distType == DistType.Anonymous)
+      else if (this.distType == DistType.LeiTing)
       { this.goServerSelect.SetActive(false); }
-      else if (this.distType == DistType.QQ ||
-               this.distType == DistType.WX)
+      else if (this.distType == DistType.Tencent ||
+               this.distType == DistType.TencentLab)
       {
         TencentCallback.Instance.OnTencentLoginCallback += onTencentLoginCallback;
         
@@ -151,8 +151,8 @@ namespace SolriVio.Client.Olympus
         return;
       }
       
-      if (this.distType == DistType.QQ ||
-          this.distType == DistType.WX)
+      if (this.distType == DistType.Tencent ||
+          this.distType == DistType.TencentLab)
       {
         if (!currentServer.ContainsKey("ZoneId"))
         {
@@ -415,8 +415,8 @@ namespace SolriVio.Client.Olympus
 
     private void connectToGameServer()
     {
-      if (this.distType == DistType.QQ ||
-          this.distType == DistType.WX)
+      if (this.distType == DistType.Tencent ||
+          this.distType == DistType.TencentLab)
       {
         if (TencentCallback.Instance.ZoneId <= 0)
         {

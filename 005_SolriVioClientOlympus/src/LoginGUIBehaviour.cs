@@ -57,7 +57,7 @@ namespace SolriVio.Client.Olympus
 
             // Always starts on the QQ distribution, so the QQ/WeChat branch in doWhenNoticeViewed
             // is the one normally taken.
-            this.distType = SolriVio.Base.DistType.QQ;
+            this.distType = SolriVio.Base.DistType.Tencent;
 
             GameObjectRef goRef = this.GetComponent<GameObjectRef>();
 
@@ -228,7 +228,7 @@ namespace SolriVio.Client.Olympus
         {
             // QQ and WeChat need sign-in first, because the list file depends on subDistType,
             // which is set only after auth succeeds.
-            if (this.distType == Base.DistType.QQ || this.distType == Base.DistType.WX) 
+            if (this.distType == Base.DistType.Tencent || this.distType == Base.DistType.TencentLab) 
             {
                 this.openLoginEnter();
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using SolriVio.Client;
 using SolriVio.Client.Command;
-using SolriVio.Client.GUI.Core;
 using SolriVio.Message;
 
 namespace SolriVio.Client.Olympus

@@ -215,12 +215,12 @@ namespace SolriVio.Client.Olympus
             );
 
             GameObject goLabelNew = goRef["Label_New"];
-            goLabelNew.SetActive(mail.Status == MailStatus.NOT_READ);
+            goLabelNew.SetActive(mail.Status == MailStatus.Unread);
 
             GameObject goMailTip = goRef["Upgrade_Tips"];
             // The tip appears only on mails already opened but not finished; unread mails show the
             // "new" label instead.
-            goMailTip.SetActive(!mail.IsFinished && mail.Status != MailStatus.NOT_READ);
+            goMailTip.SetActive(!mail.IsFinished && mail.Status != MailStatus.Unread);
         }
 
         private void redrawMailContent(Mail mail) 
@@ -231,7 +231,7 @@ namespace SolriVio.Client.Olympus
                 mail.SendTime.Year, mail.SendTime.Month, mail.SendTime.Day
             );
 
-            this.labelNew.gameObject.SetActive(mail.Status == MailStatus.NOT_READ);
+            this.labelNew.gameObject.SetActive(mail.Status == MailStatus.Unread);
             this.labelContent.text = mail.Content;
 
             bool hasRewards = GameWorld.Instance.CurrentCharacter.HasRewardsInMail(mail.UID);
@@ -262,7 +262,7 @@ namespace SolriVio.Client.Olympus
         {
             // The button area shows "taken" only for TAKEN status; any other status shows the take
             // label.
-            bool isTaken = (mail.Status == MailStatus.TAKEN);
+            bool isTaken = (mail.Status == MailStatus.ReadAndRewardsTaken);
 
             this.goLabelTakeRewards.SetActive(!isTaken);
             this.goLabelRewardsTaken.SetActive(isTaken);
@@ -280,11 +280,11 @@ namespace SolriVio.Client.Olympus
         {
             mails.Sort((Mail m1, Mail m2) =>
             {
-                if (m1.Status == MailStatus.NOT_READ && m2.Status != MailStatus.NOT_READ) 
+                if (m1.Status == MailStatus.Unread && m2.Status != MailStatus.Unread) 
                 {
                     return -1;
                 }
-                if (m2.Status == MailStatus.NOT_READ && m1.Status != MailStatus.NOT_READ) 
+                if (m2.Status == MailStatus.Unread && m1.Status != MailStatus.Unread) 
                 {
                     return 1;
                 }
@@ -339,7 +339,7 @@ namespace SolriVio.Client.Olympus
             Mail mail = this.getCurrentMail();
             // Only UNATTACHED mails send a claim request; pressing the button on a taken mail does
             // nothing.
-            if (mail.Status == MailStatus.UNATTACHED) 
+            if (mail.Status == MailStatus.ReadButRewardsNotTaken) 
             {
                 // 领取.
                 OperationCore.Instance.DoOnlineOperation(

@@ -4,7 +4,6 @@ using UnityEngine;
 using SolriVio.Base;
 using SolriVio.Client;
 using System.Timers;
-using OlympusClientCore;
 using Timer = SolriVio.Base.Timer;
 
 namespace SolriVio.Client.Olympus

@@ -137,7 +137,7 @@ public class MessageMonitor : MonoBehaviour
     {
         foreach (EventModuleUnlock ev in moduleUnlockQueue)
         {
-            if (ModuleUnlockCore.Instance.GetModuleUnlockEntryType(ev.moduleName) == ModuleUnlockEntryType.NPC)
+            if (ModuleUnlockCore.Instance.GetModuleUnlockEntryType(ev.moduleName) == ModuleUnlockEntryType.Npc)
             {
                 return true;
             }
@@ -240,7 +240,7 @@ public class MessageMonitor : MonoBehaviour
 
     private void handleExpeditionStart()
     {
-        OperationCore.Instance.CompleteOnlineOperation(OperationType.ExpeditionLink);
+        OperationCore.Instance.CompleteOnlineOperation(OperationType.ExpeditionStart);
 
         GameStageManager.Instance.ChangeStage(StageTag.Expedition);
     }

@@ -210,14 +210,14 @@ namespace SolriVio.Client.Olympus
                     string goalName = goalNames[i];
                     string goalDesc = MissionCore.Instance.GetMissionGoalDesc(curMissionId,
                                                                               goalName,
-                                                                              MissionType.MissionChallenge);
+                                                                              MissionType.Mission);
                     UILabel label = go.GetComponentInChildren<UILabel>();
 
                     MissionGoalState goalState = MissionCore.Instance.GetMissionGoalState(curMissionId,
                                                                                           goalName);
                     // A goal counts as done if it triggered in this run or was completed before;
                     // either one gets the star and the highlight colour.
-                    if (goalState == MissionGoalState.TRIGGERED || mainCharacter.IsMissionGoalCompleted(curMissionId, i))
+                    if (goalState == MissionGoalState.Success || mainCharacter.IsMissionGoalCompleted(curMissionId, i))
                     {
                         label.text = goalDesc + "----★";
                         label.color = GlobalColorInfo.Instance.GetColorByIndex((int)GlobalColorInfo.ColorImportantText);

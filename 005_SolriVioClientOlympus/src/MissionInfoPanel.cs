@@ -176,7 +176,7 @@ namespace SolriVio.Client.Olympus
 
                 string goalDesc = MissionCore.Instance.GetMissionGoalDesc(curMissionId,
                                                                           goalName,
-                                                                          MissionType.MissionChallenge);
+                                                                          MissionType.Mission);
 
                 if (!complete)
                 {
@@ -510,7 +510,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
-            OperationCore.Instance.DoOnlineOperation((int)OperationType.StartMission, SolriVio.Message.MissionStart.Build(stage));
+            OperationCore.Instance.DoOnlineOperation((int)OperationType.MissionStart, SolriVio.Message.MissionStart.Build(stage));
         }
 
         #endregion

@@ -1,17 +1,9 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using OlympusCore.Demeter;
 using SolriVio.Client;
 using SolriVio.Client.Command;
-using SolriVio.Client.Hermes;
-using SolriVio.Client.Apollo;
-using SolriVio.Client.Widget;
-using SolriVio.Client.Extension;
 using SolriVio.Base;
-using HermesCore = SolriVio.Client.Hermes.HermesCore;
-using ApolloCore = SolriVio.Client.Apollo.ApolloCore;
-using ArtemisCore = SolriVio.Client.Artemis.ArtemisCore;
 using Utils = SolriVio.Client.Utils;
 
 namespace SolriVio.Client.Olympus
@@ -558,7 +550,7 @@ namespace SolriVio.Client.Olympus
         private void handleMissionStart()
         {
             // The fight-click operation is reported before the stage changes to the mission scene.
-            OperationCore.Instance.CompleteOnlineOperation(OperationType._21_ClickedDoFight);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.MissionStart);
             missionRootPanel.CloseMissionInfoPanel();
 
             GameStageManager.Instance.ChangeStage(StageTag.Mission);
@@ -573,7 +565,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
-            if (result == CombatResult.Win)
+            if (result == CombatResult.AttackerWin)
             {
                 eliteMissionRootPanel.OpenMissionInfoPanel();
             }

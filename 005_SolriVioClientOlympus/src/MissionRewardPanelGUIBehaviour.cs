@@ -224,7 +224,7 @@ namespace SolriVio.Client.Olympus
 
 			clearAnimCallbacks();
 			
-			OperationCore.Instance.DoOnlineOperation(OperationType.StartMission, SolriVio.Message.MissionStart.Build(currentStage + 1));
+			OperationCore.Instance.DoOnlineOperation(OperationType.MissionStart, SolriVio.Message.MissionStart.Build(currentStage + 1));
 		}
 
 		
@@ -445,10 +445,10 @@ namespace SolriVio.Client.Olympus
 			string goalAlias = missionGoalAliases[targetIndex];
 			MissionGoalState state = MissionCore.Instance.GetMissionGoalState(missionId, goalAlias);
 			uiLabel.gameObject.SetActive(true);
-			string missionGoalDesc = MissionCore.Instance.GetMissionGoalDesc(missionId, goalAlias, MissionType.MISSION_TYPE_NORMAL);
+			string missionGoalDesc = MissionCore.Instance.GetMissionGoalDesc(missionId, goalAlias, MissionType.Mission);
 			// A goal is starred if the mission core reports it completed or the character has it
 			// recorded as completed.
-			if (state == MissionGoalState.MISSION_GOAL_STATE_COMPLETED
+			if (state == MissionGoalState.Success
 			 ||character.IsMissionGoalCompleted(missionId, targetIndex))
 			{
 				uiLabel.text = missionGoalDesc + "----★";
@@ -531,15 +531,15 @@ namespace SolriVio.Client.Olympus
 			string spriteName = string.Empty;
 			switch (rewardType)
 			{
-			case RewardType.TEAR_OF_GODDESS:
+			case RewardType.TearOfGoddess:
 				spriteName = "Reward_Tear";
 				break;
 				
-			case RewardType.MONEY:
+			case RewardType.Money:
 				spriteName = "Reward_Money";
 				break;
 				
-			case RewardType.GEM:
+			case RewardType.Gem:
 				spriteName = "Reward_Gem";
 				break;
 				
@@ -555,15 +555,15 @@ namespace SolriVio.Client.Olympus
 
 			switch (rewardType)
 			{
-			case RewardType.MONEY:
+			case RewardType.Money:
 				tip = "[6699FF]※金钱※\n变成白富美包养高富帅的必备物品[-]";
 				break;
 				
-			case RewardType.GEM:
+			case RewardType.Gem:
 				tip = "[6699FF]※钻石※\n变成高富帅赢取白富美的必备物品[-]";
 				break;
 				
-			case RewardType.TEAR_OF_GODDESS:
+			case RewardType.TearOfGoddess:
 				int itemId = ItemCore.Instance.TearOfGoddessItemId;
 				string itemName = ItemCore.Instance.GetItemName(itemId);
 				string itemDesc = ItemCore.Instance.GetItemDescribe(itemId);
@@ -610,7 +610,7 @@ namespace SolriVio.Client.Olympus
 		private void handleMissionStart()
 		{
 			// Ends the pending start operation, then switches to the mission stage.
-			OperationCore.Instance.CompleteOnlineOperation(OperationType.StartMission);
+			OperationCore.Instance.CompleteOnlineOperation(OperationType.MissionStart);
 			GameStageManager.Instance.ChangeStage(StageTag.Mission);
 		}
 	}

@@ -265,7 +265,7 @@ public class MissionStage : GridStage {
 		}
 
 		if (currentCharacter.FormationForMission == null) {
-			OperationCore.Instance.DoOnlineOperation (OperationType.RequestFormationForMissionType, RequestFormationForMission.Build());
+			OperationCore.Instance.DoOnlineOperation (OperationType.RequestFormationForMission, RequestFormationForMission.Build());
 			currentCombatStep = combatStep;
 		} else {
 			CombatFormationPanelGUIBehaviour gui = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
@@ -396,7 +396,7 @@ public class MissionStage : GridStage {
 	/// </summary>
 	protected override void handleCombatEnded (CombatSource source, CombatResult result)
 	{		
-		if (result == CombatResult.Lose) {
+		if (result == CombatResult.DefenserWin) {
 			GUIManager.Instance.OpenGUI(GUITab.ForceComparison, true);
 		}
 		
@@ -406,7 +406,7 @@ public class MissionStage : GridStage {
 		
 		// The step is marked occupied before the base handler runs. Reloads then skip this monster
 		// through IsStepOccupied in loadMonsters and loadOpenedEventModel.
-		if (result == CombatResult.Win) {
+		if (result == CombatResult.AttackerWin) {
 			GameWorld.Instance.CurrentCharacter.OccupyMissionStep(missionDungeonMovement.CombatStep);
 		}
 		
@@ -462,7 +462,7 @@ public class MissionStage : GridStage {
 		for (int i = 0; i < achieveGoalList.Count; i++) {
 			if (i != 0)
 				tips += "\n";
-			tips += MissionCore.Instance.GetMissionGoalDesc(mission, achieveGoalList[i], MissionType.Story);
+			tips += MissionCore.Instance.GetMissionGoalDesc(mission, achieveGoalList[i], MissionType.Mission);
 		}
 		
 		MissionChallengeGUIBehaviour gui = GUIResource.GetGUIBehaviour(GUIPanel.MissionChallenge) as MissionChallengeGUIBehaviour;
@@ -543,7 +543,7 @@ public class MissionStage : GridStage {
 	/// currentCombatStep having been set when the request was sent.
 	/// </summary>
 	private void handleOnFormationForMissionEnd() {
-		OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestFormationForMissionType);
+		OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestFormationForMission);
 		
 		CombatFormationPanelGUIBehaviour gui = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
 		gui.PrepareForMission(missionStage, currentCombatStep);
@@ -632,8 +632,8 @@ public class MissionStage : GridStage {
 	private RewardType selectRewardTypeToDisplay(List<RewardType> rewardTypes) {
 		OlympusDebug.Assert(rewardTypes != null && rewardTypes.Count > 0);
 		
-		if (rewardTypes.Contains(RewardType.RewardGold)) {
-			return RewardType.RewardGold;
+		if (rewardTypes.Contains(RewardType.Money)) {
+			return RewardType.Money;
 		}
 		
 		return rewardTypes[0];

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SolriVio.Client.Guild;
 using SolriVio.Client;
 using SolriVio.Base;
 using SolriVio.Message;

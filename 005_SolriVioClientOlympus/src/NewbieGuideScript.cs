@@ -2,7 +2,6 @@ using UnityEngine;
 using SolriVio.Client;
 using SolriVio.Base;
 using SolriVio.Message;
-using SolriVio.Client.Item;
 
 namespace SolriVio.Client.Olympus
 {
@@ -498,7 +497,7 @@ namespace SolriVio.Client.Olympus
             {
                 return false;
             }
-            if (behaviour.CurrentPetListSouce != PetPanelGUIBehaviour.PetPanelTab.Normal)
+            if (behaviour.CurrentPetListSouce != PetPanelGUIBehaviour.PetPanelTab.Character)
             {
                 return false;
             }

@@ -26,45 +26,45 @@ namespace SolriVio.Client.Olympus
 				return;
 			}
 
-			NetworkCore.Instance.Send(SolriVio.Message.RefreshShopItems.Build((int)ShopType.NORMAL_SHOP), null);
+			NetworkCore.Instance.Send(SolriVio.Message.RefreshShopItems.Build((int)ShopType.Normal), null);
 		}
 		
 		protected override Dictionary<int, ShopItemInfo> getShopSellItems()
 		{
 			Character cht = GameWorld.Instance.CurrentCharacter;
-			if (!cht.ShopSellItems.ContainsKey(ShopType.NORMAL_SHOP))
+			if (!cht.ShopSellItems.ContainsKey(ShopType.Normal))
 			{
 				// Returns null when the character has no data for this shop type yet.
 				return null;
 			}
-			return cht.ShopSellItems[ShopType.NORMAL_SHOP];
+			return cht.ShopSellItems[ShopType.Normal];
 		}
 		
 		protected override List<int> getShopBuyItems()
 		{
 			Character cht = GameWorld.Instance.CurrentCharacter;
-			if (!cht.ShopBuyItems.ContainsKey(ShopType.NORMAL_SHOP))
+			if (!cht.ShopBuyItems.ContainsKey(ShopType.Normal))
 			{
 				return null;
 			}
-			return cht.ShopBuyItems[ShopType.NORMAL_SHOP];
+			return cht.ShopBuyItems[ShopType.Normal];
 		}
 		
 		protected override ShopType getShopType()
 		{
-			return ShopType.NORMAL_SHOP;
+			return ShopType.Normal;
 		}
 		
 		protected override int getShopNextRefreshTime()
 		{
 			Character cht = GameWorld.Instance.CurrentCharacter;
-			if (!cht.ShopNextRefreshTime.ContainsKey(ShopType.NORMAL_SHOP))
+			if (!cht.ShopNextRefreshTime.ContainsKey(ShopType.Normal))
 			{
 				// Without a stored time, 0 is returned as the next refresh time.
 				return 0;
 			}
 			
-			return cht.ShopNextRefreshTime[ShopType.NORMAL_SHOP];
+			return cht.ShopNextRefreshTime[ShopType.Normal];
 		}
 
 		protected override void redrawShopRemainRefreshTime()

@@ -153,7 +153,7 @@ namespace SolriVio.Client.Olympus
             PVPCharacter host = GameWorld.Instance.CurrentCharacter.PVPOpponent;
             PVPGoddess defaultGoddess = null;
             // Only the opponent's first goddess feeds the aura display. With none, zero values and
-            // AttackType.All are passed instead.
+            // AttackType.PhysicalAttack (the default) are passed instead.
             if ((host.Goddesses != null) && (host.Goddesses.Count > 0))
             {
                 defaultGoddess = host.Goddesses[0];
@@ -165,7 +165,7 @@ namespace SolriVio.Client.Olympus
             }
             else
             {
-                redrawGoddessAuraSkillEffects(goGoddessSkillDefender, hasGoddess, 0, 0, AttackType.All, 0);
+                redrawGoddessAuraSkillEffects(goGoddessSkillDefender, hasGoddess, 0, 0, AttackType.PhysicalAttack, 0);
             }
         }
 

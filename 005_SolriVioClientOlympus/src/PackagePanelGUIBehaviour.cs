@@ -189,14 +189,14 @@ namespace SolriVio.Client.Olympus
             switch (tab)
             {
                 case PackagePanelTab.HallowPower:
-                    needShowTypes.Add(ItemType.FormulaGoddess);
+                    needShowTypes.Add(ItemType.HallowPower);
                     break;
                 case PackagePanelTab.Other:
-                    needShowTypes.Add(ItemType.Recovery);
-                    needShowTypes.Add(ItemType.BondActuator);
-                    needShowTypes.Add(ItemType.TalentActuator);
-                    needShowTypes.Add(ItemType.Material);
-                    needShowTypes.Add(ItemType.Bundle);
+                    needShowTypes.Add(ItemType.TearOfGoddess);
+                    needShowTypes.Add(ItemType.SoulOfHero);
+                    needShowTypes.Add(ItemType.SoulOfCharacter);
+                    needShowTypes.Add(ItemType.ExchangeMoney);
+                    needShowTypes.Add(ItemType.EquipMaterial);
                     break;
 
             }

@@ -379,7 +379,7 @@ namespace SolriVio.Client.Olympus
             }
 
             //soul of hero
-            List<int> ids = SolriVio.Client.ItemCore.Instance.GetItemIdsFromType(ItemType.YZST_ITEMTYPE_SOULOFHERO);
+            List<int> ids = SolriVio.Client.ItemCore.Instance.GetItemIdsFromType(ItemType.SoulOfHero);
             // Only the first soul-of-hero item id is checked. The cost is for the hero's next star
             // level, so StarLevel 4 prices level 5.
             if (ids != null && ids.Count > 0)
@@ -1031,7 +1031,7 @@ namespace SolriVio.Client.Olympus
                 // id.
                 if (currentPetID == -1 && currentUnconjuredPetID == -1)
                 {
-                    monsterModelPath = SolriVio.Client.EquipmentCore.Instance.GetEquipmentModelByModelIndex(currentCharacter.Role, EquipmentType.YZST_EQUIPMENTTYPE_KAPALX, id);
+                    monsterModelPath = SolriVio.Client.EquipmentCore.Instance.GetEquipmentModelByModelIndex(currentCharacter.Role, EquipmentType.Armour, id);
                 }
                 else
                 {

@@ -543,7 +543,7 @@ namespace SolriVio.Client.Olympus
 
 			ShapeType itemType = ItemCore.Instance.GetItemShape(itemId);
 
-			if (itemType == ShapeType.MATERIAL)
+			if (itemType == ShapeType.Normal)
 			{
 				HallowPowerInfo info = HallowPowerCore.Instance.GetItemAdditionInfo(itemId);
 				OlympusDebug.Assert(info != null);
@@ -586,44 +586,44 @@ namespace SolriVio.Client.Olympus
 			if (pet == null)
 			{
 				AttackType attackType = Formulas.CalcAttackTypeByFightingMode(character.FightingMode);
-				if (attackType == AttackType.PHYS)
+				if (attackType == AttackType.PhysicalAttack)
 				{
 					spriteAtk.spriteName = "Word_Atk";
-					redrawAttr(labelAtk, AttributeType.ATTACK, character.TotalAtk);
+					redrawAttr(labelAtk, AttributeType.Attack, character.TotalAtk);
 				}
 				else
 				{
 					spriteAtk.spriteName = "Word_MagicAtk";
-					redrawAttr(labelAtk, AttributeType.MAGIC_ATK, character.TotalAtk);
+					redrawAttr(labelAtk, AttributeType.MagicAttack, character.TotalAtk);
 				}
-				redrawAttr(labelDef, AttributeType.DEFENCE, character.TotalDef);
-				redrawAttr(labelMagicDef, AttributeType.MAGIC_DEF, character.TotalMagicDef);
-				redrawAttr(labelHp, AttributeType.HP, character.TotalHp);
-				redrawAttr(labelCrit, AttributeType.CRITICAL, character.TotalCriticalHit);
-				redrawAttr(labelDodge, AttributeType.DODGE, character.TotalDodge);
-				redrawAttr(labelBlock, AttributeType.BLOCK, character.TotalBlock);
-				redrawAttr(labelHitBack, AttributeType.COUNTER, character.TotalHitBack);
+				redrawAttr(labelDef, AttributeType.Defence, character.TotalDef);
+				redrawAttr(labelMagicDef, AttributeType.MagicDefence, character.TotalMagicDef);
+				redrawAttr(labelHp, AttributeType.Hp, character.TotalHp);
+				redrawAttr(labelCrit, AttributeType.CriticalHit, character.TotalCriticalHit);
+				redrawAttr(labelDodge, AttributeType.Dodge, character.TotalDodge);
+				redrawAttr(labelBlock, AttributeType.Block, character.TotalBlock);
+				redrawAttr(labelHitBack, AttributeType.HitBack, character.TotalHitBack);
 			}
 			else
 			{
 				AttackType attackType = Formulas.CalcAttackTypeByFightingMode(pet.FightingMode);
-				if (attackType == AttackType.PHYS)
+				if (attackType == AttackType.PhysicalAttack)
 				{
 					spriteAtk.spriteName = "Word_Atk";
-					redrawAttr(labelAtk, AttributeType.ATTACK, pet.TotalAtk);
+					redrawAttr(labelAtk, AttributeType.Attack, pet.TotalAtk);
 				}
 				else
 				{
 					spriteAtk.spriteName = "Word_MagicAtk";
-					redrawAttr(labelAtk, AttributeType.MAGIC_ATK, pet.TotalAtk);
+					redrawAttr(labelAtk, AttributeType.MagicAttack, pet.TotalAtk);
 				}
-				redrawAttr(labelDef, AttributeType.DEFENCE, pet.TotalDef);
-				redrawAttr(labelMagicDef, AttributeType.MAGIC_DEF, pet.TotalMagicDef);
-				redrawAttr(labelHp, AttributeType.HP, pet.TotalHp);
-				redrawAttr(labelCrit, AttributeType.CRITICAL, pet.TotalCriticalHit);
-				redrawAttr(labelDodge, AttributeType.DODGE, pet.TotalDodge);
-				redrawAttr(labelBlock, AttributeType.BLOCK, pet.TotalBlock);
-				redrawAttr(labelHitBack, AttributeType.COUNTER, pet.TotalHitBack);
+				redrawAttr(labelDef, AttributeType.Defence, pet.TotalDef);
+				redrawAttr(labelMagicDef, AttributeType.MagicDefence, pet.TotalMagicDef);
+				redrawAttr(labelHp, AttributeType.Hp, pet.TotalHp);
+				redrawAttr(labelCrit, AttributeType.CriticalHit, pet.TotalCriticalHit);
+				redrawAttr(labelDodge, AttributeType.Dodge, pet.TotalDodge);
+				redrawAttr(labelBlock, AttributeType.Block, pet.TotalBlock);
+				redrawAttr(labelHitBack, AttributeType.HitBack, pet.TotalHitBack);
 			}
 		}
 
@@ -932,39 +932,39 @@ namespace SolriVio.Client.Olympus
 			string info = string.Empty;
 			switch (type)
 			{
-				case AttributeType.ATTACK:
+				case AttributeType.Attack:
 					info = "物攻";
 					break;
 
-				case AttributeType.DEFENCE:
+				case AttributeType.Defence:
 					info = "物防";
 					break;
 
-				case AttributeType.MAGIC_ATK:
+				case AttributeType.MagicAttack:
 					info = "魔攻";
 					break;
 
-				case AttributeType.MAGIC_DEF:
+				case AttributeType.MagicDefence:
 					info = "魔防";
 					break;
 
-				case AttributeType.HP:
+				case AttributeType.Hp:
 					info = "生命";
 					break;
 
-				case AttributeType.CRITICAL:
+				case AttributeType.CriticalHit:
 					info = "暴击";
 					break;
 
-				case AttributeType.COUNTER:
+				case AttributeType.HitBack:
 					info = "反击";
 					break;
 
-				case AttributeType.BLOCK:
+				case AttributeType.Block:
 					info = "格挡";
 					break;
 
-				case AttributeType.DODGE:
+				case AttributeType.Dodge:
 					info = "闪避";
 					break;
 
@@ -980,31 +980,31 @@ namespace SolriVio.Client.Olympus
 		{
 			switch (type)
 			{
-				case AttributeType.ATTACK:
+				case AttributeType.Attack:
 					return "Word_Atk";
 
-				case AttributeType.DEFENCE:
+				case AttributeType.Defence:
 					return "Word_Def";
 
-				case AttributeType.MAGIC_ATK:
+				case AttributeType.MagicAttack:
 					return "Word_MagicAtk";
 
-				case AttributeType.MAGIC_DEF:
+				case AttributeType.MagicDefence:
 					return "Word_MagicDef";
 
-				case AttributeType.HP:
+				case AttributeType.Hp:
 					return "Word_HP";
 
-				case AttributeType.CRITICAL:
+				case AttributeType.CriticalHit:
 					return "Word_Crit";
 
-				case AttributeType.COUNTER:
+				case AttributeType.HitBack:
 					return "Word_HitBack";
 
-				case AttributeType.BLOCK:
+				case AttributeType.Block:
 					return "Word_Block";
 
-				case AttributeType.DODGE:
+				case AttributeType.Dodge:
 					return "Word_Dodge";
 
 				default:

@@ -182,10 +182,10 @@ namespace SolriVio.Client.Olympus
                 case AcquireWay.Exchange:
                     trySwitchToExchange();
                     break;
-                case AcquireWay.SeiyaExchange:
+                case AcquireWay.ItemExchange:
                     trySwitchToItemExchange();
                     break;
-                case AcquireWay.MissionActivity:
+                case AcquireWay.Mission:
                     trySwitchMission();
                     break;
                 case AcquireWay.Vip:
@@ -206,7 +206,7 @@ namespace SolriVio.Client.Olympus
                 case AcquireWay.Conjure:
                     trySwitchToConjure();
                     break;
-                case AcquireWay.Dragon:
+                case AcquireWay.DragonTreasure:
                     trySwitchToDragonTreasure();
                     break;
                 case AcquireWay.Shop:
@@ -342,7 +342,7 @@ namespace SolriVio.Client.Olympus
             }
             // Unlike the other stage switches, entering Expedition goes through an online
             // operation rather than a local stage change.
-            OperationCore.Instance.DoOnlineOperation(OperationType.StartExpedition,
+            OperationCore.Instance.DoOnlineOperation(OperationType.ExpeditionStart,
                 Message.ExpeditionStart.Build());
         }
         /// <summary>
@@ -384,13 +384,13 @@ namespace SolriVio.Client.Olympus
             string moduleName = string.Empty;
             switch (way)
             {
-                case AcquireWay.SeiyaExchange:
+                case AcquireWay.ItemExchange:
                     moduleName = "Exchange";
                     break;
                 case AcquireWay.SynthesizeDemonSoul:
                     moduleName = "DemonSoul";
                     break;
-                case AcquireWay.Dragon:
+                case AcquireWay.DragonTreasure:
                     moduleName = "Dragon";
                     break;
                 default:
@@ -411,22 +411,22 @@ namespace SolriVio.Client.Olympus
                 case Resource.Gem:
                     alias = string.Format("{0}不足", "钻石");
                     break;
-                case Resource.Energy:
+                case Resource.Potential:
                     alias = string.Format("{0}不足", "潜能");
                     break;
-                case Resource.GodTear:
+                case Resource.TearOfGoddess:
                     alias = string.Format("{0}不足", "女神之泪");
                     break;
                 case Resource.Honor:
                     alias = string.Format("{0}不足", "荣誉");
                     break;
-                case Resource.Soul:
+                case Resource.BlueSoul:
                     alias = string.Format("{0}不足", "战魂");
                     break;
-                case Resource.Star:
+                case Resource.StrengthOfFaith:
                     alias = string.Format("{0}不足", "星石");
                     break;
-                case Resource.SeiyaSoul:
+                case Resource.SoulOfHero:
                 // Unmapped resources fall through to the SeiyaSoul text.
                 default:
                     alias = string.Format("{0}不足", "星魂");

@@ -1,5 +1,4 @@
 using System;
-using SolriVio.Olympus;
 
 namespace SolriVio.Client.Olympus
 {

@@ -379,7 +379,7 @@ namespace SolriVio.Client.Olympus
             {
                 switch(type)
                 {
-                    case DailyTaskType.WillpowerSlave:
+                    case DailyTaskType.CaptureSlaveTimes:
                         // Sets the action on the slave panel before the stage change, which lets
                         // the panel read it when it opens. Rob below follows the same order.
                         SlavePanelGUIBehaviour slavePanel = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
@@ -387,24 +387,24 @@ namespace SolriVio.Client.Olympus
                         GameStageManager.Instance.ChangeStage(StageTag.Slave);
                         break;
 
-                    case DailyTaskType.Duel:
+                    case DailyTaskType.ChallengeArenaTimes:
                         GameStageManager.Instance.ChangeStage(StageTag.Arena);
                         break;
 
-                    case DailyTaskType.UseCorpse:
+                    case DailyTaskType.ChallengeDragonTimes:
                         GUIManager.Instance.OpenGUI(GUITab.Dragon);
                         break;
 
-                    case DailyTaskType.Expedition:
+                    case DailyTaskType.ChallengeExpeditionTimes:
                         OperationCore.Instance.DoOnlineOperation(
-                            OperationType.EXPEDITION_START, ExpeditionStart.Build(), false);
+                            OperationType.ExpeditionStart, ExpeditionStart.Build(), false);
                         break;
 
-                    case DailyTaskType.God:
+                    case DailyTaskType.ChallengeGodTrialTimes:
                         GUIManager.Instance.OpenGUI(GUITab.GodTrial);
                         break;
 
-                    case DailyTaskType.Titan:
+                    case DailyTaskType.ChallengeTitanTimes:
                         // -1 means no titan info is loaded yet. The info is requested first, and
                         // handleOnTitanInfoEnded changes the stage once it has arrived.
                         if(character.CurrentTitanStep != -1)
@@ -414,31 +414,31 @@ namespace SolriVio.Client.Olympus
                         else
                         {
                             OperationCore.Instance.DoOnlineOperation(
-                                OperationType.TITAN_INFO, RequestTitanInfo.Build(), false);
+                                OperationType.RequestTitanInfo, RequestTitanInfo.Build(), false);
                         }
                         break;
 
-                    case DailyTaskType.TrialsSite:
+                    case DailyTaskType.ChallengeTrialSiteTimes:
                         GameStageManager.Instance.ChangeStage(StageTag.TrialSite);
                         break;
 
-                    case DailyTaskType.Elite:
+                    case DailyTaskType.CompleteEliteMissionTimes:
                         GUIManager.Instance.OpenGUI(GUITab.EliteMission);
                         break;
 
-                    case DailyTaskType.Mission:
+                    case DailyTaskType.CompleteMissionTimes:
                         GUIManager.Instance.OpenGUI(GUITab.Mission);
                         break;
 
-                    case DailyTaskType.Exchange:
+                    case DailyTaskType.ExchangeMoneyTimes:
                         GUIManager.Instance.OpenGUI(GUITab.Exchange);
                         break;
 
-                    case DailyTaskType.Conjure:
+                    case DailyTaskType.ConjureTimes:
                         GUIManager.Instance.OpenGUI(GUITab.Conjure);
                         break;
 
-                    case DailyTaskType.DemonSoulChallenge:
+                    case DailyTaskType.HarvestDemonSoulTimes:
 
                         // The demon soul panel opens at the camera's follow target when one
                         // exists, and at the player's own position otherwise.
@@ -456,12 +456,12 @@ namespace SolriVio.Client.Olympus
 
                         break;
 
-                    case DailyTaskType.GoldExpedition:
+                    case DailyTaskType.HarvestExpeditionTimes:
                         OperationCore.Instance.DoOnlineOperation(
-                            OperationType.EXPEDITION_START, ExpeditionStart.Build(), false);
+                            OperationType.ExpeditionStart, ExpeditionStart.Build(), false);
                         break;
 
-                    case DailyTaskType.Rob:
+                    case DailyTaskType.RobSlaveTimes:
                         SlavePanelGUIBehaviour slavePanel1 = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
                         slavePanel1.ActionType = SlaveActionType.Rob;
                         GameStageManager.Instance.ChangeStage(StageTag.Slave);
@@ -846,7 +846,7 @@ namespace SolriVio.Client.Olympus
                         labelItem.text = reward.Amount.ToString();
                         labelItem.transform.parent.gameObject.SetActive(true);
 
-                        if(ItemCore.Instance.GetItemType(reward.Id) == ItemType.Tears)
+                        if(ItemCore.Instance.GetItemType(reward.Id) == ItemType.TearOfGoddess)
                         {
                             spriteItem.spriteName = "Icon_Tear";
                         }
@@ -1045,7 +1045,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         private void handleOnTitanInfoEnded()
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.TITAN_INFO);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestTitanInfo);
             GameStageManager.Instance.ChangeStage(StageTag.Titan);
         }
     }

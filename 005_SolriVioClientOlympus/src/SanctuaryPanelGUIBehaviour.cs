@@ -3,13 +3,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.Procedure;
 using UnityEngine;
 using SolriVio.Base;
-using SolriVio.Base.ChatCore;
 using SolriVio.Client;
 using SolriVio.Message;
-using StageManager = SolriVio.Client.StageManager;
 
 #endregion
 
@@ -553,7 +550,7 @@ namespace SolriVio.Client.Olympus
             // SelectedOpponentIndex must be 0 or more here. If it is -1, the array access throws.
             SanctuaryOpponentInfo opponentInfo = opponentInfos[SelectedOpponentIndex];
 
-            OperationCore.Instance.DoOnlineOperation(OperationType.SanctumChallenge,
+            OperationCore.Instance.DoOnlineOperation(OperationType.SanctuaryChallengeStart,
                                                      SanctuaryChallengeStart.Build(opponentInfo.UID, self.SanctuaryRanking,
                                                                                    opponentInfo.SanctuaryRanking));
         }
@@ -695,7 +692,7 @@ namespace SolriVio.Client.Olympus
                                     OlympusDebug.Assert(index < opponentInfos.Length);
                                     SanctuaryOpponentInfo opponentInfo = opponentInfos[index];
                                     OperationCore.Instance.DoOnlineOperation(
-                                        OperationType.PVPOppoentInfo,
+                                        OperationType.RequestPVPOppoentInfo,
                                         RequestPVPOppoentInfo.Build(opponentInfo.UID, CombatSource.Sanctuary));
                                 };
             // With no attempts left, the request is stored and runs only after the purchase is
@@ -809,7 +806,7 @@ namespace SolriVio.Client.Olympus
                                                                   FormationForSanctuaryGuard[i]));
             }
 
-            OperationCore.Instance.DoOnlineOperation(OperationType.ChallengeChangeForamtionEnd,
+            OperationCore.Instance.DoOnlineOperation(OperationType.ChangeSanctuaryGuardFormationEnd,
                                                      ChangeSanctuaryGuardFormationEnd.Build());
         }
 
@@ -1704,26 +1701,26 @@ namespace SolriVio.Client.Olympus
 
         private void handleOnSanctuaryChallengeInvalid(ChallengeValidation invalidType)
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.SanctumChallenge);
-            if (invalidType == ChallengeValidation.CharacterRankingInvalid)
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.SanctuaryChallengeStart);
+            if (invalidType == ChallengeValidation.SelfRankingChanged)
             {
                 NotifyCore.DisplayTextNotify("■ 自身排名已改变 ■");
             }
-            else if (invalidType == ChallengeValidation.OpponentRankingInvalid)
+            else if (invalidType == ChallengeValidation.OpponentRankingChanged)
             {
                 NotifyCore.DisplayTextNotify("■ 对手排名已改变，将刷新对手 ■");
             }
-            else if (invalidType == ChallengeValidation.TargetIsEmpty)
+            else if (invalidType == ChallengeValidation.Invalid)
             {
                 NotifyCore.DisplayTextNotify("■ 你要打的熊孩子斯巴达了（╯‵□′）╯︵┴─┴赶快换一个 ■");
             }
-            else if (invalidType == ChallengeValidation.OpponentFormationInvalid)
+            else if (invalidType == ChallengeValidation.FormationInvalid)
             {
                 NotifyCore.DisplayTextNotify("■ 冠军之战布阵有误 ■");
             }
             // Opponents are refreshed for every rejection except a bad formation. For a bad
             // formation the line-up panel stays open so it can be corrected.
-            if (invalidType != ChallengeValidation.OpponentFormationInvalid)
+            if (invalidType != ChallengeValidation.FormationInvalid)
             {
                 goAttackSetTeam.SetActive(false);
                 NetworkCore.Instance.Send(RefreshSanctuaryOpponents.Build());
@@ -1755,7 +1752,7 @@ namespace SolriVio.Client.Olympus
 
         private void handleOnPVPOppoentInfoEnd()
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.PVPOppoentInfo);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestPVPOppoentInfo);
             // While combat is in progress the opponent info is refreshed silently. The flag is
             // consumed here so the reply after that opens the line-up panel again.
             if (isUpdateOpponent)
@@ -1827,7 +1824,7 @@ namespace SolriVio.Client.Olympus
 
         private void handleOnSanctuaryChangedGuardFormationSucceed()
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.ChallengeChangeForamtionEnd);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.ChangeSanctuaryGuardFormationEnd);
             NotifyCore.DisplayTextNotify("■ 布置守卫阵型成功 ■");
             goDefSetTeam.SetActive(false);
             if (hasPanelOpened != null)
@@ -1838,7 +1835,7 @@ namespace SolriVio.Client.Olympus
 
         private void handleOnSanctuaryChangedGuardFormationFailed()
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.ChallengeChangeForamtionEnd);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.ChangeSanctuaryGuardFormationEnd);
             NotifyCore.DisplayTextNotify("■ 设置守卫阵型失败 ■");
         }
 
@@ -1849,7 +1846,7 @@ namespace SolriVio.Client.Olympus
 
         private void handleOnCanSanctuaryCombatRequested()
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.SanctumChallenge);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.SanctuaryChallengeStart);
 
             goCoolingRoot.SetActive(false);
             goAttackSetTeam.SetActive(false);
@@ -1897,7 +1894,7 @@ namespace SolriVio.Client.Olympus
             }
 
             SanctuaryOpponentInfo opponentInfo = opponentInfos[SelectedOpponentIndex];
-            OperationCore.Instance.DoOnlineOperation(OperationType.PVPOppoentInfo,
+            OperationCore.Instance.DoOnlineOperation(OperationType.RequestPVPOppoentInfo,
                                                       RequestPVPOppoentInfo.Build(opponentInfo.UID, CombatSource.Sanctuary));
             // The combat request is sent one second after the opponent info request, so that
             // request is already out when combat starts.

@@ -26,7 +26,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
-            var Request = RefreshShopItems.Build( (int)ShopType.SSHOP_TYPE_SANCTUARY );
+            var Request = RefreshShopItems.Build( (int)ShopType.Sanctuary );
             NetworkCore.Instance.Send( Request );
         }
 
@@ -36,27 +36,27 @@ namespace SolriVio.Client.Olympus
 
             // Returns null when the character has no data for this shop yet, so callers must
             // handle null.
-            if( !currentCharacter.ShopSellItems.ContainsKey( ShopType.SSHOP_TYPE_SANCTUARY ) ) {
+            if( !currentCharacter.ShopSellItems.ContainsKey( ShopType.Sanctuary ) ) {
                 return null;
             }
 
-            return currentCharacter.ShopSellItems[ ShopType.SSHOP_TYPE_SANCTUARY ];
+            return currentCharacter.ShopSellItems[ ShopType.Sanctuary ];
         }
 
         protected override List<int> getShopBuyItems()
         {
             Character currentCharacter = GameWorld.Instance.CurrentCharacter;
 
-            if( !currentCharacter.ShopBuyItems.ContainsKey( ShopType.SSHOP_TYPE_SANCTUARY ) ) {
+            if( !currentCharacter.ShopBuyItems.ContainsKey( ShopType.Sanctuary ) ) {
                 return null;
             }
 
-            return currentCharacter.ShopBuyItems[ ShopType.SSHOP_TYPE_SANCTUARY ];
+            return currentCharacter.ShopBuyItems[ ShopType.Sanctuary ];
         }
 
         protected override ShopType getShopType()
         {
-            return ShopType.SSHOP_TYPE_SANCTUARY;
+            return ShopType.Sanctuary;
         }
 
         /// <summary>
@@ -66,11 +66,11 @@ namespace SolriVio.Client.Olympus
         {
             Character currentCharacter = GameWorld.Instance.CurrentCharacter;
 
-            if( !currentCharacter.ShopNextRefreshTime.ContainsKey( ShopType.SSHOP_TYPE_SANCTUARY ) ) {
+            if( !currentCharacter.ShopNextRefreshTime.ContainsKey( ShopType.Sanctuary ) ) {
                 return 0;
             }
 
-            return currentCharacter.ShopNextRefreshTime[ ShopType.SSHOP_TYPE_SANCTUARY ];
+            return currentCharacter.ShopNextRefreshTime[ ShopType.Sanctuary ];
         }
 
         protected override void redrawShopRemainRefreshTime()

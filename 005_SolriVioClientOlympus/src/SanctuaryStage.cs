@@ -245,7 +245,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         private void handleOnPreStartCombat(Action todo)
         {
-            if (CombatMonitor.Instance.CombatSource == CombatSource.FromSanctuary)
+            if (CombatMonitor.Instance.CombatSource == CombatSource.Sanctuary)
             {
                 GUIManager.Instance.CloseGUI(GUIPanel.SanctuaryFormation, true, true);
             }
@@ -256,7 +256,7 @@ namespace SolriVio.Client.Olympus
 
         private void handleCombatEnded(CombatSource source, CombatResult result)
         {
-            if (CombatMonitor.Instance.CombatSource != CombatSource.FromSanctuary)
+            if (CombatMonitor.Instance.CombatSource != CombatSource.Sanctuary)
                 return;
 
             // Only ranked players get a refresh. While another GUI is open, the request is

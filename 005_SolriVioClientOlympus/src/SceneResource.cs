@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SolriVio.Olympus;
 
 namespace SolriVio.Client.Olympus
 {

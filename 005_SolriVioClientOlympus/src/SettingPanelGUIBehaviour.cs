@@ -97,7 +97,7 @@ namespace SolriVio.Client.Olympus
             // or failed.
             OperationCore.Instance.CompleteOnlineOperation( OperationType.UseRedeemCode );
 
-            if( result == RedeemErrorCode.REDEEM_SUCCESS ) {
+            if( result == RedeemErrorCode.Success ) {
                 // 领取成功
                 CommonRewardPanelGUIBehaviour commonRewardPanel = GUIResource.GetGUIBehaviour( GUIPanel.CommonReward ) as CommonRewardPanelGUIBehaviour;
                 commonRewardPanel.SetRewardInfo( "■ 获得兑换奖励 ■", propRewards, itemRewards );
@@ -105,9 +105,9 @@ namespace SolriVio.Client.Olympus
                 // 领取失败
                 string prompt;
                 switch( result ) {
-                case RedeemErrorCode.REDEEM_ALREADY_USED:
+                case RedeemErrorCode.AlreadyUsed:
                     prompt = "■ 此兑换码已经被使用过了 ■"; break;
-                case RedeemErrorCode.REDEEM_CANNOT_FIND:
+                case RedeemErrorCode.NotExist:
                     prompt = "■ 这个是兑换码么？表示识别不能啊 ■"; break;
                 default:
                     prompt = "■ 兑换失败 ■"; break;

@@ -160,12 +160,12 @@ namespace SolriVio.Client.Olympus
 
             string textHint = string.Empty;
             switch( outPut.Type ) {
-            case SignInRewardType.METAL: {
+            case SignInRewardType.Money: {
                 textHint = "[6699FF]※金钱※\n变成白富美包养高富帅的必备物品[-]";
                 UITooltipEx.ShowText( textHint, null, null );
                 break;
             }
-            case SignInRewardType.GEM: {
+            case SignInRewardType.Gem: {
                 textHint = "[6699FF]※钻石※\n变成高富帅赢取白富美的必备物品[-]";
                 UITooltipEx.ShowText( textHint, null, null );
                 break;
@@ -271,10 +271,10 @@ namespace SolriVio.Client.Olympus
         void handleOnEffectFinished( AnimationEventBase e ) {
             Dictionary<RewardType, int> propRewards = new Dictionary<RewardType, int>();
             Dictionary<int, int> itemRewards = new Dictionary<int, int>();
-            if( output.Type == SignInRewardType.GEM ) {
-                propRewards.Add( RewardType.GEM, output.Amount );
-            } else if( output.Type == SignInRewardType.METAL ) {
-                propRewards.Add( RewardType.METAL, output.Amount );
+            if( output.Type == SignInRewardType.Gem ) {
+                propRewards.Add( RewardType.Gem, output.Amount );
+            } else if( output.Type == SignInRewardType.Money ) {
+                propRewards.Add( RewardType.Money, output.Amount );
             } else {
                 itemRewards.Add( output.ItemId, output.Amount );
             }
@@ -320,7 +320,7 @@ namespace SolriVio.Client.Olympus
 
         #region help method
         void setReward( GameObject dropItem, SignInOutput output ) {
-            if( output.Type == SignInRewardType.METAL ) {
+            if( output.Type == SignInRewardType.Money ) {
                 GameObjectRef reference = dropItem.GetComponent<GameObjectRef>();
                 UILabel labelAmount = reference[ "Label_Num" ].GetComponent<UILabel>();
                 UISprite icon = reference[ "Sprite_Item" ].GetComponent<UISprite>();
@@ -343,7 +343,7 @@ namespace SolriVio.Client.Olympus
                     tsfHP.parent = null;
                 }
 
-            } else if( output.Type == SignInRewardType.GEM ) {
+            } else if( output.Type == SignInRewardType.Gem ) {
                 GameObjectRef reference = dropItem.GetComponent<GameObjectRef>();
                 UILabel labelAmount = reference[ "Label_Num" ].GetComponent<UILabel>();
                 UISprite icon = reference[ "Sprite_Item" ].GetComponent<UISprite>();

@@ -309,7 +309,7 @@ namespace SolriVio.Client.Olympus
             if (currentPetID != -1)
             {
                 Pet pet = character.GetPetByID(currentPetID);
-                OperationCore.Instance.DoOnlineOperation(OperationType.UpgradePetSkill,
+                OperationCore.Instance.DoOnlineOperation(OperationType.UpgradePetUniqueSkill,
                   UpgradePetSkill.Build(pet.UID, selectSkillId), false);
             }
             else
@@ -414,7 +414,7 @@ namespace SolriVio.Client.Olympus
             }
 
             // Esoteric skills use a different frame from all other skill types.
-            bool esMask = (SkillCore.Instance.GetSkillType(skillId) == SkillType.Esoteric);
+            bool esMask = (SkillCore.Instance.GetSkillType(skillId) == SkillType.Unique);
             selectedSkillMask.SetActive(!esMask);
             selectedEndSkillMask.SetActive(esMask);
 
@@ -484,7 +484,7 @@ namespace SolriVio.Client.Olympus
 
                     if (attackFormula > 0)
                     {
-                        if (Formulas.CalcAttackTypeByFightingMode(fightingMode) == AttackType.Physic)
+                        if (Formulas.CalcAttackTypeByFightingMode(fightingMode) == AttackType.PhysicalAttack)
                         {
                             strSkillVal = string.Format("物理伤害增加 {0}", attackFormula);
                         }
@@ -501,7 +501,7 @@ namespace SolriVio.Client.Olympus
                                                       addFix, SkillCore.Instance.GetSkillConfig(skillId).Range);
                     if (attackFormula > 0)
                     {
-                        if (Formulas.CalcAttackTypeByFightingMode(fightingMode) == AttackType.Physic)
+                        if (Formulas.CalcAttackTypeByFightingMode(fightingMode) == AttackType.PhysicalAttack)
                         {
                             strSkillVal = string.Format("物理伤害增加 {0}", attackFormula);
                         }
@@ -585,7 +585,7 @@ namespace SolriVio.Client.Olympus
                 GameObject csEndSkillMask = refObj["EndSkill_Mask"];
                 GameObject csSkillMask = refObj["Skill_Mask"];
 
-                bool esMask = (SkillCore.Instance.GetSkillType(skillId) == SkillType.Esoteric);
+                bool esMask = (SkillCore.Instance.GetSkillType(skillId) == SkillType.Unique);
                 csSkillMask.SetActive(!esMask);
                 csEndSkillMask.SetActive(esMask);
 
@@ -788,7 +788,7 @@ namespace SolriVio.Client.Olympus
                     // leaves the line empty.
                     if (attackFormula - preAttackFormula > 0)
                     {
-                        if (Formulas.CalcAttackTypeByFightingMode(fightingMode) == AttackType.Physic)
+                        if (Formulas.CalcAttackTypeByFightingMode(fightingMode) == AttackType.PhysicalAttack)
                         {
                             strSkillVal = string.Format("物理伤害增加 {0}", "+" + (attackFormula - preAttackFormula));
 
@@ -810,7 +810,7 @@ namespace SolriVio.Client.Olympus
                             + addFix2, SkillCore.Instance.GetSkillConfig(skillId).Range);
                     if (attackFormula - preAttackFormula > 0)
                     {
-                        if (Formulas.CalcAttackTypeByFightingMode(fightingMode) == AttackType.Physic)
+                        if (Formulas.CalcAttackTypeByFightingMode(fightingMode) == AttackType.PhysicalAttack)
                         {
                             strSkillVal = string.Format("物理伤害增加 {0}", "+" + (attackFormula - preAttackFormula));
                         }
@@ -888,7 +888,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         private void handleOnPetSkillUpgradedSucceeded()
         {
-            OperationCore.Instance.CompleteOnlineOperation(OperationType.UpgradePetSkill);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.UpgradePetUniqueSkill);
             // 技能升级动画
             redrawSkillUpgradeAnimation(handleUpgradeSucceededEffectTriggered);
 

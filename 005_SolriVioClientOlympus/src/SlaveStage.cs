@@ -100,7 +100,7 @@ namespace SolriVio.Client.Olympus
                 OlympusDebug.Assert(slave != null);
 
                 // set operation
-                OperationCore.Instance.DoOnlineOperation(OperationType.Slave, SolriVio.Message.StartCaptureSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, false));
+                OperationCore.Instance.DoOnlineOperation(OperationType.StartCaptureSlave, SolriVio.Message.StartCaptureSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, false));
             }
             else
             {
@@ -109,7 +109,7 @@ namespace SolriVio.Client.Olympus
                 OlympusDebug.Assert(slave != null);
 
                 // set operation
-                OperationCore.Instance.DoOnlineOperation(OperationType.Slave, SolriVio.Message.StartRobSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, true));
+                OperationCore.Instance.DoOnlineOperation(OperationType.StartCaptureSlave, SolriVio.Message.StartRobSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, true));
             }
         }
         #endregion
@@ -594,7 +594,7 @@ namespace SolriVio.Client.Olympus
             OlympusDebug.Assert(slave != null);
 
             // set operation
-            OperationCore.Instance.DoOnlineOperation(OperationType.Slave, SolriVio.Message.StartRobSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, true));
+            OperationCore.Instance.DoOnlineOperation(OperationType.StartCaptureSlave, SolriVio.Message.StartRobSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, true));
         }
         private void handelOnPreStartCapture()
         {
@@ -665,7 +665,7 @@ namespace SolriVio.Client.Olympus
             if (CombatMonitor.Instance.CombatSource == CombatSource.Slave)
             {
                 // close slave formation gui
-                OperationCore.Instance.CompleteOnlineOperation(OperationType.Slave);
+                OperationCore.Instance.CompleteOnlineOperation(OperationType.StartCaptureSlave);
                 GUIManager.Instance.CloseGUI(GUIPanel.SlaveFormation);
             }
 
@@ -677,7 +677,7 @@ namespace SolriVio.Client.Olympus
         private void handleCombatEnded(CombatSource source, CombatResult result)
         {
             // The force comparison panel opens on any win, whatever the combat source.
-            if (result == CombatResult.Won)
+            if (result == CombatResult.AttackerWin)
             {
                 // open force comparison gui
                 GUIManager.Instance.OpenGUI(GUITab.ForceComparison);
@@ -690,7 +690,7 @@ namespace SolriVio.Client.Olympus
 
             // Only a failed combat from this stage brings back the cage models; success is handled
             // by the capture and rob success events.
-            if (result == CombatResult.Failed)
+            if (result == CombatResult.DefenserWin)
             {
                 // reveal slave models
                 _slavePanelGUIBehaviour.ShowSlaveModels();

@@ -383,7 +383,7 @@ namespace SolriVio.Client.Olympus
 				NotifyCore.DisplayTextNotify("■ 合成材料不足 ■");
 				return;
 			}
-			OperationCore.Instance.DoOnlineOperation (OperationType.Item_Compose, 
+			OperationCore.Instance.DoOnlineOperation (OperationType.ComposeItem, 
 			                                          ComposeItem.Build(currentMatId,1), false);
 		}
 
@@ -395,7 +395,7 @@ namespace SolriVio.Client.Olympus
 		/// Ends the pending compose operation and refreshes the owned amounts.
 		/// </summary>
 		private void handleEquipMatComposed(int itemId){
-			OperationCore.Instance.CompleteOnlineOperation(OperationType.Item_Compose);
+			OperationCore.Instance.CompleteOnlineOperation(OperationType.ComposeItem);
 			redraw ();
 			if (ComposeCallBack != null) {
 				ComposeCallBack ();

@@ -749,7 +749,7 @@ namespace SolriVio.Client.Olympus
             Dictionary<RewardType, int> rewards = new Dictionary<RewardType, int>();
             Dictionary<int, int> itemRewards = new Dictionary<int, int>();
 
-            rewards.Add(RewardType.DemonSoul, totalSouls);
+            rewards.Add(RewardType.BlueSoul, totalSouls);
             // An itemId of -1 means the harvest gave no item, so only the soul reward is listed.
             if (itemId != -1)
                 itemRewards.Add(itemId, 1);

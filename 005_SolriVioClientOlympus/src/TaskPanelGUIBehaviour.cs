@@ -273,7 +273,7 @@ namespace SolriVio.Client.Olympus
             }
             //这个判断必不可少，玩家如果作弊判断状态不判断点击的状态，服务端不会返回结果
             //如果不判断，服务器返回消息，程序会报错，所以要针对此情况做出处理
-            if (character.Achievements[taskType].CompleteType != AchievementCompleteType.Complete)
+            if (character.Achievements[taskType].CompleteType != AchievementCompleteType.CanRecieve)
             {
                 NotifyCore.DisplayTextNotify("■ 不能领取成就奖励 ■");
                 return;
@@ -366,7 +366,7 @@ namespace SolriVio.Client.Olympus
         {
             // Achievements whose reward has already been taken are hidden, so the grid leaves them
             // out when it repositions.
-            if (info.CompleteType == AchievementCompleteType.Get)
+            if (info.CompleteType == AchievementCompleteType.Finish)
             {
                 go.SetActive(false);
                 return;
@@ -383,7 +383,7 @@ namespace SolriVio.Client.Olympus
             SmoothFillSprite smoothProgress = objectReference["Progress_FB"].GetComponent<SmoothFillSprite>();
             UILabel title = objectReference["Label_Title"].GetComponent<UILabel>();//奖励
             //属性
-            bool isComplete = info.CompleteType == AchievementCompleteType.Complete;
+            bool isComplete = info.CompleteType == AchievementCompleteType.CanRecieve;
             goDaily.SetActive(isComplete);
             goDailyGray.SetActive(!isComplete);
             describe.text = AchievementCore.Instance.GetDescribe(info.Id);
@@ -399,7 +399,7 @@ namespace SolriVio.Client.Olympus
             //道具类还有点麻烦，考虑一下要不要把种类封装出来，比如奖励种类，奖励图片，显示数目，这种合并，减少计算
             //而且过于离散的话，无法循环
             RewardType rewardType = (RewardType)achievement.RewardType;
-            if (rewardType == RewardType.Bravery)//勇气
+            if (rewardType == RewardType.Vitality)//勇气
             {
                 sprite.spriteName = "Icon_BlueSoul";
             }
@@ -415,7 +415,7 @@ namespace SolriVio.Client.Olympus
             {
                 sprite.spriteName = "Icon_Honor";
             }
-            else if (rewardType == RewardType.HP)
+            else if (rewardType == RewardType.Energy)
             {
                 sprite.spriteName = string.Format("Icon_{0}", Enum.GetName(typeof(RewardType), rewardType));
             }
@@ -424,16 +424,16 @@ namespace SolriVio.Client.Olympus
                 // Item rewards of any other type leave the sprite unchanged from the row's earlier
                 // use.
                 ItemType itemType = ItemCore.Instance.GetItemType(achievement.ItemId);
-                if (itemType == ItemType.Scrap)
+                if (itemType == ItemType.TearOfGoddess)
                 {
                     sprite.spriteName = "Icon_Tear";
                 }
-                else if (itemType == ItemType.Character)
+                else if (itemType == ItemType.SoulOfCharacter)
                 {
                     Character character = GameWorld.Instance.CurrentCharacter;
                     sprite.spriteName = Utils.GetCharacterPortraitName(character.Role);
                 }
-                else if (itemType == ItemType.Monster)
+                else if (itemType == ItemType.SoulOfHero)
                 {
                     int monId = ItemCore.Instance.GetMonsterId(achievement.ItemId);
                     sprite.spriteName = Utils.GetMonsterPortraitName(monId);
@@ -442,10 +442,10 @@ namespace SolriVio.Client.Olympus
             title.text = AchievementCore.Instance.GetConfig(info.Id).Name;
 
             string taskTypeName = Enum.GetName(typeof(AchievementTaskType), info.TaskType);
-            // Any task type whose name contains "CompleteId", and the three types listed, have no
+            // Any task type whose name contains "CompleteId" has no
             // progress bar. Matching is done on the enum name, so renaming an enum member changes
             // which types are hidden.
-            if (taskTypeName.Contains("CompleteId") || info.TaskType == AchievementTaskType.ExchangeItem || info.TaskType == AchievementTaskType.UpgradeHorcrux || info.TaskType == AchievementTaskType.CompleteAllAchievement)
+            if (taskTypeName.Contains("CompleteId") || info.TaskType == AchievementTaskType.None || info.TaskType == AchievementTaskType.None || info.TaskType == AchievementTaskType.None)
             {
                 progress.SetActive(false);
             }
@@ -453,7 +453,7 @@ namespace SolriVio.Client.Olympus
             {
                 progress.SetActive(true);
                 //各种特殊处理
-                if (info.TaskType == AchievementTaskType.UnlockRole)
+                if (info.TaskType == AchievementTaskType.UpLevelToValue)
                 {
                     progressValue.text = string.Format("{0}/{1}", info.Progress - 1, achievement.CompleteValue - 1);
                     smoothProgress.SetValue(info.Progress >= achievement.CompleteValue ? 1.0f : (float)(info.Progress - 1) / (float)(achievement.CompleteValue - 1));

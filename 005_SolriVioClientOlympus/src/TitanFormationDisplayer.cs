@@ -6,7 +6,7 @@ namespace SolriVio.Client.Olympus
 {
     /// <summary>
     /// Formation displayer for the titan hero challenge: every slot lookup uses
-    /// FormationType.PVPTitanHeroChallenge, and opponent data comes from
+    /// FormationType.Titan, and opponent data comes from
     /// CurrentCharacter.TitanOpponent.
     /// </summary>
     public class TitanFormationDisplayer : PVPFormationDisplayer
@@ -34,7 +34,7 @@ namespace SolriVio.Client.Olympus
             var currCharacter = GameWorld.Instance.CurrentCharacter;
             if (currCharacter == null)
                 return null;
-            return currCharacter.GetFormationPets(FormationType.PVPTitanHeroChallenge);
+            return currCharacter.GetFormationPets(FormationType.Titan);
         }
 
         public override Client.Goddess GetActiveGoddessBefore()
@@ -42,7 +42,7 @@ namespace SolriVio.Client.Olympus
             var currCharacter = GameWorld.Instance.CurrentCharacter;
             if (currCharacter == null)
                 return null;
-            return currCharacter.GetFormationGoddess(FormationType.PVPTitanHeroChallenge);
+            return currCharacter.GetFormationGoddess(FormationType.Titan);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace SolriVio.Client.Olympus
         public override bool IsCharacterInFormationBefore()
         {
             var currCharacter = GameWorld.Instance.CurrentCharacter;
-            return (currCharacter.TitanConsume != null && currCharacter.TitanConsume.Alive && currCharacter.GetFormationIndex(FormationType.PVPTitanHeroChallenge, currCharacter.UID) > 0);
+            return (currCharacter.TitanConsume != null && currCharacter.TitanConsume.Alive && currCharacter.GetFormationIndex(FormationType.Titan, currCharacter.UID) > 0);
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace SolriVio.Client.Olympus
 
             // Stored formation indices start at 1 and coordinates start at 0, so index 3 becomes
             // coordinate 2.
-            return pet.Owner.GetFormationIndex(FormationType.PVPTitanHeroChallenge, pet.UID) - 1;
+            return pet.Owner.GetFormationIndex(FormationType.Titan, pet.UID) - 1;
         }
 
         protected override int getCharacterFormationCoord()
@@ -180,7 +180,7 @@ namespace SolriVio.Client.Olympus
             var currCharacter = GameWorld.Instance.CurrentCharacter;
             // Same shift from a 1-based index to a 0-based coordinate as for pets; -1 means the
             // character is not placed.
-            return currCharacter.GetFormationIndex(FormationType.PVPTitanHeroChallenge, currCharacter.UID) - 1;
+            return currCharacter.GetFormationIndex(FormationType.Titan, currCharacter.UID) - 1;
         }
 
     }

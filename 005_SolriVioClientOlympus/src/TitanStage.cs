@@ -400,14 +400,14 @@ namespace SolriVio.Client.Olympus
         {
             Character character = GameWorld.Instance.CurrentCharacter;
 
-            if (result == CombatResult.None)
+            if (result == CombatResult.DefenserWin)
                 GUIManager.Instance.OpenGUI(GUITab.ForceComparison, true);
 
             if (CombatMonitor.Instance.CombatSource != CombatSource.Titan)
                 return;
 
-            if (result == CombatResult.PlayerWin ||
-                result == CombatResult.PlayerLose)
+            if (result == CombatResult.AttackerWin ||
+                result == CombatResult.AttackerLeave)
             {
                 character.OccupyTitanStep(missionDungeonMovement.CombatStep);
             }
@@ -420,8 +420,8 @@ namespace SolriVio.Client.Olympus
 
             base.handleCombatEnded(source, result);
 
-            if (result == CombatResult.PlayerWin ||
-                result == CombatResult.PlayerLose)
+            if (result == CombatResult.AttackerWin ||
+                result == CombatResult.AttackerLeave)
             {
                 // The finished opponent's resource is moved to the discarded list, not released,
                 // because its model is still playing the die animation; Dispose releases it later

@@ -115,7 +115,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
-            OperationCore.Instance.DoOnlineOperation(OperationType.RefreshOpponents, RefreshChallengeOpponents.Build(), false);
+            OperationCore.Instance.DoOnlineOperation(OperationType.RefreshChallengeOpponents, RefreshChallengeOpponents.Build(), false);
         }
 
         public void OnConfirmShouldRefreshChallengeInfo()

@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
 using UnityEngine;
-using Engine.Utility;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Message;
-using GUILib;
-using CommonBehaviour;
 
 using UObject = UnityEngine.Object;
 
@@ -190,7 +187,7 @@ namespace SolriVio.Client.Olympus
 			if (null == opponentUIDs || selectOpponentIndex >= opponentUIDs.Length) { return; }
 			string opponentUID = opponentUIDs[selectOpponentIndex];
 			if (string.IsNullOrEmpty(opponentUID)) { return; }
-			OperationCore.Instance.DoOnlineOperation(OperationType.TrialSiteChallenge, ChallengeStart.Build(opponentUID));
+			OperationCore.Instance.DoOnlineOperation(OperationType.ChallengeStart, ChallengeStart.Build(opponentUID));
 		}
 		
 		public bool IsOpponentLoaded()
@@ -546,7 +543,7 @@ namespace SolriVio.Client.Olympus
 				return;
 			}
 			selectOpponentIndex = opponentIndex;
-			OperationCore.Instance.DoOnlineOperation(OperationType.ChallengeCheck, RequestPVPOppoentInfo.Build(opponentUID, CombatSource.TrialSite));
+			OperationCore.Instance.DoOnlineOperation(OperationType.RequestPVPOppoentInfo, RequestPVPOppoentInfo.Build(opponentUID, CombatSource.TrialSite));
 			// Locks further clicks for 1000 ms so a double tap sends only one check request.
 			challengeLocked = true;
 			// The timer callback may run off the main thread; it only writes a bool.
@@ -563,7 +560,7 @@ namespace SolriVio.Client.Olympus
 			// challenge operation.
 			if (CombatMonitor.Instance.CombatSource == CombatSource.TrialSite)
 			{
-				OperationCore.Instance.CompleteOnlineOperation(OperationType.TrialSiteChallenge);
+				OperationCore.Instance.CompleteOnlineOperation(OperationType.ChallengeStart);
 				GUIManager.Instance.CloseGUI(GUIPanel.TrialSiteFormation, true);
 			}
 			if (null != todo) { todo(); }
@@ -571,7 +568,7 @@ namespace SolriVio.Client.Olympus
 		
 		private void handleCombatEnded(CombatSource source, CombatResult result)
 		{
-			if (result == CombatResult.Win)
+			if (result == CombatResult.AttackerWin)
 			{
 				GUIManager.Instance.OpenGUI(GUITab.ForceComparison);
 			}
@@ -580,14 +577,14 @@ namespace SolriVio.Client.Olympus
 		
 		private void handleOnPVPOppoentInfoEnd()
 		{
-			OperationCore.Instance.CompleteOnlineOperation(OperationType.ChallengeCheck);
+			OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestPVPOppoentInfo);
 			Character cc = GameWorld.Instance.CurrentCharacter;
 			if (null == cc) { return; }
 			// The formation is requested from the server only the first time; after that the
 			// cached one opens directly.
 			if (null == cc.FormationForMission)
 			{
-				OperationCore.Instance.DoOnlineOperation(OperationType.RequestTrialSiteFormation, RequestFormationForMission.Build());
+				OperationCore.Instance.DoOnlineOperation(OperationType.RequestFormationForMission, RequestFormationForMission.Build());
 			}
 			else
 			{
@@ -597,7 +594,7 @@ namespace SolriVio.Client.Olympus
 		
 		private void handleOnFormationForMissionEnd()
 		{
-			OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestTrialSiteFormation);
+			OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestFormationForMission);
 			GUIManager.Instance.OpenGUI(GUITab.TrialSiteFormation);
 		}
 		

@@ -182,7 +182,7 @@ namespace SolriVio.Client.Olympus
             {
                 redrawSoulOfCharacterItem();
             }
-            else if (itemType == ItemType.EquipmentUpgradeMaterial)
+            else if (itemType == ItemType.EquipMaterial)
             {
                 redrawEquipMaterialItem();
             }
@@ -442,7 +442,7 @@ namespace SolriVio.Client.Olympus
                     int neededCount = Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(me.StarLevel + 1);
                     function = string.Format(function, neededCount);
                 }
-                else if (itemType == ItemType.EquipmentUpgradeMaterial
+                else if (itemType == ItemType.EquipMaterial
                             && !ModuleUnlockCore.Instance.IsModuleUnlocked("UpgradeEquipment"))
                 {
                     int taskID = ModuleUnlockCore.Instance.GetUnlockTaskIDByModuleName("UpgradeEquipment");

@@ -75,7 +75,7 @@ namespace SolriVio.Client.Olympus
             var iconName = SkillCore.Instance.GetSkillIconByID(itemInfo.SkillID);
 
             SkillType skillType = SkillCore.Instance.GetSkillType(itemInfo.SkillID);
-            bool isEndSkill = skillType == SkillType.END_SKILL;
+            bool isEndSkill = skillType == SkillType.Unique;
 
             // Exactly one of the two masks is shown, picked by whether the skill is an END_SKILL.
             goEndSkillMask.SetActive(isEndSkill);

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.IO;
 using SolriVio.RoundCombat.Config;
-using SolriVio.RoundCombat.Data;
 
 namespace SolriVio.Client.Olympus
 {
@@ -112,12 +111,12 @@ namespace SolriVio.Client.Olympus
             string portraitName = string.Empty;
             switch (actor.CombatantType)
             {
-                case CombatantType.Role:
+                case CombatantType.Character:
                     Base.RoleType role = Character.GetRoleBySurface(actor.Surface);
                     portraitName = GetCharacterPortraitName(role);
                     break;
 
-                case CombatantType.PlayerMonster:
+                case CombatantType.Pet:
                 case CombatantType.Monster:
                     int modelIndex = Character.GetModelIndexBySurface(actor.Surface);
                     int monsterID = MonsterCore.Instance.GetMonsterIDByIndex(modelIndex);
@@ -358,7 +357,7 @@ namespace SolriVio.Client.Olympus
             string shortDesc = string.Empty;
             switch (rewardType)
             {
-                case RewardType.Monster:
+                case RewardType.Pet:
                     iconName = GetMonsterPortraitName(value);
                     shortDesc = MonsterCore.Instance.GetMonsterNameByID(value);
                     break;
@@ -385,15 +384,15 @@ namespace SolriVio.Client.Olympus
                     descFormat = "金钱{0}";
                     break;
 
-                case RewardType.Star:
+                case RewardType.Potential:
                     descFormat = "星石{0}个";
                     break;
 
-                case RewardType.Hunpo:
+                case RewardType.BlueSoul:
                     descFormat = "魂力{0}点";
                     break;
 
-                case RewardType.Diamond:
+                case RewardType.Gem:
                     descFormat = "钻石{0}点";
                     break;
 
@@ -414,19 +413,19 @@ namespace SolriVio.Client.Olympus
             string missionRankSpriteName = string.Empty;
             switch (rankType)
             {
-                case MissionRankType.MRT_C:
+                case MissionRankType.RankC:
                     missionRankSpriteName = "MissionInfo_C";
                     break;
 
-                case MissionRankType.MRT_B:
+                case MissionRankType.RankB:
                     missionRankSpriteName = "MissionInfo_B";
                     break;
 
-                case MissionRankType.MRT_A:
+                case MissionRankType.RankA:
                     missionRankSpriteName = "MissionInfo_A";
                     break;
 
-                case MissionRankType.MRT_S:
+                case MissionRankType.RankS:
                     missionRankSpriteName = "MissionInfo_S";
                     break;
 
@@ -529,15 +528,15 @@ namespace SolriVio.Client.Olympus
             string alias = string.Empty;
             switch (attributeType)
             {
-                case AttributeType.PhysicalAttack:
+                case AttributeType.Attack:
                     alias = "物攻";
                     break;
 
-                case AttributeType.PhysicalDefence:
+                case AttributeType.Defence:
                     alias = "物防";
                     break;
 
-                case AttributeType.HPMax:
+                case AttributeType.Hp:
                     alias = "生命";
                     break;
 
@@ -575,15 +574,15 @@ namespace SolriVio.Client.Olympus
             string spriteName = string.Empty;
             switch (attributeType)
             {
-                case AttributeType.PhysicalAttack:
+                case AttributeType.Attack:
                     spriteName = "Word_Atk";
                     break;
 
-                case AttributeType.PhysicalDefence:
+                case AttributeType.Defence:
                     spriteName = "Word_Def";
                     break;
 
-                case AttributeType.HPMax:
+                case AttributeType.Hp:
                     spriteName = "Word_HP";
                     break;
 
@@ -632,7 +631,7 @@ namespace SolriVio.Client.Olympus
         {
             if (attackType == AttackType.PhysicalAttack)
             {
-                return AttributeType.PhysicalAttack;
+                return AttributeType.Attack;
             }
 
             return AttributeType.MagicAttack;
@@ -826,12 +825,12 @@ namespace SolriVio.Client.Olympus
         public static FightingMode GetCombatActorFightingMode(CombatActor actor)
         {
             FightingMode fightingMode = FightingMode.MeleeAttack;
-            if (actor.CombatantType == CombatantType.Role)
+            if (actor.CombatantType == CombatantType.Character)
             {
                 Base.RoleType role = Character.GetRoleBySurface(actor.Surface);
                 fightingMode = RoleCore.Instance.GetFightingModeByRoleType(role);
             }
-            else if (actor.CombatantType == CombatantType.Monster || actor.CombatantType == CombatantType.PlayerMonster)
+            else if (actor.CombatantType == CombatantType.Monster || actor.CombatantType == CombatantType.Pet)
             {
                 int modelIndex = Character.GetModelIndexBySurface(actor.Surface);
                 int monsterID = MonsterCore.Instance.GetMonsterIDByIndex(modelIndex);
@@ -849,11 +848,11 @@ namespace SolriVio.Client.Olympus
         {
             int attack = 0;
             var character = GameWorld.Instance.CurrentCharacter;
-            if (actor.CombatantType == CombatantType.Role)
+            if (actor.CombatantType == CombatantType.Character)
             {
                 attack = character.TotalAtk;
             }
-            else if (actor.CombatantType == CombatantType.Monster || actor.CombatantType == CombatantType.PlayerMonster)
+            else if (actor.CombatantType == CombatantType.Monster || actor.CombatantType == CombatantType.Pet)
             {
                 int modelIndex = Character.GetModelIndexBySurface(actor.Surface);
                 int monsterID = MonsterCore.Instance.GetMonsterIDByIndex(modelIndex);
@@ -888,7 +887,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
-            List<Pet> petsInFormation = new List<Pet>(pets[0].Owner.GetFormationPets(FormationType.AssitTeam));
+            List<Pet> petsInFormation = new List<Pet>(pets[0].Owner.GetFormationPets(FormationType.Mission));
             SortPets(pets, petsInFormation);
         }
 
@@ -1013,13 +1012,13 @@ namespace SolriVio.Client.Olympus
                 case RewardType.Money:
                     alias = "金钱";
                     break;
-                case RewardType.Diamond:
+                case RewardType.Gem:
                     alias = "钻石";
                     break;
-                case RewardType.Star:
+                case RewardType.Potential:
                     alias = "星石";
                     break;
-                case RewardType.Hunpo:
+                case RewardType.BlueSoul:
                     alias = "战魂";
                     break;
                 case RewardType.Energy:
@@ -1044,22 +1043,22 @@ namespace SolriVio.Client.Olympus
                 case RewardType.Money:
                     tips = "[6699FF]※金钱※\n变成白富美包养高富帅的必备物品[-]";
                     break;
-                case RewardType.Diamond:
+                case RewardType.Gem:
                     tips = "[6699FF]※钻石※\n变成高富帅赢取白富美的必备物品[-]";
                     break;
-                case RewardType.Star:
+                case RewardType.Potential:
                     tips = "[6699FF]※星石※\n用于提升星座等级[-]";
                     break;
-                case RewardType.Hunpo:
+                case RewardType.BlueSoul:
                     tips = "[6699FF]※战魂※\n用于提升技能等级[-]";
                     break;
                 case RewardType.Energy:
                     tips = "[6699FF]※体力※\n用于挑战副本神马的[-]";
                     break;
-                case RewardType.ArenaExploit:
+                case RewardType.Exploit:
                     tips = "[6699FF]※战绩※\n用于竞技场商店兑换物品[-]";
                     break;
-                case RewardType.TitanExploit:
+                case RewardType.Feat:
                     tips = "[6699FF]※功勋※\n用于泰坦战争商店兑换物品[-]";
                     break;
                 case RewardType.Honor:
@@ -1068,7 +1067,7 @@ namespace SolriVio.Client.Olympus
                 case RewardType.Vitality:
                     tips = "[6699FF]※活力※\n用于打劫别人的奴隶[-]";
                     break;
-                case RewardType.ChampionScore:
+                case RewardType.SanctuaryPoint:
                     tips = "[6699FF]※冠军点数※\n用于冠军商店兑换物品[-]";
                     break;
                 default:

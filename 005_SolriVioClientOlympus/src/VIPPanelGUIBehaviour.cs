@@ -434,7 +434,7 @@ namespace SolriVio.Client.Olympus
                 ChargeRecommendType type = VipCore.Instance.GetChargeRecommendType(info.Value);
                 // The badge flag is reused: Daily offers always show it, First offers only until
                 // bought, other types never.
-                isFirstCharge = type == ChargeRecommendType.Daily || (type == ChargeRecommendType.First && isFirstCharge);
+                isFirstCharge = type == ChargeRecommendType.Always || (type == ChargeRecommendType.FirstCharge && isFirstCharge);
             }
 
             // Price is computed from gem amount, not stored per offer.
