@@ -26,6 +26,13 @@ namespace SolriVio.Client.Olympus
         {
             get;
         }
+
+        /// <summary>
+        /// Stages are components on the stage manager's object; these are the component's own.
+        /// </summary>
+        bool enabled { get; set; }
+
+        GameObject gameObject { get; }
     }
 
     public interface IInGameStage : IGameStage

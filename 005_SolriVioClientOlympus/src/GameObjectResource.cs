@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace SolriVio.Client.Olympus
 {
-    public class GameObjectResource : ResourceObject
+    public abstract class GameObjectResource : ResourceObject
     {
         public GameObjectResource(string name)
             : base(name)

@@ -76,13 +76,13 @@ namespace SolriVio.Client.Olympus
             if (_slavePanelGUIBehaviour.CurrentWindow == SlavePanelGUIBehaviour.WindowType.Slave)
             {
                 // update slaves
-                GameMessage msg = SolriVio.Message.RequestSlaves.Build();
+                byte[] msg = SolriVio.Message.RequestSlaves.Build();
                 NetworkCore.Instance.Send(msg);
             }
             else if (_slavePanelGUIBehaviour.CurrentWindow == SlavePanelGUIBehaviour.WindowType.CandidateOrRobSlave)
             {
                 // update candidate slaves
-                GameMessage msg = SolriVio.Message.RequestCandidateSlaves.Build();
+                byte[] msg = SolriVio.Message.RequestCandidateSlaves.Build();
                 NetworkCore.Instance.Send(msg);
             }
         }

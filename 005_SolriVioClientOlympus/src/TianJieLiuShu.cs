@@ -126,7 +126,7 @@ namespace SolriVio.Client.Olympus{
         protected override void ensureFormationDisplayer(IGameStage currentStage)
         {
             GameObject scene = currentStage.Scene;
-            formationDisplayer = scene.GetComponent<TitanFormationDisplayer>() as BaseFormationDisplayer;
+            formationDisplayer = scene.GetComponent<TitanFormationDisplayer>() as FormationDisplayer;
             if (formationDisplayer == null)
             {
                 formationDisplayer = scene.AddComponent<TitanFormationDisplayer>();
@@ -817,7 +817,7 @@ namespace SolriVio.Client.Olympus{
         protected override void ensureFormationDisplayer(IGameStage currentStage)
         {
             GameObject scene = currentStage.Scene;
-            formationDisplayer = scene.GetComponent<TrialSiteFormationDisplayer>() as BaseFormationDisplayer;
+            formationDisplayer = scene.GetComponent<TrialSiteFormationDisplayer>() as FormationDisplayer;
             if (formationDisplayer == null)
             {
                 formationDisplayer = scene.AddComponent<TrialSiteFormationDisplayer>();
