@@ -11,6 +11,7 @@ namespace SolriVio.Client
     /// </summary>
     public partial class Character : SimpleCharacter, IDisposable
     {
+        private bool pq;
         /// <summary>
         /// Whether the step reward of the current task has already been taken; only this class can
         /// change it.
@@ -47,6 +48,7 @@ namespace SolriVio.Client
         #endregion
         #region
 
+        private Equipment pr;
         /// <summary>
         /// Each worn slot may be null when nothing is equipped there; readers should check before
         /// use. Assignments happen inside this class and are announced through OnEquipmentAssigned.
@@ -57,36 +59,42 @@ namespace SolriVio.Client
             private set { pr = value; }
         }
 
+        private Equipment ps;
         public Equipment Helmet
         {
             get { return ps; }
             private set { ps = value; }
         }
 
+        private Equipment pt;
         public Equipment Gloves
         {
             get { return pt; }
             private set { pt = value; }
         }
 
+        private Equipment pu;
         public Equipment Boots
         {
             get { return pu; }
             private set { pu = value; }
         }
 
+        private Equipment pv;
         public Equipment Weapon
         {
             get { return pv; }
             private set { pv = value; }
         }
 
+        private Equipment pw;
         public Equipment Ring
         {
             get { return pw; }
             private set { pw = value; }
         }
 
+        private EquipmentUpgradeType px;
         /// <summary>
         /// Current upgrade mode for equipment; changes are signalled through the private
         /// onCharacterEquipmentUpgradeTypeChanged event, so outside code cannot subscribe to them
@@ -146,6 +154,7 @@ namespace SolriVio.Client
 
         #region Arena
 
+        private int py;
         /// <summary>
         /// Current arena rank; OnRankingChanged accompanies changes. RankingForReward is kept apart
         /// because the rank used for rewards can differ from the live rank.
@@ -156,18 +165,21 @@ namespace SolriVio.Client
             private set { py = value; }
         }
 
+        private int pz;
         public int RankingForReward
         {
             get { return pz; }
             private set { pz = value; }
         }
 
+        private Guard qa;
         public Guard ArenaGuard
         {
             get { return qa; }
             private set { qa = value; }
         }
 
+        private int qb;
         public int ArenaChallengeTimes
         {
             get { return qb; }
@@ -177,6 +189,7 @@ namespace SolriVio.Client
             }
         }
 
+        private ChallengeCharacter[] qc;
         /// <summary>
         /// Opponent list for the arena; a whole-list replacement raises OnArenaOpponentsReset, a
         /// single slot change raises OnArenaOpponentChanged with the slot index.
@@ -187,12 +200,14 @@ namespace SolriVio.Client
             private set { qc = value; }
         }
 
+        private bool qd;
         public bool IsInArenaCooling
         {
             get { return qd; }
             private set { qd = value; }
         }
 
+        private TimeSpan qe;
         /// <summary>
         /// Remaining arena cooldown; meaningful only while IsInArenaCooling is true.
         /// </summary>
@@ -202,12 +217,14 @@ namespace SolriVio.Client
             private set { qe = value; }
         }
 
+        private bool qf;
         public bool CanChallengeInArena
         {
             get { return qf; }
             private set { qf = value; }
         }
 
+        private int qg;
         public int BuyArenaChallengeTimeNeedGem
         {
             get { return qg; }
@@ -217,6 +234,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool qh;
         public bool IsArenaRankRewardRecieved
         {
             get { return qh; }
@@ -226,6 +244,7 @@ namespace SolriVio.Client
             }
         }
 
+        private TimeSpan qi;
         public TimeSpan RecieveRewardDeltaTime
         {
             get { return qi; }
@@ -235,6 +254,7 @@ namespace SolriVio.Client
             }
         }
 
+        private TimeSpan qj;
         /// <summary>
         /// Reward time kept for the client side, distinct from the server-sent delta in
         /// RecieveRewardDeltaTime.
@@ -248,6 +268,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int qk;
         public int ArenaWinningStreak
         {
             get
@@ -280,6 +301,7 @@ namespace SolriVio.Client
         public event Action OnArenaWinningStreakChanged;
         #endregion
         #region Conjure
+        private int ql;
         /// <summary>
         /// Remaining free common summons; IsCommonConjureFree and CanConjureFreely are stored
         /// flags, not derived from this count, so they must be kept in step with it when set.
@@ -296,6 +318,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool qm;
         public bool IsInCommonConjureCooling
         {
             get
@@ -308,6 +331,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool qn;
         public bool IsInGemConjureCooling
         {
             get
@@ -320,6 +344,7 @@ namespace SolriVio.Client
             }
         }
 
+        private TimeSpan qo;
         public TimeSpan CommonConjureCoolingDuration
         {
             get
@@ -332,6 +357,7 @@ namespace SolriVio.Client
             }
         }
 
+        private TimeSpan qp;
         public TimeSpan GemConjureCoolingDuration
         {
             get
@@ -344,6 +370,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool qq;
         public bool IsCommonConjureFree
         {
             get
@@ -356,6 +383,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool qr;
         public bool IsGemConjureFree
         {
             get
@@ -368,6 +396,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool qs;
         public bool CanConjureFreely
         {
             get
@@ -380,6 +409,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int qt;
         public int CommonConjureTimes
         {
             get
@@ -392,6 +422,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int qu;
         public int GemConjureTimes
         {
             get
@@ -404,6 +435,7 @@ namespace SolriVio.Client
             }
         }
 
+        private List<ConjureOutputBase> qv;
         /// <summary>
         /// Items produced by the latest summon; OnTenConjureFinished hands the same type of list to
         /// listeners for a batch summon.
@@ -437,6 +469,7 @@ namespace SolriVio.Client
         #endregion
 
         #region Expedition
+        private int qw;
         public int MaxExpedition
         {
             get { return qw; }
@@ -446,6 +479,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int qx;
         /// <summary>
         /// Highest expedition whose reward was taken; MaxExpedition is the highest reached, so the
         /// two differ while rewards are pending.
@@ -459,6 +493,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool qy;
         public bool CanStartExpedition
         {
             get { return qy; }
@@ -468,6 +503,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool qz;
         public bool CanHarvestExpeditionReward
         {
             get { return qz; }
@@ -477,6 +513,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int ra;
         public int CurrentExpedition
         {
             get { return ra; }
@@ -486,6 +523,7 @@ namespace SolriVio.Client
             }
         }
 
+        private string rb;
         public string CurrentExpeditionMap
         {
             get { return rb; }
@@ -495,6 +533,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int rc;
         public int CurrentExpeditionStep
         {
             get { return rc; }
@@ -504,6 +543,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int rd;
         public int MaxRewardedExpeditionStep
         {
             get { return rd; }
@@ -513,6 +553,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int[] re;
         /// <summary>
         /// Step indices already occupied on the current expedition map; may be null before data
         /// arrives. OnOccupiedExpeditionStepsChanged signals replacement.
@@ -538,6 +579,7 @@ namespace SolriVio.Client
         #endregion
         #region TrialSite
 
+        private int rf;
         public int ChallengeTimes
         {
             get { return rf; }
@@ -547,12 +589,14 @@ namespace SolriVio.Client
             }
         }
 
+        private ChallengeCharacter[] rg;
         public ChallengeCharacter[] ChallengeOpponents
         {
             get { return rg; }
             private set { rg = value; }
         }
 
+        private string[] rh;
         /// <summary>
         /// UIDs of the trial site opponents; DefeatedChallengeOpponentUIDs lists those beaten, and
         /// OnChallengeSucceeded passes the UID of each new win.
@@ -563,30 +607,35 @@ namespace SolriVio.Client
             private set { rh = value; }
         }
 
+        private string[] ri;
         public string[] DefeatedChallengeOpponentUIDs
         {
             get { return ri; }
             private set { ri = value; }
         }
 
+        private bool rj;
         public bool IsInChallengeCooling
         {
             get { return rj; }
             private set { rj = value; }
         }
 
+        private TimeSpan rk;
         public TimeSpan ChallengeCoolingDuration
         {
             get { return rk; }
             private set { rk = value; }
         }
 
+        private bool rl;
         public bool CanChallengeInTrialSite
         {
             get { return rl; }
             private set { rl = value; }
         }
 
+        private bool rm;
         /// <summary>
         /// Stored separately from CanChallengeInTrialSite; both are plain flags with no shared
         /// derivation here.
@@ -597,6 +646,7 @@ namespace SolriVio.Client
             private set { rm = value; }
         }
 
+        private TimeSpan rn;
         public TimeSpan TrialSiteChallengeRecoverDuration
         {
             get { return rn; }
@@ -620,6 +670,7 @@ namespace SolriVio.Client
         #endregion
         #region Goddess
 
+        private List<Goddess> ro;
         /// <summary>
         /// Goddess companions owned by the character; updates to a single entry are announced with
         /// OnGoddessInfoUpdated carrying that goddess.
@@ -633,6 +684,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool rp;
         /// <summary>
         /// Summary flag kept alongside the recruit, level and quality flags; it is not computed
         /// from them here.
@@ -646,6 +698,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool rq;
         public bool CanRecruiteGoddess
         {
             get { return rq; }
@@ -655,6 +708,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool rr;
         public bool CanUpgradedGoddess
         {
             get { return rr; }
@@ -664,6 +718,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool rs;
         public bool CanUpgradedGoddessQualityLv
         {
             get { return rs; }
@@ -681,6 +736,7 @@ namespace SolriVio.Client
 
         #region Task
 
+        private int rt;
         public int CurrentMainlineTask
         {
             get
@@ -693,6 +749,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool ru;
         public bool IsTaskCompleted
         {
             get
@@ -705,6 +762,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int rv;
         public int CurrentStoryTask
         {
             get { return rv; }
@@ -715,6 +773,7 @@ namespace SolriVio.Client
         public event Action OnTaskDataChanged;
         #endregion
         #region Divinity
+        private int rw;
         /// <summary>
         /// Template id for divinity; the individual Divinity stat bonuses below are stored values
         /// rather than computed from it.
@@ -725,102 +784,119 @@ namespace SolriVio.Client
             private set { rw = value; }
         }
 
+        private int rx;
         public int Divinity
         {
             get { return rx; }
             private set { rx = value; }
         }
 
+        private int ry;
         public int DivinityAtk
         {
             get { return ry; }
             private set { ry = value; }
         }
 
+        private int rz;
         public int DivinityDef
         {
             get { return rz; }
             private set { rz = value; }
         }
 
+        private int sa;
         public int DivinityHp
         {
             get { return sa; }
             private set { sa = value; }
         }
 
+        private int sb;
         public int DivinitySpeed
         {
             get { return sb; }
             private set { sb = value; }
         }
 
+        private int sc;
         public int DivinityMagicDef
         {
             get { return sc; }
             private set { sc = value; }
         }
 
+        private int sd;
         public int DivinityCriticalHit
         {
             get { return sd; }
             private set { sd = value; }
         }
 
+        private int se;
         public int DivinityDodge
         {
             get { return se; }
             private set { se = value; }
         }
 
+        private int sf;
         public int DivinityBlock
         {
             get { return sf; }
             private set { sf = value; }
         }
 
+        private int sg;
         public int DivinityHitBack
         {
             get { return sg; }
             private set { sg = value; }
         }
 
+        private string[] sh;
         public string[] Abilities
         {
             get { return sh; }
             private set { sh = value; }
         }
 
+        private int si;
         public int CriticalHit
         {
             get { return si; }
             private set { si = value; }
         }
 
+        private int sj;
         public int Dodge
         {
             get { return sj; }
             private set { sj = value; }
         }
 
+        private int sk;
         public int HitBack
         {
             get { return sk; }
             private set { sk = value; }
         }
 
+        private int sl;
         public int Block
         {
             get { return sl; }
             private set { sl = value; }
         }
 
+        private float sm;
         public float CriticalHitDamage
         {
             get { return sm; }
             private set { sm = value; }
         }
 
+        private int sn;
         public int DivinityRage
         {
             get { return sn; }
@@ -836,6 +912,7 @@ namespace SolriVio.Client
         }
 
 
+        private bool so;
         public bool CanUpgradeDivinity
         {
             get { return so; }
@@ -851,18 +928,21 @@ namespace SolriVio.Client
         #endregion
         #region Honor
 
+        private int sp;
         public int HonorLv
         {
             get { return sp; }
             private set { sp = value; }
         }
 
+        private int sq;
         public int Honor
         {
             get { return sq; }
             private set { sq = value; }
         }
 
+        private bool sr;
         public bool CanTakeHonorReward
         {
             get { return sr; }
@@ -888,6 +968,7 @@ namespace SolriVio.Client
             get { return Formulas.CalcHonorLvUpgradeDefense(HonorLv); }
         }
 
+        private int ss;
         /// <summary>
         /// Unlike the other honor stats this one is a stored field, so it does not follow HonorLv
         /// automatically and is only as current as its last assignment.
@@ -917,6 +998,7 @@ namespace SolriVio.Client
             get { return HonorLv; }
         }
 
+        private bool st;
         public bool CanUpgradeHonor
         {
             get { return st; }
@@ -933,42 +1015,49 @@ namespace SolriVio.Client
         #endregion
         #region Galaxy 银河系
 
+        private int su;
         public int GalaxyLevel
         {
             get { return su; }
             private set { su = value; }
         }
 
+        private int sv;
         public int GalaxyAtk
         {
             get { return sv; }
             private set { sv = value; }
         }
 
+        private int sw;
         public int GalaxyDef
         {
             get { return sw; }
             private set { sw = value; }
         }
 
+        private int sx;
         public int GalaxyHp
         {
             get { return sx; }
             private set { sx = value; }
         }
 
+        private int sy;
         public int GalaxySpeed
         {
             get { return sy; }
             private set { sy = value; }
         }
 
+        private int sz;
         public int GalaxyMagicDef
         {
             get { return sz; }
             private set { sz = value; }
         }
 
+        private bool ta;
         public bool CanUpgradeGalaxy
         {
             get { return ta; }
@@ -984,6 +1073,7 @@ namespace SolriVio.Client
 
         #region Exchange
 
+        private int tb;
         /// <summary>
         /// Gem balance used by the exchange costs below; a CostGem value above Gem means the
         /// exchange cannot be paid.
@@ -994,18 +1084,21 @@ namespace SolriVio.Client
             private set { tb = value; }
         }
 
+        private int tc;
         public int ExchangeMoneyCostGem
         {
             get { return tc; }
             private set { tc = value; }
         }
 
+        private int td;
         public int ExchangeMoneyGained
         {
             get { return td; }
             private set { td = value; }
         }
 
+        private int te;
         /// <summary>
         /// Remaining exchange uses; CanExchange and CanExchangeMoneyFree are stored flags and are
         /// not derived from these counts here.
@@ -1019,18 +1112,21 @@ namespace SolriVio.Client
             }
         }
 
+        private int tf;
         public int ExchangeStrengthOfFaithCostGem
         {
             get { return tf; }
             private set { tf = value; }
         }
 
+        private int tg;
         public int ExchangeStrengthOfFaithGained
         {
             get { return tg; }
             private set { tg = value; }
         }
 
+        private int th;
         public int ExchangeStrengthOfFaithRemainTimes
         {
             get { return th; }
@@ -1040,6 +1136,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool ti;
         public bool CanExchange
         {
             get { return ti; }
@@ -1049,6 +1146,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool tj;
         public bool CanExchangeMoneyFree
         {
             get { return tj; }
@@ -1064,6 +1162,7 @@ namespace SolriVio.Client
         #endregion
         #region DemonSoul
 
+        private int tk;
         public int BlueDemonSoul
         {
             get
@@ -1076,6 +1175,7 @@ namespace SolriVio.Client
             }
         }
 
+        private DemonSoulNode[] tl;
         /// <summary>
         /// Demon soul nodes; may be null before data arrives. HasDemonSoulProgress is a separate
         /// stored flag.
@@ -1089,6 +1189,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool tm;
         public bool HasDemonSoulProgress
         {
             get { return tm; }
@@ -1098,6 +1199,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int tn;
         public int SelectBlueDemonSoulFreeTimes
         {
             get
@@ -1110,6 +1212,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int to;
         public int GrowDemonSoulRandomlyFreeTimes
         {
             get
@@ -1122,6 +1225,7 @@ namespace SolriVio.Client
             }
         }
 
+        private bool tp;
         public bool CanSelectDemonSoulFreely
         {
             get { return tp; }
@@ -1131,6 +1235,7 @@ namespace SolriVio.Client
             }
         }
 
+        private int tq;
         public int DemonSoulTimes
         {
             get { return tq; }
@@ -1140,6 +1245,7 @@ namespace SolriVio.Client
             }
         }
 
+        private TimeSpan tr;
         /// <summary>
         /// Time until DemonSoulTimes next recovers a use.
         /// </summary>

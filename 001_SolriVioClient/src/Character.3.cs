@@ -4,17 +4,15 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Linq;
-using SolriVio.Base.MsgStruct;
 using SolriVio.Base;
-using SolriVio.Message.MsgType_Character;
-using SolriVio.Message.MsgType_Hallow;
-using SolriVio.Message.MsgType_Pet;
 
 namespace SolriVio.Client
 {
 	public partial class Character : SimpleCharacter, IDisposable
 	{
+        private int ts;
         public int CurrentSelectDemonSoulCost { get { return ts; } private set { ts = value; } }
+        private int tt;
         public int CurrentGrowDemonSoulCost { get { return tt; } private set { tt = value; } }
         public event Action OnDemonSoulProgressChanged;
         public event Action OnDemonSoulChanged;
@@ -28,14 +26,17 @@ namespace SolriVio.Client
         public event Action OnBuyDemonSoulTimesSuccessed;
         public event Action OnDemonSoulSelectionCostChanged;
         public event Action OnDemonSoulGrowCostChanged;
+        private bool tu;
         /// <summary>
         /// 能否领取每日奖励
         /// </summary>
         public bool CanTakeDailyReward { get { return tu; } private set { tu = value; } }
+        private TimeSpan tv;
         /// <summary>
         /// 领取每日奖励时间
         /// </summary>
         public TimeSpan CanTakeDailyRewardDuration { get { return tv; } private set { tv = value; } }
+        private int tw;
         public int CanTakeDailyRewardMinute { get { return tw; } private set { tw = value; } }
         public event Action OnCanTakeDailyRewardChanged;
         public event Action OnDailyRewardDurationSet;
@@ -96,34 +97,60 @@ namespace SolriVio.Client
             // disposed.
             TimerCore.Instance.OnElapsed += handleOnTimeElapsed;
         }
+        private bool tx;
         /// <summary>
         /// 角色是否上线（只在查看好友或者敌人时有用）
         /// </summary>
         public bool Online { get { return tx; } set { tx = value; } }
+        private RoleType ty;
         public RoleType Role { get { return ty; } private set { ty = value; } }
+        private FightingMode tz;
         public FightingMode FightingMode { get { return tz; } private set { tz = value; } }
+        private int ua;
         public int AbilityTemplate { get { return ua; } private set { ua = value; } }
+        private int ub;
         public int Atk { get { return ub; } private set { ub = value; } }
+        private int uc;
         public int Def { get { return uc; } private set { uc = value; } }
+        private int ud;
         public int MagicDef { get { return ud; } private set { ud = value; } }
+        private int ue;
         public int Hp { get { return ue; } private set { ue = value; } }
+        private int uf;
         public int Exp { get { return uf; } private set { uf = value; } }
+        private int ug;
         public int MaxExp { get { return ug; } private set { ug = value; } }
+        private int uh;
         public int Money { get { return uh; } private set { uh = value; } }
+        private int ui;
         public int Vitality { get { return ui; } private set { ui = value; } }
+        private int uj;
         public int StrengthOfFaith { get { return uj; } private set { uj = value; } }
+        private int uk;
         public int Potential { get { return uk; } private set { uk = value; } }
+        private int ul;
         public int MaxCombatHeroNumber { get { return ul; } private set { ul = value; } }
+        private TimeSpan um;
         public TimeSpan VitalityRecoveringDuration { get { return um; } private set { um = value; } }
+        private GrowthFactor un;
         public GrowthFactor GrowthFactor { get { return un; } private set { un = value; } }
+        private float uo;
         public float StarLevelFactor { get { return uo; } private set { uo = value; } }
+        private bool up;
         public bool HasRecieveVitality { get { return up; } private set { up = value; } }
+        private TimeSpan uq;
         public TimeSpan RecieveVitalityDeltaTime { get { return uq; } private set { uq = value; } }
+        private bool ur;
         public bool CanRecieveVitality { get { return ur; } private set { ur = value; } }
+        private int us;
         public int Feat { get { return us; } private set { us = value; } }
+        private int ut;
         public int Exploit { get { return ut; } private set { ut = value; } }
+        private Dictionary<int, int> uu;
         public Dictionary<int, int> SkillsInfo { get { return uu; } private set { uu = value; } }
+        private bool uv;
         public bool CanUpgradeSkill { get { return uv; } private set { uv = value; } }
+        private bool uw;
         public bool CanUpgradeStarLevelForCurrent { get { return uw; } private set { uw = value; } }
         /// <summary>
         /// Total attributes are sums over every source. Each read adds the parts again, so a change
@@ -148,6 +175,7 @@ namespace SolriVio.Client
         public int TotalHitBack { get { return this.HitBack + HallowPowerHitBack + DivinityHitBack; } }
         public int TotalDodge { get { return this.Dodge + HallowPowerDodge + DivinityDodge; } }
         public int TotalBlock { get { return this.Block + HallowPowerBlock + DivinityBlock; } }
+        private bool ux;
         public bool CharacterInfoReceived { get { return ux; } private set { ux = value; } }
         public int Level
         {
@@ -325,6 +353,7 @@ namespace SolriVio.Client
         public event Action<int> OnForceChanged;
         public event Action OnCharacterInfoReceived;
         #region EliteMission Related
+        private List<int> uy;
         public List<int> CompletedNewbieGuides
         {
             get { return uy; }
@@ -334,8 +363,11 @@ namespace SolriVio.Client
             }
         }
         public event Action OnCompletedNewbieGuidesChanged;
+        private int uz;
         public int MaxEliteMission { get { return uz; } private set { uz = value; } }
+        private Dictionary<int, int> va;
         public Dictionary<int, int> EliteMissionChallengeRecords {get{return va;}private set{va = value;}}
+        private Dictionary<int, int> vb;
         public Dictionary<int, int> EliteMissionResetTimes { get { return vb; } private set { vb = value; } }
         //试练目标完成状态
         //所有目标完成时服务器自动更新
@@ -347,6 +379,7 @@ namespace SolriVio.Client
         //第5位：开服竞赛完成度>=X%,[0:未达成 1:已达成]
         //第6位：试练只能扫荡已试练的关卡，[0:未达成 1:已达成]
         //第7位：已完成竞技场50次，[0:未达成 1:已达成]
+        private int[] vc;
         public int[] EliteMissionGoalsCompleteInfo { get { return vc; } private set { vc = value; } }
         public event Action OnMaxEliteMissionChanged;
         public event Action<int> OnEliteMissionChallengeRecordChanged;
@@ -357,45 +390,58 @@ namespace SolriVio.Client
         public event Action<int, bool> OnBuyEliteMissionChallengeTimesResult;
         #endregion
         #region Item related
+        private Dictionary<int, int> vd;
         public Dictionary<int, int> Items { get { return vd; } private set { vd = value; } }
         public event Action<int> OnItemComposed;
         public event Action OnItemChanged;
         #endregion
                 
+        private int[] ve;
         /// <summary>
         /// 不同位置的战斗英雄
         /// 0 slot为空，-1表示不存在，其他的就是hero的位置
         /// </summary>
         public int[] UnlockedSlaveSlots { get { return ve; } private set { ve = value; } }
+        private SlaveAttribute[] vf;
         /// <summary>
         /// 可俘虏的奴隶的索引（出了上阵外的伙伴）
         /// </summary>
         public SlaveAttribute[] CandidateSlaves { get { return vf; } private set { vf = value; } }
+        private SlaveAttribute[] vg;
         /// <summary>
         /// 雇佣庄园中所有伙伴的信息
         /// 当作为主角的时候，starLevel, level, equipment用于后续的战斗，其余参数保留；此时其他slave用于抢夺；
         /// 当作为奴隶时，有用的参数包括starLevel，level， equipment， name;所有的equipment初始化为zero
         /// </summary>
         public SlaveAttribute[] Slaves { get { return vg; } private set { vg = value; } }
+        private RobSlaveAttribute[] vh;
         /// <summary>
         /// 抢夺伙伴的信息
         /// </summary>
         public RobSlaveAttribute[] RobSlaves { get { return vh; } private set { vh = value; } }
+        private int[] vi;
         /// <summary>
         /// <para>存储每个奴隶, 收获了多少钱</para>
         /// <para>存储的是保存的时候，给玩家的钱，可能已经被保存在本地，但是不给玩家</para>
         /// </summary>
         public int[] HarvestedMoneyFromSlaves { get { return vi; } private set { vi = value; } }
+        private TimeSpan[] vj;
         /// <summary>
         /// 捕获或抢夺后，已经过去的时间
         /// 采用TimeSpan的原因是由服务器保证时间的准确性
         /// </summary>
         public TimeSpan[] ElapsedTimeSpansSinceCapture { get { return vj; } private set { vj = value; } }
+        private DateTime[] vk;
         public DateTime[] SlavesCaptureTimeForClient { get { return vk; } private set { vk = value; } }
+        private bool vl;
         public bool CanCaptureSlaves { get { return vl; } private set { vl = value; } }
+        private bool vm;
         public bool CanHarvest { get { return vm; } private set { vm = value; } }
+        private int vn;
         public int Energy { get { return vn; } private set { vn = value; } }
+        private TimeSpan vo;
         public TimeSpan EnergyRecoveringDuration { get { return vo; } private set { vo = value; } }
+        private SlaveRecord[] vp;
         /// <summary>
         /// 保存主世界捕获/抢夺伙伴的记录
         /// </summary>
@@ -430,21 +476,37 @@ namespace SolriVio.Client
         public event Action OnEnergyChanged;
         public event Action OnEnergyRecoveringDurationSet;
         public event Action<int> OnSlaveIsExpired;
+        private int vq;
         public int HallowPowerLv { get { return vq; } private set { vq = value; } }
+        private Dictionary<int, SolriVio.Client.Config.HallowPowerInfo> vr;
         public Dictionary<int, SolriVio.Client.Config.HallowPowerInfo> HallowPowerItems { get { return vr; } private set { vr = value; } }
+        private int vs;
         public int HallowPowerTemplate { get { return vs; } private set { vs = value; } }
+        private int vt;
         public int HallowPowerAttack { get { return vt; } private set { vt = value; } }
+        private int vu;
         public int HallowPowerDefence { get { return vu; } private set { vu = value; } }
+        private int vv;
         public int HallowPowerHp { get { return vv; } private set { vv = value; } }
+        private int vw;
         public int HallowPowerMagicDefence { get { return vw; } private set { vw = value; } }
+        private int vx;
         public int HallowPowerMagicAttack { get { return vx; } private set { vx = value; } }
+        private int vy;
         public int HallowPowerHitBack { get { return vy; } private set { vy = value; } }
+        private int vz;
         public int HallowPowerCriticalHit { get { return vz; } private set { vz = value; } }
+        private int wa;
         public int HallowPowerDodge { get { return wa; } private set { wa = value; } }
+        private int wb;
         public int HallowPowerBlock { get { return wb; } private set { wb = value; } }
+        private bool wc;
         public bool CanInstallItem { get { return wc; } private set { wc = value; } }
+        private bool wd;
         public bool CanInstallItemForSelfOrPet { get { return wd; } private set { wd = value; } }
+        private bool we;
         public bool CanUpgradeHallowPower { get { return we; } private set { we = value; } }
+        private bool wf;
         public bool CanUpgradeHallowPowerForCurrent { get { return wf; } private set { wf = value; } }
         public int HallowPowerForce
         {
@@ -481,6 +543,7 @@ namespace SolriVio.Client
                 pets = new List<Pet>(value);
             }
         }
+        private bool wg;
         public bool CanUpgradedOrConjured
         {
             get { return wg; }
@@ -537,11 +600,17 @@ namespace SolriVio.Client
         /// Private event, so it can only be raised or subscribed to from inside Character.
         /// </summary>
         private event Action onPetsEquipmentUpgradeTypeChanged;
+		private bool wh;
 		public bool DragonCanRequire { get { return wh; } private set { wh = value; } }
+		private int wi;
 		public int DragonChallengeTimes { get { return wi; } private set { wi = value; } }
+		private DateTime wj;
 		public DateTime DragonCoolTime { get { return wj; } private set { wj = value; } }
+		private int wk;
 		public int DragonTotalGem { get { return wk; } private set { wk = value; } }
+		private DragonType wl;
 		public DragonType DragonType { get { return wl; } private set { wl = value; } }
+		private bool wm;
 		public bool DragonIsCooling { get { return wm; } private set { wm = value; } }
 	}
 }

@@ -1,8 +1,6 @@
 using System.Timers;
 using SolriVio.Base;
-using SolriVio.Client.Schema;
 using SolriVio.Client.Config;
-using SolriVio.Client.Resource;
 using SolriVio.Message;
 
 namespace SolriVio.Client

@@ -1,3 +1,4 @@
+using SolriVio.Base;
 using SolriVio.RoundCombat;
 using System.Collections.Generic;
 

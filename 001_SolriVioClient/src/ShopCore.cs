@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SolriVio.Client.Config;
-using SolriVio.Client.Schema;
-using SolriVio.Client.Resource;
 using SolriVio.Base;
 using SolriVio.Message;
 

@@ -1,8 +1,6 @@
 using SolriVio.Client.Config;
 using SolriVio.Base;
-using SolriVio.Client.UIManager;
 using SolriVio.Base.Config;
-using SolriVio.Client.Tutorial;
 
 namespace SolriVio.Client
 {

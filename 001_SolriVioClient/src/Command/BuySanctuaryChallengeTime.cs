@@ -1,4 +1,3 @@
-using SolriVio.Client.Data;
 
 namespace SolriVio.Client.Command
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SolriVio.Client.GameModule.PVP;
 
 namespace SolriVio.Client.Command
 {

@@ -1,4 +1,3 @@
-using SolriVio.Client.GameModule.Equipment;
 
 namespace SolriVio.Client.Command
 {

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using SolriVio.Client.GameModule.Equipment;
-using SolriVio.Client.GameModule.PVP;
 
 namespace SolriVio.Client.Command
 {

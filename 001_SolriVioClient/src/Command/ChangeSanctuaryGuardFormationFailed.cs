@@ -1,5 +1,3 @@
-using SolriVio.Client.GameModule.Equipment;
-using SolriVio.Client.GameModule.PVP;
 
 
 namespace SolriVio.Client.Command

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using SolriVio.Client.GameModule.Equipment;
-using SolriVio.Client.GameModule.Mission;
 
 namespace SolriVio.Client.Command
 {

@@ -1,4 +1,3 @@
-using SolriVio.Client.GameModule.Mission;
 
 namespace SolriVio.Client.Command
 {

@@ -1,4 +1,3 @@
-using SolriVio.Client.GameModule.Team;
 
 namespace SolriVio.Client.Command
 {

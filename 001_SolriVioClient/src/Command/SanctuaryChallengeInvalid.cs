@@ -1,6 +1,5 @@
 using System;
 using SolriVio.Base;
-using SolriVio.Client.Data;
 
 namespace SolriVio.Client.Command
 {

@@ -1,5 +1,4 @@
 using SolriVio.Base;
-using SolriVio.Client.Data;
 
 namespace SolriVio.Client.Command
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SolriVio.Base;
-using SolriVio.Client.Data;
 
 namespace SolriVio.Client.Command
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SolriVio.Client.GameModule.Titan;
 
 namespace SolriVio.Client.Command
 {
