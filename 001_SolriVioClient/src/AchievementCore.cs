@@ -135,30 +135,30 @@ namespace SolriVio.Client
             string describe = allAchievementConfigs[id].Describe;
 
             AchievementTaskType type = (AchievementTaskType)allAchievementConfigs[id].AchievementTaskType;
-            if (type == AchievementTaskType.RankLevel)
+            if (type == AchievementTaskType.HonorToValue)
             {
                 string ColorAndTitle = HonorCore.Instance.GetHonorNameByHonorRankLv(allAchievementConfigs[id].CompleteValue);
                 return string.Format(describe, ColorAndTitle);
             }
-            else if (type == AchievementTaskType.DivinityRank)
+            else if (type == AchievementTaskType.UpDivinityLevelToValue)
             {
-                string ColorAndTitle = Formulas.CalcDivinityRank(allAchievementConfigs[id].CompleteValue);
+                string ColorAndTitle = Formulas.CalcDivinityRank(allAchievementConfigs[id].CompleteValue).ToString();
                 return string.Format(describe, ColorAndTitle, Formulas.CalcDivinityLevel(allAchievementConfigs[id].CompleteValue));
             }
-            else if (type == AchievementTaskType.MissionProgress)
+            else if (type == AchievementTaskType.MissionCompleteId)
             {
                 string CaptionName = MissionCore.Instance.GetMissionCaptionName(allAchievementConfigs[id].CompleteValue);
                 return string.Format(describe, CaptionName);
             }
-            else if (type == AchievementTaskType.EliteMission)
+            else if (type == AchievementTaskType.EliteMissionCompleteId)
             {
                 return string.Format(describe, EliteMissionCore.Instance.GetEliteMissionName(allAchievementConfigs[id].CompleteValue));
             }
-            else if (type == AchievementTaskType.MissionStage)
+            else if (type == AchievementTaskType.MissionSectionCompleteId)
             {
                 return string.Format(describe, MissionCore.Instance.GetMissionNameByStage(allAchievementConfigs[id].CompleteValue));
             }
-            else if (type == AchievementTaskType.PetNum)
+            else if (type == AchievementTaskType.HeroAmountToValue)
             {
                 return string.Format(describe, allAchievementConfigs[id].CompleteValue - 1);
             }

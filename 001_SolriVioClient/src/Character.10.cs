@@ -96,7 +96,7 @@ namespace SolriVio.Client
 		}
 
 		/// <summary>
-		/// Only Titan has its own dictionary; Player, TitanAssist and every other type all read the
+		/// Only Titan has its own dictionary; Mission and every other type all read the
 		/// mission formation.
 		/// </summary>
 		public Dictionary<string, int> GetFormationInfo(FormationType formationType)
@@ -177,20 +177,20 @@ namespace SolriVio.Client
 		}
 			
 		/// <summary>
-		/// Titan combat picks Titan for the player camp and TitanAssist for any other camp; every
-		/// other source falls back to Player.
+		/// Titan combat picks Titan for the attacker camp and Mission for any other camp; every
+		/// other source falls back to Mission.
 		/// </summary>
 		private FormationType GetFormationType(CampType campType, CombatSource combatSource)
 		{
-			FormationType formationType = FormationType.Player;
+			FormationType formationType = FormationType.Mission;
 
 			if (combatSource == CombatSource.Titan)
 			{
-				if (campType == CampType.Player)
+				if (campType == CampType.Attacker)
 				{
 					formationType = FormationType.Titan;
 				} else {
-					formationType = FormationType.TitanAssist;
+					formationType = FormationType.Mission;
 				}
 			}
 

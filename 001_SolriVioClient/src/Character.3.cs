@@ -286,7 +286,7 @@ namespace SolriVio.Client
                     foreach (KeyValuePair<int, int> skillInfo in this.SkillsInfo)
                     {
                         SkillType skillType = SkillCore.Instance.GetSkillType(skillInfo.Key);
-                        if (skillType != SkillType.NORMAL_SKILL) continue;
+                        if (skillType != SkillType.Normal) continue;
                         nSkillsInfo.Add(skillInfo.Key, skillInfo.Value);
                     }
                 }
@@ -303,7 +303,7 @@ namespace SolriVio.Client
                     foreach (KeyValuePair<int, int> skillInfo in this.SkillsInfo)
                     {
                         SkillType skillType = SkillCore.Instance.GetSkillType(skillInfo.Key);
-                        if (skillType != SkillType.UNIQUE_SKILL) continue;
+                        if (skillType != SkillType.Unique) continue;
                         uSkillsInfo.Add(skillInfo.Key, skillInfo.Value);
                     }
                 }
@@ -320,7 +320,7 @@ namespace SolriVio.Client
                     foreach (KeyValuePair<int, int> skillInfo in this.SkillsInfo)
                     {
                         SkillType skillType = SkillCore.Instance.GetSkillType(skillInfo.Key);
-                        if (skillType != SkillType.PASSIVE_SKILL) continue;
+                        if (skillType != SkillType.Passive) continue;
                         pSkillsInfo.Add(skillInfo.Key, skillInfo.Value);
                     }
                 }

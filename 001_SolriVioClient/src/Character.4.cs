@@ -1130,11 +1130,11 @@ namespace SolriVio.Client
                 return;
             // An event fires only from Prepared, so walking past the same step twice raises
             // OnMissionEventFired once; Fired, Opened or unknown statuses are left untouched.
-            if (MissionEventStatuses != null && MissionEventStatuses.ContainsKey(eventStep) && MissionEventStatuses[eventStep] == MissionEventStatus.Prepared)
+            if (MissionEventStatuses != null && MissionEventStatuses.ContainsKey(eventStep) && MissionEventStatuses[eventStep] == MissionEventStatus.Unfired)
             {
                 // Status is set before the handler runs so a handler that re-enters
                 // FireMissionEvent sees Fired and does not fire again.
-                SetEventStatus(eventStep, MissionEventStatus.Fired);
+                SetEventStatus(eventStep, MissionEventStatus.Unopened);
                 if (OnMissionEventFired != null) OnMissionEventFired(eventStep);
             }
         }
@@ -1149,7 +1149,7 @@ namespace SolriVio.Client
                 return;
             // Opening requires the Fired state, enforcing the order Prepared, Fired, Opened;
             // opening an unfired or already opened event does nothing.
-            if (MissionEventStatuses != null && MissionEventStatuses.ContainsKey(eventStep) && MissionEventStatuses[eventStep] == MissionEventStatus.Fired)
+            if (MissionEventStatuses != null && MissionEventStatuses.ContainsKey(eventStep) && MissionEventStatuses[eventStep] == MissionEventStatus.Unopened)
             {
                 // Status changes before notification, as in FireMissionEvent, so re-entrant calls
                 // are no-ops.

@@ -201,8 +201,8 @@ namespace SolriVio.Client
 			int range = ConjureRewardList.Count;
 			for(int i=0;i<5;i++)
 			{
-				int firstDisruptor = Utils.GetRandom().Next(0, range);
-				int secondDisruptor = Utils.GetRandom().Next(0, range);
+				int firstDisruptor = Base.Utils.GetRandom().Next(0, range);
+				int secondDisruptor = Base.Utils.GetRandom().Next(0, range);
 				ConjureOutputBase aTemp = ConjureRewardList[firstDisruptor];
 
 				ConjureRewardList[firstDisruptor] = ConjureRewardList[secondDisruptor];
@@ -409,7 +409,7 @@ namespace SolriVio.Client
 			{
 				floor = ExpeditionCore.Instance.CalcExpeditionStepReward(CurrentExpedition);
 			}
-			doPropBonus(RewardType.金币, floor);
+			doPropBonus(RewardType.Money, floor);
 
 			// Recorded after paying, so the check above blocks repeats. Steps are assumed to be
 			// rewarded in rising order.
@@ -662,7 +662,7 @@ namespace SolriVio.Client
 			Dictionary<RewardType, int> simpleTypeRewards = new Dictionary<RewardType, int>();
 			Dictionary<int, int> itemRewards = new Dictionary<int, int>();
 
-			simpleTypeRewards.Add(RewardType.蓝魂, blueSoul);
+			simpleTypeRewards.Add(RewardType.BlueSoul, blueSoul);
 			
 			if (OnChallengeReward != null)
 				OnChallengeReward(simpleTypeRewards, itemRewards);
@@ -858,15 +858,15 @@ namespace SolriVio.Client
 			
 			AchievementInfo info = Achievements[goddessConfig.AchievementType];
 			int val = info.Progress;
-			// Compound achievements take their value from AchievementCore instead of the stored
+			// Finished achievements take their value from AchievementCore instead of the stored
 			// progress.
-			if (info.CompleteType == AchievementCompleteType.复合)
+			if (info.CompleteType == AchievementCompleteType.Finish)
 			{
 				val = AchievementCore.Instance.GetCompleteValue(info.Id);
 			}
-			// Online-time tasks pass while the value is at most CompleteValue. All other tasks
+			// Arena-ranking tasks pass while the rank is at most CompleteValue. All other tasks
 			// pass once the value reaches CompleteValue.
-			if (info.TaskType == AchievementTaskType.在线时间)
+			if (info.TaskType == AchievementTaskType.ArenaRanking)
 			{
 				if (val > goddessConfig.CompleteValue)
 					return false;
@@ -931,11 +931,11 @@ namespace SolriVio.Client
 				
 				AchievementInfo info = Achievements[goddessConfig.AchievementType];
 				int achievementValue = info.Progress;
-				if (info.CompleteType == AchievementCompleteType.复合)
+				if (info.CompleteType == AchievementCompleteType.Finish)
 				{
 					achievementValue = AchievementCore.Instance.GetCompleteValue(info.Id);
 				}
-				if (info.TaskType == AchievementTaskType.在线时间)
+				if (info.TaskType == AchievementTaskType.ArenaRanking)
 				{
 					if (achievementValue > goddessConfig.CompleteValue)
 						continue;

@@ -241,7 +241,7 @@ namespace SolriVio.Client
             {
                 refreshExchangeMoneyInfo(exchangeTimes);
             }
-            else if (exchangeType == ExchangeType.Faith)
+            else if (exchangeType == ExchangeType.StrengthOfFaith)
             {
                 refreshExchangeStrengthOfFaithInfo(exchangeTimes);
             }
@@ -286,7 +286,7 @@ namespace SolriVio.Client
         void refreshCanExchange()
         {
             var hasEnough = false;
-            var itemIds = ItemCore.Instance.GetItemIdsFromType(ItemType.MoneyExchange);
+            var itemIds = ItemCore.Instance.GetItemIdsFromType(ItemType.ExchangeMoney);
             foreach (var itemId in itemIds)
             {
                 if (HasEnoughItem(itemId, 1))
@@ -775,7 +775,7 @@ namespace SolriVio.Client
 
             // Partial dispose methods run after the shared events are cleared. Unsubscribing from
             // the timer stops further time forwarding.
-            Utils.InvokeMethods(this, allPartialDispose, new object[0]);
+            Base.Utils.InvokeMethods(this, allPartialDispose, new object[0]);
 			TimerCore.Instance.OnElapsed -= handleOnTimeElapsed;
 			System.GC.SuppressFinalize(this);
 		}
@@ -942,7 +942,7 @@ namespace SolriVio.Client
             CombatActor combatActor = null;
             // Lineup order follows the formation dictionary's enumeration. UIDs that match no
             // hero, pet or goddess are skipped.
-            var formationType = GetFormationType(CampType.First, combatSource);
+            var formationType = GetFormationType(CampType.Attacker, combatSource);
             var formationInfo = GetFormationInfo(formationType);
             if (formationInfo != null && formationInfo.Count != 0)
             {
@@ -953,17 +953,17 @@ namespace SolriVio.Client
 
                     if (uid == UID)
                     {
-                        combatActor = new CombatActorCharacterClient(this, CampType.First, combatSource);
+                        combatActor = new CombatActorCharacterClient(this, CampType.Attacker, combatSource);
                         combatActors.Add(combatActor);
                     }
                     else if (GetPetByUID(uid) != null)
                     {
-                        combatActor = new CombatActorPetClient(GetPetByUID(uid), CampType.First, combatSource);
+                        combatActor = new CombatActorPetClient(GetPetByUID(uid), CampType.Attacker, combatSource);
                         combatActors.Add(combatActor);
                     }
                     else if (GetGoddessByUID(uid) != null)
                     {
-                        combatActor = new CombatActorGoddessClient(GetGoddessByUID(uid), CampType.First, combatSource);
+                        combatActor = new CombatActorGoddessClient(GetGoddessByUID(uid), CampType.Attacker, combatSource);
                         combatActors.Add(combatActor);
                     }
                 }
@@ -978,7 +978,7 @@ namespace SolriVio.Client
                 case CombatSource.Mission:
                     // Mission combat starts from the larger of the two rage sources.
                     return Math.Max(DivinityRage, MissionRage);
-                case CombatSource.Doomsday:
+                case CombatSource.Titan:
                     // Only the first titan fight may use divinity rage. Later fights use the
                     // carried-over rage alone.
                     if (IsFirstTitanCombat)
@@ -998,7 +998,7 @@ namespace SolriVio.Client
         {
             switch (combatSource)
             {
-                case CombatSource.Doomsday:
+                case CombatSource.Titan:
                     // Doomsday combat carries lost HP between fights, so the start HP is reduced
                     // by that amount.
                     return TotalHp - TitanConsume.LostHp;
@@ -1014,13 +1014,13 @@ namespace SolriVio.Client
         {
             int totalForce = Force;
 
-            var normalPets = GetFormationPets(FormationType.Normal);
+            var normalPets = GetFormationPets(FormationType.Mission);
             foreach (var pet in normalPets)
             {
                 totalForce += pet.Force;
             }
 
-            var normalGoddess = GetFormationGoddess(FormationType.Normal);
+            var normalGoddess = GetFormationGoddess(FormationType.Mission);
             if (normalGoddess != null)
             {
                 totalForce += normalGoddess.GoddessForce;
@@ -1038,7 +1038,7 @@ namespace SolriVio.Client
         public static int GetModelIndexBySurface(uint surface)
         {
             var role = GetRoleBySurface(surface);
-            if (role == RoleType.Pet)
+            if (role == RoleType.Monster)
             {
                 //宠物和神将是20位
                 return ((int)surface & 0x1FF00000) >> 20;

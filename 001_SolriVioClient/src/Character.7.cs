@@ -58,7 +58,7 @@ namespace SolriVio.Client
             case RewardType.Money:
 				addMoney(amount);
 				break;
-			case RewardType.Faith:
+			case RewardType.StrengthOfFaith:
 				addFaith(amount);
 				break;
 			case RewardType.BlueSoul:
@@ -83,8 +83,8 @@ namespace SolriVio.Client
 			case RewardType.Feat:
 				addFeat(amount);
 				break;
-			case RewardType.TreasureChest:
-				// Chests are stored as a count of one fixed item rather than as a property.
+			case RewardType.TearOfGoddess:
+				// Tears of goddess are stored as a count of one fixed item rather than as a property.
 				AddItem(ItemCore.Instance.TearOfGoddessItemId, amount);
 				break;
             default:
@@ -95,16 +95,16 @@ namespace SolriVio.Client
 		private void defaultInit()
 		{
 			// Runs every method marked DefaultInit, so each partial gets its own default state.
-			Utils.InvokeMethods(this, allDefaultInit);
+			Base.Utils.InvokeMethods(this, allDefaultInit);
 		}
 		private void registerEventHandlers()
 		{
-			Utils.InvokeMethods(this, allPartialRegisterEvent);
+			Base.Utils.InvokeMethods(this, allPartialRegisterEvent);
 		}
 		private void handleOnTimeElapsed(TimeSpan timeSpan)
 		{
 			// Each game tick is passed to every method marked PartialForwardTime.
-			Utils.InvokeMethods(this, allPartialForwardTime, timeSpan);
+			Base.Utils.InvokeMethods(this, allPartialForwardTime, timeSpan);
 		}
 		private void handleOnPetForceChanged(int value)
 		{
@@ -297,7 +297,7 @@ namespace SolriVio.Client
 			default:
 				// Keys not handled here are passed to every partial refresh method, so each key
 				// should be handled in exactly one place.
-				Utils.InvokeMethods(this, allPartialRefresh, key, value);
+				Base.Utils.InvokeMethods(this, allPartialRefresh, key, value);
 
 				break;
 			}
@@ -732,7 +732,7 @@ namespace SolriVio.Client
 				}
                 // Listeners of equipment materials are told once per batch, after all entries are
                 // applied, and only if the batch touched such a material.
-                if (ItemCore.Instance.GetItemType(kv.Key) == ItemType.EuipMat)
+                if (ItemCore.Instance.GetItemType(kv.Key) == ItemType.EquipMaterial)
                 {
                     hasEquipMats = true;
                 }
@@ -755,7 +755,7 @@ namespace SolriVio.Client
 			{
 				Items.Remove(itemId);
 			}
-            if (ItemCore.Instance.GetItemType(itemId) == ItemType.EuipMat)
+            if (ItemCore.Instance.GetItemType(itemId) == ItemType.EquipMaterial)
             {
                 if(OnEquipMatsChanged != null) OnEquipMatsChanged();
             }
@@ -1068,7 +1068,7 @@ namespace SolriVio.Client
 
 			// Replaces every candidate with an empty slot; they are refilled one by one by
 			// RefreshCandidateSlave.
-			CandidateSlaves = new SlaveAttribute[candidateSlaveNum];
+			CandidateSlaves = new Base.SlaveAttribute[candidateSlaveNum];
 
 			if (OnCandidateSlavesReset != null) 
 			{
@@ -1095,13 +1095,13 @@ namespace SolriVio.Client
 			{
 				int candidateSlaveNum = SlaveCore.Instance.SlaveConfig.CandidateSlaveNum;
 
-				CandidateSlaves = new SlaveAttribute[candidateSlaveNum];
+				CandidateSlaves = new Base.SlaveAttribute[candidateSlaveNum];
 			}
 			// Slots are filled lazily; the array length comes from the candidate count in the
 			// slave config, so slaveIndex must be below it.
 			if (CandidateSlaves[slaveIndex] == null)
 			{
-				CandidateSlaves[slaveIndex] = new SlaveAttribute();
+				CandidateSlaves[slaveIndex] = new Base.SlaveAttribute();
 			}
 
 			CandidateSlaves[slaveIndex].Refresh(uid, name, level, force, surface);

@@ -351,7 +351,7 @@ namespace SolriVio.Client {
         private void obtainSlave(string slaveUID, int slaveIndex) {
             SlaveAttribute slaveAttribute = null;
             bool isMySlave = isMyCandidateSlave(slaveUID, ref slaveAttribute);
-            slaveAttribute.OwnerType = SlaveOwnerType.Character;
+            slaveAttribute.OwnerType = SlaveOwnerType.Me;
             slaveAttribute.OwnerAttribute = null;
             if (null == Slaves) {
                 Slaves = new SlaveAttribute[SlaveCore.Instance.SlaveConfig.MaxSlaveNum];

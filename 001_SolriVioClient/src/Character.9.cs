@@ -54,7 +54,7 @@ namespace SolriVio.Client
             TitanEvents.Clear();
             TitanEventStatuses.Clear();
 
-            TitanConsume = new TitanConsumeInfo();
+            TitanConsume = new Base.TitanConsumeInfo();
 
             foreach (Pet pet in pets)
             {
@@ -91,12 +91,12 @@ namespace SolriVio.Client
 
             if (TitanEventStatuses == null
                 || !TitanEventStatuses.ContainsKey(eventStep)
-                || TitanEventStatuses[eventStep] != MissionEventStatus.Waiting)
+                || TitanEventStatuses[eventStep] != MissionEventStatus.Unfired)
             {
                 return;
             }
 
-            SetTitanEventStatus(eventStep, MissionEventStatus.Fire);
+            SetTitanEventStatus(eventStep, MissionEventStatus.Unopened);
 
             if (OnTitanEventFired != null)
             {
@@ -113,12 +113,12 @@ namespace SolriVio.Client
 
             if (TitanEventStatuses == null
                 || !TitanEventStatuses.ContainsKey(eventStep)
-                || TitanEventStatuses[eventStep] != MissionEventStatus.Fire)
+                || TitanEventStatuses[eventStep] != MissionEventStatus.Unopened)
             {
                 return;
             }
 
-            SetTitanEventStatus(eventStep, MissionEventStatus.Open);
+            SetTitanEventStatus(eventStep, MissionEventStatus.Opened);
 
             if (OnTitanEventOpened != null)
             {
@@ -142,7 +142,7 @@ namespace SolriVio.Client
             {
                 if (TitanEventStatuses == null
                     || !TitanEventStatuses.ContainsKey(eventStep)
-                    || TitanEventStatuses[eventStep] != MissionEventStatus.Open)
+                    || TitanEventStatuses[eventStep] != MissionEventStatus.Opened)
                 {
                     return;
                 }
@@ -175,7 +175,7 @@ namespace SolriVio.Client
         /// </summary>
         public void JumpTitanStep(int jumpFromStep)
         {
-            if (!IsTitanEventStep(jumpFromStep, MissionEventType.Jump))
+            if (!IsTitanEventStep(jumpFromStep, MissionEventType.Teleport))
             {
                 return;
             }
@@ -289,7 +289,7 @@ namespace SolriVio.Client
             // them alive. The goddess is added whenever present, with no alive check.
             if (TitanOpponent.TitanConsume != null && TitanOpponent.TitanConsume.Alive)
             {
-                defenderHero = new CombatActorCharacterClient(TitanOpponent, CampType.Opponent);
+                defenderHero = new CombatActorCharacterClient(TitanOpponent, CampType.Defender);
                 defenders.Add(defenderHero);
             }
             if (TitanOpponent.Pets != null)
@@ -298,14 +298,14 @@ namespace SolriVio.Client
                 {
                     if (titanPet.TitanConsume != null && titanPet.TitanConsume.Alive)
                     {
-                        defenderHero = new CombatActorPetClient(titanPet, CampType.Opponent);
+                        defenderHero = new CombatActorPetClient(titanPet, CampType.Defender);
                         defenders.Add(defenderHero);
                     }
                 }
             }
             if (TitanOpponent.Goddess != null)
             {
-                defenderHero = new CombatActorGoddessClient(TitanOpponent.Goddess, CampType.Opponent);
+                defenderHero = new CombatActorGoddessClient(TitanOpponent.Goddess, CampType.Defender);
                 defenders.Add(defenderHero);
             }
             return defenders;
@@ -556,9 +556,9 @@ namespace SolriVio.Client
                 return null;
             }
 
-            NoticeType maxNoteType = NoticeType.InGame;
+            NoticeType maxNoteType = NoticeType.Game;
             // This picks the highest NoticeType that still has queued notices and ranks above
-            // InGame. If none qualifies, it falls back to InGame.
+            // Game. If none qualifies, it falls back to Game.
             foreach (KeyValuePair<NoticeType, List<NoticeInfo>> kvp in allNotices)
             {
                 if (kvp.Key > maxNoteType && kvp.Value.Count > 0)
@@ -912,19 +912,19 @@ namespace SolriVio.Client
         {
             // Each completed refresh of these shops raises their counter by one. VipShopResetTimes
             // is not cleared in ResetShopInfo.
-            if (shopType == ShopType.VipShop)
+            if (shopType == ShopType.Normal)
             {
                 VipShopResetTimes++;
             }
-            else if (shopType == ShopType.ArenaShop)
+            else if (shopType == ShopType.Arena)
             {
                 ArenaShopBuyTimes++;
             }
-            else if (shopType == ShopType.TitanShop)
+            else if (shopType == ShopType.Titan)
             {
                 TitanShopBuyTimes++;
             }
-            else if (shopType == ShopType.SanctuaryShop)
+            else if (shopType == ShopType.Sanctuary)
             {
                 SanctuaryShopBuyTimes++;
             }
@@ -1058,7 +1058,7 @@ namespace SolriVio.Client
                 return;
             }
 
-            MailStatus status = HasRewardsInMail(uid) ? MailStatus.Unreceive : MailStatus.Read;
+            MailStatus status = HasRewardsInMail(uid) ? MailStatus.ReadButRewardsNotTaken : MailStatus.Read;
             setMailStatus(uid, status);
 
             // The server is told after the local status change, and only when that status actually
@@ -1077,7 +1077,7 @@ namespace SolriVio.Client
             // reports the outcome.
             if (result)
             {
-                setMailStatus(uid, MailStatus.Finish);
+                setMailStatus(uid, MailStatus.ReadAndRewardsTaken);
                 if (OnMailRewardsTaken != null)
                 {
                     OnMailRewardsTaken();
@@ -1244,7 +1244,7 @@ namespace SolriVio.Client
                 FormationForSlaveGuard[slaveIndex] = new Dictionary<string, int>();
             }
             // The character's own slot depends on role: position 5 for a Boss and 2 otherwise.
-            int bossIndex = (Role == RoleType.Boss) ? 5 : 2;
+            int bossIndex = (Role == RoleType.Monster) ? 5 : 2;
 
             Dictionary<string, int> formationChangeInfo = new Dictionary<string, int>();
             formationChangeInfo.Add(UID, bossIndex);

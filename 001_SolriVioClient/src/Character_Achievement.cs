@@ -49,7 +49,7 @@ namespace SolriVio.Client
         if (!item.Value.IsAllocation)
           continue;
 
-        if (item.Value.CompleteType == AchievementCompleteType.CanReward ?
+        if (item.Value.CompleteType == AchievementCompleteType.CanRecieve ?
           true : false)
           levelupInfos.Add(item.Value);
         else
@@ -84,7 +84,7 @@ namespace SolriVio.Client
       {
         if (!Achievements.ContainsKey(item))
         {
-          Achievements.Add(item, new AchievementInfo(AchievementCore.Instance.GetAchievementInitId(item), 0, AchievementCompleteType.ProgressNotComplete, item));
+          Achievements.Add(item, new AchievementInfo(AchievementCore.Instance.GetAchievementInitId(item), 0, AchievementCompleteType.Progress, item));
           // Types that are not action types are still tracked but kept out of the sorted list.
           if (!allActionTaskType.Contains(item))
             Achievements[item].SetUnAllocation();
@@ -102,7 +102,7 @@ namespace SolriVio.Client
       }
       foreach (var pair in Achievements)
       {
-        if (pair.Value.CompleteType == AchievementCompleteType.CanReward)
+        if (pair.Value.CompleteType == AchievementCompleteType.CanRecieve)
         {
           CanRecieveAchievement = true;
           return;

@@ -21,12 +21,12 @@ namespace SolriVio.Client
             if (!force)
             {
                 // 当前不是触发
-                if (MissionEventStatuses == null || !MissionEventStatuses.ContainsKey(eventStep) || MissionEventStatuses[eventStep] != MissionEventStatus.Trigger)
+                if (MissionEventStatuses == null || !MissionEventStatuses.ContainsKey(eventStep) || MissionEventStatuses[eventStep] != MissionEventStatus.Opened)
                     return;
             }
 
             // 设置为完成
-            SetEventStatus(eventStep, MissionEventStatus.Done);
+            SetEventStatus(eventStep, MissionEventStatus.Finished);
 
             // 激活完成回调
             if (OnMissionEventFinished != null)

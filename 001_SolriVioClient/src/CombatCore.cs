@@ -156,7 +156,7 @@ namespace SolriVio.Client
                                                         doWhenFinish.Invoke(combatSummary);
                                                     }
                                                     //如果战败了，可以去比较我方和敌方战力
-                                                    if (shouldCompareForce && combatSummary.Result == CombatResult.Loss && OnCombatFailed != null)
+                                                    if (shouldCompareForce && combatSummary.Result == CombatResult.DefenserWin && OnCombatFailed != null)
                                                     {
                                                         TeamForce atkTeamForce = CombatActor.GetTeamForce(attackers);
                                                         TeamForce defTeamForce = CombatActor.GetTeamForce(defenders);

@@ -40,7 +40,7 @@ namespace SolriVio.Client
 		public void ExecuteCommandFromMessage(byte[] message)
 		{
 			Type msgType = null;
-			object[] para = MessageCore.Instance.UnpackMessage (message, out msgType);
+			object[] para = MessageCore.Instance.UnpackMessage (message, ref msgType);
 			// A registered hook takes the message instead of the reflected command, so a hooked
 			// message type never reaches ExecuteCommand from here.
 			if(commandHooks.ContainsKey(msgType))

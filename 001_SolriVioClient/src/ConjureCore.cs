@@ -49,12 +49,12 @@ namespace SolriVio.Client
 		}
 
 		/// <summary>
-		/// Boss draws read the common table and every other type reads the gem table; an unknown
+		/// Common draws read the common table and every other type reads the gem table; an unknown
 		/// classify returns null, not an empty list.
 		/// </summary>
 		public List<TenConjureOutput> GetTenOutput(ConjureType type, int classify)
 		{
-			Dictionary<int, List<TenConjureOutput>> outputs = type == ConjureType.Boss ? tenCommonOutputs : tenGemOutputs;
+			Dictionary<int, List<TenConjureOutput>> outputs = type == ConjureType.Common ? tenCommonOutputs : tenGemOutputs;
 			if (outputs.ContainsKey (classify)) 
 			{
 				return outputs [classify];

@@ -64,7 +64,7 @@ namespace SolriVio.Client
             CurrentDragonType = DragonType.None;
 
             // 注册命令接收事件
-            DragonCombatVerifyResult.OnExecute += handleOnVerifyDragonCombatResult;
+            Command.DragonCombatVerifyResult.OnExecute += handleOnVerifyDragonCombatResult;
         }
         #endregion
 
@@ -157,7 +157,7 @@ namespace SolriVio.Client
             List<CombatActor> defenders = MonsterCore.Instance.GenerateCombatActors(monsters);
             // Suffix digits are stripped for the combat scene, while GetDragonMapName returns the
             // raw configured name.
-            string mapName = Utils.RemoveSuffixNumbers(allDragonConfigs[type].MapName);
+            string mapName = Base.Utils.RemoveSuffixNumbers(allDragonConfigs[type].MapName);
             CombatCore.Instance.StartCombat(attackers, defenders, CombatSource.Dragon, mapName, true, null);
         }
 

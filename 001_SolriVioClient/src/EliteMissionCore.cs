@@ -162,7 +162,7 @@ namespace SolriVio.Client {
         /// </summary>
         public int GetDropSoulOfHeroID (int stage) {
             EliteMission config = GetEliteMissionConfig (stage);
-            if (config != null && ItemCore.Instance.GetItemType(config.SoulOfHero) == ItemType.Soul) {
+            if (config != null && ItemCore.Instance.GetItemType(config.SoulOfHero) == ItemType.SoulOfHero) {
                 return config.SoulOfHero;
             }
 
@@ -312,7 +312,7 @@ namespace SolriVio.Client {
 
             EliteMission config = eliteMissionConfigs[stage];
             // The map name minus its trailing digits names the combat scene.
-            string combatMap = Utils.RemoveSuffixNumbers (config.MapName);
+            string combatMap = Base.Utils.RemoveSuffixNumbers (config.MapName);
 
             CombatCore.Instance.StartCombat (attackers, defenders, CombatSource.EliteMission, combatMap, true);
         }
@@ -344,7 +344,7 @@ namespace SolriVio.Client {
             OperationCore.Instance.CompleteOnlineOperation (OperationType.VerifyEliteMissionCombat);
 
             // The win is applied from the local summary, whether or not verifyResult is true.
-            if (CombatCore.Instance.CurrentCombatOb.CombatSummary.Result == CombatResult.Win) {
+            if (CombatCore.Instance.CurrentCombatOb.CombatSummary.Result == CombatResult.AttackerWin) {
                 GameWorld.Instance.CurrentCharacter.DoWhenEliteMissionCombatWon (combatStage);
             }
             combatStage = -1;

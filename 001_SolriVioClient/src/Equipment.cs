@@ -197,7 +197,7 @@ namespace SolriVio.Client
                 Model = cfg.Model;
                 // The display name is the quality prefix plus a suffix. Pets take their suffix
                 // from the template; other roles take it from role and type.
-                Name = EquipmentCore.Instance.GetPrefixName(QualityLv) + (RoleRequire == RoleType.Pet ? EquipmentCore.Instance.GetPetPostfixName(TemplateID, Type): EquipmentCore.Instance.GetPostfixName(RoleRequire, Type));
+                Name = EquipmentCore.Instance.GetPrefixName(QualityLv) + (RoleRequire == RoleType.Monster ? EquipmentCore.Instance.GetPetPostfixName(TemplateID, Type): EquipmentCore.Instance.GetPostfixName(RoleRequire, Type));
             }
         }
 

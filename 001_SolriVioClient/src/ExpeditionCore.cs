@@ -177,11 +177,11 @@ namespace SolriVio.Client
             combatStep = step;
             combatMonsters = expeditionMonsters;
 
-            List<SolriVio.RoundCombat.CombatActor> combatCharacters = GameWorld.Instance.CurrentCharacter.GetCombatants(SolriVio.Base.CombatSource.EXPEDITION);
+            List<SolriVio.RoundCombat.CombatActor> combatCharacters = GameWorld.Instance.CurrentCharacter.GetCombatants(SolriVio.Base.CombatSource.Expedition);
             List<SolriVio.RoundCombat.CombatActor> combatEnemies = MonsterCore.Instance.GenerateCombatActors(expeditionMonsters);
             string battlefieldName = Utils.GetBattlefieldNameForExpedition(mapName);
 
-            CombatCore.Instance.StartCombat(combatCharacters, combatEnemies, SolriVio.Base.CombatSource.EXPEDITION, battlefieldName, true);
+            CombatCore.Instance.StartCombat(combatCharacters, combatEnemies, SolriVio.Base.CombatSource.Expedition, battlefieldName, true);
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace SolriVio.Client
                 return exploreEvent.ModelName;
             }
 
-            if (exploreEvent.ItemType == ItemType.Monster)
+            if (exploreEvent.ItemType == ItemType.SoulOfHero)
             {
                 int cardID = -1;
                 // Takes the first item key that is not -1; since Dictionary order is not
@@ -76,7 +76,7 @@ namespace SolriVio.Client
             {
                 List<int> allGoddesses = GoddessCore.Instance.GetAllGoddessIDs();
                 // The upper bound is exclusive: with 3 goddesses the index is 0, 1 or 2.
-                int randomIndex = Utils.GetRandom().Next(0, allGoddesses.Count);
+                int randomIndex = Base.Utils.GetRandom().Next(0, allGoddesses.Count);
                 int randomGoddessId = allGoddesses[randomIndex];
                 string goddessModelName = GoddessCore.Instance.GetGoddessModelName(randomGoddessId);
                 return goddessModelName;

@@ -53,7 +53,7 @@ namespace SolriVio.Client
             // exactly once.
             MonsterGroups = new Dictionary<int, int>();
             // 注册命令接收事件
-            GodTrialCombatVerifyResult.OnExecute += handleOnVerifyDragonCombatResult;
+            Command.GodTrialCombatVerifyResult.OnExecute += handleOnVerifyDragonCombatResult;
         }
         #endregion
 
@@ -111,7 +111,7 @@ namespace SolriVio.Client
             combatMonsters = monsters;
             List<CombatActor> attackers = GameWorld.Instance.CurrentCharacter.GetCombatants(CombatSource.GodTrial);
             List<CombatActor> defenders = MonsterCore.Instance.GenerateCombatActors(monsters);
-            string mapName = Utils.RemoveSuffixNumbers(this.mapName);
+            string mapName = Base.Utils.RemoveSuffixNumbers(this.mapName);
             // The fifth argument is false here but true for dragon combat.
             CombatCore.Instance.StartCombat(attackers, defenders, CombatSource.GodTrial, mapName, false, null);
         }

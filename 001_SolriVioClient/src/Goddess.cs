@@ -154,7 +154,7 @@ namespace SolriVio.Client
         public Guard(int monsterID, int level, int force)
         {
             ID = monsterID;
-            Role = RoleType.Guard;
+            Role = RoleType.Monster;
             Level = level;
             Force = force;
         }

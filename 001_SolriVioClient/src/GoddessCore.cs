@@ -15,7 +15,7 @@ namespace SolriVio.Client
         private static readonly GoddessCore _instance = new GoddessCore ();
         public static GoddessCore Instance { get { return _instance; } }
 
-        private Dictionary<int, Goddess> allGoddessConfigs;
+        private Dictionary<int, Config.Goddess> allGoddessConfigs;
         private Dictionary<int, int> honorLvToGoddessID;
 
         private int maxGoddessLevel;
@@ -23,10 +23,10 @@ namespace SolriVio.Client
 
         public void Init ()
         {
-            allGoddessConfigs = new Dictionary<int, Goddess> ();
+            allGoddessConfigs = new Dictionary<int, Config.Goddess> ();
             honorLvToGoddessID = new Dictionary<int, int> ();
            
-            Goddess[] goddess = ConfigManager.Instance.GetConfig<Goddess[]> ();
+            Config.Goddess[] goddess = ConfigManager.Instance.GetConfig<Config.Goddess[]> ();
             foreach (var config in goddess) {
                 // Add throws when two goddesses share an ID.
                 allGoddessConfigs.Add (config.ID, config);
@@ -46,7 +46,7 @@ namespace SolriVio.Client
             return new List<int> (allGoddessConfigs.Keys);
         }
 
-        public Goddess GetGoddessConfig (int goddessID)
+        public Config.Goddess GetGoddessConfig (int goddessID)
         {
             if (allGoddessConfigs.ContainsKey (goddessID) == false)
                 return null;

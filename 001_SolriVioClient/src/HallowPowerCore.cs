@@ -72,7 +72,7 @@ namespace SolriVio.Client
 		
 		public int GetHallowPowerHp(int templateID, int lv)
 		{
-			return getFixedValue(templateID, lv, AttributeType.HP);
+			return getFixedValue(templateID, lv, AttributeType.Hp);
 		}
 		
 		public int GetHallowPowerMagicDefence(int templateID, int lv)
@@ -291,7 +291,7 @@ namespace SolriVio.Client
 									case AttributeType.Block:
 										deltaValue = Formulas.CalcHallowPowerExtraBlock(lv);
 										break;
-									case AttributeType.HP:
+									case AttributeType.Hp:
 										deltaValue = Formulas.CalcHallowPowerExtraHp(lv);
 										break;
 									case AttributeType.CriticalHit:

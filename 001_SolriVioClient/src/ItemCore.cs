@@ -167,7 +167,7 @@ namespace SolriVio.Client
         {
             if (!itemConfigs.ContainsKey(itemId))
             {
-                return ItemType.Invalid;
+                return ItemType.None;
             }
 
             // A direct cast, so a Type value that is not an ItemType member comes back as an
@@ -200,15 +200,15 @@ namespace SolriVio.Client
         {
             if (!itemConfigs.ContainsKey(itemId))
             {
-                return ShapeType.square;
+                return ShapeType.Normal;
             }
 
             int shape = itemConfigs[itemId].Shape;
-            // Config shapes outside the enum fall back to square, the same result as a missing
+            // Config shapes outside the enum fall back to Normal, the same result as a missing
             // item.
             if (!Enum.IsDefined(typeof(ShapeType), shape))
             {
-                return ShapeType.square;
+                return ShapeType.Normal;
             }
 
             return (ShapeType)shape;

@@ -99,12 +99,12 @@ namespace SolriVio.Client {
         }
 
         /// <summary>
-        /// A mail counts as finished once it has been read or has timed out; any other status is
+        /// A mail counts as finished once it has been read with no rewards or its rewards are taken; any other status is
         /// still open.
         /// </summary>
         public bool IsFinished {
             get {
-                return this.Status == MailStatus.TIME_OUT || this.Status == MailStatus.READ;
+                return this.Status == MailStatus.ReadAndRewardsTaken || this.Status == MailStatus.Read;
             }
         }
 

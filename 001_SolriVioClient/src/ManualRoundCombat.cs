@@ -78,7 +78,7 @@ namespace SolriVio.Client {
         /// </summary>
         public override int GetInputUniqueSkillID (string actorUID) {
             CombatActor combatActor = GetCombatActor (actorUID);
-            if (combatActor.CampType == Base.CampType.Monster || combatActor.CombatantType == Base.CombatantType.Clone) {
+            if (combatActor.CampType == Base.CampType.Defender || combatActor.CombatantType == Base.CombatantType.Clone) {
                 return GetNextUniqueSkill (actorUID);
             }
 
@@ -176,7 +176,7 @@ namespace SolriVio.Client {
                 }
             }
 
-            List<CombatActor> aliveMonsters = GetAliveActors (Base.CampType.Monster);
+            List<CombatActor> aliveMonsters = GetAliveActors (Base.CampType.Defender);
             foreach (CombatActor monster in aliveMonsters) {
                 if (monster.CanCastUniqueSkill ()) {
                     adjustActorToFirst (actorList, monster);
@@ -190,7 +190,7 @@ namespace SolriVio.Client {
         /// </summary>
         public void LeaveCombat () {
             IsFinished = true;
-            AfterCombatFinished (Base.CombatResult.Leave);
+            AfterCombatFinished (Base.CombatResult.AttackerLeave);
             foreach (CombatActor combatActor in combatActors.Values) {
                 combatActor.ActionEnded -= handleActionEnded;
             }  

@@ -68,7 +68,7 @@ namespace SolriVio.Client
 
             // The subscription is never removed. Every instance created with this public
             // constructor stays subscribed, and each one handles every verify reply.
-            MissionCombatVerifyResult.OnExecute += handleOnVerifyMissionCombatResult;
+            Command.MissionCombatVerifyResult.OnExecute += handleOnVerifyMissionCombatResult;
         }
 
         /// <summary>
@@ -173,13 +173,13 @@ namespace SolriVio.Client
                         if (step == missionMap.BossStep)
                         {
                             allEnemyGroups[stage].Add(step, enemyGroup.BossGroup);
-                            allEnemyTypes[stage].Add(step, MonsterType.kBoss);
+                            allEnemyTypes[stage].Add(step, MonsterType.Boss);
                         }
                         else
                         {
                             int normalGroup = normalGroupIDs[index];
                             allEnemyGroups[stage].Add(step, normalGroup);
-                            allEnemyTypes[stage].Add(step, MonsterType.kNormal);
+                            allEnemyTypes[stage].Add(step, MonsterType.Normal);
                             index++;
                             if (index >= normalGroupIDs.Length)
                                 index = 0;
@@ -261,12 +261,12 @@ namespace SolriVio.Client
         public MonsterType GetMonsterType(int missionStage, int missionStep)
         {
             if (GameWorld.Instance.CurrentCharacter.IsEventStep(missionStep))
-                return MonsterType.kPandora;
+                return MonsterType.Special;
 
             if (allEnemyTypes.ContainsKey(missionStage) && allEnemyTypes[missionStage].ContainsKey(missionStep))
                 return allEnemyTypes[missionStage][missionStep];
             else
-                return MonsterType.kNormal;
+                return MonsterType.Normal;
         }
 
         public Mission GetMissionInfoByStage(int stage)
@@ -684,7 +684,7 @@ namespace SolriVio.Client
             }
             if (Formulas.HasTearOfGoddess(stage))
             {
-                ret.Add(RewardType.kTearOfGoddess);
+                ret.Add(RewardType.TearOfGoddess);
             }
             return ret;
         }
@@ -736,13 +736,13 @@ namespace SolriVio.Client
             int monsterLevel = 0;
             switch (GetMonsterType(missionStage, missionStep))
             {
-                case MonsterType.kBoss:
+                case MonsterType.Boss:
                     monsterLevel = isBoss ? enemyGroupConfigs[missionStage].BossLevel : enemyGroupConfigs[missionStage].NormalLevel;
                     break;
-                case MonsterType.kNormal:
+                case MonsterType.Normal:
                     monsterLevel = enemyGroupConfigs[missionStage].NormalLevel;
                     break;
-                case MonsterType.kPandora:
+                case MonsterType.Special:
                     monsterLevel = enemyGroupConfigs[missionStage].PandoraLevel;
                     break;
                 default:
@@ -782,7 +782,7 @@ namespace SolriVio.Client
             int maxNormalRage = GetMaxNormalRageByMission(mission);
 
             List<Monster> newMonsters = null;
-            if (GetMonsterType(mission, step) != MonsterType.kBoss)
+            if (GetMonsterType(mission, step) != MonsterType.Boss)
             {
                 newMonsters = MonsterCore.Instance.GenerateNormalGroupMonsters(groupID, monsterLevel, monsterStarLevelFactor);
                 foreach (Monster monster in newMonsters)
@@ -836,7 +836,7 @@ namespace SolriVio.Client
             List<CombatActor> defenderList = MonsterCore.Instance.GenerateCombatActors(newMonsters);
             Mission missionConfig = missionConfigs[mission];
 
-            string mapNameNoSuffix = Utils.RemoveSuffixNumbers(missionConfig.MapName);
+            string mapNameNoSuffix = Base.Utils.RemoveSuffixNumbers(missionConfig.MapName);
             CombatCore.Instance.StartCombat(attackList, defenderList, CombatSource.Mission, mapNameNoSuffix, true, null);
         }
 
@@ -894,7 +894,7 @@ namespace SolriVio.Client
             ManualRoundCombat combat = CombatCore.Instance.CurrentCombatOb;
             if (verifyResult)
             {
-                if (combat.CombatSummary.Result == CombatResult.Challenger && OnMissionCombatSuccess != null)
+                if (combat.CombatSummary.Result == CombatResult.AttackerWin && OnMissionCombatSuccess != null)
                 {
                     OnMissionCombatSuccess.Invoke(combatMission, combatStep);
                 }
@@ -921,23 +921,23 @@ namespace SolriVio.Client
             ManualRoundCombat finishedCombatOb = CombatCore.Instance.CurrentCombatOb;
 
             Dictionary<string, int> newMonsterRages = new Dictionary<string, int>();
-            if (finishedCombatOb.CombatSummary.Result != CombatResult.Challenger)
+            if (finishedCombatOb.CombatSummary.Result != CombatResult.AttackerWin)
                 return newMonsterRages;
 
             Character character = GameWorld.Instance.CurrentCharacter;
             foreach (CombatActor attacker in finishedCombatOb.Attackers)
             {
-                if (attacker.CombatantType != CombatantType.kSelf && attacker.CombatantType != CombatantType.kPet)
+                if (attacker.CombatantType != CombatantType.Character && attacker.CombatantType != CombatantType.Pet)
                     continue;
 
                 int rage = attacker.IsDead ? 0 : attacker.Rage;
                 newMonsterRages.Add(attacker.UID, rage);
 
-                if (attacker.CombatantType == CombatantType.kSelf)
+                if (attacker.CombatantType == CombatantType.Character)
                 {
                     character.UpdateMissionRage(rage);
                 }
-                else if (attacker.CombatantType == CombatantType.kPet)
+                else if (attacker.CombatantType == CombatantType.Pet)
                 {
                     Pet pet = character.GetPetByUID(attacker.UID);
                     if (pet != null)
@@ -981,13 +981,13 @@ namespace SolriVio.Client
             float starLevelFactor = 0f;
             switch (GetMonsterType(missionStage, missionStep))
             {
-                case MonsterType.kBoss:
+                case MonsterType.Boss:
                     starLevelFactor = isBoss ? enemyGroupConfigs[missionStage].BossStarLevelFactor : enemyGroupConfigs[missionStage].NormalStarLevelFactor;
                     break;
-                case MonsterType.kNormal:
+                case MonsterType.Normal:
                     starLevelFactor = enemyGroupConfigs[missionStage].NormalStarLevelFactor;
                     break;
-                case MonsterType.kPandora:
+                case MonsterType.Special:
                     starLevelFactor = enemyGroupConfigs[missionStage].PandoraStarLevelFactor;
                     break;
                 default:
@@ -1007,13 +1007,13 @@ namespace SolriVio.Client
             float attackAdjustFactor = 0f;
             switch (GetMonsterType(missionStage, missionStep))
             {
-                case MonsterType.kBoss:
+                case MonsterType.Boss:
                     attackAdjustFactor = isBoss ? enemyGroupConfigs[missionStage].BossAttackAdjustFactor : enemyGroupConfigs[missionStage].NormalAttackAdjustFactor;
                     break;
-                case MonsterType.kNormal:
+                case MonsterType.Normal:
                     attackAdjustFactor = enemyGroupConfigs[missionStage].NormalAttackAdjustFactor;
                     break;
-                case MonsterType.kPandora:
+                case MonsterType.Special:
                     attackAdjustFactor = enemyGroupConfigs[missionStage].PandoraAttackAdjustFactor;
                     break;
                 default:
@@ -1028,13 +1028,13 @@ namespace SolriVio.Client
             float hpAdjustFactor = 0f;
             switch (GetMonsterType(missionStage, missionStep))
             {
-                case MonsterType.kBoss:
+                case MonsterType.Boss:
                     hpAdjustFactor = isBoss ? enemyGroupConfigs[missionStage].BossHpAdjustFactor : enemyGroupConfigs[missionStage].NormalHpAdjustFactor;
                     break;
-                case MonsterType.kNormal:
+                case MonsterType.Normal:
                     hpAdjustFactor = enemyGroupConfigs[missionStage].NormalHpAdjustFactor;
                     break;
-                case MonsterType.kPandora:
+                case MonsterType.Special:
                     hpAdjustFactor = enemyGroupConfigs[missionStage].PandoraHpAdjustFactor;
                     break;
                 default:
@@ -1058,7 +1058,7 @@ namespace SolriVio.Client
             if (allEnemyGroups.ContainsKey(stage) && allEnemyGroups[stage].ContainsKey(step))
                 return true;
 
-            if (GameWorld.Instance.CurrentCharacter.IsEventStep(step, MissionEventType.kBattle))
+            if (GameWorld.Instance.CurrentCharacter.IsEventStep(step, MissionEventType.Pandora))
                 return true;
 
             return false;

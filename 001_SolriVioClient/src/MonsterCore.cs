@@ -568,11 +568,11 @@ namespace SolriVio.Client
                 // monster actor.
                 if (monster.BossType == BossType.SaTan)
                 {
-                    ca = new CombatActorBossSaTanClient(monster, CampType.Enemy, monster.IsBoss);
+                    ca = new CombatActorBossSaTanClient(monster, CampType.Defender, monster.IsBoss);
                 }
                 else
                 {
-                    ca = new CombatActorMonsterClient(monster, CampType.Enemy, monster.IsBoss);
+                    ca = new CombatActorMonsterClient(monster, CampType.Defender, monster.IsBoss);
                 }
                 
                 combatants.Add(ca);

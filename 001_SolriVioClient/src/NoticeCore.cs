@@ -62,7 +62,7 @@ namespace SolriVio.Client
             }
             // The template receives the character name as {0} and the streak count as {1}.
             string notice = string.Format(allGameNotices[GameNoticeType.ArenaWinningStreak][ch.ArenaWinningStreak], ch.Name, ch.ArenaWinningStreak);
-            RecieveNotice(Base.NoticeType.World, notice, 0);
+            RecieveNotice(Base.NoticeType.Game, notice, 0);
         }
 
         /// <summary>

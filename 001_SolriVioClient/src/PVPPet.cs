@@ -534,7 +534,7 @@ namespace SolriVio.Client
 				// Name, model, surface, skills, abilities and fighting mode all come from the
 				// monster template, so setting ID overwrites all of them; the monster returned for
 				// this ID is used without a null check.
-				Monster monster = MonsterCore.Instance.GetMonsterByID(ID);
+				Config.Monster monster = MonsterCore.Instance.GetMonsterByID(ID);
 				Name = monster.Name;
 				Model = monster.Model;
 				Surface = SurfaceHelper.BuildMonsterSurface(MonsterCore.Instance.GetMonsterIndex(ID));

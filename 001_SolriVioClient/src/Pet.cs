@@ -468,10 +468,10 @@ namespace SolriVio.Client
 		public int GetInitRage(CombatSource combatSource)
 		{
 			switch (combatSource) {
-			case CombatSource.MissionDungeonBossCombat:{
+			case CombatSource.Mission:{
 					return System.Math.Max (this.DivinityRage, this.MissionRage);
 				}
-			case CombatSource.TitanCombat:{
+			case CombatSource.Titan:{
 					return Owner.IsFirstTitanCombat ? System.Math.Max(this.DivinityRage,this.TitanConsume.Rage) : this.TitanConsume.Rage;
 				}
 			default:
@@ -486,7 +486,7 @@ namespace SolriVio.Client
 		public int GetInitHp(CombatSource combatSource)
 		{
 			switch (combatSource) {
-			case CombatSource.TitanCombat:{
+			case CombatSource.Titan:{
 					return this.TotalHp - this.TitanConsume.LostHp;
 				}
 			default:

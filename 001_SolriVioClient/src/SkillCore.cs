@@ -78,7 +78,7 @@ namespace SolriVio.Client
         /// <returns>属性类型</returns>
         public SolriVio.Base.AttributeType GetFrontAddition(int id)
         {
-            SolriVio.Base.AttributeType bonusType = SolriVio.Base.AttributeType.AttackPlus;
+            SolriVio.Base.AttributeType bonusType = SolriVio.Base.AttributeType.Attack;
             // A skill needs both a Skill config and a SkillEffect entry under the same ID,
             // otherwise AttackPlus is returned.
             if (!allSkillConfigs.ContainsKey(id) || !allSkillEffects.ContainsKey(id)) return bonusType;
@@ -107,7 +107,7 @@ namespace SolriVio.Client
         /// <returns>属性类型</returns>
         public SolriVio.Base.AttributeType GetMiddleAddition(int id)
         {
-            SolriVio.Base.AttributeType bonusType = SolriVio.Base.AttributeType.AttackPlus;
+            SolriVio.Base.AttributeType bonusType = SolriVio.Base.AttributeType.Attack;
             if (!allSkillConfigs.ContainsKey(id) || !allSkillEffects.ContainsKey(id)) return bonusType;
             System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>> skillEffects = allSkillEffects[id].SkillEffects;
             foreach (System.Collections.Generic.Dictionary<string, object> eachEffect in skillEffects)
@@ -132,7 +132,7 @@ namespace SolriVio.Client
         /// <returns>属性类型</returns>
         public SolriVio.Base.AttributeType GetBackAddition(int id)
         {
-            SolriVio.Base.AttributeType bonusType = SolriVio.Base.AttributeType.AttackPlus;
+            SolriVio.Base.AttributeType bonusType = SolriVio.Base.AttributeType.Attack;
             if (!allSkillConfigs.ContainsKey(id) || !allSkillEffects.ContainsKey(id)) return bonusType;
             System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>> skillEffects = allSkillEffects[id].SkillEffects;
             foreach (System.Collections.Generic.Dictionary<string, object> eachEffect in skillEffects)
@@ -336,7 +336,7 @@ namespace SolriVio.Client
         /// <returns></returns>
         public SolriVio.Base.SkillStrategy GetSkillStrategy(int skillID)
         {
-            if (!allSkillConfigs.ContainsKey(skillID)) return SolriVio.Base.SkillStrategy.One;
+            if (!allSkillConfigs.ContainsKey(skillID)) return SolriVio.Base.SkillStrategy.None;
 
             return allSkillConfigs[skillID].Strategy;
         }
@@ -664,31 +664,31 @@ namespace SolriVio.Client
             string addition = string.Empty;
             switch (attrType)
             {
-                case SolriVio.Base.AttributeType.AttackPlus:
+                case SolriVio.Base.AttributeType.Attack:
                     addition = SolriVio.Base.Formulas.CalcAuraAttackIncrement(lv).ToString();
                     break;
-                case SolriVio.Base.AttributeType.BlockPlus:
+                case SolriVio.Base.AttributeType.Block:
                     addition = SolriVio.Base.Formulas.CalcAuraBlockIncrement(lv).ToString();
                     break;
-                case SolriVio.Base.AttributeType.CriticalHitPlus:
+                case SolriVio.Base.AttributeType.CriticalHit:
                     addition = SolriVio.Base.Formulas.CalcAuraCriticalHitIncrement(lv).ToString();
                     break;
-                case SolriVio.Base.AttributeType.DefPlus:
+                case SolriVio.Base.AttributeType.Defence:
                     addition = SolriVio.Base.Formulas.CalcAuraDefenseIncrement(lv).ToString();
                     break;
-                case SolriVio.Base.AttributeType.DodgePlus:
+                case SolriVio.Base.AttributeType.Dodge:
                     addition = SolriVio.Base.Formulas.CalcAuraDodgeIncrement(lv).ToString();
                     break;
-                case SolriVio.Base.AttributeType.HitBackPlus:
+                case SolriVio.Base.AttributeType.HitBack:
                     addition = SolriVio.Base.Formulas.CalcAuraHitBackIncrement(lv).ToString();
                     break;
-                case SolriVio.Base.AttributeType.LifePlus:
+                case SolriVio.Base.AttributeType.Hp:
                     addition = SolriVio.Base.Formulas.CalcAuraHealthIncrement(lv).ToString();
                     break;
-                case SolriVio.Base.AttributeType.MagicDefPlus:
+                case SolriVio.Base.AttributeType.MagicDefence:
                     addition = SolriVio.Base.Formulas.CalcAuraMagicDefIncrement(lv).ToString();
                     break;
-                case SolriVio.Base.AttributeType.MagicPlus:
+                case SolriVio.Base.AttributeType.MagicAttack:
                     addition = SolriVio.Base.Formulas.CalcAuraAttackIncrement(lv).ToString();
                     break;
             }

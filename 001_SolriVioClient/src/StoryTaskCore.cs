@@ -71,7 +71,7 @@ namespace SolriVio.Client
 				return;
 			}
 
-			Message.SubmitStoryTask request = Message.SubmitStoryTask.Build ();
+			byte[] request = Message.SubmitStoryTask.Build ();
 			// The request goes out before local listeners are told, and no reply callback is used.
 			NetworkCore.Instance.Send(request, null);
 
@@ -122,7 +122,7 @@ namespace SolriVio.Client
 				return;
 			}
 
-			Message.SubmitStoryTask request = Message.SubmitStoryTask.Build ();
+			byte[] request = Message.SubmitStoryTask.Build ();
 			NetworkCore.Instance.Send(request, null);
 
 			activateStoryTask (storyTaskID);
@@ -184,7 +184,7 @@ namespace SolriVio.Client
 				return;
 			}
 
-			Message.SubmitStoryTask request = Message.SubmitStoryTask.Build ();
+			byte[] request = Message.SubmitStoryTask.Build ();
 			NetworkCore.Instance.Send(request, null);
 
 			activateStoryTask (storyTaskID);

@@ -165,7 +165,7 @@ namespace SolriVio.Client
 				foreach (KeyValuePair<int, int> skill in SkillsInfo) {
 					SkillType type = SkillCore.Instance.GetSkillType (skill.Key);
                 
-					if (type != SkillType.NormalSkill) {
+					if (type != SkillType.Normal) {
 						continue;
 					}
                 
@@ -187,7 +187,7 @@ namespace SolriVio.Client
 				foreach (KeyValuePair<int, int> skill in SkillsInfo) {
 					SkillType type = SkillCore.Instance.GetSkillType (skill.Key);
                 
-					if (type != SkillType.UniqueSkill) {
+					if (type != SkillType.Unique) {
 						continue;
 					}
                 
@@ -209,7 +209,7 @@ namespace SolriVio.Client
 				foreach (KeyValuePair<int, int> skill in SkillsInfo) {
 					SkillType type = SkillCore.Instance.GetSkillType (skill.Key);
                 
-					if (type != SkillType.PassiveSkill) {
+					if (type != SkillType.Passive) {
 						continue;
 					}
                 

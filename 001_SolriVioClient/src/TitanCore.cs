@@ -167,10 +167,10 @@ namespace SolriVio.Client
             combatStep = step;
             BattlefieldName = battlefieldName;
 
-            List<CombatActor> attackers = GameWorld.Instance.CurrentCharacter.GetCombatants(CombatSource.TitanOpponent);
+            List<CombatActor> attackers = GameWorld.Instance.CurrentCharacter.GetCombatants(CombatSource.Titan);
             List<CombatActor> defenders = GameWorld.Instance.CurrentCharacter.GetDefendersForTitan();
 
-            CombatCore.Instance.StartCombat(attackers, defenders, CombatSource.TitanOpponent, battlefieldName, true, null);
+            CombatCore.Instance.StartCombat(attackers, defenders, CombatSource.Titan, battlefieldName, true, null);
         }
 
         /// <summary>
@@ -218,7 +218,7 @@ namespace SolriVio.Client
             if (verifyResult)
             {
                 //Character wins.
-                if (combat.CombatSummary.Result == CombatResult.AttackerWin || combat.CombatSummary.Result == CombatResult.EscapeSuccess)
+                if (combat.CombatSummary.Result == CombatResult.AttackerWin || combat.CombatSummary.Result == CombatResult.AttackerLeave)
                 {
                     GameWorld.Instance.CurrentCharacter.ChallengeTitanOpponentSucceeded();
                 }
@@ -261,7 +261,7 @@ namespace SolriVio.Client
 
                 // An escape counts every combatant as dead with full HP lost and zero rage. For
                 // example, BaseHp 500 gives LostHp 500.
-                if (combat.CombatSummary.Result == CombatResult.EscapeSuccess)
+                if (combat.CombatSummary.Result == CombatResult.AttackerLeave)
                 {
                     tci.Rage = 0;
                     tci.LostHp = attacker.BaseHp;
@@ -299,7 +299,7 @@ namespace SolriVio.Client
                     Alive = !defender.IsDead
                 };
 
-                if (combat.CombatSummary.Result == CombatResult.EscapeSuccess)
+                if (combat.CombatSummary.Result == CombatResult.AttackerLeave)
                 {
                     tci.Rage = 0;
                     tci.LostHp = defender.BaseHp;

@@ -248,7 +248,7 @@ namespace SolriVio.Client
                 foreach (var kv in this.SkillsInfo)
                 {
                     var skillType = SkillCore.Instance.GetSkillType(kv.Key);
-                    if (skillType != SkillType.NormalAttack)
+                    if (skillType != SkillType.Normal)
                         continue;
                     // Add cannot fail on a duplicate here, because the keys come from a dictionary
                     // that is already unique. Skills of any type other than the three read by
@@ -270,7 +270,7 @@ namespace SolriVio.Client
                 foreach (var kv in this.SkillsInfo)
                 {
                     var skillType = SkillCore.Instance.GetSkillType(kv.Key);
-                    if (skillType != SkillType.UniqueAttack)
+                    if (skillType != SkillType.Unique)
                         continue;
                     dict.Add(kv.Key, kv.Value);
                 }
@@ -289,7 +289,7 @@ namespace SolriVio.Client
                 foreach (var kv in this.SkillsInfo)
                 {
                     var skillType = SkillCore.Instance.GetSkillType(kv.Key);
-                    if (skillType != SkillType.Paragon)
+                    if (skillType != SkillType.Passive)
                         continue;
                     dict.Add(kv.Key, kv.Value);
                 }

@@ -393,7 +393,7 @@ namespace SolriVio.Client
         {
             if (!allChargeTypeConfigs.ContainsKey(chargeId))
             {
-                return ChargeRecommendType.E_CRT_NULL;
+                return ChargeRecommendType.Default;
             }
             return allChargeTypeConfigs[chargeId].ChargeRecommendType;
         }

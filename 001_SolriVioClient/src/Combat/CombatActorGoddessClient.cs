@@ -117,7 +117,7 @@ namespace SolriVio.Client.Combat
             this.FormationIndex = titanGoddess.Owner.FormationForPVPGuard[titanGoddess.UID];
             this.InitialPos = CombatCore.Instance.GetCombatantPosition(campType, FormationIndex);
             this.Speed = 0;
-            this.AttackType = Formulas.CalcAttackTypeByFightingMode(titanGoddess.FightingMode);
+            this.AttackType = titanGoddess.AttackType;
 
             // 战报用
             this.EquipmentForce = 0;
