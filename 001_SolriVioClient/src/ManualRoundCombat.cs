@@ -73,12 +73,12 @@ namespace SolriVio.Client {
         }
 
         /// <summary>
-        /// Monsters and clones never read the player queue; their skill comes from
+        /// Monsters and summons never read the player queue; their skill comes from
         /// GetNextUniqueSkill. Returns -1 when the actor has nothing queued.
         /// </summary>
         public override int GetInputUniqueSkillID (string actorUID) {
             CombatActor combatActor = GetCombatActor (actorUID);
-            if (combatActor.CampType == Base.CampType.Defender || combatActor.CombatantType == Base.CombatantType.Clone) {
+            if (combatActor.CampType == Base.CampType.Defender || combatActor.CombatantType == Base.CombatantType.Summon) {
                 return GetNextUniqueSkill (actorUID);
             }
 
@@ -154,15 +154,15 @@ namespace SolriVio.Client {
         }
 
         /// <summary>
-        /// Priority order: a clone already at the front stays there, then the first queued player
+        /// Priority order: a summon already at the front stays there, then the first queued player
         /// actor able to cast, then the first alive monster able to cast. Only one actor is moved
         /// per call.
         /// </summary>
         protected override void adjustRoundActorList () {
             if (actorList.Count > 0) {
                 CombatActor firstCombatActor = actorList [0];
-                if (firstCombatActor.CombatantType == Base.CombatantType.Clone) {
-                    // the clone will always be the first, no matter his rage
+                if (firstCombatActor.CombatantType == Base.CombatantType.Summon) {
+                    // the summon will always be the first, no matter his rage
                     return;     
                 }
             }

@@ -125,7 +125,7 @@ namespace SolriVio.Client
 			case "ID":
 				ID = (int)value;
                 // The config must exist for this ID, or reading its fields throws.
-                Goddess GoddessConfig = GoddessCore.Instance.GetGoddessConfig(ID);
+                Config.Goddess GoddessConfig = GoddessCore.Instance.GetGoddessConfig(ID);
                 Name = GoddessConfig.Name;
                 Model = GoddessConfig.Model;
                 // The surface is built from the ID alone, not read from config.

@@ -808,7 +808,11 @@ namespace SolriVio.Base
         /// <summary>
         /// 被动技能
         /// </summary>
-        Passive = 6
+        Passive = 6,
+        /// <summary>
+        /// 未知（没有该技能）
+        /// </summary>
+        Unknown = -1
     }
 
     //形状类型
@@ -1188,7 +1192,11 @@ namespace SolriVio.Base
         /// <summary>
         /// 魔防
         /// </summary>
-        MagicDef
+        MagicDef,
+        /// <summary>
+        /// 无
+        /// </summary>
+        None = -1
     }
 
     //蓝魔魂或潜能变化
@@ -1591,7 +1599,11 @@ namespace SolriVio.Base
         WhiteDragon = 0,
         GreenDragon = 1,
         BlueDragon = 2,
-        PurpleDragon = 3
+        PurpleDragon = 3,
+        /// <summary>
+        /// 无（没有进行中的飞空艇）
+        /// </summary>
+        None = -1
     }
 
     /// <summary>

@@ -20,7 +20,11 @@ namespace SolriVio.Base
         /// <summary>
         /// 攻击方离开（有可能是掉线）
         /// </summary>
-        AttackerLeave = 3
+        AttackerLeave = 3,
+        /// <summary>
+        /// 状态异常（不更新消耗）
+        /// </summary>
+        BadStatus = 4
 
     }
 
