@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
+public delegate void AnimationTriggerDelegate(AnimationEventBase evt);
+
 /// <summary>
 /// Turns animation-clip event callbacks into typed events for one registered delegate. Only the
 /// first- and last-frame events can be deferred.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SolriVio.Base.Common;
 
 namespace SolriVio.Client.Olympus
 {

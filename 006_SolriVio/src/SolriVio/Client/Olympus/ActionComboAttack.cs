@@ -88,9 +88,9 @@ namespace SolriVio.Client.Olympus
             var tempList = new List<ActionDodge>();
             foreach (var action in this.dodgeActions)
             {
-                // A dodge can go Prepared to Startup to Finished within one frame, since each
+                // A dodge can go ResourcePreloaded to Startup to Finished within one frame, since each
                 // check sees the state the previous one left.
-                if (action.CurrentState == ActionState.Prepared)
+                if (action.CurrentState == ActionState.ResourcePreloaded)
                 {
                     action.Startup();
                 }

@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using SolriVio;
 using SolriVio.Base;
 using SolriVio.Client.Olympus;
-using Debug=SolriVio.Base.OlympusDebug;
+using Debug=SolriVio.Client.Olympus.OlympusDebug;
 using UnityEngine;
-using OlympusEvent;
 
 namespace SolriVio.Client.Olympus {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using SolriVio.Base;
-using SolriVio.Client.Logic;
 using SolriVio.Client.Config;
 
 namespace SolriVio.Client.Olympus
@@ -59,7 +58,7 @@ namespace SolriVio.Client.Olympus
         private GameObject landmarkLeft;
         private GameObject landmarkRight;
         /// <summary>
-        /// Ranges 0 to 1 and is only refreshed while the state is NotPrepared.
+        /// Ranges 0 to 1 and is only refreshed while the state is Init.
         /// </summary>
         private float initProcess;
         private ScenarioPlayState playerState;
@@ -616,7 +615,7 @@ namespace SolriVio.Client.Olympus
                     break;
                 if (action.CurrentState == ActionState.ResourcePreloadStart)
                     break;
-                if (action.CurrentState == ActionState.NotPrepared)
+                if (action.CurrentState == ActionState.Init)
                 {
                     action.PreloadResource();
                     break;
@@ -676,7 +675,7 @@ namespace SolriVio.Client.Olympus
 
         private void RefreshInitProcess()
         {
-            if (playerState != ScenarioPlayState.NotPrepared)
+            if (playerState != ScenarioPlayState.Init)
                 return;
             if (actionsTobePlayed.Count == 0)
             {
@@ -730,7 +729,7 @@ namespace SolriVio.Client.Olympus
                 if (action.CurrentState == ActionState.ResourcePreloaded)
                 { 
                     preloadedNum++;
-                }else if (action.CurrentState == ActionState.NotPrepared 
+                }else if (action.CurrentState == ActionState.Init 
                     || action.CurrentState == ActionState.ResourcePreloadStart)
                 { 
                     maxNum++;

@@ -141,7 +141,7 @@ namespace SolriVio.Client.Olympus
 
 			// A target that is still set while idle resumes the walk, for example after a
 			// teleporter or monster stop, or after a fight that left it set.
-			if (characterBehaviour.CurrentMoveState == CharacterMoveState.Idle && targetStep != -1) {
+			if (characterBehaviour.CurrentMoveState == CharacterMoveState.Init && targetStep != -1) {
 				walkCharacterToTarget ();
 				return;
 			}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SolriVio.Base.Olympus;
 
 namespace SolriVio.Client.Olympus
 {
