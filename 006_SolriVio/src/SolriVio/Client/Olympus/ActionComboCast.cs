@@ -25,7 +25,7 @@ namespace SolriVio.Client.Olympus
             base.Startup();
             CombatActor actor = Player.GetCombatActorByActorUID(this.ActorUID);
             // A Boss gets its rotation reset instead of turning to a target.
-            if (actor.CombatantType == CombatantType.Boss)
+            if (actor.CombatantType == CombatantType.BossSaTan)
             {
                 actor.ResetRotation();
             }

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace SolriVio.Client.Olympus
 {
     /// <summary>
-    /// Plays sound effects on one shared AudioSource, created on first use and kept across scenes.
+    /// Plays sound effects on one shared AudioSource, created on first use.
     /// SoundVolume (0 to 1, from the settings) scales every clip's own volume.
     /// </summary>
     public static class AudioPlayer
@@ -24,7 +24,6 @@ namespace SolriVio.Client.Olympus
             if (source == null)
             {
                 var go = new GameObject("AudioPlayer");
-                Object.DontDestroyOnLoad(go);
                 source = go.AddComponent<AudioSource>();
                 source.playOnAwake = false;
             }

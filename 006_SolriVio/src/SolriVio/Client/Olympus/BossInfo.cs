@@ -2,6 +2,7 @@ using SolriVio.Client.Olympus;
 using SolriVio.Base;
 
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace SolriVio.Client.Olympus
 {

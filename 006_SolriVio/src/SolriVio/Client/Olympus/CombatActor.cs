@@ -5,6 +5,7 @@ using SolriVio.Base;
 using SolriVio.Client.Olympus;
 using Debug=SolriVio.Client.Olympus.OlympusDebug;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace SolriVio.Client.Olympus {
     /// <summary>
@@ -459,7 +460,7 @@ namespace SolriVio.Client.Olympus {
         }
 
         // 恢复生命
-        public void AddHp(int value, String sourceUID)
+        public void AddHp(int value, String sourceUID = null)
         {
             // Healing past MaxHp is clamped, yet the event reports the raw value.
             Hp = Math.Min(MaxHp, Hp + value);
@@ -468,7 +469,7 @@ namespace SolriVio.Client.Olympus {
         }
 
         // 扣除生命
-        public void SubHp(int value, String sourceUID, String damageReason)
+        public void SubHp(int value, String sourceUID = null, String damageReason = null)
         {
             // Clamped at 0 so IsDead holds, but the event still reports the full requested amount
             // as -value.

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SolriVio.Base;
 using SolriVio.Client.Config;
+using Vector3 = UnityEngine.Vector3;
 
 namespace SolriVio.Client.Olympus
 {
@@ -233,7 +234,7 @@ namespace SolriVio.Client.Olympus
 
         public List<CombatActor> GetCombatActorsByCampType(CampType campType)
         {
-            if (campType == CampType.Attack)
+            if (campType == CampType.Attacker)
                 return attackers;
             else
                 return defenders;
@@ -259,7 +260,7 @@ namespace SolriVio.Client.Olympus
         {
             var actor = new CombatActor(actorUID, actorInfo, this);
             combatActors.Add(actorUID, actor);
-            if((int)actorInfo["camp"] == (int) CampType.Attack) {
+            if((int)actorInfo["camp"] == (int) CampType.Attacker) {
                 attackers.Add(actor);
             }else{
                 defenders.Add(actor);

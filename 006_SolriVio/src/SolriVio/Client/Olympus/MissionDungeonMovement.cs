@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using SolriVio.Base;
+using Vector3 = UnityEngine.Vector3;
 
 namespace SolriVio.Client.Olympus
 {
@@ -202,7 +203,7 @@ namespace SolriVio.Client.Olympus
 		    CombatStep = -1;
 
 			//战斗胜利时，自动游走被逃跑打断
-		    if (result != CombatResult.PlayerWin && result != CombatResult.Escaped)
+		    if (result != CombatResult.AttackerWin && result != CombatResult.AttackerLeave)
 		    {
 		        ClearTarget();
 		    }

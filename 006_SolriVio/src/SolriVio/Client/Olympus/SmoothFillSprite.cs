@@ -40,7 +40,8 @@ namespace SolriVio.Client.Olympus
         {
             if (currentValue == targetValue)
                 return;
-            currentValue = Mathf.MoveTowards(currentValue, targetValue, speed * Time.deltaTime);
+            float step = speed * Time.deltaTime;
+            currentValue += Mathf.Clamp(targetValue - currentValue, -step, step);
             redraw();
         }
 

@@ -23,8 +23,9 @@ namespace SolriVio.Client.Olympus
         void Update()
         {
             var bar = GetComponent<UIProgressBar>();
+            float step = speed * Time.deltaTime;
             if (bar.value != targetValue)
-                bar.value = Mathf.MoveTowards(bar.value, targetValue, speed * Time.deltaTime);
+                bar.value += Mathf.Clamp(targetValue - bar.value, -step, step);
         }
     }
 }
