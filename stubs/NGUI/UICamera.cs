@@ -1,0 +1,155 @@
+// Stand-in for NGUI's UICamera (stubs/NGUI). It casts no rays: the host says which object a tap or
+// drag hit, through Click, Press and Drag, and UICamera delivers OnPress, OnClick, OnDrag and
+// OnSelect to that object's scripts by name, as NGUI's event messages.
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+	public enum EventType
+	{
+		World_3D,
+		UI_3D,
+		World_2D,
+		UI_2D,
+	}
+
+	public enum ClickNotification
+	{
+		None,
+		Always,
+		BasedOnDelta,
+	}
+
+	public class MouseOrTouch
+	{
+		public GameObject current;
+		public GameObject pressed;
+		public Vector2 delta;
+		public ClickNotification clickNotification = ClickNotification.Always;
+	}
+
+	static readonly List<UICamera> list = new List<UICamera>();
+	static GameObject mSelected;
+
+	public static GameObject hoveredObject;
+	public static RaycastHit lastHit;
+	public static MouseOrTouch currentTouch;
+
+	public EventType eventType = EventType.UI_3D;
+	public LayerMask eventReceiverMask = -1;
+	public bool allowMultiTouch = true;
+
+	/// <summary>
+	/// The camera of the first active UICamera.
+	/// </summary>
+	public static Camera mainCamera
+	{
+		get
+		{
+			foreach (UICamera cam in list)
+			{
+				if (cam != null && cam.enabled && cam.gameObject.activeInHierarchy) return cam.GetComponent<Camera>();
+			}
+			return null;
+		}
+	}
+
+	/// <summary>
+	/// Setting it sends OnSelect(false) to the old object and OnSelect(true) to the new one.
+	/// </summary>
+	public static GameObject selectedObject
+	{
+		get { return mSelected; }
+		set
+		{
+			if (mSelected == value) return;
+			GameObject old = mSelected;
+			mSelected = value;
+			if (old != null) Notify(old, "OnSelect", false);
+			if (value != null) Notify(value, "OnSelect", true);
+		}
+	}
+
+	void Awake()
+	{
+		list.Add(this);
+	}
+
+	void OnDestroy()
+	{
+		list.Remove(this);
+	}
+
+	/// <summary>
+	/// A tap on go: pressed, released, then clicked unless a handler turned the click off.
+	/// </summary>
+	public static void Click(GameObject go)
+	{
+		Press(go, true);
+		bool click = currentTouch.clickNotification != ClickNotification.None;
+		Press(go, false);
+		if (click) Notify(go, "OnClick", null);
+	}
+
+	public static void Press(GameObject go, bool pressed)
+	{
+		if (pressed || currentTouch == null)
+		{
+			currentTouch = new MouseOrTouch();
+			currentTouch.current = go;
+			currentTouch.pressed = go;
+			hoveredObject = go;
+		}
+		if (pressed) selectedObject = go;
+		Notify(go, "OnPress", pressed);
+	}
+
+	/// <summary>
+	/// A drag on go by delta: pressed, dragged, released; no click follows.
+	/// </summary>
+	public static void Drag(GameObject go, Vector2 delta)
+	{
+		Press(go, true);
+		currentTouch.delta = delta;
+		currentTouch.clickNotification = ClickNotification.None;
+		Notify(go, "OnDrag", delta);
+		Press(go, false);
+	}
+
+	/// <summary>
+	/// Calls the method named funcName on every script of an active go, public or not, with obj as
+	/// its one argument, or with none when it takes none.
+	/// </summary>
+	public static void Notify(GameObject go, string funcName, object obj)
+	{
+		if (go == null || !go.activeInHierarchy) return;
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+		{
+			if (mb == null) continue;
+			MethodInfo method = FindMethod(mb.GetType(), funcName, obj);
+			if (method == null) continue;
+			object[] args = method.GetParameters().Length == 0 ? null : new object[] { obj };
+			method.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, args, null);
+		}
+	}
+
+	static MethodInfo FindMethod(System.Type type, string name, object arg)
+	{
+		const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+		for (System.Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+		{
+			MethodInfo none = null;
+			foreach (MethodInfo m in t.GetMethods(flags))
+			{
+				if (m.Name != name) continue;
+				ParameterInfo[] ps = m.GetParameters();
+				if (ps.Length == 1 && (arg == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(arg))) return m;
+				if (ps.Length == 0) none = m;
+			}
+			if (none != null) return none;
+		}
+		return null;
+	}
+}

@@ -1,0 +1,49 @@
+// Stand-in for NGUI's UILabel (stubs/NGUI): holds its text and style. The printed size is measured
+// without a font: half the font size for each ASCII character, the full size for others, one
+// font size for each line, colour codes such as [ff0000] and [-] left out.
+using System.Text.RegularExpressions;
+using UnityEngine;
+
+public class UILabel : UIWidget
+{
+	public enum Effect
+	{
+		None,
+		Shadow,
+		Outline,
+	}
+
+	static readonly Regex Markup = new Regex(@"\[(?:[0-9a-fA-F]{6}|-)\]");
+
+	string mText = "";
+
+	public string text
+	{
+		get { return mText; }
+		set { mText = value ?? ""; }
+	}
+
+	public int fontSize { get; set; } = 16;
+	public Effect effectStyle { get; set; }
+	public Color effectColor { get; set; } = Color.black;
+	public Color gradientTop { get; set; } = Color.white;
+	public Color gradientBottom { get; set; } = new Color(0.7f, 0.7f, 0.7f);
+	public Font trueTypeFont { get; set; }
+
+	public Vector2 printedSize
+	{
+		get
+		{
+			if (mText.Length == 0) return new Vector2(0f, 0f);
+			string[] lines = Markup.Replace(mText, "").Split('\n');
+			float widest = 0f;
+			foreach (string line in lines)
+			{
+				float w = 0f;
+				foreach (char ch in line) w += ch < 128 ? fontSize * 0.5f : fontSize;
+				widest = Mathf.Max(widest, w);
+			}
+			return new Vector2(widest, lines.Length * fontSize);
+		}
+	}
+}
