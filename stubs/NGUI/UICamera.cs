@@ -2,7 +2,6 @@
 // drag hit, through Click, Press and Drag, and UICamera delivers OnPress, OnClick, OnDrag and
 // OnSelect to that object's scripts by name, as NGUI's event messages.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -119,37 +118,10 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Calls the method named funcName on every script of an active go, public or not, with obj as
-	/// its one argument, or with none when it takes none.
+	/// Calls the method named funcName on the scripts of an active go, as SendMessage does.
 	/// </summary>
 	public static void Notify(GameObject go, string funcName, object obj)
 	{
-		if (go == null || !go.activeInHierarchy) return;
-		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-		{
-			if (mb == null) continue;
-			MethodInfo method = FindMethod(mb.GetType(), funcName, obj);
-			if (method == null) continue;
-			object[] args = method.GetParameters().Length == 0 ? null : new object[] { obj };
-			method.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, args, null);
-		}
-	}
-
-	static MethodInfo FindMethod(System.Type type, string name, object arg)
-	{
-		const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
-		for (System.Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-		{
-			MethodInfo none = null;
-			foreach (MethodInfo m in t.GetMethods(flags))
-			{
-				if (m.Name != name) continue;
-				ParameterInfo[] ps = m.GetParameters();
-				if (ps.Length == 1 && (arg == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(arg))) return m;
-				if (ps.Length == 0) none = m;
-			}
-			if (none != null) return none;
-		}
-		return null;
+		if (go != null) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
 	}
 }
