@@ -3,6 +3,7 @@ using UnityEngine;
 
 public class UIInput : MonoBehaviour
 {
+	[SerializeField]
 	string mValue = "";
 
 	public string value

@@ -15,6 +15,7 @@ public class UILabel : UIWidget
 
 	static readonly Regex Markup = new Regex(@"\[(?:[0-9a-fA-F]{6}|-)\]");
 
+	[SerializeField]
 	string mText = "";
 
 	public string text
@@ -23,11 +24,17 @@ public class UILabel : UIWidget
 		set { mText = value ?? ""; }
 	}
 
+	[field: SerializeField]
 	public int fontSize { get; set; } = 16;
+	[field: SerializeField]
 	public Effect effectStyle { get; set; }
+	[field: SerializeField]
 	public Color effectColor { get; set; } = Color.black;
+	[field: SerializeField]
 	public Color gradientTop { get; set; } = Color.white;
+	[field: SerializeField]
 	public Color gradientBottom { get; set; } = new Color(0.7f, 0.7f, 0.7f);
+	[field: SerializeField]
 	public Font trueTypeFont { get; set; }
 
 	public Vector2 printedSize

@@ -17,10 +17,14 @@ public class UIPanel : UIRect
 	public int startingRenderQueue = 3000;
 	public List<UIDrawCall> drawCalls = new List<UIDrawCall>();
 
+	[SerializeField]
 	float mAlpha = 1f;
 
+	[field: SerializeField]
 	public int depth { get; set; }
+	[field: SerializeField]
 	public Vector2 clipOffset { get; set; }
+	[field: SerializeField]
 	public Vector4 baseClipRegion { get; set; } = new Vector4(0f, 0f, 300f, 200f);
 
 	public override float alpha

@@ -3,6 +3,7 @@ using UnityEngine;
 
 public class UIProgressBar : UIWidgetContainer
 {
+	[SerializeField]
 	float mValue = 1f;
 
 	public float value

@@ -5,7 +5,9 @@ using UnityEngine;
 
 public class UISprite : UIBasicSprite
 {
+	[field: SerializeField]
 	public UIAtlas atlas { get; set; }
+	[field: SerializeField]
 	public string spriteName { get; set; }
 
 	public UISpriteData GetAtlasSprite()
@@ -25,7 +27,9 @@ public class UISprite : UIBasicSprite
 
 public class UIAtlas : MonoBehaviour
 {
+	[field: SerializeField]
 	public List<UISpriteData> spriteList { get; set; } = new List<UISpriteData>();
+	[field: SerializeField]
 	public Material spriteMaterial { get; set; }
 
 	public Texture texture
@@ -44,6 +48,7 @@ public class UIAtlas : MonoBehaviour
 	}
 }
 
+[System.Serializable]
 public class UISpriteData
 {
 	public string name = "Sprite";

@@ -4,11 +4,17 @@ using UnityEngine;
 
 public class UIWidget : UIRect
 {
+	[field: SerializeField]
 	public Color color { get; set; } = Color.white;
+	[field: SerializeField]
 	public int depth { get; set; }
+	[field: SerializeField]
 	public int width { get; set; } = 100;
+	[field: SerializeField]
 	public int height { get; set; } = 100;
+	[field: SerializeField]
 	public Texture mainTexture { get; set; }
+	[field: SerializeField]
 	public Material material { get; set; }
 
 	public override float alpha
@@ -41,6 +47,7 @@ public class UIWidget : UIRect
 
 public class UIBasicSprite : UIWidget
 {
+	[SerializeField]
 	float mFillAmount = 1f;
 
 	public float fillAmount
