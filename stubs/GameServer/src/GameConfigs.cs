@@ -1,0 +1,90 @@
+// Part of the plain stand-in for the game's server: reads the few config rows the server side needs
+// from the client's own config tables (StreamingAssets/ConfigFiles/<ConfigClass name>.json).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace SolriVio.GameServer
+{
+    public class GameConfigs
+    {
+        private readonly string dir;
+
+        public GameConfigs(string dir)
+        {
+            this.dir = dir ?? find(Directory.GetCurrentDirectory()) ?? find(AppContext.BaseDirectory);
+            Console.WriteLine("Config tables: {0}", this.dir ?? "(none found)");
+        }
+
+        private static string find(string from)
+        {
+            for (DirectoryInfo d = new DirectoryInfo(from); d != null; d = d.Parent)
+            {
+                string candidate = Path.Combine(d.FullName, "StreamingAssets", "ConfigFiles");
+                if (Directory.Exists(candidate)) return candidate;
+            }
+            return null;
+        }
+
+        /// <summary>The rows of a config table, read fresh each time; none when the file is absent.</summary>
+        public IEnumerable<JsonElement> Rows(string name)
+        {
+            string file = dir == null ? null : Path.Combine(dir, name + ".json");
+            if (file == null || !File.Exists(file)) yield break;
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
+            {
+                JsonElement root = doc.RootElement;
+                if (root.ValueKind == JsonValueKind.Array)
+                {
+                    foreach (JsonElement row in root.EnumerateArray()) yield return row.Clone();
+                }
+                else
+                {
+                    yield return root.Clone();
+                }
+            }
+        }
+
+        public static int Int(JsonElement row, string property, int fallback)
+        {
+            JsonElement v;
+            return row.TryGetProperty(property, out v) && v.ValueKind == JsonValueKind.Number ? v.GetInt32() : fallback;
+        }
+
+        public static string Str(JsonElement row, string property)
+        {
+            JsonElement v;
+            return row.TryGetProperty(property, out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : null;
+        }
+
+        /// <summary>The Missions row whose Stage is the given one (MissionCore keys missions by Stage).</summary>
+        public JsonElement? Mission(int stage)
+        {
+            foreach (JsonElement row in Rows("Missions"))
+            {
+                if (Int(row, "Stage", -1) == stage) return row;
+            }
+            return null;
+        }
+
+        /// <summary>FirstStep of the mission's map (MissionCore.GetFirstStep), -1 for an unknown mission.</summary>
+        public int FirstStep(int stage)
+        {
+            JsonElement? mission = Mission(stage);
+            string mapName = mission.HasValue ? Str(mission.Value, "MapName") : null;
+            foreach (JsonElement row in Rows("MissionMaps"))
+            {
+                if (mapName != null && Str(row, "MapName") == mapName) return Int(row, "FirstStep", -1);
+            }
+            return -1;
+        }
+
+        /// <summary>FinalStep of the mission, -1 for an unknown mission.</summary>
+        public int FinalStep(int stage)
+        {
+            JsonElement? mission = Mission(stage);
+            return mission.HasValue ? Int(mission.Value, "FinalStep", -1) : -1;
+        }
+    }
+}

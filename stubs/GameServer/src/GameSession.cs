@@ -1,0 +1,351 @@
+// Part of the plain stand-in for the game's server: one game connection. It reads the project's
+// frames ('S','M', int16 total length including the 4-byte header, int16 code, payload; see
+// 001 Connection.cs), unpacks them with SolriVio.Message's MessageCore and answers each request with
+// the replies the client's Command executors handle, built from the request and the character's
+// state in World.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Timer = System.Threading.Timer;
+using SolriVio.Base;
+using SolriVio.Message;
+
+namespace SolriVio.GameServer
+{
+    public class GameSession
+    {
+        private const int PingSeconds = 30;
+
+        private readonly World world;
+        private readonly Stream stream;
+        private readonly Dictionary<Type, Action<object[]>> handlers;
+        private Timer pingTimer;
+        private DateTime lastReply = DateTime.Now;
+
+        public CharacterState Character { get; private set; }
+
+        public GameSession(World world, Stream stream)
+        {
+            this.world = world;
+            this.stream = stream;
+            handlers = new Dictionary<Type, Action<object[]>>
+            {
+                { typeof(LoginCharacter), onLoginCharacter },
+                { typeof(CreateAndLogin), onCreateAndLogin },
+                { typeof(EnterCityTown), onEnterCityTown },
+                { typeof(LeaveCityTown), args => leaveTown() },
+                { typeof(BroadcastTransform), onBroadcastTransform },
+                { typeof(Reply), args => lastReply = DateTime.Now },
+                { typeof(MissionStart), onMissionStart },
+                { typeof(MissionMoveStep), args => onMissionStep((int)args[0]) },
+                { typeof(MissionJumpStep), args => onMissionStep((int)args[0]) },
+                { typeof(RequestFormationForMission), onRequestFormationForMission },
+                { typeof(ChangeMissionFormation), onChangeMissionFormation },
+                { typeof(VerifyMissionCombatResult), onVerifyMissionCombatResult },
+            };
+        }
+
+        /// <summary>Reads frames until the peer closes; the first 'S' was already read by Program.</summary>
+        public void Run()
+        {
+            try
+            {
+                bool first = true;
+                while (true)
+                {
+                    byte[] frame = readFrame(first);
+                    first = false;
+                    if (frame == null) break;
+                    lock (world.Lock)
+                    {
+                        dispatch(frame);
+                    }
+                }
+            }
+            finally
+            {
+                if (pingTimer != null) pingTimer.Dispose();
+                lock (world.Lock)
+                {
+                    if (Character != null)
+                    {
+                        leaveTown();
+                        world.SetOffline(Character, this);
+                        Console.WriteLine("{0} ({1}) offline", Character.Name, Character.UID);
+                    }
+                }
+            }
+        }
+
+        private byte[] readFrame(bool markRead)
+        {
+            // Resynchronises on the 'S','M' mark as the client's Connection.OnReceiveEvent does.
+            while (true)
+            {
+                int s = markRead ? 'S' : stream.ReadByte();
+                markRead = false;
+                if (s < 0) return null;
+                if (s != 'S') continue;
+                int m = stream.ReadByte();
+                if (m < 0) return null;
+                if (m != 'M') continue;
+                byte[] lengthBytes = readExactly(new byte[2], 0);
+                if (lengthBytes == null) return null;
+                short length = BitConverter.ToInt16(lengthBytes, 0);
+                if (length < 6) continue;
+                byte[] frame = new byte[length];
+                frame[0] = (byte)'S';
+                frame[1] = (byte)'M';
+                frame[2] = lengthBytes[0];
+                frame[3] = lengthBytes[1];
+                return readExactly(frame, 4);
+            }
+        }
+
+        private byte[] readExactly(byte[] buffer, int offset)
+        {
+            while (offset < buffer.Length)
+            {
+                int n = stream.Read(buffer, offset, buffer.Length - offset);
+                if (n <= 0) return null;
+                offset += n;
+            }
+            return buffer;
+        }
+
+        private void dispatch(byte[] frame)
+        {
+            Type type = null;
+            object[] args = MessageCore.Instance.UnpackMessage(frame, ref type);
+            short code = BitConverter.ToInt16(frame, 4);
+            Action<object[]> handler;
+            if (type == null)
+            {
+                Console.WriteLine("<- unknown code {0}, dropped", code);
+            }
+            else if (handlers.TryGetValue(type, out handler))
+            {
+                Console.WriteLine("<- {0} ({1})", type.Name, code);
+                handler(args);
+            }
+            else
+            {
+                // Requests with no answer of their own (ReportTencentLoginInfo, SubmitStoryTask, ...).
+                Console.WriteLine("<- {0} ({1}), accepted", type.Name, code);
+            }
+        }
+
+        /// <summary>Sends one built message (code + payload, as Build returns it) in a frame.</summary>
+        public void Send(byte[] message)
+        {
+            byte[] frame = new byte[message.Length + 4];
+            frame[0] = (byte)'S';
+            frame[1] = (byte)'M';
+            Buffer.BlockCopy(BitConverter.GetBytes((short)frame.Length), 0, frame, 2, 2);
+            Buffer.BlockCopy(message, 0, frame, 4, message.Length);
+            try
+            {
+                lock (stream)
+                {
+                    stream.Write(frame, 0, frame.Length);
+                }
+            }
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+            {
+            }
+        }
+
+        private void trace(string name, object detail = null)
+        {
+            Console.WriteLine("-> {0}{1}", name, detail == null ? string.Empty : " " + detail);
+        }
+
+        #region Login
+
+        /// <summary>LoginCharacter(account, ip, mac, platform, osVersion).</summary>
+        private void onLoginCharacter(object[] args)
+        {
+            string account = (string)args[0];
+            CharacterState character = world.Find(account);
+            if (character == null)
+            {
+                // No character on this account: the client creates one (CreateAndLogin).
+                Send(LoginCharacterResult.Build(LoginErrorCode.CharacterNotExist));
+                trace("LoginCharacterResult", LoginErrorCode.CharacterNotExist);
+                return;
+            }
+            character.LastLoginMac = (string)args[2];
+            login(character);
+        }
+
+        /// <summary>CreateAndLogin, unpacked as (account, name, ip, mac, platform, osVersion, role).</summary>
+        private void onCreateAndLogin(object[] args)
+        {
+            CharacterState created;
+            CreateCharacterErrorCode result = world.Create((string)args[0], (string)args[1], (int)args[6], out created);
+            Send(CreateCharacterResult.Build(result));
+            trace("CreateCharacterResult", result);
+            if (result != CreateCharacterErrorCode.Success) return;
+            created.LastLoginMac = (string)args[3];
+            Console.WriteLine("created {0} ({1}), {2}, account {3}", created.Name, created.UID, created.Role, created.Account);
+            login(created);
+        }
+
+        /// <summary>The order the executors need: UID first (it creates the character), then its fields, then the end mark, then the result.</summary>
+        private void login(CharacterState character)
+        {
+            GameSession replaced = world.SetOnline(character, this);
+            if (replaced != null)
+            {
+                replaced.Send(Kickout.Build(KickoutType.Replaced));
+                replaced.leaveTown();
+                replaced.Character = null;
+                trace("Kickout to the former session", KickoutType.Replaced);
+            }
+            Character = character;
+            Send(CharacterUIDInfo.Build(character.UID));
+            Send(SolriVio.Message.CharacterInfo.Build(character.Fields()));
+            Send(CharacterInfoEnd.Build());
+            Send(LoginCharacterResult.Build(LoginErrorCode.Success));
+            trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);
+
+            if (pingTimer == null)
+            {
+                pingTimer = new Timer(_ => ping(), null, PingSeconds * 1000, PingSeconds * 1000);
+            }
+        }
+
+        private void ping()
+        {
+            if ((DateTime.Now - lastReply).TotalSeconds > 3 * PingSeconds)
+            {
+                Console.WriteLine("no Reply from {0} for {1:F0} s", Character == null ? "?" : Character.UID, (DateTime.Now - lastReply).TotalSeconds);
+            }
+            Send(Ping.Build());
+        }
+
+        #endregion
+
+        #region Town
+
+        /// <summary>EnterCityTown(cityTownID, posX, posY, posZ, rotX, rotY, rotZ, rotW).</summary>
+        private void onEnterCityTown(object[] args)
+        {
+            if (Character == null) return;
+            leaveTown();
+            Character.CityTown = (int)args[0];
+            for (int i = 0; i < 7; i++) Character.Transform[i] = (float)args[i + 1];
+            foreach (GameSession other in world.InTown(Character))
+            {
+                other.Send(appear(Character));
+                Send(appear(other.Character));
+                trace("CharacterAppear", Character.UID + " <-> " + other.Character.UID);
+            }
+        }
+
+        private static byte[] appear(CharacterState c)
+        {
+            float[] t = c.Transform;
+            return CharacterAppear.Build(c.UID, c.Name, c.Surface, (uint)c.HonorLv, t[0], t[1], t[2], t[3], t[4], t[5], t[6]);
+        }
+
+        private void leaveTown()
+        {
+            if (Character == null || Character.CityTown < 0) return;
+            foreach (GameSession other in world.InTown(Character))
+            {
+                other.Send(CharacterDisappear.Build(Character.UID, Character.Name));
+                trace("CharacterDisappear", Character.UID + " to " + other.Character.UID);
+            }
+            Character.CityTown = -1;
+        }
+
+        /// <summary>The client sends the seven floats without a UID; the others get them with it.</summary>
+        private void onBroadcastTransform(object[] args)
+        {
+            if (Character == null) return;
+            for (int i = 0; i < 7; i++) Character.Transform[i] = (float)args[i];
+            float[] t = Character.Transform;
+            foreach (GameSession other in world.InTown(Character))
+            {
+                other.Send(BroadcastTransform.Build(Character.UID, t[0], t[1], t[2], t[3], t[4], t[5], t[6]));
+            }
+        }
+
+        #endregion
+
+        #region Mission
+
+        /// <summary>MissionStart(stage): the character stands on the first step of the stage's map.</summary>
+        private void onMissionStart(object[] args)
+        {
+            if (Character == null) return;
+            int stage = (int)args[0];
+            Character.CurrentMission = stage;
+            Character.CurrentStep = world.Configs.FirstStep(stage);
+            Character.OccupiedSteps.Clear();
+            if (Character.CurrentStep >= 0) Character.OccupiedSteps.Add(Character.CurrentStep);
+            Send(SolriVio.Message.CharacterInfo.Build(Character.MissionFields()));
+            Send(MissionStart.Build(stage));
+            trace("CharacterInfo, MissionStart", "mission " + stage + " step " + Character.CurrentStep);
+        }
+
+        /// <summary>MissionMoveStep / MissionJumpStep(step), offline operations: no answer.</summary>
+        private void onMissionStep(int step)
+        {
+            if (Character == null || Character.CurrentMission < 0) return;
+            Character.CurrentStep = step;
+            if (!Character.OccupiedSteps.Contains(step)) Character.OccupiedSteps.Add(step);
+        }
+
+        /// <summary>The stored formation, or the character alone in cell 0 until one is changed.</summary>
+        private void onRequestFormationForMission(object[] args)
+        {
+            if (Character == null) return;
+            if (Character.FormationForMission == null)
+            {
+                Character.FormationForMission = new Dictionary<string, int> { { Character.UID, 0 } };
+            }
+            Send(FormationForMission.Build(Character.FormationForMission));
+            Send(FormationForMissionEnd.Build());
+            trace("FormationForMission, FormationForMissionEnd", Character.FormationForMission.Count + " heroes");
+        }
+
+        /// <summary>ChangeMissionFormation({heroUID: cell}), an offline operation; cell -1 takes the hero out.</summary>
+        private void onChangeMissionFormation(object[] args)
+        {
+            if (Character == null) return;
+            if (Character.FormationForMission == null) Character.FormationForMission = new Dictionary<string, int>();
+            foreach (var change in (Dictionary<string, int>)args[0])
+            {
+                if (change.Value < 0) Character.FormationForMission.Remove(change.Key);
+                else Character.FormationForMission[change.Key] = change.Value;
+            }
+        }
+
+        /// <summary>
+        /// VerifyMissionCombatResult(mission, step, result, attackerDeaths, defenderDeaths, lastRound, rages).
+        /// A result for the character's current mission is accepted; a win occupies the step, and a
+        /// win on the mission's final step opens the next mission (MaxMission).
+        /// </summary>
+        private void onVerifyMissionCombatResult(object[] args)
+        {
+            if (Character == null) return;
+            int mission = (int)args[0], step = (int)args[1], result = (int)args[2];
+            bool valid = mission == Character.CurrentMission;
+            Send(MissionCombatVerifyResult.Build(valid));
+            trace("MissionCombatVerifyResult", valid);
+            if (!valid || result != (int)CombatResult.AttackerWin) return;
+            if (!Character.OccupiedSteps.Contains(step)) Character.OccupiedSteps.Add(step);
+            Character.CurrentStep = step;
+            if (step == world.Configs.FinalStep(mission) && Character.MaxMission <= mission)
+            {
+                Character.MaxMission = mission + 1;
+            }
+            Send(SolriVio.Message.CharacterInfo.Build(Character.MissionFields()));
+            trace("CharacterInfo", "MaxMission " + Character.MaxMission + " steps " + string.Join(",", Character.OccupiedSteps));
+        }
+
+        #endregion
+    }
+}

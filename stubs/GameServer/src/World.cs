@@ -1,0 +1,170 @@
+// Part of the plain stand-in for the game's server: the in-memory state, one CharacterState per
+// account, made from the CreateAndLogin request and changed by later requests. Nothing is stored on
+// disk. Every member is called under the World's lock (GameSession takes it for each message).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SolriVio.Base;
+
+namespace SolriVio.GameServer
+{
+    public class CharacterState
+    {
+        public string Account;
+        public string UID;
+        public string Name;
+        public RoleType Role;
+        public int Level = 1;
+        public int StarLevel = 1;
+        public int VipLevel;
+        public int Exp;
+        public int Money;
+        public int Gem;
+        public int Vitality;
+        public int HonorLv;
+        public int MaxMission;
+        public int CurrentMission = -1;
+        public int CurrentStep = -1;
+        public List<int> OccupiedSteps = new List<int>();
+        public Dictionary<string, int> FormationForMission;
+        public string LastLoginMac;
+
+        /// <summary>The town the character is in (EnterCityTown's id), -1 when outside.</summary>
+        public int CityTown = -1;
+        /// <summary>posX, posY, posZ, rotX, rotY, rotZ, rotW as last sent.</summary>
+        public float[] Transform = { 0, 0, 0, 0, 0, 0, 1 };
+
+        /// <summary>
+        /// Role in bits 29-31, model index (bits 24-28) and weapon index (bits 0-23) both 0, the
+        /// first body and weapon model of the role (Character.GetRoleBySurface, GetModelIndexBySurface,
+        /// GetWeaponIndexBySurface).
+        /// </summary>
+        public uint Surface
+        {
+            get { return (uint)Role << 29; }
+        }
+
+        /// <summary>Key/value pairs for CharacterInfo, typed as Character.refreshCharacter casts them.</summary>
+        public object[] Fields()
+        {
+            return new object[]
+            {
+                "Surface", Surface, "Name", Name, "Level", Level, "StarLevel", StarLevel, "VipLevel", VipLevel,
+                "Exp", Exp, "MaxExp", Formulas.CalcExpCostForLevelUp(Level + 1), "Money", Money, "Gem", Gem,
+                "Vitality", Vitality, "HonorLv", HonorLv
+            }.Concat(MissionFields()).ToArray();
+        }
+
+        public object[] MissionFields()
+        {
+            return new object[]
+            {
+                "MaxMission", MaxMission, "CurrentMission", CurrentMission, "CurrentStep", CurrentStep,
+                "OccupiedSteps", OccupiedSteps.ToArray()
+            };
+        }
+    }
+
+    public class World
+    {
+        public readonly object Lock = new object();
+        public readonly DateTime StartTime = DateTime.Now;
+        public readonly GameConfigs Configs;
+
+        private readonly Dictionary<string, CharacterState> byAccount = new Dictionary<string, CharacterState>();
+        private readonly Dictionary<string, GameSession> online = new Dictionary<string, GameSession>();
+        private int nextUID = 1;
+
+        public World(GameConfigs configs)
+        {
+            Configs = configs;
+        }
+
+        public int CharacterCount
+        {
+            get { lock (Lock) return byAccount.Count; }
+        }
+
+        public int OnlineCount
+        {
+            get { lock (Lock) return online.Count; }
+        }
+
+        /// <summary>The UID of the account's character, or "" when it has none (ListServer).</summary>
+        public string FindUID(string account)
+        {
+            lock (Lock)
+            {
+                CharacterState c;
+                return account != null && byAccount.TryGetValue(account, out c) ? c.UID : string.Empty;
+            }
+        }
+
+        public CharacterState Find(string account)
+        {
+            CharacterState c;
+            return byAccount.TryGetValue(account, out c) ? c : null;
+        }
+
+        /// <summary>
+        /// Checks a CreateAndLogin request in the order of CreateCharacterErrorCode and makes the
+        /// character when it passes.
+        /// </summary>
+        public CreateCharacterErrorCode Create(string account, string name, int role, out CharacterState created)
+        {
+            created = null;
+            if (string.IsNullOrEmpty(account) || role < (int)RoleType.Warrior || role > (int)RoleType.Sorceress)
+            {
+                return CreateCharacterErrorCode.Failed;
+            }
+            if (byAccount.ContainsKey(account))
+            {
+                return CreateCharacterErrorCode.CharacterAlreadyExist;
+            }
+            name = name == null ? string.Empty : name.Trim();
+            if (name.Length == 0)
+            {
+                return CreateCharacterErrorCode.InvalidName;
+            }
+            if (byAccount.Values.Any(c => c.Name == name))
+            {
+                return CreateCharacterErrorCode.DuplicatedName;
+            }
+            created = new CharacterState
+            {
+                Account = account,
+                UID = "C" + (nextUID++).ToString("D6"),
+                Name = name,
+                Role = (RoleType)role,
+                Vitality = Formulas.CalcMaxVitality(1)
+            };
+            byAccount.Add(account, created);
+            return CreateCharacterErrorCode.Success;
+        }
+
+        /// <summary>Marks the character online in the session; returns the session it replaces, if any.</summary>
+        public GameSession SetOnline(CharacterState character, GameSession session)
+        {
+            GameSession old;
+            online.TryGetValue(character.Account, out old);
+            online[character.Account] = session;
+            return old == session ? null : old;
+        }
+
+        public void SetOffline(CharacterState character, GameSession session)
+        {
+            GameSession current;
+            if (online.TryGetValue(character.Account, out current) && current == session)
+            {
+                online.Remove(character.Account);
+            }
+        }
+
+        /// <summary>The sessions of the other characters in the same town.</summary>
+        public IEnumerable<GameSession> InTown(CharacterState character)
+        {
+            return online.Values.Where(s => s.Character != null && s.Character != character && s.Character.CityTown >= 0
+                && s.Character.CityTown == character.CityTown).ToList();
+        }
+    }
+}
