@@ -58,6 +58,16 @@ namespace SolriVio.GameServer
             return row.TryGetProperty(property, out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : null;
         }
 
+        /// <summary>A value of the first row of a table (Chat, Common, ... are one object), or the fallback.</summary>
+        public int Value(string table, string property, int fallback)
+        {
+            foreach (JsonElement row in Rows(table))
+            {
+                return Int(row, property, fallback);
+            }
+            return fallback;
+        }
+
         /// <summary>The Missions row whose Stage is the given one (MissionCore keys missions by Stage).</summary>
         public JsonElement? Mission(int stage)
         {
@@ -71,20 +81,28 @@ namespace SolriVio.GameServer
         /// <summary>FirstStep of the mission's map (MissionCore.GetFirstStep), -1 for an unknown mission.</summary>
         public int FirstStep(int stage)
         {
+            JsonElement? map = MissionMap(stage);
+            return map.HasValue ? Int(map.Value, "FirstStep", -1) : -1;
+        }
+
+        /// <summary>FinalStep of the mission, else of its map; -1 for an unknown mission.</summary>
+        public int FinalStep(int stage)
+        {
+            JsonElement? mission = Mission(stage);
+            JsonElement? map = MissionMap(stage);
+            int final = mission.HasValue ? Int(mission.Value, "FinalStep", -1) : -1;
+            return final >= 0 || !map.HasValue ? final : Int(map.Value, "FinalStep", -1);
+        }
+
+        private JsonElement? MissionMap(int stage)
+        {
             JsonElement? mission = Mission(stage);
             string mapName = mission.HasValue ? Str(mission.Value, "MapName") : null;
             foreach (JsonElement row in Rows("MissionMaps"))
             {
-                if (mapName != null && Str(row, "MapName") == mapName) return Int(row, "FirstStep", -1);
+                if (mapName != null && Str(row, "MapName") == mapName) return row;
             }
-            return -1;
-        }
-
-        /// <summary>FinalStep of the mission, -1 for an unknown mission.</summary>
-        public int FinalStep(int stage)
-        {
-            JsonElement? mission = Mission(stage);
-            return mission.HasValue ? Int(mission.Value, "FinalStep", -1) : -1;
+            return null;
         }
     }
 }

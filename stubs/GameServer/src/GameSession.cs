@@ -21,6 +21,7 @@ namespace SolriVio.GameServer
         private readonly Dictionary<Type, Action<object[]>> handlers;
         private Timer pingTimer;
         private DateTime lastReply = DateTime.Now;
+        private readonly Random random = new Random();
 
         public CharacterState Character { get; private set; }
 
@@ -42,6 +43,11 @@ namespace SolriVio.GameServer
                 { typeof(RequestFormationForMission), onRequestFormationForMission },
                 { typeof(ChangeMissionFormation), onChangeMissionFormation },
                 { typeof(VerifyMissionCombatResult), onVerifyMissionCombatResult },
+                { typeof(RequestMissionBonus), onRequestMissionBonus },
+                { typeof(RequestWorldChatInfo), onRequestWorldChatInfo },
+                { typeof(PostWorldChatMessage), onPostWorldChatMessage },
+                { typeof(CompleteNewbieGuide), onCompleteNewbieGuide },
+                { typeof(UseRedeemCode), onUseRedeemCode },
             };
         }
 
@@ -290,12 +296,23 @@ namespace SolriVio.GameServer
             trace("CharacterInfo, MissionStart", "mission " + stage + " step " + Character.CurrentStep);
         }
 
-        /// <summary>MissionMoveStep / MissionJumpStep(step), offline operations: no answer.</summary>
+        /// <summary>
+        /// MissionMoveStep / MissionJumpStep(step), offline operations with no answer of their own.
+        /// Reaching the mission's final step finishes it (the client opens MissionReward there) and
+        /// opens the next mission: MaxMission is pushed.
+        /// </summary>
         private void onMissionStep(int step)
         {
             if (Character == null || Character.CurrentMission < 0) return;
             Character.CurrentStep = step;
             if (!Character.OccupiedSteps.Contains(step)) Character.OccupiedSteps.Add(step);
+            int mission = Character.CurrentMission;
+            if (step == world.Configs.FinalStep(mission) && Character.MaxMission <= mission)
+            {
+                Character.MaxMission = mission + 1;
+                Send(SolriVio.Message.CharacterInfo.Build("MaxMission", Character.MaxMission));
+                trace("CharacterInfo", "MaxMission " + Character.MaxMission);
+            }
         }
 
         /// <summary>The stored formation, or the character alone in cell 0 until one is changed.</summary>
@@ -325,8 +342,8 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// VerifyMissionCombatResult(mission, step, result, attackerDeaths, defenderDeaths, lastRound, rages).
-        /// A result for the character's current mission is accepted; a win occupies the step, and a
-        /// win on the mission's final step opens the next mission (MaxMission).
+        /// A result for the character's current mission is accepted; a win occupies the step, as
+        /// the client already did (MissionStage.handleCombatEnded).
         /// </summary>
         private void onVerifyMissionCombatResult(object[] args)
         {
@@ -335,15 +352,84 @@ namespace SolriVio.GameServer
             bool valid = mission == Character.CurrentMission;
             Send(MissionCombatVerifyResult.Build(valid));
             trace("MissionCombatVerifyResult", valid);
-            if (!valid || result != (int)CombatResult.AttackerWin) return;
-            if (!Character.OccupiedSteps.Contains(step)) Character.OccupiedSteps.Add(step);
-            Character.CurrentStep = step;
-            if (step == world.Configs.FinalStep(mission) && Character.MaxMission <= mission)
+            if (valid && result == (int)CombatResult.AttackerWin && !Character.OccupiedSteps.Contains(step))
             {
-                Character.MaxMission = mission + 1;
+                Character.OccupiedSteps.Add(step);
             }
-            Send(SolriVio.Message.CharacterInfo.Build(Character.MissionFields()));
-            trace("CharacterInfo", "MaxMission " + Character.MaxMission + " steps " + string.Join(",", Character.OccupiedSteps));
+        }
+
+        /// <summary>
+        /// RequestMissionBonus: one reward per box of MissionRewardPanel (three), money of one to
+        /// three times Formulas.CalcBaseMoneyForMissionRewards; the drawn one is given.
+        /// </summary>
+        private void onRequestMissionBonus(object[] args)
+        {
+            if (Character == null) return;
+            int baseMoney = Formulas.CalcBaseMoneyForMissionRewards();
+            int[] contents = { (int)RewardType.Money, baseMoney, (int)RewardType.Money, 2 * baseMoney, (int)RewardType.Money, 3 * baseMoney };
+            int resultIndex = random.Next(contents.Length / 2);
+            Character.Money += contents[2 * resultIndex + 1];
+            Send(MissionBonus.Build(resultIndex, contents));
+            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            trace("MissionBonus, CharacterInfo", "box " + resultIndex + ", Money " + Character.Money);
+        }
+
+        #endregion
+
+        #region Chat, newbie guide, redeem code
+
+        /// <summary>The kept messages between WorldChatInfoBegin and WorldChatInfoEnd.</summary>
+        private void onRequestWorldChatInfo(object[] args)
+        {
+            if (Character == null) return;
+            Send(WorldChatInfoBegin.Build());
+            foreach (byte[] message in world.WorldChat) Send(message);
+            Send(WorldChatInfoEnd.Build());
+            trace("WorldChatInfoBegin, BroadcastWorldChatMessage x" + world.WorldChat.Count + ", WorldChatInfoEnd");
+        }
+
+        /// <summary>
+        /// PostWorldChatMessage(text): free up to Chat.FreeMsgCountPerDay messages, then
+        /// Chat.GemCostPerMsg gems each (WorldChatInvalid when the gems are short); sent to everyone
+        /// online and kept for the next RequestWorldChatInfo (Chat.MaxDisplayedMsgCount).
+        /// </summary>
+        private void onPostWorldChatMessage(object[] args)
+        {
+            if (Character == null) return;
+            int cost = Character.WorldChatMsgSendTimes < world.Configs.Value("Chat", "FreeMsgCountPerDay", 0)
+                ? 0 : world.Configs.Value("Chat", "GemCostPerMsg", 0);
+            if (Character.Gem < cost)
+            {
+                Send(WorldChatInvalid.Build());
+                trace("WorldChatInvalid", "Gem " + Character.Gem + " < " + cost);
+                return;
+            }
+            Character.Gem -= cost;
+            Character.WorldChatMsgSendTimes++;
+            byte[] message = BroadcastWorldChatMessage.Build(Character.UID, Character.Name, Character.Level, Character.StarLevel,
+                0, Character.Surface, (string)args[0], DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            world.WorldChat.Enqueue(message);
+            while (world.WorldChat.Count > Math.Max(1, world.Configs.Value("Chat", "MaxDisplayedMsgCount", 50))) world.WorldChat.Dequeue();
+            Send(SolriVio.Message.CharacterInfo.Build("WorldChatMsgSendTimes", Character.WorldChatMsgSendTimes, "Gem", Character.Gem));
+            foreach (GameSession session in world.Online) session.Send(message);
+            trace("BroadcastWorldChatMessage to all online", Character.Name + ": " + args[0]);
+        }
+
+        /// <summary>CompleteNewbieGuide(id): the id joins CompletedNewbieGuides, which is pushed.</summary>
+        private void onCompleteNewbieGuide(object[] args)
+        {
+            if (Character == null) return;
+            int id = (int)args[0];
+            if (!Character.CompletedNewbieGuides.Contains(id)) Character.CompletedNewbieGuides.Add(id);
+            Send(SolriVio.Message.CharacterInfo.Build("CompletedNewbieGuides", Character.CompletedNewbieGuides.ToArray()));
+            trace("CharacterInfo", "CompletedNewbieGuides " + string.Join(",", Character.CompletedNewbieGuides));
+        }
+
+        /// <summary>UseRedeemCode(code): the stand-in holds no redeem codes, so none exists.</summary>
+        private void onUseRedeemCode(object[] args)
+        {
+            Send(RedeemCodeUseResult.Build(RedeemErrorCode.NotExist, new Dictionary<RewardType, int>(), new Dictionary<int, int>()));
+            trace("RedeemCodeUseResult", RedeemErrorCode.NotExist);
         }
 
         #endregion

@@ -28,6 +28,8 @@ namespace SolriVio.GameServer
         public List<int> OccupiedSteps = new List<int>();
         public Dictionary<string, int> FormationForMission;
         public string LastLoginMac;
+        public int WorldChatMsgSendTimes;
+        public List<int> CompletedNewbieGuides = new List<int>();
 
         /// <summary>The town the character is in (EnterCityTown's id), -1 when outside.</summary>
         public int CityTown = -1;
@@ -51,7 +53,8 @@ namespace SolriVio.GameServer
             {
                 "Surface", Surface, "Name", Name, "Level", Level, "StarLevel", StarLevel, "VipLevel", VipLevel,
                 "Exp", Exp, "MaxExp", Formulas.CalcExpCostForLevelUp(Level + 1), "Money", Money, "Gem", Gem,
-                "Vitality", Vitality, "HonorLv", HonorLv
+                "Vitality", Vitality, "HonorLv", HonorLv, "WorldChatMsgSendTimes", WorldChatMsgSendTimes,
+                "CompletedNewbieGuides", CompletedNewbieGuides.ToArray()
             }.Concat(MissionFields()).ToArray();
         }
 
@@ -74,6 +77,9 @@ namespace SolriVio.GameServer
         private readonly Dictionary<string, CharacterState> byAccount = new Dictionary<string, CharacterState>();
         private readonly Dictionary<string, GameSession> online = new Dictionary<string, GameSession>();
         private int nextUID = 1;
+
+        /// <summary>The latest world chat messages, each as BroadcastWorldChatMessage built it.</summary>
+        public readonly Queue<byte[]> WorldChat = new Queue<byte[]>();
 
         public World(GameConfigs configs)
         {
@@ -158,6 +164,11 @@ namespace SolriVio.GameServer
             {
                 online.Remove(character.Account);
             }
+        }
+
+        public IEnumerable<GameSession> Online
+        {
+            get { return online.Values.Where(s => s.Character != null).ToList(); }
         }
 
         /// <summary>The sessions of the other characters in the same town.</summary>
