@@ -44,6 +44,11 @@ namespace SolriVio.GameServer
                 { typeof(ChangeMissionFormation), onChangeMissionFormation },
                 { typeof(VerifyMissionCombatResult), onVerifyMissionCombatResult },
                 { typeof(RequestMissionBonus), onRequestMissionBonus },
+                { typeof(VerifyEliteMissionCombatResult), args => verify((int)args[1], EliteMissionCombatVerifyResult.Build) },
+                { typeof(VerifyExpeditionCombatResult), args => verify((int)args[1], ExpeditionCombatVerifyResult.Build) },
+                { typeof(VerifyDragonCombatResult), args => verify((int)args[0], DragonCombatVerifyResult.Build) },
+                { typeof(VerifyGodTrialCombatResult), args => verify((int)args[0], GodTrialCombatVerifyResult.Build) },
+                { typeof(VerifyTitanCombatResult), args => verify((int)args[1], TitanCombatVerifyResult.Build) },
                 { typeof(RequestWorldChatInfo), onRequestWorldChatInfo },
                 { typeof(PostWorldChatMessage), onPostWorldChatMessage },
                 { typeof(CompleteNewbieGuide), onCompleteNewbieGuide },
@@ -291,9 +296,10 @@ namespace SolriVio.GameServer
             Character.CurrentStep = world.Configs.FirstStep(stage);
             Character.OccupiedSteps.Clear();
             if (Character.CurrentStep >= 0) Character.OccupiedSteps.Add(Character.CurrentStep);
+            Send(ResetMissionProgress.Build());
             Send(SolriVio.Message.CharacterInfo.Build(Character.MissionFields()));
             Send(MissionStart.Build(stage));
-            trace("CharacterInfo, MissionStart", "mission " + stage + " step " + Character.CurrentStep);
+            trace("ResetMissionProgress, CharacterInfo, MissionStart", "mission " + stage + " step " + Character.CurrentStep);
         }
 
         /// <summary>
@@ -356,6 +362,18 @@ namespace SolriVio.GameServer
             {
                 Character.OccupiedSteps.Add(step);
             }
+        }
+
+        /// <summary>
+        /// The other locally played combats (elite mission, expedition, dragon, god trial, titan):
+        /// a result that is a CombatResult is accepted.
+        /// </summary>
+        private void verify(int result, Func<bool, byte[]> build)
+        {
+            bool valid = Character != null && Enum.IsDefined(typeof(CombatResult), result);
+            byte[] reply = build(valid);
+            Send(reply);
+            trace("CombatVerifyResult (" + BitConverter.ToInt16(reply, 0) + ")", valid);
         }
 
         /// <summary>
