@@ -46,16 +46,18 @@ namespace SolriVio.GameServer
             get { return (uint)Role << 29; }
         }
 
-        /// <summary>Key/value pairs for CharacterInfo, typed as Character.refreshCharacter casts them.</summary>
+        /// <summary>
+        /// Key/value pairs for CharacterInfo, typed as Character.refreshCharacter casts them. Surface
+        /// comes last: its handlers (role templates, OnSurfaceChanged, the model) then see the rest.
+        /// </summary>
         public object[] Fields()
         {
-            return new object[]
+            return new object[] { "Name", Name, "Level", Level, "StarLevel", StarLevel }.Concat(MissionFields()).Concat(new object[]
             {
-                "Surface", Surface, "Name", Name, "Level", Level, "StarLevel", StarLevel, "VipLevel", VipLevel,
-                "Exp", Exp, "MaxExp", Formulas.CalcExpCostForLevelUp(Level + 1), "Money", Money, "Gem", Gem,
-                "Vitality", Vitality, "HonorLv", HonorLv, "WorldChatMsgSendTimes", WorldChatMsgSendTimes,
-                "CompletedNewbieGuides", CompletedNewbieGuides.ToArray()
-            }.Concat(MissionFields()).ToArray();
+                "VipLevel", VipLevel, "Exp", Exp, "MaxExp", Formulas.CalcExpCostForLevelUp(Level + 1), "Money", Money, "Gem", Gem,
+                "Vitality", Vitality, "WorldChatMsgSendTimes", WorldChatMsgSendTimes,
+                "CompletedNewbieGuides", CompletedNewbieGuides.ToArray(), "HonorLv", HonorLv, "Surface", Surface
+            }).ToArray();
         }
 
         public object[] MissionFields()
