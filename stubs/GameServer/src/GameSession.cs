@@ -205,6 +205,11 @@ namespace SolriVio.GameServer
         /// <summary>The order the executors need: UID first (it creates the character), then its fields, then the end mark, then the result.</summary>
         private void login(CharacterState character)
         {
+            if (Character != null && Character != character)
+            {
+                leaveTown();
+                world.SetOffline(Character, this);
+            }
             GameSession replaced = world.SetOnline(character, this);
             if (replaced != null)
             {
