@@ -257,6 +257,11 @@ namespace UnityEngine
             isPlaying = clip != null;
         }
 
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+
         private void OnEnable()
         {
             if (playOnAwake)
