@@ -39,6 +39,38 @@ public class Initializer : MonoBehaviour
     {
         OlympusDebug.Assert(_instance == null);
         _instance = this;
+
+        // The bundle loaders, one after the other: each pauses the start until its bundle is in.
+        initFuncs = new List<InitFunc>
+        {
+            GUIResource.Init, ScenesLoader.Init, ShadersLoader.Init, AudiosLoader.Init,
+        };
+        // Once configs and bundles are in: the messages, then each core that reads the configs
+        // after the ones it reads (Common first), then the scripts' singletons and the first stage.
+        initDelayedFuncs = new List<InitFunc>
+        {
+            () => SolriVio.Message.MessageCore.Instance.Init(), () => CommandCore.Instance.Init(),
+            () => ConfigCore.Instance.Init(), () => DistCore.Instance.Init(), () => TimerCore.Instance.Init(),
+            () => GameWorld.Instance.Init(), () => RoleCore.Instance.Init(), () => LevelCore.Instance.Init(),
+            () => AbilityCore.Instance.Init(), () => SkillCore.Instance.Init(), () => StatusCore.Instance.Init(),
+            () => ItemCore.Instance.Init(), () => EquipmentCore.Instance.Init(), () => MonsterCore.Instance.Init(),
+            () => PetCore.Instance.Init(), () => MissionCore.Instance.Init(), () => EliteMissionCore.Instance.Init(),
+            () => ExpeditionCore.Instance.Init(), () => CombatCore.Instance.Init(), () => GoddessCore.Instance.Init(),
+            () => DivinityCore.Instance.Init(), () => DivinityEffectCore.Instance.Init(), () => HonorCore.Instance.Init(),
+            () => GalaxyCore.Instance.Init(), () => HallowPowerCore.Instance.Init(), () => ModuleUnlockCore.Instance.Init(),
+            () => NpcCore.Instance.Init(), () => TaskCore.Instance.Init(), () => StoryTaskCore.Instance.Init(),
+            () => AchievementCore.Instance.Init(), () => DailyTaskCore.Instance.Init(), () => NewbieGuideCore.Instance.Init(),
+            () => ResourceAcquireCore.Instance.Init(), () => VipCore.Instance.Init(), () => VitalityCore.Instance.Init(),
+            () => ShopCore.Instance.Init(), () => ExchangeCore.Instance.Init(), () => ConjureCore.Instance.Init(),
+            () => ArenaCore.Instance.Init(), () => TrialSiteCore.Instance.Init(), () => SanctuaryCore.Instance.Init(),
+            () => SlaveCore.Instance.Init(), () => TitanCore.Instance.Init(), () => DragonCore.Instance.Init(),
+            () => GodTrialCore.Instance.Init(), () => ExploreCore.Instance.Init(), () => MailCore.Instance.Init(),
+            () => ChatCore.Instance.Init(), () => NoticeCore.Instance.Init(),
+            () => GUIManager.Instance.Init(), () => CharacterManager.Instance.Init(), () => CombatMonitor.Instance.Init(),
+            () => CombatScenarioConverterClient.Instance.Init(), () => CombatUtilityClient.Instance.Init(),
+            () => CombatResourceProviderClient.Instance.Init(), () => CameraAnimationCore.Instance.Init(),
+            () => GameStageManager.Instance.Init(), () => GameStageManager.Instance.Start(),
+        };
     }
 
     public IEnumerator Start()
@@ -54,7 +86,7 @@ public class Initializer : MonoBehaviour
 
         List<UnityEngine.Object> objsForLoad = new List<UnityEngine.Object>
         {
-            ResourceLoader.Load(splashRoot, false),
+            splashRoot,
         };
 
         bool canGo = false;
@@ -75,6 +107,18 @@ public class Initializer : MonoBehaviour
         while (!canGo);
 
         LocalEvaluator.LoadImage();
+
+        foreach (InitFunc initFunc in initFuncs)
+        {
+            // A frame at least, so the config thread has paused the start before the first loader.
+            do
+            {
+                yield return null;
+            }
+            while (initPaused);
+
+            initFunc();
+        }
 
         while (initPaused)
         {
