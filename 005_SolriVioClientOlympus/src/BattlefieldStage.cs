@@ -1,4 +1,5 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System.Collections.Generic;
 using SolriVio;
 using SolriVio.Base;
@@ -58,7 +59,7 @@ namespace SolriVio.Client.Olympus {
 
       private bool allCombatSourcePreloaded;
 
-      private SolriVio.Client.CombatRewardPanelGUIBehaviour combatRewardPanelGUIBehaviour;
+      private SolriVio.Client.Olympus.CombatRewardPanelGUIBehaviour combatRewardPanelGUIBehaviour;
 
       #endregion
 
@@ -278,7 +279,7 @@ namespace SolriVio.Client.Olympus {
          SolriVio.Client.TitanCore.Instance.OnTitanCombatVerified += this.handleOnTitanCombatVerified;
 
 
-         var battlefieldPanelBehaviour = gui.GetComponent<SolriVio.Client.BattlefieldPanelGUIBehaviour>();
+         var battlefieldPanelBehaviour = gui.GetComponent<SolriVio.Client.Olympus.BattlefieldPanelGUIBehaviour>();
          // Play starts only when the battle-begin tween finishes, not when initialisation ends.
          battlefieldPanelBehaviour.CombatBeginTweenFinished += this.onBattleBeginTweenFinished;
       }
@@ -497,8 +498,8 @@ namespace SolriVio.Client.Olympus {
             case CombatSource.TrialSite:
                gui.SetActive(false);
 
-               GUIManager.Instance.OpenGUI(SolriVio.Client.GUITab.CombatReward, true);
-               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
+               GUIManager.Instance.OpenGUI(SolriVio.Client.Olympus.GUITab.CombatReward, true);
+               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
                this.combatRewardPanelGUIBehaviour.OnConfirm += onConfirmCombatReward;
 
                if (result == CombatResult.DefenserWin) {
@@ -524,11 +525,11 @@ namespace SolriVio.Client.Olympus {
                   SolriVio.Client.NetworkCore.Instance.Send(msg);
                }
 
-               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
+               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
                // When the reward panel cannot be shown, PlayerCombatEnded is raised here directly,
                // because no confirm click will come to raise it later.
                if (this.combatRewardPanelGUIBehaviour.CanShowCombatReward()) {
-                  GUIManager.Instance.OpenGUI(SolriVio.Client.GUITab.CombatReward, true);
+                  GUIManager.Instance.OpenGUI(SolriVio.Client.Olympus.GUITab.CombatReward, true);
                   this.combatRewardPanelGUIBehaviour.OnConfirm += onConfirmCombatReward;
                } else if (PlayerCombatEnded != null) {
                   PlayerCombatEnded(combatSource, result);
@@ -536,8 +537,8 @@ namespace SolriVio.Client.Olympus {
                break;
             case CombatSource.Sanctuary:
                gui.SetActive(false);
-               combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
-               GUIManager.Instance.OpenGUI(SolriVio.Client.GUITab.CombatReward, true);
+               combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
+               GUIManager.Instance.OpenGUI(SolriVio.Client.Olympus.GUITab.CombatReward, true);
                this.combatRewardPanelGUIBehaviour.SetResult(result == CombatResult.AttackerWin);
                this.combatRewardPanelGUIBehaviour.OnConfirm += onConfirmSanctuaryCombatReward;
                break;
@@ -551,7 +552,7 @@ namespace SolriVio.Client.Olympus {
                // The panel is fetched here but opened only after verification;
                // handleOnEliteMissionCombatVerified asserts that this field is set and subscribes
                // to its confirm event.
-               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
+               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
                SolriVio.Client.EliteMissionCore.Instance.VerifyCombatResult();
                break;
             case CombatSource.Dragon:
@@ -574,7 +575,7 @@ namespace SolriVio.Client.Olympus {
       private void onConfirmCombatReward() {
          this.combatRewardPanelGUIBehaviour.OnConfirm -= onConfirmCombatReward;
 
-         GUIManager.Instance.CloseGUI(SolriVio.Client.GUIPanel.CombatReward, false, false);
+         GUIManager.Instance.CloseGUI(SolriVio.Client.Olympus.GUIPanel.CombatReward, false, false);
 
          if (PlayerCombatEnded != null) {
             PlayerCombatEnded(combatSource, combatResult);
@@ -584,7 +585,7 @@ namespace SolriVio.Client.Olympus {
       private void onConfirmSanctuaryCombatReward() {
          this.combatRewardPanelGUIBehaviour.OnConfirm -= onConfirmSanctuaryCombatReward;
 
-         GUIManager.Instance.CloseGUI(SolriVio.Client.GUIPanel.CombatReward, false, false);
+         GUIManager.Instance.CloseGUI(SolriVio.Client.Olympus.GUIPanel.CombatReward, false, false);
 
          var currentCharacter = SolriVio.Client.GameWorld.Instance.CurrentCharacter;
          currentCharacter.AddSanctuaryRound();
@@ -611,7 +612,7 @@ namespace SolriVio.Client.Olympus {
             }
          } else {
             SanctuaryPanelGUIBehaviour behaviour = 
-               GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.Sanctuary)
+               GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.Sanctuary)
                   as SanctuaryPanelGUIBehaviour;
             // When the series is not finished, the next sanctuary combat is requested and this
             // battlefield overlay is removed instead of reporting the outcome.
@@ -787,7 +788,7 @@ namespace SolriVio.Client.Olympus {
             return;
          }
 
-         GUIManager.Instance.OpenGUI(SolriVio.Client.GUITab.CombatReward, true);
+         GUIManager.Instance.OpenGUI(SolriVio.Client.Olympus.GUITab.CombatReward, true);
          OlympusDebug.Assert(this.combatRewardPanelGUIBehaviour != null);
          this.combatRewardPanelGUIBehaviour.OnConfirm += onConfirmCombatReward;
       }  
@@ -817,7 +818,7 @@ namespace SolriVio.Client.Olympus {
       }
 
       private void handleOnEliteMissionBonus(Dictionary<RewardType, int> propRewards, Dictionary<int, int> itemRewards) {
-         var combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
+         var combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
          combatRewardPanelGUIBehaviour.SetRewardInfo(propRewards, itemRewards);
       }
 

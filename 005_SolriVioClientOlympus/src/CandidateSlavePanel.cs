@@ -1,8 +1,10 @@
 using System;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.RoundCombat;
 using SolriVio.Message;
+using SlaveAttribute = SolriVio.Base.SlaveAttribute;
 
 namespace SolriVio.Client.Olympus
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System;
 using System.Collections.Generic;
 using SolriVio.Base;
@@ -82,7 +83,7 @@ namespace SolriVio.Client.Olympus
 			GameWorld.Instance.OnCurrentCharacterSet += new Action(handleCurrentCharacterSet);
 			GameWorld.Instance.OnOtherCharacterAppear += new Action<string>(handleOtherCharacterAppear);
 			GameWorld.Instance.OnOtherCharacterDisappear += new Action<string>(handleOtherCharacterDisappear);
-            LoginCharacterResult.OnExecute += new Action<LoginErrorCode>(handleOnLoginCharacterResult);
+            SolriVio.Client.Command.LoginCharacterResult.OnExecute += new Action<LoginErrorCode>(handleOnLoginCharacterResult);
             MessageMonitor.Instance.OnModuleUnlock += new Action<string>(HandleOnModuleUnlock);
 		}
 		

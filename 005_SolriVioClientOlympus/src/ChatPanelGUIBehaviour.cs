@@ -3,6 +3,7 @@ using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Message;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System.Collections;
 using System.Timers;
 

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client.Command;
 using SolriVio.Message;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System.Collections.Generic;
 using SolriVio.Base;
 using SolriVio.Message;
@@ -24,14 +25,14 @@ namespace SolriVio.Client.Olympus
             base.Init();
 
             // Subscribed on Init and removed on Close, so results only reach an open panel.
-            CleanUpMissionResult.OnExecute += handleCleanUpMissionResult;
+            SolriVio.Client.Command.CleanUpMissionResult.OnExecute += handleCleanUpMissionResult;
         }
 
         public override void Close()
         {
             base.Close();
 
-            CleanUpMissionResult.OnExecute -= handleCleanUpMissionResult;
+            SolriVio.Client.Command.CleanUpMissionResult.OnExecute -= handleCleanUpMissionResult;
         }
 
         private void OnStartButtonClick()

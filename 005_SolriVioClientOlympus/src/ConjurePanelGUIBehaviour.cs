@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SolriVio.Client.Config;
 using SolriVio.Message;
+using Color = UnityEngine.Color;
 
 namespace SolriVio.Client.Olympus
 {

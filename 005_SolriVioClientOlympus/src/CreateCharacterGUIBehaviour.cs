@@ -88,12 +88,12 @@ namespace SolriVio.Client.Olympus
 			createSucceeded = false;
 			// The handler is added here and removed in OnDisable, so results only reach this
 			// screen while it is active.
-			CreateCharacterResult.OnExecute += handleCreateCharacterResult;
+			SolriVio.Client.Command.CreateCharacterResult.OnExecute += handleCreateCharacterResult;
 		}
 
 		private void OnDisable()
 		{
-			CreateCharacterResult.OnExecute -= handleCreateCharacterResult;
+			SolriVio.Client.Command.CreateCharacterResult.OnExecute -= handleCreateCharacterResult;
 		}
 		
 		private void Start()

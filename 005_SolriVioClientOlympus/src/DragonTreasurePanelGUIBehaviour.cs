@@ -4,6 +4,7 @@ using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Message;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 namespace SolriVio.Client.Olympus
 {
     /// <summary>

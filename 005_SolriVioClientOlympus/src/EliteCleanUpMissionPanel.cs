@@ -5,6 +5,7 @@ using SolriVio.Client;
 using SolriVio.Client.Command;
 using SolriVio.Message;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System.Linq;
 
 namespace SolriVio.Client.Olympus
@@ -23,12 +24,12 @@ namespace SolriVio.Client.Olympus
         public override void Init()
         {
             base.Init();
-            CleanUpEliteMissionResult.OnExecute += handleCleanUpMissionResult;
+            SolriVio.Client.Command.CleanUpEliteMissionResult.OnExecute += handleCleanUpMissionResult;
         }
         public override void Close()
         {
             base.Close();
-            CleanUpEliteMissionResult.OnExecute -= handleCleanUpMissionResult;
+            SolriVio.Client.Command.CleanUpEliteMissionResult.OnExecute -= handleCleanUpMissionResult;
         }
         #endregion       
         #region PROCESS_USERINPUT

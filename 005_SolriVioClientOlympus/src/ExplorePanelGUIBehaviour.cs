@@ -54,7 +54,7 @@ namespace SolriVio.Client.Olympus
             character.OnExploreExpChanged += handleOnExploreExpChanged;
             character.OnExploreSucceed += handleOnExploreSucceed;
             character.OnExploreTimesRecoveringDurationSet += handleOnExploreTimesRecoveringDurationSet;
-            ExploreFailed.OnExecute += handleOnExploreFailed;
+            SolriVio.Client.Command.ExploreFailed.OnExecute += handleOnExploreFailed;
             // This panel subscribes to the shared reward panel, so Dispose must remove the same
             // handler or it keeps firing after this panel is gone.
             CommonRewardPanelGUIBehaviour commonRewardPanel = (GUIResource.GetGUIBehaviour(GUIPanel.CommonReward) as CommonRewardPanelGUIBehaviour);
@@ -80,7 +80,7 @@ namespace SolriVio.Client.Olympus
             character.OnExploreExpChanged -= handleOnExploreExpChanged;
             character.OnExploreSucceed -= handleOnExploreSucceed;
             character.OnExploreTimesRecoveringDurationSet -= handleOnExploreTimesRecoveringDurationSet;
-            ExploreFailed.OnExecute -= handleOnExploreFailed;
+            SolriVio.Client.Command.ExploreFailed.OnExecute -= handleOnExploreFailed;
             CommonRewardPanelGUIBehaviour commonRewardPanel = (GUIResource.GetGUIBehaviour(GUIPanel.CommonReward) as CommonRewardPanelGUIBehaviour);
             commonRewardPanel.OnClosed -= handleOnRewardClosed;
         }
@@ -128,7 +128,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
-            Config.Common commonConfig = ConfigManager.Instance.GetConfig<Config.Common>();
+            SolriVio.Base.Config.Common commonConfig = ConfigManager.Instance.GetConfig<SolriVio.Base.Config.Common>();
             int maxExploreTimes = commonConfig.MaxExploreTimes;         // 探索最大次数
 
             TimeSpan recoverTime = character.ExploreTimesRecoveringDuration;    // 探索次数恢复时间

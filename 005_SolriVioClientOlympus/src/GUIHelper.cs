@@ -1,6 +1,7 @@
 using UnityEngine;
 using SolriVio.Base;
 using SolriVio.Client;
+using SolriVio.Message;
 
 namespace SolriVio.Client.Olympus
 {

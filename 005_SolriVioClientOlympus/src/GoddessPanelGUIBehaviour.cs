@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SolriVio.Base;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Client;
 using SolriVio.Client.Config;
 using SolriVio.Client.Command;
@@ -206,8 +207,8 @@ namespace SolriVio.Client.Olympus
             Character character = GameWorld.Instance.CurrentCharacter;
             character.OnGoddessInfoUpdated += this.handleOnGoddessInfoUpdated;
             character.OnGoddessBeActivated += this.handleOnGoddessBeActived;
-            GoddessGainExp.OnExecute += this.handleOnGoddessGainExp;
-            GoddessGainExpByOneKey.OnExecute += this.handleOnGoddessGainExpByOneKey;
+            SolriVio.Client.Command.GoddessGainExp.OnExecute += this.handleOnGoddessGainExp;
+            SolriVio.Client.Command.GoddessGainExpByOneKey.OnExecute += this.handleOnGoddessGainExpByOneKey;
             character.OnGoddessQualityLvUpgraded += this.handleOnGoddessQualityLvUpgraded;
         }
 
@@ -253,8 +254,8 @@ namespace SolriVio.Client.Olympus
 
             character.OnGoddessInfoUpdated -= this.handleOnGoddessInfoUpdated;
             character.OnGoddessBeActivated -= this.handleOnGoddessBeActived;
-            GoddessGainExp.OnExecute -= this.handleOnGoddessGainExp;
-            GoddessGainExpByOneKey.OnExecute -= this.handleOnGoddessGainExpByOneKey;
+            SolriVio.Client.Command.GoddessGainExp.OnExecute -= this.handleOnGoddessGainExp;
+            SolriVio.Client.Command.GoddessGainExpByOneKey.OnExecute -= this.handleOnGoddessGainExpByOneKey;
             character.OnGoddessQualityLvUpgraded -= this.handleOnGoddessQualityLvUpgraded;
         }
 
@@ -355,7 +356,7 @@ namespace SolriVio.Client.Olympus
 
             OperationCore.Instance.DoOnlineOperation(
                 OperationType.UpgradeGoddessQualityLv,
-                UpgradeGoddessQualityLv.Build(goddess.UID),
+                SolriVio.Message.UpgradeGoddessQualityLv.Build(goddess.UID),
                 false);
         }
 

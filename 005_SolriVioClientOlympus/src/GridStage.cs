@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Client.Command;

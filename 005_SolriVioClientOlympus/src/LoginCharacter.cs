@@ -63,16 +63,16 @@ public class LoginCharacter : MonoBehaviour
     {
         NetworkCore.Instance.OnNetworkOpen += handleOnNetworkOpen;
         NetworkCore.Instance.OnNetworkClose += handleOnNetworkClose;
-        LoginCharacterResult.OnExecute += handleLoginCharacterResult;
-        Kickout.OnExecute += handleOnKickout;
+        SolriVio.Client.Command.LoginCharacterResult.OnExecute += handleLoginCharacterResult;
+        SolriVio.Client.Command.Kickout.OnExecute += handleOnKickout;
     }
 
     public void OnDisable()
     {
         NetworkCore.Instance.OnNetworkOpen -= handleOnNetworkOpen;
         NetworkCore.Instance.OnNetworkClose -= handleOnNetworkClose;
-        LoginCharacterResult.OnExecute -= handleLoginCharacterResult;
-        Kickout.OnExecute -= handleOnKickout;
+        SolriVio.Client.Command.LoginCharacterResult.OnExecute -= handleLoginCharacterResult;
+        SolriVio.Client.Command.Kickout.OnExecute -= handleOnKickout;
     }
 
     public void OnApplicationQuit()

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Client;
 using SolriVio.Base;
 using SolriVio.Message;

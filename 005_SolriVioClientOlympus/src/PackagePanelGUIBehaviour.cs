@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using UnityEngine;
+using SolriVio.Base;
 
 namespace SolriVio.Client.Olympus
 {

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 using SolriVio.Client;
 using SolriVio.Base;
 using SolriVio.Client.Config;
+using Color = UnityEngine.Color;
 
 namespace SolriVio.Client.Olympus
 {

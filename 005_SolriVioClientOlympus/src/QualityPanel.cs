@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Client.Config;
 using SolriVio.Message;
+using HallowPowerInfo = SolriVio.Client.Config.HallowPowerInfo;
+using Color = UnityEngine.Color;
 
 namespace SolriVio.Client.Olympus
 {

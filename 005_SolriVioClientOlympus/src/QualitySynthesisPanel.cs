@@ -2,11 +2,13 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Message;
 using SolriVio.RoundCombat;
 using SolriVio.Client.Config;
 using SolriVio.Client.Command;
+using Color = UnityEngine.Color;
 
 namespace SolriVio.Client.Olympus
 {
@@ -133,7 +135,7 @@ namespace SolriVio.Client.Olympus
                 myCharacter.OnItemComposed += handleOnItemComposed;
             }
 
-            CleanUpMissionResult.OnExecute += handleMissionCleanUp;
+            SolriVio.Client.Command.CleanUpMissionResult.OnExecute += handleMissionCleanUp;
 
             // Clearing before redraw means reopening the panel always starts without the back
             // history from the last visit.
@@ -151,7 +153,7 @@ namespace SolriVio.Client.Olympus
             {
                 myCharacter.OnItemComposed -= handleOnItemComposed;
             }
-            CleanUpMissionResult.OnExecute -= handleMissionCleanUp;
+            SolriVio.Client.Command.CleanUpMissionResult.OnExecute -= handleMissionCleanUp;
 
             // Effect resources are released here, after the event handlers are removed.
             releaseHallowPowerResources();

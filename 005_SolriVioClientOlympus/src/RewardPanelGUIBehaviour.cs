@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Client.Command;
@@ -271,7 +272,7 @@ namespace SolriVio.Client.Olympus
             Character.OnRecieveDailyTaskSuccessed += handleOnRecieveDailyTaskSuccessed;
             // These two are static command events, not character events. They outlive the
             // character and must be removed on Dispose or they keep this panel referenced.
-            TakeDailyRewardReturn.OnExecute += handleOnTakeDailyRewardExecute;
+            SolriVio.Client.Command.TakeDailyRewardReturn.OnExecute += handleOnTakeDailyRewardExecute;
             Command.TakeHonorReward.OnExecute += handleOnTakeHonorRewardExecute;
             Character.OnTitanInfoEnded += handleOnTitanInfoEnded;
         }
@@ -298,7 +299,7 @@ namespace SolriVio.Client.Olympus
             Character.OnDailyTaskReseted -= handleOnDailyTaskReseted;
             Character.OnDailyTaskInfoRefreshed -= handleOnDailyTaskRefreshed;
             Character.OnRecieveDailyTaskSuccessed -= handleOnRecieveDailyTaskSuccessed;
-            TakeDailyRewardReturn.OnExecute -= handleOnTakeDailyRewardExecute;
+            SolriVio.Client.Command.TakeDailyRewardReturn.OnExecute -= handleOnTakeDailyRewardExecute;
             Command.TakeHonorReward.OnExecute -= handleOnTakeHonorRewardExecute;
             Character.OnTitanInfoEnded -= handleOnTitanInfoEnded;
         }
@@ -308,7 +309,7 @@ namespace SolriVio.Client.Olympus
             Character Character = GameWorld.Instance.CurrentCharacter;
             if (Character.CanRecieveVitality == true)
             {
-                NetworkCore.Instance.Send(RecieveVitality.Build());
+                NetworkCore.Instance.Send(SolriVio.Message.RecieveVitality.Build());
 
             }
         }
@@ -397,7 +398,7 @@ namespace SolriVio.Client.Olympus
 
                     case DailyTaskType.ChallengeExpeditionTimes:
                         OperationCore.Instance.DoOnlineOperation(
-                            OperationType.ExpeditionStart, ExpeditionStart.Build(), false);
+                            OperationType.ExpeditionStart, SolriVio.Message.ExpeditionStart.Build(), false);
                         break;
 
                     case DailyTaskType.ChallengeGodTrialTimes:
@@ -458,7 +459,7 @@ namespace SolriVio.Client.Olympus
 
                     case DailyTaskType.HarvestExpeditionTimes:
                         OperationCore.Instance.DoOnlineOperation(
-                            OperationType.ExpeditionStart, ExpeditionStart.Build(), false);
+                            OperationType.ExpeditionStart, SolriVio.Message.ExpeditionStart.Build(), false);
                         break;
 
                     case DailyTaskType.RobSlaveTimes:
@@ -479,7 +480,7 @@ namespace SolriVio.Client.Olympus
 
                 // The enum value is sent as the task id, so DailyTaskType values must match the
                 // ids the server uses.
-                NetworkCore.Instance.Send(RecieveDailyTaskReward.Build((int)type));
+                NetworkCore.Instance.Send(SolriVio.Message.RecieveDailyTaskReward.Build((int)type));
             }
         }
 

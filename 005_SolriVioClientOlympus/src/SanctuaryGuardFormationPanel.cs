@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Message;
+using UnityEngine;
 
 namespace SolriVio.Client.Olympus
 {

@@ -1,4 +1,6 @@
 using UnityEngine;
+using SolriVio.Base;
+using Vector3 = UnityEngine.Vector3;
 using System.Collections.Generic;
 using System;
 using Object = UnityEngine.Object;

@@ -28,13 +28,13 @@ namespace SolriVio.Client.Olympus
             base.Init();
             // Subscribed on Init and unsubscribed in Dispose so that closed panels are not called
             // back.
-            RedeemCodeUseResult.OnExecute += handleOnRedeemCodeUseResult;
+            SolriVio.Client.Command.RedeemCodeUseResult.OnExecute += handleOnRedeemCodeUseResult;
         }
 
         public override void Dispose()
         {
             base.Dispose();
-            RedeemCodeUseResult.OnExecute -= handleOnRedeemCodeUseResult;
+            SolriVio.Client.Command.RedeemCodeUseResult.OnExecute -= handleOnRedeemCodeUseResult;
             // Clears the typed code and saves settings each time the panel closes.
             inputRedeemCode.value = string.Empty;
             GlobalSettingManager.Instance.SaveSettings();

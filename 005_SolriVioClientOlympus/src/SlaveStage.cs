@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Message;
 using SolriVio.Base;
 using SolriVio.RoundCombat;
 using SolriVio.Client;
+using SlaveAttribute = SolriVio.Base.SlaveAttribute;
 
 namespace SolriVio.Client.Olympus
 {

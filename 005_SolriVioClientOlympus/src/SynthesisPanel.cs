@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Client.Command;
 using SolriVio.Message;
 using SolriVio.Client.Config;
@@ -124,7 +125,7 @@ namespace SolriVio.Client.Olympus
             // Each opening starts with empty navigation history.
             alternativeMats.Clear();
             composeMappingMats.Clear();
-			CleanUpMissionResult.OnExecute += handleMissionCleanUp;
+			SolriVio.Client.Command.CleanUpMissionResult.OnExecute += handleMissionCleanUp;
 			redraw();
 		}
 
@@ -138,7 +139,7 @@ namespace SolriVio.Client.Olympus
 				character.OnItemComposed -= handleEquipMatComposed;
 			}
 			currentMatId = -1;
-			CleanUpMissionResult.OnExecute -= handleMissionCleanUp;
+			SolriVio.Client.Command.CleanUpMissionResult.OnExecute -= handleMissionCleanUp;
 		}
 
 		/// <summary>
@@ -384,7 +385,7 @@ namespace SolriVio.Client.Olympus
 				return;
 			}
 			OperationCore.Instance.DoOnlineOperation (OperationType.ComposeItem, 
-			                                          ComposeItem.Build(currentMatId,1), false);
+			                                          SolriVio.Message.ComposeItem.Build(currentMatId,1), false);
 		}
 
 		private void onClickCloseButton(){

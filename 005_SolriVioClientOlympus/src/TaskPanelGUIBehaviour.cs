@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System;
 using SolriVio.Base;
 using SolriVio.Client.Command;
@@ -131,7 +132,7 @@ namespace SolriVio.Client.Olympus
             currentCharacter.OnTaskDataChanged += OnTaskDataChanged;
             currentCharacter.OnAchievementInfoRefreshed += handleOnAchievementRefreshed;
             //成就事件
-            TakeAchievementRewardReturn.OnAchievementTaken += handleOnAchievementTaken;
+            SolriVio.Client.Command.TakeAchievementRewardReturn.OnAchievementTaken += handleOnAchievementTaken;
             //拖动事件
             dragObject.OnPressed += onPress;
             dragObject.OnDragged += onDragged;
@@ -156,7 +157,7 @@ namespace SolriVio.Client.Olympus
             currentCharacter.OnTaskDataChanged -= OnTaskDataChanged;
             currentCharacter.OnAchievementInfoRefreshed -= handleOnAchievementRefreshed;
             //成就事件
-            TakeAchievementRewardReturn.OnAchievementTaken -= handleOnAchievementTaken;
+            SolriVio.Client.Command.TakeAchievementRewardReturn.OnAchievementTaken -= handleOnAchievementTaken;
             //拖动事件
             StartDrag = false;
             dragObject.OnPressed -= onPress;

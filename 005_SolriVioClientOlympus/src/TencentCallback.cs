@@ -42,7 +42,7 @@ public class TencentCallback : MonoBehaviour
         // Only one instance is expected; a second Awake would replace the static Instance.
         OlympusDebug.Assert(instance == null);
         instance = this;
-        LoginCharacterResult.OnExecute += handleLoginCharacterResult;
+        SolriVio.Client.Command.LoginCharacterResult.OnExecute += handleLoginCharacterResult;
     }
 
     /// <summary>

@@ -6,6 +6,7 @@ namespace SolriVio.Client.Olympus
     using SolriVio.Client;
     using SolriVio.Client.Config;
     using UnityEngine;
+    using Vector3 = UnityEngine.Vector3;
 
     /// <summary>
     /// Premium-membership panel with two views: top-up offers with level progress, and a
