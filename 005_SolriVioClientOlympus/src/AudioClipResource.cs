@@ -21,8 +21,8 @@ namespace SolriVio.Client.Olympus
 
         public new AudioClip Resource
         {
-            get { return (AudioClip)((ResourceObject)this).Resource; }
-            private set { ((ResourceObject)this).Resource = value; }
+            get { return (AudioClip)base.Resource; }
+            private set { base.Resource = value; }
         }
 
         protected override void destroyResource()

@@ -62,7 +62,7 @@ namespace SolriVio.Client.Olympus
 			goMissionElementTemplate.SetActive(false);
 			foreach (Transform child in goGridSections.transform) 
 			{
-				int id = Utils.GetSuffixNumbers(child.name);
+				int id = Base.Utils.GetSuffixNumbers(child.name);
 				if (id < 0)
 					continue;
 				child.gameObject.SetActive(false);
@@ -143,7 +143,7 @@ namespace SolriVio.Client.Olympus
 			
 			foreach (Transform missionCell in goMissions.transform) 
 			{
-				int missionIndex = Utils.GetSuffixNumbers(missionCell.name);
+				int missionIndex = Base.Utils.GetSuffixNumbers(missionCell.name);
 				if (missionIndex < 0)
 					continue;
 				

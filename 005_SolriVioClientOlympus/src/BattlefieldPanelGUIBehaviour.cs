@@ -875,7 +875,7 @@ namespace SolriVio.Client.Olympus
             }
             CombatActor theActor = scenarioPlayer.GetCombatActorByActorUID(actorUID);
             //归位技不记入cd，因为此时手动战斗该角色action为空，加入后无法跳出回合，会卡在回合内。
-            if (skillType == Base.SkillType.Effective)
+            if (skillType == Base.SkillType.Unique)
             {
                 castActors.Add(theActor.UID);
                 redrawSkillRoot(actorUID);

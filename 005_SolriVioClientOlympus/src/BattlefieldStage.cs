@@ -302,7 +302,7 @@ namespace SolriVio.Client.Olympus {
 
          // Operation targets get no info bar, so they are never added to actorInfos, and the
          // handlers that check actorInfos ignore them.
-         if (actor.CombatantType == SolriVio.Base.CombatantType.OperationTarget) {
+         if (actor.CombatantType == SolriVio.Base.CombatantType.Building) {
             return;
          }
 
@@ -431,7 +431,7 @@ namespace SolriVio.Client.Olympus {
             return;
          }
 
-         this.floatHpNumbers.AddFloatInfo( tf.gameObject, actor.BipBone.transform.position, FloatEffectType.Scale );
+         this.floatHpNumbers.AddFloatInfo( tf.gameObject, actor.BipBone.transform.position, FloatEffectType.Aura );
       }
 
       private void handleCombatTip( string actorUID, string tip ) {

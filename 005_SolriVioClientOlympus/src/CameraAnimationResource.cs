@@ -22,8 +22,8 @@ namespace SolriVio.Client.Olympus
 
         public new AnimationClip Resource
         {
-            get { return (AnimationClip)((ResourceObject)this).Resource; }
-            private set { ((ResourceObject)this).Resource = value; }
+            get { return (AnimationClip)base.Resource; }
+            private set { base.Resource = value; }
         }
 
         protected override void destroyResource()

@@ -110,7 +110,7 @@ namespace SolriVio.Client.Olympus
 
             SlavePanelGUIBehaviour panel = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
             SlaveAttribute[] slaves;
-            if (panel.ActionType == SlavePanelGUIBehaviour.E_SLAVE_PANEL_ACTION_TYPE.RECEIVE_REWARD)
+            if (panel.ActionType == SlaveActionType.Capture)
             {
                 slaves = GameWorld.Instance.CurrentCharacter.CandidateSlaves;
             }
@@ -140,7 +140,7 @@ namespace SolriVio.Client.Olympus
 
             candidateSlaveInfos[index].Parent.gameObject.SetActive(true);
 
-            if (panel.ActionType == SlavePanelGUIBehaviour.E_SLAVE_PANEL_ACTION_TYPE.RECEIVE_REWARD)
+            if (panel.ActionType == SlaveActionType.Capture)
             {
                 candidateSlaveInfos[index].GoRob.SetActive(false);
                 candidateSlaveInfos[index].GoReward.SetActive(true);
@@ -177,7 +177,7 @@ namespace SolriVio.Client.Olympus
             Character character = GameWorld.Instance.CurrentCharacter;
 
             SlavePanelGUIBehaviour panel = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
-            if (panel.ActionType == SlavePanelGUIBehaviour.E_SLAVE_PANEL_ACTION_TYPE.RECEIVE_REWARD)
+            if (panel.ActionType == SlaveActionType.Capture)
             {
                 SlaveAttribute slave = character.GetCandidateSlave(index);
                 OlympusDebug.Assert(slave != null);
@@ -269,7 +269,7 @@ namespace SolriVio.Client.Olympus
             string targetUID = candidateSlaveInfos[SelectedSlaveIndex].UID;
             
             SlavePanelGUIBehaviour panel = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
-            if (panel.ActionType == SlavePanelGUIBehaviour.E_SLAVE_PANEL_ACTION_TYPE.RECEIVE_REWARD)
+            if (panel.ActionType == SlaveActionType.Capture)
             {
                 OperationCore.Instance.DoOnlineOperation(OperationType.RequestPVPOppoentInfo, RequestPVPOppoentInfo.Build(targetUID, CombatSource.Slave), false);
             }
@@ -288,7 +288,7 @@ namespace SolriVio.Client.Olympus
         private void onClickRefreshButton()
         {
             SlavePanelGUIBehaviour panel = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
-            if (panel.ActionType == SlavePanelGUIBehaviour.E_SLAVE_PANEL_ACTION_TYPE.RECEIVE_REWARD)
+            if (panel.ActionType == SlaveActionType.Capture)
             {
                 NetworkCore.Instance.Send(RefreshCandidateSlaves.Build(), null);
             }

@@ -356,7 +356,7 @@ namespace SolriVio.Client.Olympus
             // Own title follows the Honor module unlock; other players show a title only above
             // honour level 1.
             bool needShowHonor = needShowSelfMotifyName;
-            if(type == CharacterNameType.Other)
+            if(type == CharacterNameType.OtherPlayer)
             {
                 needShowHonor = honorLevel > 1;
             }
@@ -414,7 +414,7 @@ namespace SolriVio.Client.Olympus
 			}
 
 			CharacterResource cr = new CharacterResource(modelName, weaponName, true);
-            displayCharacterName(cr, other.Name, CharacterNameType.Other, (int)other.HonorLv);
+            displayCharacterName(cr, other.Name, CharacterNameType.OtherPlayer, (int)other.HonorLv);
 			cr.AddAnimationClip(idleAniAlias, false);
 			cr.AddAnimationClip(runAniAlias, false);
             cr.ShowShadow(true);
@@ -490,7 +490,7 @@ namespace SolriVio.Client.Olympus
 			}
 
 			CharacterResource cr = new CharacterResource(other.Surface, true);
-            displayCharacterName(cr, other.Name, CharacterNameType.Other, (int)other.HonorLv);
+            displayCharacterName(cr, other.Name, CharacterNameType.OtherPlayer, (int)other.HonorLv);
 			cr.ShowShadow(true);
 			cr.AddAnimationClip(idleAniAlias, false);
 			cr.AddAnimationClip(runAniAlias, false);

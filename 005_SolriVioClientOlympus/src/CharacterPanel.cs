@@ -807,7 +807,7 @@ namespace SolriVio.Client.Olympus
                 NotifyCore.DisplayTextNotify("■ 挑战次数尚未用完 ■");
                 return;
             }
-            Message.BuyEliteMissionChallengeTimes msg = Message.BuyEliteMissionChallengeTimes.Build(missionId);
+            byte[] msg = Message.BuyEliteMissionChallengeTimes.Build(missionId);
             OperationCore.Instance.DoOnlineOperation(OperationType.BuyEliteMissionChallengeTimes, msg, false);
         }
         private void handleOnBuyEliteMissionChallengeTimesResult(int stage, bool result)

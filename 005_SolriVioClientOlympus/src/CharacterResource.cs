@@ -106,7 +106,7 @@ namespace SolriVio.Client.Olympus
         private MiscResource nameResource;
         private GameObject duplicateWeapon;
         private Dictionary<string, AnimationClipResource> animationResources;
-        private CharacterNameType nameType = CharacterNameType.REGULAR;
+        private CharacterNameType nameType = CharacterNameType.Self;
 
         private bool isWeaponHangToBody;
 

@@ -447,7 +447,7 @@ namespace SolriVio.Client.Olympus
             if (!character.IsCommonConjureFree
                 && character.Money < conjureConfig.CommonConjureCost)
             {
-                GUIHelper.ResourceAcquireAppear(Base.Resource.TYPE_MONEY);
+                GUIHelper.ResourceAcquireAppear(Base.Resource.Money);
                 return;
             }
 
@@ -475,7 +475,7 @@ namespace SolriVio.Client.Olympus
             if (!character.IsGemConjureFree
                 && character.Gem < conjureConfig.GemConjureCost)
             {
-                GUIHelper.ResourceAcquireAppear(Base.Resource.TYPE_GEM);
+                GUIHelper.ResourceAcquireAppear(Base.Resource.Gem);
                 return;
             }
 
@@ -497,7 +497,7 @@ namespace SolriVio.Client.Olympus
             // Ten-draws have no free path; the full ten-draw cost is always checked.
             if (character.Money < conjureConfig.TenCommonConjureCost)
             {
-                GUIHelper.ResourceAcquireAppear(Base.Resource.TYPE_MONEY);
+                GUIHelper.ResourceAcquireAppear(Base.Resource.Money);
                 return;
             }
             startConjure(true);
@@ -513,7 +513,7 @@ namespace SolriVio.Client.Olympus
 
             if (character.Gem < conjureConfig.TenGemConjureCost)
             {
-                GUIHelper.ResourceAcquireAppear(Base.Resource.TYPE_GEM);
+                GUIHelper.ResourceAcquireAppear(Base.Resource.Gem);
                 return;
             }
 

@@ -219,7 +219,7 @@ namespace SolriVio.Client.Olympus
 
 			// The name is checked locally first; the server can still reject it as invalid or
 			// already taken.
-			if (!Utils.IsValidPlayerName(inputName.value))
+			if (!Base.Utils.IsValidPlayerName(inputName.value))
 			{
 				NotifyCore.DisplayTextNotify("■ 哎呦！该名字无法使用 ■");
 				return;

@@ -303,8 +303,8 @@ namespace SolriVio.Client.Olympus
                     continue;
                 }
 
-                var goRef = t.GetComponent<GameObjectRef>();
-                var go = goRef["Pos"];
+                var posRef = t.GetComponent<GameObjectRef>();
+                var go = posRef["Pos"];
                 posDict.Add(suffixNumbers, go);
             }
             // A missing or duplicate suffix breaks the assert, and a duplicate makes Add throw

@@ -317,18 +317,20 @@ namespace SolriVio.Client.Olympus
         }
 
         /// <summary>
-        /// Moves the dragged model under the touch, at the depth of the attacker grid.
+        /// Moves the dragged model with the touch's last movement, keeping its depth from the
+        /// camera.
         /// </summary>
         public void UpdateDraggedModelPos()
         {
-            if (CurrentDraggedHeroGo == null || attackerFormationRoot == null || UICamera.currentTouch == null)
+            if (CurrentDraggedHeroGo == null || UICamera.currentTouch == null)
             {
                 return;
             }
             Camera camera = Camera.main;
-            Vector2 touch = UICamera.currentTouch.pos;
-            float depth = camera.WorldToViewportPoint(attackerFormationRoot.transform.position).z;
-            Vector3 viewport = new Vector3(touch.x / Screen.width, touch.y / Screen.height, depth);
+            Vector2 delta = UICamera.currentTouch.delta;
+            Vector3 viewport = camera.WorldToViewportPoint(CurrentDraggedHeroGo.transform.position);
+            viewport.x += delta.x / Screen.width;
+            viewport.y += delta.y / Screen.height;
             CurrentDraggedHeroGo.transform.position = camera.ViewportToWorldPoint(viewport);
         }
 
@@ -715,10 +717,11 @@ namespace SolriVio.Client.Olympus
             {
                 return;
             }
+            // The model appears at the grid's centre and follows the touch from there.
             CurrentDraggedHeroGo = draggedResource.Resource;
             CurrentDraggedHeroGo.transform.parent = attackerFormationRoot == null ? transform : attackerFormationRoot.transform;
+            CurrentDraggedHeroGo.transform.localPosition = Vector3.zero;
             CurrentDraggedHeroGo.SetActive(true);
-            UpdateDraggedModelPos();
         }
 
         private void cancelDrag()

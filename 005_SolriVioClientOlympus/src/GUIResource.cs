@@ -99,19 +99,19 @@ namespace SolriVio.Client.Olympus
                         // Connection status follows online operations: waiting, then recovering
                         // past the prompt delay, normal on completion, disconnected on timeout.
                         SolriVio.Client.OperationCore.Instance.OnOnlineOperationTriggered += delegate() {
-                            SetConnectingStatus(ConnectingStatus.Waiting);
+                            SetConnectingStatus(ConnectingStatus.Trigger);
                         };
 
                         SolriVio.Client.OperationCore.Instance.OnOnlineOperationPromptDelayReached += delegate() {
-                            SetConnectingStatus(ConnectingStatus.InRecovery);
+                            SetConnectingStatus(ConnectingStatus.Prompt);
                         };
 
                         SolriVio.Client.OperationCore.Instance.OnOnlineOperationCompleted += delegate() {
-                            SetConnectingStatus(ConnectingStatus.Normal);
+                            SetConnectingStatus(ConnectingStatus.None);
                         };
 
                         SolriVio.Client.OperationCore.Instance.OnOnlineOperationTimeout += delegate() {
-                            SetConnectingStatus(ConnectingStatus.AbnormalDisconnect);
+                            SetConnectingStatus(ConnectingStatus.Timeout);
                         };
 
                         guiRef["GMPanel"].AddComponent<GMPanelGUIBehaviour>();

@@ -304,21 +304,21 @@ namespace SolriVio.Client.Olympus
             switch (propBonusType)
             {
                     // 对于物攻和法攻，其alias需要动态切换
-                case Base.PropBonusType.Atk:
+                case Base.PropBonusType.Attack:
                     // The attack label follows the fighting mode, so one bonus type shows as
                     // physical or magic attack.
                     strPropBonusType = Utils.GetAttackTypeAlias(Formulas.CalcAttackTypeByFightingMode(character.FightingMode));
                     break;
-                case Base.PropBonusType.Def:
+                case Base.PropBonusType.Defense:
                     strPropBonusType = "物防";
                     break;
                 case Base.PropBonusType.Hp:
                     strPropBonusType = "生命";
                     break;
-                case Base.PropBonusType.Hit:
+                case Base.PropBonusType.Speed:
                     strPropBonusType = "先攻";
                     break;
-                case Base.PropBonusType.MDef:
+                case Base.PropBonusType.MagicDef:
                     strPropBonusType = "魔防";
                     break;
                 default:
@@ -501,9 +501,9 @@ namespace SolriVio.Client.Olympus
                 spriteAtk.spriteName = "Word_MagicAtk";
             }
            
-            redrawAttr(labelAtk, Base.PropBonusType.Atk, character.TotalAtk);
-            redrawAttr(labelDef, Base.PropBonusType.Def, character.TotalDef);
-            redrawAttr(labelMagicDef, Base.PropBonusType.MDef, character.TotalMagicDef);
+            redrawAttr(labelAtk, Base.PropBonusType.Attack, character.TotalAtk);
+            redrawAttr(labelDef, Base.PropBonusType.Defense, character.TotalDef);
+            redrawAttr(labelMagicDef, Base.PropBonusType.MagicDef, character.TotalMagicDef);
             redrawAttr(labelHp, Base.PropBonusType.Hp, character.TotalHp);
         }
 

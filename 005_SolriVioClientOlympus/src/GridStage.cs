@@ -225,7 +225,7 @@ namespace SolriVio.Client.Olympus {
 
                 CharacterResource cr = new CharacterResource(monsterModel);
                 cr.ShowShadow(true);
-                cr.ShowDisplayName(monsterName, isBoss ? CharacterNameType.BOSS : CharacterNameType.MONSTER);
+                cr.ShowDisplayName(monsterName, isBoss ? CharacterNameType.Boss : CharacterNameType.Enemy);
                 cr.AddAnimationClip(idleAniAlias);
                 // Runs when the model finishes loading. Only from then on is the step in monsters,
                 // and InitOK counts that.

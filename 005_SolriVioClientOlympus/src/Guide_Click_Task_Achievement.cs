@@ -88,9 +88,9 @@ namespace SolriVio.Client.Olympus
 
             AchievementInfo achievementInfo = currentCharacter.Achievements[types[0]];
 
-            // Only FinishedNotReward qualifies; unfinished or already rewarded achievements are
+            // Only CanRecieve qualifies; unfinished or already rewarded achievements are
             // skipped.
-            if (achievementInfo.CompleteType != SolriVio.Base.AchievementCompleteType.FinishedNotReward)
+            if (achievementInfo.CompleteType != SolriVio.Base.AchievementCompleteType.CanRecieve)
             {
                 return false;
             }

@@ -71,7 +71,7 @@ namespace SolriVio.Client.Olympus
             AchievementInfo achievementInfo = currentCharacter.Achievements[types[0]];
 
             // Only a finished but unclaimed achievement qualifies.
-            if (achievementInfo.CompleteType != SolriVio.Base.AchievementCompleteType.FinishedNotReward)
+            if (achievementInfo.CompleteType != SolriVio.Base.AchievementCompleteType.CanRecieve)
             {
                 return false;
             }

@@ -54,7 +54,8 @@ public class Initializer : MonoBehaviour
 
         List<UnityEngine.Object> objsForLoad = new List<UnityEngine.Object>
         {
-            ResourceLoader.Load(splashRoot, false),
+            // The splash root is an object of the first scene, so it is loaded once it is set.
+            splashRoot,
         };
 
         bool canGo = false;

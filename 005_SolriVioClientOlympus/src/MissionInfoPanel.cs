@@ -182,14 +182,14 @@ namespace SolriVio.Client.Olympus
                 if (!complete)
                 {
                     label.text = goalDesc;
-                    label.color = GlobalColorInfo.Instance.GetColorByIndex((int)GlobalColorInfo.ColorUnAchieveTask);
-                    label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex((int)GlobalColorInfo.ColorUnAchieveTask);
+                    label.color = GlobalColorInfo.Instance.GetColorByIndex(7);
+                    label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex(7);
                 }
                 else
                 {
                     label.text = goalDesc + "----★";
-                    label.color = GlobalColorInfo.Instance.GetColorByIndex((int)GlobalColorInfo.ColorImportantText);
-                    label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex((int)GlobalColorInfo.ColorImportantText);
+                    label.color = GlobalColorInfo.Instance.GetColorByIndex(1);
+                    label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex(1);
                 }
             }
             else
@@ -256,7 +256,7 @@ namespace SolriVio.Client.Olympus
         {
             dropItem.SetActive(true);
 
-            UIDropItem.RedrawDropItem(dropItem, itemId);
+            UIDropItem.RedrawDropItem(dropItem, itemId, 1);
         }
 
         void redrawControls()
@@ -511,7 +511,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
-            OperationCore.Instance.DoOnlineOperation((int)OperationType.MissionStart, SolriVio.Message.MissionStart.Build(stage));
+            OperationCore.Instance.DoOnlineOperation(OperationType.MissionStart, SolriVio.Message.MissionStart.Build(stage));
         }
 
         #endregion

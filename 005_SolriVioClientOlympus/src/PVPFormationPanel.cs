@@ -140,7 +140,7 @@ namespace SolriVio.Client.Olympus
                     MessageBox.Instance.Show("■ 喂！还有英雄可以参战啊 ■", MessageBoxButtons.Combat, () =>
                     {
                         startCombat();
-                    }, MessageBoxButtons.Formation);
+                    }, MessageBoxButtons.Formation, null);
                 }
                 else
                 {

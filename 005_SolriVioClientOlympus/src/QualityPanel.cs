@@ -1160,7 +1160,7 @@ namespace SolriVio.Client.Olympus
 					return;
 				}
 
-				UpgradeHallowPowerLv msg = UpgradeHallowPowerLv.Build();
+				byte[] msg = UpgradeHallowPowerLv.Build();
 				OperationCore.Instance.DoOnlineOperation(OperationType.UpgradeHallowPowerLv, msg);
 			}
 			else
@@ -1177,7 +1177,7 @@ namespace SolriVio.Client.Olympus
 					return;
 				}
 
-				PetUpgradeHallowPowerLv msg = PetUpgradeHallowPowerLv.Build(pet.UID);
+				byte[] msg = PetUpgradeHallowPowerLv.Build(pet.UID);
 				OperationCore.Instance.DoOnlineOperation(OperationType.PetUpgradeHallowPowerLv, msg);
 			}
 
@@ -1239,12 +1239,12 @@ namespace SolriVio.Client.Olympus
 
 			if (pet == null)
 			{
-				InstallHallowPowerItem msg = InstallHallowPowerItem.Build(selectedItemPos);
+				byte[] msg = InstallHallowPowerItem.Build(selectedItemPos);
 				OperationCore.Instance.DoOnlineOperation(OperationType.InstallHallowPowerItem, msg);
 			}
 			else
 			{
-				PetInstallHallowPowerItem msg = PetInstallHallowPowerItem.Build(pet.UID, selectedItemPos);
+				byte[] msg = PetInstallHallowPowerItem.Build(pet.UID, selectedItemPos);
 				OperationCore.Instance.DoOnlineOperation(OperationType.PetInstallHallowPowerItem, msg);
 			}
 		}

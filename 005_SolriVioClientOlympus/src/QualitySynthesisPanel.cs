@@ -230,7 +230,7 @@ namespace SolriVio.Client.Olympus
         {
 			var matItem = go.transform.Find(matItemName);
 			var dropItem = matItem.GetComponent<UIDropItem>();
-			dropItem.SetItemInfo(matId);
+			dropItem.SetItemInfo(matId, 1);
         }
 
 		private void redrawMatsInfo()
@@ -283,7 +283,7 @@ namespace SolriVio.Client.Olympus
 				var matItem = goCompose.transform.Find(matItemName);
 				var dropItem = matItem.GetComponent<UIDropItem>();
 
-				dropItem.SetItemInfo(composeMats[i].Id);
+				dropItem.SetItemInfo(composeMats[i].Id, 1);
 
 
 				var goNameLabel = goRef["Label"].GetComponent<UILabel>();

@@ -95,7 +95,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         public void StartCombat()
         {
-            if (_slavePanelGUIBehaviour.ActionType == SlavePanelGUIBehaviour.SlaveActionType.Capture)
+            if (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture)
             {
                 // get candidate slave
                 SlaveAttribute slave = GameWorld.Instance.CurrentCharacter.GetCandidateSlave(_slavePanelGUIBehaviour.CandidateSlavePanel.SelectedSlaveIndex);
@@ -300,7 +300,7 @@ namespace SolriVio.Client.Olympus
                 Character character = GameWorld.Instance.CurrentCharacter;
                 OlympusDebug.Assert(character != null);
 
-                SlaveAttribute slave = (_slavePanelGUIBehaviour.ActionType == SlavePanelGUIBehaviour.SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
+                SlaveAttribute slave = (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
                 OlympusDebug.Assert(slave != null);
 
                 OlympusDebug.Assert(loadedCandidateSlaveSurfaces != null && index < loadedCandidateSlaveSurfaces.Length);
@@ -337,7 +337,7 @@ namespace SolriVio.Client.Olympus
             Character character = GameWorld.Instance.CurrentCharacter;
             OlympusDebug.Assert(character != null);
 
-            SlaveAttribute slave = (_slavePanelGUIBehaviour.ActionType == SlavePanelGUIBehaviour.SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
+            SlaveAttribute slave = (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
             OlympusDebug.Assert(slave != null);
 
             uint surface = slave.Surface;
@@ -349,7 +349,7 @@ namespace SolriVio.Client.Olympus
             sr.OnComplete += delegate()
             {
                 // detect whether candidate slave has changed
-                SlaveAttribute s = (_slavePanelGUIBehaviour.ActionType == SlavePanelGUIBehaviour.SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
+                SlaveAttribute s = (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
                 // The candidate list can be reset or replaced while the model loads; if the slot
                 // now holds a different UID or nothing, the freshly loaded model is destroyed and
                 // neither the surface cache nor the callback is touched.
@@ -579,7 +579,7 @@ namespace SolriVio.Client.Olympus
 
             // Capture is reached from this stage's slave window, so backing out returns there; rob
             // is reached from outside, so backing out leaves for the town.
-            if (_slavePanelGUIBehaviour.ActionType == SlavePanelGUIBehaviour.SlaveActionType.Capture)
+            if (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture)
             {
                 // return to slave window
                 _slavePanelGUIBehaviour.SwitchToWindow(SlavePanelGUIBehaviour.WindowType.Slave);

@@ -111,7 +111,7 @@ namespace SolriVio.Client.Olympus
 
             foreach (Transform child in numbersRoot.transform)
             {
-                int index = Utils.GetSuffixNumbers(child.gameObject.name);
+                int index = Base.Utils.GetSuffixNumbers(child.gameObject.name);
                 // Children without a numeric name suffix are not nodes.
                 if (index < 0)
                     continue;

@@ -199,7 +199,7 @@ namespace SolriVio.Client.Olympus
             resource.AddAnimationClip(idleAniAlias, false);
             resource.AddAnimationClip(dieAniAlias, false);
             resource.ShowShadow(true);
-            resource.ShowDisplayName(character.TitanOpponent.Name, CharacterNameType.Opponent, string.Empty, 1, false);
+            resource.ShowDisplayName(character.TitanOpponent.Name, CharacterNameType.Enemy, string.Empty, 1, false);
             opponentResource = resource;
 
             resource.OnComplete += delegate()
@@ -602,7 +602,7 @@ namespace SolriVio.Client.Olympus
                 {
                     opponent.animation.PlayQueued(animationAlias);
                 }
-                opponent.animation.PlayQueued(this.idleAniAlias);
+                opponent.animation.PlayQueued(idleAniAlias);
 
                 // play by ComboAnimations without AnimationListener
                 // so we add one if target model doesn't have

@@ -17,7 +17,7 @@ namespace SolriVio.Client.Olympus
         void Awake()
         {
             instance = this;
-            label = GetComponentInChildren<UILabel>(true);
+            label = GetComponentInChildren<UILabel>();
             content = transform.childCount > 0 ? transform.GetChild(0).gameObject : label.gameObject;
             content.SetActive(false);
         }
