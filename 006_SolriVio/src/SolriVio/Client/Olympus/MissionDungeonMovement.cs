@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using SolriVio.Base;
+using Vector3 = UnityEngine.Vector3;
 
 namespace SolriVio.Client.Olympus
 {
@@ -141,7 +142,7 @@ namespace SolriVio.Client.Olympus
 
 			// A target that is still set while idle resumes the walk, for example after a
 			// teleporter or monster stop, or after a fight that left it set.
-			if (characterBehaviour.CurrentMoveState == CharacterMoveState.Idle && targetStep != -1) {
+			if (characterBehaviour.CurrentMoveState == CharacterMoveState.Init && targetStep != -1) {
 				walkCharacterToTarget ();
 				return;
 			}
@@ -202,7 +203,7 @@ namespace SolriVio.Client.Olympus
 		    CombatStep = -1;
 
 			//战斗胜利时，自动游走被逃跑打断
-		    if (result != CombatResult.PlayerWin && result != CombatResult.Escaped)
+		    if (result != CombatResult.AttackerWin && result != CombatResult.AttackerLeave)
 		    {
 		        ClearTarget();
 		    }
