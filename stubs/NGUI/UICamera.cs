@@ -25,6 +25,7 @@ public class UICamera : MonoBehaviour
 	{
 		public GameObject current;
 		public GameObject pressed;
+		public Vector2 pos;
 		public Vector2 delta;
 		public ClickNotification clickNotification = ClickNotification.Always;
 	}
@@ -106,12 +107,14 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A drag on go by delta: pressed, dragged, released; no click follows.
+	/// A drag on go by delta in screen pixels: pressed, dragged, released; no click follows. The
+	/// touch's pos moves by delta from where the press began.
 	/// </summary>
 	public static void Drag(GameObject go, Vector2 delta)
 	{
 		Press(go, true);
 		currentTouch.delta = delta;
+		currentTouch.pos = new Vector2(currentTouch.pos.x + delta.x, currentTouch.pos.y + delta.y);
 		currentTouch.clickNotification = ClickNotification.None;
 		Notify(go, "OnDrag", delta);
 		Press(go, false);
