@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 using SolriVio.Base;
 using SolriVio.Base.Config;
@@ -874,7 +875,7 @@ namespace SolriVio.Client.Olympus
             }
             CombatActor theActor = scenarioPlayer.GetCombatActorByActorUID(actorUID);
             //归位技不记入cd，因为此时手动战斗该角色action为空，加入后无法跳出回合，会卡在回合内。
-            if (skillType == Base.SkillType.Effective)
+            if (skillType == Base.SkillType.Unique)
             {
                 castActors.Add(theActor.UID);
                 redrawSkillRoot(actorUID);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System.Collections.Generic;
 using SolriVio.Message;
 using SolriVio.Base;
@@ -105,7 +106,7 @@ namespace SolriVio.Client.Olympus
         private MiscResource nameResource;
         private GameObject duplicateWeapon;
         private Dictionary<string, AnimationClipResource> animationResources;
-        private CharacterNameType nameType = CharacterNameType.REGULAR;
+        private CharacterNameType nameType = CharacterNameType.Self;
 
         private bool isWeaponHangToBody;
 

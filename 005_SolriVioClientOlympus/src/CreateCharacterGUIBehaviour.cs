@@ -88,12 +88,12 @@ namespace SolriVio.Client.Olympus
 			createSucceeded = false;
 			// The handler is added here and removed in OnDisable, so results only reach this
 			// screen while it is active.
-			CreateCharacterResult.OnExecute += handleCreateCharacterResult;
+			SolriVio.Client.Command.CreateCharacterResult.OnExecute += handleCreateCharacterResult;
 		}
 
 		private void OnDisable()
 		{
-			CreateCharacterResult.OnExecute -= handleCreateCharacterResult;
+			SolriVio.Client.Command.CreateCharacterResult.OnExecute -= handleCreateCharacterResult;
 		}
 		
 		private void Start()
@@ -219,7 +219,7 @@ namespace SolriVio.Client.Olympus
 
 			// The name is checked locally first; the server can still reject it as invalid or
 			// already taken.
-			if (!Utils.IsValidPlayerName(inputName.value))
+			if (!Base.Utils.IsValidPlayerName(inputName.value))
 			{
 				NotifyCore.DisplayTextNotify("■ 哎呦！该名字无法使用 ■");
 				return;

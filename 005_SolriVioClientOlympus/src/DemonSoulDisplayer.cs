@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 using SolriVio.Base;
 using SolriVio.Client.Config;
@@ -302,8 +303,8 @@ namespace SolriVio.Client.Olympus
                     continue;
                 }
 
-                var goRef = t.GetComponent<GameObjectRef>();
-                var go = goRef["Pos"];
+                var posRef = t.GetComponent<GameObjectRef>();
+                var go = posRef["Pos"];
                 posDict.Add(suffixNumbers, go);
             }
             // A missing or duplicate suffix breaks the assert, and a duplicate makes Add throw

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Message;
@@ -1296,7 +1297,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawPetPortraitItem(pet);
+                            pi.RedrawPetPortraitItem(pet, false, false);
                             ++attackCounter;
                             attackForce += pet.Force;
                             break;
@@ -1312,7 +1313,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true);
+                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true, false, false);
                             ++attackCounter;
                             attackForce += goddess.GoddessForce;
                             break;
@@ -1326,7 +1327,7 @@ namespace SolriVio.Client.Olympus
                         {
                             pi = goAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                         }
-                        pi.RedrawCharacterPortraitItem();
+                        pi.RedrawCharacterPortraitItem(false, false);
                         attackForce += character.Force;
                         ++attackCounter;
                     }
@@ -1392,7 +1393,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goDefAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawPetPortraitItem(pet);
+                            pi.RedrawPetPortraitItem(pet, false, false);
                             ++attackCounter;
                             attackForce += pet.Force;
                             break;
@@ -1408,7 +1409,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goDefAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true);
+                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true, false, false);
                             ++attackCounter;
                             attackForce += goddess.GoddessForce;
                             break;
@@ -1422,7 +1423,7 @@ namespace SolriVio.Client.Olympus
                         {
                             pi = goDefAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                         }
-                        pi.RedrawCharacterPortraitItem();
+                        pi.RedrawCharacterPortraitItem(false, false);
                         attackForce += character.Force;
                         ++attackCounter;
                     }
@@ -1604,7 +1605,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goResultAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawPetPortraitItem(pet);
+                            pi.RedrawPetPortraitItem(pet, false, false);
                             ++attackCounter;
                             attackForce += pet.Force;
                             break;
@@ -1620,7 +1621,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goResultAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true);
+                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true, false, false);
                             ++attackCounter;
                             attackForce += goddess.GoddessForce;
                             break;
@@ -1634,7 +1635,7 @@ namespace SolriVio.Client.Olympus
                         {
                             pi = goResultAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                         }
-                        pi.RedrawCharacterPortraitItem();
+                        pi.RedrawCharacterPortraitItem(false, false);
                         attackForce += character.Force;
                         ++attackCounter;
                     }

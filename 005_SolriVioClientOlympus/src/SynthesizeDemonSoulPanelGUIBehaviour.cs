@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Message;
@@ -110,7 +111,7 @@ namespace SolriVio.Client.Olympus
 
             foreach (Transform child in numbersRoot.transform)
             {
-                int index = Utils.GetSuffixNumbers(child.gameObject.name);
+                int index = Base.Utils.GetSuffixNumbers(child.gameObject.name);
                 // Children without a numeric name suffix are not nodes.
                 if (index < 0)
                     continue;
