@@ -1,7 +1,8 @@
 // Stand-in for NGUI's UITweener (stubs/NGUI): the base of the tweens. While enabled it moves its
-// factor from 0 to 1 (or back) over `duration` seconds of game time after `delay`, samples the
-// animation curve, hands the result to the tween's OnUpdate, and, playing Once, disables itself at
-// the end and runs onFinished. A tween enabled on an active object plays forward by itself.
+// factor from 0 to 1 (or back) over `duration` seconds (game time, or unscaled time with
+// ignoreTimeScale) after `delay`, samples the animation curve, hands the result to the tween's
+// OnUpdate, and, playing Once, disables itself at the end and runs onFinished. A tween enabled on
+// an active object plays forward by itself.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -46,7 +47,8 @@ public abstract class UITweener : MonoBehaviour
 		}
 		if (Time.time < mStartTime) return;
 
-		mFactor += duration > 0f ? direction * Time.deltaTime / duration : direction * 1000f;
+		float delta = ignoreTimeScale && Time.timeScale > 0f ? Time.deltaTime / Time.timeScale : Time.deltaTime;
+		mFactor += duration > 0f ? direction * delta / duration : direction * 1000f;
 		if (style == Style.Loop)
 		{
 			if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
