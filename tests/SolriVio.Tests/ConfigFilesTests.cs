@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text.Json;
 using SolriVio.Base;
 using Xunit;
@@ -19,19 +18,6 @@ namespace SolriVio.Tests
     public class ConfigFilesTests
     {
         private static readonly string[] textAssets = { "FamilyName", "GivenName", "BanWords" };
-
-        /// <summary>
-        /// ConfigManager registers config classes from the assemblies loaded when it is first
-        /// used, as Unity has every script assembly loaded from the start.
-        /// </summary>
-        [ModuleInitializer]
-        internal static void LoadProjectAssemblies()
-        {
-            foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "SolriVio*.dll"))
-            {
-                Assembly.Load(AssemblyName.GetAssemblyName(dll));
-            }
-        }
 
         private static string configDir()
         {
@@ -62,9 +48,17 @@ namespace SolriVio.Tests
         {
             Dictionary<string, string> files = Directory.GetFiles(configDir())
                 .ToDictionary(f => Path.GetFileNameWithoutExtension(f), f => File.ReadAllText(f));
+            // ConfigManager registers the config classes of the assemblies loaded when it is made, as
+            // Unity has every script assembly loaded from the start. A manager of its own: other
+            // tests put their own rows into the process-wide one.
+            foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "SolriVio*.dll"))
+            {
+                Assembly.Load(AssemblyName.GetAssemblyName(dll));
+            }
+            var manager = (ConfigManager)Activator.CreateInstance(typeof(ConfigManager), true);
             foreach (var file in files.Where(f => !textAssets.Contains(f.Key)))
             {
-                ConfigManager.Instance.CacheConfigContent(file.Key, file.Value);
+                manager.CacheConfigContent(file.Key, file.Value);
             }
 
             Dictionary<string, Type> registered = registeredConfigs();
@@ -72,15 +66,15 @@ namespace SolriVio.Tests
             foreach (var config in registered)
             {
                 Assert.True(files.ContainsKey(config.Key), "no file for config " + config.Key);
-                object parsed = ConfigManager.Instance.GetConfig(config.Key);
+                object parsed = manager.GetConfig(config.Key);
                 Assert.IsType(config.Value, parsed);
                 assertBinds(config.Key, JsonDocument.Parse(files[config.Key]).RootElement, config.Value);
             }
 
             // Read by name with no config class (005 AnimationClipResource, CombatUtilityClient).
-            Assert.IsType<Dictionary<string, object>>(ConfigManager.Instance.GetConfig("CharacterAnimations"));
-            Assert.NotEmpty(Assert.IsType<Dictionary<string, object>[]>(ConfigManager.Instance.GetConfig("BaseBoneOffsets")));
-            Assert.NotEmpty(Assert.IsType<Dictionary<string, object>[]>(ConfigManager.Instance.GetConfig("BackBoneOffsets")));
+            Assert.IsType<Dictionary<string, object>>(manager.GetConfig("CharacterAnimations"));
+            Assert.NotEmpty(Assert.IsType<Dictionary<string, object>[]>(manager.GetConfig("BaseBoneOffsets")));
+            Assert.NotEmpty(Assert.IsType<Dictionary<string, object>[]>(manager.GetConfig("BackBoneOffsets")));
 
             // CreateCharacterName and BanWordCore split these on newlines: an empty entry would be a
             // blank random name or a ban word that masks every text.
