@@ -209,7 +209,7 @@ namespace UnityEngine
     {
     }
 
-    [System.AttributeUsage(System.AttributeTargets.Field)]
+    [System.AttributeUsage(System.AttributeTargets.Field | System.AttributeTargets.Property)]
     public sealed class HideInInspector : System.Attribute
     {
     }
