@@ -25,7 +25,7 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public float length { get; set; }
+        public float length { get; internal set; }
     }
 
     public class AnimationState
@@ -63,7 +63,7 @@ namespace UnityEngine
         private readonly Queue<string> queued = new Queue<string>();
         private WrapMode m_WrapMode;
 
-        public AnimationClip clip { get; set; }
+        public AnimationClip clip { get; internal set; }
         public bool playAutomatically { get; set; } = true;
 
         public WrapMode wrapMode
@@ -266,15 +266,19 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Plays for its duration plus the particles' lifetime, or until stopped when it loops.</summary>
+    /// <summary>Plays for its duration plus the particles' lifetime, or until stopped when it loops; it starts
+    /// each time its object becomes active when it plays on awake.</summary>
     public class ParticleSystem : Component, ITicking
     {
         private float played;
         private bool paused;
+        private bool wasActive;
 
-        public float duration { get; set; }
-        public float startLifetime { get; set; }
-        public bool loop { get; set; }
+        internal bool playOnAwake { get; set; } = true;
+
+        public float duration { get; internal set; }
+        public float startLifetime { get; internal set; }
+        internal bool loop { get; set; }
         public bool isPlaying { get; private set; }
 
         public void Play()
@@ -302,6 +306,15 @@ namespace UnityEngine
         public bool IsAlive()
         {
             return isPlaying;
+        }
+
+        internal void Activated(bool active)
+        {
+            if (active && !wasActive && playOnAwake)
+            {
+                Play();
+            }
+            wasActive = active;
         }
 
         void ITicking.Tick(float deltaTime)

@@ -17,7 +17,10 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
         private static readonly Queue<Action> mainThread = new Queue<Action>();
+        private const float FixedStep = 0.02f;
+        [ThreadStatic]
         private static int makingAssets;
+        private static float fixedTime;
         private static bool quitSent;
 
         /// <summary>True while a bundle view is being read: objects made then are assets, not scene objects.</summary>
@@ -62,6 +65,10 @@ namespace UnityEngine
                     return;
                 }
                 active = go.activeInHierarchy;
+            }
+            if (c is ParticleSystem particles)
+            {
+                particles.Activated(active);
             }
             Behaviour b = c as Behaviour;
             if (b == null)
@@ -320,7 +327,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>One frame: Start for scripts that have not started, Update, coroutines, animations,
+        /// <summary>One frame: Start for scripts that have not started, FixedUpdate at 50 steps a second of game
+        /// time (five at most a frame), Update, coroutines, animations,
         /// LateUpdate, queued engine-thread actions, then the destroys that are due.</summary>
         internal static void RunFrame(float deltaTime)
         {
@@ -334,6 +342,12 @@ namespace UnityEngine
                     Send(mb, "Start", null, false);
                 }
             }
+            for (int steps = 0; fixedTime + FixedStep <= Time.time && steps < 5; steps++)
+            {
+                fixedTime += FixedStep;
+                CallEach(all, "FixedUpdate");
+            }
+            fixedTime = Math.Max(fixedTime, Time.time - FixedStep);
             CallEach(all, "Update");
             Coroutines.Step();
             foreach (Component c in all)
