@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using SolriVio.Client.Olympus;
+using UnityEngine;
+using Xunit;
+
+namespace SolriVio.Tests
+{
+    public class OlympusTests
+    {
+        // GUIManager is built once per process and initialised once, as the game does at start.
+        static OlympusTests()
+        {
+            GUIManager.Instance.Init();
+            GameObject camera = new GameObject("Main Camera");
+            camera.AddComponent<Camera>();
+            camera.tag = "MainCamera";
+        }
+
+        [Fact]
+        public void PanelsStackAndOnlyTheTopOneCloses()
+        {
+            GUIManager gui = GUIManager.Instance;
+            var appeared = new List<GUIPanel>();
+            var disappeared = new List<GUIPanel>();
+            gui.OnPreGUIPanelAppear += appeared.Add;
+            gui.OnGUIPanelDisappear += disappeared.Add;
+            try
+            {
+                gui.OpenGUI(GUITab.Task, Vector3.zero, null, false);
+                gui.OpenGUI(GUITab.VIP, Vector3.zero, null, false);
+                Assert.Equal(2, gui.PanelCount);
+                Assert.Equal(GUIPanel.VIP, gui.CurrentPanel);
+
+                // A panel further down may not be closed; the top one goes back to the one below.
+                gui.CloseGUI(GUIPanel.Task);
+                Assert.Equal(2, gui.PanelCount);
+                gui.CloseGUI(GUIPanel.VIP);
+                Assert.Equal(1, gui.PanelCount);
+                Assert.Equal(GUIPanel.Task, gui.CurrentPanel);
+
+                // Opening a panel that is already in the stack pops the ones above it.
+                gui.OpenGUI(GUITab.Mail, Vector3.zero, null, false);
+                gui.OpenGUI(GUITab.Setting, Vector3.zero, null, false);
+                gui.OpenGUI(GUITab.Task, Vector3.zero, null, false);
+                Assert.Equal(1, gui.PanelCount);
+                Assert.Equal(GUIPanel.Task, gui.CurrentPanel);
+
+                gui.CloseGUI(GUIPanel.Task);
+                Assert.Equal(0, gui.PanelCount);
+                Assert.False(gui.HasGUI);
+                // Only the first panel announces itself; closing the last one reports it gone.
+                Assert.Equal(new[] { GUIPanel.Task }, appeared);
+                Assert.Equal(new[] { GUIPanel.Task }, disappeared);
+            }
+            finally
+            {
+                gui.OnPreGUIPanelAppear -= appeared.Add;
+                gui.OnGUIPanelDisappear -= disappeared.Add;
+                gui.ResetGUIs();
+            }
+        }
+    }
+}
