@@ -442,7 +442,7 @@ namespace SolriVio.Client.Olympus
 
             // The refresh is offered only while tries remain and a known dragon type is set.
             if (character.DragonChallengeTimes >= DragonCore.Instance.DragonChallengeTimes
-                || !Enum.IsDefined(typeof(DragonType), character.DragonType))
+                || character.DragonType == DragonType.None)
             {
                 goButtonRefresh.SetActive(false);
                 goRewardGem.SetActive(false);
