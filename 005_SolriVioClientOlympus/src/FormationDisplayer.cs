@@ -342,7 +342,7 @@ namespace SolriVio.Client.Olympus
         public void TryManualAddFormationPet(Pet pet)
         {
             int coord = dropCoord();
-            if (draggedResource == null || draggedPet != pet || coord < 0 || !canTakeCell(coord, CanActivatePet(pet)))
+            if (draggedResource == null || draggedPet != pet || coord < 0 || !canTakeCell(coord, !IsPetInFormation(pet) && !IsPetUnuseable(pet)))
             {
                 cancelDrag();
                 return;
@@ -357,7 +357,7 @@ namespace SolriVio.Client.Olympus
         public void TryManualAddFormationCharacter()
         {
             int coord = dropCoord();
-            if (draggedResource == null || draggedPet != null || coord < 0 || !canTakeCell(coord, CanActivateCharacter()))
+            if (draggedResource == null || draggedPet != null || coord < 0 || !canTakeCell(coord, !characterInFormation && !IsCharacterUnuseable()))
             {
                 cancelDrag();
                 return;
@@ -524,14 +524,19 @@ namespace SolriVio.Client.Olympus
         }
 
         /// <summary>
-        /// A new hero may take a free cell when it can join, or push out the pet or (where allowed)
-        /// the character in a taken cell, which keeps the number of heroes.
+        /// A new hero that may join takes a free cell while there is room for one more, or pushes
+        /// out the pet or (where allowed) the character in a taken cell, which keeps the number of
+        /// heroes.
         /// </summary>
-        private bool canTakeCell(int coord, bool canJoin)
+        private bool canTakeCell(int coord, bool mayJoin)
         {
+            if (!mayJoin)
+            {
+                return false;
+            }
             if (!isCoordTaken(coord))
             {
-                return canJoin;
+                return hasRoomForHero();
             }
             if (characterInFormation && characterCoord == coord)
             {
