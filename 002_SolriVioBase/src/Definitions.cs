@@ -808,7 +808,11 @@ namespace SolriVio.Base
         /// <summary>
         /// 被动技能
         /// </summary>
-        Passive = 6
+        Passive = 6,
+        /// <summary>
+        /// 未知（没有该技能）
+        /// </summary>
+        Unknown = -1
     }
 
     //形状类型
@@ -918,7 +922,15 @@ namespace SolriVio.Base
         /// <summary>
         /// 萨坦
         /// </summary>
-        BossSaTan = 5
+        BossSaTan = 5,
+        /// <summary>
+        /// 召唤物
+        /// </summary>
+        Summon = 6,
+        /// <summary>
+        /// 建筑
+        /// </summary>
+        Building = 7
     }
 
     /// <summary>
@@ -1180,7 +1192,11 @@ namespace SolriVio.Base
         /// <summary>
         /// 魔防
         /// </summary>
-        MagicDef
+        MagicDef,
+        /// <summary>
+        /// 无
+        /// </summary>
+        None = -1
     }
 
     //蓝魔魂或潜能变化
@@ -1565,7 +1581,11 @@ namespace SolriVio.Base
         /// <summary>
         /// 减益
         /// </summary>
-        Debuff = 2
+        Debuff = 2,
+        /// <summary>
+        /// 任意类型（仅用于筛选）
+        /// </summary>
+        All = 3
     }
 
     /// <summary>
@@ -1579,7 +1599,11 @@ namespace SolriVio.Base
         WhiteDragon = 0,
         GreenDragon = 1,
         BlueDragon = 2,
-        PurpleDragon = 3
+        PurpleDragon = 3,
+        /// <summary>
+        /// 无（没有进行中的飞空艇）
+        /// </summary>
+        None = -1
     }
 
     /// <summary>

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using SolriVio.Base;
-using SolriVio.Client.Logic;
 using SolriVio.Client.Config;
+using Vector3 = UnityEngine.Vector3;
 
 namespace SolriVio.Client.Olympus
 {
@@ -59,7 +59,7 @@ namespace SolriVio.Client.Olympus
         private GameObject landmarkLeft;
         private GameObject landmarkRight;
         /// <summary>
-        /// Ranges 0 to 1 and is only refreshed while the state is NotPrepared.
+        /// Ranges 0 to 1 and is only refreshed while the state is Init.
         /// </summary>
         private float initProcess;
         private ScenarioPlayState playerState;
@@ -234,7 +234,7 @@ namespace SolriVio.Client.Olympus
 
         public List<CombatActor> GetCombatActorsByCampType(CampType campType)
         {
-            if (campType == CampType.Attack)
+            if (campType == CampType.Attacker)
                 return attackers;
             else
                 return defenders;
@@ -260,7 +260,7 @@ namespace SolriVio.Client.Olympus
         {
             var actor = new CombatActor(actorUID, actorInfo, this);
             combatActors.Add(actorUID, actor);
-            if((int)actorInfo["camp"] == (int) CampType.Attack) {
+            if((int)actorInfo["camp"] == (int) CampType.Attacker) {
                 attackers.Add(actor);
             }else{
                 defenders.Add(actor);
@@ -616,7 +616,7 @@ namespace SolriVio.Client.Olympus
                     break;
                 if (action.CurrentState == ActionState.ResourcePreloadStart)
                     break;
-                if (action.CurrentState == ActionState.NotPrepared)
+                if (action.CurrentState == ActionState.Init)
                 {
                     action.PreloadResource();
                     break;
@@ -676,7 +676,7 @@ namespace SolriVio.Client.Olympus
 
         private void RefreshInitProcess()
         {
-            if (playerState != ScenarioPlayState.NotPrepared)
+            if (playerState != ScenarioPlayState.Init)
                 return;
             if (actionsTobePlayed.Count == 0)
             {
@@ -730,7 +730,7 @@ namespace SolriVio.Client.Olympus
                 if (action.CurrentState == ActionState.ResourcePreloaded)
                 { 
                     preloadedNum++;
-                }else if (action.CurrentState == ActionState.NotPrepared 
+                }else if (action.CurrentState == ActionState.Init 
                     || action.CurrentState == ActionState.ResourcePreloadStart)
                 { 
                     maxNum++;
