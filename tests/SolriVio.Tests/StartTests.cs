@@ -1,9 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Threading;
-using SolriVio.Client.Olympus;
-using SolriVio.Player;
-using UnityEngine;
 using Xunit;
 
 namespace SolriVio.Tests
@@ -11,37 +10,46 @@ namespace SolriVio.Tests
     public class StartTests
     {
         /// <summary>
-        /// Player's first scene, run frame by frame: the Initializer loads the configs and bundles,
-        /// runs every Init and starts the stage manager, which shows the login screen.
+        /// Player, started as the README starts it, in a process of its own (the start sets up every
+        /// process-wide core and script singleton once, which other tests set up their own way): the
+        /// Initializer loads the configs and bundles and runs every Init; GameStageManager.Start, the
+        /// last of them, enters the Login stage, whose screen then shows the login panel.
         /// </summary>
         [Fact]
-        public void FirstSceneRunsTheInitChainIntoTheLoginStage()
+        public void PlayerRunsTheInitChainIntoTheLoginStage()
         {
-            // The start caches each config file once; tables other tests have already parsed are
-            // handed the files' rows afresh, as a first start finds them.
-            string configFiles = Path.Combine(FirstScene.FindRoot(AppContext.BaseDirectory), "StreamingAssets", "ConfigFiles");
-            foreach (string file in Directory.GetFiles(configFiles, "*.json"))
+            var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\"")
             {
-                TestConfig.Use(Path.GetFileNameWithoutExtension(file), File.ReadAllText(file));
-            }
-
-            FirstScene.Setup();
-            for (int frame = 0; frame < 900 && !(Initializer.Instance.InitDone && GameStageManager.Instance.IsAtStage(StageTag.Login)); frame++)
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+                StandardOutputEncoding = Encoding.UTF8,
+            };
+            using (Process player = Process.Start(start))
+            using (new Timer(_ => player.Kill(), null, 60000, Timeout.Infinite))
             {
-                FirstScene.RunFrame();
-                Thread.Sleep(1);
-            }
+                var errors = player.StandardError.ReadToEndAsync();
+                var log = new StringBuilder();
+                string line;
+                while ((line = player.StandardOutput.ReadLine()) != null)
+                {
+                    log.AppendLine(line);
+                    if (line == "[GameStage] Show new stage LoginStage")
+                    {
+                        player.StandardInput.WriteLine("screen");
+                        player.StandardInput.WriteLine("quit");
+                    }
+                }
+                player.WaitForExit();
 
-            Assert.True(Initializer.Instance.InitDone);
-            Assert.True(GameStageManager.Instance.IsAtStage(StageTag.Login));
-            Assert.True(LoginGUIBehaviour.Instance.gameObject.activeInHierarchy);
-
-            // Later tests run frames of their own without this scene.
-            foreach (GameObject root in EngineHost.Roots)
-            {
-                UnityEngine.Object.Destroy(root);
+                string output = log.ToString();
+                Assert.Equal(0, player.ExitCode);
+                Assert.Contains("[Resource] bundle ConfigFiles is done", output);
+                Assert.Contains("[GameStage] Show new stage LoginStage", output);
+                Assert.Contains("LoginStage/GUI/Login/Label_Version \"版本号：1.0.0\"", output);
+                Assert.Equal("", errors.Result);
             }
-            FirstScene.RunFrame();
         }
     }
 }
