@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> SceneObjects = new List<GameObject>();
         private static readonly List<Component> components = new List<Component>();
         private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
-        private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string), MethodInfo[]> methods = new Dictionary<(Type, string), MethodInfo[]>();
         private static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
         private static readonly Queue<Action> mainThread = new Queue<Action>();
         private const float FixedStep = 0.02f;
@@ -109,10 +109,25 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls a message method on one component. Returns whether the component has it.</summary>
+        /// <summary>Calls a message method on one component: the engine's own messages take no parameter; a sent
+        /// message goes to a one-parameter method that takes the value, or else to one without parameters.
+        /// Returns whether the component has such a method.</summary>
         internal static bool Send(Component c, string methodName, object value, bool withValue)
         {
-            MethodInfo m = FindMethod(c.GetType(), methodName);
+            MethodInfo m = null;
+            foreach (MethodInfo candidate in FindMethods(c.GetType(), methodName))
+            {
+                ParameterInfo[] parameters = candidate.GetParameters();
+                if (parameters.Length == 0 && m == null)
+                {
+                    m = candidate;
+                }
+                else if (parameters.Length == 1 && withValue && Accepts(parameters[0].ParameterType, value))
+                {
+                    m = candidate;
+                    break;
+                }
+            }
             if (m == null)
             {
                 return false;
@@ -133,6 +148,11 @@ namespace UnityEngine
             return true;
         }
 
+        private static bool Accepts(Type parameter, object value)
+        {
+            return value == null ? !parameter.IsValueType || Nullable.GetUnderlyingType(parameter) != null : parameter.IsInstanceOfType(value);
+        }
+
         /// <summary>SendMessage: every script of an active object that has the method gets the call.</summary>
         internal static bool SendToObject(GameObject go, string methodName, object value)
         {
@@ -151,30 +171,30 @@ namespace UnityEngine
             return received;
         }
 
-        /// <summary>An instance method of that name with no or one parameter, public or not, in the class or its bases.</summary>
-        private static MethodInfo FindMethod(Type type, string name)
+        /// <summary>The instance methods of that name with no or one parameter, public or not, in the class and its
+        /// bases (the class's own first).</summary>
+        private static MethodInfo[] FindMethods(Type type, string name)
         {
             var key = (type, name);
             lock (methods)
             {
-                if (methods.TryGetValue(key, out MethodInfo found))
+                if (methods.TryGetValue(key, out MethodInfo[] found))
                 {
                     return found;
                 }
-                for (Type t = type; t != null && found == null && t != typeof(Object); t = t.BaseType)
+                List<MethodInfo> list = new List<MethodInfo>();
+                for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
                 {
                     foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition)
+                        if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition
+                            && !list.Exists(x => x.GetBaseDefinition() == m.GetBaseDefinition()))
                         {
-                            found = m;
-                            if (m.GetParameters().Length == 0)
-                            {
-                                break;
-                            }
+                            list.Add(m);
                         }
                     }
                 }
+                found = list.ToArray();
                 methods[key] = found;
                 return found;
             }
