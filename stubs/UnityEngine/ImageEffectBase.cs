@@ -2,7 +2,6 @@
 // callers' use): it holds the effect's shader and makes its material; nothing is drawn.
 using UnityEngine;
 
-[RequireComponent(typeof(Camera))]
 public class ImageEffectBase : MonoBehaviour
 {
     public Shader shader;
