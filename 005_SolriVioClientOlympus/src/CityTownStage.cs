@@ -306,8 +306,9 @@ namespace SolriVio.Client.Olympus
 		
 		private void handleCombatEnded(CombatSource source, CombatResult result)
 		{
-			// Only wins open the comparison tab; losses return without opening it.
-			if (result == CombatResult.AttackerWin)
+			// Only wins whose source is not a world mission open the comparison tab; losses and
+			// mission fights return without opening it.
+			if (result == CombatResult.AttackerWin && CombatMonitor.Instance.CombatSource != CombatSource.Mission)
 			{
 				GUIManager.Instance.OpenGUI(GUITab.ForceComparison);
 			}

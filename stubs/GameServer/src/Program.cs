@@ -136,7 +136,7 @@ namespace SolriVio.GameServer
                             {
                                 new Dictionary<string, object>
                                 {
-                                    { "ServerName", ServerName }, { "State", 0 }, { "Recommended", 1 },
+                                    { "ServerName", ServerName }, { "State", "Normal" }, { "Recommended", 1 },
                                     { "Host", "127.0.0.1" }, { "Port", Port }, { "AAAPort", Port }, { "ZoneId", 1 }
                                 }
                             }
