@@ -1,4 +1,5 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System.Collections.Generic;
 using SolriVio.Message;
 using SolriVio.Base;
@@ -45,7 +46,7 @@ namespace SolriVio.Client.Olympus
 
         public static string GetDefaultCharacterModelName(RoleType role)
         {
-            return EquipmentCore.Instance.GetEquipmentModelByModelIndex(role, EquipmentType.Body, 0);
+            return EquipmentCore.Instance.GetEquipmentModelByModelIndex(role, EquipmentType.Armour, 0);
         }
 
         public static string GetDefaultWeaponName(RoleType role)
@@ -75,7 +76,7 @@ namespace SolriVio.Client.Olympus
                 }
                 else
                 {
-                    characterModelName = EquipmentCore.Instance.GetEquipmentModelByModelIndex(role, EquipmentType.Body, modelIndex);
+                    characterModelName = EquipmentCore.Instance.GetEquipmentModelByModelIndex(role, EquipmentType.Armour, modelIndex);
                 }
             }
 
@@ -105,7 +106,7 @@ namespace SolriVio.Client.Olympus
         private MiscResource nameResource;
         private GameObject duplicateWeapon;
         private Dictionary<string, AnimationClipResource> animationResources;
-        private CharacterNameType nameType = CharacterNameType.REGULAR;
+        private CharacterNameType nameType = CharacterNameType.Self;
 
         private bool isWeaponHangToBody;
 

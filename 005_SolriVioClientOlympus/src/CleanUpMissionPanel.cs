@@ -1,4 +1,5 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System.Collections.Generic;
 using SolriVio.Base;
 using SolriVio.Message;
@@ -24,14 +25,14 @@ namespace SolriVio.Client.Olympus
             base.Init();
 
             // Subscribed on Init and removed on Close, so results only reach an open panel.
-            CleanUpMissionResult.OnExecute += handleCleanUpMissionResult;
+            SolriVio.Client.Command.CleanUpMissionResult.OnExecute += handleCleanUpMissionResult;
         }
 
         public override void Close()
         {
             base.Close();
 
-            CleanUpMissionResult.OnExecute -= handleCleanUpMissionResult;
+            SolriVio.Client.Command.CleanUpMissionResult.OnExecute -= handleCleanUpMissionResult;
         }
 
         private void OnStartButtonClick()
@@ -70,7 +71,7 @@ namespace SolriVio.Client.Olympus
         {
             Character character = GameWorld.Instance.CurrentCharacter;
 
-            int missionStepReward = Formulas.CalcTotalMissionStepReward(RewardType.EXP, SelectedStage);
+            int missionStepReward = Formulas.CalcTotalMissionStepReward(RewardType.Exp, SelectedStage);
             // Remaining exp needed to level up; falls back to 1 when exp is already at max.
             int missionStepExp = character.Exp < character.MaxExp ? character.MaxExp - character.Exp : 1;
 
@@ -152,7 +153,7 @@ namespace SolriVio.Client.Olympus
                 //calc showed default value
                 Character c = GameWorld.Instance.CurrentCharacter;
 
-                int missionStepReward = Formulas.CalcTotalMissionStepReward(RewardType.EXP, SelectedStage);
+                int missionStepReward = Formulas.CalcTotalMissionStepReward(RewardType.Exp, SelectedStage);
                 int missionStepExp = c.Exp < c.MaxExp ? c.MaxExp - c.Exp : 1;
 
                 // Uses the runs needed to level up when they fit within maxTimes; otherwise the

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Client;
 using SolriVio.Base;
 using SolriVio.Message;
@@ -165,7 +166,7 @@ namespace SolriVio.Client.Olympus
 
             if (character.CurrentExpedition > character.MaxRewardedExpedition)
             {
-                OperationCore.Instance.DoOnlineOperation(OperationType.Expedition, RequestExpeditionBonus.Build());
+                OperationCore.Instance.DoOnlineOperation(OperationType.RequestExpeditionBonus, RequestExpeditionBonus.Build());
                 NewbieGuideMonitor.Instance.FireRequestExpeditionBonusEvent();
             }
             else if (character.ExchangeStrengthOfFaithRemainTimes > 0)

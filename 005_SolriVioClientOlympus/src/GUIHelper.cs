@@ -1,7 +1,7 @@
 using UnityEngine;
-using Engine.Utility;
 using SolriVio.Base;
 using SolriVio.Client;
+using SolriVio.Message;
 
 namespace SolriVio.Client.Olympus
 {
@@ -113,7 +113,7 @@ namespace SolriVio.Client.Olympus
 				ResourceAcquireAppear(Resource.Gem);
 				return; 
 			}
-			OperationCore.Instance.DoOnlineOperation(OperationType.ExchangeStrengthOfFaith, Exchange.Build(ExchangeType.ExchangeStrengthOfFaith));
+			OperationCore.Instance.DoOnlineOperation(OperationType.Exchange, Exchange.Build(ExchangeType.StrengthOfFaith));
 		}
 		
 		private static void handleOnEffectTriggered(AnimationEventBase e)

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client;
 using System.Timers;
-using OlympusClientCore;
 using Timer = SolriVio.Base.Timer;
 
 namespace SolriVio.Client.Olympus

@@ -1,4 +1,6 @@
 using UnityEngine;
+using SolriVio.Base;
+using Vector3 = UnityEngine.Vector3;
 using System.Collections.Generic;
 using System;
 using Object = UnityEngine.Object;
@@ -245,7 +247,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         private void handleOnPreStartCombat(Action todo)
         {
-            if (CombatMonitor.Instance.CombatSource == CombatSource.FromSanctuary)
+            if (CombatMonitor.Instance.CombatSource == CombatSource.Sanctuary)
             {
                 GUIManager.Instance.CloseGUI(GUIPanel.SanctuaryFormation, true, true);
             }
@@ -256,7 +258,7 @@ namespace SolriVio.Client.Olympus
 
         private void handleCombatEnded(CombatSource source, CombatResult result)
         {
-            if (CombatMonitor.Instance.CombatSource != CombatSource.FromSanctuary)
+            if (CombatMonitor.Instance.CombatSource != CombatSource.Sanctuary)
                 return;
 
             // Only ranked players get a refresh. While another GUI is open, the request is

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Client.Olympus;
@@ -182,7 +183,7 @@ namespace SolriVio.Client.Olympus
             {
                 redrawSoulOfCharacterItem();
             }
-            else if (itemType == ItemType.EquipmentUpgradeMaterial)
+            else if (itemType == ItemType.EquipMaterial)
             {
                 redrawEquipMaterialItem();
             }
@@ -442,7 +443,7 @@ namespace SolriVio.Client.Olympus
                     int neededCount = Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(me.StarLevel + 1);
                     function = string.Format(function, neededCount);
                 }
-                else if (itemType == ItemType.EquipmentUpgradeMaterial
+                else if (itemType == ItemType.EquipMaterial
                             && !ModuleUnlockCore.Instance.IsModuleUnlocked("UpgradeEquipment"))
                 {
                     int taskID = ModuleUnlockCore.Instance.GetUnlockTaskIDByModuleName("UpgradeEquipment");
