@@ -1,0 +1,140 @@
+using System;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using SolriVio.Base;
+using SolriVio.Client;
+using SolriVio.GameServer;
+using SolriVio.Message;
+using Xunit;
+
+namespace SolriVio.Tests
+{
+    /// <summary>
+    /// Login over loopback TCP: the server stand-in runs in this process on a free 127.0.0.1 port,
+    /// the client connects with its own NetworkCore and pumps events as Main.Update does.
+    /// </summary>
+    public class LoginTests
+    {
+        private static readonly int port = StartServer();
+
+        private static int StartServer()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int free = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            new Thread(() => Program.Main(new[] { free.ToString() })) { IsBackground = true }.Start();
+            Stopwatch watch = Stopwatch.StartNew();
+            while (true)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", free)) return free;
+                }
+                catch (SocketException) when (watch.Elapsed < TimeSpan.FromSeconds(10))
+                {
+                    Thread.Sleep(20);
+                }
+            }
+        }
+
+        // What the start chain does before the login stage: configs cached, then the cores that
+        // read them, then the message registries.
+        static LoginTests()
+        {
+            TestConfig.Use("Common", "{\"MaxCharacterLevel\": 10, \"MaxCharacterStarLevel\": 5, \"MaxCharactersInCitytown\": 20}");
+            TestConfig.Use("CharacterInitAttrs", "[{\"Role\": 0, \"Attack\": 10, \"Defense\": 5, \"HP\": 100, \"Speed\": 3, \"MagicDef\": 5}]");
+            TestConfig.Use("CharacterGrowthFactors", "[{\"Role\": 0, \"Level\": 1, \"HPFactor\": 1, \"AttackFactor\": 1, \"DefenseFactor\": 1, \"SpeedFactor\": 1, \"MagicDefFactor\": 1}]");
+            TestConfig.Use("CharacterStarLevels", "[{\"StarLevel\": 1, \"StarLevelFactor\": 1.0}]");
+            ConfigCore.Instance.Init();
+            LevelCore.Instance.Init();
+            // Chat is cached once per process, as the program does, by the client tests' start.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ClientTests).TypeHandle);
+            MessageCore.Instance.Init();
+            CommandCore.Instance.Init();
+        }
+
+        /// <summary>GameWorld.Init as the start does it (no current character); one connection for all tests.</summary>
+        private static void Connect()
+        {
+            GameWorld.Instance.Init();
+            if (!NetworkCore.Instance.IsConnected)
+            {
+                NetworkCore.Instance.SetServer(1, "127.0.0.1", new[] { "127.0.0.1" }, port);
+                NetworkCore.Instance.AssureConnect();
+                PumpUntil(() => NetworkCore.Instance.IsConnected);
+            }
+        }
+
+        /// <summary>Main.Update's network part, once per frame, until the condition holds.</summary>
+        private static void PumpUntil(Func<bool> done)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "no answer from the server stand-in");
+                ClientCore.Instance.Update();
+                Thread.Sleep(10);
+            }
+        }
+
+        private static void Seed(string account, string name, int level)
+        {
+            lock (Program.World.Lock)
+            {
+                CharacterState character;
+                Program.World.Create(account, name, (int)RoleType.Warrior, out character);
+                character.Level = level;
+            }
+        }
+
+        [Fact]
+        public void LoginOfAnExistingAccountSetsTheCurrentCharacter()
+        {
+            Seed("login-existing", "Brannoc", 3);
+            Connect();
+            LoginErrorCode? result = null;
+            Action<LoginErrorCode> onResult = r => result = r;
+            Client.Command.LoginCharacterResult.OnExecute += onResult;
+            try
+            {
+                NetworkCore.Instance.Send(LoginCharacter.Build("login-existing", string.Empty, "mac-1", "desktop", "os"));
+                PumpUntil(() => result.HasValue);
+            }
+            finally
+            {
+                Client.Command.LoginCharacterResult.OnExecute -= onResult;
+            }
+
+            Assert.Equal(LoginErrorCode.Success, result);
+            Client.Character character = GameWorld.Instance.CurrentCharacter;
+            Assert.Equal("Brannoc", character.Name);
+            Assert.Equal(3, character.Level);
+            Assert.True(character.Online);
+        }
+
+        [Fact]
+        public void CreatingWithATakenNameIsNameOccupiedAndLeavesNoCharacter()
+        {
+            Seed("login-owner", "Selwyn", 1);
+            Connect();
+            CreateCharacterErrorCode? result = null;
+            Action<CreateCharacterErrorCode> onResult = r => result = r;
+            Client.Command.CreateCharacterResult.OnExecute += onResult;
+            try
+            {
+                NetworkCore.Instance.Send(CreateAndLogin.Build("login-newcomer", "Selwyn", string.Empty, "mac-2", "desktop", "os", (int)RoleType.Sorceress));
+                PumpUntil(() => result.HasValue);
+            }
+            finally
+            {
+                Client.Command.CreateCharacterResult.OnExecute -= onResult;
+            }
+
+            Assert.Equal(CreateCharacterErrorCode.DuplicatedName, result);
+            Assert.Null(GameWorld.Instance.CurrentCharacter);
+        }
+    }
+}
