@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 using SolriVio.Base;
 using SolriVio.Base.Config;
@@ -15,14 +16,6 @@ namespace SolriVio.Client.Olympus
         private const string prefsKeyAutoSkill = "Prefs_Key_Auto_Skill";
         private const int maxCombatSpeed = 2;
         private const int defaultCombatSpeed = 1;
-
-        enum SkillItemState
-        {
-            Init = 0,
-            Casted,
-            WaitCast,
-            Forzen
-        }
 
         public event Action CombatBeginTweenFinished;
 
@@ -247,7 +240,7 @@ namespace SolriVio.Client.Olympus
             totalGodTrialDamageNumbers.SetEndNumber(0, 0, false);
             totalGodTrialExpNumbers.SetEndNumber(0, 0, false);
 
-            List<CombatActor> chars = scenarioPlayer.GetCombatActorsByCampType(CampType.Offense);
+            List<CombatActor> chars = scenarioPlayer.GetCombatActorsByCampType(CampType.Attacker);
             foreach (CombatActor charItem in chars)
             {
                 if (charItem.CombatantType == CombatantType.Goddess)
@@ -882,7 +875,7 @@ namespace SolriVio.Client.Olympus
             }
             CombatActor theActor = scenarioPlayer.GetCombatActorByActorUID(actorUID);
             //归位技不记入cd，因为此时手动战斗该角色action为空，加入后无法跳出回合，会卡在回合内。
-            if (skillType == Base.SkillType.Effective)
+            if (skillType == Base.SkillType.Unique)
             {
                 castActors.Add(theActor.UID);
                 redrawSkillRoot(actorUID);
@@ -967,7 +960,7 @@ namespace SolriVio.Client.Olympus
             }
 
             CombatActor sourceActor = scenarioPlayer.GetCombatActorByActorUID(sourceUID);
-            if (sourceActor.CampType == CampType.Offense)
+            if (sourceActor.CampType == CampType.Attacker)
             {
                 // Only negative HP changes caused by the offense side count as damage. Heals and
                 // damage from the defense side are ignored.
@@ -1006,7 +999,7 @@ namespace SolriVio.Client.Olympus
             CombatActor sourceActor = scenarioPlayer.GetCombatActorByActorUID(sourceUID);
             // Extra damage accumulates per combo like normal damage. The extra panel shows from
             // the first non-zero value, with no first-hit reset.
-            if (sourceActor.CampType == CampType.Offense && extraDamageValue != 0)
+            if (sourceActor.CampType == CampType.Attacker && extraDamageValue != 0)
             {
                 totalExtraDamage += extraDamageValue;
                 goTotalExtraDamage.SetActive(true);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System.Collections.Generic;
 using SolriVio;
 using SolriVio.Base;
@@ -58,7 +59,7 @@ namespace SolriVio.Client.Olympus {
 
       private bool allCombatSourcePreloaded;
 
-      private SolriVio.Client.CombatRewardPanelGUIBehaviour combatRewardPanelGUIBehaviour;
+      private SolriVio.Client.Olympus.CombatRewardPanelGUIBehaviour combatRewardPanelGUIBehaviour;
 
       #endregion
 
@@ -278,7 +279,7 @@ namespace SolriVio.Client.Olympus {
          SolriVio.Client.TitanCore.Instance.OnTitanCombatVerified += this.handleOnTitanCombatVerified;
 
 
-         var battlefieldPanelBehaviour = gui.GetComponent<SolriVio.Client.BattlefieldPanelGUIBehaviour>();
+         var battlefieldPanelBehaviour = gui.GetComponent<SolriVio.Client.Olympus.BattlefieldPanelGUIBehaviour>();
          // Play starts only when the battle-begin tween finishes, not when initialisation ends.
          battlefieldPanelBehaviour.CombatBeginTweenFinished += this.onBattleBeginTweenFinished;
       }
@@ -301,13 +302,13 @@ namespace SolriVio.Client.Olympus {
 
          // Operation targets get no info bar, so they are never added to actorInfos, and the
          // handlers that check actorInfos ignore them.
-         if (actor.CombatantType == SolriVio.Base.CombatantType.OperationTarget) {
+         if (actor.CombatantType == SolriVio.Base.CombatantType.Building) {
             return;
          }
 
          var gameObjectRef = gui.GetComponent<GameObjectRef>();
          GameObject actorInfoTemplate = null;
-         if( actor.CampType == CampType.Player ) {
+         if( actor.CampType == CampType.Attacker ) {
             actorInfoTemplate = gameObjectRef[ "AttackerInfoTemplate" ];
          } else {
             actorInfoTemplate = gameObjectRef[ "DefenderInfoTemplate" ];
@@ -430,7 +431,7 @@ namespace SolriVio.Client.Olympus {
             return;
          }
 
-         this.floatHpNumbers.AddFloatInfo( tf.gameObject, actor.BipBone.transform.position, FloatEffectType.Scale );
+         this.floatHpNumbers.AddFloatInfo( tf.gameObject, actor.BipBone.transform.position, FloatEffectType.Aura );
       }
 
       private void handleCombatTip( string actorUID, string tip ) {
@@ -494,14 +495,14 @@ namespace SolriVio.Client.Olympus {
          // for a server verification callback registered in FinishInit. Every other source reports
          // the result at once.
          switch (this.combatSource) {
-            case CombatSource.Trial:
+            case CombatSource.TrialSite:
                gui.SetActive(false);
 
-               GUIManager.Instance.OpenGUI(SolriVio.Client.GUITab.CombatReward, true);
-               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
+               GUIManager.Instance.OpenGUI(SolriVio.Client.Olympus.GUITab.CombatReward, true);
+               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
                this.combatRewardPanelGUIBehaviour.OnConfirm += onConfirmCombatReward;
 
-               if (result == CombatResult.Fail) {
+               if (result == CombatResult.DefenserWin) {
                   // The cooling delay sent is the whole seconds elapsed since the character's
                   // challenge cooling started; for example, 95.8 seconds becomes 95 after
                   // truncation.
@@ -517,28 +518,28 @@ namespace SolriVio.Client.Olympus {
 
                // Arena only reports the cooling delay when the character is actually in arena
                // cooling, unlike Trial, which reports on every failure.
-               if (result == CombatResult.Fail && SolriVio.Client.GameWorld.Instance.CurrentCharacter.IsInArenaCooling) {
+               if (result == CombatResult.DefenserWin && SolriVio.Client.GameWorld.Instance.CurrentCharacter.IsInArenaCooling) {
                   System.TimeSpan cd = System.DateTime.Now - SolriVio.Client.GameWorld.Instance.CurrentCharacter.ArenaCoolingStartTime;
                   int time = (int)cd.TotalSeconds;
                   var msg = SolriVio.Message.ArenaCoolingDelay.Build(time);
                   SolriVio.Client.NetworkCore.Instance.Send(msg);
                }
 
-               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
+               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
                // When the reward panel cannot be shown, PlayerCombatEnded is raised here directly,
                // because no confirm click will come to raise it later.
                if (this.combatRewardPanelGUIBehaviour.CanShowCombatReward()) {
-                  GUIManager.Instance.OpenGUI(SolriVio.Client.GUITab.CombatReward, true);
+                  GUIManager.Instance.OpenGUI(SolriVio.Client.Olympus.GUITab.CombatReward, true);
                   this.combatRewardPanelGUIBehaviour.OnConfirm += onConfirmCombatReward;
                } else if (PlayerCombatEnded != null) {
                   PlayerCombatEnded(combatSource, result);
                }
                break;
-            case CombatSource.DevelopmentDungeon:
+            case CombatSource.Sanctuary:
                gui.SetActive(false);
-               combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
-               GUIManager.Instance.OpenGUI(SolriVio.Client.GUITab.CombatReward, true);
-               this.combatRewardPanelGUIBehaviour.SetResult(result == CombatResult.Success);
+               combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
+               GUIManager.Instance.OpenGUI(SolriVio.Client.Olympus.GUITab.CombatReward, true);
+               this.combatRewardPanelGUIBehaviour.SetResult(result == CombatResult.AttackerWin);
                this.combatRewardPanelGUIBehaviour.OnConfirm += onConfirmSanctuaryCombatReward;
                break;
             case CombatSource.Mission:
@@ -551,16 +552,16 @@ namespace SolriVio.Client.Olympus {
                // The panel is fetched here but opened only after verification;
                // handleOnEliteMissionCombatVerified asserts that this field is set and subscribes
                // to its confirm event.
-               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
+               this.combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
                SolriVio.Client.EliteMissionCore.Instance.VerifyCombatResult();
                break;
             case CombatSource.Dragon:
                SolriVio.Client.DragonCore.Instance.VerifyCombatResult();
                break;
-            case CombatSource.GotTrial:
+            case CombatSource.GodTrial:
                SolriVio.Client.GodTrialCore.Instance.VerifyCombatResult();
                break;
-            case CombatSource.Abyss:
+            case CombatSource.Titan:
                SolriVio.Client.TitanCore.Instance.VerifyCombatResult();
                break;
             default:
@@ -574,7 +575,7 @@ namespace SolriVio.Client.Olympus {
       private void onConfirmCombatReward() {
          this.combatRewardPanelGUIBehaviour.OnConfirm -= onConfirmCombatReward;
 
-         GUIManager.Instance.CloseGUI(SolriVio.Client.GUIPanel.CombatReward, false, false);
+         GUIManager.Instance.CloseGUI(SolriVio.Client.Olympus.GUIPanel.CombatReward, false, false);
 
          if (PlayerCombatEnded != null) {
             PlayerCombatEnded(combatSource, combatResult);
@@ -584,7 +585,7 @@ namespace SolriVio.Client.Olympus {
       private void onConfirmSanctuaryCombatReward() {
          this.combatRewardPanelGUIBehaviour.OnConfirm -= onConfirmSanctuaryCombatReward;
 
-         GUIManager.Instance.CloseGUI(SolriVio.Client.GUIPanel.CombatReward, false, false);
+         GUIManager.Instance.CloseGUI(SolriVio.Client.Olympus.GUIPanel.CombatReward, false, false);
 
          var currentCharacter = SolriVio.Client.GameWorld.Instance.CurrentCharacter;
          currentCharacter.AddSanctuaryRound();
@@ -611,7 +612,7 @@ namespace SolriVio.Client.Olympus {
             }
          } else {
             SanctuaryPanelGUIBehaviour behaviour = 
-               GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.Sanctuary)
+               GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.Sanctuary)
                   as SanctuaryPanelGUIBehaviour;
             // When the series is not finished, the next sanctuary combat is requested and this
             // battlefield overlay is removed instead of reporting the outcome.
@@ -623,7 +624,7 @@ namespace SolriVio.Client.Olympus {
 
       private void handleComboStart( string actorUID, string skillName, SkillType skillType ) {
          // The skill name banner is shown only for Unique and Destroyer skills.
-         if( skillType == SkillType.Unique || skillType == SkillType.Destroyer ) {
+         if( skillType == SkillType.Unique || skillType == SkillType.Rush ) {
             goSkillName.SetActive( true );
             var lbSkillName = goSkillName.GetComponentInChildren<UILabel>();
             lbSkillName.text = skillName;
@@ -780,14 +781,14 @@ namespace SolriVio.Client.Olympus {
          OlympusDebug.Assert(GameStageManager.Instance.CurrentStage is BattlefieldStage);
          // On a failure or a draw, no reward panel is shown and the outcome is reported straight
          // away.
-         if (this.combatResult == CombatResult.Fail || this.combatResult == CombatResult.Draw) {
+         if (this.combatResult == CombatResult.DefenserWin || this.combatResult == CombatResult.DrawGame) {
             if (this.PlayerCombatEnded != null) {
                this.PlayerCombatEnded(combatSource, combatResult);
             }
             return;
          }
 
-         GUIManager.Instance.OpenGUI(SolriVio.Client.GUITab.CombatReward, true);
+         GUIManager.Instance.OpenGUI(SolriVio.Client.Olympus.GUITab.CombatReward, true);
          OlympusDebug.Assert(this.combatRewardPanelGUIBehaviour != null);
          this.combatRewardPanelGUIBehaviour.OnConfirm += onConfirmCombatReward;
       }  
@@ -817,7 +818,7 @@ namespace SolriVio.Client.Olympus {
       }
 
       private void handleOnEliteMissionBonus(Dictionary<RewardType, int> propRewards, Dictionary<int, int> itemRewards) {
-         var combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
+         var combatRewardPanelGUIBehaviour = GUIResource.GetGUIBehaviour(SolriVio.Client.Olympus.GUIPanel.CombatReward) as CombatRewardPanelGUIBehaviour;
          combatRewardPanelGUIBehaviour.SetRewardInfo(propRewards, itemRewards);
       }
 
@@ -883,7 +884,7 @@ namespace SolriVio.Client.Olympus {
       private string getCombatMapName() {
          string mapName = null;
          switch (this.combatSource) {
-            case CombatSource.Trial:
+            case CombatSource.TrialSite:
                mapName = "TrialSite01";
                break;
             case CombatSource.Arena:
@@ -907,13 +908,13 @@ namespace SolriVio.Client.Olympus {
                var character = SolriVio.Client.GameWorld.Instance.CurrentCharacter;
                mapName = SolriVio.Client.DragonCore.Instance.GetDragonMapName(character.DragonType);
                break;
-            case CombatSource.GotTrial:
+            case CombatSource.GodTrial:
                mapName = SolriVio.Client.GodTrialCore.Instance.MapName;
                break;
-            case CombatSource.Abyss:
+            case CombatSource.Titan:
                mapName = SolriVio.Client.TitanCore.Instance.BattlefieldName;
                break;
-            case CombatSource.DevelopmentDungeon:
+            case CombatSource.Sanctuary:
                mapName = "Arena01";
                break;
             default:

@@ -1,12 +1,9 @@
 using UnityEngine;
-using STGame;
+using Vector3 = UnityEngine.Vector3;
 using System;
 using System.Collections.Generic;
 using SolriVio.Base;
-using SolriVio.Client.Helper;
 using SolriVio.Client.Command;
-using OlympusClient;
-using Sociality = Common.Protocol.Sociality;
 using SolriVio.Message;
 
 namespace SolriVio.Client.Olympus
@@ -86,7 +83,7 @@ namespace SolriVio.Client.Olympus
 			GameWorld.Instance.OnCurrentCharacterSet += new Action(handleCurrentCharacterSet);
 			GameWorld.Instance.OnOtherCharacterAppear += new Action<string>(handleOtherCharacterAppear);
 			GameWorld.Instance.OnOtherCharacterDisappear += new Action<string>(handleOtherCharacterDisappear);
-            LoginCharacterResult.OnExecute += new Action<LoginErrorCode>(handleOnLoginCharacterResult);
+            SolriVio.Client.Command.LoginCharacterResult.OnExecute += new Action<LoginErrorCode>(handleOnLoginCharacterResult);
             MessageMonitor.Instance.OnModuleUnlock += new Action<string>(HandleOnModuleUnlock);
 		}
 		
@@ -359,7 +356,7 @@ namespace SolriVio.Client.Olympus
             // Own title follows the Honor module unlock; other players show a title only above
             // honour level 1.
             bool needShowHonor = needShowSelfMotifyName;
-            if(type == CharacterNameType.Other)
+            if(type == CharacterNameType.OtherPlayer)
             {
                 needShowHonor = honorLevel > 1;
             }
@@ -417,7 +414,7 @@ namespace SolriVio.Client.Olympus
 			}
 
 			CharacterResource cr = new CharacterResource(modelName, weaponName, true);
-            displayCharacterName(cr, other.Name, CharacterNameType.Other, (int)other.HonorLv);
+            displayCharacterName(cr, other.Name, CharacterNameType.OtherPlayer, (int)other.HonorLv);
 			cr.AddAnimationClip(idleAniAlias, false);
 			cr.AddAnimationClip(runAniAlias, false);
             cr.ShowShadow(true);
@@ -493,7 +490,7 @@ namespace SolriVio.Client.Olympus
 			}
 
 			CharacterResource cr = new CharacterResource(other.Surface, true);
-            displayCharacterName(cr, other.Name, CharacterNameType.Other, (int)other.HonorLv);
+            displayCharacterName(cr, other.Name, CharacterNameType.OtherPlayer, (int)other.HonorLv);
 			cr.ShowShadow(true);
 			cr.AddAnimationClip(idleAniAlias, false);
 			cr.AddAnimationClip(runAniAlias, false);
@@ -522,7 +519,7 @@ namespace SolriVio.Client.Olympus
         
         private void handleOnLoginCharacterResult(SolriVio.Base.LoginErrorCode result)
         {
-            if (result == LoginErrorCode.SUCCESS)
+            if (result == LoginErrorCode.Success)
             {
                 setCharacterShowConfig();
             }

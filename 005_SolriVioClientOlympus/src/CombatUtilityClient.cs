@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
-using SolriVio.RoundCombat.Object;
 
 namespace SolriVio.Client.Olympus
 {

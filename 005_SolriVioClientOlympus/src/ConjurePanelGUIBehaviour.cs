@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SolriVio.Client.Config;
 using SolriVio.Message;
+using Color = UnityEngine.Color;
 
 namespace SolriVio.Client.Olympus
 {
@@ -446,7 +447,7 @@ namespace SolriVio.Client.Olympus
             if (!character.IsCommonConjureFree
                 && character.Money < conjureConfig.CommonConjureCost)
             {
-                GUIHelper.ResourceAcquireAppear(Base.Resource.TYPE_MONEY);
+                GUIHelper.ResourceAcquireAppear(Base.Resource.Money);
                 return;
             }
 
@@ -474,7 +475,7 @@ namespace SolriVio.Client.Olympus
             if (!character.IsGemConjureFree
                 && character.Gem < conjureConfig.GemConjureCost)
             {
-                GUIHelper.ResourceAcquireAppear(Base.Resource.TYPE_GEM);
+                GUIHelper.ResourceAcquireAppear(Base.Resource.Gem);
                 return;
             }
 
@@ -496,7 +497,7 @@ namespace SolriVio.Client.Olympus
             // Ten-draws have no free path; the full ten-draw cost is always checked.
             if (character.Money < conjureConfig.TenCommonConjureCost)
             {
-                GUIHelper.ResourceAcquireAppear(Base.Resource.TYPE_MONEY);
+                GUIHelper.ResourceAcquireAppear(Base.Resource.Money);
                 return;
             }
             startConjure(true);
@@ -512,7 +513,7 @@ namespace SolriVio.Client.Olympus
 
             if (character.Gem < conjureConfig.TenGemConjureCost)
             {
-                GUIHelper.ResourceAcquireAppear(Base.Resource.TYPE_GEM);
+                GUIHelper.ResourceAcquireAppear(Base.Resource.Gem);
                 return;
             }
 
@@ -924,7 +925,7 @@ namespace SolriVio.Client.Olympus
         {
             int modelIndex = Character.GetModelIndexBySurface(character.Surface);
 
-            string modelPrefabName = EquipmentCore.Instance.GetEquipmentModelByModelIndex(character.Role, Base.EquipmentType.Body, modelIndex);
+            string modelPrefabName = EquipmentCore.Instance.GetEquipmentModelByModelIndex(character.Role, Base.EquipmentType.Armour, modelIndex);
             CharacterResource heroResource = new CharacterResource(modelPrefabName);
             heroResource.AddAnimationClip("Combat_Idle", false);
             heroResources.Add(heroResource);

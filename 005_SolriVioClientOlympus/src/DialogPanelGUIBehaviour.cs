@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Client.Config;
@@ -340,7 +341,7 @@ namespace SolriVio.Client.Olympus
         private void redrawBonusItem(GameObject item, string bonusType, int bonusValue, ref int labelWidth, ref int spriteWidth)
         {
             // Keys that do not parse as RewardType stay FAKE, and that entry is hidden.
-            RewardType rewardType = RewardType.FAKE;
+            RewardType rewardType = RewardType.None;
             try
             {
                 rewardType = (RewardType)Enum.Parse(typeof(RewardType), bonusType);
@@ -349,7 +350,7 @@ namespace SolriVio.Client.Olympus
             {
             }
             
-            if (rewardType == RewardType.FAKE)
+            if (rewardType == RewardType.None)
             {
                 item.SetActive(false);
                 return;
@@ -377,7 +378,7 @@ namespace SolriVio.Client.Olympus
             ItemType itemType = ItemCore.Instance.GetItemType(itemID);
             // Only pet eggs are filled in; other items keep the template icon and text, and the
             // width from the previous entry.
-            if (itemType != ItemType.PET_EGG)
+            if (itemType != ItemType.SoulOfHero)
             {
                 return;
             }

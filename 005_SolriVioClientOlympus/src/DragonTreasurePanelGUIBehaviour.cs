@@ -4,6 +4,7 @@ using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Message;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 namespace SolriVio.Client.Olympus
 {
     /// <summary>
@@ -280,7 +281,7 @@ namespace SolriVio.Client.Olympus
                 {
                     Dictionary<RewardType, int> temp = new Dictionary<RewardType, int>();
                     temp.Add(RewardType.Gem,character.DragonTotalGem);
-                    commonReward.SetRewardInfo(temp);
+                    commonReward.SetRewardInfo(temp, null);
                     goFinishCoolDown.SetActive(false);
                     goFinish.SetActive(true);
                     goGetReward.SetActive(true);
@@ -441,7 +442,7 @@ namespace SolriVio.Client.Olympus
 
             // The refresh is offered only while tries remain and a known dragon type is set.
             if (character.DragonChallengeTimes >= DragonCore.Instance.DragonChallengeTimes
-                || character.DragonType == DragonType.Unknown)
+                || !Enum.IsDefined(typeof(DragonType), character.DragonType))
             {
                 goButtonRefresh.SetActive(false);
                 goRewardGem.SetActive(false);

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SolriVio.RoundCombat.Core;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Client.Command;
@@ -225,7 +225,7 @@ namespace SolriVio.Client.Olympus {
 
                 CharacterResource cr = new CharacterResource(monsterModel);
                 cr.ShowShadow(true);
-                cr.ShowDisplayName(monsterName, isBoss ? CharacterNameType.BOSS : CharacterNameType.MONSTER);
+                cr.ShowDisplayName(monsterName, isBoss ? CharacterNameType.Boss : CharacterNameType.Enemy);
                 cr.AddAnimationClip(idleAniAlias);
                 // Runs when the model finishes loading. Only from then on is the step in monsters,
                 // and InitOK counts that.
@@ -340,14 +340,14 @@ namespace SolriVio.Client.Olympus {
             string name = string.Empty;
             switch (type)
             {
-                case RewardType.CARD_POINT:
+                case RewardType.Exp:
                     name = "Effect_Other_012_03"; break;
-                case RewardType.MONEY:
+                case RewardType.Money:
                     name = "Effect_Other_012_01"; break;
-                case RewardType.NIMBUS:
+                case RewardType.StrengthOfFaith:
                     name = "Effect_Other_012_04"; break;
-                case RewardType.SOUL_POINT:
-                case RewardType.STUFF:
+                case RewardType.BlueSoul:
+                case RewardType.Item:
                 default:
                     name = "Effect_Other_012_02"; break;
             }
@@ -563,7 +563,7 @@ namespace SolriVio.Client.Olympus {
                 rewards.Add(info);
 
                 // Each MONEY entry raises one money-changed notification.
-                if (reward.Type == RewardType.MONEY)
+                if (reward.Type == RewardType.Money)
                 {
                     Character c = GameWorld.Instance.CurrentCharacter;
                     c.TriggerMoneyChanged();
@@ -623,7 +623,7 @@ namespace SolriVio.Client.Olympus {
             GameObject monster = monsters[step];
             base.handleCombatEnded(source, result);
 
-            if(result == CombatResult.WIN)
+            if(result == CombatResult.AttackerWin)
             {
                 monster.animation.Play(dieAniAlias);
                 enableMovement(false);

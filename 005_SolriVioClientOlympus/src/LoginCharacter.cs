@@ -63,16 +63,16 @@ public class LoginCharacter : MonoBehaviour
     {
         NetworkCore.Instance.OnNetworkOpen += handleOnNetworkOpen;
         NetworkCore.Instance.OnNetworkClose += handleOnNetworkClose;
-        LoginCharacterResult.OnExecute += handleLoginCharacterResult;
-        Kickout.OnExecute += handleOnKickout;
+        SolriVio.Client.Command.LoginCharacterResult.OnExecute += handleLoginCharacterResult;
+        SolriVio.Client.Command.Kickout.OnExecute += handleOnKickout;
     }
 
     public void OnDisable()
     {
         NetworkCore.Instance.OnNetworkOpen -= handleOnNetworkOpen;
         NetworkCore.Instance.OnNetworkClose -= handleOnNetworkClose;
-        LoginCharacterResult.OnExecute -= handleLoginCharacterResult;
-        Kickout.OnExecute -= handleOnKickout;
+        SolriVio.Client.Command.LoginCharacterResult.OnExecute -= handleLoginCharacterResult;
+        SolriVio.Client.Command.Kickout.OnExecute -= handleOnKickout;
     }
 
     public void OnApplicationQuit()
@@ -230,13 +230,13 @@ public class LoginCharacter : MonoBehaviour
         GameStageManager.Instance.ChangeStage(StageTag.Login);
         CharacterManager.Instance.ClearAllCharacters();
 
-        if (type == KickoutType.BY_OTHER_CLIENT)
+        if (type == KickoutType.Replaced)
         {
-            MessageBox.Instance.Show("■ 您的账号已经在其他设备登录，请注意账号安全! ■");
+            MessageBox.Instance.Show("■ 您的账号已经在其他设备登录，请注意账号安全! ■", MessageBoxButtons.OK, null);
         }
-        else if (type == KickoutType.EXPIRED)
+        else if (type == KickoutType.TokenPastDue)
         {
-            MessageBox.Instance.Show("■ 登录过期，请重新登录 ■");
+            MessageBox.Instance.Show("■ 登录过期，请重新登录 ■", MessageBoxButtons.OK, null);
         }
     }
 
@@ -266,13 +266,13 @@ public class LoginCharacter : MonoBehaviour
     {
         switch (result)
         {
-            case LoginErrorCode.LOGIN_SUCCEED:
+            case LoginErrorCode.Success:
                 break;
-            case LoginErrorCode.FROZEN_ACCOUNT:
+            case LoginErrorCode.CharacterFrozen:
                 NotifyCore.DisplayTextNotify("■ 此角色被冻结，登录失败 ■");
                 break;
-            case LoginErrorCode.ALREADY_HAS_ROLE:
-            case LoginErrorCode.NO_ROLE:
+            case LoginErrorCode.AccountNotExist:
+            case LoginErrorCode.CharacterNotExist:
                 break;
             default:
                 NotifyCore.DisplayTextNotify("■ 登录失败 ■");

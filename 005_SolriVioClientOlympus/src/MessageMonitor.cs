@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client.Command;
 using SolriVio.Client.Config;
@@ -137,7 +138,7 @@ public class MessageMonitor : MonoBehaviour
     {
         foreach (EventModuleUnlock ev in moduleUnlockQueue)
         {
-            if (ModuleUnlockCore.Instance.GetModuleUnlockEntryType(ev.moduleName) == ModuleUnlockEntryType.NPC)
+            if (ModuleUnlockCore.Instance.GetModuleUnlockEntryType(ev.moduleName) == ModuleUnlockEntryType.Npc)
             {
                 return true;
             }
@@ -240,7 +241,7 @@ public class MessageMonitor : MonoBehaviour
 
     private void handleExpeditionStart()
     {
-        OperationCore.Instance.CompleteOnlineOperation(OperationType.ExpeditionLink);
+        OperationCore.Instance.CompleteOnlineOperation(OperationType.ExpeditionStart);
 
         GameStageManager.Instance.ChangeStage(StageTag.Expedition);
     }

@@ -1,8 +1,8 @@
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Client;
 using SolriVio.Base;
 using SolriVio.Message;
-using SolriVio.Client.Item;
 
 namespace SolriVio.Client.Olympus
 {
@@ -498,7 +498,7 @@ namespace SolriVio.Client.Olympus
             {
                 return false;
             }
-            if (behaviour.CurrentPetListSouce != PetPanelGUIBehaviour.PetPanelTab.Normal)
+            if (behaviour.CurrentPetListSouce != PetPanelGUIBehaviour.PetPanelTab.Character)
             {
                 return false;
             }

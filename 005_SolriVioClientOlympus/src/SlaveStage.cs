@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Message;
 using SolriVio.Base;
 using SolriVio.RoundCombat;
 using SolriVio.Client;
+using SlaveAttribute = SolriVio.Base.SlaveAttribute;
 
 namespace SolriVio.Client.Olympus
 {
@@ -76,13 +78,13 @@ namespace SolriVio.Client.Olympus
             if (_slavePanelGUIBehaviour.CurrentWindow == SlavePanelGUIBehaviour.WindowType.Slave)
             {
                 // update slaves
-                GameMessage msg = SolriVio.Message.RequestSlaves.Build();
+                byte[] msg = SolriVio.Message.RequestSlaves.Build();
                 NetworkCore.Instance.Send(msg);
             }
             else if (_slavePanelGUIBehaviour.CurrentWindow == SlavePanelGUIBehaviour.WindowType.CandidateOrRobSlave)
             {
                 // update candidate slaves
-                GameMessage msg = SolriVio.Message.RequestCandidateSlaves.Build();
+                byte[] msg = SolriVio.Message.RequestCandidateSlaves.Build();
                 NetworkCore.Instance.Send(msg);
             }
         }
@@ -93,14 +95,14 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         public void StartCombat()
         {
-            if (_slavePanelGUIBehaviour.ActionType == SlavePanelGUIBehaviour.SlaveActionType.Capture)
+            if (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture)
             {
                 // get candidate slave
                 SlaveAttribute slave = GameWorld.Instance.CurrentCharacter.GetCandidateSlave(_slavePanelGUIBehaviour.CandidateSlavePanel.SelectedSlaveIndex);
                 OlympusDebug.Assert(slave != null);
 
                 // set operation
-                OperationCore.Instance.DoOnlineOperation(OperationType.Slave, SolriVio.Message.StartCaptureSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, false));
+                OperationCore.Instance.DoOnlineOperation(OperationType.StartCaptureSlave, SolriVio.Message.StartCaptureSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, false));
             }
             else
             {
@@ -109,7 +111,7 @@ namespace SolriVio.Client.Olympus
                 OlympusDebug.Assert(slave != null);
 
                 // set operation
-                OperationCore.Instance.DoOnlineOperation(OperationType.Slave, SolriVio.Message.StartRobSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, true));
+                OperationCore.Instance.DoOnlineOperation(OperationType.StartCaptureSlave, SolriVio.Message.StartRobSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, true));
             }
         }
         #endregion
@@ -298,7 +300,7 @@ namespace SolriVio.Client.Olympus
                 Character character = GameWorld.Instance.CurrentCharacter;
                 OlympusDebug.Assert(character != null);
 
-                SlaveAttribute slave = (_slavePanelGUIBehaviour.ActionType == SlavePanelGUIBehaviour.SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
+                SlaveAttribute slave = (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
                 OlympusDebug.Assert(slave != null);
 
                 OlympusDebug.Assert(loadedCandidateSlaveSurfaces != null && index < loadedCandidateSlaveSurfaces.Length);
@@ -335,7 +337,7 @@ namespace SolriVio.Client.Olympus
             Character character = GameWorld.Instance.CurrentCharacter;
             OlympusDebug.Assert(character != null);
 
-            SlaveAttribute slave = (_slavePanelGUIBehaviour.ActionType == SlavePanelGUIBehaviour.SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
+            SlaveAttribute slave = (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
             OlympusDebug.Assert(slave != null);
 
             uint surface = slave.Surface;
@@ -347,7 +349,7 @@ namespace SolriVio.Client.Olympus
             sr.OnComplete += delegate()
             {
                 // detect whether candidate slave has changed
-                SlaveAttribute s = (_slavePanelGUIBehaviour.ActionType == SlavePanelGUIBehaviour.SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
+                SlaveAttribute s = (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
                 // The candidate list can be reset or replaced while the model loads; if the slot
                 // now holds a different UID or nothing, the freshly loaded model is destroyed and
                 // neither the surface cache nor the callback is touched.
@@ -577,7 +579,7 @@ namespace SolriVio.Client.Olympus
 
             // Capture is reached from this stage's slave window, so backing out returns there; rob
             // is reached from outside, so backing out leaves for the town.
-            if (_slavePanelGUIBehaviour.ActionType == SlavePanelGUIBehaviour.SlaveActionType.Capture)
+            if (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture)
             {
                 // return to slave window
                 _slavePanelGUIBehaviour.SwitchToWindow(SlavePanelGUIBehaviour.WindowType.Slave);
@@ -594,7 +596,7 @@ namespace SolriVio.Client.Olympus
             OlympusDebug.Assert(slave != null);
 
             // set operation
-            OperationCore.Instance.DoOnlineOperation(OperationType.Slave, SolriVio.Message.StartRobSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, true));
+            OperationCore.Instance.DoOnlineOperation(OperationType.StartCaptureSlave, SolriVio.Message.StartRobSlave.Build(slave.UID, _slavePanelGUIBehaviour.SelectedCageIndex, true));
         }
         private void handelOnPreStartCapture()
         {
@@ -665,7 +667,7 @@ namespace SolriVio.Client.Olympus
             if (CombatMonitor.Instance.CombatSource == CombatSource.Slave)
             {
                 // close slave formation gui
-                OperationCore.Instance.CompleteOnlineOperation(OperationType.Slave);
+                OperationCore.Instance.CompleteOnlineOperation(OperationType.StartCaptureSlave);
                 GUIManager.Instance.CloseGUI(GUIPanel.SlaveFormation);
             }
 
@@ -677,7 +679,7 @@ namespace SolriVio.Client.Olympus
         private void handleCombatEnded(CombatSource source, CombatResult result)
         {
             // The force comparison panel opens on any win, whatever the combat source.
-            if (result == CombatResult.Won)
+            if (result == CombatResult.AttackerWin)
             {
                 // open force comparison gui
                 GUIManager.Instance.OpenGUI(GUITab.ForceComparison);
@@ -690,7 +692,7 @@ namespace SolriVio.Client.Olympus
 
             // Only a failed combat from this stage brings back the cage models; success is handled
             // by the capture and rob success events.
-            if (result == CombatResult.Failed)
+            if (result == CombatResult.DefenserWin)
             {
                 // reveal slave models
                 _slavePanelGUIBehaviour.ShowSlaveModels();

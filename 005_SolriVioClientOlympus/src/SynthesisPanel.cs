@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Client.Command;
 using SolriVio.Message;
 using SolriVio.Client.Config;
@@ -124,7 +125,7 @@ namespace SolriVio.Client.Olympus
             // Each opening starts with empty navigation history.
             alternativeMats.Clear();
             composeMappingMats.Clear();
-			CleanUpMissionResult.OnExecute += handleMissionCleanUp;
+			SolriVio.Client.Command.CleanUpMissionResult.OnExecute += handleMissionCleanUp;
 			redraw();
 		}
 
@@ -138,7 +139,7 @@ namespace SolriVio.Client.Olympus
 				character.OnItemComposed -= handleEquipMatComposed;
 			}
 			currentMatId = -1;
-			CleanUpMissionResult.OnExecute -= handleMissionCleanUp;
+			SolriVio.Client.Command.CleanUpMissionResult.OnExecute -= handleMissionCleanUp;
 		}
 
 		/// <summary>
@@ -383,8 +384,8 @@ namespace SolriVio.Client.Olympus
 				NotifyCore.DisplayTextNotify("■ 合成材料不足 ■");
 				return;
 			}
-			OperationCore.Instance.DoOnlineOperation (OperationType.Item_Compose, 
-			                                          ComposeItem.Build(currentMatId,1), false);
+			OperationCore.Instance.DoOnlineOperation (OperationType.ComposeItem, 
+			                                          SolriVio.Message.ComposeItem.Build(currentMatId,1), false);
 		}
 
 		private void onClickCloseButton(){
@@ -395,7 +396,7 @@ namespace SolriVio.Client.Olympus
 		/// Ends the pending compose operation and refreshes the owned amounts.
 		/// </summary>
 		private void handleEquipMatComposed(int itemId){
-			OperationCore.Instance.CompleteOnlineOperation(OperationType.Item_Compose);
+			OperationCore.Instance.CompleteOnlineOperation(OperationType.ComposeItem);
 			redraw ();
 			if (ComposeCallBack != null) {
 				ComposeCallBack ();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using SolriVio.Base;
 using SolriVio.Client;
 using SolriVio.Message;
@@ -110,7 +111,7 @@ namespace SolriVio.Client.Olympus
 
             foreach (Transform child in numbersRoot.transform)
             {
-                int index = Utils.GetSuffixNumbers(child.gameObject.name);
+                int index = Base.Utils.GetSuffixNumbers(child.gameObject.name);
                 // Children without a numeric name suffix are not nodes.
                 if (index < 0)
                     continue;
@@ -749,7 +750,7 @@ namespace SolriVio.Client.Olympus
             Dictionary<RewardType, int> rewards = new Dictionary<RewardType, int>();
             Dictionary<int, int> itemRewards = new Dictionary<int, int>();
 
-            rewards.Add(RewardType.DemonSoul, totalSouls);
+            rewards.Add(RewardType.BlueSoul, totalSouls);
             // An itemId of -1 means the harvest gave no item, so only the soul reward is listed.
             if (itemId != -1)
                 itemRewards.Add(itemId, 1);

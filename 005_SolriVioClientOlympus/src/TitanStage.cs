@@ -199,7 +199,7 @@ namespace SolriVio.Client.Olympus
             resource.AddAnimationClip(idleAniAlias, false);
             resource.AddAnimationClip(dieAniAlias, false);
             resource.ShowShadow(true);
-            resource.ShowDisplayName(character.TitanOpponent.Name, CharacterNameType.Opponent, string.Empty, 1, false);
+            resource.ShowDisplayName(character.TitanOpponent.Name, CharacterNameType.Enemy, string.Empty, 1, false);
             opponentResource = resource;
 
             resource.OnComplete += delegate()
@@ -400,14 +400,14 @@ namespace SolriVio.Client.Olympus
         {
             Character character = GameWorld.Instance.CurrentCharacter;
 
-            if (result == CombatResult.None)
+            if (result == CombatResult.DefenserWin)
                 GUIManager.Instance.OpenGUI(GUITab.ForceComparison, true);
 
             if (CombatMonitor.Instance.CombatSource != CombatSource.Titan)
                 return;
 
-            if (result == CombatResult.PlayerWin ||
-                result == CombatResult.PlayerLose)
+            if (result == CombatResult.AttackerWin ||
+                result == CombatResult.AttackerLeave)
             {
                 character.OccupyTitanStep(missionDungeonMovement.CombatStep);
             }
@@ -420,8 +420,8 @@ namespace SolriVio.Client.Olympus
 
             base.handleCombatEnded(source, result);
 
-            if (result == CombatResult.PlayerWin ||
-                result == CombatResult.PlayerLose)
+            if (result == CombatResult.AttackerWin ||
+                result == CombatResult.AttackerLeave)
             {
                 // The finished opponent's resource is moved to the discarded list, not released,
                 // because its model is still playing the die animation; Dispose releases it later
@@ -602,7 +602,7 @@ namespace SolriVio.Client.Olympus
                 {
                     opponent.animation.PlayQueued(animationAlias);
                 }
-                opponent.animation.PlayQueued(this.idleAniAlias);
+                opponent.animation.PlayQueued(idleAniAlias);
 
                 // play by ComboAnimations without AnimationListener
                 // so we add one if target model doesn't have
