@@ -112,8 +112,19 @@ namespace UnityEngine
                     asset = texture;
                     break;
                 case ".anim":
-                    float.TryParse(File.ReadAllText(path).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out float length);
-                    asset = new AnimationClip { length = length };
+                    // First line: the length in seconds; each further line an event: TIME FUNCTION [ARGUMENT].
+                    string[] animLines = File.ReadAllLines(path);
+                    float.TryParse(animLines.Length > 0 ? animLines[0].Trim() : "", NumberStyles.Float, CultureInfo.InvariantCulture, out float length);
+                    AnimationClip animClip = new AnimationClip { length = length };
+                    for (int i = 1; i < animLines.Length; i++)
+                    {
+                        string[] parts = animLines[i].Trim().Split(' ', 3);
+                        if (parts.Length >= 2 && float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float at))
+                        {
+                            animClip.events.Add((at, parts[1], parts.Length > 2 ? parts[2] : null));
+                        }
+                    }
+                    asset = animClip;
                     break;
                 case ".wav":
                 case ".ogg":

@@ -26,6 +26,21 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; internal set; }
+
+        /// <summary>The clip's animation events (time, function, string argument), as the clip asset holds them.</summary>
+        internal readonly List<(float time, string function, string argument)> events = new List<(float, string, string)>();
+
+        /// <summary>Sends the events whose time lies in (from, to], and at 0 when from is 0, to the animated object.</summary>
+        internal void SendEvents(GameObject target, float from, float to)
+        {
+            foreach (var e in events)
+            {
+                if ((e.time > from || (from == 0f && e.time == 0f)) && e.time <= to)
+                {
+                    target.SendMessage(e.function, e.argument, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+        }
     }
 
     public class AnimationState
@@ -201,9 +216,15 @@ namespace UnityEngine
                 {
                     continue;
                 }
+                float before = s.time;
                 s.time += deltaTime * s.speed;
                 WrapMode mode = s.wrapMode;
                 bool ended = s.speed >= 0f ? s.time >= s.length : s.time <= 0f;
+                if (s.speed > 0f && s.clip != null && s.length > 0f)
+                {
+                    float from = before % s.length, to = mode == WrapMode.Loop ? s.time % s.length : Math.Min(s.time, s.length);
+                    s.clip.SendEvents(gameObject, from, to < from ? s.length : to);
+                }
                 if (ended && (mode == WrapMode.Default || mode == WrapMode.Once))
                 {
                     s.enabled = false;
