@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's bridge to the phone's Java side (plain stand-in, not the Java SDKs). A sign-in
 // call (qqLogin, wxLogin, autoLogin) answers on the engine's thread, as the Java side would, by sending
-// loginCallBack to the object that holds the TencentCallback script, with a test account made here; autoLogin
+// loginCallBack to the object that holds the TencentCallback script, with a test account made here (TESTUSER0001,
+// or the environment's SOLRIVIO_TEST_ACCOUNT, so that two Players sign in as two phones would); autoLogin
 // answers failure until a sign-in happened in this run. pay always answers unpaid. Every other call
 // (reporting, init) does nothing.
 using System.Collections.Generic;
@@ -66,7 +67,7 @@ namespace UnityEngine
             signedInType = type;
             Answer("loginCallBack", new Dictionary<string, string>
             {
-                { "status", "1" }, { "userId", "TESTUSER0001" }, { "userKey", "test-user-key" }, { "openKey", "test-open-key" },
+                { "status", "1" }, { "userId", System.Environment.GetEnvironmentVariable("SOLRIVIO_TEST_ACCOUNT") ?? "TESTUSER0001" }, { "userKey", "test-user-key" }, { "openKey", "test-open-key" },
                 { "payToken", "test-pay-token" }, { "pf", "desktop" }, { "pfKey", "test-pf-key" }, { "sessionId", "openid" },
                 { "sessionType", "kp_actoken" }, { "type", type }, { "memo", "test account" },
             });
