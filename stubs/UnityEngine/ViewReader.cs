@@ -171,7 +171,7 @@ namespace UnityEngine
         }
 
         /// <summary>A value of the given type from its text: "string", number, true/false, enum name, @path,
-        /// (x, y[, z[, w]]) or [a, b, ...].</summary>
+        /// (x, y[, z[, w]]), [a, b, ...] or {Field: value, ...}.</summary>
         private static object Parse(string text, Type type, Dictionary<string, GameObject> objects)
         {
             text = text.Trim();
@@ -198,6 +198,18 @@ namespace UnityEngine
                     list.Add(item);
                 }
                 return list;
+            }
+            if (text.StartsWith("{"))
+            {
+                // A [Serializable] class: {Field: value, ...}
+                object value = Activator.CreateInstance(type);
+                foreach (string pair in Split(text.Substring(1, text.Length - 2)))
+                {
+                    int colon = pair.IndexOf(':');
+                    FieldInfo field = type.GetField(pair.Substring(0, colon).Trim(), Members);
+                    field.SetValue(value, Parse(pair.Substring(colon + 1), field.FieldType, objects));
+                }
+                return value;
             }
             if (text.StartsWith("@"))
             {
@@ -260,11 +272,11 @@ namespace UnityEngine
                 {
                     quoted = !quoted;
                 }
-                else if (!quoted && (c == '[' || c == '('))
+                else if (!quoted && (c == '[' || c == '(' || c == '{'))
                 {
                     depth++;
                 }
-                else if (!quoted && (c == ']' || c == ')'))
+                else if (!quoted && (c == ']' || c == ')' || c == '}'))
                 {
                     depth--;
                 }
