@@ -90,29 +90,65 @@ namespace SolriVio.Tests
             }
         }
 
-        [Fact]
-        public void LoginOfAnExistingAccountSetsTheCurrentCharacter()
+        /// <summary>Sends LoginCharacter as LoginCharacter.startLoginCharacterImp does and waits for its result.</summary>
+        private static LoginErrorCode? Login(string account)
         {
-            Seed("login-existing", "Brannoc", 3);
-            Connect();
             LoginErrorCode? result = null;
             Action<LoginErrorCode> onResult = r => result = r;
             Client.Command.LoginCharacterResult.OnExecute += onResult;
             try
             {
-                NetworkCore.Instance.Send(LoginCharacter.Build("login-existing", string.Empty, "mac-1", "desktop", "os"));
+                NetworkCore.Instance.Send(LoginCharacter.Build(account, string.Empty, "mac-" + account, "desktop", "os"));
                 PumpUntil(() => result.HasValue);
             }
             finally
             {
                 Client.Command.LoginCharacterResult.OnExecute -= onResult;
             }
+            return result;
+        }
 
-            Assert.Equal(LoginErrorCode.Success, result);
+        [Fact]
+        public void LoginOfAnExistingAccountSetsTheCurrentCharacter()
+        {
+            Seed("login-existing", "Brannoc", 3);
+            Connect();
+
+            Assert.Equal(LoginErrorCode.Success, Login("login-existing"));
             Client.Character character = GameWorld.Instance.CurrentCharacter;
             Assert.Equal("Brannoc", character.Name);
             Assert.Equal(3, character.Level);
             Assert.True(character.Online);
+        }
+
+        [Fact]
+        public void AnotherCharacterEnteringTheTownAppearsInTheWorld()
+        {
+            Seed("login-resident", "Oswin", 2);
+            Seed("login-visitor", "Maelis", 4);
+            Connect();
+            Assert.Equal(LoginErrorCode.Success, Login("login-resident"));
+            NetworkCore.Instance.Send(EnterCityTown.Build(0, 0f, 0f, 0f, 0f, 0f, 0f, 1f));
+            string visitorUID = Program.World.FindUID("login-visitor");
+
+            // The visitor is a second phone: its own connection, frames written as Connection does.
+            using (TcpClient visitor = new TcpClient("127.0.0.1", port))
+            {
+                NetworkStream stream = visitor.GetStream();
+                foreach (byte[] message in new[] { LoginCharacter.Build("login-visitor", string.Empty, "mac-v", "desktop", "os"),
+                    EnterCityTown.Build(0, 1f, 0f, 1f, 0f, 0f, 0f, 1f) })
+                {
+                    byte[] frame = new byte[message.Length + 4];
+                    frame[0] = (byte)'S';
+                    frame[1] = (byte)'M';
+                    Buffer.BlockCopy(BitConverter.GetBytes((short)frame.Length), 0, frame, 2, 2);
+                    Buffer.BlockCopy(message, 0, frame, 4, message.Length);
+                    stream.Write(frame, 0, frame.Length);
+                }
+                PumpUntil(() => GameWorld.Instance.GetOtherCharacter(visitorUID) != null);
+            }
+
+            Assert.Equal("Maelis", GameWorld.Instance.GetOtherCharacter(visitorUID).Name);
         }
 
         [Fact]
