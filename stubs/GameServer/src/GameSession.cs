@@ -12,7 +12,7 @@ using SolriVio.Message;
 
 namespace SolriVio.GameServer
 {
-    public class GameSession
+    public partial class GameSession
     {
         private const int PingSeconds = 30;
 

@@ -8,7 +8,7 @@ using SolriVio.Base;
 
 namespace SolriVio.GameServer
 {
-    public class CharacterState
+    public partial class CharacterState
     {
         public string Account;
         public string UID;
