@@ -6,6 +6,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.Json;
 using Timer = System.Threading.Timer;
 using SolriVio.Base;
 using SolriVio.Message;
@@ -221,6 +223,17 @@ namespace SolriVio.GameServer
             Character = character;
             Send(CharacterUIDInfo.Build(character.UID));
             Send(SolriVio.Message.CharacterInfo.Build(character.Fields()));
+            // The role's skills (CharacterSkills row) at level 1; the client's SkillsInfo holds only what is sent.
+            foreach (JsonElement row in world.Configs.Rows("CharacterSkills"))
+            {
+                if (GameConfigs.Int(row, "Role", -1) != (int)character.Role) continue;
+                foreach (string key in new[] { "BasicSkill", "NormalSkills", "UniqueSkills" })
+                {
+                    JsonElement v = row.GetProperty(key);
+                    foreach (JsonElement id in v.ValueKind == JsonValueKind.Array ? v.EnumerateArray().ToArray() : new[] { v })
+                        Send(SolriVio.Message.SkillInfo.Build(id.GetInt32(), 1));
+                }
+            }
             Send(CharacterInfoEnd.Build());
             Send(LoginCharacterResult.Build(LoginErrorCode.Success));
             trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);
