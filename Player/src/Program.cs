@@ -38,6 +38,7 @@ namespace SolriVio.Player
                     linesHeldUntil = clock.Elapsed.TotalSeconds + Touch.Execute(line, Console.Out);
                 }
                 FirstScene.RunFrame();
+                EngineHost.SetMouseButton(0, false);
                 if (EngineHost.QuitRequested)
                 {
                     return;

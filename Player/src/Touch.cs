@@ -27,6 +27,8 @@ namespace SolriVio.Player
                     GameObject target = find(argument, output);
                     if (target != null)
                     {
+                        // The finger stays down for the next frame, where scenes read the held button.
+                        EngineHost.SetMouseButton(0, true);
                         UICamera.Click(target);
                     }
                     break;

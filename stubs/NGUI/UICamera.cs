@@ -101,6 +101,9 @@ public class UICamera : MonoBehaviour
 			currentTouch.current = go;
 			currentTouch.pressed = go;
 			hoveredObject = go;
+			// The ray of the touch hits the object's collider, as the event camera's raycast does.
+			Collider c = go == null ? null : go.GetComponent<Collider>();
+			if (c != null) Physics.Raycast(c.bounds.center + Vector3.up * 1000f, Vector3.down, out lastHit, float.PositiveInfinity, 1 << go.layer);
 		}
 		if (pressed) selectedObject = go;
 		Notify(go, "OnPress", pressed);
