@@ -218,7 +218,7 @@ namespace SolriVio.Client
             if (verifyResult)
             {
                 //Character wins.
-                if (combat.CombatSummary.Result == CombatResult.AttackerWin || combat.CombatSummary.Result == CombatResult.AttackerLeave)
+                if (combat.CombatSummary.Result == CombatResult.AttackerWin || combat.CombatSummary.Result == CombatResult.DrawGame)
                 {
                     GameWorld.Instance.CurrentCharacter.ChallengeTitanOpponentSucceeded();
                 }
@@ -259,9 +259,9 @@ namespace SolriVio.Client
                     Alive = !attacker.IsDead
                 };
 
-                // An escape counts every combatant as dead with full HP lost and zero rage. For
-                // example, BaseHp 500 gives LostHp 500.
-                if (combat.CombatSummary.Result == CombatResult.AttackerLeave)
+                // A draw (both sides fell) counts every combatant as dead with full HP lost and zero
+                // rage. For example, BaseHp 500 gives LostHp 500.
+                if (combat.CombatSummary.Result == CombatResult.DrawGame)
                 {
                     tci.Rage = 0;
                     tci.LostHp = attacker.BaseHp;
@@ -299,7 +299,7 @@ namespace SolriVio.Client
                     Alive = !defender.IsDead
                 };
 
-                if (combat.CombatSummary.Result == CombatResult.AttackerLeave)
+                if (combat.CombatSummary.Result == CombatResult.DrawGame)
                 {
                     tci.Rage = 0;
                     tci.LostHp = defender.BaseHp;

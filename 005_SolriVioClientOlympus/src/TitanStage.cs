@@ -407,7 +407,7 @@ namespace SolriVio.Client.Olympus
                 return;
 
             if (result == CombatResult.AttackerWin ||
-                result == CombatResult.AttackerLeave)
+                result == CombatResult.DrawGame)
             {
                 character.OccupyTitanStep(missionDungeonMovement.CombatStep);
             }
@@ -421,7 +421,7 @@ namespace SolriVio.Client.Olympus
             base.handleCombatEnded(source, result);
 
             if (result == CombatResult.AttackerWin ||
-                result == CombatResult.AttackerLeave)
+                result == CombatResult.DrawGame)
             {
                 // The finished opponent's resource is moved to the discarded list, not released,
                 // because its model is still playing the die animation; Dispose releases it later
