@@ -1,0 +1,420 @@
+// Part of the plain stand-in for the game's server: the answers for galaxy, honor, explore,
+// expedition, dragon, titan, elite missions and clean-up (sweep), computed from the request, the
+// character's state below and the client's config tables.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using SolriVio.Base;
+using SolriVio.Message;
+
+namespace SolriVio.GameServer
+{
+    public partial class CharacterState
+    {
+        public int Potential;
+        public int GalaxyLevel;
+        public int[] GalaxyBonus = new int[5];
+        public int Honor;
+        public bool CanTakeHonorReward = true;
+        public int ExploreTimes = -1;
+        public int ExploreExp;
+        public int StrengthOfFaith;
+        public int MaxExpedition;
+        public int CurrentExpedition = -1;
+        public string CurrentExpeditionMap = string.Empty;
+        public int CurrentExpeditionStep = -1;
+        public int MaxRewardedExpeditionStep = -1;
+        public List<int> OccupiedExpeditionSteps = new List<int>();
+        public int DragonChallengeTimes = -1;
+        public int DragonTotalGem;
+        public int DragonType;
+        public int DragonMonsterGroup = -1;
+        public DateTime DragonCoolingEnd = DateTime.MinValue;
+        public int CurrentTitanStep = -1;
+        public List<int> OccupiedTitanSteps = new List<int>();
+        public int TitanResetTimes;
+        public Dictionary<int, int> EliteChallengeRecords = new Dictionary<int, int>();
+        public Dictionary<int, int> EliteResetTimes = new Dictionary<int, int>();
+    }
+
+    public partial class GameSession
+    {
+        private void info(params object[] fields)
+        {
+            Send(SolriVio.Message.CharacterInfo.Build(fields));
+            trace("CharacterInfo", string.Join(" ", fields));
+        }
+
+        #region Galaxy, honor
+
+        /// <summary>
+        /// ActivateGalaxyNode(nodeLevel): the next node of GalaxyNodes, paid with Potential
+        /// (Formulas.CalcPotentialCostForGalaxyLevel); its bonus joins the stat of its BonusType
+        /// (PropBonusType: Attack, Defense, Hp, Speed, MagicDef). The result comes back only as fields.
+        /// </summary>
+        private void onActivateGalaxyNode(object[] args)
+        {
+            if (Character == null) return;
+            int level = (int)args[0];
+            JsonElement? node = world.Configs.Rows("GalaxyNodes").Where(r => GameConfigs.Int(r, "Level", -1) == level).Cast<JsonElement?>().FirstOrDefault();
+            int cost = Formulas.CalcPotentialCostForGalaxyLevel(level, world.Configs.Value("Common", "GalaxyUpgradeInterval", 1));
+            if (level != Character.GalaxyLevel + 1 || !node.HasValue || Character.Potential < cost) return;
+            Character.Potential -= cost;
+            int type = GameConfigs.Int(node.Value, "BonusType", -1);
+            if (type >= 0 && type < Character.GalaxyBonus.Length) Character.GalaxyBonus[type] += GameConfigs.Int(node.Value, "BonusValue", 0);
+            Character.GalaxyLevel = level;
+            int[] b = Character.GalaxyBonus;
+            info("Potential", Character.Potential, "GalaxyAtk", b[(int)PropBonusType.Attack], "GalaxyDef", b[(int)PropBonusType.Defense],
+                "GalaxyHp", b[(int)PropBonusType.Hp], "GalaxySpeed", b[(int)PropBonusType.Speed], "GalaxyMagicDef", b[(int)PropBonusType.MagicDef],
+                "GalaxyLevel", level);
+        }
+
+        /// <summary>UpgradeHonorLevel: Formulas.CalcHonorLvUpgradeCost honor, up to Common.MaxHonorLevel.</summary>
+        private void onUpgradeHonorLevel(object[] args)
+        {
+            if (Character == null) return;
+            int cost = Formulas.CalcHonorLvUpgradeCost(Character.HonorLv);
+            if (Character.HonorLv >= world.Configs.Value("Common", "MaxHonorLevel", 0) || Character.Honor < cost) return;
+            Character.Honor -= cost;
+            Character.HonorLv++;
+            info("Honor", Character.Honor, "HonorLv", Character.HonorLv);
+        }
+
+        /// <summary>TakeHonorReward: the daily money of the honor level (Formulas.CalcHonorMoneyReward), once.</summary>
+        private void onTakeHonorReward(object[] args)
+        {
+            if (Character == null || !Character.CanTakeHonorReward) return;
+            Character.CanTakeHonorReward = false;
+            Character.Money += Formulas.CalcHonorMoneyReward(Character.HonorLv);
+            Send(TakeHonorReward.Build());
+            info("Money", Character.Money, "CanTakeHonorReward", false);
+        }
+
+        #endregion
+
+        #region Explore
+
+        /// <summary>RequestExploreInfo: the explore fields (full Common.MaxExploreTimes at first), then ExploreInfoEnd.</summary>
+        private void onRequestExploreInfo(object[] args)
+        {
+            if (Character == null) return;
+            if (Character.ExploreTimes < 0) Character.ExploreTimes = world.Configs.Value("Common", "MaxExploreTimes", 0);
+            info("ExploreTimes", Character.ExploreTimes, "ExploreExp", Character.ExploreExp, "ExploreTimesRecoveringDuration", 0f);
+            Send(ExploreInfoEnd.Build());
+            trace("ExploreInfoEnd");
+        }
+
+        /// <summary>
+        /// StartExplore: one explore time for an ExploreEvents row drawn by Weight; its reward
+        /// (RewardType x Amount) and the explore experience (Formulas.CalcExploreRewardExp with a
+        /// critical multiple) are given. ExploreFailed when no times or no events are left.
+        /// </summary>
+        private void onStartExplore(object[] args)
+        {
+            if (Character == null) return;
+            List<JsonElement> events = world.Configs.Rows("ExploreEvents").Where(r => GameConfigs.Int(r, "Weight", 0) > 0).ToList();
+            if (Character.ExploreTimes <= 0 || events.Count == 0)
+            {
+                Send(ExploreFailed.Build());
+                trace("ExploreFailed", "times " + Character.ExploreTimes + ", events " + events.Count);
+                return;
+            }
+            int draw = random.Next(events.Sum(r => GameConfigs.Int(r, "Weight", 0)));
+            JsonElement chosen = events.First(r => (draw -= GameConfigs.Int(r, "Weight", 0)) < 0);
+            var props = new Dictionary<RewardType, int>();
+            RewardType type = (RewardType)GameConfigs.Int(chosen, "RewardType", 0);
+            if (type != RewardType.None) props[type] = GameConfigs.Int(chosen, "Amount", 0);
+            int exp = Formulas.CalcExploreRewardExp(Character.ExploreExp, Formulas.CalcExploreCritcalMultiple());
+            props[RewardType.Exp] = props.ContainsKey(RewardType.Exp) ? props[RewardType.Exp] + exp : exp;
+            Character.ExploreTimes--;
+            Character.ExploreExp += Formulas.CalcPerExploreExp();
+            give(props);
+            Send(ExploreSucceed.Build(GameConfigs.Int(chosen, "ID", 0), props, new Dictionary<int, int>()));
+            trace("ExploreSucceed", "event " + GameConfigs.Int(chosen, "ID", 0));
+            info("ExploreTimes", Character.ExploreTimes, "ExploreExp", Character.ExploreExp, "Exp", Character.Exp, "Money", Character.Money,
+                "Gem", Character.Gem, "Honor", Character.Honor, "StrengthOfFaith", Character.StrengthOfFaith);
+        }
+
+        /// <summary>Adds prop rewards to the character's state (the kinds the state holds).</summary>
+        private void give(Dictionary<RewardType, int> props)
+        {
+            foreach (var kv in props)
+            {
+                switch (kv.Key)
+                {
+                    case RewardType.Exp: Character.Exp += kv.Value; break;
+                    case RewardType.Money: Character.Money += kv.Value; break;
+                    case RewardType.Gem: Character.Gem += kv.Value; break;
+                    case RewardType.Honor: Character.Honor += kv.Value; break;
+                    case RewardType.StrengthOfFaith: Character.StrengthOfFaith += kv.Value; break;
+                    case RewardType.Vitality: Character.Vitality += kv.Value; break;
+                }
+            }
+        }
+
+        #endregion
+
+        #region Expedition
+
+        private object[] expeditionFields()
+        {
+            return new object[]
+            {
+                "MaxExpedition", Character.MaxExpedition, "CurrentExpeditionMap", Character.CurrentExpeditionMap,
+                "CurrentExpeditionStep", Character.CurrentExpeditionStep, "MaxRewardedExpeditionStep", Character.MaxRewardedExpeditionStep,
+                "OccupiedExpeditionSteps", Character.OccupiedExpeditionSteps.ToArray(), "CurrentExpedition", Character.CurrentExpedition
+            };
+        }
+
+        /// <summary>
+        /// ExpeditionStart: a running expedition goes on; else the next stage (MaxExpedition, up to
+        /// Expedition.MaxStage) starts on the first step of the map of its ExpeditionEnemies row.
+        /// </summary>
+        private void onExpeditionStart(object[] args)
+        {
+            if (Character == null) return;
+            if (Character.CurrentExpedition < 0)
+            {
+                List<JsonElement> enemies = world.Configs.Rows("ExpeditionEnemies").ToList();
+                int stage = Math.Min(Character.MaxExpedition, world.Configs.Value("Expedition", "MaxStage", 0));
+                string map = enemies.Count == 0 ? null : GameConfigs.Str(enemies[stage % enemies.Count], "MapName");
+                JsonElement? mapRow = world.Configs.Rows("MissionMaps").Where(r => GameConfigs.Str(r, "MapName") == map).Cast<JsonElement?>().FirstOrDefault();
+                if (!mapRow.HasValue) return;
+                Send(ResetExpeditionProgress.Build());
+                Character.CurrentExpedition = stage;
+                Character.CurrentExpeditionMap = map;
+                Character.CurrentExpeditionStep = GameConfigs.Int(mapRow.Value, "FirstStep", 0);
+                Character.MaxRewardedExpeditionStep = -1;
+                Character.OccupiedExpeditionSteps = new List<int> { Character.CurrentExpeditionStep };
+            }
+            info(expeditionFields());
+            Send(ExpeditionStart.Build());
+            trace("ExpeditionStart", "stage " + Character.CurrentExpedition + " on " + Character.CurrentExpeditionMap);
+        }
+
+        /// <summary>
+        /// ExpeditionMoveStep(step), an offline operation: the client has already paid the step's
+        /// money (Expedition step or boss reward) and occupied it; the state follows.
+        /// </summary>
+        private void onExpeditionMoveStep(object[] args)
+        {
+            if (Character == null || Character.CurrentExpedition < 0) return;
+            int step = (int)args[0];
+            Character.CurrentExpeditionStep = step;
+            if (step > 0 && step > Character.MaxRewardedExpeditionStep)
+            {
+                int reward = world.Configs.Value("Expedition", "StepRewardBase", 0) + Character.CurrentExpedition * world.Configs.Value("Expedition", "StepRewardTimes", 0);
+                JsonElement? mapRow = world.Configs.Rows("MissionMaps").Where(r => GameConfigs.Str(r, "MapName") == Character.CurrentExpeditionMap).Cast<JsonElement?>().FirstOrDefault();
+                if (mapRow.HasValue && GameConfigs.Int(mapRow.Value, "FinalStep", -1) == step) reward *= world.Configs.Value("Expedition", "BossRewardTimes", 1);
+                Character.Money += reward;
+                Character.MaxRewardedExpeditionStep = step;
+            }
+            if (!Character.OccupiedExpeditionSteps.Contains(step)) Character.OccupiedExpeditionSteps.Add(step);
+        }
+
+        /// <summary>
+        /// RequestExpeditionBonus: at the map's final step the stage is done, strength of faith
+        /// (Expedition.ExpeditionRewardTimes x the step reward) is given and the next stage opens.
+        /// </summary>
+        private void onRequestExpeditionBonus(object[] args)
+        {
+            if (Character == null || Character.CurrentExpedition < 0) return;
+            JsonElement? mapRow = world.Configs.Rows("MissionMaps").Where(r => GameConfigs.Str(r, "MapName") == Character.CurrentExpeditionMap).Cast<JsonElement?>().FirstOrDefault();
+            if (!mapRow.HasValue || !Character.OccupiedExpeditionSteps.Contains(GameConfigs.Int(mapRow.Value, "FinalStep", -1))) return;
+            int faith = world.Configs.Value("Expedition", "ExpeditionRewardTimes", 1)
+                * (world.Configs.Value("Expedition", "StepRewardBase", 0) + Character.CurrentExpedition * world.Configs.Value("Expedition", "StepRewardTimes", 0));
+            Character.StrengthOfFaith += faith;
+            Character.MaxExpedition = Math.Max(Character.MaxExpedition, Character.CurrentExpedition + 1);
+            Character.CurrentExpedition = -1;
+            Character.CurrentExpeditionMap = string.Empty;
+            Character.CurrentExpeditionStep = -1;
+            Character.MaxRewardedExpeditionStep = -1;
+            Character.OccupiedExpeditionSteps.Clear();
+            Send(ExpeditionBonus.Build(faith));
+            Send(ResetExpeditionProgress.Build());
+            info(new object[] { "StrengthOfFaith", Character.StrengthOfFaith, "Money", Character.Money }.Concat(expeditionFields()).ToArray());
+        }
+
+        #endregion
+
+        #region Dragon
+
+        private int dragonCoolingSeconds()
+        {
+            return Math.Max(0, (int)Math.Ceiling((Character.DragonCoolingEnd - DateTime.Now).TotalSeconds));
+        }
+
+        /// <summary>A drawn DragonInfos row's Type and a drawn MonsterGroups group (-1: no rows).</summary>
+        private void drawDragon()
+        {
+            List<JsonElement> dragons = world.Configs.Rows("DragonInfos").ToList();
+            List<JsonElement> groups = world.Configs.Rows("MonsterGroups").ToList();
+            Character.DragonType = dragons.Count == 0 ? -1 : GameConfigs.Int(dragons[random.Next(dragons.Count)], "Type", -1);
+            Character.DragonMonsterGroup = groups.Count == 0 ? -1 : GameConfigs.Int(groups[random.Next(groups.Count)], "GroupID", -1);
+        }
+
+        /// <summary>DragonRequireData: cooling, remaining seconds, challenge times (DragonCommon), gems won, the dragon.</summary>
+        private void onDragonRequireData(object[] args)
+        {
+            if (Character == null) return;
+            if (Character.DragonChallengeTimes < 0)
+            {
+                Character.DragonChallengeTimes = world.Configs.Value("DragonCommon", "DragonChallengeTimes", 0);
+                drawDragon();
+            }
+            int seconds = dragonCoolingSeconds();
+            Send(DragonRecieveData.Build(seconds > 0, seconds, Character.DragonChallengeTimes, Character.DragonTotalGem, Character.DragonType, Character.DragonMonsterGroup));
+            trace("DragonRecieveData", "type " + Character.DragonType + ", times " + Character.DragonChallengeTimes + ", cooling " + seconds);
+        }
+
+        /// <summary>DragonRequireRefresh: another dragon for DragonCommon.DragonRefreshGemCost gems.</summary>
+        private void onDragonRequireRefresh(object[] args)
+        {
+            if (Character == null) return;
+            int cost = world.Configs.Value("DragonCommon", "DragonRefreshGemCost", 0);
+            if (Character.Gem < cost) return;
+            Character.Gem -= cost;
+            drawDragon();
+            Send(DragonRecieveRefresh.Build(Character.DragonType, Character.DragonMonsterGroup));
+            info("Gem", Character.Gem);
+        }
+
+        /// <summary>DragonClearCoolingTime: ends the cooling for DragonCommon.DragonClearCoolTimeGemCost gems.</summary>
+        private void onDragonClearCoolingTime(object[] args)
+        {
+            if (Character == null || dragonCoolingSeconds() == 0) return;
+            int cost = world.Configs.Value("DragonCommon", "DragonClearCoolTimeGemCost", 0);
+            if (Character.Gem < cost) return;
+            Character.Gem -= cost;
+            Character.DragonCoolingEnd = DateTime.MinValue;
+            Send(DragonClearCoolingTime.Build());
+            info("Gem", Character.Gem);
+        }
+
+        #endregion
+
+        #region Titan
+
+        /// <summary>
+        /// RequestTitanInfo: the titan fields, the character on the first step of Titan.MapName
+        /// until the progress is reset, then TitanInfoEnd.
+        /// </summary>
+        private void onRequestTitanInfo(object[] args)
+        {
+            if (Character == null) return;
+            if (Character.CurrentTitanStep < 0) startTitan();
+            info("MaxTitanResetTimes", world.Configs.Value("Titan", "MaxResetTimesPerDay", 0), "TitanResetTimes", Character.TitanResetTimes,
+                "CurrentTitanStep", Character.CurrentTitanStep, "OccupiedTitanSteps", Character.OccupiedTitanSteps.ToArray(),
+                "TitanRewardTakenSteps", new int[0], "IsFirstTitanCombat", Character.OccupiedTitanSteps.Count <= 1, "TitanProgress", Character.OccupiedTitanSteps.Count - 1);
+            Send(TitanInfoEnd.Build());
+            trace("TitanInfoEnd");
+        }
+
+        private void startTitan()
+        {
+            string map = world.Configs.Rows("Titan").Select(r => GameConfigs.Str(r, "MapName")).FirstOrDefault();
+            JsonElement? mapRow = world.Configs.Rows("MissionMaps").Where(r => GameConfigs.Str(r, "MapName") == map).Cast<JsonElement?>().FirstOrDefault();
+            Character.CurrentTitanStep = mapRow.HasValue ? GameConfigs.Int(mapRow.Value, "FirstStep", 0) : 0;
+            Character.OccupiedTitanSteps = new List<int> { Character.CurrentTitanStep };
+        }
+
+        /// <summary>ResetTitanProgress: back to the first step, Titan.MaxResetTimesPerDay times.</summary>
+        private void onResetTitanProgress(object[] args)
+        {
+            if (Character == null || Character.TitanResetTimes >= world.Configs.Value("Titan", "MaxResetTimesPerDay", 0)) return;
+            Character.TitanResetTimes++;
+            startTitan();
+            Send(ResetTitanProgress.Build());
+            onRequestTitanInfo(args);
+        }
+
+        /// <summary>TitanMoveStep / TitanJumpStep(step), offline operations: the step is held.</summary>
+        private void onTitanStep(object[] args)
+        {
+            if (Character == null || Character.CurrentTitanStep < 0) return;
+            Character.CurrentTitanStep = (int)args[0];
+        }
+
+        /// <summary>RequestTitanOpponent: the stand-in keeps no player copies to fight, so none is found.</summary>
+        private void onRequestTitanOpponent(object[] args)
+        {
+            Send(RequestTitanOpponentFailed.Build());
+            trace("RequestTitanOpponentFailed");
+        }
+
+        #endregion
+
+        #region Elite missions, clean-up
+
+        /// <summary>
+        /// BuyEliteMissionChallengeTimes(stage): clears the stage's challenge record for
+        /// Formulas.CalcCostForResetingEliteMission(resets so far) gems.
+        /// </summary>
+        private void onBuyEliteMissionChallengeTimes(object[] args)
+        {
+            if (Character == null) return;
+            int stage = (int)args[0];
+            int resets;
+            Character.EliteResetTimes.TryGetValue(stage, out resets);
+            int cost = Formulas.CalcCostForResetingEliteMission(resets);
+            bool ok = Character.Gem >= cost;
+            if (ok)
+            {
+                Character.Gem -= cost;
+                Character.EliteResetTimes[stage] = resets + 1;
+                Character.EliteChallengeRecords[stage] = 0;
+            }
+            Send(BuyEliteMissionChallengeTimesResult.Build(stage, ok));
+            Send(EliteMissionChallengeRecords.Build(new Dictionary<int, int>(Character.EliteChallengeRecords)));
+            Send(EliteMissionResetTimes.Build(new Dictionary<int, int>(Character.EliteResetTimes)));
+            info("Gem", Character.Gem);
+        }
+
+        /// <summary>
+        /// CleanUpMission(mission, times): a passed mission swept times times for
+        /// Common.VitalityCostPerMission each; the step rewards (Formulas.CalcTotalMissionStepReward)
+        /// are given per run.
+        /// </summary>
+        private void onCleanUpMission(object[] args)
+        {
+            if (Character == null) return;
+            int mission = (int)args[0], times = (int)args[1];
+            int cost = times * world.Configs.Value("Common", "VitalityCostPerMission", 0);
+            if (mission >= Character.MaxMission || times <= 0 || times > world.Configs.Value("Common", "MaxMissionCleanUpTimes", 0) || Character.Vitality < cost) return;
+            Character.Vitality -= cost;
+            var props = new Dictionary<RewardType, int>
+            {
+                { RewardType.Exp, times * Formulas.CalcTotalMissionStepReward(RewardType.Exp, mission) },
+                { RewardType.Money, times * Formulas.CalcTotalMissionStepReward(RewardType.Money, mission) }
+            };
+            give(props);
+            Send(CleanUpMissionResult.Build(mission, props, new Dictionary<int, int>()));
+            trace("CleanUpMissionResult", mission + " x" + times);
+            info("Vitality", Character.Vitality, "Exp", Character.Exp, "Money", Character.Money);
+        }
+
+        /// <summary>
+        /// CleanUpEliteMission(stage, times): the same for an elite stage, within its
+        /// Common.ChallengeTimesPerEliteMission, Formulas.CalcEliteMissionRewardExp per run.
+        /// </summary>
+        private void onCleanUpEliteMission(object[] args)
+        {
+            if (Character == null) return;
+            int stage = (int)args[0], times = (int)args[1];
+            int done;
+            Character.EliteChallengeRecords.TryGetValue(stage, out done);
+            int cost = times * world.Configs.Value("Common", "VitalityCostPerEliteMission", 0);
+            if (times <= 0 || done + times > world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0) || Character.Vitality < cost) return;
+            Character.Vitality -= cost;
+            Character.EliteChallengeRecords[stage] = done + times;
+            var props = new Dictionary<RewardType, int> { { RewardType.Exp, times * Formulas.CalcEliteMissionRewardExp(stage) } };
+            give(props);
+            Send(CleanUpEliteMissionResult.Build(stage, times, props, new Dictionary<int, int>()));
+            trace("CleanUpEliteMissionResult", stage + " x" + times);
+            info("Vitality", Character.Vitality, "Exp", Character.Exp);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,172 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using SolriVio.Base;
+using SolriVio.Client;
+using SolriVio.GameServer;
+using SolriVio.Message;
+using Xunit;
+
+namespace SolriVio.Tests
+{
+    /// <summary>
+    /// The adventure jobs against the server stand-in: each test is one phone, its own connection
+    /// to a GameSession of a world of these tests; the reply frames go through CommandCore as
+    /// the client's Connection hands them on.
+    /// </summary>
+    public class AdventureTests : IDisposable
+    {
+        private static readonly World world = new World(new GameConfigs(null));
+        private static readonly int port = Listen();
+
+        private static int Listen()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    NetworkStream stream = listener.AcceptTcpClient().GetStream();
+                    // GameSession.Run expects the first 'S' read, as Program reads it.
+                    new Thread(() => { stream.ReadByte(); new GameSession(world, stream).Run(); }) { IsBackground = true }.Start();
+                }
+            }) { IsBackground = true }.Start();
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        // The login tests' start: configs and cores that a logged-in Character reads, message registries.
+        static AdventureTests()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+        }
+
+        private readonly NetworkStream stream;
+
+        /// <summary>Logs in a character made in the world and changed by seed, as CurrentCharacter.</summary>
+        private AdventureTests Login(string account, Action<CharacterState> seed)
+        {
+            lock (world.Lock)
+            {
+                CharacterState created;
+                world.Create(account, account, (int)RoleType.Warrior, out created);
+                created.Level = 5;
+                seed(created);
+            }
+            Request(LoginCharacter.Build(account, string.Empty, "mac", "desktop", "os"), LoginCharacterResult.Build(LoginErrorCode.Success));
+            return this;
+        }
+
+        public AdventureTests()
+        {
+            stream = new TcpClient("127.0.0.1", port).GetStream();
+            stream.ReadTimeout = 5000;
+        }
+
+        public void Dispose()
+        {
+            stream.Dispose();
+        }
+
+        /// <summary>Sends a request and executes the replies up to the first one of until's type (none: no wait).</summary>
+        private void Request(byte[] message, byte[] until)
+        {
+            byte[] frame = BaseMessageTests.Frame(message);
+            frame[0] = (byte)'S';
+            frame[1] = (byte)'M';
+            Buffer.BlockCopy(BitConverter.GetBytes((short)frame.Length), 0, frame, 2, 2);
+            stream.Write(frame, 0, frame.Length);
+            if (until == null) return;
+            short last = BitConverter.ToInt16(until, 0);
+            while (true)
+            {
+                byte[] header = read(4);
+                byte[] reply = new byte[BitConverter.ToInt16(header, 2)];
+                Buffer.BlockCopy(header, 0, reply, 0, 4);
+                Buffer.BlockCopy(read(reply.Length - 4), 0, reply, 4, reply.Length - 4);
+                CommandCore.Instance.ExecuteCommandFromMessage(reply);
+                if (BitConverter.ToInt16(reply, 4) == last) return;
+            }
+        }
+
+        private byte[] read(int count)
+        {
+            byte[] buffer = new byte[count];
+            for (int n = 0; n < count; n += stream.Read(buffer, n, count - n)) { }
+            return buffer;
+        }
+
+        private static Client.Character Me
+        {
+            get { return GameWorld.Instance.CurrentCharacter; }
+        }
+
+        [Fact]
+        public void ActivatingTheNextGalaxyNodePaysPotentialAndRaisesItsStat()
+        {
+            Login("adv-galaxy", c => c.Potential = 5000);
+            Request(ActivateGalaxyNode.Build(1), CharacterInfo.Build());
+            Assert.Equal(1, Me.GalaxyLevel);
+            Assert.Equal(10, Me.GalaxyAtk);
+            Assert.Equal(2500, Me.Potential);
+
+            // Node 3 is not the next one and has no answer; the next answer is node 2's.
+            Request(ActivateGalaxyNode.Build(3), null);
+            Request(ActivateGalaxyNode.Build(2), CharacterInfo.Build());
+            Assert.Equal(2, Me.GalaxyLevel);
+            Assert.Equal(10, Me.GalaxyDef);
+            Assert.Equal(0, Me.Potential);
+        }
+
+        [Fact]
+        public void HonorLevelUpIsPaidWithHonorAndTheDailyRewardIsTakenOnce()
+        {
+            Login("adv-honor", c => { c.HonorLv = 1; c.Honor = 150; c.Money = 0; });
+            Request(UpgradeHonorLevel.Build(), CharacterInfo.Build());
+            Assert.Equal(2, Me.HonorLv);
+            Assert.Equal(50, Me.Honor);
+
+            bool taken = false;
+            Action onTaken = () => taken = true;
+            Client.Command.TakeHonorReward.OnExecute += onTaken;
+            try
+            {
+                Request(TakeHonorReward.Build(), CharacterInfo.Build());
+            }
+            finally
+            {
+                Client.Command.TakeHonorReward.OnExecute -= onTaken;
+            }
+            Assert.True(taken);
+            Assert.Equal(Formulas.CalcHonorMoneyReward(2), Me.Money);
+            Assert.False(Me.CanTakeHonorReward);
+        }
+
+        [Fact]
+        public void ExploringSpendsATimeForAnEventAndFailsWhenNoneAreLeft()
+        {
+            Login("adv-explore", c => c.ExploreTimes = 1);
+            Request(RequestExploreInfo.Build(), ExploreInfoEnd.Build());
+            Assert.Equal(1, Me.ExploreTimes);
+
+            Request(StartExplore.Build(), CharacterInfo.Build());
+            Assert.Equal(0, Me.ExploreTimes);
+            Assert.Contains(Me.ExploreEventID, new[] { 1, 2 });
+            Assert.Equal(Formulas.CalcPerExploreExp(), Me.ExploreExp);
+
+            bool failed = false;
+            Action onFailed = () => failed = true;
+            Client.Command.ExploreFailed.OnExecute += onFailed;
+            try
+            {
+                Request(StartExplore.Build(), ExploreFailed.Build());
+            }
+            finally
+            {
+                Client.Command.ExploreFailed.OnExecute -= onFailed;
+            }
+            Assert.True(failed);
+        }
+    }
+}
