@@ -36,10 +36,21 @@ namespace SolriVio.Tests
             return ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
-        // The login tests' start: configs and cores that a logged-in Character reads, message registries.
+        // The login tests' start: configs and cores that a logged-in Character reads, message registries,
+        // and the cores the titan fields read (the map's steps, the unlocks), from the shipped tables.
         static AdventureTests()
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+            if (TitanCore.Instance.TitanConfig != null) return;
+            System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
+            while (!System.IO.Directory.Exists(System.IO.Path.Combine(root.FullName, "StreamingAssets"))) root = root.Parent;
+            foreach (string table in new[] { "Missions", "MissionMaps", "MissionEnemyGroups", "MissionGoalTypes", "MissionEvents", "Titan", "TitanEvents", "ModuleUnlocks" })
+            {
+                TestConfig.Use(table, System.IO.File.ReadAllText(System.IO.Path.Combine(root.FullName, "StreamingAssets", "ConfigFiles", table + ".json")));
+            }
+            MissionCore.Instance.Init();
+            TitanCore.Instance.Init();
+            ModuleUnlockCore.Instance.Init();
         }
 
         private readonly NetworkStream stream;
@@ -51,6 +62,8 @@ namespace SolriVio.Tests
             {
                 CharacterState created;
                 world.Create(account, account, (int)RoleType.Warrior, out created);
+                // UIDs of its own: the login tests' world numbers its characters the same way.
+                created.UID = "adv-" + created.UID;
                 created.Level = 5;
                 seed(created);
             }
@@ -167,6 +180,84 @@ namespace SolriVio.Tests
                 Client.Command.ExploreFailed.OnExecute -= onFailed;
             }
             Assert.True(failed);
+        }
+
+        [Fact]
+        public void AnExpeditionStartsOnItsMapAndItsBonusNeedsTheFinalStep()
+        {
+            Login("adv-expedition", c => { });
+            Request(ExpeditionStart.Build(), ExpeditionStart.Build());
+            Assert.Equal(0, Me.CurrentExpedition);
+            Assert.Equal("Forest01", Me.CurrentExpeditionMap);
+
+            int faith = -1;
+            Me.OnExpeditionBonus += f => faith = f;
+            // Step 3 is Forest01's final step; the bonus before it has no answer.
+            Request(RequestExpeditionBonus.Build(), null);
+            Request(ExpeditionMoveStep.Build(3), null);
+            Request(RequestExpeditionBonus.Build(), CharacterInfo.Build());
+            Assert.Equal(100, faith);
+            Assert.Equal(100, Me.StrengthOfFaith);
+            Assert.Equal(-1, Me.CurrentExpedition);
+        }
+
+        [Fact]
+        public void DragonDataGivesTheDailyChallengesAndARefreshCostsGems()
+        {
+            Login("adv-dragon", c => c.Gem = 15);
+            Request(DragonRequireData.Build(), DragonRecieveData.Build(false, 0, 0, 0, 0, 0));
+            Assert.Equal(3, Me.DragonChallengeTimes);
+            Assert.Contains(Me.DragonType, new[] { DragonType.WhiteDragon, DragonType.GreenDragon });
+
+            Request(DragonRequireRefresh.Build(), CharacterInfo.Build());
+            Assert.Equal(5, Me.Gem);
+            // Five gems pay no second refresh (DragonCommon.DragonRefreshGemCost 10).
+            Request(DragonRequireRefresh.Build(), null);
+            Request(DragonRequireData.Build(), DragonRecieveData.Build(false, 0, 0, 0, 0, 0));
+            Assert.Equal(5, Me.Gem);
+        }
+
+        [Fact]
+        public void TitanInfoPlacesTheCharacterOnTheMapsFirstStep()
+        {
+            Login("adv-titan", c => { });
+            bool ended = false;
+            Me.OnTitanInfoEnded += () => ended = true;
+            Request(RequestTitanInfo.Build(), TitanInfoEnd.Build());
+
+            Assert.True(ended);
+            Assert.Equal(0, Me.CurrentTitanStep);
+            Assert.Equal(new[] { 0 }, Me.OccupiedTitanSteps);
+        }
+
+        [Fact]
+        public void SweepsPayVitalityPerRunAndEliteSweepsCountAgainstTheStagesChallenges()
+        {
+            Login("adv-sweep", c => { c.MaxMission = 1; c.Vitality = 100; c.Gem = 20; });
+            int swept = -1;
+            Client.Command.CleanUpMissionResult.CleanUpMissionResultHandler onSwept = (m, p, i) => swept = m;
+            Client.Command.CleanUpMissionResult.OnExecute += onSwept;
+            try
+            {
+                // Mission 1 is not passed yet: no answer.
+                Request(CleanUpMission.Build(1, 1), null);
+                Request(CleanUpMission.Build(0, 2), CharacterInfo.Build());
+            }
+            finally
+            {
+                Client.Command.CleanUpMissionResult.OnExecute -= onSwept;
+            }
+            Assert.Equal(0, swept);
+            Assert.Equal(100 - 2 * 6, Me.Vitality);
+
+            Request(CleanUpEliteMission.Build(0, 3), CharacterInfo.Build());
+            Assert.Equal(3, Me.EliteMissionChallengeRecords[0]);
+            Assert.Equal(100 - 2 * 6 - 3 * 12, Me.Vitality);
+            // All three challenges are used; bought times clear them for 20 gems.
+            Request(CleanUpEliteMission.Build(0, 1), null);
+            Request(BuyEliteMissionChallengeTimes.Build(0), CharacterInfo.Build());
+            Assert.False(Me.EliteMissionChallengeRecords.ContainsKey(0));
+            Assert.Equal(0, Me.Gem);
         }
     }
 }

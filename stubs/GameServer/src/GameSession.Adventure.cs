@@ -363,11 +363,10 @@ namespace SolriVio.GameServer
             {
                 Character.Gem -= cost;
                 Character.EliteResetTimes[stage] = resets + 1;
-                Character.EliteChallengeRecords[stage] = 0;
+                Character.EliteChallengeRecords.Remove(stage);
             }
+            // The client clears the stage's record and counts the reset itself (Character.BuyEliteMissionChallengeTimesResult).
             Send(BuyEliteMissionChallengeTimesResult.Build(stage, ok));
-            Send(EliteMissionChallengeRecords.Build(new Dictionary<int, int>(Character.EliteChallengeRecords)));
-            Send(EliteMissionResetTimes.Build(new Dictionary<int, int>(Character.EliteResetTimes)));
             info("Gem", Character.Gem);
         }
 
