@@ -44,13 +44,15 @@ namespace SolriVio.Tests
             if (TitanCore.Instance.TitanConfig != null) return;
             System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
             while (!System.IO.Directory.Exists(System.IO.Path.Combine(root.FullName, "StreamingAssets"))) root = root.Parent;
-            foreach (string table in new[] { "Missions", "MissionMaps", "MissionEnemyGroups", "MissionGoalTypes", "MissionEvents", "Titan", "TitanEvents", "ModuleUnlocks" })
+            foreach (string table in new[] { "Missions", "MissionMaps", "MissionEnemyGroups", "MissionGoalTypes", "MissionEvents", "Titan", "TitanEvents", "ModuleUnlocks", "DragonCommon", "DragonInfos", "GodTrialCommon" })
             {
                 TestConfig.Use(table, System.IO.File.ReadAllText(System.IO.Path.Combine(root.FullName, "StreamingAssets", "ConfigFiles", table + ".json")));
             }
             MissionCore.Instance.Init();
             TitanCore.Instance.Init();
             ModuleUnlockCore.Instance.Init();
+            DragonCore.Instance.Init();
+            GodTrialCore.Instance.Init();
         }
 
         private readonly NetworkStream stream;
@@ -202,19 +204,38 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void DragonDataGivesTheDailyChallengesAndARefreshCostsGems()
+        public void ARefreshedDragonBeatenPaysItsGemsAndStartsTheCooling()
         {
             Login("adv-dragon", c => c.Gem = 15);
             Request(DragonRequireData.Build(), DragonRecieveData.Build(false, 0, 0, 0, 0, 0));
-            Assert.Equal(3, Me.DragonChallengeTimes);
-            Assert.Contains(Me.DragonType, new[] { DragonType.WhiteDragon, DragonType.GreenDragon });
+            Assert.Equal(0, Me.DragonChallengeTimes);
+            Assert.False(Me.DragonIsCooling);
 
             Request(DragonRequireRefresh.Build(), CharacterInfo.Build());
             Assert.Equal(5, Me.Gem);
             // Five gems pay no second refresh (DragonCommon.DragonRefreshGemCost 10).
             Request(DragonRequireRefresh.Build(), null);
-            Request(DragonRequireData.Build(), DragonRecieveData.Build(false, 0, 0, 0, 0, 0));
-            Assert.Equal(5, Me.Gem);
+            int reward = DragonCore.Instance.GetRewardGem(Me.DragonType);
+            Request(VerifyDragonCombatResult.Build((int)CombatResult.AttackerWin, 0, 3), CharacterInfo.Build());
+            Assert.Equal(5 + reward, Me.Gem);
+            Assert.Equal(1, Me.DragonChallengeTimes);
+            Assert.True(Me.DragonIsCooling);
+        }
+
+        [Fact]
+        public void TheGodTrialOfTheDayComesAtLoginAndAFightCountsItsDamage()
+        {
+            Login("adv-godtrial", c => c.Vitality = 20);
+            Assert.Equal(1, Me.GodTrialGoddessId);
+            Assert.Equal(0, Me.GodTrialChallengeTimes);
+
+            int damage = -1;
+            Me.OnGodTrialCombatEndChanged += d => damage = d;
+            Request(VerifyGodTrialCombatResult.Build((int)CombatResult.DefenserWin, 1234, 5, 10), CharacterInfo.Build());
+            Assert.Equal(1234, damage);
+            Assert.Equal(1, Me.GodTrialChallengeTimes);
+            Assert.Equal(1234, Me.GodTrialTopDamage);
+            Assert.Equal(14, Me.Vitality);
         }
 
         [Fact]

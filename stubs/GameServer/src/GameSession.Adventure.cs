@@ -26,11 +26,13 @@ namespace SolriVio.GameServer
         public int CurrentExpeditionStep = -1;
         public int MaxRewardedExpeditionStep = -1;
         public List<int> OccupiedExpeditionSteps = new List<int>();
-        public int DragonChallengeTimes = -1;
+        public int DragonUsedTimes = -1;
         public int DragonTotalGem;
         public int DragonType;
         public int DragonMonsterGroup = -1;
         public DateTime DragonCoolingEnd = DateTime.MinValue;
+        public int GodTrialTimes;
+        public int GodTrialTopDamage;
         public int CurrentTitanStep = -1;
         public List<int> OccupiedTitanSteps = new List<int>();
         public int TitanResetTimes;
@@ -254,18 +256,49 @@ namespace SolriVio.GameServer
             Character.DragonMonsterGroup = groups.Count == 0 ? -1 : GameConfigs.Int(groups[random.Next(groups.Count)], "GroupID", -1);
         }
 
-        /// <summary>DragonRequireData: cooling, remaining seconds, challenge times (DragonCommon), gems won, the dragon.</summary>
+        /// <summary>
+        /// DragonRequireData: the challenges used today (DragonCommon.DragonChallengeTimes a day),
+        /// the seconds passed of the cooling (DragonCommon.DragonCoolTime; all of it when none),
+        /// gems won, the dragon and its group.
+        /// </summary>
         private void onDragonRequireData(object[] args)
         {
             if (Character == null) return;
-            if (Character.DragonChallengeTimes < 0)
+            if (Character.DragonUsedTimes < 0)
             {
-                Character.DragonChallengeTimes = world.Configs.Value("DragonCommon", "DragonChallengeTimes", 0);
+                Character.DragonUsedTimes = 0;
                 drawDragon();
             }
-            int seconds = dragonCoolingSeconds();
-            Send(DragonRecieveData.Build(seconds > 0, seconds, Character.DragonChallengeTimes, Character.DragonTotalGem, Character.DragonType, Character.DragonMonsterGroup));
-            trace("DragonRecieveData", "type " + Character.DragonType + ", times " + Character.DragonChallengeTimes + ", cooling " + seconds);
+            int seconds = dragonCoolingSeconds(), coolTime = world.Configs.Value("DragonCommon", "DragonCoolTime", 0);
+            Send(DragonRecieveData.Build(seconds > 0, coolTime - seconds, Character.DragonUsedTimes, Character.DragonTotalGem, Character.DragonType, Character.DragonMonsterGroup));
+            trace("DragonRecieveData", "type " + Character.DragonType + ", used " + Character.DragonUsedTimes + ", cooling " + seconds);
+        }
+
+        /// <summary>
+        /// VerifyDragonCombatResult(result, attackerDeaths, round): a win pays the dragon's
+        /// DragonInfos.Gem and counts a challenge; a new dragon comes with the cooling
+        /// (DragonCombatEnd) while challenges are left, else DragonGetReward.
+        /// </summary>
+        private void onVerifyDragonCombatResult(object[] args)
+        {
+            verify((int)args[0], DragonCombatVerifyResult.Build);
+            if (Character == null || (int)args[0] != (int)CombatResult.AttackerWin || Character.DragonUsedTimes < 0) return;
+            int type = Character.DragonType;
+            int gem = world.Configs.Rows("DragonInfos").Where(r => GameConfigs.Int(r, "Type", -2) == type).Select(r => GameConfigs.Int(r, "Gem", 0)).FirstOrDefault();
+            Character.Gem += gem;
+            Character.DragonTotalGem += gem;
+            Character.DragonUsedTimes++;
+            if (Character.DragonUsedTimes < world.Configs.Value("DragonCommon", "DragonChallengeTimes", 0))
+            {
+                drawDragon();
+                Character.DragonCoolingEnd = DateTime.Now.AddSeconds(world.Configs.Value("DragonCommon", "DragonCoolTime", 0));
+                Send(DragonCombatEnd.Build(Character.DragonType, Character.DragonMonsterGroup));
+            }
+            else
+            {
+                Send(DragonGetReward.Build());
+            }
+            info("Gem", Character.Gem);
         }
 
         /// <summary>DragonRequireRefresh: another dragon for DragonCommon.DragonRefreshGemCost gems.</summary>
@@ -290,6 +323,47 @@ namespace SolriVio.GameServer
             Character.DragonCoolingEnd = DateTime.MinValue;
             Send(DragonClearCoolingTime.Build());
             info("Gem", Character.Gem);
+        }
+
+        #endregion
+
+        #region God trial
+
+        /// <summary>The day's goddess: the first GodTrialCommon.MonsterGroups entry (0: none).</summary>
+        private int godTrialGoddess()
+        {
+            foreach (JsonElement row in world.Configs.Rows("GodTrialCommon"))
+            {
+                JsonElement groups;
+                if (row.TryGetProperty("MonsterGroups", out groups) && groups.ValueKind == JsonValueKind.Array && groups.GetArrayLength() > 0)
+                    return GameConfigs.Int(groups[0], "GoddessId", 0);
+            }
+            return 0;
+        }
+
+        /// <summary>What the client holds of the adventure modules from the login on (GodTrialInfo has no request).</summary>
+        private void pushAdventureInfo()
+        {
+            Send(GodTrialInfo.Build(Character.GodTrialTimes, Character.GodTrialTopDamage, godTrialGoddess(), Character.GodTrialTimes == 0));
+            trace("GodTrialInfo", "times " + Character.GodTrialTimes);
+        }
+
+        /// <summary>
+        /// VerifyGodTrialCombatResult(result, damage, deaths, round): a fight within
+        /// GodTrialCommon.GodTrialChallengeTimes costs its VitalityCost and pays experience for
+        /// the damage (Formulas.CalcGodTrialRewardExp); GodTrialCombatEnd(damage) follows.
+        /// </summary>
+        private void onVerifyGodTrialCombatResult(object[] args)
+        {
+            verify((int)args[0], GodTrialCombatVerifyResult.Build);
+            int damage = (int)args[1];
+            if (Character == null || Character.GodTrialTimes >= world.Configs.Value("GodTrialCommon", "GodTrialChallengeTimes", 0)) return;
+            Character.GodTrialTimes++;
+            Character.GodTrialTopDamage = Math.Max(Character.GodTrialTopDamage, damage);
+            Character.Vitality -= Math.Min(Character.Vitality, world.Configs.Value("GodTrialCommon", "VitalityCost", 0));
+            Character.Exp += Formulas.CalcGodTrialRewardExp(damage);
+            Send(GodTrialCombatEnd.Build(damage));
+            info("Vitality", Character.Vitality, "Exp", Character.Exp);
         }
 
         #endregion

@@ -48,8 +48,8 @@ namespace SolriVio.GameServer
                 { typeof(RequestMissionBonus), onRequestMissionBonus },
                 { typeof(VerifyEliteMissionCombatResult), args => verify((int)args[1], EliteMissionCombatVerifyResult.Build) },
                 { typeof(VerifyExpeditionCombatResult), args => verify((int)args[1], ExpeditionCombatVerifyResult.Build) },
-                { typeof(VerifyDragonCombatResult), args => verify((int)args[0], DragonCombatVerifyResult.Build) },
-                { typeof(VerifyGodTrialCombatResult), args => verify((int)args[0], GodTrialCombatVerifyResult.Build) },
+                { typeof(VerifyDragonCombatResult), onVerifyDragonCombatResult },
+                { typeof(VerifyGodTrialCombatResult), onVerifyGodTrialCombatResult },
                 { typeof(VerifyTitanCombatResult), args => verify((int)args[1], TitanCombatVerifyResult.Build) },
                 { typeof(RequestWorldChatInfo), onRequestWorldChatInfo },
                 { typeof(PostWorldChatMessage), onPostWorldChatMessage },
@@ -254,6 +254,7 @@ namespace SolriVio.GameServer
                 }
             }
             Send(CharacterInfoEnd.Build());
+            pushAdventureInfo();
             Send(LoginCharacterResult.Build(LoginErrorCode.Success));
             trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);
 
