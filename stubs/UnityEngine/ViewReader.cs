@@ -139,6 +139,10 @@ namespace UnityEngine
                         string[] parts = clip.Split(':');
                         float length = parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0f;
                         AnimationClip c = new AnimationClip { name = parts[0], length = length };
+                        for (int i = 2; i < parts.Length; i++)
+                        {
+                            c.events.Add((length, parts[i], null));
+                        }
                         animation.AddClip(c, parts[0]);
                         if (animation.clip == null)
                         {
