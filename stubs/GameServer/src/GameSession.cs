@@ -339,13 +339,14 @@ namespace SolriVio.GameServer
             }
         }
 
-        /// <summary>The stored formation, or the character alone in cell 0 until one is changed.</summary>
+        /// <summary>The stored formation, or the character alone in cell 2 (front middle; FormationPositions
+        /// indexes run from 1) until one is changed.</summary>
         private void onRequestFormationForMission(object[] args)
         {
             if (Character == null) return;
             if (Character.FormationForMission == null)
             {
-                Character.FormationForMission = new Dictionary<string, int> { { Character.UID, 0 } };
+                Character.FormationForMission = new Dictionary<string, int> { { Character.UID, 2 } };
             }
             Send(FormationForMission.Build(Character.FormationForMission));
             Send(FormationForMissionEnd.Build());
