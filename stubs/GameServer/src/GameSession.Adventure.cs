@@ -19,6 +19,7 @@ namespace SolriVio.GameServer
         public bool CanTakeHonorReward = true;
         public int ExploreTimes = -1;
         public int ExploreExp;
+        public DateTime ExploreRecoverStart = DateTime.Now;
         public int StrengthOfFaith;
         public int MaxExpedition;
         public int CurrentExpedition = -1;
@@ -97,12 +98,29 @@ namespace SolriVio.GameServer
 
         #region Explore
 
-        /// <summary>RequestExploreInfo: the explore fields (full Common.MaxExploreTimes at first), then ExploreInfoEnd.</summary>
+        /// <summary>
+        /// The explore times (full Common.MaxExploreTimes at first, one back every
+        /// Common.ExploreTimesRecoverPeriod seconds below it) and the milliseconds to the next one.
+        /// </summary>
+        private object[] exploreFields()
+        {
+            int max = world.Configs.Value("Common", "MaxExploreTimes", 0), period = Math.Max(1, world.Configs.Value("Common", "ExploreTimesRecoverPeriod", 1));
+            if (Character.ExploreTimes < 0) Character.ExploreTimes = max;
+            int back = (int)((DateTime.Now - Character.ExploreRecoverStart).TotalSeconds / period);
+            if (Character.ExploreTimes < max && back > 0)
+            {
+                Character.ExploreTimes = Math.Min(max, Character.ExploreTimes + back);
+                Character.ExploreRecoverStart = Character.ExploreRecoverStart.AddSeconds(back * period);
+            }
+            float left = Character.ExploreTimes >= max ? 0f : (float)(Character.ExploreRecoverStart.AddSeconds(period) - DateTime.Now).TotalMilliseconds;
+            return new object[] { "ExploreTimes", Character.ExploreTimes, "ExploreExp", Character.ExploreExp, "ExploreTimesRecoveringDuration", left };
+        }
+
+        /// <summary>RequestExploreInfo: the explore fields, then ExploreInfoEnd.</summary>
         private void onRequestExploreInfo(object[] args)
         {
             if (Character == null) return;
-            if (Character.ExploreTimes < 0) Character.ExploreTimes = world.Configs.Value("Common", "MaxExploreTimes", 0);
-            info("ExploreTimes", Character.ExploreTimes, "ExploreExp", Character.ExploreExp, "ExploreTimesRecoveringDuration", 0f);
+            info(exploreFields());
             Send(ExploreInfoEnd.Build());
             trace("ExploreInfoEnd");
         }
@@ -116,6 +134,7 @@ namespace SolriVio.GameServer
         {
             if (Character == null) return;
             List<JsonElement> events = world.Configs.Rows("ExploreEvents").Where(r => GameConfigs.Int(r, "Weight", 0) > 0).ToList();
+            exploreFields();
             if (Character.ExploreTimes <= 0 || events.Count == 0)
             {
                 Send(ExploreFailed.Build());
@@ -129,13 +148,13 @@ namespace SolriVio.GameServer
             if (type != RewardType.None) props[type] = GameConfigs.Int(chosen, "Amount", 0);
             int exp = Formulas.CalcExploreRewardExp(Character.ExploreExp, Formulas.CalcExploreCritcalMultiple());
             props[RewardType.Exp] = props.ContainsKey(RewardType.Exp) ? props[RewardType.Exp] + exp : exp;
-            Character.ExploreTimes--;
+            if (Character.ExploreTimes-- >= world.Configs.Value("Common", "MaxExploreTimes", 0)) Character.ExploreRecoverStart = DateTime.Now;
             Character.ExploreExp += Formulas.CalcPerExploreExp();
             give(props);
             Send(ExploreSucceed.Build(GameConfigs.Int(chosen, "ID", 0), props, new Dictionary<int, int>()));
             trace("ExploreSucceed", "event " + GameConfigs.Int(chosen, "ID", 0));
-            info("ExploreTimes", Character.ExploreTimes, "ExploreExp", Character.ExploreExp, "Exp", Character.Exp, "Money", Character.Money,
-                "Gem", Character.Gem, "Honor", Character.Honor, "StrengthOfFaith", Character.StrengthOfFaith);
+            info(exploreFields().Concat(new object[] { "Exp", Character.Exp, "Money", Character.Money, "Gem", Character.Gem, "Honor", Character.Honor,
+                "StrengthOfFaith", Character.StrengthOfFaith }).ToArray());
         }
 
         /// <summary>Adds prop rewards to the character's state (the kinds the state holds).</summary>
