@@ -200,7 +200,10 @@ namespace SolriVio.Tests
             Request(RequestExpeditionBonus.Build(), CharacterInfo.Build());
             Assert.Equal(100, faith);
             Assert.Equal(100, Me.StrengthOfFaith);
-            Assert.Equal(-1, Me.CurrentExpedition);
+            Assert.Equal(0, Me.MaxRewardedExpedition);
+            // The next start opens the next stage.
+            Request(ExpeditionStart.Build(), ExpeditionStart.Build());
+            Assert.Equal(1, Me.CurrentExpedition);
         }
 
         [Fact]

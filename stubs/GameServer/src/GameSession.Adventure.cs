@@ -22,6 +22,7 @@ namespace SolriVio.GameServer
         public DateTime ExploreRecoverStart = DateTime.Now;
         public int StrengthOfFaith;
         public int MaxExpedition;
+        public int MaxRewardedExpedition = -1;
         public int CurrentExpedition = -1;
         public string CurrentExpeditionMap = string.Empty;
         public int CurrentExpeditionStep = -1;
@@ -182,20 +183,21 @@ namespace SolriVio.GameServer
         {
             return new object[]
             {
-                "MaxExpedition", Character.MaxExpedition, "CurrentExpeditionMap", Character.CurrentExpeditionMap,
+                "MaxExpedition", Character.MaxExpedition, "MaxRewardedExpedition", Character.MaxRewardedExpedition, "CurrentExpeditionMap", Character.CurrentExpeditionMap,
                 "CurrentExpeditionStep", Character.CurrentExpeditionStep, "MaxRewardedExpeditionStep", Character.MaxRewardedExpeditionStep,
                 "OccupiedExpeditionSteps", Character.OccupiedExpeditionSteps.ToArray(), "CurrentExpedition", Character.CurrentExpedition
             };
         }
 
         /// <summary>
-        /// ExpeditionStart: a running expedition goes on; else the next stage (MaxExpedition, up to
-        /// Expedition.MaxStage) starts on the first step of the map of its ExpeditionEnemies row.
+        /// ExpeditionStart: a running expedition goes on until its bonus is taken; then the next
+        /// stage (MaxExpedition, up to Expedition.MaxStage) starts on the first step of the map of
+        /// its ExpeditionEnemies row.
         /// </summary>
         private void onExpeditionStart(object[] args)
         {
             if (Character == null) return;
-            if (Character.CurrentExpedition < 0)
+            if (Character.CurrentExpedition <= Character.MaxRewardedExpedition)
             {
                 List<JsonElement> enemies = world.Configs.Rows("ExpeditionEnemies").ToList();
                 int stage = Math.Min(Character.MaxExpedition, world.Configs.Value("Expedition", "MaxStage", 0));
@@ -235,25 +237,20 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// RequestExpeditionBonus: at the map's final step the stage is done, strength of faith
+        /// RequestExpeditionBonus: once the map's final step is held, the stage's strength of faith
         /// (Expedition.ExpeditionRewardTimes x the step reward) is given and the next stage opens.
         /// </summary>
         private void onRequestExpeditionBonus(object[] args)
         {
-            if (Character == null || Character.CurrentExpedition < 0) return;
+            if (Character == null || Character.CurrentExpedition <= Character.MaxRewardedExpedition) return;
             JsonElement? mapRow = world.Configs.Rows("MissionMaps").Where(r => GameConfigs.Str(r, "MapName") == Character.CurrentExpeditionMap).Cast<JsonElement?>().FirstOrDefault();
             if (!mapRow.HasValue || !Character.OccupiedExpeditionSteps.Contains(GameConfigs.Int(mapRow.Value, "FinalStep", -1))) return;
             int faith = world.Configs.Value("Expedition", "ExpeditionRewardTimes", 1)
                 * (world.Configs.Value("Expedition", "StepRewardBase", 0) + Character.CurrentExpedition * world.Configs.Value("Expedition", "StepRewardTimes", 0));
             Character.StrengthOfFaith += faith;
+            Character.MaxRewardedExpedition = Character.CurrentExpedition;
             Character.MaxExpedition = Math.Max(Character.MaxExpedition, Character.CurrentExpedition + 1);
-            Character.CurrentExpedition = -1;
-            Character.CurrentExpeditionMap = string.Empty;
-            Character.CurrentExpeditionStep = -1;
-            Character.MaxRewardedExpeditionStep = -1;
-            Character.OccupiedExpeditionSteps.Clear();
             Send(ExpeditionBonus.Build(faith));
-            Send(ResetExpeditionProgress.Build());
             info(new object[] { "StrengthOfFaith", Character.StrengthOfFaith, "Money", Character.Money }.Concat(expeditionFields()).ToArray());
         }
 
