@@ -257,7 +257,7 @@ namespace SolriVio.Tests
         [Fact]
         public void SweepsPayVitalityPerRunAndEliteSweepsCountAgainstTheStagesChallenges()
         {
-            Login("adv-sweep", c => { c.MaxMission = 1; c.Vitality = 100; c.Gem = 20; });
+            Login("adv-sweep", c => { c.MaxMission = 1; c.Vitality = 100 + 12; c.Gem = 20; });
             int swept = -1;
             Client.Command.CleanUpMissionResult.CleanUpMissionResultHandler onSwept = (m, p, i) => swept = m;
             Client.Command.CleanUpMissionResult.OnExecute += onSwept;
@@ -272,11 +272,15 @@ namespace SolriVio.Tests
                 Client.Command.CleanUpMissionResult.OnExecute -= onSwept;
             }
             Assert.Equal(0, swept);
-            Assert.Equal(100 - 2 * 6, Me.Vitality);
+            Assert.Equal(112 - 2 * 6, Me.Vitality);
 
-            Request(CleanUpEliteMission.Build(0, 3), CharacterInfo.Build());
-            Assert.Equal(3, Me.EliteMissionChallengeRecords[0]);
-            Assert.Equal(100 - 2 * 6 - 3 * 12, Me.Vitality);
+            // Elite stage 0 is swept once won; the win counts one of its three challenges.
+            Request(CleanUpEliteMission.Build(0, 2), null);
+            Request(VerifyEliteMissionCombatResult.Build(0, (int)CombatResult.AttackerWin, 0, 4), CharacterInfo.Build());
+            Assert.Equal(112 - 2 * 6 - 12, Me.Vitality);
+            Request(CleanUpEliteMission.Build(0, 2), CharacterInfo.Build());
+            Assert.Equal(2, Me.EliteMissionChallengeRecords[0]);
+            Assert.Equal(112 - 2 * 6 - 3 * 12, Me.Vitality);
             // All three challenges are used; bought times clear them for 20 gems.
             Request(CleanUpEliteMission.Build(0, 1), null);
             Request(BuyEliteMissionChallengeTimes.Build(0), CharacterInfo.Build());

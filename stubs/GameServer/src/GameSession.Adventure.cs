@@ -38,6 +38,7 @@ namespace SolriVio.GameServer
         public int CurrentTitanStep = -1;
         public List<int> OccupiedTitanSteps = new List<int>();
         public int TitanResetTimes;
+        public int MaxEliteMission;
         public Dictionary<int, int> EliteChallengeRecords = new Dictionary<int, int>();
         public Dictionary<int, int> EliteResetTimes = new Dictionary<int, int>();
     }
@@ -461,6 +462,28 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
+        /// VerifyEliteMissionCombatResult(stage, result, deaths, round): a win within the stage's
+        /// Common.ChallengeTimesPerEliteMission costs Common.VitalityCostPerEliteMission, counts a
+        /// challenge, passes the stage (MaxEliteMission) and pays Formulas.CalcEliteMissionRewardExp
+        /// (EliteMissionBonus).
+        /// </summary>
+        private void onVerifyEliteMissionCombatResult(object[] args)
+        {
+            verify((int)args[1], EliteMissionCombatVerifyResult.Build);
+            int stage = (int)args[0], done;
+            if (Character == null || (int)args[1] != (int)CombatResult.AttackerWin) return;
+            Character.EliteChallengeRecords.TryGetValue(stage, out done);
+            if (done >= world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0)) return;
+            Character.EliteChallengeRecords[stage] = done + 1;
+            Character.Vitality -= Math.Min(Character.Vitality, world.Configs.Value("Common", "VitalityCostPerEliteMission", 0));
+            Character.MaxEliteMission = Math.Max(Character.MaxEliteMission, stage + 1);
+            var props = new Dictionary<RewardType, int> { { RewardType.Exp, Formulas.CalcEliteMissionRewardExp(stage) } };
+            give(props);
+            Send(EliteMissionBonus.Build(props, new Dictionary<int, int>()));
+            info("Vitality", Character.Vitality, "Exp", Character.Exp, "MaxEliteMission", Character.MaxEliteMission);
+        }
+
+        /// <summary>
         /// CleanUpMission(mission, times): a passed mission swept times times for
         /// Common.VitalityCostPerMission each; the step rewards (Formulas.CalcTotalMissionStepReward)
         /// are given per run.
@@ -484,7 +507,7 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// CleanUpEliteMission(stage, times): the same for an elite stage, within its
+        /// CleanUpEliteMission(stage, times): the same for a passed elite stage, within its
         /// Common.ChallengeTimesPerEliteMission, Formulas.CalcEliteMissionRewardExp per run.
         /// </summary>
         private void onCleanUpEliteMission(object[] args)
@@ -494,7 +517,7 @@ namespace SolriVio.GameServer
             int done;
             Character.EliteChallengeRecords.TryGetValue(stage, out done);
             int cost = times * world.Configs.Value("Common", "VitalityCostPerEliteMission", 0);
-            if (times <= 0 || done + times > world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0) || Character.Vitality < cost) return;
+            if (stage >= Character.MaxEliteMission || times <= 0 || done + times > world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0) || Character.Vitality < cost) return;
             Character.Vitality -= cost;
             Character.EliteChallengeRecords[stage] = done + times;
             var props = new Dictionary<RewardType, int> { { RewardType.Exp, times * Formulas.CalcEliteMissionRewardExp(stage) } };

@@ -46,7 +46,7 @@ namespace SolriVio.GameServer
                 { typeof(ChangeMissionFormation), onChangeMissionFormation },
                 { typeof(VerifyMissionCombatResult), onVerifyMissionCombatResult },
                 { typeof(RequestMissionBonus), onRequestMissionBonus },
-                { typeof(VerifyEliteMissionCombatResult), args => verify((int)args[1], EliteMissionCombatVerifyResult.Build) },
+                { typeof(VerifyEliteMissionCombatResult), onVerifyEliteMissionCombatResult },
                 { typeof(VerifyExpeditionCombatResult), args => verify((int)args[1], ExpeditionCombatVerifyResult.Build) },
                 { typeof(VerifyDragonCombatResult), onVerifyDragonCombatResult },
                 { typeof(VerifyGodTrialCombatResult), onVerifyGodTrialCombatResult },
