@@ -55,6 +55,27 @@ namespace SolriVio.GameServer
                 { typeof(PostWorldChatMessage), onPostWorldChatMessage },
                 { typeof(CompleteNewbieGuide), onCompleteNewbieGuide },
                 { typeof(UseRedeemCode), onUseRedeemCode },
+                { typeof(UpgradeStarLevel), onUpgradeStarLevel },
+                { typeof(UpgradePetStarLevel), onUpgradePetStarLevel },
+                { typeof(SynthesizeHero), onSynthesizeHero },
+                { typeof(UpgradeSkill), onUpgradeSkill },
+                { typeof(UpgradePetSkill), onUpgradePetSkill },
+                { typeof(UpgradeDivinity), onUpgradeDivinity },
+                { typeof(UpgradePetDivinity), onUpgradePetDivinity },
+                { typeof(RecruitGoddess), onRecruitGoddess },
+                { typeof(ActivateGoddess), onActivateGoddess },
+                { typeof(UpgradeGoddess), onUpgradeGoddess },
+                { typeof(UpgradeGoddessByOneKey), onUpgradeGoddessByOneKey },
+                { typeof(UpgradeGoddessQualityLv), onUpgradeGoddessQualityLv },
+                { typeof(InstallHallowPowerItem), onInstallHallowPowerItem },
+                { typeof(PetInstallHallowPowerItem), onPetInstallHallowPowerItem },
+                { typeof(UpgradeHallowPowerLv), onUpgradeHallowPowerLv },
+                { typeof(PetUpgradeHallowPowerLv), onPetUpgradeHallowPowerLv },
+                { typeof(StartSynthesizeDemonSoul), onStartSynthesizeDemonSoul },
+                { typeof(GrowDemonSoulByMoney), onGrowDemonSoulByMoney },
+                { typeof(GrowDemonSoulByGem), onGrowDemonSoulByGem },
+                { typeof(HarvestDemonSoul), onHarvestDemonSoul },
+                { typeof(BuyDemonSoulTimes), onBuyDemonSoulTimes },
             };
         }
 
@@ -223,7 +244,7 @@ namespace SolriVio.GameServer
             Character = character;
             Send(CharacterUIDInfo.Build(character.UID));
             Send(SolriVio.Message.CharacterInfo.Build(character.Fields()));
-            // The role's skills (CharacterSkills row) at level 1; the client's SkillsInfo holds only what is sent.
+            // The role's skills (CharacterSkills row) at their levels (1 until upgraded); the client's SkillsInfo holds only what is sent.
             foreach (JsonElement row in world.Configs.Rows("CharacterSkills"))
             {
                 if (GameConfigs.Int(row, "Role", -1) != (int)character.Role) continue;
@@ -231,9 +252,10 @@ namespace SolriVio.GameServer
                 {
                     JsonElement v = row.GetProperty(key);
                     foreach (JsonElement id in v.ValueKind == JsonValueKind.Array ? v.EnumerateArray().ToArray() : new[] { v })
-                        Send(SolriVio.Message.SkillInfo.Build(id.GetInt32(), 1));
+                        Send(SolriVio.Message.SkillInfo.Build(id.GetInt32(), character.SkillLevel(id.GetInt32())));
                 }
             }
+            pushHeroes(character);
             Send(CharacterInfoEnd.Build());
             Send(LoginCharacterResult.Build(LoginErrorCode.Success));
             trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);

@@ -1,0 +1,117 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using SolriVio.Base;
+using SolriVio.Client;
+using SolriVio.GameServer;
+using SolriVio.Message;
+using Xunit;
+
+namespace SolriVio.Tests
+{
+    /// <summary>
+    /// Heroes and pets, goddess, divinity, hallow power and demon soul: each request as its panel
+    /// builds it, sent over the connection to the in-process server stand-in, and the replies
+    /// handled by the client's own executors. Client and server read the same config files.
+    /// </summary>
+    public class HeroesTests
+    {
+        static HeroesTests()
+        {
+            // The server and the connection of the login tests: one of each per process.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+            string dir = Directory.GetCurrentDirectory();
+            while (!Directory.Exists(Path.Combine(dir, "StreamingAssets", "ConfigFiles"))) dir = Path.GetDirectoryName(dir);
+            // Every table, as the start loads them, but those the login tests gave their own rows.
+            foreach (string file in Directory.GetFiles(Path.Combine(dir, "StreamingAssets", "ConfigFiles"), "*.json"))
+            {
+                string name = Path.GetFileNameWithoutExtension(file);
+                if (name == "Chat" || name.StartsWith("Character") && name != "CharacterRoles" && name != "CharacterSkills") continue;
+                TestConfig.Use(name, File.ReadAllText(file));
+            }
+            ConfigCore.Instance.Init();
+            RoleCore.Instance.Init();
+            AbilityCore.Instance.Init();
+            SkillCore.Instance.Init();
+            ItemCore.Instance.Init();
+            MonsterCore.Instance.Init();
+            PetCore.Instance.Init();
+            GoddessCore.Instance.Init();
+            DivinityCore.Instance.Init();
+            HallowPowerCore.Instance.Init();
+            ModuleUnlockCore.Instance.Init();
+        }
+
+        private static void PumpUntil(Func<bool> done)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "no answer from the server stand-in");
+                ClientCore.Instance.Update();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>A character made on the server with the given state, logged in on the shared connection.</summary>
+        private static Client.Character LoginAs(string account, Action<CharacterState> seed)
+        {
+            lock (Program.World.Lock)
+            {
+                CharacterState created;
+                Program.World.Create(account, account, (int)RoleType.Warrior, out created);
+                created.Level = 10; // the top level of the login tests' Common rows
+                seed(created);
+            }
+            GameWorld.Instance.Init();
+            if (!NetworkCore.Instance.IsConnected)
+            {
+                NetworkCore.Instance.SetServer(1, "127.0.0.1", new[] { "127.0.0.1" }, Program.Port);
+                NetworkCore.Instance.AssureConnect();
+                PumpUntil(() => NetworkCore.Instance.IsConnected);
+            }
+            bool done = false;
+            Action<LoginErrorCode> onResult = r => done = true;
+            Client.Command.LoginCharacterResult.OnExecute += onResult;
+            try
+            {
+                NetworkCore.Instance.Send(LoginCharacter.Build(account, string.Empty, "mac", "desktop", "os"));
+                PumpUntil(() => done);
+            }
+            finally
+            {
+                Client.Command.LoginCharacterResult.OnExecute -= onResult;
+            }
+            return GameWorld.Instance.CurrentCharacter;
+        }
+
+        [Fact]
+        public void SynthesizingAHeroAddsThePetAndItsStarCostsItsSouls()
+        {
+            Client.Character character = LoginAs("heroes-pet", c => c.Items[301] = 100);
+            string obtained = null;
+            Client.Command.ObtainedPet.ObtainedPetHandler handler = uid => obtained = uid;
+            Client.Command.ObtainedPet.OnExecute += handler;
+            try
+            {
+                NetworkCore.Instance.Send(SynthesizeHero.Build(1));
+                PumpUntil(() => obtained != null);
+            }
+            finally
+            {
+                Client.Command.ObtainedPet.OnExecute -= handler;
+            }
+
+            Pet pet = character.GetPetByID(1);
+            Assert.Equal(obtained, pet.UID);
+            Assert.Equal(1, pet.StarLevel);
+            Assert.Equal(100 - PetCore.Instance.GetCostForSyethesizingHero(1), character.GetItemCount(301));
+
+            NetworkCore.Instance.Send(UpgradePetStarLevel.Build(pet.UID));
+            PumpUntil(() => pet.StarLevel == 2);
+            Assert.Equal(100 - 10 - Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(2), character.GetItemCount(301));
+        }
+    }
+}
