@@ -113,5 +113,80 @@ namespace SolriVio.Tests
             PumpUntil(() => pet.StarLevel == 2);
             Assert.Equal(100 - 10 - Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(2), character.GetItemCount(301));
         }
+
+        [Fact]
+        public void AGoddessIsRecruitedAndATearGivesItExperience()
+        {
+            Client.Character character = LoginAs("heroes-goddess", c => c.Items[1] = 3);
+            NetworkCore.Instance.Send(RecruitGoddess.Build(1));
+            PumpUntil(() => character.GetGoddessByID(1) != null);
+            Client.Goddess goddess = character.GetGoddessByID(1);
+            int gained = -1;
+            Action<int, int> onGain = (index, exp) => gained = exp;
+            Client.Command.GoddessGainExp.OnExecute += onGain;
+            try
+            {
+                NetworkCore.Instance.Send(UpgradeGoddess.Build(goddess.UID));
+                PumpUntil(() => gained >= 0 && goddess.Exp + goddess.Level > 1);
+            }
+            finally
+            {
+                Client.Command.GoddessGainExp.OnExecute -= onGain;
+            }
+
+            // A tear gives at least 1950 experience, more than level 1's 1500: the rest stays after the levels reached.
+            Assert.True(goddess.Level >= 2);
+            Assert.Equal(gained - Enumerable.Range(1, goddess.Level - 1).Sum(Formulas.CalcLevelUpExpForGoddess), goddess.Exp);
+            Assert.Equal(2, character.GetItemCount(ItemCore.Instance.TearOfGoddessItemId));
+        }
+
+        [Fact]
+        public void DivinityRisesForStrengthOfFaithUpToTheStarLevelsRank()
+        {
+            Client.Character character = LoginAs("heroes-divinity", c => c.StrengthOfFaith = 6000);
+            for (int i = 0; i < 10; i++) NetworkCore.Instance.Send(UpgradeDivinity.Build());
+            PumpUntil(() => character.Divinity == 10);
+            int paid = Enumerable.Range(0, 10).Sum(Formulas.CalcDivinityUpgradeCost);
+            Assert.Equal(6000 - paid, character.StrengthOfFaith);
+
+            // Divinity 11 is rank 2, above star level 1: refused, nothing taken.
+            NetworkCore.Instance.Send(UpgradeDivinity.Build());
+            NetworkCore.Instance.Send(RecruitGoddess.Build(1));
+            PumpUntil(() => character.GetGoddessByID(1) != null);
+            Assert.Equal(10, character.Divinity);
+            Assert.Equal(6000 - paid, character.StrengthOfFaith);
+        }
+
+        [Fact]
+        public void TheSixRelicsInstalledRaiseTheHallowPowerLevel()
+        {
+            Client.Character character = LoginAs("heroes-hallow", c =>
+            {
+                for (int id = 201; id <= 206; id++) c.Items[id] = 1;
+            });
+            for (int pos = 0; pos < 6; pos++) NetworkCore.Instance.Send(InstallHallowPowerItem.Build(pos));
+            PumpUntil(() => character.HallowPowerItems.Count == 6);
+            Assert.Equal(0, character.GetItemCount(206));
+
+            NetworkCore.Instance.Send(UpgradeHallowPowerLv.Build());
+            PumpUntil(() => character.HallowPowerLv == 2);
+            Assert.Empty(character.HallowPowerItems);
+        }
+
+        [Fact]
+        public void ADemonSoulVisitFillsTheNodesAndTheHarvestGivesBlueSoul()
+        {
+            Client.Character character = LoginAs("heroes-demonsoul", c => c.Money = 100);
+            int times = character.DemonSoulTimes;
+            NetworkCore.Instance.Send(StartSynthesizeDemonSoul.Build());
+            PumpUntil(() => character.HasDemonSoulProgress && character.DemonSoulTimes == times - 1);
+            int expected = character.DemonSoulNodes.Sum(node => Formulas.CalcOutputDemonSoul(node.Type, node.Lv));
+            Assert.Equal(5, character.DemonSoulNodes.Length);
+
+            NetworkCore.Instance.Send(HarvestDemonSoul.Build());
+            PumpUntil(() => character.DemonSoulNodes == null && !character.HasDemonSoulProgress);
+            Assert.Equal(expected, character.BlueDemonSoul);
+            Assert.Equal(1, character.GetItemCount(301));
+        }
     }
 }
