@@ -42,6 +42,10 @@ namespace SolriVio.Tests
             DivinityCore.Instance.Init();
             HallowPowerCore.Instance.Init();
             ModuleUnlockCore.Instance.Init();
+            // DemonSoulCore reads its table when first touched, which the login tests' characters
+            // may have done before these rows were cached.
+            typeof(DemonSoulCore).GetProperty("SynthesizeConfig").SetValue(DemonSoulCore.Instance,
+                ConfigManager.Instance.GetConfig<Client.Config.SynthesizeDemonSoul>());
         }
 
         private static void PumpUntil(Func<bool> done)
