@@ -153,7 +153,8 @@ namespace SolriVio.Tests
             int paid = Enumerable.Range(0, 10).Sum(Formulas.CalcDivinityUpgradeCost);
             Assert.Equal(6000 - paid, character.StrengthOfFaith);
 
-            // Divinity 11 is rank 2, above star level 1: refused, nothing taken.
+            // Divinity 11 is rank 2, above star level 1: refused, nothing taken. The recruit sent
+            // after it is answered once the refused request has been handled.
             NetworkCore.Instance.Send(UpgradeDivinity.Build());
             NetworkCore.Instance.Send(RecruitGoddess.Build(1));
             PumpUntil(() => character.GetGoddessByID(1) != null);
@@ -191,6 +192,27 @@ namespace SolriVio.Tests
             PumpUntil(() => character.DemonSoulNodes == null && !character.HasDemonSoulProgress);
             Assert.Equal(expected, character.BlueDemonSoul);
             Assert.Equal(1, character.GetItemCount(301));
+        }
+
+        [Fact]
+        public void ASkillLevelIsBoughtWithBlueSoulUpToTheCharactersLevel()
+        {
+            Client.Character character = LoginAs("heroes-skill", c => c.BlueDemonSoul = 100000);
+            bool upgraded = false;
+            character.OnSkillUpgraded += () => upgraded = true;
+            NetworkCore.Instance.Send(UpgradeSkill.Build(1002));
+            PumpUntil(() => upgraded && character.SkillsInfo[1002] == 2);
+            int paid = Formulas.CalcSkillUpgradeCostSoul(1, 0);
+            Assert.Equal(100000 - paid, character.BlueDemonSoul);
+
+            // Level 10 is the cap of a skill that opens at quality 0 for a level 10 character: the
+            // ninth request is refused.
+            for (int lv = 2; lv <= 10; lv++) NetworkCore.Instance.Send(UpgradeSkill.Build(1002));
+            NetworkCore.Instance.Send(RecruitGoddess.Build(1));
+            PumpUntil(() => character.GetGoddessByID(1) != null);
+            paid += Enumerable.Range(2, 8).Sum(lv => Formulas.CalcSkillUpgradeCostSoul(lv, 0));
+            Assert.Equal(10, character.SkillsInfo[1002]);
+            Assert.Equal(100000 - paid, character.BlueDemonSoul);
         }
     }
 }
