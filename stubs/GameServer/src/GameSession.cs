@@ -55,6 +55,22 @@ namespace SolriVio.GameServer
                 { typeof(PostWorldChatMessage), onPostWorldChatMessage },
                 { typeof(CompleteNewbieGuide), onCompleteNewbieGuide },
                 { typeof(UseRedeemCode), onUseRedeemCode },
+                { typeof(BuyItem), onBuyItem },
+                { typeof(RefreshShopItems), onRefreshShopItems },
+                { typeof(OpenShop), args => { if (Character != null) Character.HasShopOpened = true; } },
+                { typeof(RequestExchangeInfo), onRequestExchangeInfo },
+                { typeof(Exchange), onExchange },
+                { typeof(ItemExchange), onItemExchange },
+                { typeof(BuyVitality), onBuyVitality },
+                { typeof(RecieveVitality), onRecieveVitality },
+                { typeof(ReportTencentPayInfo), onReportPay },
+                { typeof(StrengthenEquipment), args => onStrengthenEquipment((string)args[0], false) },
+                { typeof(StrengthenEquipmentByOneKey), args => onStrengthenEquipment((string)args[0], true) },
+                { typeof(ComposeItem), onComposeItem },
+                { typeof(CommonConjure), args => conjure(false, 1) },
+                { typeof(GemConjure), args => conjure(true, 1) },
+                { typeof(TenCommonConjure), args => conjure(false, 10) },
+                { typeof(TenGemConjure), args => conjure(true, 10) },
             };
         }
 
@@ -234,6 +250,7 @@ namespace SolriVio.GameServer
                         Send(SolriVio.Message.SkillInfo.Build(id.GetInt32(), 1));
                 }
             }
+            loginEconomy();
             Send(CharacterInfoEnd.Build());
             Send(LoginCharacterResult.Build(LoginErrorCode.Success));
             trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);

@@ -1,0 +1,371 @@
+// Part of the plain stand-in for the game's server: the economy answers (equipment strengthen, item
+// compose, conjure, shops, exchange, VIP data, vitality, the package's items), computed from the
+// request, the character's in-memory state and the client's own config tables. Charging is not
+// served: no payment is ever confirmed, so nothing is credited for a reported charge.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using SolriVio.Base;
+using SolriVio.Message;
+
+namespace SolriVio.GameServer
+{
+    public partial class CharacterState
+    {
+        public Dictionary<int, int> Items = new Dictionary<int, int>();
+        /// <summary>EquipmentType → (UID, config ID, strengthen level).</summary>
+        public Dictionary<int, Tuple<string, int, int>> Equipments = new Dictionary<int, Tuple<string, int, int>>();
+        /// <summary>ShopType → the Shops row ids on sale, by slot index; and the slots bought.</summary>
+        public Dictionary<int, List<int>> ShopSlots = new Dictionary<int, List<int>>();
+        public Dictionary<int, List<int>> ShopOwned = new Dictionary<int, List<int>>();
+        public int VipShopResetTimes;
+        public bool HasShopOpened;
+        public int ExchangeMoneyTimes;
+        public int ExchangeFaithTimes;
+        public int StrengthOfFaith;
+        public int VipVitalityBuyTimes;
+        public bool HasRecieveVitality;
+        public int CommonConjureFreeTimes;
+
+        public int Count(int itemId)
+        {
+            int n;
+            return Items.TryGetValue(itemId, out n) ? n : 0;
+        }
+    }
+
+    public partial class GameSession
+    {
+        private void send(byte[] message, string name, object detail = null)
+        {
+            Send(message);
+            trace(name, detail);
+        }
+
+        private int vip(string property)
+        {
+            foreach (JsonElement row in world.Configs.Rows("Vips"))
+            {
+                if (GameConfigs.Int(row, "VipLevel", -1) == Character.VipLevel) return GameConfigs.Int(row, property, 0);
+            }
+            return 0;
+        }
+
+        private void setItem(int itemId, int count)
+        {
+            if (count <= 0) Character.Items.Remove(itemId);
+            else Character.Items[itemId] = count;
+            send(UpdateItem.Build(itemId, count), "UpdateItem", itemId + " x" + count);
+        }
+
+        /// <summary>
+        /// Pushed at login after CharacterInfo: the items, the role's lowest-quality equipment, the
+        /// shops' offers, the VIP counters and the vitality present state.
+        /// </summary>
+        private void loginEconomy()
+        {
+            CharacterState c = Character;
+            send(SolriVio.Message.Items.Build(new Dictionary<int, int>(c.Items)), "Items", c.Items.Count + " kinds");
+            if (c.Equipments.Count == 0)
+            {
+                foreach (JsonElement row in world.Configs.Rows("Equipments").Where(r => GameConfigs.Int(r, "RoleRequire", -1) == (int)c.Role).OrderBy(r => GameConfigs.Int(r, "QualityLv", 0)))
+                {
+                    int type = GameConfigs.Int(row, "Type", -1);
+                    if (!c.Equipments.ContainsKey(type)) c.Equipments[type] = Tuple.Create(c.UID + "-E" + type, GameConfigs.Int(row, "ID", 0), 1);
+                }
+            }
+            foreach (var e in c.Equipments) Send(EquipmentInfo.Build(e.Key, e.Value.Item1, e.Value.Item2, e.Value.Item3));
+            foreach (int shopType in world.Configs.Rows("Shops").Select(r => GameConfigs.Int(r, "ShopType", 0)).Distinct())
+            {
+                if (!c.ShopSlots.ContainsKey(shopType)) drawShop(shopType);
+                else sendShop(shopType);
+            }
+            sendVipData();
+            Send(RecieveVitalityInfo.Build(c.HasRecieveVitality, 0));
+            trace("EquipmentInfo x" + c.Equipments.Count + ", shops, RefreshVipData, RecieveVitalityInfo");
+        }
+
+        #region Shop
+
+        /// <summary>ShopCommon.ShopItemAmount offers drawn from the shop's Shops rows; nothing bought yet.</summary>
+        private void drawShop(int shopType)
+        {
+            List<int> rows = world.Configs.Rows("Shops").Where(r => GameConfigs.Int(r, "ShopType", 0) == shopType).Select(r => GameConfigs.Int(r, "ShopId", 0)).ToList();
+            int amount = Math.Min(rows.Count, world.Configs.Value("ShopCommon", "ShopItemAmount", 6));
+            Character.ShopSlots[shopType] = rows.OrderBy(r => random.Next()).Take(amount).ToList();
+            Character.ShopOwned[shopType] = new List<int>();
+            sendShop(shopType);
+        }
+
+        private void sendShop(int shopType)
+        {
+            List<int> slots = Character.ShopSlots[shopType];
+            for (int i = 0; i < slots.Count; i++)
+            {
+                JsonElement row = shopRow(slots[i]).Value;
+                Send(RefreshShopInfos.Build(shopType, i, slots[i], GameConfigs.Int(row, "ValueType", 0), GameConfigs.Int(row, "ItemAmount", 1)));
+            }
+            Send(ShopItemsOwned.Build(shopType, Character.ShopOwned[shopType].ToArray()));
+            Send(RefreshNextRefreshTime.Build(world.Configs.Value("ShopCommon", "ShopRefreshInterval", 3600), shopType));
+            trace("RefreshShopInfos x" + slots.Count + ", ShopItemsOwned, RefreshNextRefreshTime", "shop " + shopType);
+        }
+
+        private JsonElement? shopRow(int shopId)
+        {
+            foreach (JsonElement row in world.Configs.Rows("Shops"))
+            {
+                if (GameConfigs.Int(row, "ShopId", -1) == shopId) return row;
+            }
+            return null;
+        }
+
+        /// <summary>BuyItem(slot index, shopType): price Value × ItemAmount in MoneyType, paid in money or gems.</summary>
+        private void onBuyItem(object[] args)
+        {
+            if (Character == null) return;
+            int index = (int)args[0], shopType = (int)args[1];
+            List<int> slots;
+            if (!Character.ShopSlots.TryGetValue(shopType, out slots) || index < 0 || index >= slots.Count || Character.ShopOwned[shopType].Contains(index))
+            {
+                trace("BuyItem refused", "slot " + index + " of shop " + shopType);
+                return;
+            }
+            JsonElement row = shopRow(slots[index]).Value;
+            int amount = GameConfigs.Int(row, "ItemAmount", 1), price = GameConfigs.Int(row, "Value", 0) * amount;
+            ShopCostType costType = (ShopCostType)GameConfigs.Int(row, "MoneyType", 0);
+            if (!pay(costType == ShopCostType.Gem ? "Gem" : costType == ShopCostType.Money ? "Money" : null, price)) return;
+            Character.ShopOwned[shopType].Add(index);
+            int itemId = GameConfigs.Int(row, "ValueType", 0);
+            setItem(itemId, Character.Count(itemId) + amount);
+            send(BuyItem.Build(index, shopType), "BuyItem", "slot " + index + " of shop " + shopType);
+        }
+
+        /// <summary>Takes money or gems when there are enough and pushes the new balance.</summary>
+        private bool pay(string currency, int price)
+        {
+            int have = currency == "Gem" ? Character.Gem : currency == "Money" ? Character.Money : -1;
+            if (have < price)
+            {
+                trace("refused", (currency ?? "unsupported currency") + " " + have + " < " + price);
+                return false;
+            }
+            if (currency == "Gem") Character.Gem -= price;
+            else Character.Money -= price;
+            send(SolriVio.Message.CharacterInfo.Build(currency, have - price), "CharacterInfo", currency + " " + (have - price));
+            return true;
+        }
+
+        /// <summary>RefreshShopItems(Normal): within the VIP's ShopResetTimes, Formulas.CalcRefreshShopCostGem gems; new offers.</summary>
+        private void onRefreshShopItems(object[] args)
+        {
+            if (Character == null) return;
+            int shopType = (int)args[0];
+            if (shopType != (int)ShopType.Normal || Character.VipShopResetTimes >= vip("ShopResetTimes")
+                || !pay("Gem", Formulas.CalcRefreshShopCostGem(Character.VipShopResetTimes)))
+            {
+                trace("RefreshShopItems refused", "shop " + shopType);
+                return;
+            }
+            Character.VipShopResetTimes++;
+            drawShop(shopType);
+            send(RefreshShopItems.Build(shopType), "RefreshShopItems", shopType);
+        }
+
+        #endregion
+
+        #region Exchange, VIP, vitality
+
+        private void onRequestExchangeInfo(object[] args)
+        {
+            if (Character == null) return;
+            ExchangeType type = (ExchangeType)args[0];
+            send(ExchangeInfoUpdated.Build(type == ExchangeType.Money ? Character.ExchangeMoneyTimes : Character.ExchangeFaithTimes, type), "ExchangeInfoUpdated", type);
+        }
+
+        /// <summary>
+        /// Exchange(Money): within the VIP's ExchangeMoneyTimes, Formulas.CalcCurrentExchangeMoneyCost
+        /// gems give CalcCurrentExchangeMoneyGain money times a multiplier drawn from
+        /// CalcExchangeMoneyDoubleInfo. Exchange(StrengthOfFaith): CalcMaxExchangeStrengthOfFaithTimes
+        /// a day, CalcCurrentExchangeStrengthOfFaithCost gems for Expedition.StepRewardBase ×
+        /// ExpeditionRewardTimes faith.
+        /// </summary>
+        private void onExchange(object[] args)
+        {
+            if (Character == null) return;
+            ExchangeType type = (ExchangeType)args[0];
+            if (type == ExchangeType.Money)
+            {
+                if (Character.ExchangeMoneyTimes >= vip("ExchangeMoneyTimes") || !pay("Gem", Formulas.CalcCurrentExchangeMoneyCost(Character.ExchangeMoneyTimes))) return;
+                double draw = random.NextDouble();
+                int times = 1;
+                foreach (var kv in Formulas.CalcExchangeMoneyDoubleInfo())
+                {
+                    times = kv.Key;
+                    if ((draw -= kv.Value) < 0) break;
+                }
+                int money = Formulas.CalcCurrentExchangeMoneyGain() * times;
+                Character.Money += money;
+                Character.ExchangeMoneyTimes++;
+                Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+                Send(ExchangeMoneySucceed.Build(money, times));
+                send(ExchangeInfoUpdated.Build(Character.ExchangeMoneyTimes, type), "CharacterInfo, ExchangeMoneySucceed, ExchangeInfoUpdated", money + " x" + times);
+                return;
+            }
+            if (Character.ExchangeFaithTimes >= Formulas.CalcMaxExchangeStrengthOfFaithTimes() || !pay("Gem", Formulas.CalcCurrentExchangeStrengthOfFaithCost(Character.ExchangeFaithTimes))) return;
+            int faith = world.Configs.Value("Expedition", "StepRewardBase", 0) * world.Configs.Value("Expedition", "ExpeditionRewardTimes", 1);
+            Character.StrengthOfFaith += faith;
+            Character.ExchangeFaithTimes++;
+            Send(SolriVio.Message.CharacterInfo.Build("StrengthOfFaith", Character.StrengthOfFaith));
+            Send(ExchangeStrengOfFaithSucceed.Build(faith));
+            send(ExchangeInfoUpdated.Build(Character.ExchangeFaithTimes, type), "CharacterInfo, ExchangeStrengOfFaithSucceed, ExchangeInfoUpdated", faith);
+        }
+
+        /// <summary>ItemExchange(itemId): one held item for its ItemExchangeMoneys row's Money.</summary>
+        private void onItemExchange(object[] args)
+        {
+            if (Character == null) return;
+            int itemId = (int)args[0];
+            JsonElement? row = world.Configs.Rows("ItemExchangeMoneys").Where(r => GameConfigs.Int(r, "Id", -1) == itemId).Cast<JsonElement?>().FirstOrDefault();
+            if (row == null || Character.Count(itemId) < 1)
+            {
+                trace("ItemExchange refused", itemId);
+                return;
+            }
+            setItem(itemId, Character.Count(itemId) - 1);
+            Character.Money += GameConfigs.Int(row.Value, "Money", 0);
+            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            send(ItemExchange.Build(itemId), "CharacterInfo, ItemExchange", "Money " + Character.Money);
+        }
+
+        /// <summary>The VIP counters; no VIP card is ever held, as no charge is ever paid.</summary>
+        private void sendVipData()
+        {
+            Send(RefreshVipData.Build(0, false, Character.VipVitalityBuyTimes, 0, 0, 0, 0, 0, Character.VipShopResetTimes, Character.ExchangeMoneyTimes, 0));
+        }
+
+        /// <summary>BuyVitality: within the VIP's VitalityBuyTimes, Formulas.CalcBuyVitalityCostGem gems for Common.BuyRewardVitality.</summary>
+        private void onBuyVitality(object[] args)
+        {
+            if (Character == null) return;
+            if (Character.VipVitalityBuyTimes >= vip("VitalityBuyTimes") || !pay("Gem", Formulas.CalcBuyVitalityCostGem(Character.VipVitalityBuyTimes))) return;
+            Character.VipVitalityBuyTimes++;
+            Character.Vitality += world.Configs.Value("Common", "BuyRewardVitality", 0);
+            Send(SolriVio.Message.CharacterInfo.Build("Vitality", Character.Vitality));
+            Send(RefreshVipVitalityBuyTimes.Build(Character.VipVitalityBuyTimes));
+            send(BuyVitalitySuccessful.Build(), "CharacterInfo, RefreshVipVitalityBuyTimes, BuyVitalitySuccessful", "Vitality " + Character.Vitality);
+        }
+
+        /// <summary>RecieveVitality: VitalityCommon.PresentVitality once.</summary>
+        private void onRecieveVitality(object[] args)
+        {
+            if (Character == null || Character.HasRecieveVitality) return;
+            Character.HasRecieveVitality = true;
+            Character.Vitality += world.Configs.Value("VitalityCommon", "PresentVitality", 0);
+            Send(SolriVio.Message.CharacterInfo.Build("Vitality", Character.Vitality));
+            Send(RecieveVitality.Build());
+            send(RecieveVitalityInfo.Build(true, 0), "CharacterInfo, RecieveVitality, RecieveVitalityInfo", "Vitality " + Character.Vitality);
+        }
+
+        /// <summary>ReportTencentPayInfo(amount): no payment is confirmed here, so nothing is credited.</summary>
+        private void onReportPay(object[] args)
+        {
+            trace("ReportTencentPayInfo: unpaid, nothing credited", args[0]);
+        }
+
+        #endregion
+
+        #region Equipment, compose, conjure
+
+        private void onStrengthenEquipment(string uid, bool oneKey)
+        {
+            if (Character == null) return;
+            var e = Character.Equipments.FirstOrDefault(kv => kv.Value.Item1 == uid);
+            if (e.Value == null) return;
+            JsonElement? equipment = world.Configs.Rows("Equipments").Where(r => GameConfigs.Int(r, "ID", -1) == e.Value.Item2).Cast<JsonElement?>().FirstOrDefault();
+            int quality = equipment.HasValue ? GameConfigs.Int(equipment.Value, "QualityLv", 1) : 1;
+            int max = world.Configs.Rows("EquipmentUpgradeInfo").Where(r => GameConfigs.Int(r, "QualityLv", -1) == quality).Select(r => GameConfigs.Int(r, "MaxStrengthenLv", 0)).FirstOrDefault();
+            int level = e.Value.Item3, total = 0;
+            while (level < max && level < Character.Level)
+            {
+                int cost = Formulas.CalcEquipmentStrengthenCost(level, (EquipmentType)e.Key);
+                if (Character.Money < total + cost) break;
+                total += cost;
+                level++;
+                if (!oneKey) break;
+            }
+            if (level == e.Value.Item3) return;
+            pay("Money", total);
+            Character.Equipments[e.Key] = Tuple.Create(uid, e.Value.Item2, level);
+            send(EquipmentLevelInfo.Build(e.Key, level), "EquipmentLevelInfo", uid + " level " + level);
+        }
+
+        /// <summary>ComposeItem(itemId, times): the ItemComposes row's ingredients times the runs.</summary>
+        private void onComposeItem(object[] args)
+        {
+            if (Character == null) return;
+            int itemId = (int)args[0], times = (int)args[1];
+            JsonElement? row = world.Configs.Rows("ItemComposes").Where(r => GameConfigs.Int(r, "Id", -1) == itemId).Cast<JsonElement?>().FirstOrDefault();
+            if (row == null || times <= 0) return;
+            var need = row.Value.GetProperty("ComposeItems").EnumerateArray().Select(i => Tuple.Create(GameConfigs.Int(i, "Id", 0), GameConfigs.Int(i, "Amount", 0) * times)).ToList();
+            if (need.Any(n => Character.Count(n.Item1) < n.Item2))
+            {
+                trace("ComposeItem refused", itemId);
+                return;
+            }
+            foreach (var n in need) Character.Items[n.Item1] = Character.Count(n.Item1) - n.Item2;
+            Character.Items[itemId] = Character.Count(itemId) + times;
+            send(ComposeItem.Build(itemId, times), "ComposeItem", itemId + " x" + times);
+        }
+
+        /// <summary>
+        /// The conjures: a common one is free CommonConjureFreeTimesPerDay times, else CommonConjureCost
+        /// money; a gem one GemConjureCost gems; ten of either the Ten* cost. Each draw picks a row of
+        /// the Ten*ConjureOutputs list by Weight and hands on its output.
+        /// </summary>
+        private void conjure(bool gem, int draws)
+        {
+            if (Character == null) return;
+            JsonElement config = world.Configs.Rows("Conjure").FirstOrDefault();
+            bool free = !gem && draws == 1 && Character.CommonConjureFreeTimes < GameConfigs.Int(config, "CommonConjureFreeTimesPerDay", 0);
+            int cost = GameConfigs.Int(config, (draws == 1 ? "" : "Ten") + (gem ? "GemConjureCost" : "CommonConjureCost"), 0);
+            if (free) Character.CommonConjureFreeTimes++;
+            else if (!pay(gem ? "Gem" : "Money", cost)) return;
+            if (free) Send(SolriVio.Message.CharacterInfo.Build("CommonConjureFreeTimes", Character.CommonConjureFreeTimes));
+            List<JsonElement> outputs = config.GetProperty(gem ? "TenGemConjureOutputs" : "TenCommonConjureOutputs").EnumerateArray().ToList();
+            int weights = outputs.Sum(o => GameConfigs.Int(o, "Weight", 0));
+            for (int d = 0; d < draws && weights > 0; d++)
+            {
+                int pick = random.Next(weights);
+                JsonElement o = outputs.First(x => (pick -= GameConfigs.Int(x, "Weight", 0)) < 0);
+                int value = GameConfigs.Int(o, "ValueType", 0), amount = GameConfigs.Int(o, "Amount", 0);
+                switch (GameConfigs.Int(o, "ConjureType", 0))
+                {
+                    case 0: // soul of the monster ValueType, held as its SoulOfHeroMapping item
+                        int soul = world.Configs.Rows("SoulOfHeroMapping").Where(r => GameConfigs.Int(r, "MonsterId", -1) == value).Select(r => GameConfigs.Int(r, "ItemId", 0)).FirstOrDefault();
+                        Character.Items[soul] = Character.Count(soul) + amount;
+                        Send(ConjureOutputSoulOfHero.Build(value, amount));
+                        break;
+                    case 1:
+                        Send(ConjureOutputHero.Build(value, 0));
+                        break;
+                    case 2:
+                        Character.StrengthOfFaith += amount;
+                        Send(ConjureOutputFaith.Build(amount));
+                        break;
+                    case 3:
+                        Character.Items[value] = Character.Count(value) + amount;
+                        Send(ConjureOutputItem.Build(value, amount));
+                        break;
+                    default:
+                        Character.Money += amount;
+                        Send(ConjureOutputMoney.Build(amount));
+                        break;
+                }
+            }
+            trace("ConjureOutput x" + draws, gem ? "gem" : "common");
+        }
+
+        #endregion
+    }
+}

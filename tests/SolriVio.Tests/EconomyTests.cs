@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using SolriVio.Base;
+using SolriVio.Client;
+using SolriVio.GameServer;
+using SolriVio.Message;
+using Xunit;
+
+namespace SolriVio.Tests
+{
+    /// <summary>
+    /// The economy jobs: the client's requests go through one server stand-in session, its reply
+    /// frames through CommandCore.ExecuteCommandFromMessage as NetworkCore hands them on, and the
+    /// shipped config tables feed both sides.
+    /// </summary>
+    public class EconomyTests
+    {
+        private static readonly string configDir = Path.Combine(FindRoot(), "StreamingAssets", "ConfigFiles");
+
+        private static string FindRoot()
+        {
+            DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(d.FullName, "StreamingAssets", "ConfigFiles"))) d = d.Parent;
+            return d.FullName;
+        }
+
+        /// <summary>The shipped rows of the tables the economy cores read, then those cores' Init, once as the start does.</summary>
+        static EconomyTests()
+        {
+            if (ConfigCore.Instance.CommonConfig == null)
+            {
+                TestConfig.Use("Common", File.ReadAllText(Path.Combine(configDir, "Common.json")));
+                ConfigCore.Instance.Init();
+            }
+            foreach (string file in Directory.GetFiles(configDir, "*.json"))
+            {
+                string name = Path.GetFileNameWithoutExtension(file);
+                if (name.StartsWith("Equipment") || name.StartsWith("PetEquipment") || name.StartsWith("CharacterEquipment")
+                    || new[] { "Items", "ItemComposes", "SoulOfHeroMapping", "QualityColorMapping", "Shops", "ItemExchangeMoneys", "Conjure", "Vips", "VipCard", "VipChargeTypes" }.Contains(name))
+                    TestConfig.Use(name, File.ReadAllText(file));
+            }
+            EquipmentCore.Instance.Init();
+            ItemCore.Instance.Init();
+            ShopCore.Instance.Init();
+            ExchangeCore.Instance.Init();
+            ConjureCore.Instance.Init();
+            VipCore.Instance.Init();
+            // Chat is cached once per process, as the program does, by the client tests' start.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ClientTests).TypeHandle);
+        }
+
+        private static World Start()
+        {
+            MessageCore.Instance.Init();
+            CommandCore.Instance.Init();
+            // Each test's world numbers its characters from one again: the former one leaves first.
+            if (GameWorld.Instance.CurrentCharacter != null) GameWorld.Instance.CurrentCharacter.Dispose();
+            GameWorld.Instance.Init();
+            return new World(new GameConfigs(configDir));
+        }
+
+        private static CharacterState Seed(World world, string account, int money, int gem)
+        {
+            CharacterState c;
+            world.Create(account, account, (int)RoleType.Warrior, out c);
+            c.Level = 5;
+            c.Money = money;
+            c.Gem = gem;
+            return c;
+        }
+
+        /// <summary>
+        /// Logs the account in and sends the requests on one session, as Connection frames them;
+        /// every reply frame then reaches the client's executors. Returns the current character.
+        /// </summary>
+        private static Client.Character Play(World world, string account, params byte[][] requests)
+        {
+            MemoryStream input = new MemoryStream(), output = new MemoryStream();
+            foreach (byte[] message in new[] { LoginCharacter.Build(account, string.Empty, "mac", "desktop", "os") }.Concat(requests))
+            {
+                input.Write(new byte[] { (byte)'S', (byte)'M' }, 0, 2);
+                input.Write(BitConverter.GetBytes((short)(message.Length + 4)), 0, 2);
+                input.Write(message, 0, message.Length);
+            }
+            input.Position = 1; // Program reads the first 'S' before it hands the connection on
+            new GameSession(world, new Pipe(input, output)).Run();
+            byte[] replies = output.ToArray();
+            for (int at = 0; at < replies.Length; )
+            {
+                short length = BitConverter.ToInt16(replies, at + 2);
+                CommandCore.Instance.ExecuteCommandFromMessage(replies.Skip(at).Take(length).ToArray());
+                at += length;
+            }
+            return GameWorld.Instance.CurrentCharacter;
+        }
+
+        /// <summary>Reads the requests, collects the replies.</summary>
+        private class Pipe : Stream
+        {
+            private readonly Stream input, output;
+            public Pipe(Stream input, Stream output) { this.input = input; this.output = output; }
+            public override int Read(byte[] buffer, int offset, int count) { return input.Read(buffer, offset, count); }
+            public override void Write(byte[] buffer, int offset, int count) { output.Write(buffer, offset, count); }
+            public override bool CanRead { get { return true; } }
+            public override bool CanWrite { get { return true; } }
+            public override bool CanSeek { get { return false; } }
+            public override long Length { get { throw new NotSupportedException(); } }
+            public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+            public override void Flush() { }
+            public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+            public override void SetLength(long value) { throw new NotSupportedException(); }
+        }
+
+        [Fact]
+        public void BuyingAShopSlotPaysItsPriceAndAddsItsItems()
+        {
+            World world = Start();
+            Seed(world, "eco-shop", 1000, 100);
+            Client.Character character = Play(world, "eco-shop");
+            Assert.Equal(3, character.ShopSellItems[ShopType.Normal].Count);
+            int slot = character.ShopSellItems[ShopType.Normal].First(s => s.Value.ItemId == 101).Key;
+
+            character = Play(world, "eco-shop", BuyItem.Build(slot, (int)ShopType.Normal), BuyItem.Build(slot, (int)ShopType.Normal));
+
+            // Whetstones: five for 100 money each, bought once; the second request is refused.
+            Assert.Equal(500, character.Money);
+            Assert.Equal(5, character.GetItemCount(101));
+            Assert.Equal(new List<int> { slot }, character.ShopBuyItems[ShopType.Normal]);
+        }
+
+        [Fact]
+        public void RefreshingTheNormalShopCostsGemsOnlyWithinTheVipTimes()
+        {
+            World world = Start();
+            Seed(world, "eco-refresh", 0, 100);
+
+            // VIP 0 may refresh once: 20 gems, then a refusal.
+            Client.Character character = Play(world, "eco-refresh", RefreshShopItems.Build((int)ShopType.Normal), RefreshShopItems.Build((int)ShopType.Normal));
+
+            Assert.Equal(80, character.Gem);
+            Assert.Equal(1, character.VipShopResetTimes);
+        }
+
+        [Fact]
+        public void ExchangingGemsForMoneyCountsTheDailyTimes()
+        {
+            World world = Start();
+            Seed(world, "eco-exchange", 0, 100);
+            int gained = 0;
+            Action<int, int> onGained = (money, times) => gained += money;
+            Client.Command.ExchangeMoneySucceed.OnExecute += onGained;
+            try
+            {
+                // The first exchange of the day is free (Formulas.CalcCurrentExchangeMoneyCost(0));
+                // VIP 0 has one, so the second is refused.
+                Client.Character character = Play(world, "eco-exchange", RequestExchangeInfo.Build(ExchangeType.Money),
+                    Exchange.Build(ExchangeType.Money), Exchange.Build(ExchangeType.Money));
+
+                Assert.Equal(100, character.Gem);
+                Assert.Equal(gained, character.Money);
+                Assert.Equal(0, gained % Formulas.CalcCurrentExchangeMoneyGain());
+                Assert.Equal(0, character.ExchangeMoneyRemainTimes);
+            }
+            finally
+            {
+                Client.Command.ExchangeMoneySucceed.OnExecute -= onGained;
+            }
+        }
+
+        [Fact]
+        public void AnExchangeItemTurnsIntoItsMoney()
+        {
+            World world = Start();
+            Seed(world, "eco-item", 0, 0).Items[401] = 2;
+
+            Client.Character character = Play(world, "eco-item", ItemExchange.Build(401));
+
+            Assert.Equal(1, character.GetItemCount(401));
+            Assert.Equal(5000, character.Money);
+        }
+
+        [Fact]
+        public void StrengtheningEquipmentRaisesItsLevelAndTakesTheFormulasCost()
+        {
+            World world = Start();
+            Seed(world, "eco-equip", 100000, 0);
+            Client.Character character = Play(world, "eco-equip");
+            Equipment weapon = character.GetEquipment(EquipmentType.Weapon);
+            int cost = Formulas.CalcEquipmentStrengthenCost(1, EquipmentType.Weapon);
+
+            character = Play(world, "eco-equip", StrengthenEquipment.Build(weapon.UID));
+
+            Assert.Equal(2, character.GetEquipment(EquipmentType.Weapon).Level);
+            Assert.Equal(100000 - cost, character.Money);
+        }
+
+        [Fact]
+        public void OneKeyStrengthenStopsBelowTheCharacterLevel()
+        {
+            World world = Start();
+            Seed(world, "eco-onekey", 1000000, 0);
+            string uid = Play(world, "eco-onekey").GetEquipment(EquipmentType.Armour).UID;
+
+            Client.Character character = Play(world, "eco-onekey", StrengthenEquipmentByOneKey.Build(uid));
+
+            Assert.Equal(5, character.GetEquipment(EquipmentType.Armour).Level);
+        }
+
+        [Fact]
+        public void ComposingTakesTheRecipesIngredients()
+        {
+            World world = Start();
+            Seed(world, "eco-compose", 0, 0).Items[101] = 7;
+            Client.Character character = Play(world, "eco-compose");
+
+            character = Play(world, "eco-compose", ComposeItem.Build(102, 2), ComposeItem.Build(102, 1));
+
+            // Two runs take six whetstones; a third run needs three more than the one left.
+            Assert.Equal(1, character.GetItemCount(101));
+            Assert.Equal(2, character.GetItemCount(102));
+        }
+
+        [Fact]
+        public void TenConjuresGiveTenOutputsForTheTenCost()
+        {
+            World world = Start();
+            Seed(world, "eco-conjure", 100, 0);
+            List<ConjureOutputBase> outputs = null;
+            Client.Character character = Play(world, "eco-conjure");
+            character.OnTenConjureFinished += list => outputs = list;
+            character.StartConjure(true);
+
+            character = Play(world, "eco-conjure", TenCommonConjure.Build());
+
+            Assert.Equal(10, outputs.Count);
+            int money = outputs.Where(o => o.Type == ConjureOutputType.Money).Count() * 500;
+            Assert.Equal(100 - 90 + money, character.Money);
+            Assert.Equal(10 - money / 500, character.GetItemCount(101));
+        }
+
+        [Fact]
+        public void BuyingVitalityCostsGemsOncePerVipAllowance()
+        {
+            World world = Start();
+            CharacterState state = Seed(world, "eco-vitality", 0, 60);
+            int vitality = state.Vitality;
+
+            Client.Character character = Play(world, "eco-vitality", BuyVitality.Build(), BuyVitality.Build(), RecieveVitality.Build());
+
+            Assert.Equal(60 - Formulas.CalcBuyVitalityCostGem(0), character.Gem);
+            Assert.Equal(1, character.VipVitalityBuyTimes);
+            Assert.Equal(vitality + 60 + 60, character.Vitality);
+        }
+
+        [Fact]
+        public void AReportedChargeCreditsNothing()
+        {
+            World world = Start();
+            Seed(world, "eco-charge", 0, 0);
+
+            Client.Character character = Play(world, "eco-charge", ReportTencentPayInfo.Build(1000), GetVipCardReward.Build());
+
+            Assert.Equal(0, character.Gem);
+            Assert.Equal(0, character.VipLevel);
+        }
+    }
+}
