@@ -15,8 +15,15 @@ namespace SolriVio.Tests
     /// frames through CommandCore.ExecuteCommandFromMessage as NetworkCore hands them on, and the
     /// shipped config tables feed both sides.
     /// </summary>
-    public class EconomyTests
+    public class EconomyTests : IDisposable
     {
+        /// <summary>Each test's world numbers its characters from one again: the former character leaves before and after it.</summary>
+        public void Dispose()
+        {
+            if (GameWorld.Instance.CurrentCharacter != null) GameWorld.Instance.CurrentCharacter.Dispose();
+            GameWorld.Instance.Init();
+        }
+
         private static readonly string configDir = Path.Combine(FindRoot(), "StreamingAssets", "ConfigFiles");
 
         private static string FindRoot()
@@ -26,38 +33,33 @@ namespace SolriVio.Tests
             return d.FullName;
         }
 
-        /// <summary>The shipped rows of the tables the economy cores read, then those cores' Init, once as the start does.</summary>
+        /// <summary>
+        /// As the start does, once: every shipped config table cached, then the cores that read
+        /// them (those that other tests' starts have not run already).
+        /// </summary>
         static EconomyTests()
         {
-            if (ConfigCore.Instance.CommonConfig == null)
-            {
-                TestConfig.Use("Common", File.ReadAllText(Path.Combine(configDir, "Common.json")));
-                ConfigCore.Instance.Init();
-            }
             foreach (string file in Directory.GetFiles(configDir, "*.json"))
             {
                 string name = Path.GetFileNameWithoutExtension(file);
-                if (name.StartsWith("Equipment") || name.StartsWith("PetEquipment") || name.StartsWith("CharacterEquipment")
-                    || new[] { "Items", "ItemComposes", "SoulOfHeroMapping", "QualityColorMapping", "Shops", "ItemExchangeMoneys", "Conjure", "Vips", "VipCard", "VipChargeTypes" }.Contains(name))
-                    TestConfig.Use(name, File.ReadAllText(file));
+                if (name != "Common" || ConfigCore.Instance.CommonConfig == null) TestConfig.Use(name, File.ReadAllText(file));
             }
-            EquipmentCore.Instance.Init();
-            ItemCore.Instance.Init();
-            ShopCore.Instance.Init();
-            ExchangeCore.Instance.Init();
-            ConjureCore.Instance.Init();
-            VipCore.Instance.Init();
+            if (ConfigCore.Instance.CommonConfig == null) ConfigCore.Instance.Init();
             // Chat is cached once per process, as the program does, by the client tests' start.
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ClientTests).TypeHandle);
+            foreach (Action init in new Action[] { RoleCore.Instance.Init, AbilityCore.Instance.Init, SkillCore.Instance.Init, StatusCore.Instance.Init,
+                ItemCore.Instance.Init, EquipmentCore.Instance.Init, MonsterCore.Instance.Init, PetCore.Instance.Init, GoddessCore.Instance.Init,
+                DivinityCore.Instance.Init, HonorCore.Instance.Init, GalaxyCore.Instance.Init, HallowPowerCore.Instance.Init,
+                ModuleUnlockCore.Instance.Init, TaskCore.Instance.Init, AchievementCore.Instance.Init, DailyTaskCore.Instance.Init,
+                VipCore.Instance.Init, VitalityCore.Instance.Init, ShopCore.Instance.Init, ExchangeCore.Instance.Init, ConjureCore.Instance.Init })
+                init();
         }
 
-        private static World Start()
+        private World Start()
         {
             MessageCore.Instance.Init();
             CommandCore.Instance.Init();
-            // Each test's world numbers its characters from one again: the former one leaves first.
-            if (GameWorld.Instance.CurrentCharacter != null) GameWorld.Instance.CurrentCharacter.Dispose();
-            GameWorld.Instance.Init();
+            Dispose();
             return new World(new GameConfigs(configDir));
         }
 
