@@ -67,6 +67,9 @@ namespace SolriVio.Tests
         {
             CharacterState c;
             world.Create(account, account, (int)RoleType.Warrior, out c);
+            // Another test's world may have left a character of the same number behind.
+            Client.Character leftBehind = UIDUTIL.Instance.GetObjectByUID<Client.Character>(c.UID);
+            if (leftBehind != null) leftBehind.Dispose();
             c.Level = 5;
             c.Money = money;
             c.Gem = gem;
@@ -240,6 +243,19 @@ namespace SolriVio.Tests
             int money = outputs.Where(o => o.Type == ConjureOutputType.Money).Count() * 500;
             Assert.Equal(100 - 90 + money, character.Money);
             Assert.Equal(10 - money / 500, character.GetItemCount(101));
+        }
+
+        [Fact]
+        public void OnlyTheFirstGemConjureOfTheDayIsFree()
+        {
+            World world = Start();
+            Seed(world, "eco-gem", 0, 300);
+            Assert.True(Play(world, "eco-gem").IsGemConjureFree);
+
+            Client.Character character = Play(world, "eco-gem", GemConjure.Build(), GemConjure.Build());
+
+            Assert.False(character.IsGemConjureFree);
+            Assert.Equal(300 - ConjureCore.Instance.ConjureConfig.GemConjureCost, character.Gem);
         }
 
         [Fact]

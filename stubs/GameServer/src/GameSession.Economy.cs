@@ -27,6 +27,14 @@ namespace SolriVio.GameServer
         public int VipVitalityBuyTimes;
         public bool HasRecieveVitality;
         public int CommonConjureFreeTimes;
+        /// <summary>A single gem conjure is free once a day: the time the next free one comes.</summary>
+        public DateTime GemConjureFreeAt = DateTime.MinValue;
+
+        /// <summary>Milliseconds until the next free gem conjure, as CharacterInfo's GemConjureCoolingDuration carries it.</summary>
+        public float GemConjureCooling
+        {
+            get { return (float)Math.Max(0, (GemConjureFreeAt - DateTime.Now).TotalMilliseconds); }
+        }
 
         public int Count(int itemId)
         {
@@ -72,7 +80,7 @@ namespace SolriVio.GameServer
                 foreach (JsonElement row in world.Configs.Rows("Equipments").Where(r => GameConfigs.Int(r, "RoleRequire", -1) == (int)c.Role).OrderBy(r => GameConfigs.Int(r, "QualityLv", 0)))
                 {
                     int type = GameConfigs.Int(row, "Type", -1);
-                    if (!c.Equipments.ContainsKey(type)) c.Equipments[type] = Tuple.Create(c.UID + "-E" + type, GameConfigs.Int(row, "ID", 0), 1);
+                    if (!c.Equipments.ContainsKey(type)) c.Equipments[type] = Tuple.Create(UIDUTIL.CreateUID(), GameConfigs.Int(row, "ID", 0), 1);
                 }
             }
             foreach (var e in c.Equipments) Send(EquipmentInfo.Build(e.Key, e.Value.Item1, e.Value.Item2, e.Value.Item3));
@@ -82,6 +90,7 @@ namespace SolriVio.GameServer
                 else sendShop(shopType);
             }
             sendVipData();
+            Send(SolriVio.Message.CharacterInfo.Build("CommonConjureFreeTimes", c.CommonConjureFreeTimes, "GemConjureCoolingDuration", c.GemConjureCooling));
             Send(RecieveVitalityInfo.Build(c.HasRecieveVitality, 0));
             trace("EquipmentInfo x" + c.Equipments.Count + ", shops, RefreshVipData, RecieveVitalityInfo");
         }
@@ -320,18 +329,19 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// The conjures: a common one is free CommonConjureFreeTimesPerDay times, else CommonConjureCost
-        /// money; a gem one GemConjureCost gems; ten of either the Ten* cost. Each draw picks a row of
+        /// money; a gem one is free once a day, else GemConjureCost gems; ten of either the Ten* cost. Each draw picks a row of
         /// the Ten*ConjureOutputs list by Weight and hands on its output.
         /// </summary>
         private void conjure(bool gem, int draws)
         {
             if (Character == null) return;
             JsonElement config = world.Configs.Rows("Conjure").FirstOrDefault();
-            bool free = !gem && draws == 1 && Character.CommonConjureFreeTimes < GameConfigs.Int(config, "CommonConjureFreeTimesPerDay", 0);
+            bool free = draws == 1 && (gem ? Character.GemConjureCooling <= 0 : Character.CommonConjureFreeTimes < GameConfigs.Int(config, "CommonConjureFreeTimesPerDay", 0));
             int cost = GameConfigs.Int(config, (draws == 1 ? "" : "Ten") + (gem ? "GemConjureCost" : "CommonConjureCost"), 0);
-            if (free) Character.CommonConjureFreeTimes++;
-            else if (!pay(gem ? "Gem" : "Money", cost)) return;
-            if (free) Send(SolriVio.Message.CharacterInfo.Build("CommonConjureFreeTimes", Character.CommonConjureFreeTimes));
+            if (!free && !pay(gem ? "Gem" : "Money", cost)) return;
+            if (free && gem) Character.GemConjureFreeAt = DateTime.Now.AddDays(1);
+            if (free && !gem) Character.CommonConjureFreeTimes++;
+            if (free) Send(SolriVio.Message.CharacterInfo.Build("CommonConjureFreeTimes", Character.CommonConjureFreeTimes, "GemConjureCoolingDuration", Character.GemConjureCooling));
             List<JsonElement> outputs = config.GetProperty(gem ? "TenGemConjureOutputs" : "TenCommonConjureOutputs").EnumerateArray().ToList();
             int weights = outputs.Sum(o => GameConfigs.Int(o, "Weight", 0));
             for (int d = 0; d < draws && weights > 0; d++)
