@@ -48,8 +48,8 @@ namespace SolriVio.GameServer
                 { typeof(RequestMissionBonus), onRequestMissionBonus },
                 { typeof(VerifyEliteMissionCombatResult), args => verify((int)args[1], EliteMissionCombatVerifyResult.Build) },
                 { typeof(VerifyExpeditionCombatResult), args => verify((int)args[1], ExpeditionCombatVerifyResult.Build) },
-                { typeof(VerifyDragonCombatResult), args => verify((int)args[0], DragonCombatVerifyResult.Build) },
-                { typeof(VerifyGodTrialCombatResult), args => verify((int)args[0], GodTrialCombatVerifyResult.Build) },
+                { typeof(VerifyDragonCombatResult), onVerifyDragonCombatResult },
+                { typeof(VerifyGodTrialCombatResult), onVerifyGodTrialCombatResult },
                 { typeof(VerifyTitanCombatResult), args => verify((int)args[1], TitanCombatVerifyResult.Build) },
                 { typeof(RequestWorldChatInfo), onRequestWorldChatInfo },
                 { typeof(PostWorldChatMessage), onPostWorldChatMessage },
@@ -92,6 +92,25 @@ namespace SolriVio.GameServer
                 { typeof(GemConjure), args => conjure(true, 1) },
                 { typeof(TenCommonConjure), args => conjure(false, 10) },
                 { typeof(TenGemConjure), args => conjure(true, 10) },
+                { typeof(ActivateGalaxyNode), onActivateGalaxyNode },
+                { typeof(UpgradeHonorLevel), onUpgradeHonorLevel },
+                { typeof(TakeHonorReward), onTakeHonorReward },
+                { typeof(RequestExploreInfo), onRequestExploreInfo },
+                { typeof(StartExplore), onStartExplore },
+                { typeof(ExpeditionStart), onExpeditionStart },
+                { typeof(ExpeditionMoveStep), onExpeditionMoveStep },
+                { typeof(RequestExpeditionBonus), onRequestExpeditionBonus },
+                { typeof(DragonRequireData), onDragonRequireData },
+                { typeof(DragonRequireRefresh), onDragonRequireRefresh },
+                { typeof(DragonClearCoolingTime), onDragonClearCoolingTime },
+                { typeof(RequestTitanInfo), onRequestTitanInfo },
+                { typeof(ResetTitanProgress), onResetTitanProgress },
+                { typeof(TitanMoveStep), onTitanStep },
+                { typeof(TitanJumpStep), onTitanStep },
+                { typeof(RequestTitanOpponent), onRequestTitanOpponent },
+                { typeof(BuyEliteMissionChallengeTimes), onBuyEliteMissionChallengeTimes },
+                { typeof(CleanUpMission), onCleanUpMission },
+                { typeof(CleanUpEliteMission), onCleanUpEliteMission },
             };
         }
 
@@ -274,6 +293,7 @@ namespace SolriVio.GameServer
             pushHeroes(character);
             loginEconomy();
             Send(CharacterInfoEnd.Build());
+            pushAdventureInfo();
             Send(LoginCharacterResult.Build(LoginErrorCode.Success));
             trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);
 
