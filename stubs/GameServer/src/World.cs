@@ -168,6 +168,11 @@ namespace SolriVio.GameServer
             }
         }
 
+        public IEnumerable<CharacterState> Characters
+        {
+            get { return byAccount.Values; }
+        }
+
         public IEnumerable<GameSession> Online
         {
             get { return online.Values.Where(s => s.Character != null).ToList(); }

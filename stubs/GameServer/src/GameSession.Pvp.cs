@@ -1,0 +1,465 @@
+// Part of the plain stand-in for the game's server: the player-against-player jobs (arena, trial site,
+// sanctuary, slaves). Opponents are the other characters of the World. Their combats are
+// server-driven: the project's own RoundCombat (004) runs between the two characters, their stats
+// from the CharacterInitAttrs/CharacterGrowthFactors rows and skills from CharacterSkills, and
+// every combat message it produces goes to the client as it is built.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using SolriVio.Base;
+using SolriVio.Message;
+using SolriVio.RoundCombat;
+
+namespace SolriVio.GameServer
+{
+    public partial class CharacterState
+    {
+        public int ArenaRanking;
+        public int SanctuaryRanking;
+        public int ChallengeTimes;
+        public int SanctuaryPoint;
+        /// <summary>Slaves by cage index (UIDs), and the money each has brought.</summary>
+        public string[] Slaves = new string[3];
+        public int[] SlaveMoney = new int[3];
+        public int[] SlaveServicePeriods = new int[3];
+        public CharacterState Owner;
+        public List<string> CandidateSlaves = new List<string>();
+        public List<string> RobSlaves = new List<string>();
+        public List<string> ChallengeOpponents = new List<string>();
+    }
+
+    public partial class GameSession
+    {
+        /// <summary>Up to count other characters, taken from a random place in the World's list.</summary>
+        private List<CharacterState> pickOpponents(int count, Func<CharacterState, bool> fits)
+        {
+            List<CharacterState> all = world.Characters.Where(c => c != Character && fits(c)).ToList();
+            int start = all.Count == 0 ? 0 : random.Next(all.Count);
+            return all.Skip(start).Concat(all.Take(start)).Take(count).ToList();
+        }
+
+        private CharacterState byUID(string uid)
+        {
+            return world.Characters.FirstOrDefault(c => c.UID == uid);
+        }
+
+        /// <summary>Arena and sanctuary rankings: a character gets the next free place when first seen.</summary>
+        private int rank(CharacterState c, bool sanctuary)
+        {
+            if (sanctuary ? c.SanctuaryRanking == 0 : c.ArenaRanking == 0)
+            {
+                int next = world.Characters.Max(o => sanctuary ? o.SanctuaryRanking : o.ArenaRanking) + 1;
+                if (sanctuary) c.SanctuaryRanking = next; else c.ArenaRanking = next;
+            }
+            return sanctuary ? c.SanctuaryRanking : c.ArenaRanking;
+        }
+
+        /// <summary>TotalHp, TotalAtk, TotalDef, TotalSpeed, TotalMagicDef: the role's init row plus its growth per level.</summary>
+        private int[] totals(CharacterState c)
+        {
+            string[] names = { "HP", "Attack", "Defense", "Speed", "MagicDef" };
+            int[] result = new int[names.Length];
+            foreach (JsonElement row in world.Configs.Rows("CharacterInitAttrs").Where(r => GameConfigs.Int(r, "Role", -1) == (int)c.Role).Take(1))
+                for (int i = 0; i < names.Length; i++) result[i] = GameConfigs.Int(row, names[i], 0);
+            foreach (JsonElement row in world.Configs.Rows("CharacterGrowthFactors").Where(r => GameConfigs.Int(r, "Role", -1) == (int)c.Role).Take(1))
+                for (int i = 0; i < names.Length; i++) result[i] += GameConfigs.Int(row, names[i] + "Factor", 0) * (c.Level - 1);
+            return result;
+        }
+
+        private int force(CharacterState c)
+        {
+            int[] t = totals(c);
+            return t[0] / 10 + t[1] + t[2] + t[3] + t[4];
+        }
+
+        /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation, then the end mark.</summary>
+        private void onRequestPVPOppoentInfo(object[] args)
+        {
+            CharacterState opponent = byUID((string)args[0]);
+            if (Character == null || opponent == null) return;
+            int[] t = totals(opponent);
+            Send(PVPOpponentInfo.Build("UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
+                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface));
+            Send(PVPOpponentFormationInfo.Build(0, new Dictionary<string, int> { { opponent.UID, 0 } }));
+            Send(PVPOppoentInfoEnd.Build());
+            trace("PVPOpponentInfo, PVPOpponentFormationInfo, PVPOppoentInfoEnd", opponent.Name + " for " + args[1]);
+        }
+
+        /// <summary>Runs the combat between the character (attacker) and the opponent; true when the attacker wins.</summary>
+        private bool fight(CharacterState opponent, CombatSource source)
+        {
+            foreach (string table in new[] { "Common", "Skills", "SkillEffects", "BuffStatus", "SkillOffsets", "AuraSkillEffects" })
+            {
+                if (ConfigManager.Instance.GetConfig(table) == null)
+                {
+                    string text = string.Join(",", world.Configs.Rows(table).Select(r => r.GetRawText()));
+                    ConfigManager.Instance.CacheConfigContent(table, table == "Common" ? (text.Length > 0 ? text : "{}") : "[" + text + "]");
+                }
+            }
+            float width = 20, height = 10;
+            foreach (JsonElement row in world.Configs.Rows("Battlefields").Take(1))
+            {
+                width = (float)row.GetProperty("Width").GetDouble();
+                height = (float)row.GetProperty("Height").GetDouble();
+            }
+            int maxRound = world.Configs.Rows("CombatMaxRound").Where(r => GameConfigs.Int(r, "CombatSource", -1) == (int)source)
+                .Select(r => GameConfigs.Int(r, "MaxRound", 100)).DefaultIfEmpty(100).First();
+            var combat = new ServerCombat(new List<CombatActor> { fighter(Character, CampType.Attacker) },
+                new List<CombatActor> { fighter(opponent, CampType.Defender) }, source, width, height, maxRound, Send);
+            CombatResult result = CombatResult.DrawGame;
+            combat.OnCombatFinished += summary => result = summary.Result;
+            combat.StartCombat();
+            trace("combat " + source, Character.Name + " against " + opponent.Name + ": " + result);
+            return result == CombatResult.AttackerWin;
+        }
+
+        private CombatActor fighter(CharacterState c, CampType camp)
+        {
+            int[] t = totals(c);
+            JsonElement? skills = world.Configs.Rows("CharacterSkills").Where(r => GameConfigs.Int(r, "Role", -1) == (int)c.Role).Cast<JsonElement?>().FirstOrDefault();
+            float x = camp == CampType.Attacker ? -3 : 3;
+            foreach (JsonElement row in world.Configs.Rows("FormationPositions").Where(r => GameConfigs.Int(r, "CampType", -1) == (int)camp && GameConfigs.Int(r, "Index", -1) == 1))
+                x = (float)row.GetProperty("PosX").GetDouble();
+            return new ServerFighter(c, camp, t, skills, x);
+        }
+
+        private int opponentNum(string table)
+        {
+            return world.Configs.Value(table, "OpponentNum", 3);
+        }
+
+        // ---- Arena ----
+
+        private void onRequestArenaGuard(object[] args)
+        {
+            if (Character == null) return;
+            Send(ArenaGuardInfo.Build(0, Character.Level, force(Character)));
+        }
+
+        /// <summary>RefreshArenaOpponents: the ranking, then the characters ranked just above (or below) it.</summary>
+        private void onRefreshArenaOpponents(object[] args)
+        {
+            if (Character == null) return;
+            int mine = rank(Character, false);
+            List<CharacterState> opponents = world.Characters.Where(c => c != Character).OrderBy(c => Math.Abs(rank(c, false) - mine + 1))
+                .Take(opponentNum("Arena")).OrderBy(c => c.ArenaRanking).ToList();
+            Send(SolriVio.Message.CharacterInfo.Build("Ranking", mine, "ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ChallengeTimes));
+            Send(ResetArenaOpponents.Build());
+            for (int i = 0; i < opponents.Count; i++)
+            {
+                CharacterState o = opponents[i];
+                Send(ArenaOpponentInfo.Build(i, o.UID, (int)o.Role, o.Name, o.Level, force(o), o.ArenaRanking, o.Surface));
+            }
+            trace("ResetArenaOpponents, ArenaOpponentInfo", opponents.Count + " opponents");
+        }
+
+        /// <summary>ArenaChallengeStart(uid, selfRanking, opponentRanking): the combat; a win over a better ranking swaps the two.</summary>
+        private void onArenaChallengeStart(object[] args)
+        {
+            CharacterState opponent = byUID((string)args[0]);
+            if (Character == null || opponent == null) return;
+            if (Character.ChallengeTimes >= world.Configs.Value("Arena", "MaxChallengeTimes", 5))
+            {
+                Send(ArenaChallengeInvalid.Build(0));
+                return;
+            }
+            Character.ChallengeTimes++;
+            int mine = rank(Character, false), theirs = rank(opponent, false);
+            bool won = fight(opponent, CombatSource.Arena);
+            if (won && theirs < mine)
+            {
+                Character.ArenaRanking = theirs;
+                opponent.ArenaRanking = mine;
+            }
+            int money = won ? world.Configs.Value("Arena", "WinningStreakInitRewardMoney", 0) : 0;
+            Character.Money += money;
+            Send(ArenaReward.Build(new Dictionary<RewardType, int> { { RewardType.Money, money } }));
+            Send(SolriVio.Message.CharacterInfo.Build("Ranking", Character.ArenaRanking, "Money", Character.Money));
+        }
+
+        // ---- Trial site ----
+
+        private void onRequestChallengeOpponents(object[] args)
+        {
+            if (Character == null) return;
+            Character.ChallengeOpponents.RemoveAll(uid => byUID(uid) == null);
+            if (Character.ChallengeOpponents.Count == 0)
+            {
+                Character.ChallengeOpponents = pickOpponents(opponentNum("TrialSite"), c => true).Select(c => c.UID).ToList();
+            }
+            Send(ResetChallengeOpponents.Build());
+            for (int i = 0; i < Character.ChallengeOpponents.Count; i++)
+            {
+                CharacterState o = byUID(Character.ChallengeOpponents[i]);
+                Send(ChallengeOpponentInfo.Build(i, o.UID, (int)o.Role, o.Name, o.Level, force(o), o.Surface));
+            }
+            trace("ResetChallengeOpponents, ChallengeOpponentInfo", Character.ChallengeOpponents.Count + " opponents");
+        }
+
+        /// <summary>RefreshChallengeOpponents: new opponents for the money the TrialSite table asks.</summary>
+        private void onRefreshChallengeOpponents(object[] args)
+        {
+            if (Character == null) return;
+            int cost = world.Configs.Value("TrialSite", "RefreshOpponentsMoney", 0);
+            if (Character.Money >= cost)
+            {
+                Character.Money -= cost;
+                Character.ChallengeOpponents.Clear();
+                Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            }
+            onRequestChallengeOpponents(args);
+        }
+
+        /// <summary>ChallengeStart(uid): the combat; a win takes the opponent off the list and pays its level in money.</summary>
+        private void onChallengeStart(object[] args)
+        {
+            CharacterState opponent = byUID((string)args[0]);
+            if (Character == null || opponent == null || !Character.ChallengeOpponents.Contains(opponent.UID)) return;
+            if (!fight(opponent, CombatSource.TrialSite)) return;
+            Character.ChallengeOpponents.Remove(opponent.UID);
+            Character.Money += opponent.Level * 10;
+            Send(ChallengeSucceeded.Build(opponent.UID));
+            Send(ChallengeReward.Build(opponent.Level * 10));
+            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+        }
+
+        // ---- Sanctuary ----
+
+        private void onOpenSanctuarySystem(object[] args)
+        {
+            if (Character == null) return;
+            Send(SolriVio.Message.CharacterInfo.Build("SanctuaryRanking", rank(Character, true), "SanctuaryChallengeTimes",
+                world.Configs.Value("Sanctuary", "MaxChallengeTimes", 5) - Character.ChallengeTimes, "SanctuaryPoint", Character.SanctuaryPoint));
+            Send(OpenSanctuarySystem.Build());
+        }
+
+        private void onRefreshSanctuaryOpponents(object[] args)
+        {
+            if (Character == null) return;
+            int mine = rank(Character, true);
+            List<CharacterState> opponents = world.Characters.Where(c => c != Character).OrderBy(c => Math.Abs(rank(c, true) - mine + 1))
+                .Take(opponentNum("Sanctuary")).OrderBy(c => c.SanctuaryRanking).ToList();
+            Send(ResetSanctuaryOpponents.Build());
+            for (int i = 0; i < opponents.Count; i++)
+            {
+                CharacterState o = opponents[i];
+                Send(SanctuaryOpponentInfo.Build(i, o.UID, (int)o.Role, o.Name, o.Level, force(o), o.SanctuaryRanking, o.Surface));
+            }
+            trace("ResetSanctuaryOpponents, SanctuaryOpponentInfo", opponents.Count + " opponents");
+        }
+
+        /// <summary>SanctuaryChallengeStart(uid, selfRanking, opponentRanking): as the arena, with a point for a win.</summary>
+        private void onSanctuaryChallengeStart(object[] args)
+        {
+            CharacterState opponent = byUID((string)args[0]);
+            if (Character == null || opponent == null) return;
+            int mine = rank(Character, true), theirs = rank(opponent, true);
+            bool won = fight(opponent, CombatSource.Sanctuary);
+            if (won && theirs < mine)
+            {
+                Character.SanctuaryRanking = theirs;
+                opponent.SanctuaryRanking = mine;
+            }
+            if (won) Character.SanctuaryPoint++;
+            Send(SanctuaryReward.Build(new Dictionary<RewardType, int> { { RewardType.Honor, won ? 1 : 0 } }));
+            Send(SolriVio.Message.CharacterInfo.Build("SanctuaryRanking", Character.SanctuaryRanking, "SanctuaryPoint", Character.SanctuaryPoint));
+        }
+
+        private void onRequestTotalSanctuaryPoint(object[] args)
+        {
+            if (Character == null) return;
+            Send(TotalSanctuaryPoint.Build(Character.SanctuaryPoint));
+        }
+
+        // ---- Slaves ----
+
+        private void sendSlaves()
+        {
+            for (int i = 0; i < Character.Slaves.Length; i++)
+            {
+                CharacterState s = Character.Slaves[i] == null ? null : byUID(Character.Slaves[i]);
+                if (s != null) Send(Message.SlaveAttribute.Build(i, s.UID, s.Name, s.Level, s.Surface));
+            }
+        }
+
+        private void onRequestSlaves(object[] args)
+        {
+            if (Character == null) return;
+            sendSlaves();
+        }
+
+        /// <summary>Candidates: characters that are no one's slave (capture) and slaves of others (capture with confirm).</summary>
+        private void onRequestCandidateSlaves(object[] args)
+        {
+            if (Character == null) return;
+            Character.CandidateSlaves = pickOpponents(world.Configs.Value("Slave", "CandidateSlaveNum", 3),
+                c => c.Owner != Character && !Character.Slaves.Contains(c.UID)).Select(c => c.UID).ToList();
+            Send(ResetCandidateSlaves.Build());
+            for (int i = 0; i < Character.CandidateSlaves.Count; i++)
+            {
+                CharacterState s = byUID(Character.CandidateSlaves[i]);
+                Send(CandidateSlaveAttribute.Build(i, s.UID, s.Name, s.Level, force(s), s.Surface));
+                Send(s.Owner == null ? CandidateSlaveOwnerAttribute.Build(i, (int)SlaveOwnerType.None)
+                    : CandidateSlaveOwnerAttribute.Build(i, (int)SlaveOwnerType.Others, s.Owner.Name, s.Owner.Level, force(s.Owner)));
+            }
+            trace("ResetCandidateSlaves, CandidateSlaveAttribute", Character.CandidateSlaves.Count + " candidates");
+        }
+
+        /// <summary>Rob list: slaves other characters hold, with the money they have brought so far.</summary>
+        private void onRequestRobSlaves(object[] args)
+        {
+            if (Character == null) return;
+            Character.RobSlaves = pickOpponents(world.Configs.Value("Slave", "CandidateSlaveNum", 3), c => c.Owner != null && c.Owner != Character)
+                .Select(c => c.UID).ToList();
+            for (int i = 0; i < Character.RobSlaves.Count; i++)
+            {
+                CharacterState s = byUID(Character.RobSlaves[i]);
+                int cage = Array.IndexOf(s.Owner.Slaves, s.UID);
+                Send(RobSlaveAttribute.Build(i, s.UID, s.Name, s.Level, force(s), s.Surface, s.Owner.SlaveMoney[cage]));
+                Send(RobSlaveOwnerAttribute.Build(i, (int)SlaveOwnerType.Others, s.Owner.Name, s.Owner.Level, force(s.Owner)));
+            }
+            trace("RobSlaveAttribute", Character.RobSlaves.Count + " slaves of others");
+        }
+
+        /// <summary>
+        /// StartCaptureSlave / StartRobSlave(uid, cage, confirm): a slave of another needs the
+        /// player's confirm first; then the combat against the one who holds it (its owner, else the
+        /// character itself). A win puts it in the cage.
+        /// </summary>
+        private void onStartSlaveCombat(object[] args, bool rob)
+        {
+            CharacterState slave = byUID((string)args[0]);
+            int cage = (int)args[1];
+            if (Character == null) return;
+            int index = (rob ? Character.RobSlaves : Character.CandidateSlaves).IndexOf((string)args[0]);
+            if (slave == null || index < 0 || cage < 0 || cage >= Character.Slaves.Length || Character.Slaves[cage] != null)
+            {
+                Send(rob ? RobSlaveInvalid.Build(index) : CaptureSlaveInvalid.Build(index));
+                return;
+            }
+            if (slave.Owner != null && !(bool)args[2])
+            {
+                Send(RequireConfirmRobSlave.Build(index));
+                return;
+            }
+            CharacterState owner = slave.Owner;
+            if (!fight(owner ?? slave, CombatSource.Slave))
+            {
+                Send(rob ? RobSlaveFailed.Build(slave.UID) : CaptureSlaveFailed.Build(slave.UID));
+                return;
+            }
+            if (owner != null)
+            {
+                int ownerCage = Array.IndexOf(owner.Slaves, slave.UID);
+                owner.Slaves[ownerCage] = null;
+                GameSession ownerSession = world.Online.FirstOrDefault(s => s.Character == owner);
+                if (ownerSession != null) ownerSession.Send(SlaveIsRobbed.Build(ownerCage, slave.Name, Character.Name, owner.SlaveMoney[ownerCage]));
+                owner.SlaveMoney[ownerCage] = 0;
+            }
+            slave.Owner = Character;
+            Character.Slaves[cage] = slave.UID;
+            Character.SlaveMoney[cage] = 0;
+            Send(Message.SlaveAttribute.Build(cage, slave.UID, slave.Name, slave.Level, slave.Surface));
+            Send(rob ? RobSlaveSucceeded.Build(slave.UID, cage) : CaptureSlaveSucceeded.Build(slave.UID, cage));
+        }
+
+        /// <summary>HarvestMoneyFromSlave(uid, money): the asked money goes to the character and is counted on the slave.</summary>
+        private void onHarvestMoneyFromSlave(object[] args)
+        {
+            if (Character == null) return;
+            int cage = Array.IndexOf(Character.Slaves, (string)args[0]);
+            int money = Math.Max(0, (int)args[1]);
+            if (cage < 0) return;
+            Character.SlaveMoney[cage] += money;
+            Character.Money += money;
+            Send(HarvestMoneyFromSlave.Build((string)args[0], money));
+            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+        }
+
+        private void onSetSlaveServicePeriod(object[] args)
+        {
+            if (Character == null) return;
+            int cage = Array.IndexOf(Character.Slaves, (string)args[0]);
+            if (cage >= 0) Character.SlaveServicePeriods[cage] = (int)args[1];
+        }
+    }
+
+    /// <summary>RoundCombat run whole at once, rounds as the client's combat runs them; each message goes out through send.</summary>
+    internal class ServerCombat : SolriVio.RoundCombat.RoundCombat
+    {
+        private readonly int maxRound;
+        private readonly Action<byte[]> send;
+
+        public ServerCombat(List<CombatActor> attackers, List<CombatActor> defenders, CombatSource source, float width, float height,
+            int maxRound, Action<byte[]> send) : base(attackers, defenders, source, width, height)
+        {
+            this.maxRound = maxRound;
+            this.send = send;
+        }
+
+        public override RoundCombatType CombatType { get { return RoundCombatType.Auto; } }
+
+        public override int GetInputUniqueSkillID(string actorUID) { return GetNextUniqueSkill(actorUID); }
+
+        public override void SendCombatMessageToClient(byte[] message) { send(message); }
+
+        protected override void adjustRoundActorList() { }
+
+        protected override void ExecuteRound()
+        {
+            while (roundCounter < maxRound)
+            {
+                didRoundStarted(++roundCounter);
+                foreach (CombatActor actor in rebuildRoundActorList())
+                {
+                    actor.TryAction();
+                    if (IsCombatFinish())
+                    {
+                        didCombatFinished();
+                        return;
+                    }
+                }
+                didRoundEnded(roundCounter);
+                SendCombatMessageToClient(RoundEnd.Build(roundCounter));
+            }
+            didCombatFinished();
+        }
+    }
+
+    /// <summary>A character as a combatant: totals as PVPOpponentInfo gives them, the role's skills.</summary>
+    internal class ServerFighter : CombatActorCharacter
+    {
+        public ServerFighter(CharacterState c, CampType camp, int[] totals, JsonElement? skills, float x) : base(camp)
+        {
+            UID = c.UID;
+            Name = c.Name;
+            Level = c.Level;
+            Surface = c.Surface;
+            BaseHp = MaxHp = Hp = Math.Max(1, totals[0]);
+            BaseAttack = totals[1];
+            BaseDefense = totals[2];
+            Speed = totals[3];
+            BaseMagicDefense = totals[4];
+            MaxRage = 100;
+            CriticalHitDamage = 1.5f;
+            AttackType = AttackType.PhysicalAttack;
+            ModelRadius = 0.5f;
+            MaxAttackRange = 5;
+            DodgeOffsetX = 1;
+            DodgeOffsetY = 0.5f;
+            NormalSkills = new Dictionary<int, int>();
+            UniqueSkills = new Dictionary<int, int>();
+            PassiveSkills = new Dictionary<int, int>();
+            DefaultUniqueSkill = new List<int>();
+            Abilities = new string[0];
+            if (skills.HasValue)
+            {
+                BasicSkill = GameConfigs.Int(skills.Value, "BasicSkill", 0);
+                foreach (JsonElement id in skills.Value.GetProperty("NormalSkills").EnumerateArray()) NormalSkills[id.GetInt32()] = 1;
+            }
+            FormationIndex = 0;
+            InitialPos = new PointF(x, 0);
+        }
+    }
+}
