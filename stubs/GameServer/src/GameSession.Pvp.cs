@@ -400,7 +400,10 @@ namespace SolriVio.GameServer
 
         public override RoundCombatType CombatType { get { return RoundCombatType.Auto; } }
 
-        public override int GetInputUniqueSkillID(string actorUID) { return GetNextUniqueSkill(actorUID); }
+        public override int GetInputUniqueSkillID(string actorUID)
+        {
+            return GetCombatActor(actorUID).DefaultUniqueSkill.Count == 0 ? -1 : GetNextUniqueSkill(actorUID);
+        }
 
         public override void SendCombatMessageToClient(byte[] message) { send(message); }
 
@@ -457,6 +460,11 @@ namespace SolriVio.GameServer
             {
                 BasicSkill = GameConfigs.Int(skills.Value, "BasicSkill", 0);
                 foreach (JsonElement id in skills.Value.GetProperty("NormalSkills").EnumerateArray()) NormalSkills[id.GetInt32()] = 1;
+                foreach (JsonElement id in skills.Value.GetProperty("UniqueSkills").EnumerateArray())
+                {
+                    UniqueSkills[id.GetInt32()] = 1;
+                    DefaultUniqueSkill.Add(id.GetInt32());
+                }
             }
             FormationIndex = 0;
             InitialPos = new PointF(x, 0);
