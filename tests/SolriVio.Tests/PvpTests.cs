@@ -78,12 +78,13 @@ namespace SolriVio.Tests
             return GameWorld.Instance.CurrentCharacter;
         }
 
-        private void AssertFought(CombatSource source)
+        private void AssertFought(CombatSource source, int combats = 1)
         {
-            int start = received.IndexOf(typeof(CombatStart));
-            Assert.Equal(new object[] { (int)RoundCombatType.Auto, (int)source }, receivedValues[start]);
-            Assert.Equal(2, received.Count(t => t == typeof(EnterBattlefield)));
-            Assert.Equal(new object[] { (int)CombatResult.AttackerWin }, receivedValues[received.IndexOf(typeof(CombatEnd))]);
+            Assert.Equal(Enumerable.Repeat(new object[] { (int)RoundCombatType.Auto, (int)source }, combats),
+                Enumerable.Range(0, received.Count).Where(i => received[i] == typeof(CombatStart)).Select(i => receivedValues[i]));
+            Assert.Equal(2 * combats, received.Count(t => t == typeof(EnterBattlefield)));
+            Assert.Equal(Enumerable.Repeat(new object[] { (int)CombatResult.AttackerWin }, combats),
+                Enumerable.Range(0, received.Count).Where(i => received[i] == typeof(CombatEnd)).Select(i => receivedValues[i]));
         }
 
         [Fact]
@@ -122,17 +123,18 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void WinningAnArenaChallengeTakesTheOpponentsRanking()
+        public void BeatingTheGuardGivesARankingAndWinningAChallengeTakesTheOpponents()
         {
             CharacterState champion = Seed("pvp-champion", 1);
             champion.ArenaRanking = 1;
             Seed("pvp-challenger", 10);
 
-            Client.Character character = Play("pvp-challenger", RefreshArenaOpponents.Build(),
-                ArenaChallengeStart.Build(champion.UID, 2, 1));
+            Client.Character character = Play("pvp-challenger", RequestArenaGuard.Build(), ChallengeArenaGuard.Build(),
+                RefreshArenaOpponents.Build(), ArenaChallengeStart.Build(champion.UID, 2, 1));
 
+            Assert.Contains(typeof(ArenaGuardInfo), received);
             Assert.Equal(champion.UID, character.ArenaOpponents[0].UID);
-            AssertFought(CombatSource.Arena);
+            AssertFought(CombatSource.Arena, 2);
             Assert.Equal(1, character.Ranking);
             Assert.Equal(2, champion.ArenaRanking);
         }

@@ -44,7 +44,7 @@ namespace SolriVio.GameServer
             return world.Characters.FirstOrDefault(c => c.UID == uid);
         }
 
-        /// <summary>Arena and sanctuary rankings: a character gets the next free place when first seen.</summary>
+        /// <summary>Arena and sanctuary rankings: the next free place, given by the arena's guard or when first seen in the sanctuary.</summary>
         private int rank(CharacterState c, bool sanctuary)
         {
             if (sanctuary ? c.SanctuaryRanking == 0 : c.ArenaRanking == 0)
@@ -89,6 +89,11 @@ namespace SolriVio.GameServer
         /// <summary>Runs the combat between the character (attacker) and the opponent; true when the attacker wins.</summary>
         private bool fight(CharacterState opponent, CombatSource source)
         {
+            return fight(fighter(opponent, CampType.Defender), source);
+        }
+
+        private bool fight(CombatActor defender, CombatSource source)
+        {
             foreach (string table in new[] { "Common", "Skills", "SkillEffects", "BuffStatus", "SkillOffsets", "AuraSkillEffects" })
             {
                 if (ConfigManager.Instance.GetConfig(table) == null)
@@ -106,11 +111,11 @@ namespace SolriVio.GameServer
             int maxRound = world.Configs.Rows("CombatMaxRound").Where(r => GameConfigs.Int(r, "CombatSource", -1) == (int)source)
                 .Select(r => GameConfigs.Int(r, "MaxRound", 100)).DefaultIfEmpty(100).First();
             var combat = new ServerCombat(new List<CombatActor> { fighter(Character, CampType.Attacker) },
-                new List<CombatActor> { fighter(opponent, CampType.Defender) }, source, width, height, maxRound, Send);
+                new List<CombatActor> { defender }, source, width, height, maxRound, Send);
             CombatResult result = CombatResult.DrawGame;
             combat.OnCombatFinished += summary => result = summary.Result;
             combat.StartCombat();
-            trace("combat " + source, Character.Name + " against " + opponent.Name + ": " + result);
+            trace("combat " + source, Character.Name + " against " + defender.Name + ": " + result);
             return result == CombatResult.AttackerWin;
         }
 
@@ -121,7 +126,22 @@ namespace SolriVio.GameServer
             float x = camp == CampType.Attacker ? -3 : 3;
             foreach (JsonElement row in world.Configs.Rows("FormationPositions").Where(r => GameConfigs.Int(r, "CampType", -1) == (int)camp && GameConfigs.Int(r, "Index", -1) == 1))
                 x = (float)row.GetProperty("PosX").GetDouble();
-            return new ServerFighter(c, camp, t, skills, x);
+            return new ServerFighter(c.UID, c.Name, c.Level, c.Surface, camp, t, skills, x);
+        }
+
+        /// <summary>The arena's guard: the first Monsters row, its MonsterInitAttrs row and growth per level.</summary>
+        private CombatActor guard()
+        {
+            foreach (JsonElement monster in world.Configs.Rows("Monsters").Take(1))
+            {
+                int id = GameConfigs.Int(monster, "ID", 0), level = GameConfigs.Int(monster, "Level", 1);
+                string[] names = { "HP", "Attack", "Defense", "Speed", "MagicDef" };
+                int[] t = new int[names.Length];
+                foreach (JsonElement row in world.Configs.Rows("MonsterInitAttrs").Where(r => GameConfigs.Int(r, "ID", -1) == id).Take(1))
+                    for (int i = 0; i < names.Length; i++) t[i] = GameConfigs.Int(row, names[i], 0);
+                return new ServerFighter("G" + id, GameConfigs.Str(monster, "Name"), level, 0, CampType.Defender, t, monster, 3);
+            }
+            return null;
         }
 
         private int opponentNum(string table)
@@ -133,16 +153,31 @@ namespace SolriVio.GameServer
 
         private void onRequestArenaGuard(object[] args)
         {
-            if (Character == null) return;
-            Send(ArenaGuardInfo.Build(0, Character.Level, force(Character)));
+            CombatActor g = guard();
+            if (Character == null || g == null) return;
+            if (Character.ArenaRanking > 0)
+            {
+                // Rankings are not in the login fields: one already won is told instead of the guard.
+                Send(SolriVio.Message.CharacterInfo.Build("Ranking", Character.ArenaRanking));
+                return;
+            }
+            Send(ArenaGuardInfo.Build(int.Parse(g.UID.Substring(1)), g.Level, g.MaxHp / 10 + g.BaseAttack + g.BaseDefense + g.Speed + g.BaseMagicDefense));
         }
 
-        /// <summary>RefreshArenaOpponents: the ranking, then the characters ranked just above (or below) it.</summary>
+        /// <summary>ChallengeArenaGuard: a character with no ranking fights the guard; a win gives it the next ranking.</summary>
+        private void onChallengeArenaGuard(object[] args)
+        {
+            CombatActor g = guard();
+            if (Character == null || g == null || Character.ArenaRanking > 0) return;
+            if (fight(g, CombatSource.Arena)) Send(SolriVio.Message.CharacterInfo.Build("Ranking", rank(Character, false)));
+        }
+
+        /// <summary>RefreshArenaOpponents: the ranking, then the ranked characters just above (or below) it.</summary>
         private void onRefreshArenaOpponents(object[] args)
         {
-            if (Character == null) return;
-            int mine = rank(Character, false);
-            List<CharacterState> opponents = world.Characters.Where(c => c != Character).OrderBy(c => Math.Abs(rank(c, false) - mine + 1))
+            if (Character == null || Character.ArenaRanking == 0) return;
+            int mine = Character.ArenaRanking;
+            List<CharacterState> opponents = world.Characters.Where(c => c != Character && c.ArenaRanking > 0).OrderBy(c => Math.Abs(c.ArenaRanking - mine + 1))
                 .Take(opponentNum("Arena")).OrderBy(c => c.ArenaRanking).ToList();
             Send(SolriVio.Message.CharacterInfo.Build("Ranking", mine, "ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ChallengeTimes));
             Send(ResetArenaOpponents.Build());
@@ -158,7 +193,7 @@ namespace SolriVio.GameServer
         private void onArenaChallengeStart(object[] args)
         {
             CharacterState opponent = byUID((string)args[0]);
-            if (Character == null || opponent == null) return;
+            if (Character == null || opponent == null || Character.ArenaRanking == 0) return;
             if (Character.ChallengeTimes >= world.Configs.Value("Arena", "MaxChallengeTimes", 5))
             {
                 Send(ArenaChallengeInvalid.Build(0));
@@ -430,15 +465,15 @@ namespace SolriVio.GameServer
         }
     }
 
-    /// <summary>A character as a combatant: totals as PVPOpponentInfo gives them, the role's skills.</summary>
+    /// <summary>A character (or the arena's guard) as a combatant: totals as PVPOpponentInfo gives them, the row's skills.</summary>
     internal class ServerFighter : CombatActorCharacter
     {
-        public ServerFighter(CharacterState c, CampType camp, int[] totals, JsonElement? skills, float x) : base(camp)
+        public ServerFighter(string uid, string name, int level, uint surface, CampType camp, int[] totals, JsonElement? skills, float x) : base(camp)
         {
-            UID = c.UID;
-            Name = c.Name;
-            Level = c.Level;
-            Surface = c.Surface;
+            UID = uid;
+            Name = name;
+            Level = level;
+            Surface = surface;
             BaseHp = MaxHp = Hp = Math.Max(1, totals[0]);
             BaseAttack = totals[1];
             BaseDefense = totals[2];
@@ -460,8 +495,11 @@ namespace SolriVio.GameServer
             {
                 BasicSkill = GameConfigs.Int(skills.Value, "BasicSkill", 0);
                 foreach (JsonElement id in skills.Value.GetProperty("NormalSkills").EnumerateArray()) NormalSkills[id.GetInt32()] = 1;
-                foreach (JsonElement id in skills.Value.GetProperty("UniqueSkills").EnumerateArray())
+                JsonElement unique;
+                foreach (JsonElement id in skills.Value.TryGetProperty("UniqueSkills", out unique) ? unique.EnumerateArray().ToList()
+                    : Enumerable.Repeat(skills.Value.GetProperty("UniqueSkill"), 1))
                 {
+                    if (id.GetInt32() <= 0) continue;
                     UniqueSkills[id.GetInt32()] = 1;
                     DefaultUniqueSkill.Add(id.GetInt32());
                 }

@@ -57,6 +57,7 @@ namespace SolriVio.GameServer
                 { typeof(UseRedeemCode), onUseRedeemCode },
                 { typeof(RequestPVPOppoentInfo), onRequestPVPOppoentInfo },
                 { typeof(RequestArenaGuard), onRequestArenaGuard },
+                { typeof(ChallengeArenaGuard), onChallengeArenaGuard },
                 { typeof(RefreshArenaOpponents), onRefreshArenaOpponents },
                 { typeof(ArenaChallengeStart), onArenaChallengeStart },
                 { typeof(RequestChallengeOpponents), onRequestChallengeOpponents },
