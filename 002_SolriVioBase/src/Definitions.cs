@@ -289,6 +289,10 @@ namespace SolriVio.Base
         /// 普通关卡章节通关(玩家UID)
         /// </summary>
         MissionCompleteId = 31,
+        // Named by the achievement panel (no progress bar); no config row uses them yet.
+        ExchangeItem = 32,
+        UpgradeHorcrux = 33,
+        CompleteAllAchievement = 34,
     }
 
     /// <summary>

@@ -443,10 +443,10 @@ namespace SolriVio.Client.Olympus
             title.text = AchievementCore.Instance.GetConfig(info.Id).Name;
 
             string taskTypeName = Enum.GetName(typeof(AchievementTaskType), info.TaskType);
-            // Any task type whose name contains "CompleteId" has no
+            // Any task type whose name contains "CompleteId", and the three types listed, have no
             // progress bar. Matching is done on the enum name, so renaming an enum member changes
             // which types are hidden.
-            if (taskTypeName.Contains("CompleteId") || info.TaskType == AchievementTaskType.None || info.TaskType == AchievementTaskType.None || info.TaskType == AchievementTaskType.None)
+            if (taskTypeName.Contains("CompleteId") || info.TaskType == AchievementTaskType.ExchangeItem || info.TaskType == AchievementTaskType.UpgradeHorcrux || info.TaskType == AchievementTaskType.CompleteAllAchievement)
             {
                 progress.SetActive(false);
             }
@@ -454,7 +454,7 @@ namespace SolriVio.Client.Olympus
             {
                 progress.SetActive(true);
                 //各种特殊处理
-                if (info.TaskType == AchievementTaskType.UpLevelToValue)
+                if (info.TaskType == AchievementTaskType.HeroAmountToValue)
                 {
                     progressValue.text = string.Format("{0}/{1}", info.Progress - 1, achievement.CompleteValue - 1);
                     smoothProgress.SetValue(info.Progress >= achievement.CompleteValue ? 1.0f : (float)(info.Progress - 1) / (float)(achievement.CompleteValue - 1));
