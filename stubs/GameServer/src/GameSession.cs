@@ -55,6 +55,14 @@ namespace SolriVio.GameServer
                 { typeof(PostWorldChatMessage), onPostWorldChatMessage },
                 { typeof(CompleteNewbieGuide), onCompleteNewbieGuide },
                 { typeof(UseRedeemCode), onUseRedeemCode },
+                { typeof(ReadMail), onReadMail },
+                { typeof(TakeMailRewards), onTakeMailRewards },
+                { typeof(SubmitStoryTask), onSubmitStoryTask },
+                { typeof(TakeAchievementReward), onTakeAchievementReward },
+                { typeof(RecieveDailyTaskReward), onRecieveDailyTaskReward },
+                { typeof(TakeDailyReward), onTakeDailyReward },
+                { typeof(TakeSignInReward), onTakeSignInReward },
+                { typeof(GMCommand), onGMCommand },
             };
         }
 
@@ -235,6 +243,7 @@ namespace SolriVio.GameServer
                 }
             }
             Send(CharacterInfoEnd.Build());
+            sendSocialInfo();
             Send(LoginCharacterResult.Build(LoginErrorCode.Success));
             trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);
 
@@ -336,7 +345,9 @@ namespace SolriVio.GameServer
                 Character.MaxMission = mission + 1;
                 Send(SolriVio.Message.CharacterInfo.Build("MaxMission", Character.MaxMission));
                 trace("CharacterInfo", "MaxMission " + Character.MaxMission);
+                onMissionCleared();
             }
+            if (step == world.Configs.FinalStep(mission)) CountDailyTask(DailyTaskType.CompleteMissionTimes);
         }
 
         /// <summary>The stored formation, or the character alone in cell 0 until one is changed.</summary>
