@@ -132,6 +132,14 @@ namespace SolriVio.GameServer
                 { typeof(StartRobSlave), args => onStartSlaveCombat(args, true) },
                 { typeof(HarvestMoneyFromSlave), onHarvestMoneyFromSlave },
                 { typeof(SetSlaveServicePeriod), onSetSlaveServicePeriod },
+                { typeof(ReadMail), onReadMail },
+                { typeof(TakeMailRewards), onTakeMailRewards },
+                { typeof(SubmitStoryTask), onSubmitStoryTask },
+                { typeof(TakeAchievementReward), onTakeAchievementReward },
+                { typeof(RecieveDailyTaskReward), onRecieveDailyTaskReward },
+                { typeof(TakeDailyReward), onTakeDailyReward },
+                { typeof(TakeSignInReward), onTakeSignInReward },
+                { typeof(GMCommand), onGMCommand },
             };
         }
 
@@ -315,6 +323,7 @@ namespace SolriVio.GameServer
             loginEconomy();
             Send(CharacterInfoEnd.Build());
             pushAdventureInfo();
+            sendSocialInfo();
             Send(LoginCharacterResult.Build(LoginErrorCode.Success));
             trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);
 
@@ -416,7 +425,9 @@ namespace SolriVio.GameServer
                 Character.MaxMission = mission + 1;
                 Send(SolriVio.Message.CharacterInfo.Build("MaxMission", Character.MaxMission));
                 trace("CharacterInfo", "MaxMission " + Character.MaxMission);
+                onMissionCleared();
             }
+            if (step == world.Configs.FinalStep(mission)) CountDailyTask(DailyTaskType.CompleteMissionTimes);
         }
 
         /// <summary>The stored formation, or the character alone in cell 2 (front middle; FormationPositions
