@@ -48,8 +48,8 @@ namespace SolriVio.GameServer
                 { typeof(RequestMissionBonus), onRequestMissionBonus },
                 { typeof(VerifyEliteMissionCombatResult), args => verify((int)args[1], EliteMissionCombatVerifyResult.Build) },
                 { typeof(VerifyExpeditionCombatResult), args => verify((int)args[1], ExpeditionCombatVerifyResult.Build) },
-                { typeof(VerifyDragonCombatResult), args => verify((int)args[0], DragonCombatVerifyResult.Build) },
-                { typeof(VerifyGodTrialCombatResult), args => verify((int)args[0], GodTrialCombatVerifyResult.Build) },
+                { typeof(VerifyDragonCombatResult), onVerifyDragonCombatResult },
+                { typeof(VerifyGodTrialCombatResult), onVerifyGodTrialCombatResult },
                 { typeof(VerifyTitanCombatResult), args => verify((int)args[1], TitanCombatVerifyResult.Build) },
                 { typeof(RequestWorldChatInfo), onRequestWorldChatInfo },
                 { typeof(PostWorldChatMessage), onPostWorldChatMessage },
@@ -76,6 +76,70 @@ namespace SolriVio.GameServer
                 { typeof(GrowDemonSoulByGem), onGrowDemonSoulByGem },
                 { typeof(HarvestDemonSoul), onHarvestDemonSoul },
                 { typeof(BuyDemonSoulTimes), onBuyDemonSoulTimes },
+                { typeof(BuyItem), onBuyItem },
+                { typeof(RefreshShopItems), onRefreshShopItems },
+                { typeof(OpenShop), args => { if (Character != null) Character.HasShopOpened = true; } },
+                { typeof(RequestExchangeInfo), onRequestExchangeInfo },
+                { typeof(Exchange), onExchange },
+                { typeof(ItemExchange), onItemExchange },
+                { typeof(BuyVitality), onBuyVitality },
+                { typeof(RecieveVitality), onRecieveVitality },
+                { typeof(ReportTencentPayInfo), onReportPay },
+                { typeof(StrengthenEquipment), args => onStrengthenEquipment((string)args[0], false) },
+                { typeof(StrengthenEquipmentByOneKey), args => onStrengthenEquipment((string)args[0], true) },
+                { typeof(ComposeItem), onComposeItem },
+                { typeof(CommonConjure), args => conjure(false, 1) },
+                { typeof(GemConjure), args => conjure(true, 1) },
+                { typeof(TenCommonConjure), args => conjure(false, 10) },
+                { typeof(TenGemConjure), args => conjure(true, 10) },
+                { typeof(ActivateGalaxyNode), onActivateGalaxyNode },
+                { typeof(UpgradeHonorLevel), onUpgradeHonorLevel },
+                { typeof(TakeHonorReward), onTakeHonorReward },
+                { typeof(RequestExploreInfo), onRequestExploreInfo },
+                { typeof(StartExplore), onStartExplore },
+                { typeof(ExpeditionStart), onExpeditionStart },
+                { typeof(ExpeditionMoveStep), onExpeditionMoveStep },
+                { typeof(RequestExpeditionBonus), onRequestExpeditionBonus },
+                { typeof(DragonRequireData), onDragonRequireData },
+                { typeof(DragonRequireRefresh), onDragonRequireRefresh },
+                { typeof(DragonClearCoolingTime), onDragonClearCoolingTime },
+                { typeof(RequestTitanInfo), onRequestTitanInfo },
+                { typeof(ResetTitanProgress), onResetTitanProgress },
+                { typeof(TitanMoveStep), onTitanStep },
+                { typeof(TitanJumpStep), onTitanStep },
+                { typeof(RequestTitanOpponent), onRequestTitanOpponent },
+                { typeof(BuyEliteMissionChallengeTimes), onBuyEliteMissionChallengeTimes },
+                { typeof(CleanUpMission), onCleanUpMission },
+                { typeof(CleanUpEliteMission), onCleanUpEliteMission },
+                { typeof(RequestPVPOppoentInfo), onRequestPVPOppoentInfo },
+                { typeof(RequestArenaGuard), onRequestArenaGuard },
+                { typeof(ChallengeArenaGuard), onChallengeArenaGuard },
+                { typeof(RefreshArenaOpponents), onRefreshArenaOpponents },
+                { typeof(ArenaChallengeStart), onArenaChallengeStart },
+                { typeof(RequestChallengeOpponents), onRequestChallengeOpponents },
+                { typeof(RefreshChallengeOpponents), onRefreshChallengeOpponents },
+                { typeof(ChallengeStart), onChallengeStart },
+                { typeof(OpenSanctuarySystem), onOpenSanctuarySystem },
+                { typeof(RefreshSanctuaryOpponents), onRefreshSanctuaryOpponents },
+                { typeof(SanctuaryChallengeStart), onSanctuaryChallengeStart },
+                { typeof(RequestTotalSanctuaryPoint), onRequestTotalSanctuaryPoint },
+                { typeof(RequestSlaves), onRequestSlaves },
+                { typeof(RequestCandidateSlaves), onRequestCandidateSlaves },
+                { typeof(RefreshCandidateSlaves), onRequestCandidateSlaves },
+                { typeof(RequestRobSlaves), onRequestRobSlaves },
+                { typeof(RefreshRobSlaves), onRequestRobSlaves },
+                { typeof(StartCaptureSlave), args => onStartSlaveCombat(args, false) },
+                { typeof(StartRobSlave), args => onStartSlaveCombat(args, true) },
+                { typeof(HarvestMoneyFromSlave), onHarvestMoneyFromSlave },
+                { typeof(SetSlaveServicePeriod), onSetSlaveServicePeriod },
+                { typeof(ReadMail), onReadMail },
+                { typeof(TakeMailRewards), onTakeMailRewards },
+                { typeof(SubmitStoryTask), onSubmitStoryTask },
+                { typeof(TakeAchievementReward), onTakeAchievementReward },
+                { typeof(RecieveDailyTaskReward), onRecieveDailyTaskReward },
+                { typeof(TakeDailyReward), onTakeDailyReward },
+                { typeof(TakeSignInReward), onTakeSignInReward },
+                { typeof(GMCommand), onGMCommand },
             };
         }
 
@@ -256,7 +320,10 @@ namespace SolriVio.GameServer
                 }
             }
             pushHeroes(character);
+            loginEconomy();
             Send(CharacterInfoEnd.Build());
+            pushAdventureInfo();
+            sendSocialInfo();
             Send(LoginCharacterResult.Build(LoginErrorCode.Success));
             trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);
 
@@ -358,16 +425,19 @@ namespace SolriVio.GameServer
                 Character.MaxMission = mission + 1;
                 Send(SolriVio.Message.CharacterInfo.Build("MaxMission", Character.MaxMission));
                 trace("CharacterInfo", "MaxMission " + Character.MaxMission);
+                onMissionCleared();
             }
+            if (step == world.Configs.FinalStep(mission)) CountDailyTask(DailyTaskType.CompleteMissionTimes);
         }
 
-        /// <summary>The stored formation, or the character alone in cell 0 until one is changed.</summary>
+        /// <summary>The stored formation, or the character alone in cell 2 (front middle; FormationPositions
+        /// indexes run from 1) until one is changed.</summary>
         private void onRequestFormationForMission(object[] args)
         {
             if (Character == null) return;
             if (Character.FormationForMission == null)
             {
-                Character.FormationForMission = new Dictionary<string, int> { { Character.UID, 0 } };
+                Character.FormationForMission = new Dictionary<string, int> { { Character.UID, 2 } };
             }
             Send(FormationForMission.Build(Character.FormationForMission));
             Send(FormationForMissionEnd.Build());
