@@ -54,12 +54,6 @@ namespace SolriVio.GameServer
             return Skills.TryGetValue(skillId, out lv) ? lv : 1;
         }
 
-        public int ItemCount(int itemId)
-        {
-            int n;
-            return Items.TryGetValue(itemId, out n) ? n : 0;
-        }
-
         public string NewObjectUID(string kind)
         {
             return UID + kind + (++nextObjectID);
@@ -87,13 +81,6 @@ namespace SolriVio.GameServer
             return world.Configs.Value("Common", name, fallback);
         }
 
-        private void setItem(int itemId, int count)
-        {
-            if (count > 0) Character.Items[itemId] = count;
-            else Character.Items.Remove(itemId);
-            Send(UpdateItem.Build(itemId, count));
-        }
-
         private PetState pet(string uid)
         {
             return Character == null ? null : Character.Pets.FirstOrDefault(p => p.UID == uid);
@@ -118,7 +105,7 @@ namespace SolriVio.GameServer
             return row.HasValue ? prop(row.Value, "Id") : -1;
         }
 
-        /// <summary>What the client needs at login: items, divinity, demon soul state, hallow power, pets, goddesses.</summary>
+        /// <summary>What the client needs at login: divinity, demon soul state, hallow power, pets, goddesses.</summary>
         private void pushHeroes(CharacterState c)
         {
             JsonElement? config = world.Configs.Rows("SynthesizeDemonSoul").Cast<JsonElement?>().FirstOrDefault();
@@ -128,7 +115,6 @@ namespace SolriVio.GameServer
                 c.GrowDemonSoulRandomlyFreeTimes = prop(config.Value, "RandomGrowthFreeTimes");
                 c.SelectBlueDemonSoulFreeTimes = prop(config.Value, "SelectBlueFreeTimes");
             }
-            Send(SolriVio.Message.Items.Build(new Dictionary<int, int>(c.Items)));
             Send(SolriVio.Message.CharacterInfo.Build("Divinity", c.Divinity, "StrengthOfFaith", c.StrengthOfFaith,
                 "BlueDemonSoul", c.BlueDemonSoul, "HasDemonSoulProgress", c.DemonSoulNodes != null,
                 "DemonSoulTimes", Math.Max(0, c.DemonSoulTimes), "SelectBlueDemonSoulFreeTimes", Math.Max(0, c.SelectBlueDemonSoulFreeTimes),
@@ -167,8 +153,8 @@ namespace SolriVio.GameServer
             if (Character == null || Character.StarLevel >= common("MaxCharacterStarLevel", 5)) return;
             int soul = characterSoul();
             int cost = Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(Character.StarLevel + 1);
-            if (soul < 0 || Character.ItemCount(soul) < cost) return;
-            setItem(soul, Character.ItemCount(soul) - cost);
+            if (soul < 0 || Character.Count(soul) < cost) return;
+            setItem(soul, Character.Count(soul) - cost);
             Character.StarLevel++;
             Send(SolriVio.Message.CharacterStarLevelChanged.Build(Character.StarLevel));
             trace("UpdateItem, CharacterStarLevelChanged", Character.StarLevel);
@@ -181,8 +167,8 @@ namespace SolriVio.GameServer
             if (p == null || p.StarLevel >= common("MaxPetStarLevel", 5)) return;
             int soul = soulOfHero(p.ID);
             int cost = Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(p.StarLevel + 1);
-            if (soul < 0 || Character.ItemCount(soul) < cost) return;
-            setItem(soul, Character.ItemCount(soul) - cost);
+            if (soul < 0 || Character.Count(soul) < cost) return;
+            setItem(soul, Character.Count(soul) - cost);
             p.StarLevel++;
             Send(SolriVio.Message.PetStarLevelInfo.Build(p.UID, p.StarLevel));
             trace("UpdateItem, PetStarLevelInfo", p.UID + " " + p.StarLevel);
@@ -202,8 +188,8 @@ namespace SolriVio.GameServer
             int soul = soulOfHero(monsterId);
             int cost = 0;
             for (int i = 1; i <= initStar; i++) cost += Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(i);
-            if (initStar <= 0 || soul < 0 || Character.ItemCount(soul) < cost) return;
-            setItem(soul, Character.ItemCount(soul) - cost);
+            if (initStar <= 0 || soul < 0 || Character.Count(soul) < cost) return;
+            setItem(soul, Character.Count(soul) - cost);
             PetState created = new PetState { UID = Character.NewObjectUID("P"), ID = monsterId, StarLevel = initStar };
             foreach (string key in new[] { "BasicSkill", "NormalSkills", "PassiveSkills", "UniqueSkill" })
             {
@@ -343,8 +329,8 @@ namespace SolriVio.GameServer
             int tear = tearOfGoddess();
             multipleIndex = -1;
             int cost = Formulas.CalcGoddessUpgradeTearCost();
-            if (tear < 0 || Character.ItemCount(tear) < cost || g.Level >= Character.Level || g.Level >= common("MaxGoddessLevel", 0)) return 0;
-            setItem(tear, Character.ItemCount(tear) - cost);
+            if (tear < 0 || Character.Count(tear) < cost || g.Level >= Character.Level || g.Level >= common("MaxGoddessLevel", 0)) return 0;
+            setItem(tear, Character.Count(tear) - cost);
             multipleIndex = Formulas.CalcUpgradeExpMultipleIndexByTearOfGoddess();
             int gained = Formulas.CalcExpGainedByTearOfGoddess(Character.Level, multipleIndex);
             g.Exp += gained;
@@ -394,8 +380,8 @@ namespace SolriVio.GameServer
             int tear = tearOfGoddess();
             if (g == null || tear < 0) return;
             int cost = Formulas.CalcGoddessUpgradeQualityCostTearOfGoddess(g.QualityLv);
-            if (Character.ItemCount(tear) < cost || g.Level < Formulas.CalcGoddessUpgradeQualityLvNeedLevel(g.QualityLv)) return;
-            setItem(tear, Character.ItemCount(tear) - cost);
+            if (Character.Count(tear) < cost || g.Level < Formulas.CalcGoddessUpgradeQualityLvNeedLevel(g.QualityLv)) return;
+            setItem(tear, Character.Count(tear) - cost);
             g.QualityLv++;
             Send(SolriVio.Message.UpgradeGoddessQualityLv.Build(g.UID));
             trace("UpdateItem, UpgradeGoddessQualityLv", g.UID + " quality " + g.QualityLv);
@@ -426,10 +412,10 @@ namespace SolriVio.GameServer
         private bool install(int template, int lv, List<int> positions, int pos)
         {
             List<int> items = hallowItems(template, lv);
-            if (items == null || pos < 0 || pos >= items.Count || positions.Contains(pos) || Character.ItemCount(items[pos]) < 1) return false;
+            if (items == null || pos < 0 || pos >= items.Count || positions.Contains(pos) || Character.Count(items[pos]) < 1) return false;
             JsonElement? info = configRow("HallowPowerInfos", "Id", items[pos]);
             if (!info.HasValue || Character.Level < prop(info.Value, "LvLimit")) return false;
-            Character.Items[items[pos]] = Character.ItemCount(items[pos]) - 1;
+            Character.Items[items[pos]] = Character.Count(items[pos]) - 1;
             if (Character.Items[items[pos]] <= 0) Character.Items.Remove(items[pos]);
             positions.Add(pos);
             return true;
@@ -577,7 +563,7 @@ namespace SolriVio.GameServer
             int itemId = souls.Count > 0 ? souls[random.Next(souls.Count)] : -1;
             Character.DemonSoulNodes = null;
             Character.BlueDemonSoul += total;
-            if (itemId >= 0) setItem(itemId, Character.ItemCount(itemId) + 1);
+            if (itemId >= 0) setItem(itemId, Character.Count(itemId) + 1);
             Send(ReturnHarvestDemonSoul.Build(total, itemId));
             sendDemonSoulState();
             trace("ReturnHarvestDemonSoul, CharacterInfo", total + " blue soul, item " + itemId);

@@ -20,10 +20,7 @@ namespace SolriVio.GameServer
         public int Exp;
         public int Money;
         public int Gem;
-        public int StrengthOfFaith;
         public int BlueDemonSoul;
-        /// <summary>Item id to count, as the client's Items and UpdateItem hold them.</summary>
-        public Dictionary<int, int> Items = new Dictionary<int, int>();
         public int Vitality;
         public int HonorLv;
         public int MaxMission;
