@@ -22,26 +22,19 @@ namespace SolriVio.Tests
         {
             // The server and the connection of the login tests: one of each per process.
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
-            string dir = Directory.GetCurrentDirectory();
+            // The shipped config tables and the cores that read them, once per process, as the
+            // economy tests' start does it (each core's Init may run only once). The shipped Common
+            // first: the login tests' rows hold no pet star levels.
+            string dir = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "StreamingAssets", "ConfigFiles"))) dir = Path.GetDirectoryName(dir);
-            // Every table, as the start loads them, but those the login tests gave their own rows.
-            foreach (string file in Directory.GetFiles(Path.Combine(dir, "StreamingAssets", "ConfigFiles"), "*.json"))
-            {
-                string name = Path.GetFileNameWithoutExtension(file);
-                if (name == "Chat" || name.StartsWith("Character") && name != "CharacterRoles" && name != "CharacterSkills") continue;
-                TestConfig.Use(name, File.ReadAllText(file));
-            }
+            TestConfig.Use("Common", File.ReadAllText(Path.Combine(dir, "StreamingAssets", "ConfigFiles", "Common.json")));
             ConfigCore.Instance.Init();
-            RoleCore.Instance.Init();
-            AbilityCore.Instance.Init();
-            SkillCore.Instance.Init();
-            ItemCore.Instance.Init();
-            MonsterCore.Instance.Init();
-            PetCore.Instance.Init();
-            GoddessCore.Instance.Init();
-            DivinityCore.Instance.Init();
-            HallowPowerCore.Instance.Init();
-            ModuleUnlockCore.Instance.Init();
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(EconomyTests).TypeHandle);
+            if (PetCore.Instance.MaxPetStarLevel == 0)
+            {
+                // PetCore was read before, with the login tests' Common.
+                typeof(PetCore).GetProperty("MaxPetStarLevel").SetValue(PetCore.Instance, ConfigCore.Instance.CommonConfig.MaxPetStarLevel);
+            }
             // DemonSoulCore reads its table when first touched, which the login tests' characters
             // may have done before these rows were cached.
             typeof(DemonSoulCore).GetProperty("SynthesizeConfig").SetValue(DemonSoulCore.Instance,
