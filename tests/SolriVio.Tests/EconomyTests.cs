@@ -35,16 +35,16 @@ namespace SolriVio.Tests
 
         /// <summary>
         /// As the start does, once: every shipped config table cached, then the cores that read
-        /// them (those that other tests' starts have not run already).
+        /// them (those that other tests' starts have not run already; Common is read again).
         /// </summary>
         static EconomyTests()
         {
             foreach (string file in Directory.GetFiles(configDir, "*.json"))
             {
                 string name = Path.GetFileNameWithoutExtension(file);
-                if (name != "Common" || ConfigCore.Instance.CommonConfig == null) TestConfig.Use(name, File.ReadAllText(file));
+                TestConfig.Use(name, File.ReadAllText(file));
             }
-            if (ConfigCore.Instance.CommonConfig == null) ConfigCore.Instance.Init();
+            ConfigCore.Instance.Init();
             // Chat is cached once per process, as the program does, by the client tests' start.
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ClientTests).TypeHandle);
             foreach (Action init in new Action[] { RoleCore.Instance.Init, AbilityCore.Instance.Init, SkillCore.Instance.Init, StatusCore.Instance.Init,
