@@ -48,13 +48,34 @@ namespace SolriVio.GameServer
                 { typeof(RequestMissionBonus), onRequestMissionBonus },
                 { typeof(VerifyEliteMissionCombatResult), args => verify((int)args[1], EliteMissionCombatVerifyResult.Build) },
                 { typeof(VerifyExpeditionCombatResult), args => verify((int)args[1], ExpeditionCombatVerifyResult.Build) },
-                { typeof(VerifyDragonCombatResult), args => verify((int)args[0], DragonCombatVerifyResult.Build) },
-                { typeof(VerifyGodTrialCombatResult), args => verify((int)args[0], GodTrialCombatVerifyResult.Build) },
+                { typeof(VerifyDragonCombatResult), onVerifyDragonCombatResult },
+                { typeof(VerifyGodTrialCombatResult), onVerifyGodTrialCombatResult },
                 { typeof(VerifyTitanCombatResult), args => verify((int)args[1], TitanCombatVerifyResult.Build) },
                 { typeof(RequestWorldChatInfo), onRequestWorldChatInfo },
                 { typeof(PostWorldChatMessage), onPostWorldChatMessage },
                 { typeof(CompleteNewbieGuide), onCompleteNewbieGuide },
                 { typeof(UseRedeemCode), onUseRedeemCode },
+                { typeof(UpgradeStarLevel), onUpgradeStarLevel },
+                { typeof(UpgradePetStarLevel), onUpgradePetStarLevel },
+                { typeof(SynthesizeHero), onSynthesizeHero },
+                { typeof(UpgradeSkill), onUpgradeSkill },
+                { typeof(UpgradePetSkill), onUpgradePetSkill },
+                { typeof(UpgradeDivinity), onUpgradeDivinity },
+                { typeof(UpgradePetDivinity), onUpgradePetDivinity },
+                { typeof(RecruitGoddess), onRecruitGoddess },
+                { typeof(ActivateGoddess), onActivateGoddess },
+                { typeof(UpgradeGoddess), onUpgradeGoddess },
+                { typeof(UpgradeGoddessByOneKey), onUpgradeGoddessByOneKey },
+                { typeof(UpgradeGoddessQualityLv), onUpgradeGoddessQualityLv },
+                { typeof(InstallHallowPowerItem), onInstallHallowPowerItem },
+                { typeof(PetInstallHallowPowerItem), onPetInstallHallowPowerItem },
+                { typeof(UpgradeHallowPowerLv), onUpgradeHallowPowerLv },
+                { typeof(PetUpgradeHallowPowerLv), onPetUpgradeHallowPowerLv },
+                { typeof(StartSynthesizeDemonSoul), onStartSynthesizeDemonSoul },
+                { typeof(GrowDemonSoulByMoney), onGrowDemonSoulByMoney },
+                { typeof(GrowDemonSoulByGem), onGrowDemonSoulByGem },
+                { typeof(HarvestDemonSoul), onHarvestDemonSoul },
+                { typeof(BuyDemonSoulTimes), onBuyDemonSoulTimes },
                 { typeof(BuyItem), onBuyItem },
                 { typeof(RefreshShopItems), onRefreshShopItems },
                 { typeof(OpenShop), args => { if (Character != null) Character.HasShopOpened = true; } },
@@ -71,6 +92,54 @@ namespace SolriVio.GameServer
                 { typeof(GemConjure), args => conjure(true, 1) },
                 { typeof(TenCommonConjure), args => conjure(false, 10) },
                 { typeof(TenGemConjure), args => conjure(true, 10) },
+                { typeof(ActivateGalaxyNode), onActivateGalaxyNode },
+                { typeof(UpgradeHonorLevel), onUpgradeHonorLevel },
+                { typeof(TakeHonorReward), onTakeHonorReward },
+                { typeof(RequestExploreInfo), onRequestExploreInfo },
+                { typeof(StartExplore), onStartExplore },
+                { typeof(ExpeditionStart), onExpeditionStart },
+                { typeof(ExpeditionMoveStep), onExpeditionMoveStep },
+                { typeof(RequestExpeditionBonus), onRequestExpeditionBonus },
+                { typeof(DragonRequireData), onDragonRequireData },
+                { typeof(DragonRequireRefresh), onDragonRequireRefresh },
+                { typeof(DragonClearCoolingTime), onDragonClearCoolingTime },
+                { typeof(RequestTitanInfo), onRequestTitanInfo },
+                { typeof(ResetTitanProgress), onResetTitanProgress },
+                { typeof(TitanMoveStep), onTitanStep },
+                { typeof(TitanJumpStep), onTitanStep },
+                { typeof(RequestTitanOpponent), onRequestTitanOpponent },
+                { typeof(BuyEliteMissionChallengeTimes), onBuyEliteMissionChallengeTimes },
+                { typeof(CleanUpMission), onCleanUpMission },
+                { typeof(CleanUpEliteMission), onCleanUpEliteMission },
+                { typeof(RequestPVPOppoentInfo), onRequestPVPOppoentInfo },
+                { typeof(RequestArenaGuard), onRequestArenaGuard },
+                { typeof(ChallengeArenaGuard), onChallengeArenaGuard },
+                { typeof(RefreshArenaOpponents), onRefreshArenaOpponents },
+                { typeof(ArenaChallengeStart), onArenaChallengeStart },
+                { typeof(RequestChallengeOpponents), onRequestChallengeOpponents },
+                { typeof(RefreshChallengeOpponents), onRefreshChallengeOpponents },
+                { typeof(ChallengeStart), onChallengeStart },
+                { typeof(OpenSanctuarySystem), onOpenSanctuarySystem },
+                { typeof(RefreshSanctuaryOpponents), onRefreshSanctuaryOpponents },
+                { typeof(SanctuaryChallengeStart), onSanctuaryChallengeStart },
+                { typeof(RequestTotalSanctuaryPoint), onRequestTotalSanctuaryPoint },
+                { typeof(RequestSlaves), onRequestSlaves },
+                { typeof(RequestCandidateSlaves), onRequestCandidateSlaves },
+                { typeof(RefreshCandidateSlaves), onRequestCandidateSlaves },
+                { typeof(RequestRobSlaves), onRequestRobSlaves },
+                { typeof(RefreshRobSlaves), onRequestRobSlaves },
+                { typeof(StartCaptureSlave), args => onStartSlaveCombat(args, false) },
+                { typeof(StartRobSlave), args => onStartSlaveCombat(args, true) },
+                { typeof(HarvestMoneyFromSlave), onHarvestMoneyFromSlave },
+                { typeof(SetSlaveServicePeriod), onSetSlaveServicePeriod },
+                { typeof(ReadMail), onReadMail },
+                { typeof(TakeMailRewards), onTakeMailRewards },
+                { typeof(SubmitStoryTask), onSubmitStoryTask },
+                { typeof(TakeAchievementReward), onTakeAchievementReward },
+                { typeof(RecieveDailyTaskReward), onRecieveDailyTaskReward },
+                { typeof(TakeDailyReward), onTakeDailyReward },
+                { typeof(TakeSignInReward), onTakeSignInReward },
+                { typeof(GMCommand), onGMCommand },
             };
         }
 
@@ -239,7 +308,7 @@ namespace SolriVio.GameServer
             Character = character;
             Send(CharacterUIDInfo.Build(character.UID));
             Send(SolriVio.Message.CharacterInfo.Build(character.Fields()));
-            // The role's skills (CharacterSkills row) at level 1; the client's SkillsInfo holds only what is sent.
+            // The role's skills (CharacterSkills row) at their levels (1 until upgraded); the client's SkillsInfo holds only what is sent.
             foreach (JsonElement row in world.Configs.Rows("CharacterSkills"))
             {
                 if (GameConfigs.Int(row, "Role", -1) != (int)character.Role) continue;
@@ -247,11 +316,14 @@ namespace SolriVio.GameServer
                 {
                     JsonElement v = row.GetProperty(key);
                     foreach (JsonElement id in v.ValueKind == JsonValueKind.Array ? v.EnumerateArray().ToArray() : new[] { v })
-                        Send(SolriVio.Message.SkillInfo.Build(id.GetInt32(), 1));
+                        Send(SolriVio.Message.SkillInfo.Build(id.GetInt32(), character.SkillLevel(id.GetInt32())));
                 }
             }
+            pushHeroes(character);
             loginEconomy();
             Send(CharacterInfoEnd.Build());
+            pushAdventureInfo();
+            sendSocialInfo();
             Send(LoginCharacterResult.Build(LoginErrorCode.Success));
             trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);
 
@@ -353,16 +425,19 @@ namespace SolriVio.GameServer
                 Character.MaxMission = mission + 1;
                 Send(SolriVio.Message.CharacterInfo.Build("MaxMission", Character.MaxMission));
                 trace("CharacterInfo", "MaxMission " + Character.MaxMission);
+                onMissionCleared();
             }
+            if (step == world.Configs.FinalStep(mission)) CountDailyTask(DailyTaskType.CompleteMissionTimes);
         }
 
-        /// <summary>The stored formation, or the character alone in cell 0 until one is changed.</summary>
+        /// <summary>The stored formation, or the character alone in cell 2 (front middle; FormationPositions
+        /// indexes run from 1) until one is changed.</summary>
         private void onRequestFormationForMission(object[] args)
         {
             if (Character == null) return;
             if (Character.FormationForMission == null)
             {
-                Character.FormationForMission = new Dictionary<string, int> { { Character.UID, 0 } };
+                Character.FormationForMission = new Dictionary<string, int> { { Character.UID, 2 } };
             }
             Send(FormationForMission.Build(Character.FormationForMission));
             Send(FormationForMissionEnd.Build());

@@ -1,0 +1,284 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using SolriVio.Base;
+using SolriVio.Client;
+using SolriVio.GameServer;
+using SolriVio.Message;
+using Xunit;
+
+namespace SolriVio.Tests
+{
+    /// <summary>
+    /// The adventure jobs against the server stand-in: each test is one phone, its own connection
+    /// to a GameSession of a world of these tests; the reply frames go through CommandCore as
+    /// the client's Connection hands them on.
+    /// </summary>
+    public class AdventureTests : IDisposable
+    {
+        private static readonly World world = new World(new GameConfigs(null));
+        private static readonly int port = Listen();
+
+        private static int Listen()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    NetworkStream stream = listener.AcceptTcpClient().GetStream();
+                    // GameSession.Run expects the first 'S' read, as Program reads it.
+                    new Thread(() => { stream.ReadByte(); new GameSession(world, stream).Run(); }) { IsBackground = true }.Start();
+                }
+            }) { IsBackground = true }.Start();
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        // The login tests' start: configs and cores that a logged-in Character reads, message registries,
+        // and the cores the titan fields read (the map's steps, the unlocks), from the shipped tables.
+        static AdventureTests()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+            if (TitanCore.Instance.TitanConfig != null) return;
+            System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
+            while (!System.IO.Directory.Exists(System.IO.Path.Combine(root.FullName, "StreamingAssets"))) root = root.Parent;
+            foreach (string table in new[] { "Missions", "MissionMaps", "MissionEnemyGroups", "MissionGoalTypes", "MissionEvents", "Titan", "TitanEvents", "ModuleUnlocks", "DragonCommon", "DragonInfos", "GodTrialCommon" })
+            {
+                TestConfig.Use(table, System.IO.File.ReadAllText(System.IO.Path.Combine(root.FullName, "StreamingAssets", "ConfigFiles", table + ".json")));
+            }
+            MissionCore.Instance.Init();
+            TitanCore.Instance.Init();
+            ModuleUnlockCore.Instance.Init();
+            DragonCore.Instance.Init();
+            GodTrialCore.Instance.Init();
+        }
+
+        private readonly NetworkStream stream;
+
+        /// <summary>Logs in a character made in the world and changed by seed, as CurrentCharacter.</summary>
+        private AdventureTests Login(string account, Action<CharacterState> seed)
+        {
+            lock (world.Lock)
+            {
+                CharacterState created;
+                world.Create(account, account, (int)RoleType.Warrior, out created);
+                // UIDs of its own: the login tests' world numbers its characters the same way.
+                created.UID = "adv-" + created.UID;
+                created.Level = 5;
+                seed(created);
+            }
+            Request(LoginCharacter.Build(account, string.Empty, "mac", "desktop", "os"), LoginCharacterResult.Build(LoginErrorCode.Success));
+            return this;
+        }
+
+        public AdventureTests()
+        {
+            stream = new TcpClient("127.0.0.1", port).GetStream();
+            stream.ReadTimeout = 5000;
+        }
+
+        public void Dispose()
+        {
+            stream.Dispose();
+        }
+
+        /// <summary>Sends a request and executes the replies up to the first one of until's type (none: no wait).</summary>
+        private void Request(byte[] message, byte[] until)
+        {
+            byte[] frame = BaseMessageTests.Frame(message);
+            frame[0] = (byte)'S';
+            frame[1] = (byte)'M';
+            Buffer.BlockCopy(BitConverter.GetBytes((short)frame.Length), 0, frame, 2, 2);
+            stream.Write(frame, 0, frame.Length);
+            if (until == null) return;
+            short last = BitConverter.ToInt16(until, 0);
+            while (true)
+            {
+                byte[] header = read(4);
+                byte[] reply = new byte[BitConverter.ToInt16(header, 2)];
+                Buffer.BlockCopy(header, 0, reply, 0, 4);
+                Buffer.BlockCopy(read(reply.Length - 4), 0, reply, 4, reply.Length - 4);
+                CommandCore.Instance.ExecuteCommandFromMessage(reply);
+                if (BitConverter.ToInt16(reply, 4) == last) return;
+            }
+        }
+
+        private byte[] read(int count)
+        {
+            byte[] buffer = new byte[count];
+            for (int n = 0; n < count; n += stream.Read(buffer, n, count - n)) { }
+            return buffer;
+        }
+
+        private static Client.Character Me
+        {
+            get { return GameWorld.Instance.CurrentCharacter; }
+        }
+
+        [Fact]
+        public void ActivatingTheNextGalaxyNodePaysPotentialAndRaisesItsStat()
+        {
+            Login("adv-galaxy", c => c.Potential = 5000);
+            Request(ActivateGalaxyNode.Build(1), CharacterInfo.Build());
+            Assert.Equal(1, Me.GalaxyLevel);
+            Assert.Equal(10, Me.GalaxyAtk);
+            Assert.Equal(2500, Me.Potential);
+
+            // Node 3 is not the next one and has no answer; the next answer is node 2's.
+            Request(ActivateGalaxyNode.Build(3), null);
+            Request(ActivateGalaxyNode.Build(2), CharacterInfo.Build());
+            Assert.Equal(2, Me.GalaxyLevel);
+            Assert.Equal(10, Me.GalaxyDef);
+            Assert.Equal(0, Me.Potential);
+        }
+
+        [Fact]
+        public void HonorLevelUpIsPaidWithHonorAndTheDailyRewardIsTakenOnce()
+        {
+            Login("adv-honor", c => { c.HonorLv = 1; c.Honor = 150; c.Money = 0; });
+            Request(UpgradeHonorLevel.Build(), CharacterInfo.Build());
+            Assert.Equal(2, Me.HonorLv);
+            Assert.Equal(50, Me.Honor);
+
+            bool taken = false;
+            Action onTaken = () => taken = true;
+            Client.Command.TakeHonorReward.OnExecute += onTaken;
+            try
+            {
+                Request(TakeHonorReward.Build(), CharacterInfo.Build());
+            }
+            finally
+            {
+                Client.Command.TakeHonorReward.OnExecute -= onTaken;
+            }
+            Assert.True(taken);
+            Assert.Equal(Formulas.CalcHonorMoneyReward(2), Me.Money);
+            Assert.False(Me.CanTakeHonorReward);
+        }
+
+        [Fact]
+        public void ExploringSpendsATimeForAnEventAndFailsWhenNoneAreLeft()
+        {
+            Login("adv-explore", c => c.ExploreTimes = 1);
+            Request(RequestExploreInfo.Build(), ExploreInfoEnd.Build());
+            Assert.Equal(1, Me.ExploreTimes);
+
+            Request(StartExplore.Build(), CharacterInfo.Build());
+            Assert.Equal(0, Me.ExploreTimes);
+            Assert.Contains(Me.ExploreEventID, new[] { 1, 2 });
+            Assert.Equal(Formulas.CalcPerExploreExp(), Me.ExploreExp);
+
+            bool failed = false;
+            Action onFailed = () => failed = true;
+            Client.Command.ExploreFailed.OnExecute += onFailed;
+            try
+            {
+                Request(StartExplore.Build(), ExploreFailed.Build());
+            }
+            finally
+            {
+                Client.Command.ExploreFailed.OnExecute -= onFailed;
+            }
+            Assert.True(failed);
+        }
+
+        [Fact]
+        public void AnExpeditionStartsOnItsMapAndItsBonusNeedsTheFinalStep()
+        {
+            Login("adv-expedition", c => { });
+            Request(ExpeditionStart.Build(), ExpeditionStart.Build());
+            Assert.Equal(0, Me.CurrentExpedition);
+            Assert.Equal("Forest01", Me.CurrentExpeditionMap);
+
+            int faith = -1;
+            Me.OnExpeditionBonus += f => faith = f;
+            // Step 3 is Forest01's final step; the bonus before it has no answer.
+            Request(RequestExpeditionBonus.Build(), null);
+            Request(ExpeditionMoveStep.Build(3), null);
+            Request(RequestExpeditionBonus.Build(), CharacterInfo.Build());
+            Assert.Equal(100, faith);
+            Assert.Equal(100, Me.StrengthOfFaith);
+            Assert.Equal(-1, Me.CurrentExpedition);
+        }
+
+        [Fact]
+        public void ARefreshedDragonBeatenPaysItsGemsAndStartsTheCooling()
+        {
+            Login("adv-dragon", c => c.Gem = 15);
+            Request(DragonRequireData.Build(), DragonRecieveData.Build(false, 0, 0, 0, 0, 0));
+            Assert.Equal(0, Me.DragonChallengeTimes);
+            Assert.False(Me.DragonIsCooling);
+
+            Request(DragonRequireRefresh.Build(), CharacterInfo.Build());
+            Assert.Equal(5, Me.Gem);
+            // Five gems pay no second refresh (DragonCommon.DragonRefreshGemCost 10).
+            Request(DragonRequireRefresh.Build(), null);
+            int reward = DragonCore.Instance.GetRewardGem(Me.DragonType);
+            Request(VerifyDragonCombatResult.Build((int)CombatResult.AttackerWin, 0, 3), CharacterInfo.Build());
+            Assert.Equal(5 + reward, Me.Gem);
+            Assert.Equal(1, Me.DragonChallengeTimes);
+            Assert.True(Me.DragonIsCooling);
+        }
+
+        [Fact]
+        public void TheGodTrialOfTheDayComesAtLoginAndAFightCountsItsDamage()
+        {
+            Login("adv-godtrial", c => c.Vitality = 20);
+            Assert.Equal(1, Me.GodTrialGoddessId);
+            Assert.Equal(0, Me.GodTrialChallengeTimes);
+
+            int damage = -1;
+            Me.OnGodTrialCombatEndChanged += d => damage = d;
+            Request(VerifyGodTrialCombatResult.Build((int)CombatResult.DefenserWin, 1234, 5, 10), CharacterInfo.Build());
+            Assert.Equal(1234, damage);
+            Assert.Equal(1, Me.GodTrialChallengeTimes);
+            Assert.Equal(1234, Me.GodTrialTopDamage);
+            Assert.Equal(14, Me.Vitality);
+        }
+
+        [Fact]
+        public void TitanInfoPlacesTheCharacterOnTheMapsFirstStep()
+        {
+            Login("adv-titan", c => { });
+            bool ended = false;
+            Me.OnTitanInfoEnded += () => ended = true;
+            Request(RequestTitanInfo.Build(), TitanInfoEnd.Build());
+
+            Assert.True(ended);
+            Assert.Equal(0, Me.CurrentTitanStep);
+            Assert.Equal(new[] { 0 }, Me.OccupiedTitanSteps);
+        }
+
+        [Fact]
+        public void SweepsPayVitalityPerRunAndEliteSweepsCountAgainstTheStagesChallenges()
+        {
+            Login("adv-sweep", c => { c.MaxMission = 1; c.Vitality = 100; c.Gem = 20; });
+            int swept = -1;
+            Client.Command.CleanUpMissionResult.CleanUpMissionResultHandler onSwept = (m, p, i) => swept = m;
+            Client.Command.CleanUpMissionResult.OnExecute += onSwept;
+            try
+            {
+                // Mission 1 is not passed yet: no answer.
+                Request(CleanUpMission.Build(1, 1), null);
+                Request(CleanUpMission.Build(0, 2), CharacterInfo.Build());
+            }
+            finally
+            {
+                Client.Command.CleanUpMissionResult.OnExecute -= onSwept;
+            }
+            Assert.Equal(0, swept);
+            Assert.Equal(100 - 2 * 6, Me.Vitality);
+
+            Request(CleanUpEliteMission.Build(0, 3), CharacterInfo.Build());
+            Assert.Equal(3, Me.EliteMissionChallengeRecords[0]);
+            Assert.Equal(100 - 2 * 6 - 3 * 12, Me.Vitality);
+            // All three challenges are used; bought times clear them for 20 gems.
+            Request(CleanUpEliteMission.Build(0, 1), null);
+            Request(BuyEliteMissionChallengeTimes.Build(0), CharacterInfo.Build());
+            Assert.False(Me.EliteMissionChallengeRecords.ContainsKey(0));
+            Assert.Equal(0, Me.Gem);
+        }
+    }
+}
