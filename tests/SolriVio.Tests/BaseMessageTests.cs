@@ -8,14 +8,6 @@ namespace SolriVio.Tests
 {
     public class BaseMessageTests
     {
-        // The wire frame carries 'S','M' and a 2-byte length ahead of the code (Connection).
-        internal static byte[] Frame(byte[] built)
-        {
-            byte[] frame = new byte[built.Length + 4];
-            Buffer.BlockCopy(built, 0, frame, 4, built.Length);
-            return frame;
-        }
-
         [Fact]
         public void CharacterInfoUnpacksToTheValuesItWasBuiltWith()
         {
@@ -25,7 +17,7 @@ namespace SolriVio.Tests
                 "Speed", 1.5f, "Potential", true, "Abilities", new int[] { 3, 5, 8 });
 
             Type type = null;
-            object[] values = MessageCore.Instance.UnpackMessage(Frame(built), ref type);
+            object[] values = MessageCore.Instance.UnpackMessage(TestMessages.Frame(built), ref type);
 
             Assert.Equal(typeof(CharacterInfo), type);
             var info = (Dictionary<string, object>)values[0];
@@ -46,7 +38,7 @@ namespace SolriVio.Tests
             byte[] built = CleanUpEliteMissionResult.Build(3, 2, props, items);
 
             Type type = null;
-            object[] values = MessageCore.Instance.UnpackMessage(Frame(built), ref type);
+            object[] values = MessageCore.Instance.UnpackMessage(TestMessages.Frame(built), ref type);
 
             Assert.Equal(typeof(CleanUpEliteMissionResult), type);
             Assert.Equal(3, values[0]);

@@ -6,24 +6,11 @@ using Xunit;
 
 namespace SolriVio.Tests
 {
-    // The engine loads every script assembly before the first script runs, and ConfigManager
-    // registers the [ConfigClass] types of the assemblies loaded when it is first touched.
-    internal static class ClientAssembly
-    {
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Load()
-        {
-            System.GC.KeepAlive(typeof(GameWorld).Assembly);
-        }
-    }
-
     public class ClientTests
     {
-        // As the program starts: config content cached once, then the cores a new Character reads.
         static ClientTests()
         {
-            ConfigManager.Instance.CacheConfigContent("Chat", "{\"MaxDisplayedMsgCount\": 50}");
-            ChatCore.Instance.Init();
+            TestStart.Chat();
         }
 
         // Both message registries before the first frame.
@@ -35,7 +22,7 @@ namespace SolriVio.Tests
 
         private static void Receive(byte[] built)
         {
-            CommandCore.Instance.ExecuteCommandFromMessage(BaseMessageTests.Frame(built));
+            CommandCore.Instance.ExecuteCommandFromMessage(TestMessages.Frame(built));
         }
 
         [Fact]

@@ -40,20 +40,9 @@ namespace SolriVio.Tests
             }
         }
 
-        // What the start chain does before the login stage: configs cached, then the cores that
-        // read them, then the message registries.
         static LoginTests()
         {
-            TestConfig.Use("Common", "{\"MaxCharacterLevel\": 10, \"MaxCharacterStarLevel\": 5, \"MaxCharactersInCitytown\": 20}");
-            TestConfig.Use("CharacterInitAttrs", "[{\"Role\": 0, \"Attack\": 10, \"Defense\": 5, \"HP\": 100, \"Speed\": 3, \"MagicDef\": 5}]");
-            TestConfig.Use("CharacterGrowthFactors", "[{\"Role\": 0, \"Level\": 1, \"HPFactor\": 1, \"AttackFactor\": 1, \"DefenseFactor\": 1, \"SpeedFactor\": 1, \"MagicDefFactor\": 1}]");
-            TestConfig.Use("CharacterStarLevels", "[{\"StarLevel\": 1, \"StarLevelFactor\": 1.0}]");
-            ConfigCore.Instance.Init();
-            LevelCore.Instance.Init();
-            // Chat is cached once per process, as the program does, by the client tests' start.
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ClientTests).TypeHandle);
-            MessageCore.Instance.Init();
-            CommandCore.Instance.Init();
+            TestStart.Login();
         }
 
         /// <summary>GameWorld.Init as the start does it (no current character); one connection for all tests.</summary>

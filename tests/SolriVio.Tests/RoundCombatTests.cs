@@ -318,7 +318,7 @@ namespace SolriVio.Tests
             public override void SendCombatMessageToClient(byte[] message)
             {
                 Type type = null;
-                object[] values = MessageCore.Instance.UnpackMessage(BaseMessageTests.Frame(message), ref type);
+                object[] values = MessageCore.Instance.UnpackMessage(TestMessages.Frame(message), ref type);
                 Messages.Add((type, values));
             }
 

@@ -21,4 +21,59 @@ namespace SolriVio.Tests
             ConfigManager.Instance.CacheConfigContent(name, json);
         }
     }
+
+    internal static class TestMessages
+    {
+        // The wire frame carries 'S','M' and a 2-byte length ahead of the code (Connection).
+        public static byte[] Frame(byte[] built)
+        {
+            byte[] frame = new byte[built.Length + 4];
+            System.Buffer.BlockCopy(built, 0, frame, 4, built.Length);
+            return frame;
+        }
+    }
+
+    // The engine loads every script assembly before the first script runs, and ConfigManager
+    // registers the [ConfigClass] types of the assemblies loaded when it is first touched.
+    internal static class ClientAssembly
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Load()
+        {
+            System.GC.KeepAlive(typeof(SolriVio.Client.GameWorld).Assembly);
+            System.GC.KeepAlive(typeof(SolriVio.RoundCombat.RoundCombat).Assembly);
+        }
+    }
+
+    /// <summary>The start chain's steps that tests need, each run once per test process as the program runs it once.</summary>
+    internal static class TestStart
+    {
+        private static bool chat, login;
+
+        // As the program starts: config content cached once, then the cores a new Character reads.
+        public static void Chat()
+        {
+            if (chat) return;
+            chat = true;
+            ConfigManager.Instance.CacheConfigContent("Chat", "{\"MaxDisplayedMsgCount\": 50}");
+            SolriVio.Client.ChatCore.Instance.Init();
+        }
+
+        // What the start chain does before the login stage: configs cached, then the cores that
+        // read them, then the message registries.
+        public static void Login()
+        {
+            if (login) return;
+            login = true;
+            TestConfig.Use("Common", "{\"MaxCharacterLevel\": 10, \"MaxCharacterStarLevel\": 5, \"MaxCharactersInCitytown\": 20}");
+            TestConfig.Use("CharacterInitAttrs", "[{\"Role\": 0, \"Attack\": 10, \"Defense\": 5, \"HP\": 100, \"Speed\": 3, \"MagicDef\": 5}]");
+            TestConfig.Use("CharacterGrowthFactors", "[{\"Role\": 0, \"Level\": 1, \"HPFactor\": 1, \"AttackFactor\": 1, \"DefenseFactor\": 1, \"SpeedFactor\": 1, \"MagicDefFactor\": 1}]");
+            TestConfig.Use("CharacterStarLevels", "[{\"StarLevel\": 1, \"StarLevelFactor\": 1.0}]");
+            SolriVio.Client.ConfigCore.Instance.Init();
+            SolriVio.Client.LevelCore.Instance.Init();
+            Chat();
+            SolriVio.Message.MessageCore.Instance.Init();
+            SolriVio.Client.CommandCore.Instance.Init();
+        }
+    }
 }

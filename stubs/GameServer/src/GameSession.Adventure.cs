@@ -19,7 +19,6 @@ namespace SolriVio.GameServer
         public bool CanTakeHonorReward = true;
         public int ExploreTimes = -1;
         public int ExploreExp;
-        public int StrengthOfFaith;
         public int MaxExpedition;
         public int CurrentExpedition = -1;
         public string CurrentExpeditionMap = string.Empty;
@@ -136,23 +135,6 @@ namespace SolriVio.GameServer
             trace("ExploreSucceed", "event " + GameConfigs.Int(chosen, "ID", 0));
             info("ExploreTimes", Character.ExploreTimes, "ExploreExp", Character.ExploreExp, "Exp", Character.Exp, "Money", Character.Money,
                 "Gem", Character.Gem, "Honor", Character.Honor, "StrengthOfFaith", Character.StrengthOfFaith);
-        }
-
-        /// <summary>Adds prop rewards to the character's state (the kinds the state holds).</summary>
-        private void give(Dictionary<RewardType, int> props)
-        {
-            foreach (var kv in props)
-            {
-                switch (kv.Key)
-                {
-                    case RewardType.Exp: Character.Exp += kv.Value; break;
-                    case RewardType.Money: Character.Money += kv.Value; break;
-                    case RewardType.Gem: Character.Gem += kv.Value; break;
-                    case RewardType.Honor: Character.Honor += kv.Value; break;
-                    case RewardType.StrengthOfFaith: Character.StrengthOfFaith += kv.Value; break;
-                    case RewardType.Vitality: Character.Vitality += kv.Value; break;
-                }
-            }
         }
 
         #endregion

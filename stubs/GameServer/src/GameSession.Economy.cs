@@ -13,7 +13,6 @@ namespace SolriVio.GameServer
 {
     public partial class CharacterState
     {
-        public Dictionary<int, int> Items = new Dictionary<int, int>();
         /// <summary>EquipmentType → (UID, config ID, strengthen level).</summary>
         public Dictionary<int, Tuple<string, int, int>> Equipments = new Dictionary<int, Tuple<string, int, int>>();
         /// <summary>ShopType → the Shops row ids on sale, by slot index; and the slots bought.</summary>
@@ -23,7 +22,6 @@ namespace SolriVio.GameServer
         public bool HasShopOpened;
         public int ExchangeMoneyTimes;
         public int ExchangeFaithTimes;
-        public int StrengthOfFaith;
         public int VipVitalityBuyTimes;
         public bool HasRecieveVitality;
         public int CommonConjureFreeTimes;

@@ -87,13 +87,6 @@ namespace SolriVio.GameServer
             return world.Configs.Value("Common", name, fallback);
         }
 
-        private void setItem(int itemId, int count)
-        {
-            if (count > 0) Character.Items[itemId] = count;
-            else Character.Items.Remove(itemId);
-            Send(UpdateItem.Build(itemId, count));
-        }
-
         private PetState pet(string uid)
         {
             return Character == null ? null : Character.Pets.FirstOrDefault(p => p.UID == uid);

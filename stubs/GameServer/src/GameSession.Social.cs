@@ -78,6 +78,8 @@ namespace SolriVio.GameServer
                     case RewardType.Gem: Character.Gem += reward.Value; fields.AddRange(new object[] { "Gem", Character.Gem }); break;
                     case RewardType.Exp: Character.Exp += reward.Value; fields.AddRange(new object[] { "Exp", Character.Exp }); break;
                     case RewardType.Vitality: Character.Vitality += reward.Value; fields.AddRange(new object[] { "Vitality", Character.Vitality }); break;
+                    case RewardType.Honor: Character.Honor += reward.Value; fields.AddRange(new object[] { "Honor", Character.Honor }); break;
+                    case RewardType.StrengthOfFaith: Character.StrengthOfFaith += reward.Value; fields.AddRange(new object[] { "StrengthOfFaith", Character.StrengthOfFaith }); break;
                 }
             }
             if (fields.Count > 0) Send(SolriVio.Message.CharacterInfo.Build(fields.ToArray()));

@@ -23,7 +23,7 @@ namespace SolriVio.Tests
 
         static PvpTests()
         {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+            TestStart.Login();
         }
 
         // The shipped rows of the tables the combat and the PVP cores read, as the program caches them.

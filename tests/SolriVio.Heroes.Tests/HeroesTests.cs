@@ -21,7 +21,7 @@ namespace SolriVio.Tests
         static HeroesTests()
         {
             // The server and the connection of the login tests: one of each per process.
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+            TestStart.Login();
             string dir = Directory.GetCurrentDirectory();
             while (!Directory.Exists(Path.Combine(dir, "StreamingAssets", "ConfigFiles"))) dir = Path.GetDirectoryName(dir);
             // Every table, as the start loads them, but those the login tests gave their own rows.

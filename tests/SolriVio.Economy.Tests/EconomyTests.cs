@@ -46,7 +46,7 @@ namespace SolriVio.Tests
             }
             if (ConfigCore.Instance.CommonConfig == null) ConfigCore.Instance.Init();
             // Chat is cached once per process, as the program does, by the client tests' start.
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ClientTests).TypeHandle);
+            TestStart.Chat();
             foreach (Action init in new Action[] { RoleCore.Instance.Init, AbilityCore.Instance.Init, SkillCore.Instance.Init, StatusCore.Instance.Init,
                 ItemCore.Instance.Init, EquipmentCore.Instance.Init, MonsterCore.Instance.Init, PetCore.Instance.Init, GoddessCore.Instance.Init,
                 DivinityCore.Instance.Init, HonorCore.Instance.Init, GalaxyCore.Instance.Init, HallowPowerCore.Instance.Init,

@@ -40,7 +40,7 @@ namespace SolriVio.Tests
         // and the cores the titan fields read (the map's steps, the unlocks), from the shipped tables.
         static AdventureTests()
         {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+            TestStart.Login();
             if (TitanCore.Instance.TitanConfig != null) return;
             System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
             while (!System.IO.Directory.Exists(System.IO.Path.Combine(root.FullName, "StreamingAssets"))) root = root.Parent;
@@ -87,7 +87,7 @@ namespace SolriVio.Tests
         /// <summary>Sends a request and executes the replies up to the first one of until's type (none: no wait).</summary>
         private void Request(byte[] message, byte[] until)
         {
-            byte[] frame = BaseMessageTests.Frame(message);
+            byte[] frame = TestMessages.Frame(message);
             frame[0] = (byte)'S';
             frame[1] = (byte)'M';
             Buffer.BlockCopy(BitConverter.GetBytes((short)frame.Length), 0, frame, 2, 2);

@@ -33,7 +33,7 @@ namespace SolriVio.Tests
         // The login tests' start (configs, LevelCore, message registries), then the cores these jobs read.
         static SocialTests()
         {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+            TestStart.Login();
             foreach (string table in new[] { "Achievements", "DailyTasks" })
                 TestConfig.Use(table, File.ReadAllText(Path.Combine(configDir, table + ".json")));
             AchievementCore.Instance.Init();
@@ -62,7 +62,7 @@ namespace SolriVio.Tests
 
             public void Request(byte[] built)
             {
-                dispatch.Invoke(Session, new object[] { BaseMessageTests.Frame(built) });
+                dispatch.Invoke(Session, new object[] { TestMessages.Frame(built) });
                 Deliver();
             }
 
