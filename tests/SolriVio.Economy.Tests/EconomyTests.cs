@@ -127,12 +127,16 @@ namespace SolriVio.Tests
             Assert.Equal(3, character.ShopSellItems[ShopType.Normal].Count);
             int slot = character.ShopSellItems[ShopType.Normal].First(s => s.Value.ItemId == 101).Key;
 
-            character = Play(world, "eco-shop", BuyItem.Build(slot, (int)ShopType.Normal), BuyItem.Build(slot, (int)ShopType.Normal));
+            Assert.False(character.HasShopOpened);
+
+            character = Play(world, "eco-shop", OpenShop.Build(), BuyItem.Build(slot, (int)ShopType.Normal), BuyItem.Build(slot, (int)ShopType.Normal));
 
             // Whetstones: five for 100 money each, bought once; the second request is refused.
             Assert.Equal(500, character.Money);
             Assert.Equal(5, character.GetItemCount(101));
             Assert.Equal(new List<int> { slot }, character.ShopBuyItems[ShopType.Normal]);
+            // The shop tab opened once stays opened at the next login.
+            Assert.True(Play(world, "eco-shop").HasShopOpened);
         }
 
         [Fact]

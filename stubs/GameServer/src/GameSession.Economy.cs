@@ -88,7 +88,8 @@ namespace SolriVio.GameServer
                 else sendShop(shopType);
             }
             sendVipData();
-            Send(SolriVio.Message.CharacterInfo.Build("CommonConjureFreeTimes", c.CommonConjureFreeTimes, "GemConjureCoolingDuration", c.GemConjureCooling));
+            Send(SolriVio.Message.CharacterInfo.Build("CommonConjureFreeTimes", c.CommonConjureFreeTimes, "GemConjureCoolingDuration", c.GemConjureCooling,
+                "HasShopOpened", c.HasShopOpened));
             Send(RecieveVitalityInfo.Build(c.HasRecieveVitality, 0));
             trace("EquipmentInfo x" + c.Equipments.Count + ", shops, RefreshVipData, RecieveVitalityInfo");
         }
