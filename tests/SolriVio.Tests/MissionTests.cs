@@ -1,0 +1,142 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using SolriVio.Base;
+using SolriVio.Client;
+using SolriVio.GameServer;
+using SolriVio.Message;
+using Xunit;
+
+namespace SolriVio.Tests
+{
+    /// <summary>
+    /// One mission combat, first-time path, without a scene: a new character starts mission 0,
+    /// gets its formation, fights the monster of step 1 locally (MissionCore.StartCombat, one
+    /// ManualRoundCombat action at a time as the battle screen asks for them) and has the result
+    /// verified by the server stand-in.
+    /// </summary>
+    public class MissionTests
+    {
+        private static readonly int port;
+
+        // As the start chain does: the shipped config tables cached by their names, then the cores
+        // that read them. The server stand-in, the message registries and LevelCore (it reads its
+        // tables once) are those of the login tests' start (one server per process: its world is
+        // static).
+        static MissionTests()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+            port = (int)typeof(LoginTests).GetField("port", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+            string dir = null;
+            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null && dir == null; d = d.Parent)
+            {
+                string candidate = Path.Combine(d.FullName, "StreamingAssets", "ConfigFiles");
+                if (Directory.Exists(candidate)) dir = candidate;
+            }
+            foreach (string file in Directory.GetFiles(dir, "*.json"))
+            {
+                TestConfig.Use(Path.GetFileNameWithoutExtension(file), File.ReadAllText(file));
+            }
+            // Monsters that the login tests' level-1 character (100 HP, 10 attack) can beat.
+            TestConfig.Use("MonsterInitAttrs", "[{\"ID\": 1, \"HP\": 20, \"Attack\": 1, \"Defense\": 0, \"Speed\": 1, \"MagicDef\": 0}]");
+            foreach (Action init in new Action[] {
+                ConfigCore.Instance.Init, RoleCore.Instance.Init, AbilityCore.Instance.Init,
+                SkillCore.Instance.Init, StatusCore.Instance.Init, ItemCore.Instance.Init, EquipmentCore.Instance.Init,
+                MonsterCore.Instance.Init, PetCore.Instance.Init, MissionCore.Instance.Init, CombatCore.Instance.Init,
+                GoddessCore.Instance.Init, DivinityCore.Instance.Init, DivinityEffectCore.Instance.Init,
+                HonorCore.Instance.Init, HallowPowerCore.Instance.Init })
+            {
+                init();
+            }
+        }
+
+        /// <summary>Main.Update's network part, once per frame, until the condition holds.</summary>
+        private static void PumpUntil(Func<bool> done)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "no answer from the server stand-in");
+                ClientCore.Instance.Update();
+                Thread.Sleep(10);
+            }
+        }
+
+        [Fact]
+        public void NewCharacterWinsTheFirstMonsterStepLocallyAndTheServerVerifiesIt()
+        {
+            GameWorld.Instance.Init();
+            if (!NetworkCore.Instance.IsConnected)
+            {
+                NetworkCore.Instance.SetServer(1, "127.0.0.1", new[] { "127.0.0.1" }, port);
+                NetworkCore.Instance.AssureConnect();
+                PumpUntil(() => NetworkCore.Instance.IsConnected);
+            }
+
+            // CreateAndLogin, then MissionStart(0) as CreateCharacterStage.handleLoginCharacter sends it.
+            bool loggedIn = false, missionStarted = false;
+            GameWorld.Instance.OnLoginCharacter += () => loggedIn = true;
+            Client.Command.MissionStart.MissionStartHandler onStart = () => missionStarted = true;
+            Client.Command.MissionStart.OnExecute += onStart;
+            NetworkCore.Instance.Send(CreateAndLogin.Build("mission-newcomer", "Tamsin", string.Empty, "mac-m", "desktop", "os", (int)RoleType.Warrior));
+            PumpUntil(() => loggedIn);
+            NetworkCore.Instance.Send(MissionStart.Build(0));
+            PumpUntil(() => missionStarted);
+            Client.Command.MissionStart.OnExecute -= onStart;
+            Client.Character character = GameWorld.Instance.CurrentCharacter;
+            Assert.Equal(0, character.CurrentMission);
+
+            // Meeting the monster: the formation is asked for online (MissionStage.openCombatFormation).
+            bool formationEnded = false;
+            character.OnFormationForMissionEnd += () => formationEnded = true;
+            OperationCore.Instance.DoOnlineOperation(OperationType.RequestFormationForMission, RequestFormationForMission.Build());
+            PumpUntil(() => formationEnded);
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestFormationForMission);
+            Assert.True(character.IsCharacterInFormation(FormationType.Mission));
+
+            // Start: the combat runs on the client, one action per call, as the battle screen drives it.
+            MissionCore.Instance.StartCombat(0, 1);
+            ManualRoundCombat combat = CombatCore.Instance.CurrentCombatOb;
+            Assert.NotNull(combat);
+            for (int action = 0; action < 1000 && !combat.IsFinished; action++)
+            {
+                combat.ExecuteNextAction();
+            }
+            Assert.True(combat.IsFinished);
+            Assert.Equal(CombatResult.AttackerWin, combat.CombatSummary.Result);
+            Assert.Equal(0, combat.CombatSummary.AttackerDeathCount);
+            Assert.Equal(MissionCore.Instance.GenerateMissionMonsters(0, 1).Count, combat.CombatSummary.DefenderDeathCount);
+
+            // End: VerifyMissionCombatResult goes to the server, its answer completes the combat.
+            bool? verified = null;
+            int[] succeeded = null;
+            Action<bool> onVerified = ok => verified = ok;
+            Action<int, int> onSuccess = (mission, step) => succeeded = new[] { mission, step };
+            MissionCore.Instance.OnMissionCombatVerified += onVerified;
+            MissionCore.Instance.OnMissionCombatSuccess += onSuccess;
+            try
+            {
+                MissionCore.Instance.VerifyCombatResult();
+                PumpUntil(() => verified.HasValue);
+            }
+            finally
+            {
+                MissionCore.Instance.OnMissionCombatVerified -= onVerified;
+                MissionCore.Instance.OnMissionCombatSuccess -= onSuccess;
+            }
+
+            Assert.True(verified);
+            Assert.Equal(new[] { 0, 1 }, succeeded);
+            Assert.Null(CombatCore.Instance.CurrentCombatOb);
+            Assert.Null(OperationCore.Instance.CurrentOnlineOperation);
+            // The server read the mission, step and result it was sent: the won step is occupied.
+            lock (Program.World.Lock)
+            {
+                Assert.Contains(1, Program.World.Find("mission-newcomer").OccupiedSteps);
+            }
+        }
+    }
+}
