@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using SolriVio.Base;
 using SolriVio.Client;
@@ -19,16 +18,13 @@ namespace SolriVio.Tests
     /// </summary>
     public class MissionTests
     {
-        private static readonly int port;
-
         // As the start chain does: the shipped config tables cached by their names, then the cores
         // that read them. The server stand-in, the message registries and LevelCore (it reads its
-        // tables once) are those of the login tests' start (one server per process: its world is
-        // static).
+        // tables once) are those of the login tests' start (TestStart.Login; one server per
+        // process: its world is static).
         static MissionTests()
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
-            port = (int)typeof(LoginTests).GetField("port", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
             string dir = null;
             for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null && dir == null; d = d.Parent)
@@ -71,7 +67,7 @@ namespace SolriVio.Tests
             GameWorld.Instance.Init();
             if (!NetworkCore.Instance.IsConnected)
             {
-                NetworkCore.Instance.SetServer(1, "127.0.0.1", new[] { "127.0.0.1" }, port);
+                NetworkCore.Instance.SetServer(1, "127.0.0.1", new[] { "127.0.0.1" }, Program.Port);
                 NetworkCore.Instance.AssureConnect();
                 PumpUntil(() => NetworkCore.Instance.IsConnected);
             }
