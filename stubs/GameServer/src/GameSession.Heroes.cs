@@ -44,20 +44,15 @@ namespace SolriVio.GameServer
         public int[] DemonSoulNodes;
         public int DemonSoulTimes = -1;
         public int DemonSoulBoughtTimes;
-        public int GrowDemonSoulRandomlyFreeTimes = -1;
-        public int SelectBlueDemonSoulFreeTimes = -1;
+        /// <summary>The free growths and free visits used (the client compares them with the config's allowance).</summary>
+        public int GrowDemonSoulRandomlyFreeTimes;
+        public int SelectBlueDemonSoulFreeTimes;
         private int nextObjectID;
 
         public int SkillLevel(int skillId)
         {
             int lv;
             return Skills.TryGetValue(skillId, out lv) ? lv : 1;
-        }
-
-        public int ItemCount(int itemId)
-        {
-            int n;
-            return Items.TryGetValue(itemId, out n) ? n : 0;
         }
 
         public string NewObjectUID(string kind)
@@ -111,21 +106,18 @@ namespace SolriVio.GameServer
             return row.HasValue ? prop(row.Value, "Id") : -1;
         }
 
-        /// <summary>What the client needs at login: items, divinity, demon soul state, hallow power, pets, goddesses.</summary>
+        /// <summary>What the client needs at login (the items come with the economy's push): divinity, demon soul state, hallow power, pets, goddesses.</summary>
         private void pushHeroes(CharacterState c)
         {
             JsonElement? config = world.Configs.Rows("SynthesizeDemonSoul").Cast<JsonElement?>().FirstOrDefault();
             if (c.DemonSoulTimes < 0 && config.HasValue)
             {
                 c.DemonSoulTimes = prop(config.Value, "MaxDemonSoulTimes");
-                c.GrowDemonSoulRandomlyFreeTimes = prop(config.Value, "RandomGrowthFreeTimes");
-                c.SelectBlueDemonSoulFreeTimes = prop(config.Value, "SelectBlueFreeTimes");
             }
-            Send(SolriVio.Message.Items.Build(new Dictionary<int, int>(c.Items)));
             Send(SolriVio.Message.CharacterInfo.Build("Divinity", c.Divinity, "StrengthOfFaith", c.StrengthOfFaith,
                 "BlueDemonSoul", c.BlueDemonSoul, "HasDemonSoulProgress", c.DemonSoulNodes != null,
-                "DemonSoulTimes", Math.Max(0, c.DemonSoulTimes), "SelectBlueDemonSoulFreeTimes", Math.Max(0, c.SelectBlueDemonSoulFreeTimes),
-                "GrowDemonSoulRandomlyFreeTimes", Math.Max(0, c.GrowDemonSoulRandomlyFreeTimes),
+                "DemonSoulTimes", Math.Max(0, c.DemonSoulTimes), "SelectBlueDemonSoulFreeTimes", c.SelectBlueDemonSoulFreeTimes,
+                "GrowDemonSoulRandomlyFreeTimes", c.GrowDemonSoulRandomlyFreeTimes,
                 "CurrentSelectDemonSoulCost", selectDemonSoulCost(c), "CurrentGrowDemonSoulCost", growDemonSoulCost(c)));
             Send(SolriVio.Message.HallowPowerInfo.Build(c.HallowPowerLv, c.HallowPositions.ToArray()));
             if (c.DemonSoulNodes != null)
@@ -160,8 +152,8 @@ namespace SolriVio.GameServer
             if (Character == null || Character.StarLevel >= common("MaxCharacterStarLevel", 5)) return;
             int soul = characterSoul();
             int cost = Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(Character.StarLevel + 1);
-            if (soul < 0 || Character.ItemCount(soul) < cost) return;
-            setItem(soul, Character.ItemCount(soul) - cost);
+            if (soul < 0 || Character.Count(soul) < cost) return;
+            setItem(soul, Character.Count(soul) - cost);
             Character.StarLevel++;
             Send(SolriVio.Message.CharacterStarLevelChanged.Build(Character.StarLevel));
             trace("UpdateItem, CharacterStarLevelChanged", Character.StarLevel);
@@ -174,8 +166,8 @@ namespace SolriVio.GameServer
             if (p == null || p.StarLevel >= common("MaxPetStarLevel", 5)) return;
             int soul = soulOfHero(p.ID);
             int cost = Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(p.StarLevel + 1);
-            if (soul < 0 || Character.ItemCount(soul) < cost) return;
-            setItem(soul, Character.ItemCount(soul) - cost);
+            if (soul < 0 || Character.Count(soul) < cost) return;
+            setItem(soul, Character.Count(soul) - cost);
             p.StarLevel++;
             Send(SolriVio.Message.PetStarLevelInfo.Build(p.UID, p.StarLevel));
             trace("UpdateItem, PetStarLevelInfo", p.UID + " " + p.StarLevel);
@@ -195,8 +187,8 @@ namespace SolriVio.GameServer
             int soul = soulOfHero(monsterId);
             int cost = 0;
             for (int i = 1; i <= initStar; i++) cost += Formulas.CalcSoulOfHeroCostForPetStarLevelUpgrade(i);
-            if (initStar <= 0 || soul < 0 || Character.ItemCount(soul) < cost) return;
-            setItem(soul, Character.ItemCount(soul) - cost);
+            if (initStar <= 0 || soul < 0 || Character.Count(soul) < cost) return;
+            setItem(soul, Character.Count(soul) - cost);
             PetState created = new PetState { UID = Character.NewObjectUID("P"), ID = monsterId, StarLevel = initStar };
             foreach (string key in new[] { "BasicSkill", "NormalSkills", "PassiveSkills", "UniqueSkill" })
             {
@@ -336,8 +328,8 @@ namespace SolriVio.GameServer
             int tear = tearOfGoddess();
             multipleIndex = -1;
             int cost = Formulas.CalcGoddessUpgradeTearCost();
-            if (tear < 0 || Character.ItemCount(tear) < cost || g.Level >= Character.Level || g.Level >= common("MaxGoddessLevel", 0)) return 0;
-            setItem(tear, Character.ItemCount(tear) - cost);
+            if (tear < 0 || Character.Count(tear) < cost || g.Level >= Character.Level || g.Level >= common("MaxGoddessLevel", 0)) return 0;
+            setItem(tear, Character.Count(tear) - cost);
             multipleIndex = Formulas.CalcUpgradeExpMultipleIndexByTearOfGoddess();
             int gained = Formulas.CalcExpGainedByTearOfGoddess(Character.Level, multipleIndex);
             g.Exp += gained;
@@ -387,8 +379,8 @@ namespace SolriVio.GameServer
             int tear = tearOfGoddess();
             if (g == null || tear < 0) return;
             int cost = Formulas.CalcGoddessUpgradeQualityCostTearOfGoddess(g.QualityLv);
-            if (Character.ItemCount(tear) < cost || g.Level < Formulas.CalcGoddessUpgradeQualityLvNeedLevel(g.QualityLv)) return;
-            setItem(tear, Character.ItemCount(tear) - cost);
+            if (Character.Count(tear) < cost || g.Level < Formulas.CalcGoddessUpgradeQualityLvNeedLevel(g.QualityLv)) return;
+            setItem(tear, Character.Count(tear) - cost);
             g.QualityLv++;
             Send(SolriVio.Message.UpgradeGoddessQualityLv.Build(g.UID));
             trace("UpdateItem, UpgradeGoddessQualityLv", g.UID + " quality " + g.QualityLv);
@@ -419,10 +411,10 @@ namespace SolriVio.GameServer
         private bool install(int template, int lv, List<int> positions, int pos)
         {
             List<int> items = hallowItems(template, lv);
-            if (items == null || pos < 0 || pos >= items.Count || positions.Contains(pos) || Character.ItemCount(items[pos]) < 1) return false;
+            if (items == null || pos < 0 || pos >= items.Count || positions.Contains(pos) || Character.Count(items[pos]) < 1) return false;
             JsonElement? info = configRow("HallowPowerInfos", "Id", items[pos]);
             if (!info.HasValue || Character.Level < prop(info.Value, "LvLimit")) return false;
-            Character.Items[items[pos]] = Character.ItemCount(items[pos]) - 1;
+            Character.Items[items[pos]] = Character.Count(items[pos]) - 1;
             if (Character.Items[items[pos]] <= 0) Character.Items.Remove(items[pos]);
             positions.Add(pos);
             return true;
@@ -484,13 +476,13 @@ namespace SolriVio.GameServer
         private int selectDemonSoulCost(CharacterState c)
         {
             JsonElement? config = world.Configs.Rows("SynthesizeDemonSoul").Cast<JsonElement?>().FirstOrDefault();
-            return !config.HasValue || c.SelectBlueDemonSoulFreeTimes > 0 ? 0 : prop(config.Value, "SelectionCostBlue");
+            return !config.HasValue || c.SelectBlueDemonSoulFreeTimes < prop(config.Value, "SelectBlueFreeTimes") ? 0 : prop(config.Value, "SelectionCostBlue");
         }
 
         private int growDemonSoulCost(CharacterState c)
         {
             JsonElement? config = world.Configs.Rows("SynthesizeDemonSoul").Cast<JsonElement?>().FirstOrDefault();
-            return !config.HasValue || c.GrowDemonSoulRandomlyFreeTimes > 0 ? 0 : prop(config.Value, "RandomGrowthCostBlue");
+            return !config.HasValue || c.GrowDemonSoulRandomlyFreeTimes < prop(config.Value, "RandomGrowthFreeTimes") ? 0 : prop(config.Value, "RandomGrowthCostBlue");
         }
 
         private void sendDemonSoulState()
@@ -509,7 +501,7 @@ namespace SolriVio.GameServer
             int cost = selectDemonSoulCost(Character);
             if (Character.Money < cost) return;
             Character.Money -= cost;
-            if (Character.SelectBlueDemonSoulFreeTimes > 0) Character.SelectBlueDemonSoulFreeTimes--;
+            if (cost == 0) Character.SelectBlueDemonSoulFreeTimes++;
             Character.DemonSoulTimes--;
             Character.DemonSoulNodes = new int[prop(config, "NodeNum")];
             for (int i = 0; i < Character.DemonSoulNodes.Length; i++)
@@ -539,7 +531,7 @@ namespace SolriVio.GameServer
             int cost = growDemonSoulCost(Character);
             if (Character.Money < cost) return;
             Character.Money -= cost;
-            if (Character.GrowDemonSoulRandomlyFreeTimes > 0) Character.GrowDemonSoulRandomlyFreeTimes--;
+            if (cost == 0) Character.GrowDemonSoulRandomlyFreeTimes++;
             growNode(index, random.Next(prop(config, "MinGrowth"), prop(config, "MaxGrowth") + 1));
             sendDemonSoulState();
             trace("DemonSoulNodeInfo, CharacterInfo", index + " -> " + Character.DemonSoulNodes[index]);
@@ -570,7 +562,7 @@ namespace SolriVio.GameServer
             int itemId = souls.Count > 0 ? souls[random.Next(souls.Count)] : -1;
             Character.DemonSoulNodes = null;
             Character.BlueDemonSoul += total;
-            if (itemId >= 0) setItem(itemId, Character.ItemCount(itemId) + 1);
+            if (itemId >= 0) setItem(itemId, Character.Count(itemId) + 1);
             Send(ReturnHarvestDemonSoul.Build(total, itemId));
             sendDemonSoulState();
             trace("ReturnHarvestDemonSoul, CharacterInfo", total + " blue soul, item " + itemId);
