@@ -12,6 +12,13 @@ namespace SolriVio.Client.Command
             GameWorld.Instance.CurrentCharacter.RefreshRobSlave(slaveIndex, uid, name, level, force, surface, robMoney);
         }
     }
+    public class ResetRobSlaves
+    {
+        public static void Execute()
+        {
+            GameWorld.Instance.CurrentCharacter.ResetRobSlaves();
+        }
+    }
     public class RobSlaveOwnerAttribute
     {
         public static void Execute(int slaveIndex, int ownerType, string ownerName, int ownerLevel, int ownerForce)

@@ -347,6 +347,7 @@ namespace SolriVio.GameServer
             if (Character == null) return;
             Character.RobSlaves = pickOpponents(world.Configs.Value("Slave", "CandidateSlaveNum", 3), c => c.Owner != null && c.Owner != Character)
                 .Select(c => c.UID).ToList();
+            Send(ResetRobSlaves.Build());
             for (int i = 0; i < Character.RobSlaves.Count; i++)
             {
                 CharacterState s = byUID(Character.RobSlaves[i]);
@@ -354,7 +355,7 @@ namespace SolriVio.GameServer
                 Send(RobSlaveAttribute.Build(i, s.UID, s.Name, s.Level, force(s), s.Surface, s.Owner.SlaveMoney[cage]));
                 Send(RobSlaveOwnerAttribute.Build(i, (int)SlaveOwnerType.Others, s.Owner.Name, s.Owner.Level, force(s.Owner)));
             }
-            trace("RobSlaveAttribute", Character.RobSlaves.Count + " slaves of others");
+            trace("ResetRobSlaves, RobSlaveAttribute", Character.RobSlaves.Count + " slaves of others");
         }
 
         /// <summary>
