@@ -55,6 +55,9 @@ namespace SolriVio.Tests
             CharacterState character;
             world.Create(account, account, (int)RoleType.Warrior, out character);
             character.Level = level;
+            // The client holds one object per UID for the whole process; one left by another test's phone goes.
+            IUniqueID stale = UIDUTIL.Instance.GetObjectByUID<IUniqueID>(character.UID);
+            if (stale != null) UIDUTIL.Instance.RemoveUIDObject(stale);
             return character;
         }
 
