@@ -156,16 +156,18 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void SanctuaryOpensListsOpponentsAndAWinScoresAPoint()
+        public void SanctuaryMatchIsWonInTwoRoundsAndScoresAPoint()
         {
             CharacterState opponent = Seed("pvp-sanctuary-opponent", 2);
             Seed("pvp-sanctuary-player", 10);
 
             Client.Character character = Play("pvp-sanctuary-player", OpenSanctuarySystem.Build(), RefreshSanctuaryOpponents.Build(),
-                SanctuaryChallengeStart.Build(opponent.UID, 1, 2));
+                SanctuaryChallengeStart.Build(opponent.UID, 1, 2), RequestSanctuaryCombat.Build(), RequestSanctuaryCombat.Build(),
+                RequestSanctuaryCombat.Build());
 
             Assert.Equal(opponent.UID, character.SanctuaryOpponents[0].UID);
-            AssertFought(CombatSource.Sanctuary);
+            AssertFought(CombatSource.Sanctuary, 2);
+            Assert.Equal(new[] { 1, 1, -1 }, character.SanctuaryRounds);
             Assert.Equal(1, character.SanctuaryPoint);
         }
 

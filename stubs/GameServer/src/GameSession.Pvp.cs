@@ -17,8 +17,13 @@ namespace SolriVio.GameServer
     {
         public int ArenaRanking;
         public int SanctuaryRanking;
-        public int ChallengeTimes;
+        public int ArenaChallenges;
+        public int SanctuaryChallenges;
+        /// <summary>Guard formations by kind ("pvp", "slave:UID", "sanctuary-guard:round", "sanctuary:round").</summary>
+        public Dictionary<string, Dictionary<string, int>> Formations = new Dictionary<string, Dictionary<string, int>>();
         public int SanctuaryPoint;
+        public CharacterState SanctuaryOpponent;
+        public int[] SanctuaryRounds;
         /// <summary>Slaves by cage index (UIDs), and the money each has brought.</summary>
         public string[] Slaves = new string[3];
         public int[] SlaveMoney = new int[3];
@@ -179,7 +184,7 @@ namespace SolriVio.GameServer
             int mine = Character.ArenaRanking;
             List<CharacterState> opponents = world.Characters.Where(c => c != Character && c.ArenaRanking > 0).OrderBy(c => Math.Abs(c.ArenaRanking - mine + 1))
                 .Take(opponentNum("Arena")).OrderBy(c => c.ArenaRanking).ToList();
-            Send(SolriVio.Message.CharacterInfo.Build("Ranking", mine, "ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ChallengeTimes));
+            Send(SolriVio.Message.CharacterInfo.Build("Ranking", mine, "ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
             Send(ResetArenaOpponents.Build());
             for (int i = 0; i < opponents.Count; i++)
             {
@@ -194,12 +199,12 @@ namespace SolriVio.GameServer
         {
             CharacterState opponent = byUID((string)args[0]);
             if (Character == null || opponent == null || Character.ArenaRanking == 0) return;
-            if (Character.ChallengeTimes >= world.Configs.Value("Arena", "MaxChallengeTimes", 5))
+            if (Character.ArenaChallenges >= world.Configs.Value("Arena", "MaxChallengeTimes", 5))
             {
                 Send(ArenaChallengeInvalid.Build(0));
                 return;
             }
-            Character.ChallengeTimes++;
+            Character.ArenaChallenges++;
             int mine = rank(Character, false), theirs = rank(opponent, false);
             bool won = fight(opponent, CombatSource.Arena);
             if (won && theirs < mine)
@@ -210,7 +215,8 @@ namespace SolriVio.GameServer
             int money = won ? world.Configs.Value("Arena", "WinningStreakInitRewardMoney", 0) : 0;
             Character.Money += money;
             Send(ArenaReward.Build(new Dictionary<RewardType, int> { { RewardType.Money, money } }));
-            Send(SolriVio.Message.CharacterInfo.Build("Ranking", Character.ArenaRanking, "Money", Character.Money));
+            Send(SolriVio.Message.CharacterInfo.Build("Ranking", Character.ArenaRanking, "Money", Character.Money, "ArenaChallengeTimes",
+                world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
         }
 
         // ---- Trial site ----
@@ -265,7 +271,7 @@ namespace SolriVio.GameServer
         {
             if (Character == null) return;
             Send(SolriVio.Message.CharacterInfo.Build("SanctuaryRanking", rank(Character, true), "SanctuaryChallengeTimes",
-                world.Configs.Value("Sanctuary", "MaxChallengeTimes", 5) - Character.ChallengeTimes, "SanctuaryPoint", Character.SanctuaryPoint));
+                world.Configs.Value("Sanctuary", "MaxChallengeTimes", 5) - Character.SanctuaryChallenges, "SanctuaryPoint", Character.SanctuaryPoint));
             Send(OpenSanctuarySystem.Build());
         }
 
@@ -284,27 +290,167 @@ namespace SolriVio.GameServer
             trace("ResetSanctuaryOpponents, SanctuaryOpponentInfo", opponents.Count + " opponents");
         }
 
-        /// <summary>SanctuaryChallengeStart(uid, selfRanking, opponentRanking): as the arena, with a point for a win.</summary>
+        /// <summary>
+        /// SanctuaryChallengeStart(uid, selfRanking, opponentRanking): a best-of-three match begins;
+        /// the client asks for each round's combat with RequestSanctuaryCombat.
+        /// </summary>
         private void onSanctuaryChallengeStart(object[] args)
         {
             CharacterState opponent = byUID((string)args[0]);
-            if (Character == null || opponent == null) return;
+            if (Character == null || opponent == null || Character.SanctuaryChallenges >= world.Configs.Value("Sanctuary", "MaxChallengeTimes", 5))
+            {
+                Send(SanctuaryChallengeInvalid.Build(0));
+                return;
+            }
+            Character.SanctuaryChallenges++;
+            Character.SanctuaryOpponent = opponent;
+            Character.SanctuaryRounds = new[] { -1, -1, -1 };
+            Send(SanctuaryRoundInfo.Build(Character.SanctuaryRounds, 0));
+            Send(CanRequestSanctuaryCombat.Build());
+        }
+
+        /// <summary>
+        /// RequestSanctuaryCombat: the next round's combat (1 won, 0 lost). Two won or two lost
+        /// ends the match: a win takes a better ranking and scores a point.
+        /// </summary>
+        private void onRequestSanctuaryCombat(object[] args)
+        {
+            CharacterState opponent = Character == null ? null : Character.SanctuaryOpponent;
+            if (opponent == null) return;
+            int round = Array.IndexOf(Character.SanctuaryRounds, -1);
+            Character.SanctuaryRounds[round] = fight(opponent, CombatSource.Sanctuary) ? 1 : 0;
+            Send(SanctuaryRoundInfo.Build(Character.SanctuaryRounds, round + 1));
+            int wins = Character.SanctuaryRounds.Count(r => r == 1), losses = Character.SanctuaryRounds.Count(r => r == 0);
+            if (wins < 2 && losses < 2) return;
+            Character.SanctuaryOpponent = null;
             int mine = rank(Character, true), theirs = rank(opponent, true);
-            bool won = fight(opponent, CombatSource.Sanctuary);
-            if (won && theirs < mine)
+            if (wins >= 2 && theirs < mine)
             {
                 Character.SanctuaryRanking = theirs;
                 opponent.SanctuaryRanking = mine;
             }
-            if (won) Character.SanctuaryPoint++;
-            Send(SanctuaryReward.Build(new Dictionary<RewardType, int> { { RewardType.Honor, won ? 1 : 0 } }));
-            Send(SolriVio.Message.CharacterInfo.Build("SanctuaryRanking", Character.SanctuaryRanking, "SanctuaryPoint", Character.SanctuaryPoint));
+            if (wins >= 2) Character.SanctuaryPoint++;
+            Send(SanctuaryReward.Build(new Dictionary<RewardType, int> { { RewardType.Honor, wins >= 2 ? 1 : 0 } }));
+            Send(SolriVio.Message.CharacterInfo.Build("SanctuaryRanking", Character.SanctuaryRanking, "SanctuaryPoint", Character.SanctuaryPoint,
+                "SanctuaryChallengeTimes", world.Configs.Value("Sanctuary", "MaxChallengeTimes", 5) - Character.SanctuaryChallenges));
         }
 
         private void onRequestTotalSanctuaryPoint(object[] args)
         {
             if (Character == null) return;
             Send(TotalSanctuaryPoint.Build(Character.SanctuaryPoint));
+        }
+
+        // ---- Guard formations, coolings, challenge times, rank rewards ----
+
+        /// <summary>The stored formation of that kind, else the mission formation, else the character alone in cell 0.</summary>
+        private Dictionary<string, int> formation(string kind)
+        {
+            Dictionary<string, int> f;
+            if (!Character.Formations.TryGetValue(kind, out f))
+            {
+                f = new Dictionary<string, int>(Character.FormationForMission ?? new Dictionary<string, int> { { Character.UID, 0 } });
+                Character.Formations[kind] = f;
+            }
+            return f;
+        }
+
+        /// <summary>Applies {heroUID: cell} changes; cell -1 takes the hero out.</summary>
+        private void changeFormation(string kind, Dictionary<string, int> changes)
+        {
+            Dictionary<string, int> f = formation(kind);
+            foreach (var change in changes)
+            {
+                if (change.Value < 0) f.Remove(change.Key);
+                else f[change.Key] = change.Value;
+            }
+        }
+
+        private void onRequestFormationForSlaveGuard(object[] args)
+        {
+            if (Character == null) return;
+            foreach (string uid in Character.Slaves.Where(uid => uid != null)) Send(FormationForSlaveGuard.Build(uid, formation("slave:" + uid)));
+            Send(FormationForSlaveGuardEnd.Build());
+        }
+
+        private void onChangeSlaveGuardFormation(object[] args)
+        {
+            if (Character == null) return;
+            string slave = (string)args[0];
+            if (!Character.Slaves.Contains(slave))
+            {
+                Send(ChangeSlaveGuardFormationFailed.Build(slave));
+                return;
+            }
+            changeFormation("slave:" + slave, (Dictionary<string, int>)args[1]);
+            Send(ChangeSlaveGuardFormationSucceed.Build(slave));
+        }
+
+        private void onChangePVPGuardFormation(object[] args)
+        {
+            if (Character == null) return;
+            changeFormation("pvp", (Dictionary<string, int>)args[0]);
+            Send(ChangePVPGuardFormationSucceeded.Build());
+        }
+
+        private void onRequestFormationForSanctuaryGuard(object[] args)
+        {
+            if (Character == null) return;
+            for (int round = 0; round < 3; round++) Send(FormationForSanctuaryGuard.Build(round, formation("sanctuary-guard:" + round)));
+            Send(FormationForSanctuaryGuardEnd.Build());
+        }
+
+        /// <summary>ChangeSanctuaryFormation(round, changes), an offline operation: kept and confirmed.</summary>
+        private void onChangeSanctuaryFormation(object[] args)
+        {
+            if (Character == null) return;
+            changeFormation("sanctuary:" + (int)args[0], (Dictionary<string, int>)args[1]);
+            Send(ChangeSanctuaryFormationSucceed.Build((int)args[0]));
+        }
+
+        /// <summary>Takes the gems the table asks; false (and nothing taken) when the character has too few.</summary>
+        private bool pay(string table, string property)
+        {
+            int cost = world.Configs.Value(table, property, 0);
+            if (Character == null || Character.Gem < cost) return false;
+            Character.Gem -= cost;
+            Send(SolriVio.Message.CharacterInfo.Build("Gem", Character.Gem));
+            return true;
+        }
+
+        private void onBuyArenaChallengeTime(object[] args)
+        {
+            if (!pay("Arena", "BuyChallengeTimeCost")) return;
+            Character.ArenaChallenges--;
+            Send(SolriVio.Message.CharacterInfo.Build("ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
+            Send(BuyArenaChallengeTime.Build());
+        }
+
+        private void onBuySanctuaryChallengeTime(object[] args)
+        {
+            if (!pay("Sanctuary", "BuyChallengeTimeCost")) return;
+            Character.SanctuaryChallenges--;
+            Send(SolriVio.Message.CharacterInfo.Build("SanctuaryChallengeTimes", world.Configs.Value("Sanctuary", "MaxChallengeTimes", 5) - Character.SanctuaryChallenges));
+            Send(BuySanctuaryChallengeTime.Build());
+        }
+
+        /// <summary>RecieveArenaRankReward: money by ranking (the table's reward money over the ranking); next reward in a day.</summary>
+        private void onRecieveArenaRankReward(object[] args)
+        {
+            if (Character == null || Character.ArenaRanking == 0) return;
+            Character.Money += world.Configs.Value("Arena", "WinningStreakInitRewardMoney", 0) / Character.ArenaRanking;
+            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            Send(RecieveArenaRankRewardReturn.Build(24 * 3600));
+        }
+
+        /// <summary>RecieveSanctuaryRankReward(points): the points the character holds become gems (the table's AddGem each).</summary>
+        private void onRecieveSanctuaryRankReward(object[] args)
+        {
+            if (Character == null) return;
+            Character.Gem += Character.SanctuaryPoint * world.Configs.Value("Sanctuary", "AddGem", 0);
+            Character.SanctuaryPoint = 0;
+            Send(SolriVio.Message.CharacterInfo.Build("Gem", Character.Gem, "SanctuaryPoint", 0));
+            Send(RecieveSanctuaryRankRewardReturn.Build());
         }
 
         // ---- Slaves ----

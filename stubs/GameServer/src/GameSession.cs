@@ -76,6 +76,21 @@ namespace SolriVio.GameServer
                 { typeof(StartRobSlave), args => onStartSlaveCombat(args, true) },
                 { typeof(HarvestMoneyFromSlave), onHarvestMoneyFromSlave },
                 { typeof(SetSlaveServicePeriod), onSetSlaveServicePeriod },
+                { typeof(RequestFormationForSlaveGuard), onRequestFormationForSlaveGuard },
+                { typeof(ChangeSlaveGuardFormation), onChangeSlaveGuardFormation },
+                { typeof(ChangePVPGuardFormation), onChangePVPGuardFormation },
+                { typeof(RequestFormationForSanctuaryGuard), onRequestFormationForSanctuaryGuard },
+                { typeof(ChangeSanctuaryGuardFormation), args => changeFormation("sanctuary-guard:" + (int)args[0], (Dictionary<string, int>)args[1]) },
+                { typeof(ChangeSanctuaryGuardFormationEnd), args => Send(ChangeSanctuaryGuardFormationSucceed.Build()) },
+                { typeof(ChangeSanctuaryFormation), onChangeSanctuaryFormation },
+                { typeof(EliminateArenaCooling), args => { if (pay("Arena", "EliminateCoolingCost")) Send(EliminateArenaCooling.Build()); } },
+                { typeof(EliminateChallengeCooling), args => { if (pay("TrialSite", "EliminateCoolingCost")) Send(EliminateChallengeCooling.Build()); } },
+                { typeof(EliminateSanctuaryCooling), args => { if (pay("Sanctuary", "EliminateCoolingCost")) Send(EliminateSanctuaryCooling.Build()); } },
+                { typeof(BuyArenaChallengeTime), onBuyArenaChallengeTime },
+                { typeof(BuySanctuaryChallengeTime), onBuySanctuaryChallengeTime },
+                { typeof(RecieveArenaRankReward), onRecieveArenaRankReward },
+                { typeof(RecieveSanctuaryRankReward), onRecieveSanctuaryRankReward },
+                { typeof(RequestSanctuaryCombat), onRequestSanctuaryCombat },
             };
         }
 
