@@ -83,6 +83,8 @@ namespace SolriVio.GameServer
         {
             CharacterState opponent = byUID((string)args[0]);
             if (Character == null || opponent == null) return;
+            // A slave is fought for against the one who holds it.
+            if (((CombatSource)args[1] == CombatSource.Slave || (CombatSource)args[1] == CombatSource.SlaveRob) && opponent.Owner != null) opponent = opponent.Owner;
             int[] t = totals(opponent);
             Send(PVPOpponentInfo.Build("UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
                 "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface));
