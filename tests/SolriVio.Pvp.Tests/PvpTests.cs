@@ -23,7 +23,7 @@ namespace SolriVio.Tests
 
         static PvpTests()
         {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+            TestStart.Login();
         }
 
         // The shipped rows of the tables the combat and the PVP cores read, as the program caches them.
@@ -55,9 +55,6 @@ namespace SolriVio.Tests
             CharacterState character;
             world.Create(account, account, (int)RoleType.Warrior, out character);
             character.Level = level;
-            // The client holds one object per UID for the whole process; one left by another test's phone goes.
-            IUniqueID stale = UIDUTIL.Instance.GetObjectByUID<IUniqueID>(character.UID);
-            if (stale != null) UIDUTIL.Instance.RemoveUIDObject(stale);
             return character;
         }
 
