@@ -28,6 +28,7 @@ namespace SolriVio.GameServer
         public string[] Slaves = new string[3];
         public int[] SlaveMoney = new int[3];
         public int[] SlaveServicePeriods = new int[3];
+        public DateTime[] SlaveSince = new DateTime[3];
         public CharacterState Owner;
         public List<string> CandidateSlaves = new List<string>();
         public List<string> RobSlaves = new List<string>();
@@ -462,7 +463,10 @@ namespace SolriVio.GameServer
             for (int i = 0; i < Character.Slaves.Length; i++)
             {
                 CharacterState s = Character.Slaves[i] == null ? null : byUID(Character.Slaves[i]);
-                if (s != null) Send(Message.SlaveAttribute.Build(i, s.UID, s.Name, s.Level, s.Surface));
+                if (s == null) continue;
+                Send(Message.SlaveAttribute.Build(i, s.UID, s.Name, s.Level, s.Surface));
+                Send(SlaveRecordInfo.Build(s.UID, i, Character.SlaveMoney[i], 0, force(s), (int)(DateTime.Now - Character.SlaveSince[i]).TotalSeconds,
+                    s.Level, Character.SlaveServicePeriods[i]));
             }
         }
 
@@ -544,7 +548,9 @@ namespace SolriVio.GameServer
             slave.Owner = Character;
             Character.Slaves[cage] = slave.UID;
             Character.SlaveMoney[cage] = 0;
-            Send(Message.SlaveAttribute.Build(cage, slave.UID, slave.Name, slave.Level, slave.Surface));
+            Character.SlaveSince[cage] = DateTime.Now;
+            Character.SlaveServicePeriods[cage] = world.Configs.Rows("Slave").Select(r => r.GetProperty("SlaveServicePeriods")[0].GetInt32()).FirstOrDefault();
+            sendSlaves();
             Send(rob ? RobSlaveSucceeded.Build(slave.UID, cage) : CaptureSlaveSucceeded.Build(slave.UID, cage));
         }
 
