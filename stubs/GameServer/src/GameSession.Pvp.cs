@@ -33,6 +33,7 @@ namespace SolriVio.GameServer
         public List<string> CandidateSlaves = new List<string>();
         public List<string> RobSlaves = new List<string>();
         public List<string> ChallengeOpponents = new List<string>();
+        public List<string> DefeatedOpponents = new List<string>();
     }
 
     public partial class GameSession
@@ -228,8 +229,9 @@ namespace SolriVio.GameServer
         {
             if (Character == null) return;
             Character.ChallengeOpponents.RemoveAll(uid => byUID(uid) == null);
-            if (Character.ChallengeOpponents.Count == 0)
+            if (Character.ChallengeOpponents.All(Character.DefeatedOpponents.Contains))
             {
+                Character.DefeatedOpponents.Clear();
                 Character.ChallengeOpponents = pickOpponents(opponentNum("TrialSite"), c => true).Select(c => c.UID).ToList();
             }
             Send(ResetChallengeOpponents.Build());
@@ -238,6 +240,7 @@ namespace SolriVio.GameServer
                 CharacterState o = byUID(Character.ChallengeOpponents[i]);
                 Send(ChallengeOpponentInfo.Build(i, o.UID, (int)o.Role, o.Name, o.Level, force(o), o.Surface));
             }
+            foreach (string uid in Character.DefeatedOpponents) Send(ChallengeSucceeded.Build(uid));
             trace("ResetChallengeOpponents, ChallengeOpponentInfo", Character.ChallengeOpponents.Count + " opponents");
         }
 
@@ -255,17 +258,22 @@ namespace SolriVio.GameServer
             onRequestChallengeOpponents(args);
         }
 
-        /// <summary>ChallengeStart(uid): the combat; a win takes the opponent off the list and pays its level in money.</summary>
+        /// <summary>
+        /// ChallengeStart(uid): the combat; a win marks the opponent defeated and pays its level in
+        /// money; with all defeated the client is told to refresh the list.
+        /// </summary>
         private void onChallengeStart(object[] args)
         {
             CharacterState opponent = byUID((string)args[0]);
-            if (Character == null || opponent == null || !Character.ChallengeOpponents.Contains(opponent.UID)) return;
+            if (Character == null || opponent == null || !Character.ChallengeOpponents.Contains(opponent.UID)
+                || Character.DefeatedOpponents.Contains(opponent.UID)) return;
             if (!fight(opponent, CombatSource.TrialSite)) return;
-            Character.ChallengeOpponents.Remove(opponent.UID);
+            Character.DefeatedOpponents.Add(opponent.UID);
             Character.Money += opponent.Level * 10;
             Send(ChallengeSucceeded.Build(opponent.UID));
             Send(ChallengeReward.Build(opponent.Level * 10));
             Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            if (Character.DefeatedOpponents.Count == Character.ChallengeOpponents.Count) Send(ShouldRefreshChallengeOpponents.Build());
         }
 
         // ---- Sanctuary ----
