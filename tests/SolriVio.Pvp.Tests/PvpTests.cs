@@ -26,12 +26,12 @@ namespace SolriVio.Tests
             TestStart.Login();
         }
 
-        // The shipped rows of the tables the combat and the PVP cores read, as the program caches them.
+        // The shipped rows of the tables the PVP cores read, as the program caches them (the combat tables the server stand-in loads).
         public PvpTests()
         {
             string dir = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "StreamingAssets"))) dir = Path.GetDirectoryName(dir);
-            foreach (string table in new[] { "Skills", "SkillEffects", "BuffStatus", "SkillOffsets", "AuraSkillEffects", "Slave", "Arena", "TrialSite", "Sanctuary" })
+            foreach (string table in new[] { "Slave", "Arena", "TrialSite", "Sanctuary" })
             {
                 TestConfig.Use(table, File.ReadAllText(Path.Combine(dir, "StreamingAssets", "ConfigFiles", table + ".json")));
             }
