@@ -35,16 +35,16 @@ namespace SolriVio.Tests
 
         /// <summary>
         /// As the start does, once: every shipped config table cached, then the cores that read
-        /// them (those that other tests' starts have not run already).
+        /// them (those that other tests' starts have not run already; Common is read again).
         /// </summary>
         static EconomyTests()
         {
             foreach (string file in Directory.GetFiles(configDir, "*.json"))
             {
                 string name = Path.GetFileNameWithoutExtension(file);
-                if (name != "Common" || ConfigCore.Instance.CommonConfig == null) TestConfig.Use(name, File.ReadAllText(file));
+                TestConfig.Use(name, File.ReadAllText(file));
             }
-            if (ConfigCore.Instance.CommonConfig == null) ConfigCore.Instance.Init();
+            ConfigCore.Instance.Init();
             // Chat is cached once per process, as the program does, by the client tests' start.
             TestStart.Chat();
             foreach (Action init in new Action[] { RoleCore.Instance.Init, AbilityCore.Instance.Init, SkillCore.Instance.Init, StatusCore.Instance.Init,
@@ -127,12 +127,16 @@ namespace SolriVio.Tests
             Assert.Equal(3, character.ShopSellItems[ShopType.Normal].Count);
             int slot = character.ShopSellItems[ShopType.Normal].First(s => s.Value.ItemId == 101).Key;
 
-            character = Play(world, "eco-shop", BuyItem.Build(slot, (int)ShopType.Normal), BuyItem.Build(slot, (int)ShopType.Normal));
+            Assert.False(character.HasShopOpened);
+
+            character = Play(world, "eco-shop", OpenShop.Build(), BuyItem.Build(slot, (int)ShopType.Normal), BuyItem.Build(slot, (int)ShopType.Normal));
 
             // Whetstones: five for 100 money each, bought once; the second request is refused.
             Assert.Equal(500, character.Money);
             Assert.Equal(5, character.GetItemCount(101));
             Assert.Equal(new List<int> { slot }, character.ShopBuyItems[ShopType.Normal]);
+            // The shop tab opened once stays opened at the next login.
+            Assert.True(Play(world, "eco-shop").HasShopOpened);
         }
 
         [Fact]
