@@ -26,12 +26,12 @@ namespace SolriVio.Tests
             TestStart.Login();
         }
 
-        // The shipped rows of the tables the combat and the PVP cores read, as the program caches them.
+        // The shipped rows of the tables the PVP cores read, as the program caches them (the combat tables the server stand-in loads).
         public PvpTests()
         {
             string dir = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "StreamingAssets"))) dir = Path.GetDirectoryName(dir);
-            foreach (string table in new[] { "Skills", "SkillEffects", "BuffStatus", "SkillOffsets", "AuraSkillEffects", "Slave", "Arena", "TrialSite", "Sanctuary" })
+            foreach (string table in new[] { "Slave", "Arena", "TrialSite", "Sanctuary" })
             {
                 TestConfig.Use(table, File.ReadAllText(Path.Combine(dir, "StreamingAssets", "ConfigFiles", table + ".json")));
             }
@@ -153,16 +153,18 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void SanctuaryOpensListsOpponentsAndAWinScoresAPoint()
+        public void SanctuaryMatchIsWonInTwoRoundsAndScoresAPoint()
         {
             CharacterState opponent = Seed("pvp-sanctuary-opponent", 2);
             Seed("pvp-sanctuary-player", 10);
 
             Client.Character character = Play("pvp-sanctuary-player", OpenSanctuarySystem.Build(), RefreshSanctuaryOpponents.Build(),
-                SanctuaryChallengeStart.Build(opponent.UID, 1, 2));
+                SanctuaryChallengeStart.Build(opponent.UID, 1, 2), RequestSanctuaryCombat.Build(), RequestSanctuaryCombat.Build(),
+                RequestSanctuaryCombat.Build());
 
             Assert.Equal(opponent.UID, character.SanctuaryOpponents[0].UID);
-            AssertFought(CombatSource.Sanctuary);
+            AssertFought(CombatSource.Sanctuary, 2);
+            Assert.Equal(new[] { 1, 1, -1 }, character.SanctuaryRounds);
             Assert.Equal(1, character.SanctuaryPoint);
         }
 
