@@ -20,7 +20,6 @@ namespace SolriVio.GameServer
         public int ExploreTimes = -1;
         public int ExploreExp;
         public DateTime ExploreRecoverStart = DateTime.Now;
-        public int StrengthOfFaith;
         public int MaxExpedition;
         public int MaxRewardedExpedition = -1;
         public int CurrentExpedition = -1;
@@ -152,28 +151,10 @@ namespace SolriVio.GameServer
             props[RewardType.Exp] = props.ContainsKey(RewardType.Exp) ? props[RewardType.Exp] + exp : exp;
             if (Character.ExploreTimes-- >= world.Configs.Value("Common", "MaxExploreTimes", 0)) Character.ExploreRecoverStart = DateTime.Now;
             Character.ExploreExp += Formulas.CalcPerExploreExp();
-            give(props);
+            info(exploreFields());
             Send(ExploreSucceed.Build(GameConfigs.Int(chosen, "ID", 0), props, new Dictionary<int, int>()));
             trace("ExploreSucceed", "event " + GameConfigs.Int(chosen, "ID", 0));
-            info(exploreFields().Concat(new object[] { "Exp", Character.Exp, "Money", Character.Money, "Gem", Character.Gem, "Honor", Character.Honor,
-                "StrengthOfFaith", Character.StrengthOfFaith }).ToArray());
-        }
-
-        /// <summary>Adds prop rewards to the character's state (the kinds the state holds).</summary>
-        private void give(Dictionary<RewardType, int> props)
-        {
-            foreach (var kv in props)
-            {
-                switch (kv.Key)
-                {
-                    case RewardType.Exp: Character.Exp += kv.Value; break;
-                    case RewardType.Money: Character.Money += kv.Value; break;
-                    case RewardType.Gem: Character.Gem += kv.Value; break;
-                    case RewardType.Honor: Character.Honor += kv.Value; break;
-                    case RewardType.StrengthOfFaith: Character.StrengthOfFaith += kv.Value; break;
-                    case RewardType.Vitality: Character.Vitality += kv.Value; break;
-                }
-            }
+            give(props);
         }
 
         #endregion
@@ -456,9 +437,9 @@ namespace SolriVio.GameServer
                 Character.EliteResetTimes[stage] = resets + 1;
                 Character.EliteChallengeRecords.Remove(stage);
             }
+            info("Gem", Character.Gem);
             // The client clears the stage's record and counts the reset itself (Character.BuyEliteMissionChallengeTimesResult).
             Send(BuyEliteMissionChallengeTimesResult.Build(stage, ok));
-            info("Gem", Character.Gem);
         }
 
         /// <summary>
@@ -478,9 +459,9 @@ namespace SolriVio.GameServer
             Character.Vitality -= Math.Min(Character.Vitality, world.Configs.Value("Common", "VitalityCostPerEliteMission", 0));
             Character.MaxEliteMission = Math.Max(Character.MaxEliteMission, stage + 1);
             var props = new Dictionary<RewardType, int> { { RewardType.Exp, Formulas.CalcEliteMissionRewardExp(stage) } };
-            give(props);
+            info("Vitality", Character.Vitality, "MaxEliteMission", Character.MaxEliteMission);
             Send(EliteMissionBonus.Build(props, new Dictionary<int, int>()));
-            info("Vitality", Character.Vitality, "Exp", Character.Exp, "MaxEliteMission", Character.MaxEliteMission);
+            give(props);
         }
 
         /// <summary>
@@ -500,10 +481,10 @@ namespace SolriVio.GameServer
                 { RewardType.Exp, times * Formulas.CalcTotalMissionStepReward(RewardType.Exp, mission) },
                 { RewardType.Money, times * Formulas.CalcTotalMissionStepReward(RewardType.Money, mission) }
             };
-            give(props);
+            info("Vitality", Character.Vitality);
             Send(CleanUpMissionResult.Build(mission, props, new Dictionary<int, int>()));
             trace("CleanUpMissionResult", mission + " x" + times);
-            info("Vitality", Character.Vitality, "Exp", Character.Exp, "Money", Character.Money);
+            give(props);
         }
 
         /// <summary>
@@ -521,10 +502,10 @@ namespace SolriVio.GameServer
             Character.Vitality -= cost;
             Character.EliteChallengeRecords[stage] = done + times;
             var props = new Dictionary<RewardType, int> { { RewardType.Exp, times * Formulas.CalcEliteMissionRewardExp(stage) } };
-            give(props);
+            info("Vitality", Character.Vitality);
             Send(CleanUpEliteMissionResult.Build(stage, times, props, new Dictionary<int, int>()));
             trace("CleanUpEliteMissionResult", stage + " x" + times);
-            info("Vitality", Character.Vitality, "Exp", Character.Exp);
+            give(props);
         }
 
         #endregion

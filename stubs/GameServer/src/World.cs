@@ -20,6 +20,10 @@ namespace SolriVio.GameServer
         public int Exp;
         public int Money;
         public int Gem;
+        public int StrengthOfFaith;
+        public int BlueDemonSoul;
+        /// <summary>Item id to count, as the client's Items and UpdateItem hold them.</summary>
+        public Dictionary<int, int> Items = new Dictionary<int, int>();
         public int Vitality;
         public int HonorLv;
         public int MaxMission;
@@ -166,6 +170,11 @@ namespace SolriVio.GameServer
             {
                 online.Remove(character.Account);
             }
+        }
+
+        public IEnumerable<CharacterState> Characters
+        {
+            get { return byAccount.Values; }
         }
 
         public IEnumerable<GameSession> Online

@@ -40,7 +40,7 @@ namespace SolriVio.Tests
         // and the cores the titan fields read (the map's steps, the unlocks), from the shipped tables.
         static AdventureTests()
         {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
+            TestStart.Login();
             if (TitanCore.Instance.TitanConfig != null) return;
             System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
             while (!System.IO.Directory.Exists(System.IO.Path.Combine(root.FullName, "StreamingAssets"))) root = root.Parent;
@@ -87,7 +87,7 @@ namespace SolriVio.Tests
         /// <summary>Sends a request and executes the replies up to the first one of until's type (none: no wait).</summary>
         private void Request(byte[] message, byte[] until)
         {
-            byte[] frame = BaseMessageTests.Frame(message);
+            byte[] frame = TestMessages.Frame(message);
             frame[0] = (byte)'S';
             frame[1] = (byte)'M';
             Buffer.BlockCopy(BitConverter.GetBytes((short)frame.Length), 0, frame, 2, 2);
@@ -165,7 +165,7 @@ namespace SolriVio.Tests
             Request(RequestExploreInfo.Build(), ExploreInfoEnd.Build());
             Assert.Equal(1, Me.ExploreTimes);
 
-            Request(StartExplore.Build(), CharacterInfo.Build());
+            Request(StartExplore.Build(), ExploreSucceed.Build(0, new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
             Assert.Equal(0, Me.ExploreTimes);
             Assert.Contains(Me.ExploreEventID, new[] { 1, 2 });
             Assert.Equal(Formulas.CalcPerExploreExp(), Me.ExploreExp);
@@ -265,7 +265,7 @@ namespace SolriVio.Tests
             {
                 // Mission 1 is not passed yet: no answer.
                 Request(CleanUpMission.Build(1, 1), null);
-                Request(CleanUpMission.Build(0, 2), CharacterInfo.Build());
+                Request(CleanUpMission.Build(0, 2), CleanUpMissionResult.Build(0, new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
             }
             finally
             {
@@ -276,14 +276,14 @@ namespace SolriVio.Tests
 
             // Elite stage 0 is swept once won; the win counts one of its three challenges.
             Request(CleanUpEliteMission.Build(0, 2), null);
-            Request(VerifyEliteMissionCombatResult.Build(0, (int)CombatResult.AttackerWin, 0, 4), CharacterInfo.Build());
+            Request(VerifyEliteMissionCombatResult.Build(0, (int)CombatResult.AttackerWin, 0, 4), EliteMissionBonus.Build(new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
             Assert.Equal(112 - 2 * 6 - 12, Me.Vitality);
-            Request(CleanUpEliteMission.Build(0, 2), CharacterInfo.Build());
+            Request(CleanUpEliteMission.Build(0, 2), CleanUpEliteMissionResult.Build(0, 0, new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
             Assert.Equal(2, Me.EliteMissionChallengeRecords[0]);
             Assert.Equal(112 - 2 * 6 - 3 * 12, Me.Vitality);
             // All three challenges are used; bought times clear them for 20 gems.
             Request(CleanUpEliteMission.Build(0, 1), null);
-            Request(BuyEliteMissionChallengeTimes.Build(0), CharacterInfo.Build());
+            Request(BuyEliteMissionChallengeTimes.Build(0), BuyEliteMissionChallengeTimesResult.Build(0, true));
             Assert.False(Me.EliteMissionChallengeRecords.ContainsKey(0));
             Assert.Equal(0, Me.Gem);
         }
