@@ -242,7 +242,7 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void TitanInfoPlacesTheCharacterOnTheMapsFirstStep()
+        public void TitanInfoPlacesTheCharacterOnTheMapsFirstStepAndOnlyBeatenStepsAreHeld()
         {
             Login("adv-titan", c => { });
             bool ended = false;
@@ -252,6 +252,13 @@ namespace SolriVio.Tests
             Assert.True(ended);
             Assert.Equal(0, Me.CurrentTitanStep);
             Assert.Equal(new[] { 0 }, Me.OccupiedTitanSteps);
+
+            // Leaving the fight on step 1 beats no one; a draw on step 2 (both sides fallen) does.
+            var consumes = new System.Collections.Generic.Dictionary<string, SolriVio.Base.TitanConsumeInfo>();
+            Request(VerifyTitanCombatResult.Build(1, (int)CombatResult.AttackerLeave, 3, 0, 2, consumes), TitanCombatVerifyResult.Build(true));
+            Request(VerifyTitanCombatResult.Build(2, (int)CombatResult.DrawGame, 3, 3, 5, consumes), TitanCombatVerifyResult.Build(true));
+            Request(RequestTitanInfo.Build(), TitanInfoEnd.Build());
+            Assert.Equal(new[] { 0, 2 }, Me.OccupiedTitanSteps);
         }
 
         [Fact]

@@ -408,6 +408,19 @@ namespace SolriVio.GameServer
             Character.CurrentTitanStep = (int)args[0];
         }
 
+        /// <summary>
+        /// VerifyTitanCombatResult(step, result, attackerDeaths, defenderDeaths, round, consumes): the
+        /// opponent on the step is beaten by a win or by a draw (both sides fallen, as TitanCore
+        /// counts it), and the step is held; leaving the fight beats no one.
+        /// </summary>
+        private void onVerifyTitanCombatResult(object[] args)
+        {
+            verify((int)args[1], TitanCombatVerifyResult.Build);
+            int step = (int)args[0], result = (int)args[1];
+            if (Character == null || Character.CurrentTitanStep < 0 || (result != (int)CombatResult.AttackerWin && result != (int)CombatResult.DrawGame)) return;
+            if (!Character.OccupiedTitanSteps.Contains(step)) Character.OccupiedTitanSteps.Add(step);
+        }
+
         /// <summary>RequestTitanOpponent: the stand-in keeps no player copies to fight, so none is found.</summary>
         private void onRequestTitanOpponent(object[] args)
         {

@@ -50,7 +50,7 @@ namespace SolriVio.GameServer
                 { typeof(VerifyExpeditionCombatResult), args => verify((int)args[1], ExpeditionCombatVerifyResult.Build) },
                 { typeof(VerifyDragonCombatResult), onVerifyDragonCombatResult },
                 { typeof(VerifyGodTrialCombatResult), onVerifyGodTrialCombatResult },
-                { typeof(VerifyTitanCombatResult), args => verify((int)args[1], TitanCombatVerifyResult.Build) },
+                { typeof(VerifyTitanCombatResult), onVerifyTitanCombatResult },
                 { typeof(RequestWorldChatInfo), onRequestWorldChatInfo },
                 { typeof(PostWorldChatMessage), onPostWorldChatMessage },
                 { typeof(CompleteNewbieGuide), onCompleteNewbieGuide },
