@@ -165,7 +165,7 @@ namespace SolriVio.Tests
             Request(RequestExploreInfo.Build(), ExploreInfoEnd.Build());
             Assert.Equal(1, Me.ExploreTimes);
 
-            Request(StartExplore.Build(), CharacterInfo.Build());
+            Request(StartExplore.Build(), ExploreSucceed.Build(0, new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
             Assert.Equal(0, Me.ExploreTimes);
             Assert.Contains(Me.ExploreEventID, new[] { 1, 2 });
             Assert.Equal(Formulas.CalcPerExploreExp(), Me.ExploreExp);
@@ -200,7 +200,10 @@ namespace SolriVio.Tests
             Request(RequestExpeditionBonus.Build(), CharacterInfo.Build());
             Assert.Equal(100, faith);
             Assert.Equal(100, Me.StrengthOfFaith);
-            Assert.Equal(-1, Me.CurrentExpedition);
+            Assert.Equal(0, Me.MaxRewardedExpedition);
+            // The next start opens the next stage.
+            Request(ExpeditionStart.Build(), ExpeditionStart.Build());
+            Assert.Equal(1, Me.CurrentExpedition);
         }
 
         [Fact]
@@ -239,7 +242,7 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void TitanInfoPlacesTheCharacterOnTheMapsFirstStep()
+        public void TitanInfoPlacesTheCharacterOnTheMapsFirstStepAndOnlyBeatenStepsAreHeld()
         {
             Login("adv-titan", c => { });
             bool ended = false;
@@ -249,12 +252,19 @@ namespace SolriVio.Tests
             Assert.True(ended);
             Assert.Equal(0, Me.CurrentTitanStep);
             Assert.Equal(new[] { 0 }, Me.OccupiedTitanSteps);
+
+            // Leaving the fight on step 1 beats no one; a draw on step 2 (both sides fallen) does.
+            var consumes = new System.Collections.Generic.Dictionary<string, SolriVio.Base.TitanConsumeInfo>();
+            Request(VerifyTitanCombatResult.Build(1, (int)CombatResult.AttackerLeave, 3, 0, 2, consumes), TitanCombatVerifyResult.Build(true));
+            Request(VerifyTitanCombatResult.Build(2, (int)CombatResult.DrawGame, 3, 3, 5, consumes), TitanCombatVerifyResult.Build(true));
+            Request(RequestTitanInfo.Build(), TitanInfoEnd.Build());
+            Assert.Equal(new[] { 0, 2 }, Me.OccupiedTitanSteps);
         }
 
         [Fact]
         public void SweepsPayVitalityPerRunAndEliteSweepsCountAgainstTheStagesChallenges()
         {
-            Login("adv-sweep", c => { c.MaxMission = 1; c.Vitality = 100; c.Gem = 20; });
+            Login("adv-sweep", c => { c.MaxMission = 1; c.Vitality = 100 + 12; c.Gem = 20; });
             int swept = -1;
             Client.Command.CleanUpMissionResult.CleanUpMissionResultHandler onSwept = (m, p, i) => swept = m;
             Client.Command.CleanUpMissionResult.OnExecute += onSwept;
@@ -262,21 +272,25 @@ namespace SolriVio.Tests
             {
                 // Mission 1 is not passed yet: no answer.
                 Request(CleanUpMission.Build(1, 1), null);
-                Request(CleanUpMission.Build(0, 2), CharacterInfo.Build());
+                Request(CleanUpMission.Build(0, 2), CleanUpMissionResult.Build(0, new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
             }
             finally
             {
                 Client.Command.CleanUpMissionResult.OnExecute -= onSwept;
             }
             Assert.Equal(0, swept);
-            Assert.Equal(100 - 2 * 6, Me.Vitality);
+            Assert.Equal(112 - 2 * 6, Me.Vitality);
 
-            Request(CleanUpEliteMission.Build(0, 3), CharacterInfo.Build());
-            Assert.Equal(3, Me.EliteMissionChallengeRecords[0]);
-            Assert.Equal(100 - 2 * 6 - 3 * 12, Me.Vitality);
+            // Elite stage 0 is swept once won; the win counts one of its three challenges.
+            Request(CleanUpEliteMission.Build(0, 2), null);
+            Request(VerifyEliteMissionCombatResult.Build(0, (int)CombatResult.AttackerWin, 0, 4), EliteMissionBonus.Build(new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
+            Assert.Equal(112 - 2 * 6 - 12, Me.Vitality);
+            Request(CleanUpEliteMission.Build(0, 2), CleanUpEliteMissionResult.Build(0, 0, new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
+            Assert.Equal(2, Me.EliteMissionChallengeRecords[0]);
+            Assert.Equal(112 - 2 * 6 - 3 * 12, Me.Vitality);
             // All three challenges are used; bought times clear them for 20 gems.
             Request(CleanUpEliteMission.Build(0, 1), null);
-            Request(BuyEliteMissionChallengeTimes.Build(0), CharacterInfo.Build());
+            Request(BuyEliteMissionChallengeTimes.Build(0), BuyEliteMissionChallengeTimesResult.Build(0, true));
             Assert.False(Me.EliteMissionChallengeRecords.ContainsKey(0));
             Assert.Equal(0, Me.Gem);
         }

@@ -19,7 +19,9 @@ namespace SolriVio.GameServer
         public bool CanTakeHonorReward = true;
         public int ExploreTimes = -1;
         public int ExploreExp;
+        public DateTime ExploreRecoverStart = DateTime.Now;
         public int MaxExpedition;
+        public int MaxRewardedExpedition = -1;
         public int CurrentExpedition = -1;
         public string CurrentExpeditionMap = string.Empty;
         public int CurrentExpeditionStep = -1;
@@ -35,6 +37,7 @@ namespace SolriVio.GameServer
         public int CurrentTitanStep = -1;
         public List<int> OccupiedTitanSteps = new List<int>();
         public int TitanResetTimes;
+        public int MaxEliteMission;
         public Dictionary<int, int> EliteChallengeRecords = new Dictionary<int, int>();
         public Dictionary<int, int> EliteResetTimes = new Dictionary<int, int>();
     }
@@ -96,12 +99,29 @@ namespace SolriVio.GameServer
 
         #region Explore
 
-        /// <summary>RequestExploreInfo: the explore fields (full Common.MaxExploreTimes at first), then ExploreInfoEnd.</summary>
+        /// <summary>
+        /// The explore times (full Common.MaxExploreTimes at first, one back every
+        /// Common.ExploreTimesRecoverPeriod seconds below it) and the milliseconds to the next one.
+        /// </summary>
+        private object[] exploreFields()
+        {
+            int max = world.Configs.Value("Common", "MaxExploreTimes", 0), period = Math.Max(1, world.Configs.Value("Common", "ExploreTimesRecoverPeriod", 1));
+            if (Character.ExploreTimes < 0) Character.ExploreTimes = max;
+            int back = (int)((DateTime.Now - Character.ExploreRecoverStart).TotalSeconds / period);
+            if (Character.ExploreTimes < max && back > 0)
+            {
+                Character.ExploreTimes = Math.Min(max, Character.ExploreTimes + back);
+                Character.ExploreRecoverStart = Character.ExploreRecoverStart.AddSeconds(back * period);
+            }
+            float left = Character.ExploreTimes >= max ? 0f : (float)(Character.ExploreRecoverStart.AddSeconds(period) - DateTime.Now).TotalMilliseconds;
+            return new object[] { "ExploreTimes", Character.ExploreTimes, "ExploreExp", Character.ExploreExp, "ExploreTimesRecoveringDuration", left };
+        }
+
+        /// <summary>RequestExploreInfo: the explore fields, then ExploreInfoEnd.</summary>
         private void onRequestExploreInfo(object[] args)
         {
             if (Character == null) return;
-            if (Character.ExploreTimes < 0) Character.ExploreTimes = world.Configs.Value("Common", "MaxExploreTimes", 0);
-            info("ExploreTimes", Character.ExploreTimes, "ExploreExp", Character.ExploreExp, "ExploreTimesRecoveringDuration", 0f);
+            info(exploreFields());
             Send(ExploreInfoEnd.Build());
             trace("ExploreInfoEnd");
         }
@@ -115,6 +135,7 @@ namespace SolriVio.GameServer
         {
             if (Character == null) return;
             List<JsonElement> events = world.Configs.Rows("ExploreEvents").Where(r => GameConfigs.Int(r, "Weight", 0) > 0).ToList();
+            exploreFields();
             if (Character.ExploreTimes <= 0 || events.Count == 0)
             {
                 Send(ExploreFailed.Build());
@@ -128,13 +149,12 @@ namespace SolriVio.GameServer
             if (type != RewardType.None) props[type] = GameConfigs.Int(chosen, "Amount", 0);
             int exp = Formulas.CalcExploreRewardExp(Character.ExploreExp, Formulas.CalcExploreCritcalMultiple());
             props[RewardType.Exp] = props.ContainsKey(RewardType.Exp) ? props[RewardType.Exp] + exp : exp;
-            Character.ExploreTimes--;
+            if (Character.ExploreTimes-- >= world.Configs.Value("Common", "MaxExploreTimes", 0)) Character.ExploreRecoverStart = DateTime.Now;
             Character.ExploreExp += Formulas.CalcPerExploreExp();
-            give(props);
+            info(exploreFields());
             Send(ExploreSucceed.Build(GameConfigs.Int(chosen, "ID", 0), props, new Dictionary<int, int>()));
             trace("ExploreSucceed", "event " + GameConfigs.Int(chosen, "ID", 0));
-            info("ExploreTimes", Character.ExploreTimes, "ExploreExp", Character.ExploreExp, "Exp", Character.Exp, "Money", Character.Money,
-                "Gem", Character.Gem, "Honor", Character.Honor, "StrengthOfFaith", Character.StrengthOfFaith);
+            give(props);
         }
 
         #endregion
@@ -145,20 +165,21 @@ namespace SolriVio.GameServer
         {
             return new object[]
             {
-                "MaxExpedition", Character.MaxExpedition, "CurrentExpeditionMap", Character.CurrentExpeditionMap,
+                "MaxExpedition", Character.MaxExpedition, "MaxRewardedExpedition", Character.MaxRewardedExpedition, "CurrentExpeditionMap", Character.CurrentExpeditionMap,
                 "CurrentExpeditionStep", Character.CurrentExpeditionStep, "MaxRewardedExpeditionStep", Character.MaxRewardedExpeditionStep,
                 "OccupiedExpeditionSteps", Character.OccupiedExpeditionSteps.ToArray(), "CurrentExpedition", Character.CurrentExpedition
             };
         }
 
         /// <summary>
-        /// ExpeditionStart: a running expedition goes on; else the next stage (MaxExpedition, up to
-        /// Expedition.MaxStage) starts on the first step of the map of its ExpeditionEnemies row.
+        /// ExpeditionStart: a running expedition goes on until its bonus is taken; then the next
+        /// stage (MaxExpedition, up to Expedition.MaxStage) starts on the first step of the map of
+        /// its ExpeditionEnemies row.
         /// </summary>
         private void onExpeditionStart(object[] args)
         {
             if (Character == null) return;
-            if (Character.CurrentExpedition < 0)
+            if (Character.CurrentExpedition <= Character.MaxRewardedExpedition)
             {
                 List<JsonElement> enemies = world.Configs.Rows("ExpeditionEnemies").ToList();
                 int stage = Math.Min(Character.MaxExpedition, world.Configs.Value("Expedition", "MaxStage", 0));
@@ -198,25 +219,20 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// RequestExpeditionBonus: at the map's final step the stage is done, strength of faith
+        /// RequestExpeditionBonus: once the map's final step is held, the stage's strength of faith
         /// (Expedition.ExpeditionRewardTimes x the step reward) is given and the next stage opens.
         /// </summary>
         private void onRequestExpeditionBonus(object[] args)
         {
-            if (Character == null || Character.CurrentExpedition < 0) return;
+            if (Character == null || Character.CurrentExpedition <= Character.MaxRewardedExpedition) return;
             JsonElement? mapRow = world.Configs.Rows("MissionMaps").Where(r => GameConfigs.Str(r, "MapName") == Character.CurrentExpeditionMap).Cast<JsonElement?>().FirstOrDefault();
             if (!mapRow.HasValue || !Character.OccupiedExpeditionSteps.Contains(GameConfigs.Int(mapRow.Value, "FinalStep", -1))) return;
             int faith = world.Configs.Value("Expedition", "ExpeditionRewardTimes", 1)
                 * (world.Configs.Value("Expedition", "StepRewardBase", 0) + Character.CurrentExpedition * world.Configs.Value("Expedition", "StepRewardTimes", 0));
             Character.StrengthOfFaith += faith;
+            Character.MaxRewardedExpedition = Character.CurrentExpedition;
             Character.MaxExpedition = Math.Max(Character.MaxExpedition, Character.CurrentExpedition + 1);
-            Character.CurrentExpedition = -1;
-            Character.CurrentExpeditionMap = string.Empty;
-            Character.CurrentExpeditionStep = -1;
-            Character.MaxRewardedExpeditionStep = -1;
-            Character.OccupiedExpeditionSteps.Clear();
             Send(ExpeditionBonus.Build(faith));
-            Send(ResetExpeditionProgress.Build());
             info(new object[] { "StrengthOfFaith", Character.StrengthOfFaith, "Money", Character.Money }.Concat(expeditionFields()).ToArray());
         }
 
@@ -392,6 +408,19 @@ namespace SolriVio.GameServer
             Character.CurrentTitanStep = (int)args[0];
         }
 
+        /// <summary>
+        /// VerifyTitanCombatResult(step, result, attackerDeaths, defenderDeaths, round, consumes): the
+        /// opponent on the step is beaten by a win or by a draw (both sides fallen, as TitanCore
+        /// counts it), and the step is held; leaving the fight beats no one.
+        /// </summary>
+        private void onVerifyTitanCombatResult(object[] args)
+        {
+            verify((int)args[1], TitanCombatVerifyResult.Build);
+            int step = (int)args[0], result = (int)args[1];
+            if (Character == null || Character.CurrentTitanStep < 0 || (result != (int)CombatResult.AttackerWin && result != (int)CombatResult.DrawGame)) return;
+            if (!Character.OccupiedTitanSteps.Contains(step)) Character.OccupiedTitanSteps.Add(step);
+        }
+
         /// <summary>RequestTitanOpponent: the stand-in keeps no player copies to fight, so none is found.</summary>
         private void onRequestTitanOpponent(object[] args)
         {
@@ -421,9 +450,31 @@ namespace SolriVio.GameServer
                 Character.EliteResetTimes[stage] = resets + 1;
                 Character.EliteChallengeRecords.Remove(stage);
             }
+            info("Gem", Character.Gem);
             // The client clears the stage's record and counts the reset itself (Character.BuyEliteMissionChallengeTimesResult).
             Send(BuyEliteMissionChallengeTimesResult.Build(stage, ok));
-            info("Gem", Character.Gem);
+        }
+
+        /// <summary>
+        /// VerifyEliteMissionCombatResult(stage, result, deaths, round): a win within the stage's
+        /// Common.ChallengeTimesPerEliteMission costs Common.VitalityCostPerEliteMission, counts a
+        /// challenge, passes the stage (MaxEliteMission) and pays Formulas.CalcEliteMissionRewardExp
+        /// (EliteMissionBonus).
+        /// </summary>
+        private void onVerifyEliteMissionCombatResult(object[] args)
+        {
+            verify((int)args[1], EliteMissionCombatVerifyResult.Build);
+            int stage = (int)args[0], done;
+            if (Character == null || (int)args[1] != (int)CombatResult.AttackerWin) return;
+            Character.EliteChallengeRecords.TryGetValue(stage, out done);
+            if (done >= world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0)) return;
+            Character.EliteChallengeRecords[stage] = done + 1;
+            Character.Vitality -= Math.Min(Character.Vitality, world.Configs.Value("Common", "VitalityCostPerEliteMission", 0));
+            Character.MaxEliteMission = Math.Max(Character.MaxEliteMission, stage + 1);
+            var props = new Dictionary<RewardType, int> { { RewardType.Exp, Formulas.CalcEliteMissionRewardExp(stage) } };
+            info("Vitality", Character.Vitality, "MaxEliteMission", Character.MaxEliteMission);
+            Send(EliteMissionBonus.Build(props, new Dictionary<int, int>()));
+            give(props);
         }
 
         /// <summary>
@@ -443,14 +494,14 @@ namespace SolriVio.GameServer
                 { RewardType.Exp, times * Formulas.CalcTotalMissionStepReward(RewardType.Exp, mission) },
                 { RewardType.Money, times * Formulas.CalcTotalMissionStepReward(RewardType.Money, mission) }
             };
-            give(props);
+            info("Vitality", Character.Vitality);
             Send(CleanUpMissionResult.Build(mission, props, new Dictionary<int, int>()));
             trace("CleanUpMissionResult", mission + " x" + times);
-            info("Vitality", Character.Vitality, "Exp", Character.Exp, "Money", Character.Money);
+            give(props);
         }
 
         /// <summary>
-        /// CleanUpEliteMission(stage, times): the same for an elite stage, within its
+        /// CleanUpEliteMission(stage, times): the same for a passed elite stage, within its
         /// Common.ChallengeTimesPerEliteMission, Formulas.CalcEliteMissionRewardExp per run.
         /// </summary>
         private void onCleanUpEliteMission(object[] args)
@@ -460,14 +511,14 @@ namespace SolriVio.GameServer
             int done;
             Character.EliteChallengeRecords.TryGetValue(stage, out done);
             int cost = times * world.Configs.Value("Common", "VitalityCostPerEliteMission", 0);
-            if (times <= 0 || done + times > world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0) || Character.Vitality < cost) return;
+            if (stage >= Character.MaxEliteMission || times <= 0 || done + times > world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0) || Character.Vitality < cost) return;
             Character.Vitality -= cost;
             Character.EliteChallengeRecords[stage] = done + times;
             var props = new Dictionary<RewardType, int> { { RewardType.Exp, times * Formulas.CalcEliteMissionRewardExp(stage) } };
-            give(props);
+            info("Vitality", Character.Vitality);
             Send(CleanUpEliteMissionResult.Build(stage, times, props, new Dictionary<int, int>()));
             trace("CleanUpEliteMissionResult", stage + " x" + times);
-            info("Vitality", Character.Vitality, "Exp", Character.Exp);
+            give(props);
         }
 
         #endregion
