@@ -432,7 +432,7 @@ namespace SolriVio.Client.Olympus
             {
                 if (clip != null)
                 {
-                    animationName = clip.clip.name;
+                    animationName = clip.name;
                     break;
                 }
             }
