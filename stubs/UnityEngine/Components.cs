@@ -112,6 +112,13 @@ namespace UnityEngine
             {
                 return;
             }
+            if (clip.name != newName)
+            {
+                // Added under another name, the state holds a copy of the clip bearing that name.
+                AnimationClip copy = new AnimationClip { name = newName, length = clip.length };
+                copy.events.AddRange(clip.events);
+                clip = copy;
+            }
             states.RemoveAll(s => s.name == newName);
             states.Add(new AnimationState { owner = this, clip = clip, name = newName, wrapMode = m_WrapMode, weight = 1f });
         }
