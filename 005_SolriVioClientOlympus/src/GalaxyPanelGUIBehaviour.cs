@@ -432,7 +432,7 @@ namespace SolriVio.Client.Olympus
             {
                 if (clip != null)
                 {
-                    animationName = clip.name;
+                    animationName = clip.clip.name;
                     break;
                 }
             }
