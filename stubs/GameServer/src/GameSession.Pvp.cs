@@ -164,6 +164,7 @@ namespace SolriVio.GameServer
         {
             CombatActor g = guard();
             if (Character == null || g == null) return;
+            Send(SolriVio.Message.CharacterInfo.Build("ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
             if (Character.ArenaRanking > 0)
             {
                 // Rankings are not in the login fields: one already won is told instead of the guard.
