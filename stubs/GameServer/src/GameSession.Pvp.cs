@@ -167,8 +167,8 @@ namespace SolriVio.GameServer
             Send(SolriVio.Message.CharacterInfo.Build("ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
             if (Character.ArenaRanking > 0)
             {
-                // Rankings are not in the login fields: one already won is told instead of the guard.
-                Send(SolriVio.Message.CharacterInfo.Build("Ranking", Character.ArenaRanking));
+                // Rankings are not in the login fields: one already won is told, with its opponents, instead of the guard.
+                onRefreshArenaOpponents(args);
                 return;
             }
             Send(ArenaGuardInfo.Build(int.Parse(g.UID.Substring(1)), g.Level, g.MaxHp / 10 + g.BaseAttack + g.BaseDefense + g.Speed + g.BaseMagicDefense));
