@@ -24,23 +24,7 @@ namespace SolriVio.Tests
         {
             // What the start does before the login stage, then the server stand-in on a free port.
             TestStart.Login();
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            new Thread(() => Program.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
-            Stopwatch watch = Stopwatch.StartNew();
-            while (true)
-            {
-                try
-                {
-                    using (new TcpClient("127.0.0.1", port)) break;
-                }
-                catch (SocketException) when (watch.Elapsed < TimeSpan.FromSeconds(10))
-                {
-                    Thread.Sleep(20);
-                }
-            }
+            TestStart.Server();
             string dir = Directory.GetCurrentDirectory();
             while (!Directory.Exists(Path.Combine(dir, "StreamingAssets", "ConfigFiles"))) dir = Path.GetDirectoryName(dir);
             // Every table, as the start loads them, but those the login tests gave their own rows.

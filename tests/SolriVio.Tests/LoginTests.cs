@@ -17,28 +17,7 @@ namespace SolriVio.Tests
     /// </summary>
     public class LoginTests
     {
-        private static readonly int port = StartServer();
-
-        private static int StartServer()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int free = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            new Thread(() => Program.Main(new[] { free.ToString() })) { IsBackground = true }.Start();
-            Stopwatch watch = Stopwatch.StartNew();
-            while (true)
-            {
-                try
-                {
-                    using (new TcpClient("127.0.0.1", free)) return free;
-                }
-                catch (SocketException) when (watch.Elapsed < TimeSpan.FromSeconds(10))
-                {
-                    Thread.Sleep(20);
-                }
-            }
-        }
+        private static readonly int port = TestStart.Server();
 
         static LoginTests()
         {

@@ -49,6 +49,30 @@ namespace SolriVio.Tests
     internal static class TestStart
     {
         private static bool chat, login;
+        private static int serverPort;
+
+        /// <summary>The server stand-in in this process, on a free 127.0.0.1 port, started once.</summary>
+        public static int Server()
+        {
+            if (serverPort != 0) return serverPort;
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            new System.Threading.Thread(() => SolriVio.GameServer.Program.Main(new[] { port.ToString() })) { IsBackground = true }.Start();
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (true)
+            {
+                try
+                {
+                    using (new System.Net.Sockets.TcpClient("127.0.0.1", port)) return serverPort = port;
+                }
+                catch (System.Net.Sockets.SocketException) when (watch.Elapsed < System.TimeSpan.FromSeconds(10))
+                {
+                    System.Threading.Thread.Sleep(20);
+                }
+            }
+        }
 
         // As the program starts: config content cached once, then the cores a new Character reads.
         public static void Chat()
