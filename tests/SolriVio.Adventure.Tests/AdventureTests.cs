@@ -42,11 +42,9 @@ namespace SolriVio.Tests
         {
             TestStart.Login();
             if (TitanCore.Instance.TitanConfig != null) return;
-            System.IO.DirectoryInfo root = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
-            while (!System.IO.Directory.Exists(System.IO.Path.Combine(root.FullName, "StreamingAssets"))) root = root.Parent;
             foreach (string table in new[] { "Missions", "MissionMaps", "MissionEnemyGroups", "MissionGoalTypes", "MissionEvents", "Titan", "TitanEvents", "ModuleUnlocks", "DragonCommon", "DragonInfos", "GodTrialCommon" })
             {
-                TestConfig.Use(table, System.IO.File.ReadAllText(System.IO.Path.Combine(root.FullName, "StreamingAssets", "ConfigFiles", table + ".json")));
+                TestConfig.Use(table, System.IO.File.ReadAllText(System.IO.Path.Combine(TestConfig.Dir, table + ".json")));
             }
             MissionCore.Instance.Init();
             TitanCore.Instance.Init();

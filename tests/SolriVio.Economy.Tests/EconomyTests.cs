@@ -24,14 +24,7 @@ namespace SolriVio.Tests
             GameWorld.Instance.Init();
         }
 
-        private static readonly string configDir = Path.Combine(FindRoot(), "StreamingAssets", "ConfigFiles");
-
-        private static string FindRoot()
-        {
-            DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(d.FullName, "StreamingAssets", "ConfigFiles"))) d = d.Parent;
-            return d.FullName;
-        }
+        private static readonly string configDir = TestConfig.Dir;
 
         /// <summary>
         /// As the start does, once: every shipped config table cached, then the cores that read

@@ -25,10 +25,8 @@ namespace SolriVio.Tests
             // What the start does before the login stage, then the server stand-in on a free port.
             TestStart.Login();
             TestStart.Server();
-            string dir = Directory.GetCurrentDirectory();
-            while (!Directory.Exists(Path.Combine(dir, "StreamingAssets", "ConfigFiles"))) dir = Path.GetDirectoryName(dir);
             // Every table, as the start loads them, but those the login tests gave their own rows.
-            foreach (string file in Directory.GetFiles(Path.Combine(dir, "StreamingAssets", "ConfigFiles"), "*.json"))
+            foreach (string file in Directory.GetFiles(TestConfig.Dir, "*.json"))
             {
                 string name = Path.GetFileNameWithoutExtension(file);
                 if (name == "Chat" || name.StartsWith("Character") && name != "CharacterRoles" && name != "CharacterSkills") continue;

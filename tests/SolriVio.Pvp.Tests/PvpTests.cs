@@ -29,11 +29,9 @@ namespace SolriVio.Tests
         // The shipped rows of the tables the PVP cores read, as the program caches them (the combat tables the server stand-in loads).
         public PvpTests()
         {
-            string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "StreamingAssets"))) dir = Path.GetDirectoryName(dir);
             foreach (string table in new[] { "Slave", "Arena", "TrialSite", "Sanctuary" })
             {
-                TestConfig.Use(table, File.ReadAllText(Path.Combine(dir, "StreamingAssets", "ConfigFiles", table + ".json")));
+                TestConfig.Use(table, File.ReadAllText(Path.Combine(TestConfig.Dir, table + ".json")));
             }
             SlaveCore.Instance.Init();
             ArenaCore.Instance.Init();

@@ -18,17 +18,7 @@ namespace SolriVio.Tests
     /// </summary>
     public class SocialTests
     {
-        private static readonly string configDir = FindConfigDir();
-
-        private static string FindConfigDir()
-        {
-            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-            {
-                string candidate = Path.Combine(d.FullName, "StreamingAssets", "ConfigFiles");
-                if (Directory.Exists(candidate)) return candidate;
-            }
-            throw new DirectoryNotFoundException("StreamingAssets/ConfigFiles");
-        }
+        private static readonly string configDir = TestConfig.Dir;
 
         // The login tests' start (configs, LevelCore, message registries), then the cores these jobs read.
         static SocialTests()

@@ -21,12 +21,7 @@ namespace SolriVio.Tests
 
         private static string configDir()
         {
-            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-            {
-                string dir = Path.Combine(d.FullName, "StreamingAssets", "ConfigFiles");
-                if (Directory.Exists(dir)) return dir;
-            }
-            throw new DirectoryNotFoundException("StreamingAssets/ConfigFiles");
+            return TestConfig.Dir;
         }
 
         private static Dictionary<string, Type> registeredConfigs()

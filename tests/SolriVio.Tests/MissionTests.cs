@@ -26,13 +26,7 @@ namespace SolriVio.Tests
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(LoginTests).TypeHandle);
 
-            string dir = null;
-            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null && dir == null; d = d.Parent)
-            {
-                string candidate = Path.Combine(d.FullName, "StreamingAssets", "ConfigFiles");
-                if (Directory.Exists(candidate)) dir = candidate;
-            }
-            foreach (string file in Directory.GetFiles(dir, "*.json"))
+            foreach (string file in Directory.GetFiles(TestConfig.Dir, "*.json"))
             {
                 TestConfig.Use(Path.GetFileNameWithoutExtension(file), File.ReadAllText(file));
             }

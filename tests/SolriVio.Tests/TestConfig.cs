@@ -10,6 +10,19 @@ namespace SolriVio.Tests
     /// </summary>
     internal static class TestConfig
     {
+        /// <summary>The shipped config tables, StreamingAssets/ConfigFiles of the clone the tests run from.</summary>
+        public static readonly string Dir = findDir();
+
+        private static string findDir()
+        {
+            for (var d = new System.IO.DirectoryInfo(System.AppContext.BaseDirectory); d != null; d = d.Parent)
+            {
+                string candidate = System.IO.Path.Combine(d.FullName, "StreamingAssets", "ConfigFiles");
+                if (System.IO.Directory.Exists(candidate)) return candidate;
+            }
+            throw new System.IO.DirectoryNotFoundException("StreamingAssets/ConfigFiles");
+        }
+
         public static void Use(string name, string json)
         {
             foreach (string field in new[] { "configs", "nameToContent" })
