@@ -11,10 +11,10 @@ using Xunit;
 namespace SolriVio.Tests
 {
     /// <summary>
-    /// One mission combat, first-time path, without a scene: a new character starts mission 0,
-    /// gets its formation, fights the monster of step 1 locally (MissionCore.StartCombat, one
-    /// ManualRoundCombat action at a time as the battle screen asks for them) and has the result
-    /// verified by the server stand-in.
+    /// One mission, first-time path, without a scene: a new character starts mission 0, gets its
+    /// formation, fights the monster steps locally (MissionCore.StartCombat, one ManualRoundCombat
+    /// action at a time as the battle screen asks for them), has each result verified by the server
+    /// stand-in and, on the final step, sees its MaxMission move on.
     /// </summary>
     public class MissionTests
     {
@@ -56,7 +56,7 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void NewCharacterWinsTheFirstMonsterStepLocallyAndTheServerVerifiesIt()
+        public void NewCharacterWinsTheFirstMissionLocallyAndItsMaxMissionMovesOn()
         {
             GameWorld.Instance.Init();
             if (!NetworkCore.Instance.IsConnected)
@@ -87,46 +87,52 @@ namespace SolriVio.Tests
             OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestFormationForMission);
             Assert.True(character.IsCharacterInFormation(FormationType.Mission));
 
-            // Start: the combat runs on the client, one action per call, as the battle screen drives it.
-            MissionCore.Instance.StartCombat(0, 1);
-            ManualRoundCombat combat = CombatCore.Instance.CurrentCombatOb;
-            Assert.NotNull(combat);
-            for (int action = 0; action < 1000 && !combat.IsFinished; action++)
+            // Each monster step (1, then the boss on 2): the combat runs on the client, one action per
+            // call as the battle screen drives it, and VerifyMissionCombatResult's answer completes it.
+            foreach (int step in new[] { 1, 2 })
             {
-                combat.ExecuteNextAction();
-            }
-            Assert.True(combat.IsFinished);
-            Assert.Equal(CombatResult.AttackerWin, combat.CombatSummary.Result);
-            Assert.Equal(0, combat.CombatSummary.AttackerDeathCount);
-            Assert.Equal(MissionCore.Instance.GenerateMissionMonsters(0, 1).Count, combat.CombatSummary.DefenderDeathCount);
+                MissionCore.Instance.StartCombat(0, step);
+                ManualRoundCombat combat = CombatCore.Instance.CurrentCombatOb;
+                Assert.NotNull(combat);
+                for (int action = 0; action < 1000 && !combat.IsFinished; action++)
+                {
+                    combat.ExecuteNextAction();
+                }
+                Assert.True(combat.IsFinished);
+                Assert.Equal(CombatResult.AttackerWin, combat.CombatSummary.Result);
+                Assert.Equal(0, combat.CombatSummary.AttackerDeathCount);
+                Assert.Equal(MissionCore.Instance.GenerateMissionMonsters(0, step).Count, combat.CombatSummary.DefenderDeathCount);
 
-            // End: VerifyMissionCombatResult goes to the server, its answer completes the combat.
-            bool? verified = null;
-            int[] succeeded = null;
-            Action<bool> onVerified = ok => verified = ok;
-            Action<int, int> onSuccess = (mission, step) => succeeded = new[] { mission, step };
-            MissionCore.Instance.OnMissionCombatVerified += onVerified;
-            MissionCore.Instance.OnMissionCombatSuccess += onSuccess;
-            try
-            {
-                MissionCore.Instance.VerifyCombatResult();
-                PumpUntil(() => verified.HasValue);
-            }
-            finally
-            {
-                MissionCore.Instance.OnMissionCombatVerified -= onVerified;
-                MissionCore.Instance.OnMissionCombatSuccess -= onSuccess;
-            }
+                bool? verified = null;
+                int[] succeeded = null;
+                Action<bool> onVerified = ok => verified = ok;
+                Action<int, int> onSuccess = (mission, won) => succeeded = new[] { mission, won };
+                MissionCore.Instance.OnMissionCombatVerified += onVerified;
+                MissionCore.Instance.OnMissionCombatSuccess += onSuccess;
+                try
+                {
+                    MissionCore.Instance.VerifyCombatResult();
+                    PumpUntil(() => verified.HasValue);
+                }
+                finally
+                {
+                    MissionCore.Instance.OnMissionCombatVerified -= onVerified;
+                    MissionCore.Instance.OnMissionCombatSuccess -= onSuccess;
+                }
 
-            Assert.True(verified);
-            Assert.Equal(new[] { 0, 1 }, succeeded);
-            Assert.Null(CombatCore.Instance.CurrentCombatOb);
-            Assert.Null(OperationCore.Instance.CurrentOnlineOperation);
-            // The server read the mission, step and result it was sent: the won step is occupied.
+                Assert.True(verified);
+                Assert.Equal(new[] { 0, step }, succeeded);
+                Assert.Null(CombatCore.Instance.CurrentCombatOb);
+                Assert.Null(OperationCore.Instance.CurrentOnlineOperation);
+            }
+            // The won steps are occupied on the server; moving onto the final step clears the mission
+            // and the next one opens: MaxMission moves on.
             lock (Program.World.Lock)
             {
-                Assert.Contains(1, Program.World.Find("mission-newcomer").OccupiedSteps);
+                Assert.Contains(2, Program.World.Find("mission-newcomer").OccupiedSteps);
             }
+            OperationCore.Instance.DoOfflineOperation(new OperationMoveMissionStep(3));
+            PumpUntil(() => character.MaxMission == 1);
         }
     }
 }
