@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace SolriVio.GameServer
@@ -92,6 +93,21 @@ namespace SolriVio.GameServer
             JsonElement? map = MissionMap(stage);
             int final = mission.HasValue ? Int(mission.Value, "FinalStep", -1) : -1;
             return final >= 0 || !map.HasValue ? final : Int(map.Value, "FinalStep", -1);
+        }
+
+        /// <summary>BossStep of the mission's map, -1 for an unknown mission.</summary>
+        public int BossStep(int stage)
+        {
+            JsonElement? map = MissionMap(stage);
+            return map.HasValue ? Int(map.Value, "BossStep", -1) : -1;
+        }
+
+        /// <summary>The mission's monster steps but the boss's (the count CleanUp asks for).</summary>
+        public int NormalMonsterSteps(int stage)
+        {
+            JsonElement? map = MissionMap(stage);
+            if (!map.HasValue || !map.Value.TryGetProperty("MonsterSteps", out JsonElement steps)) return 0;
+            return steps.EnumerateArray().Count(step => step.GetInt32() != BossStep(stage));
         }
 
         private JsonElement? MissionMap(int stage)

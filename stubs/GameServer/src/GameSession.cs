@@ -417,6 +417,7 @@ namespace SolriVio.GameServer
             Character.CurrentMission = stage;
             Character.CurrentStep = world.Configs.FirstStep(stage);
             Character.OccupiedSteps.Clear();
+            Character.GoalProgress.Clear();
             if (Character.CurrentStep >= 0) Character.OccupiedSteps.Add(Character.CurrentStep);
             Send(ResetMissionProgress.Build());
             Send(SolriVio.Message.CharacterInfo.Build(Character.MissionFields()));
@@ -442,7 +443,9 @@ namespace SolriVio.GameServer
                 trace("CharacterInfo", "MaxMission " + Character.MaxMission);
                 onMissionCleared();
             }
-            if (step == world.Configs.FinalStep(mission)) CountDailyTask(DailyTaskType.CompleteMissionTimes);
+            if (step != world.Configs.FinalStep(mission)) return;
+            CountDailyTask(DailyTaskType.CompleteMissionTimes);
+            completeMissionGoals(mission);
         }
 
         /// <summary>The stored formation, or the character alone in cell 2 (front middle; FormationPositions
@@ -487,6 +490,33 @@ namespace SolriVio.GameServer
             {
                 Character.OccupiedSteps.Add(step);
             }
+            // Goal progress (MissionCore's goal modules): CleanUp counts the won monster steps but the
+            // boss's, NeverLose the lost combats.
+            string goal = result != (int)CombatResult.AttackerWin ? "NeverLose" : step != world.Configs.BossStep(mission) ? "CleanUp" : null;
+            if (!valid || goal == null) return;
+            Character.GoalProgress[goal] = Character.GoalProgress.GetValueOrDefault(goal) + 1;
+            Send(MissionGoalProgressUpdated.Build(mission, new Dictionary<string, int>(Character.GoalProgress)));
+        }
+
+        /// <summary>
+        /// At the final step, the mission's goals met (Goal1-3, indexes of Mission.goalType: 1 CleanUp,
+        /// 2 NeverLose) are set as bits of GoalsCompleteInfo[mission], goal i as bit i.
+        /// </summary>
+        private void completeMissionGoals(int mission)
+        {
+            JsonElement? row = world.Configs.Mission(mission);
+            if (!row.HasValue) return;
+            int index = 0, bits = 0;
+            foreach (int goal in new[] { 1, 2, 3 }.Select(n => GameConfigs.Int(row.Value, "Goal" + n, 0)).Where(goal => goal > 0))
+            {
+                bool met = goal == 1 ? Character.GoalProgress.GetValueOrDefault("CleanUp") >= world.Configs.NormalMonsterSteps(mission)
+                         : goal == 2 && Character.GoalProgress.GetValueOrDefault("NeverLose") == 0;
+                if (met) bits |= 1 << index;
+                index++;
+            }
+            if (Character.GoalsCompleteInfo.Length <= mission) Array.Resize(ref Character.GoalsCompleteInfo, mission + 1);
+            Character.GoalsCompleteInfo[mission] |= bits;
+            Send(SolriVio.Message.CharacterInfo.Build("GoalsCompleteInfo", Character.GoalsCompleteInfo));
         }
 
         /// <summary>

@@ -30,6 +30,8 @@ namespace SolriVio.GameServer
         public int CurrentMission = -1;
         public int CurrentStep = -1;
         public List<int> OccupiedSteps = new List<int>();
+        public Dictionary<string, int> GoalProgress = new Dictionary<string, int>();
+        public int[] GoalsCompleteInfo = new int[0];
         public Dictionary<string, int> FormationForMission;
         public string LastLoginMac;
         public int WorldChatMsgSendTimes;
@@ -69,7 +71,7 @@ namespace SolriVio.GameServer
             return new object[]
             {
                 "MaxMission", MaxMission, "CurrentMission", CurrentMission, "CurrentStep", CurrentStep,
-                "OccupiedSteps", OccupiedSteps.ToArray()
+                "OccupiedSteps", OccupiedSteps.ToArray(), "GoalsCompleteInfo", GoalsCompleteInfo
             };
         }
     }
