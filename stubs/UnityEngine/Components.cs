@@ -469,7 +469,25 @@ namespace UnityEngine
             set { m_Material = value; }
         }
 
-        public Material[] materials { get { return new Material[] { material }; } }
+        private Material[] m_Materials;
+
+        /// <summary>The renderer's materials: the one material unless a view sets more (missing entries are blank).</summary>
+        public Material[] materials
+        {
+            get
+            {
+                if (m_Materials == null)
+                {
+                    return new Material[] { material };
+                }
+                for (int i = 0; i < m_Materials.Length; i++)
+                {
+                    m_Materials[i] = m_Materials[i] ?? new Material((Shader)null) { name = name };
+                }
+                return m_Materials;
+            }
+            set { m_Materials = value; }
+        }
     }
 
     public class MeshRenderer : Renderer
