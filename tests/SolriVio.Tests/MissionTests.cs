@@ -30,8 +30,10 @@ namespace SolriVio.Tests
             {
                 TestConfig.Use(Path.GetFileNameWithoutExtension(file), File.ReadAllText(file));
             }
-            // Monsters that the login tests' level-1 character (100 HP, 10 attack) can beat.
+            // Monsters, the boss too (no growth past its level), that the login tests' level-1 character
+            // (100 HP, 10 attack) can beat.
             TestConfig.Use("MonsterInitAttrs", "[{\"ID\": 1, \"HP\": 20, \"Attack\": 1, \"Defense\": 0, \"Speed\": 1, \"MagicDef\": 0}]");
+            TestConfig.Use("MonsterGrowthFactorTemplates", "[{\"ID\": 1, \"Level\": 1, \"HPFactor\": 0, \"AttackFactor\": 0, \"DefenseFactor\": 0, \"SpeedFactor\": 0, \"MagicDefFactor\": 0}]");
             foreach (Action init in new Action[] {
                 ConfigCore.Instance.Init, RoleCore.Instance.Init, AbilityCore.Instance.Init,
                 SkillCore.Instance.Init, StatusCore.Instance.Init, ItemCore.Instance.Init, EquipmentCore.Instance.Init,
