@@ -533,7 +533,7 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// RequestMissionBonus: one reward per box of MissionRewardPanel (three), money of one to
-        /// three times Formulas.CalcBaseMoneyForMissionRewards; the drawn one is given.
+        /// three times Formulas.CalcBaseMoneyForMissionRewards; the drawn one is given, and the mission ends.
         /// </summary>
         private void onRequestMissionBonus(object[] args)
         {
@@ -544,7 +544,11 @@ namespace SolriVio.GameServer
             Character.Money += contents[2 * resultIndex + 1];
             Send(MissionBonus.Build(resultIndex, contents));
             Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
-            trace("MissionBonus, CharacterInfo", "box " + resultIndex + ", Money " + Character.Money);
+            // The chest ends the mission: no mission is in progress any more.
+            Character.CurrentMission = Character.CurrentStep = -1;
+            Character.OccupiedSteps.Clear();
+            Send(ResetMissionProgress.Build());
+            trace("MissionBonus, CharacterInfo, ResetMissionProgress", "box " + resultIndex + ", Money " + Character.Money);
         }
 
         #endregion
