@@ -19,6 +19,7 @@ namespace SolriVio.GameServer
         public int SanctuaryRanking;
         public int ArenaChallenges;
         public int SanctuaryChallenges;
+        public int TrialSiteChallenges;
         /// <summary>Guard formations by kind ("pvp", "slave:UID", "sanctuary-guard:round", "sanctuary:round").</summary>
         public Dictionary<string, Dictionary<string, int>> Formations = new Dictionary<string, Dictionary<string, int>>();
         public int SanctuaryPoint;
@@ -242,7 +243,14 @@ namespace SolriVio.GameServer
                 Send(ChallengeOpponentInfo.Build(i, o.UID, (int)o.Role, o.Name, o.Level, force(o), o.Surface));
             }
             foreach (string uid in Character.DefeatedOpponents) Send(ChallengeSucceeded.Build(uid));
+            sendTrialSiteChallengeTimes();
             trace("ResetChallengeOpponents, ChallengeOpponentInfo", Character.ChallengeOpponents.Count + " opponents");
+        }
+
+        /// <summary>The challenges left today (TrialSite.MaxChallengeTimes a day), which the client checks before a challenge.</summary>
+        private void sendTrialSiteChallengeTimes()
+        {
+            Send(SolriVio.Message.CharacterInfo.Build("ChallengeTimes", world.Configs.Value("TrialSite", "MaxChallengeTimes", 5) - Character.TrialSiteChallenges));
         }
 
         /// <summary>RefreshChallengeOpponents: new opponents for the money the TrialSite table asks.</summary>
@@ -267,7 +275,10 @@ namespace SolriVio.GameServer
         {
             CharacterState opponent = byUID((string)args[0]);
             if (Character == null || opponent == null || !Character.ChallengeOpponents.Contains(opponent.UID)
-                || Character.DefeatedOpponents.Contains(opponent.UID)) return;
+                || Character.DefeatedOpponents.Contains(opponent.UID)
+                || Character.TrialSiteChallenges >= world.Configs.Value("TrialSite", "MaxChallengeTimes", 5)) return;
+            Character.TrialSiteChallenges++;
+            sendTrialSiteChallengeTimes();
             if (!fight(opponent, CombatSource.TrialSite)) return;
             Character.DefeatedOpponents.Add(opponent.UID);
             Character.Money += opponent.Level * 10;
