@@ -81,7 +81,7 @@ namespace SolriVio.GameServer
             return t[0] / 10 + t[1] + t[2] + t[3] + t[4];
         }
 
-        /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation, then the end mark.</summary>
+        /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation (alone in cell 2, front middle: cells count from 1), then the end mark.</summary>
         private void onRequestPVPOppoentInfo(object[] args)
         {
             CharacterState opponent = byUID((string)args[0]);
@@ -91,7 +91,7 @@ namespace SolriVio.GameServer
             int[] t = totals(opponent);
             Send(PVPOpponentInfo.Build("UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
                 "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface));
-            Send(PVPOpponentFormationInfo.Build(0, new Dictionary<string, int> { { opponent.UID, 0 } }));
+            Send(PVPOpponentFormationInfo.Build(0, new Dictionary<string, int> { { opponent.UID, 2 } }));
             Send(PVPOppoentInfoEnd.Build());
             trace("PVPOpponentInfo, PVPOpponentFormationInfo, PVPOppoentInfoEnd", opponent.Name + " for " + args[1]);
         }
