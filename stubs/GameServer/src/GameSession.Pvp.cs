@@ -19,6 +19,7 @@ namespace SolriVio.GameServer
         public int SanctuaryRanking;
         public int ArenaChallenges;
         public int SanctuaryChallenges;
+        public int TrialSiteChallenges;
         /// <summary>Guard formations by kind ("pvp", "slave:UID", "sanctuary-guard:round", "sanctuary:round").</summary>
         public Dictionary<string, Dictionary<string, int>> Formations = new Dictionary<string, Dictionary<string, int>>();
         public int SanctuaryPoint;
@@ -80,7 +81,7 @@ namespace SolriVio.GameServer
             return t[0] / 10 + t[1] + t[2] + t[3] + t[4];
         }
 
-        /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation, then the end mark.</summary>
+        /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation (alone in cell 2, front middle: cells count from 1), then the end mark.</summary>
         private void onRequestPVPOppoentInfo(object[] args)
         {
             CharacterState opponent = byUID((string)args[0]);
@@ -90,7 +91,7 @@ namespace SolriVio.GameServer
             int[] t = totals(opponent);
             Send(PVPOpponentInfo.Build("UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
                 "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface));
-            Send(PVPOpponentFormationInfo.Build(0, new Dictionary<string, int> { { opponent.UID, 0 } }));
+            Send(PVPOpponentFormationInfo.Build(0, new Dictionary<string, int> { { opponent.UID, 2 } }));
             Send(PVPOppoentInfoEnd.Build());
             trace("PVPOpponentInfo, PVPOpponentFormationInfo, PVPOppoentInfoEnd", opponent.Name + " for " + args[1]);
         }
@@ -242,7 +243,14 @@ namespace SolriVio.GameServer
                 Send(ChallengeOpponentInfo.Build(i, o.UID, (int)o.Role, o.Name, o.Level, force(o), o.Surface));
             }
             foreach (string uid in Character.DefeatedOpponents) Send(ChallengeSucceeded.Build(uid));
+            sendTrialSiteChallengeTimes();
             trace("ResetChallengeOpponents, ChallengeOpponentInfo", Character.ChallengeOpponents.Count + " opponents");
+        }
+
+        /// <summary>The challenges left today (TrialSite.MaxChallengeTimes a day), which the client checks before a challenge.</summary>
+        private void sendTrialSiteChallengeTimes()
+        {
+            Send(SolriVio.Message.CharacterInfo.Build("ChallengeTimes", world.Configs.Value("TrialSite", "MaxChallengeTimes", 5) - Character.TrialSiteChallenges));
         }
 
         /// <summary>RefreshChallengeOpponents: new opponents for the money the TrialSite table asks.</summary>
@@ -267,7 +275,10 @@ namespace SolriVio.GameServer
         {
             CharacterState opponent = byUID((string)args[0]);
             if (Character == null || opponent == null || !Character.ChallengeOpponents.Contains(opponent.UID)
-                || Character.DefeatedOpponents.Contains(opponent.UID)) return;
+                || Character.DefeatedOpponents.Contains(opponent.UID)
+                || Character.TrialSiteChallenges >= world.Configs.Value("TrialSite", "MaxChallengeTimes", 5)) return;
+            Character.TrialSiteChallenges++;
+            sendTrialSiteChallengeTimes();
             if (!fight(opponent, CombatSource.TrialSite)) return;
             Character.DefeatedOpponents.Add(opponent.UID);
             Character.Money += opponent.Level * 10;
