@@ -477,6 +477,10 @@ namespace SolriVio.GameServer
                 Send(SlaveRecordInfo.Build(s.UID, i, Character.SlaveMoney[i], 0, force(s), (int)(DateTime.Now - Character.SlaveSince[i]).TotalSeconds,
                     s.Level, Character.SlaveServicePeriods[i]));
             }
+            // Each cage's clock (-1: empty, not running) and the money harvested from it, which the harvest button counts from.
+            info("ElapsedSecondsSinceCapture", Enumerable.Range(0, Character.Slaves.Length)
+                .Select(i => Character.Slaves[i] == null ? -1 : (int)(DateTime.Now - Character.SlaveSince[i]).TotalSeconds).ToArray(),
+                "HarvestedMoneyFromSlaves", (int[])Character.SlaveMoney.Clone());
         }
 
         private void onRequestSlaves(object[] args)
