@@ -336,6 +336,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
             character.OnPVPOppoentInfoEnd += handleOnPVPOppoentInfoEnd;
+            character.OnFormationForMissionEnd += handleOnFormationForMissionEnd;
             character.OnArenaChallengeTimesChanged += handleOnArenaChallengeTimesChanged;
             character.OnArenaCoolingDurationSet += redrawCoolingInfo;
             character.OnIsInArenaCoolingChanged += redrawCoolingInfo;
@@ -352,6 +353,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
             character.OnPVPOppoentInfoEnd -= handleOnPVPOppoentInfoEnd;
+            character.OnFormationForMissionEnd -= handleOnFormationForMissionEnd;
             character.OnArenaChallengeTimesChanged -= handleOnArenaChallengeTimesChanged;
             character.OnArenaCoolingDurationSet -= redrawCoolingInfo;
             character.OnIsInArenaCoolingChanged -= redrawCoolingInfo;
@@ -367,6 +369,22 @@ namespace SolriVio.Client.Olympus
                 return;
             }
             OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestPVPOppoentInfo);
+            // As the trial site does: the formation the panel shows is asked for once, then kept.
+            if (GameWorld.Instance.CurrentCharacter.FormationForMission == null)
+            {
+                OperationCore.Instance.DoOnlineOperation(OperationType.RequestFormationForMission, RequestFormationForMission.Build());
+                return;
+            }
+            GUIManager.Instance.OpenGUI(GUITab.ArenaFormation);
+        }
+
+        private void handleOnFormationForMissionEnd()
+        {
+            if (!GameStageManager.Instance.IsAtStage(StageTag.Arena))
+            {
+                return;
+            }
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.RequestFormationForMission);
             GUIManager.Instance.OpenGUI(GUITab.ArenaFormation);
         }
 
