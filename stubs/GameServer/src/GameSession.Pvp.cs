@@ -33,6 +33,8 @@ namespace SolriVio.GameServer
         public CharacterState Owner;
         public List<string> CandidateSlaves = new List<string>();
         public List<string> RobSlaves = new List<string>();
+        /// <summary>Energy for robbing slaves; -1 until first asked, then Slave.MaxEnergy.</summary>
+        public int Energy = -1;
         public List<string> ChallengeOpponents = new List<string>();
         public List<string> DefeatedOpponents = new List<string>();
     }
@@ -491,7 +493,13 @@ namespace SolriVio.GameServer
             // Each cage's clock (-1: empty, not running) and the money harvested from it, which the harvest button counts from.
             info("ElapsedSecondsSinceCapture", Enumerable.Range(0, Character.Slaves.Length)
                 .Select(i => Character.Slaves[i] == null ? -1 : (int)(DateTime.Now - Character.SlaveSince[i]).TotalSeconds).ToArray(),
-                "HarvestedMoneyFromSlaves", (int[])Character.SlaveMoney.Clone());
+                "HarvestedMoneyFromSlaves", (int[])Character.SlaveMoney.Clone(), "Energy", energy());
+        }
+
+        private int energy()
+        {
+            if (Character.Energy < 0) Character.Energy = world.Configs.Value("Slave", "MaxEnergy", 0);
+            return Character.Energy;
         }
 
         private void onRequestSlaves(object[] args)
@@ -556,6 +564,12 @@ namespace SolriVio.GameServer
                 return;
             }
             CharacterState owner = slave.Owner;
+            if (rob)
+            {
+                // A rob costs Slave.RobSlaveEnergyCost energy, won or lost.
+                Character.Energy = Math.Max(0, energy() - world.Configs.Value("Slave", "RobSlaveEnergyCost", 0));
+                info("Energy", Character.Energy);
+            }
             if (!fight(owner ?? slave, CombatSource.Slave))
             {
                 Send(rob ? RobSlaveFailed.Build(slave.UID) : CaptureSlaveFailed.Build(slave.UID));
