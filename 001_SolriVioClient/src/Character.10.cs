@@ -439,12 +439,12 @@ namespace SolriVio.Client
 		}
 
 		/// <summary>
-		/// Replaces the whole round formation, unlike the titan path which merges a delta; round
-		/// must be 0 to 2.
+		/// Merges the panel's changes (-1 takes a hero out) into the round formation; round must
+		/// be 0 to 2.
 		/// </summary>
 		public void ChangeSanctuaryFormation(int round, Dictionary<string, int> formations)
 		{
-			FormationForSanctuary [round] = formations;
+			changeFormationInfo (FormationForSanctuary [round], formations);
 		}
 
 		public void ChangeSanctuaryFormationSucceed(int round)

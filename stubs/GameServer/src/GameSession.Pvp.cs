@@ -90,7 +90,9 @@ namespace SolriVio.GameServer
             int[] t = totals(opponent);
             Send(PVPOpponentInfo.Build("UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
                 "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface));
-            Send(PVPOpponentFormationInfo.Build(0, new Dictionary<string, int> { { opponent.UID, 0 } }));
+            // A sanctuary match has three rounds, each against a formation of its own.
+            for (int round = 0; round < ((CombatSource)args[1] == CombatSource.Sanctuary ? 3 : 1); round++)
+                Send(PVPOpponentFormationInfo.Build(round, new Dictionary<string, int> { { opponent.UID, 0 } }));
             Send(PVPOppoentInfoEnd.Build());
             trace("PVPOpponentInfo, PVPOpponentFormationInfo, PVPOppoentInfoEnd", opponent.Name + " for " + args[1]);
         }

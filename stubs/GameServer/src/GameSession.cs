@@ -323,6 +323,10 @@ namespace SolriVio.GameServer
             Character = character;
             Send(CharacterUIDInfo.Build(character.UID));
             Send(SolriVio.Message.CharacterInfo.Build(character.Fields()));
+            // The heroes a formation holds (BaseFormationPanel checks it before placing one): the character, and those
+            // its honor level adds (HonorHeroNumbers rows up to that level).
+            Send(SolriVio.Message.CharacterInfo.Build("MaxCombatHeroNumber", 1 + world.Configs.Rows("HonorHeroNumbers")
+                .Where(r => GameConfigs.Int(r, "HonorLv", 0) <= character.HonorLv).Sum(r => GameConfigs.Int(r, "AdditiveHeroNumber", 0))));
             // The role's skills (CharacterSkills row) at their levels (1 until upgraded); the client's SkillsInfo holds only what is sent.
             foreach (JsonElement row in world.Configs.Rows("CharacterSkills"))
             {
