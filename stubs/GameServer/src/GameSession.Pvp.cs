@@ -19,6 +19,7 @@ namespace SolriVio.GameServer
         public int SanctuaryRanking;
         public int ArenaChallenges;
         public int SanctuaryChallenges;
+        public int TrialSiteChallenges;
         /// <summary>Guard formations by kind ("pvp", "slave:UID", "sanctuary-guard:round", "sanctuary:round").</summary>
         public Dictionary<string, Dictionary<string, int>> Formations = new Dictionary<string, Dictionary<string, int>>();
         public int SanctuaryPoint;
@@ -80,7 +81,7 @@ namespace SolriVio.GameServer
             return t[0] / 10 + t[1] + t[2] + t[3] + t[4];
         }
 
-        /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation, then the end mark.</summary>
+        /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation (alone in cell 2, front middle: cells count from 1), then the end mark.</summary>
         private void onRequestPVPOppoentInfo(object[] args)
         {
             CharacterState opponent = byUID((string)args[0]);
@@ -92,7 +93,7 @@ namespace SolriVio.GameServer
                 "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface));
             // A sanctuary match has three rounds, each against a formation of its own.
             for (int round = 0; round < ((CombatSource)args[1] == CombatSource.Sanctuary ? 3 : 1); round++)
-                Send(PVPOpponentFormationInfo.Build(round, new Dictionary<string, int> { { opponent.UID, 0 } }));
+                Send(PVPOpponentFormationInfo.Build(round, new Dictionary<string, int> { { opponent.UID, 2 } }));
             Send(PVPOppoentInfoEnd.Build());
             trace("PVPOpponentInfo, PVPOpponentFormationInfo, PVPOppoentInfoEnd", opponent.Name + " for " + args[1]);
         }
@@ -244,7 +245,14 @@ namespace SolriVio.GameServer
                 Send(ChallengeOpponentInfo.Build(i, o.UID, (int)o.Role, o.Name, o.Level, force(o), o.Surface));
             }
             foreach (string uid in Character.DefeatedOpponents) Send(ChallengeSucceeded.Build(uid));
+            sendTrialSiteChallengeTimes();
             trace("ResetChallengeOpponents, ChallengeOpponentInfo", Character.ChallengeOpponents.Count + " opponents");
+        }
+
+        /// <summary>The challenges left today (TrialSite.MaxChallengeTimes a day), which the client checks before a challenge.</summary>
+        private void sendTrialSiteChallengeTimes()
+        {
+            Send(SolriVio.Message.CharacterInfo.Build("ChallengeTimes", world.Configs.Value("TrialSite", "MaxChallengeTimes", 5) - Character.TrialSiteChallenges));
         }
 
         /// <summary>RefreshChallengeOpponents: new opponents for the money the TrialSite table asks.</summary>
@@ -269,7 +277,10 @@ namespace SolriVio.GameServer
         {
             CharacterState opponent = byUID((string)args[0]);
             if (Character == null || opponent == null || !Character.ChallengeOpponents.Contains(opponent.UID)
-                || Character.DefeatedOpponents.Contains(opponent.UID)) return;
+                || Character.DefeatedOpponents.Contains(opponent.UID)
+                || Character.TrialSiteChallenges >= world.Configs.Value("TrialSite", "MaxChallengeTimes", 5)) return;
+            Character.TrialSiteChallenges++;
+            sendTrialSiteChallengeTimes();
             if (!fight(opponent, CombatSource.TrialSite)) return;
             Character.DefeatedOpponents.Add(opponent.UID);
             Character.Money += opponent.Level * 10;
@@ -479,6 +490,10 @@ namespace SolriVio.GameServer
                 Send(SlaveRecordInfo.Build(s.UID, i, Character.SlaveMoney[i], 0, force(s), (int)(DateTime.Now - Character.SlaveSince[i]).TotalSeconds,
                     s.Level, Character.SlaveServicePeriods[i]));
             }
+            // Each cage's clock (-1: empty, not running) and the money harvested from it, which the harvest button counts from.
+            info("ElapsedSecondsSinceCapture", Enumerable.Range(0, Character.Slaves.Length)
+                .Select(i => Character.Slaves[i] == null ? -1 : (int)(DateTime.Now - Character.SlaveSince[i]).TotalSeconds).ToArray(),
+                "HarvestedMoneyFromSlaves", (int[])Character.SlaveMoney.Clone());
         }
 
         private void onRequestSlaves(object[] args)
