@@ -166,6 +166,20 @@ namespace SolriVio.Tests
             Assert.Equal(1, character.SanctuaryPoint);
         }
 
+        [Fact]
+        public void SanctuaryFormationKeepsTheRoundsHeroAfterThePanelClearsItsChanges()
+        {
+            Seed("pvp-sanctuary-formation", 10);
+            Client.Character character = Play("pvp-sanctuary-formation");
+            var changes = new Dictionary<string, int> { { character.UID, 2 } };
+
+            OperationCore.Instance.DoOfflineOperation(new OperationChangeSanctuaryFormation(1, changes));
+            changes.Clear();
+
+            Assert.Equal(2, character.FormationForSanctuary[1][character.UID]);
+            Assert.Empty(character.FormationForSanctuary[0]);
+        }
+
         /// <summary>A connection: the request frames to read (the first 'S' already taken, as Program takes it), the answers written.</summary>
         private sealed class Phone : Stream
         {
