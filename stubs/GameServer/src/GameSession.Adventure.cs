@@ -82,7 +82,7 @@ namespace SolriVio.GameServer
             if (Character.HonorLv >= world.Configs.Value("Common", "MaxHonorLevel", 0) || Character.Honor < cost) return;
             Character.Honor -= cost;
             Character.HonorLv++;
-            info("Honor", Character.Honor, "HonorLv", Character.HonorLv);
+            info("Honor", Character.Honor, "HonorLv", Character.HonorLv, "MaxCombatHeroNumber", maxCombatHeroNumber());
         }
 
         /// <summary>TakeHonorReward: the daily money of the honor level (Formulas.CalcHonorMoneyReward), once.</summary>

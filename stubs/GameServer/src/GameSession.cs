@@ -323,10 +323,7 @@ namespace SolriVio.GameServer
             Character = character;
             Send(CharacterUIDInfo.Build(character.UID));
             Send(SolriVio.Message.CharacterInfo.Build(character.Fields()));
-            // The heroes a formation holds (BaseFormationPanel checks it before placing one): the character, and those
-            // its honor level adds (HonorHeroNumbers rows up to that level).
-            Send(SolriVio.Message.CharacterInfo.Build("MaxCombatHeroNumber", 1 + world.Configs.Rows("HonorHeroNumbers")
-                .Where(r => GameConfigs.Int(r, "HonorLv", 0) <= character.HonorLv).Sum(r => GameConfigs.Int(r, "AdditiveHeroNumber", 0))));
+            Send(SolriVio.Message.CharacterInfo.Build("MaxCombatHeroNumber", maxCombatHeroNumber()));
             // The role's skills (CharacterSkills row) at their levels (1 until upgraded); the client's SkillsInfo holds only what is sent.
             foreach (JsonElement row in world.Configs.Rows("CharacterSkills"))
             {
@@ -450,6 +447,14 @@ namespace SolriVio.GameServer
             if (step != world.Configs.FinalStep(mission)) return;
             CountDailyTask(DailyTaskType.CompleteMissionTimes);
             completeMissionGoals(mission);
+        }
+
+        /// <summary>The heroes a formation holds (BaseFormationPanel checks it before placing one): the character, and
+        /// those its honor level adds (HonorHeroNumbers rows up to that level).</summary>
+        private int maxCombatHeroNumber()
+        {
+            return 1 + world.Configs.Rows("HonorHeroNumbers").Where(r => GameConfigs.Int(r, "HonorLv", 0) <= Character.HonorLv)
+                .Sum(r => GameConfigs.Int(r, "AdditiveHeroNumber", 0));
         }
 
         /// <summary>The stored formation, or the character alone in cell 2 (front middle; FormationPositions
