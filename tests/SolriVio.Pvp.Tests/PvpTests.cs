@@ -135,19 +135,66 @@ namespace SolriVio.Tests
             AssertFought(CombatSource.Arena, 2);
             Assert.Equal(1, character.Ranking);
             Assert.Equal(2, champion.ArenaRanking);
+            Assert.Equal(20, character.BuyArenaChallengeTimeNeedGem);
+            Assert.False(character.IsInArenaCooling);
         }
 
         [Fact]
-        public void DefeatingATrialSiteOpponentMarksItAndPays()
+        public void ALostArenaChallengeCoolsTheArenaAndTheNextIsRefusedUntilTheCoolingIsPaidOff()
+        {
+            CharacterState champion = Seed("pvp-arena-strong", 40);
+            champion.ArenaRanking = 1;
+            CharacterState me = Seed("pvp-arena-weak", 1);
+            me.ArenaRanking = 2;
+            me.Gem = 10;
+
+            Client.Character character = Play("pvp-arena-weak", RefreshArenaOpponents.Build(), ArenaChallengeStart.Build(champion.UID, 2, 1),
+                ArenaChallengeStart.Build(champion.UID, 2, 1));
+
+            Assert.Equal(1, received.Count(t => t == typeof(CombatStart)));
+            Assert.Contains(typeof(ArenaChallengeInvalid), received);
+            Assert.True(character.IsInArenaCooling);
+            Assert.InRange(character.ArenaCoolingDuration.TotalSeconds, 590, 600);
+            character = Play("pvp-arena-weak", EliminateArenaCooling.Build(), RefreshArenaOpponents.Build());
+            Assert.False(character.IsInArenaCooling);
+            Assert.Equal(0, me.Gem);
+        }
+
+        [Fact]
+        public void TheArenaRankingRewardPaysByTheRankingOnceADay()
+        {
+            CharacterState me = Seed("pvp-arena-rewarded", 10);
+            me.ArenaRanking = 3;
+
+            Client.Character character = Play("pvp-arena-rewarded", RefreshArenaOpponents.Build(), RecieveArenaRankReward.Build(),
+                RecieveArenaRankReward.Build());
+
+            Assert.Equal(3, character.RankingForReward);
+            Assert.Equal(1, received.Count(t => t == typeof(RecieveArenaRankRewardReturn)));
+            Assert.Equal(Formulas.CalcArenaMoneyReward(3), me.Money);
+            Assert.Equal(Formulas.CalcArenaGemReward(3), me.Gem);
+            character = Play("pvp-arena-rewarded", RefreshArenaOpponents.Build());
+            Assert.True(character.IsArenaRankRewardRecieved);
+        }
+
+        [Fact]
+        public void DefeatingATrialSiteOpponentMarksItPaysAndCountsTheDailyTask()
         {
             CharacterState opponent = Seed("pvp-trial-opponent", 3);
             Seed("pvp-trial-player", 10);
+            TeamForce theirs = null;
+            Action<TeamForce, TeamForce> compared = (attacker, defender) => theirs = defender;
+            Client.Command.NoticeTeamForce.OnExecute += compared;
 
             Client.Character character = Play("pvp-trial-player", RequestChallengeOpponents.Build(), ChallengeStart.Build(opponent.UID));
+            Client.Command.NoticeTeamForce.OnExecute -= compared;
 
             AssertFought(CombatSource.TrialSite);
             Assert.Contains(opponent.UID, character.DefeatedChallengeOpponentUIDs);
             Assert.Equal(30, character.Money);
+            Assert.Equal(1, character.DailyTasks[DailyTaskType.ChallengeTrialSiteTimes].Progress);
+            // The force comparison panel's totals: the defender's is the force the opponent list showed.
+            Assert.Equal(character.ChallengeOpponents[0].Force, theirs.TotalForce);
         }
 
         [Fact]

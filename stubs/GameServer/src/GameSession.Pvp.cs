@@ -20,6 +20,8 @@ namespace SolriVio.GameServer
         public int ArenaChallenges;
         public int SanctuaryChallenges;
         public int TrialSiteChallenges;
+        /// <summary>The end of the arena cooling a lost challenge starts, and when the arena ranking reward was last taken.</summary>
+        public DateTime ArenaCoolingEnd, ArenaRewardTaken;
         /// <summary>Guard formations by kind ("pvp", "slave:UID", "sanctuary-guard:round", "sanctuary:round").</summary>
         public Dictionary<string, Dictionary<string, int>> Formations = new Dictionary<string, Dictionary<string, int>>();
         public int SanctuaryPoint;
@@ -79,8 +81,7 @@ namespace SolriVio.GameServer
 
         private int force(CharacterState c)
         {
-            int[] t = totals(c);
-            return t[0] / 10 + t[1] + t[2] + t[3] + t[4];
+            return ServerFighter.ForceOf(totals(c));
         }
 
         /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation (alone in cell 2, front middle: cells count from 1), then the end mark.</summary>
@@ -92,7 +93,7 @@ namespace SolriVio.GameServer
             if (((CombatSource)args[1] == CombatSource.Slave || (CombatSource)args[1] == CombatSource.SlaveRob) && opponent.Owner != null) opponent = opponent.Owner;
             int[] t = totals(opponent);
             Send(PVPOpponentInfo.Build("UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
-                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface));
+                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Force", ServerFighter.ForceOf(t), "Surface", opponent.Surface));
             // A sanctuary match has three rounds, each against a formation of its own.
             for (int round = 0; round < ((CombatSource)args[1] == CombatSource.Sanctuary ? 3 : 1); round++)
                 Send(PVPOpponentFormationInfo.Build(round, new Dictionary<string, int> { { opponent.UID, 2 } }));
@@ -124,8 +125,11 @@ namespace SolriVio.GameServer
             }
             int maxRound = world.Configs.Rows("CombatMaxRound").Where(r => GameConfigs.Int(r, "CombatSource", -1) == (int)source)
                 .Select(r => GameConfigs.Int(r, "MaxRound", 100)).DefaultIfEmpty(100).First();
-            var combat = new ServerCombat(new List<CombatActor> { fighter(Character, CampType.Attacker) },
-                new List<CombatActor> { defender }, source, width, height, maxRound, Send);
+            var attackers = new List<CombatActor> { fighter(Character, CampType.Attacker) };
+            var defenders = new List<CombatActor> { defender };
+            // The two sides' forces, which the force comparison panel shows after the combat.
+            Send(NoticeTeamForce.Build(CombatActor.GetTeamForce(attackers), CombatActor.GetTeamForce(defenders)));
+            var combat = new ServerCombat(attackers, defenders, source, width, height, maxRound, Send);
             CombatResult result = CombatResult.DrawGame;
             combat.OnCombatFinished += summary => result = summary.Result;
             combat.StartCombat();
@@ -165,18 +169,34 @@ namespace SolriVio.GameServer
 
         // ---- Arena ----
 
+        /// <summary>A lost arena challenge cools the arena down for this long (the Arena table has no such value).</summary>
+        private const int ArenaCoolingSeconds = 600;
+
+        /// <summary>
+        /// The arena fields its screen reads: ranking, challenges left and the gems one more costs, the
+        /// cooling left (milliseconds), and the ranking reward (the ranking held; taken once a day).
+        /// </summary>
+        private void sendArenaInfo()
+        {
+            double cooling = Math.Max(0, (Character.ArenaCoolingEnd - DateTime.Now).TotalMilliseconds);
+            Send(SolriVio.Message.CharacterInfo.Build("Ranking", Character.ArenaRanking, "ArenaChallengeTimes",
+                world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges, "BuyArenaChallengeTimeNeedGem",
+                world.Configs.Value("Arena", "BuyChallengeTimeCost", 0), "ArenaCoolingDuration", (float)cooling, "IsInArenaCooling", cooling > 0,
+                "RankingForReward", Character.ArenaRanking, "IsArenaRankRewardRecieved", DateTime.Now < Character.ArenaRewardTaken.AddDays(1)));
+        }
+
         private void onRequestArenaGuard(object[] args)
         {
             CombatActor g = guard();
             if (Character == null || g == null) return;
-            Send(SolriVio.Message.CharacterInfo.Build("ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
             if (Character.ArenaRanking > 0)
             {
                 // Rankings are not in the login fields: one already won is told, with its opponents, instead of the guard.
                 onRefreshArenaOpponents(args);
                 return;
             }
-            Send(ArenaGuardInfo.Build(int.Parse(g.UID.Substring(1)), g.Level, g.MaxHp / 10 + g.BaseAttack + g.BaseDefense + g.Speed + g.BaseMagicDefense));
+            sendArenaInfo();
+            Send(ArenaGuardInfo.Build(int.Parse(g.UID.Substring(1)), g.Level, g.Force));
         }
 
         /// <summary>ChallengeArenaGuard: a character with no ranking fights the guard; a win gives it the next ranking.</summary>
@@ -194,7 +214,7 @@ namespace SolriVio.GameServer
             int mine = Character.ArenaRanking;
             List<CharacterState> opponents = world.Characters.Where(c => c != Character && c.ArenaRanking > 0).OrderBy(c => Math.Abs(c.ArenaRanking - mine + 1))
                 .Take(opponentNum("Arena")).OrderBy(c => c.ArenaRanking).ToList();
-            Send(SolriVio.Message.CharacterInfo.Build("Ranking", mine, "ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
+            sendArenaInfo();
             Send(ResetArenaOpponents.Build());
             for (int i = 0; i < opponents.Count; i++)
             {
@@ -204,12 +224,15 @@ namespace SolriVio.GameServer
             trace("ResetArenaOpponents, ArenaOpponentInfo", opponents.Count + " opponents");
         }
 
-        /// <summary>ArenaChallengeStart(uid, selfRanking, opponentRanking): the combat; a win over a better ranking swaps the two.</summary>
+        /// <summary>
+        /// ArenaChallengeStart(uid, selfRanking, opponentRanking): the combat; a win over a better ranking swaps
+        /// the two, a loss starts the cooling. None is taken while cooling or with no challenges left.
+        /// </summary>
         private void onArenaChallengeStart(object[] args)
         {
             CharacterState opponent = byUID((string)args[0]);
             if (Character == null || opponent == null || Character.ArenaRanking == 0) return;
-            if (Character.ArenaChallenges >= world.Configs.Value("Arena", "MaxChallengeTimes", 5))
+            if (Character.ArenaChallenges >= world.Configs.Value("Arena", "MaxChallengeTimes", 5) || DateTime.Now < Character.ArenaCoolingEnd)
             {
                 Send(ArenaChallengeInvalid.Build(0));
                 return;
@@ -222,11 +245,20 @@ namespace SolriVio.GameServer
                 Character.ArenaRanking = theirs;
                 opponent.ArenaRanking = mine;
             }
+            if (!won) Character.ArenaCoolingEnd = DateTime.Now.AddSeconds(ArenaCoolingSeconds);
             int money = won ? world.Configs.Value("Arena", "WinningStreakInitRewardMoney", 0) : 0;
             Character.Money += money;
             Send(ArenaReward.Build(new Dictionary<RewardType, int> { { RewardType.Money, money } }));
-            Send(SolriVio.Message.CharacterInfo.Build("Ranking", Character.ArenaRanking, "Money", Character.Money, "ArenaChallengeTimes",
-                world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
+            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            sendArenaInfo();
+        }
+
+        /// <summary>ArenaCoolingDelay(seconds): after a lost combat the client reports the seconds it played; the cooling starts that much later.</summary>
+        private void onArenaCoolingDelay(object[] args)
+        {
+            if (Character == null || DateTime.Now >= Character.ArenaCoolingEnd) return;
+            Character.ArenaCoolingEnd = Character.ArenaCoolingEnd.AddSeconds((int)args[0]);
+            Send(ArenaCoolingDelay.Build((int)args[0]));
         }
 
         // ---- Trial site ----
@@ -272,8 +304,9 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// ChallengeStart(uid): the combat; a win marks the opponent defeated and pays its level in
-        /// money; with all defeated the client is told to refresh the list.
+        /// ChallengeStart(uid): the combat, which counts for the trial-site daily task; a win marks the
+        /// opponent defeated and pays its level in money; with all defeated the client is told to refresh
+        /// the list.
         /// </summary>
         private void onChallengeStart(object[] args)
         {
@@ -282,6 +315,7 @@ namespace SolriVio.GameServer
                 || Character.DefeatedOpponents.Contains(opponent.UID)
                 || Character.TrialSiteChallenges >= world.Configs.Value("TrialSite", "MaxChallengeTimes", 5)) return;
             Character.TrialSiteChallenges++;
+            CountDailyTask(DailyTaskType.ChallengeTrialSiteTimes);
             sendTrialSiteChallengeTimes();
             if (!fight(opponent, CombatSource.TrialSite)) return;
             Character.DefeatedOpponents.Add(opponent.UID);
@@ -449,7 +483,7 @@ namespace SolriVio.GameServer
         {
             if (!pay("Arena", "BuyChallengeTimeCost")) return;
             Character.ArenaChallenges--;
-            Send(SolriVio.Message.CharacterInfo.Build("ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
+            sendArenaInfo();
             Send(BuyArenaChallengeTime.Build());
         }
 
@@ -461,12 +495,14 @@ namespace SolriVio.GameServer
             Send(BuySanctuaryChallengeTime.Build());
         }
 
-        /// <summary>RecieveArenaRankReward: money by ranking (the table's reward money over the ranking); next reward in a day.</summary>
+        /// <summary>RecieveArenaRankReward: money and gems by ranking (Formulas.CalcArenaMoneyReward, CalcArenaGemReward), once a day.</summary>
         private void onRecieveArenaRankReward(object[] args)
         {
-            if (Character == null || Character.ArenaRanking == 0) return;
-            Character.Money += world.Configs.Value("Arena", "WinningStreakInitRewardMoney", 0) / Character.ArenaRanking;
-            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            if (Character == null || Character.ArenaRanking == 0 || DateTime.Now < Character.ArenaRewardTaken.AddDays(1)) return;
+            Character.ArenaRewardTaken = DateTime.Now;
+            Character.Money += Formulas.CalcArenaMoneyReward(Character.ArenaRanking);
+            Character.Gem += Formulas.CalcArenaGemReward(Character.ArenaRanking);
+            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money, "Gem", Character.Gem));
             Send(RecieveArenaRankRewardReturn.Build(24 * 3600));
         }
 
@@ -663,6 +699,12 @@ namespace SolriVio.GameServer
     /// <summary>A character (or the arena's guard) as a combatant: totals as PVPOpponentInfo gives them, the row's skills.</summary>
     internal class ServerFighter : CombatActorCharacter
     {
+        /// <summary>The force the opponent lists show: a tenth of the hp plus attack, defense, speed and magic defense.</summary>
+        public static int ForceOf(int[] totals)
+        {
+            return totals[0] / 10 + totals[1] + totals[2] + totals[3] + totals[4];
+        }
+
         public ServerFighter(string uid, string name, int level, uint surface, CampType camp, int[] totals, JsonElement? skills, float x) : base(camp)
         {
             UID = uid;
@@ -674,6 +716,7 @@ namespace SolriVio.GameServer
             BaseDefense = totals[2];
             Speed = totals[3];
             BaseMagicDefense = totals[4];
+            Force = ForceOf(totals);
             MaxRage = 100;
             CriticalHitDamage = 1.5f;
             AttackType = AttackType.PhysicalAttack;
