@@ -228,6 +228,7 @@ namespace SolriVio.Client.Olympus
 
             character.OnRobSlaveInvalid += handleOnRobSlaveInvalid;
             character.OnRobSlaveIsUnderProtection += handleOnRobSlaveIsUnderProtection;
+            character.OnConfirmRobSlaveRequired += handleOnConfirmRobSlaveRequired;
 
             character.OnPVPOppoentInfoEnd += handleOnPVPOppoentInfoEnd;
 
@@ -250,6 +251,7 @@ namespace SolriVio.Client.Olympus
 
             character.OnRobSlaveInvalid -= handleOnRobSlaveInvalid;
             character.OnRobSlaveIsUnderProtection -= handleOnRobSlaveIsUnderProtection;
+            character.OnConfirmRobSlaveRequired -= handleOnConfirmRobSlaveRequired;
 
             character.OnPVPOppoentInfoEnd -= handleOnPVPOppoentInfoEnd;
 
@@ -348,6 +350,18 @@ namespace SolriVio.Client.Olympus
             NotifyCore.DisplayTextNotify("■ 本次抢夺不合法 ■");
         }
 
+
+        /// <summary>
+        /// The candidate is another's slave: the capture ends, and the player confirms the rob.
+        /// </summary>
+        private void handleOnConfirmRobSlaveRequired(int candidateSlaveIndex)
+        {
+            if (candidateSlaveIndex != this.SelectedSlaveIndex)
+                return;
+
+            OperationCore.Instance.CompleteOnlineOperation(OperationType.StartCaptureSlave);
+            MessageBox.Instance.Show("■ 对方已是别人的奴隶，确定要抢夺吗？ ■", MessageBoxButtons.OK, onClickConfirmRobButton, MessageBoxButtons.Cancel, null);
+        }
 
         private void handleOnSlaveIsUnderProtection(int candidateSlaveIndex)
         {

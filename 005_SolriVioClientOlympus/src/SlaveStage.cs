@@ -592,7 +592,10 @@ namespace SolriVio.Client.Olympus
         }
         private void handleOnConfirmRob()
         {
-            SlaveAttribute slave = GameWorld.Instance.CurrentCharacter.GetRobSlave(_slavePanelGUIBehaviour.CandidateSlavePanel.SelectedSlaveIndex);
+            Character character = GameWorld.Instance.CurrentCharacter;
+            int index = _slavePanelGUIBehaviour.CandidateSlavePanel.SelectedSlaveIndex;
+            // A capture's candidate that another holds is robbed after the confirmation.
+            SlaveAttribute slave = (_slavePanelGUIBehaviour.ActionType == SlaveActionType.Capture) ? character.GetCandidateSlave(index) : character.GetRobSlave(index);
             OlympusDebug.Assert(slave != null);
 
             // set operation

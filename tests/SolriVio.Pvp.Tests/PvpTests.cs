@@ -100,7 +100,7 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void ASlaveOfAnotherAsksForConfirmThenRobbingItMovesItToTheRobber()
+        public void ASlaveOfAnotherAsksForConfirmThenTheConfirmedCaptureRobsItIntoTheCage()
         {
             CharacterState owner = Seed("pvp-owner", 1);
             CharacterState slave = Seed("pvp-slave", 1);
@@ -108,16 +108,53 @@ namespace SolriVio.Tests
             owner.Slaves[1] = slave.UID;
             slave.Owner = owner;
 
-            Play("pvp-robber", RequestCandidateSlaves.Build(), StartCaptureSlave.Build(slave.UID, 0, false));
-            Assert.Contains(typeof(RequireConfirmRobSlave), received);
-            Assert.DoesNotContain(typeof(CombatStart), received);
-            received.Clear();
-            receivedValues.Clear();
-            Client.Character character = Play("pvp-robber", RequestRobSlaves.Build(), StartRobSlave.Build(slave.UID, 2, true));
+            // The capture, then what the confirmation sends (SlaveStage.handleOnConfirmRob): the candidate, the tapped cage.
+            Client.Character character = Play("pvp-robber", RequestCandidateSlaves.Build(), StartCaptureSlave.Build(slave.UID, 0, false),
+                StartRobSlave.Build(slave.UID, 0, true));
+
+            Assert.InRange(received.IndexOf(typeof(RequireConfirmRobSlave)), 0, received.IndexOf(typeof(CombatStart)));
+            AssertFought(CombatSource.Slave);
+            Assert.Equal(slave.UID, character.Slaves[0].UID);
+            Assert.Null(owner.Slaves[1]);
+        }
+
+        [Fact]
+        public void TheRobEntryNamesNoCageAndTheSlaveGoesToTheFirstFreeCageTheLevelUnlocked()
+        {
+            CharacterState owner = Seed("pvp-rob-owner", 1);
+            CharacterState slave = Seed("pvp-rob-slave", 1);
+            CharacterState robber = Seed("pvp-rob-robber", 30);
+            CharacterState kept = Seed("pvp-rob-kept", 1);
+            owner.Slaves[0] = slave.UID;
+            slave.Owner = owner;
+            robber.Slaves[0] = kept.UID;
+            kept.Owner = robber;
+            robber.SlaveSince[0] = DateTime.Now;
+
+            Client.Character character = Play("pvp-rob-robber", RequestRobSlaves.Build(), StartRobSlave.Build(slave.UID, -1, true));
 
             AssertFought(CombatSource.Slave);
-            Assert.Equal(slave.UID, character.Slaves[2].UID);
-            Assert.Null(owner.Slaves[1]);
+            Assert.Equal(slave.UID, character.Slaves[1].UID);
+            Assert.Null(robber.Slaves[2]);
+        }
+
+        [Fact]
+        public void HarvestPaysWhatTheCageMadeByTheServersClockUpToTheServicePeriod()
+        {
+            CharacterState me = Seed("pvp-harvester", 20);
+            CharacterState slave = Seed("pvp-harvested", 5);
+            me.Slaves[0] = slave.UID;
+            me.SlaveServicePeriods[0] = 2;
+            me.SlaveSince[0] = DateTime.Now.AddHours(-5);
+
+            Client.Character character = Play("pvp-harvester", RequestSlaves.Build(), HarvestMoneyFromSlave.Build(slave.UID, 999999),
+                HarvestMoneyFromSlave.Build(slave.UID, 999999));
+
+            int made = (int)(Formulas.CalcSlaveProductMoney(character.SlaveRecords[0].TotalForce, 5) * 2 * 3600);
+            Assert.Equal(new object[] { slave.UID, made }, receivedValues[received.IndexOf(typeof(HarvestMoneyFromSlave))]);
+            Assert.Equal(new object[] { slave.UID, 0 }, receivedValues[received.LastIndexOf(typeof(HarvestMoneyFromSlave))]);
+            Assert.Equal(made, me.Money);
+            Assert.Equal(0, character.SlaveRecords[0].CurrentProductMoney());
         }
 
         [Fact]

@@ -525,13 +525,30 @@ namespace SolriVio.GameServer
                 CharacterState s = Character.Slaves[i] == null ? null : byUID(Character.Slaves[i]);
                 if (s == null) continue;
                 Send(Message.SlaveAttribute.Build(i, s.UID, s.Name, s.Level, s.Surface));
-                Send(SlaveRecordInfo.Build(s.UID, i, Character.SlaveMoney[i], 0, force(s), (int)(DateTime.Now - Character.SlaveSince[i]).TotalSeconds,
-                    s.Level, Character.SlaveServicePeriods[i]));
+                Send(slaveRecord(i));
             }
             // Each cage's clock (-1: empty, not running) and the money harvested from it, which the harvest button counts from.
             info("ElapsedSecondsSinceCapture", Enumerable.Range(0, Character.Slaves.Length)
                 .Select(i => Character.Slaves[i] == null ? -1 : (int)(DateTime.Now - Character.SlaveSince[i]).TotalSeconds).ToArray(),
                 "HarvestedMoneyFromSlaves", (int[])Character.SlaveMoney.Clone(), "Energy", energy());
+        }
+
+        /// <summary>
+        /// The money a cage has made and not yet given: its rate (Formulas.CalcSlaveProductMoney of the slave's force
+        /// and level, a second) over the time since the capture, up to the service period (hours), less the harvested.
+        /// </summary>
+        private int harvestable(int cage)
+        {
+            CharacterState s = byUID(Character.Slaves[cage]);
+            double seconds = Math.Min((DateTime.Now - Character.SlaveSince[cage]).TotalSeconds, Character.SlaveServicePeriods[cage] * 3600);
+            return Math.Max(0, (int)(Formulas.CalcSlaveProductMoney(force(s), s.Level) * seconds) - Character.SlaveMoney[cage]);
+        }
+
+        /// <summary>The cage's record as of now: the money it holds, which the cage then counts on from at its rate.</summary>
+        private byte[] slaveRecord(int cage)
+        {
+            CharacterState s = byUID(Character.Slaves[cage]);
+            return SlaveRecordInfo.Build(s.UID, cage, harvestable(cage), 0, force(s), 0, s.Level, Character.SlaveServicePeriods[cage]);
         }
 
         private int energy()
@@ -557,8 +574,8 @@ namespace SolriVio.GameServer
             {
                 CharacterState s = byUID(Character.CandidateSlaves[i]);
                 Send(CandidateSlaveAttribute.Build(i, s.UID, s.Name, s.Level, force(s), s.Surface));
-                Send(s.Owner == null ? CandidateSlaveOwnerAttribute.Build(i, (int)SlaveOwnerType.None)
-                    : CandidateSlaveOwnerAttribute.Build(i, (int)SlaveOwnerType.Others, s.Owner.Name, s.Owner.Level, force(s.Owner)));
+                // Only an owner has fields to send; without one the panel shows the candidate's own level and force.
+                if (s.Owner != null) Send(CandidateSlaveOwnerAttribute.Build(i, (int)SlaveOwnerType.Others, s.Owner.Name, s.Owner.Level, force(s.Owner)));
             }
             trace("ResetCandidateSlaves, CandidateSlaveAttribute", Character.CandidateSlaves.Count + " candidates");
         }
@@ -582,15 +599,19 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// StartCaptureSlave / StartRobSlave(uid, cage, confirm): a slave of another needs the
-        /// player's confirm first; then the combat against the one who holds it (its owner, else the
-        /// character itself). A win puts it in the cage.
+        /// player's confirm first (then it is robbed, from the rob list or the candidates); then the
+        /// combat against the one who holds it (its owner, else the character itself). A win puts it
+        /// in the cage; the rob entry names none (its -1 comes as 255 in the index byte): the rob takes
+        /// the first free one the level has unlocked (Slave.SlaveSlotUnlockLevels).
         /// </summary>
         private void onStartSlaveCombat(object[] args, bool rob)
         {
             CharacterState slave = byUID((string)args[0]);
             int cage = (int)args[1];
             if (Character == null) return;
-            int index = (rob ? Character.RobSlaves : Character.CandidateSlaves).IndexOf((string)args[0]);
+            int index = (rob && Character.RobSlaves.Contains((string)args[0]) ? Character.RobSlaves : Character.CandidateSlaves).IndexOf((string)args[0]);
+            if (rob && cage >= Character.Slaves.Length) cage = Enumerable.Range(0, Character.Slaves.Length).FirstOrDefault(i => Character.Slaves[i] == null
+                && world.Configs.Rows("Slave").All(r => r.GetProperty("SlaveSlotUnlockLevels")[i].GetInt32() <= Character.Level), -1);
             if (slave == null || index < 0 || cage < 0 || cage >= Character.Slaves.Length || Character.Slaves[cage] != null)
             {
                 Send(rob ? RobSlaveInvalid.Build(index) : CaptureSlaveInvalid.Build(index));
@@ -630,17 +651,18 @@ namespace SolriVio.GameServer
             Send(rob ? RobSlaveSucceeded.Build(slave.UID, cage) : CaptureSlaveSucceeded.Build(slave.UID, cage));
         }
 
-        /// <summary>HarvestMoneyFromSlave(uid, money): the asked money goes to the character and is counted on the slave.</summary>
+        /// <summary>HarvestMoneyFromSlave(uid, money): what the cage has made by the server's clock goes to the character (not the asked money).</summary>
         private void onHarvestMoneyFromSlave(object[] args)
         {
             if (Character == null) return;
             int cage = Array.IndexOf(Character.Slaves, (string)args[0]);
-            int money = Math.Max(0, (int)args[1]);
             if (cage < 0) return;
+            int money = harvestable(cage);
             Character.SlaveMoney[cage] += money;
             Character.Money += money;
             Send(HarvestMoneyFromSlave.Build((string)args[0], money));
             Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            Send(slaveRecord(cage));
         }
 
         private void onSetSlaveServicePeriod(object[] args)
