@@ -235,10 +235,10 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void SanctuaryMatchIsWonInTwoRoundsAndScoresAPoint()
+        public void SanctuaryMatchIsWonInTwoRoundsAndScoresAPointThatTheRankingRewardPays()
         {
             CharacterState opponent = Seed("pvp-sanctuary-opponent", 2);
-            Seed("pvp-sanctuary-player", 10);
+            CharacterState me = Seed("pvp-sanctuary-player", 10);
 
             Client.Character character = Play("pvp-sanctuary-player", OpenSanctuarySystem.Build(), RefreshSanctuaryOpponents.Build(),
                 SanctuaryChallengeStart.Build(opponent.UID, 1, 2), RequestSanctuaryCombat.Build(), RequestSanctuaryCombat.Build(),
@@ -248,6 +248,10 @@ namespace SolriVio.Tests
             AssertFought(CombatSource.Sanctuary, 2);
             Assert.Equal(new[] { 1, 1, -1 }, character.SanctuaryRounds);
             Assert.Equal(1, character.SanctuaryPoint);
+            Assert.Equal(1, character.TotalSanctuaryPoint);
+            character = Play("pvp-sanctuary-player", RecieveSanctuaryRankReward.Build(1));
+            Assert.Equal(0, character.TotalSanctuaryPoint);
+            Assert.Equal(10, me.Gem);
         }
 
         [Fact]

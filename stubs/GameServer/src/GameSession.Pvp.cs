@@ -372,7 +372,7 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// RequestSanctuaryCombat: the next round's combat (1 won, 0 lost). Two won or two lost
-        /// ends the match: a win takes a better ranking and scores a point.
+        /// ends the match: a win takes a better ranking and scores a point, which the panel's total shows.
         /// </summary>
         private void onRequestSanctuaryCombat(object[] args)
         {
@@ -394,6 +394,7 @@ namespace SolriVio.GameServer
             Send(SanctuaryReward.Build(new Dictionary<RewardType, int> { { RewardType.Honor, wins >= 2 ? 1 : 0 } }));
             Send(SolriVio.Message.CharacterInfo.Build("SanctuaryRanking", Character.SanctuaryRanking, "SanctuaryPoint", Character.SanctuaryPoint,
                 "SanctuaryChallengeTimes", world.Configs.Value("Sanctuary", "MaxChallengeTimes", 5) - Character.SanctuaryChallenges));
+            onRequestTotalSanctuaryPoint(args);
         }
 
         private void onRequestTotalSanctuaryPoint(object[] args)
@@ -506,13 +507,14 @@ namespace SolriVio.GameServer
             Send(RecieveArenaRankRewardReturn.Build(24 * 3600));
         }
 
-        /// <summary>RecieveSanctuaryRankReward(points): the points the character holds become gems (the table's AddGem each).</summary>
+        /// <summary>RecieveSanctuaryRankReward(points): the points the character holds become gems (the table's AddGem each); the total is 0.</summary>
         private void onRecieveSanctuaryRankReward(object[] args)
         {
             if (Character == null) return;
             Character.Gem += Character.SanctuaryPoint * world.Configs.Value("Sanctuary", "AddGem", 0);
             Character.SanctuaryPoint = 0;
             Send(SolriVio.Message.CharacterInfo.Build("Gem", Character.Gem, "SanctuaryPoint", 0));
+            onRequestTotalSanctuaryPoint(args);
             Send(RecieveSanctuaryRankRewardReturn.Build());
         }
 
