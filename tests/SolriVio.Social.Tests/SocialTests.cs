@@ -134,28 +134,41 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void AClearedTaskMissionCompletesTheMainlineTaskAndTheStoryTaskPaysItsBonus()
+        public void ClearedTaskMissionsCompleteTheMainlineTasksAndTheyAndTheStoryTaskPayOnce()
         {
             List<int> completed = new List<int>();
             Client.Command.TaskCompleted.TaskCompletedHandler onCompleted = (id, bonus, items) => completed.Add(id);
             Client.Command.TaskCompleted.OnTaskCompleted += onCompleted;
-            Phone phone;
             try
             {
-                phone = new Phone(state => state.MaxMission = 1);
+                Phone phone = new Phone(state => state.MaxMission = 1);
+                Assert.Equal(new[] { 1 }, completed);
+                Assert.Equal(2, Me.CurrentMainlineTask);
+                Assert.Equal(500, Me.Money);
+                Assert.Equal(1, Me.CurrentStoryTask);
+
+                phone.Request(SubmitStoryTask.Build());
+                Assert.Equal(-1, Me.CurrentStoryTask);
+                Assert.Equal(10, Me.Gem);
+
+                // The last task stays current, completed, so the one before it counts as done.
+                phone.State.MaxMission = 3;
+                phone.Request(LoginCharacter.Build("social", string.Empty, "mac", "desktop", "os"));
+                Assert.Equal(new[] { 1, 2, 3 }, completed);
+                Assert.Equal(3, Me.CurrentMainlineTask);
+                Assert.True(Me.IsTaskCompleted);
+
+                // A second login pays nothing again.
+                phone.Request(LoginCharacter.Build("social", string.Empty, "mac", "desktop", "os"));
+                Assert.Equal(new[] { 1, 2, 3 }, completed);
+                Assert.Equal(-1, Me.CurrentStoryTask);
+                Assert.Equal(10, Me.Gem);
+                Assert.Equal(500 + 800 + 1000, Me.Money);
             }
             finally
             {
                 Client.Command.TaskCompleted.OnTaskCompleted -= onCompleted;
             }
-            Assert.Equal(new[] { 1 }, completed);
-            Assert.Equal(2, Me.CurrentMainlineTask);
-            Assert.Equal(500, Me.Money);
-            Assert.Equal(1, Me.CurrentStoryTask);
-
-            phone.Request(SubmitStoryTask.Build());
-            Assert.Equal(-1, Me.CurrentStoryTask);
-            Assert.Equal(10, Me.Gem);
         }
 
         [Fact]

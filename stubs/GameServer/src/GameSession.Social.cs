@@ -24,7 +24,9 @@ namespace SolriVio.GameServer
     public partial class CharacterState
     {
         public List<MailState> Mails = new List<MailState>();
+        /// <summary>The first Tasks and StoryTasks rows' IDs at creation (World.Create); the last task stays current once completed, the story task is -1 once all are done.</summary>
         public int CurrentMainlineTask = -1;
+        public bool IsMainlineTaskCompleted;
         public int CurrentStoryTask = -1;
         /// <summary>Achievement ids whose reward was taken.</summary>
         public HashSet<int> TakenAchievements = new HashSet<int>();
@@ -45,10 +47,8 @@ namespace SolriVio.GameServer
         {
             Character.LoginTime = DateTime.Now;
             foreach (MailState mail in Character.Mails) sendMail(mail);
-            if (Character.CurrentMainlineTask < 0) Character.CurrentMainlineTask = world.Configs.Rows("Tasks").Select(r => GameConfigs.Int(r, "ID", -1)).FirstOrDefault(-1);
-            if (Character.CurrentStoryTask < 0) Character.CurrentStoryTask = world.Configs.Rows("StoryTasks").Select(r => GameConfigs.Int(r, "ID", -1)).FirstOrDefault(-1);
             Send(SolriVio.Message.CharacterInfo.Build("CurrentStoryTask", Character.CurrentStoryTask));
-            Send(TaskInfoUpdated.Build(Character.CurrentMainlineTask, false));
+            Send(TaskInfoUpdated.Build(Character.CurrentMainlineTask, Character.IsMainlineTaskCompleted));
             CheckMainlineTask();
             refreshAchievements();
             foreach (JsonElement row in world.Configs.Rows("DailyTasks"))
@@ -131,24 +131,24 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// The current main-line task is done when its rule "CompleteMission(n)" holds (mission n
-        /// cleared, MaxMission above n): TaskCompleted with its Bonus, then the next task.
+        /// cleared, MaxMission above n): TaskCompleted with its Bonus, then the next task; the last one
+        /// stays current, completed (the client counts a task done once a later one is current).
         /// </summary>
         public void CheckMainlineTask()
         {
             List<JsonElement> tasks = world.Configs.Rows("Tasks").ToList();
             int index = tasks.FindIndex(r => GameConfigs.Int(r, "ID", -1) == Character.CurrentMainlineTask);
-            while (index >= 0)
+            while (index >= 0 && !Character.IsMainlineTaskCompleted)
             {
                 Match rule = Regex.Match(GameConfigs.Str(tasks[index], "CompleteRule") ?? string.Empty, @"CompleteMission\((\d+)\)");
                 if (!rule.Success || Character.MaxMission <= int.Parse(rule.Groups[1].Value)) return;
                 Dictionary<RewardType, int> bonus = bonusOf(tasks[index]);
                 give(bonus);
                 Send(TaskCompleted.Build(Character.CurrentMainlineTask, bonus, new Dictionary<int, int>()));
-                bool last = ++index >= tasks.Count;
-                if (!last) Character.CurrentMainlineTask = GameConfigs.Int(tasks[index], "ID", -1);
-                Send(TaskInfoUpdated.Build(Character.CurrentMainlineTask, last));
+                Character.IsMainlineTaskCompleted = ++index >= tasks.Count;
+                if (!Character.IsMainlineTaskCompleted) Character.CurrentMainlineTask = GameConfigs.Int(tasks[index], "ID", -1);
+                Send(TaskInfoUpdated.Build(Character.CurrentMainlineTask, Character.IsMainlineTaskCompleted));
                 trace("TaskCompleted, TaskInfoUpdated", Character.CurrentMainlineTask);
-                if (last) return;
             }
         }
 

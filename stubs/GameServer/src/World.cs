@@ -150,7 +150,9 @@ namespace SolriVio.GameServer
                 UID = "C" + (nextUID++).ToString("D6"),
                 Name = name,
                 Role = (RoleType)role,
-                Vitality = Formulas.CalcMaxVitality(1)
+                Vitality = Formulas.CalcMaxVitality(1),
+                CurrentMainlineTask = Configs.Rows("Tasks").Select(r => GameConfigs.Int(r, "ID", -1)).FirstOrDefault(-1),
+                CurrentStoryTask = Configs.Rows("StoryTasks").Select(r => GameConfigs.Int(r, "ID", -1)).FirstOrDefault(-1)
             };
             byAccount.Add(account, created);
             return CreateCharacterErrorCode.Success;
