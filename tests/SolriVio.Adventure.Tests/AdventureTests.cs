@@ -281,11 +281,12 @@ namespace SolriVio.Tests
 
             // Elite stage 0 is swept once won; the win counts one of its three challenges.
             Request(CleanUpEliteMission.Build(0, 2), null);
-            Request(VerifyEliteMissionCombatResult.Build(0, (int)CombatResult.AttackerWin, 0, 4), EliteMissionBonus.Build(new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
-            Assert.Equal(112 - 2 * 6 - 12, Me.Vitality);
+            Request(VerifyEliteMissionCombatResult.Build(0, (int)CombatResult.AttackerWin, 0, 4), EliteMissionCombatVerifyResult.Build(true));
             Request(CleanUpEliteMission.Build(0, 2), CleanUpEliteMissionResult.Build(0, 0, new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
             Assert.Equal(2, Me.EliteMissionChallengeRecords[0]);
-            Assert.Equal(112 - 2 * 6 - 3 * 12, Me.Vitality);
+            // The sweeps' and the win's experience reach level 6, which gives vitality back.
+            Assert.Equal(6, Me.Level);
+            Assert.Equal(112 - 2 * 6 - 3 * 12 + Formulas.CalcRecoverVitalityWhenUpgrade(6), Me.Vitality);
             // All three challenges are used; bought times clear them for 20 gems.
             Request(CleanUpEliteMission.Build(0, 1), null);
             Request(BuyEliteMissionChallengeTimes.Build(0), BuyEliteMissionChallengeTimesResult.Build(0, true));

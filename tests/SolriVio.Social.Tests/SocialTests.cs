@@ -172,6 +172,15 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void VitalityComesBackOnItsClockWhileTheCharacterIsAway()
+        {
+            // Common.VitalityRecoverPeriod is 360 seconds: two points back, the third 350 seconds away.
+            new Phone(state => { state.Vitality = 3; state.VitalityClock = DateTime.Now.AddSeconds(-2 * 360 - 10); });
+            Assert.Equal(5, Me.Vitality);
+            Assert.InRange(Me.VitalityRecoveringDuration.TotalSeconds, 345, 350);
+        }
+
+        [Fact]
         public void ADailyTaskPaysOnceItsTimesAreReached()
         {
             Phone phone = new Phone(state => state.DailyTaskProgress[(int)DailyTaskType.CompleteMissionTimes] = 2);

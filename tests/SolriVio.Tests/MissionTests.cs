@@ -14,7 +14,8 @@ namespace SolriVio.Tests
     /// One mission, first-time path, without a scene: a new character starts mission 0, gets its
     /// formation, fights the monster steps locally (MissionCore.StartCombat, one ManualRoundCombat
     /// action at a time as the battle screen asks for them), has each result verified by the server
-    /// stand-in and, on the final step, sees its MaxMission move on.
+    /// stand-in, takes each step's rewards and, on the final step, sees its MaxMission move on and
+    /// is paid the drops and the first task's bonus, by which it levels up.
     /// </summary>
     public class MissionTests
     {
@@ -39,7 +40,7 @@ namespace SolriVio.Tests
                 SkillCore.Instance.Init, StatusCore.Instance.Init, ItemCore.Instance.Init, EquipmentCore.Instance.Init,
                 MonsterCore.Instance.Init, PetCore.Instance.Init, MissionCore.Instance.Init, CombatCore.Instance.Init,
                 GoddessCore.Instance.Init, DivinityCore.Instance.Init, DivinityEffectCore.Instance.Init,
-                HonorCore.Instance.Init, HallowPowerCore.Instance.Init })
+                HonorCore.Instance.Init, HallowPowerCore.Instance.Init, VitalityCore.Instance.Init })
             {
                 init();
             }
@@ -58,7 +59,7 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void NewCharacterWinsTheFirstMissionLocallyAndItsMaxMissionMovesOn()
+        public void NewCharacterWinsTheFirstMissionLocallyItsMaxMissionMovesOnAndItIsPaid()
         {
             GameWorld.Instance.Init();
             if (!NetworkCore.Instance.IsConnected)
@@ -126,6 +127,8 @@ namespace SolriVio.Tests
                 Assert.Equal(new[] { 0, step }, succeeded);
                 Assert.Null(CombatCore.Instance.CurrentCombatOb);
                 Assert.Null(OperationCore.Instance.CurrentOnlineOperation);
+                // The character steps onto the won step and takes its rewards (the first pays the vitality).
+                OperationCore.Instance.DoOfflineOperation(new OperationMoveMissionStep(step));
             }
             // The won steps are occupied on the server; moving onto the final step clears the mission
             // and the next one opens: MaxMission moves on.
@@ -135,6 +138,16 @@ namespace SolriVio.Tests
             }
             OperationCore.Instance.DoOfflineOperation(new OperationMoveMissionStep(3));
             PumpUntil(() => character.MaxMission == 1);
+
+            // Steps 1 and 2 share 40 experience and 840 money, the drop is one item 101, task 1 pays
+            // 100 experience and 500 money: 140 experience reach level 2 (70) and give 6 vitality back.
+            PumpUntil(() => character.Money == 840 + 500);
+            Assert.Equal(new[] { 2, 70, 15 - 6 + 6, 1 }, new[] { character.Level, character.Exp, character.Vitality, character.GetItemCount(101) });
+            lock (Program.World.Lock)
+            {
+                CharacterState state = Program.World.Find("mission-newcomer");
+                Assert.Equal(new[] { 2, 70, 840 + 500, 15, 1 }, new[] { state.Level, state.Exp, state.Money, state.Vitality, state.Count(101) });
+            }
         }
     }
 }

@@ -105,9 +105,15 @@ namespace SolriVio.GameServer
         /// <summary>The mission's monster steps but the boss's (the count CleanUp asks for).</summary>
         public int NormalMonsterSteps(int stage)
         {
+            return MonsterSteps(stage).Count(step => step != BossStep(stage));
+        }
+
+        /// <summary>MonsterSteps of the mission's map, none for an unknown mission.</summary>
+        public List<int> MonsterSteps(int stage)
+        {
             JsonElement? map = MissionMap(stage);
-            if (!map.HasValue || !map.Value.TryGetProperty("MonsterSteps", out JsonElement steps)) return 0;
-            return steps.EnumerateArray().Count(step => step.GetInt32() != BossStep(stage));
+            if (!map.HasValue || !map.Value.TryGetProperty("MonsterSteps", out JsonElement steps)) return new List<int>();
+            return steps.EnumerateArray().Select(step => step.GetInt32()).ToList();
         }
 
         private JsonElement? MissionMap(int stage)

@@ -38,6 +38,7 @@ namespace SolriVio.GameServer
         public List<int> OccupiedTitanSteps = new List<int>();
         public int TitanResetTimes;
         public int MaxEliteMission;
+        public int[] EliteGoalsCompleteInfo = new int[0];
         public Dictionary<int, int> EliteChallengeRecords = new Dictionary<int, int>();
         public Dictionary<int, int> EliteResetTimes = new Dictionary<int, int>();
     }
@@ -458,23 +459,30 @@ namespace SolriVio.GameServer
         /// <summary>
         /// VerifyEliteMissionCombatResult(stage, result, deaths, round): a win within the stage's
         /// Common.ChallengeTimesPerEliteMission costs Common.VitalityCostPerEliteMission, counts a
-        /// challenge, passes the stage (MaxEliteMission) and pays Formulas.CalcEliteMissionRewardExp
-        /// (EliteMissionBonus).
+        /// challenge, passes the stage (MaxEliteMission), meets its CompleteEliteMission goal (Goal1-3
+        /// of its EliteMissions row are indexes of EliteMission.goalType, that one 9; goal i is bit i
+        /// of EliteMissionGoalsCompleteInfo[stage]) and pays Formulas.CalcEliteMissionRewardExp
+        /// (EliteMissionBonus, which the client adds itself).
         /// </summary>
         private void onVerifyEliteMissionCombatResult(object[] args)
         {
+            int stage = (int)args[0], done = 0;
+            if (Character != null) Character.EliteChallengeRecords.TryGetValue(stage, out done);
+            bool counted = Character != null && (int)args[1] == (int)CombatResult.AttackerWin && done < world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0);
+            // The bonus comes first: the battlefield's reward panel opens on the verification with the bonus it holds.
+            var props = new Dictionary<RewardType, int> { { RewardType.Exp, Formulas.CalcEliteMissionRewardExp(stage) } };
+            if (counted) Send(EliteMissionBonus.Build(props, new Dictionary<int, int>()));
+            if (counted) give(props, true);
             verify((int)args[1], EliteMissionCombatVerifyResult.Build);
-            int stage = (int)args[0], done;
-            if (Character == null || (int)args[1] != (int)CombatResult.AttackerWin) return;
-            Character.EliteChallengeRecords.TryGetValue(stage, out done);
-            if (done >= world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0)) return;
+            if (!counted) return;
             Character.EliteChallengeRecords[stage] = done + 1;
             Character.Vitality -= Math.Min(Character.Vitality, world.Configs.Value("Common", "VitalityCostPerEliteMission", 0));
             Character.MaxEliteMission = Math.Max(Character.MaxEliteMission, stage + 1);
-            var props = new Dictionary<RewardType, int> { { RewardType.Exp, Formulas.CalcEliteMissionRewardExp(stage) } };
-            info("Vitality", Character.Vitality, "MaxEliteMission", Character.MaxEliteMission);
-            Send(EliteMissionBonus.Build(props, new Dictionary<int, int>()));
-            give(props);
+            JsonElement row = world.Configs.Rows("EliteMissions").FirstOrDefault(r => GameConfigs.Int(r, "Stage", -1) == stage);
+            int[] goals = new[] { 1, 2, 3 }.Select(n => row.ValueKind == JsonValueKind.Object ? GameConfigs.Int(row, "Goal" + n, 0) : 0).Where(goal => goal > 0).ToArray();
+            if (Character.EliteGoalsCompleteInfo.Length <= stage) Array.Resize(ref Character.EliteGoalsCompleteInfo, stage + 1);
+            for (int i = 0; i < goals.Length; i++) if (goals[i] == 9) Character.EliteGoalsCompleteInfo[stage] |= 1 << i;
+            info("Vitality", Character.Vitality, "MaxEliteMission", Character.MaxEliteMission, "EliteMissionGoalsCompleteInfo", Character.EliteGoalsCompleteInfo);
         }
 
         /// <summary>
@@ -518,7 +526,7 @@ namespace SolriVio.GameServer
             info("Vitality", Character.Vitality);
             Send(CleanUpEliteMissionResult.Build(stage, times, props, new Dictionary<int, int>()));
             trace("CleanUpEliteMissionResult", stage + " x" + times);
-            give(props);
+            give(props, true);
         }
 
         #endregion

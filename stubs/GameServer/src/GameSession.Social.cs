@@ -66,8 +66,11 @@ namespace SolriVio.GameServer
             Send(SolriVio.Message.MailInfo.Build(mail.UID, mail.Title, mail.Content, mail.Time, mail.PropRewards, mail.ItemRewards, mail.Status));
         }
 
-        /// <summary>Adds the rewards to the character and sends the changed fields.</summary>
-        private void give(Dictionary<RewardType, int> rewards)
+        /// <summary>
+        /// Adds the rewards to the character and sends the changed fields. credited: the client added
+        /// them itself (Character.doPropBonus), its experience raising its level too.
+        /// </summary>
+        private void give(Dictionary<RewardType, int> rewards, bool credited = false)
         {
             List<object> fields = new List<object>();
             foreach (KeyValuePair<RewardType, int> reward in rewards)
@@ -76,13 +79,72 @@ namespace SolriVio.GameServer
                 {
                     case RewardType.Money: Character.Money += reward.Value; fields.AddRange(new object[] { "Money", Character.Money }); break;
                     case RewardType.Gem: Character.Gem += reward.Value; fields.AddRange(new object[] { "Gem", Character.Gem }); break;
-                    case RewardType.Exp: Character.Exp += reward.Value; fields.AddRange(new object[] { "Exp", Character.Exp }); break;
+                    case RewardType.Exp: addExp(reward.Value, credited); fields.AddRange(new object[] { "Exp", Character.Exp }); break;
                     case RewardType.Vitality: Character.Vitality += reward.Value; fields.AddRange(new object[] { "Vitality", Character.Vitality }); break;
                     case RewardType.Honor: Character.Honor += reward.Value; fields.AddRange(new object[] { "Honor", Character.Honor }); break;
                     case RewardType.StrengthOfFaith: Character.StrengthOfFaith += reward.Value; fields.AddRange(new object[] { "StrengthOfFaith", Character.StrengthOfFaith }); break;
                 }
             }
             if (fields.Count > 0) Send(SolriVio.Message.CharacterInfo.Build(fields.ToArray()));
+        }
+
+        /// <summary>
+        /// Experience: each time it reaches MaxExp, below Common.MaxCharacterLevel, that much is spent
+        /// and the level rises by setLevel, announced unless the client raised it itself (credited).
+        /// </summary>
+        private void addExp(int amount, bool credited)
+        {
+            Character.Exp += amount;
+            int level = Character.Level;
+            while (level < world.Configs.Value("Common", "MaxCharacterLevel", level) && Character.Exp >= Formulas.CalcExpCostForLevelUp(level + 1))
+                Character.Exp -= Formulas.CalcExpCostForLevelUp(++level);
+            if (level != Character.Level) setLevel(level, !credited);
+        }
+
+        /// <summary>
+        /// The level, from experience or the GM level command: each level gained gives back
+        /// Formulas.CalcRecoverVitalityWhenUpgrade vitality (the level-up panel's recovery);
+        /// CharacterLevelChanged (the client's level-up) when announced, and the new MaxExp.
+        /// </summary>
+        private void setLevel(int level, bool announce)
+        {
+            for (int gained = Character.Level + 1; gained <= level; gained++) Character.Vitality += Formulas.CalcRecoverVitalityWhenUpgrade(gained);
+            Character.Level = level;
+            if (announce) Send(CharacterLevelChanged.Build(level));
+            Send(SolriVio.Message.CharacterInfo.Build("MaxExp", Character.MaxExp, "Vitality", Character.Vitality));
+            trace("CharacterLevelChanged, CharacterInfo", "level " + level + (announce ? string.Empty : " (raised by the client)"));
+            refreshAchievements();
+        }
+
+        /// <summary>
+        /// Vitality below Formulas.CalcMaxVitality(level) comes back by one every
+        /// Common.VitalityRecoverPeriod seconds from when it fell below; a change goes out with the
+        /// milliseconds to the next point (VitalityRecoveringDuration, the main button's clock).
+        /// Checked each second, and at login (send: the fields go out unchanged too).
+        /// </summary>
+        private void recoverVitality(bool send)
+        {
+            if (Character == null) return;
+            int period = world.Configs.Value("Common", "VitalityRecoverPeriod", 0), max = Formulas.CalcMaxVitality(Character.Level);
+            if (Character.Vitality >= max || period <= 0) Character.VitalityClock = DateTime.MinValue;
+            else
+            {
+                if (Character.VitalityClock == DateTime.MinValue)
+                {
+                    Character.VitalityClock = DateTime.Now;
+                    send = true;
+                }
+                int points = (int)((DateTime.Now - Character.VitalityClock).TotalSeconds / period);
+                if (points > 0)
+                {
+                    Character.Vitality = Math.Min(max, Character.Vitality + points);
+                    Character.VitalityClock = Character.VitalityClock.AddSeconds(points * period);
+                    send = true;
+                }
+            }
+            if (!send) return;
+            float left = Character.Vitality < max ? (float)(Character.VitalityClock.AddSeconds(period) - DateTime.Now).TotalMilliseconds : 0f;
+            info("Vitality", Character.Vitality, "VitalityRecoveringDuration", left);
         }
 
         #region Mail
@@ -334,9 +396,7 @@ namespace SolriVio.GameServer
                     break;
                 case "level":
                     if (!int.TryParse(rest, out n) || n < 1) { reply = "usage: level N"; break; }
-                    Character.Level = n;
-                    Send(CharacterLevelChanged.Build(n));
-                    refreshAchievements();
+                    setLevel(n, true);
                     reply = "level " + n;
                     break;
                 case "mail":

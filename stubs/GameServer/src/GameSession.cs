@@ -21,7 +21,7 @@ namespace SolriVio.GameServer
         private readonly World world;
         private readonly Stream stream;
         private readonly Dictionary<Type, Action<object[]>> handlers;
-        private Timer pingTimer;
+        private Timer pingTimer, vitalityTimer;
         private DateTime lastReply = DateTime.Now;
         private readonly Random random = new Random();
 
@@ -178,6 +178,7 @@ namespace SolriVio.GameServer
             finally
             {
                 if (pingTimer != null) pingTimer.Dispose();
+                if (vitalityTimer != null) vitalityTimer.Dispose();
                 lock (world.Lock)
                 {
                     if (Character != null)
@@ -340,12 +341,17 @@ namespace SolriVio.GameServer
             Send(CharacterInfoEnd.Build());
             pushAdventureInfo();
             sendSocialInfo();
+            recoverVitality(true);
+            if (character.CurrentMission >= 0) sendStepRewards();
+            Send(EliteMissionChallengeRecords.Build(character.EliteChallengeRecords));
+            Send(EliteMissionResetTimes.Build(character.EliteResetTimes));
             Send(LoginCharacterResult.Build(LoginErrorCode.Success));
             trace("CharacterUIDInfo, CharacterInfo, CharacterInfoEnd, LoginCharacterResult", character.UID + " " + character.Name);
 
             if (pingTimer == null)
             {
                 pingTimer = new Timer(_ => ping(), null, PingSeconds * 1000, PingSeconds * 1000);
+                vitalityTimer = new Timer(_ => { lock (world.Lock) recoverVitality(false); }, null, 1000, 1000);
             }
         }
 
@@ -410,7 +416,11 @@ namespace SolriVio.GameServer
 
         #region Mission
 
-        /// <summary>MissionStart(stage): the character stands on the first step of the stage's map.</summary>
+        /// <summary>
+        /// MissionStart(stage): the character stands on the first step of the stage's map; the
+        /// mission's Drop items are its drops, and its monster steps share
+        /// Formulas.CalcTotalMissionStepReward of experience and money (the last the rest).
+        /// </summary>
         private void onMissionStart(object[] args)
         {
             if (Character == null) return;
@@ -420,8 +430,23 @@ namespace SolriVio.GameServer
             Character.OccupiedSteps.Clear();
             Character.GoalProgress.Clear();
             if (Character.CurrentStep >= 0) Character.OccupiedSteps.Add(Character.CurrentStep);
+            JsonElement? row = world.Configs.Mission(stage);
+            Character.MissionDropRewards = row.HasValue ? row.Value.GetProperty("Drop").EnumerateArray().Select(d => d.GetInt32()).ToArray() : new int[0];
+            Character.IsStepRewardTaken = false;
+            Character.StepRewards.Clear();
+            List<int> steps = world.Configs.MonsterSteps(stage);
+            foreach (RewardType type in new[] { RewardType.Exp, RewardType.Money })
+            {
+                int total = Formulas.CalcTotalMissionStepReward(type, stage);
+                for (int i = 0; i < steps.Count; i++)
+                {
+                    if (!Character.StepRewards.ContainsKey(steps[i])) Character.StepRewards[steps[i]] = new Dictionary<RewardType, int>();
+                    Character.StepRewards[steps[i]][type] = i < steps.Count - 1 ? total / steps.Count : total - (steps.Count - 1) * (total / steps.Count);
+                }
+            }
             Send(ResetMissionProgress.Build());
             Send(SolriVio.Message.CharacterInfo.Build(Character.MissionFields()));
+            sendStepRewards();
             Send(MissionStart.Build(stage));
             trace("ResetMissionProgress, CharacterInfo, MissionStart", "mission " + stage + " step " + Character.CurrentStep);
         }
@@ -436,6 +461,7 @@ namespace SolriVio.GameServer
             if (Character == null || Character.CurrentMission < 0) return;
             Character.CurrentStep = step;
             if (!Character.OccupiedSteps.Contains(step)) Character.OccupiedSteps.Add(step);
+            takeStepRewards(step);
             int mission = Character.CurrentMission;
             if (step == world.Configs.FinalStep(mission) && Character.MaxMission <= mission)
             {
@@ -447,6 +473,34 @@ namespace SolriVio.GameServer
             if (step != world.Configs.FinalStep(mission)) return;
             CountDailyTask(DailyTaskType.CompleteMissionTimes);
             completeMissionGoals(mission);
+        }
+
+        private void sendStepRewards()
+        {
+            Send(MissionStepRewardsInfoStart.Build());
+            foreach (var rewards in Character.StepRewards) Send(MissionStepRewardsInfo.Build(rewards.Key, rewards.Value));
+        }
+
+        /// <summary>
+        /// A step's rewards, as the client takes them itself (Character.MoveMissionStep): the first
+        /// taken also pays Common.VitalityCostPerMission. The final step gives the drops
+        /// (MissionDropEquipMats: the client adds one of each).
+        /// </summary>
+        private void takeStepRewards(int step)
+        {
+            Dictionary<RewardType, int> rewards;
+            if (Character.StepRewards.Remove(step, out rewards))
+            {
+                if (!Character.IsStepRewardTaken) Character.Vitality -= world.Configs.Value("Common", "VitalityCostPerMission", 0);
+                Character.IsStepRewardTaken = true;
+                give(rewards, true);
+                trace("step " + step + " rewards taken", string.Join(", ", rewards) + ", Vitality " + Character.Vitality);
+            }
+            if (step != world.Configs.FinalStep(Character.CurrentMission) || Character.MissionDropRewards.Length == 0) return;
+            foreach (int item in Character.MissionDropRewards) Character.Items[item] = Character.Count(item) + 1;
+            Send(MissionDropEquipMats.Build());
+            trace("MissionDropEquipMats", string.Join(",", Character.MissionDropRewards));
+            Character.MissionDropRewards = new int[0];
         }
 
         /// <summary>The heroes a formation holds (BaseFormationPanel checks it before placing one): the character, and
@@ -541,23 +595,31 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// RequestMissionBonus: one reward per box of MissionRewardPanel (three), money of one to
-        /// three times Formulas.CalcBaseMoneyForMissionRewards; the drawn one is given, and the mission ends.
+        /// RequestMissionBonus: one reward per box of MissionRewardPanel (three), the mission's
+        /// ChestDrops that are the goddess's tear (RewardType.TearOfGoddess, the only item a box
+        /// shows) first, then money of one, two, three times Formulas.CalcBaseMoneyForMissionRewards;
+        /// the drawn one is given, and the mission ends.
         /// </summary>
         private void onRequestMissionBonus(object[] args)
         {
             if (Character == null) return;
             int baseMoney = Formulas.CalcBaseMoneyForMissionRewards();
-            int[] contents = { (int)RewardType.Money, baseMoney, (int)RewardType.Money, 2 * baseMoney, (int)RewardType.Money, 3 * baseMoney };
-            int resultIndex = random.Next(contents.Length / 2);
-            Character.Money += contents[2 * resultIndex + 1];
-            Send(MissionBonus.Build(resultIndex, contents));
-            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            JsonElement? row = world.Configs.Mission(Character.CurrentMission);
+            List<int> tears = world.Configs.Rows("Items").Where(r => GameConfigs.Int(r, "Type", -1) == (int)ItemType.TearOfGoddess).Select(r => GameConfigs.Int(r, "Id", -1)).ToList();
+            List<int> contents = (row.HasValue ? row.Value.GetProperty("ChestDrops").EnumerateArray().Select(d => d.GetInt32()) : new int[0])
+                .Where(tears.Contains).Take(3).SelectMany(item => new[] { (int)RewardType.TearOfGoddess, 1 }).ToList();
+            for (int times = 1; contents.Count < 6; times++) contents.AddRange(new[] { (int)RewardType.Money, times * baseMoney });
+            int resultIndex = random.Next(contents.Count / 2);
+            if (contents[2 * resultIndex] == (int)RewardType.TearOfGoddess) setItem(tears[0], Character.Count(tears[0]) + 1);
+            else give(new Dictionary<RewardType, int> { { RewardType.Money, contents[2 * resultIndex + 1] } });
+            Send(MissionBonus.Build(resultIndex, contents.ToArray()));
             // The chest ends the mission: no mission is in progress any more.
             Character.CurrentMission = Character.CurrentStep = -1;
             Character.OccupiedSteps.Clear();
+            Character.StepRewards.Clear();
+            Character.IsStepRewardTaken = false;
             Send(ResetMissionProgress.Build());
-            trace("MissionBonus, CharacterInfo, ResetMissionProgress", "box " + resultIndex + ", Money " + Character.Money);
+            trace("MissionBonus, ResetMissionProgress", "box " + resultIndex + ": " + (RewardType)contents[2 * resultIndex] + " " + contents[2 * resultIndex + 1]);
         }
 
         #endregion

@@ -25,6 +25,8 @@ namespace SolriVio.GameServer
         /// <summary>Item id to count, as the client's Items and UpdateItem hold them.</summary>
         public Dictionary<int, int> Items = new Dictionary<int, int>();
         public int Vitality;
+        /// <summary>When the vitality below its maximum started its current point's period, DateTime.MinValue at the maximum.</summary>
+        public DateTime VitalityClock = DateTime.MinValue;
         public int HonorLv;
         public int MaxMission;
         public int CurrentMission = -1;
@@ -32,6 +34,10 @@ namespace SolriVio.GameServer
         public List<int> OccupiedSteps = new List<int>();
         public Dictionary<string, int> GoalProgress = new Dictionary<string, int>();
         public int[] GoalsCompleteInfo = new int[0];
+        /// <summary>The started mission's step rewards not yet taken, whether one was taken (its vitality paid), and its drops.</summary>
+        public Dictionary<int, Dictionary<RewardType, int>> StepRewards = new Dictionary<int, Dictionary<RewardType, int>>();
+        public bool IsStepRewardTaken;
+        public int[] MissionDropRewards = new int[0];
         public Dictionary<string, int> FormationForMission;
         public string LastLoginMac;
         public int WorldChatMsgSendTimes;
@@ -60,8 +66,9 @@ namespace SolriVio.GameServer
         {
             return new object[] { "Name", Name, "Level", Level, "StarLevel", StarLevel }.Concat(MissionFields()).Concat(new object[]
             {
-                "VipLevel", VipLevel, "Exp", Exp, "MaxExp", Formulas.CalcExpCostForLevelUp(Level + 1), "Money", Money, "Gem", Gem,
-                "Vitality", Vitality, "WorldChatMsgSendTimes", WorldChatMsgSendTimes,
+                "VipLevel", VipLevel, "Exp", Exp, "MaxExp", MaxExp, "Money", Money, "Gem", Gem,
+                "Vitality", Vitality, "WorldChatMsgSendTimes", WorldChatMsgSendTimes, "CanTakeHonorReward", CanTakeHonorReward,
+                "MaxEliteMission", MaxEliteMission, "EliteMissionGoalsCompleteInfo", EliteGoalsCompleteInfo,
                 "CompletedNewbieGuides", CompletedNewbieGuides.ToArray(), "HonorLv", HonorLv, "Surface", Surface
             }).ToArray();
         }
@@ -71,8 +78,15 @@ namespace SolriVio.GameServer
             return new object[]
             {
                 "MaxMission", MaxMission, "CurrentMission", CurrentMission, "CurrentStep", CurrentStep,
-                "OccupiedSteps", OccupiedSteps.ToArray(), "GoalsCompleteInfo", GoalsCompleteInfo
+                "OccupiedSteps", OccupiedSteps.ToArray(), "GoalsCompleteInfo", GoalsCompleteInfo,
+                "IsStepRewardTaken", IsStepRewardTaken, "MissionDropRewards", MissionDropRewards
             };
+        }
+
+        /// <summary>The experience the next level costs (Formulas.CalcExpCostForLevelUp takes the level to reach).</summary>
+        public int MaxExp
+        {
+            get { return Formulas.CalcExpCostForLevelUp(Level + 1); }
         }
     }
 
