@@ -1261,7 +1261,7 @@ namespace SolriVio.Client
                 // MaxExp is recomputed for the new level before the loop checks again.
                 // RefreshLevel runs before this line, so its listeners still see the previous
                 // MaxExp.
-                MaxExp = Formulas.CalcExpCostForLevelUp(Level + 1);
+                MaxExp = Formulas.CalcExpCostForLevelUp(Level);
             }
         }
         #endregion

@@ -284,12 +284,12 @@ namespace SolriVio.Tests
             Request(VerifyEliteMissionCombatResult.Build(0, (int)CombatResult.AttackerWin, 0, 4), EliteMissionCombatVerifyResult.Build(true));
             Request(CleanUpEliteMission.Build(0, 2), CleanUpEliteMissionResult.Build(0, 0, new System.Collections.Generic.Dictionary<RewardType, int>(), new System.Collections.Generic.Dictionary<int, int>()));
             Assert.Equal(2, Me.EliteMissionChallengeRecords[0]);
-            // The sweeps' and the win's experience reach level 6, which gives vitality back.
-            Assert.Equal(6, Me.Level);
-            Assert.Equal(112 - 2 * 6 - 3 * 12 + Formulas.CalcRecoverVitalityWhenUpgrade(6), Me.Vitality);
             // All three challenges are used; bought times clear them for 20 gems.
             Request(CleanUpEliteMission.Build(0, 1), null);
             Request(BuyEliteMissionChallengeTimes.Build(0), BuyEliteMissionChallengeTimesResult.Build(0, true));
+            // The win's and the sweeps' experience reach level 7, each level giving vitality back.
+            Assert.Equal(7, Me.Level);
+            Assert.Equal(112 - 2 * 6 - 3 * 12 + Formulas.CalcRecoverVitalityWhenUpgrade(6) + Formulas.CalcRecoverVitalityWhenUpgrade(7), Me.Vitality);
             Assert.False(Me.EliteMissionChallengeRecords.ContainsKey(0));
             Assert.Equal(0, Me.Gem);
         }

@@ -140,13 +140,13 @@ namespace SolriVio.Tests
             PumpUntil(() => character.MaxMission == 1);
 
             // Steps 1 and 2 share 40 experience and 840 money, the drop is one item 101, task 1 pays
-            // 100 experience and 500 money: 140 experience reach level 2 (70) and give 6 vitality back.
+            // 100 experience and 500 money: 140 experience reach level 3 (50, then 70) with 20 left and give 6 vitality back per level.
             PumpUntil(() => character.Money == 840 + 500);
-            Assert.Equal(new[] { 2, 70, 15 - 6 + 6, 1 }, new[] { character.Level, character.Exp, character.Vitality, character.GetItemCount(101) });
+            Assert.Equal(new[] { 3, 20, 15 - 6 + 2 * 6, 1 }, new[] { character.Level, character.Exp, character.Vitality, character.GetItemCount(101) });
             lock (Program.World.Lock)
             {
                 CharacterState state = Program.World.Find("mission-newcomer");
-                Assert.Equal(new[] { 2, 70, 840 + 500, 15, 1 }, new[] { state.Level, state.Exp, state.Money, state.Vitality, state.Count(101) });
+                Assert.Equal(new[] { 3, 20, 840 + 500, 21, 1 }, new[] { state.Level, state.Exp, state.Money, state.Vitality, state.Count(101) });
             }
         }
     }

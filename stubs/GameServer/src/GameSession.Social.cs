@@ -96,8 +96,8 @@ namespace SolriVio.GameServer
         {
             Character.Exp += amount;
             int level = Character.Level;
-            while (level < world.Configs.Value("Common", "MaxCharacterLevel", level) && Character.Exp >= Formulas.CalcExpCostForLevelUp(level + 1))
-                Character.Exp -= Formulas.CalcExpCostForLevelUp(++level);
+            while (level < world.Configs.Value("Common", "MaxCharacterLevel", level) && Character.Exp >= Formulas.CalcExpCostForLevelUp(level))
+                Character.Exp -= Formulas.CalcExpCostForLevelUp(level++);
             if (level != Character.Level) setLevel(level, !credited);
         }
 

@@ -83,10 +83,10 @@ namespace SolriVio.GameServer
             };
         }
 
-        /// <summary>The experience the next level costs (Formulas.CalcExpCostForLevelUp takes the level to reach).</summary>
+        /// <summary>The experience the next level costs (Formulas.CalcExpCostForLevelUp takes the level left, as Character.addExp reads it).</summary>
         public int MaxExp
         {
-            get { return Formulas.CalcExpCostForLevelUp(Level + 1); }
+            get { return Formulas.CalcExpCostForLevelUp(Level); }
         }
     }
 
