@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using SolriVio.Client;
 using SolriVio.Client.Olympus;
 using UnityEngine;
 using Xunit;
@@ -57,6 +61,34 @@ namespace SolriVio.Tests
                 gui.OnPreGUIPanelAppear -= appeared.Add;
                 gui.OnGUIPanelDisappear -= disappeared.Add;
                 gui.ResetGUIs();
+            }
+        }
+
+        /// <summary>
+        /// The shipped MainGame view's ResourceAcquirePanel with the behaviour GUIResource puts on it: its way items
+        /// are AcquireWay names (Awake parses them), every resource a panel may find short has its ways
+        /// (ResourceAcquireWay) with an item for one at least, and each close pops the request it showed.
+        /// </summary>
+        [Fact]
+        public void EveryShortResourceShowsItsTextAndAWayToGetIt()
+        {
+            TestConfig.Use("ResourceAcquireWay", File.ReadAllText(Path.Combine(TestConfig.Dir, "ResourceAcquireWay.json")));
+            ResourceAcquireCore.Instance.Init();
+            string bundle = Path.Combine(Path.GetDirectoryName(TestConfig.Dir), "GUIs", "MainGame.unity3d");
+            var mainGame = (GameObject)new WWW("file://" + bundle).assetBundle.Load("MainGame", typeof(GameObject));
+            var panel = (GameObject)UnityEngine.Object.Instantiate(mainGame.transform.Find("ResourceAcquirePanel").gameObject);
+            panel.transform.parent = new GameObject("GUI").AddComponent<UIRoot>().transform;
+            var behaviour = panel.AddComponent<ResourceAcquirePanelGUIBehaviour>();
+            panel.SetActive(true);
+            GameObjectRef refs = panel.GetComponent<GameObjectRef>();
+            foreach (var resource in Enum.GetValues(typeof(SolriVio.Base.Resource)).Cast<SolriVio.Base.Resource>().Skip(1))
+            {
+                behaviour.SetLackingResource(resource);
+                behaviour.Init();
+                Assert.EndsWith("不足", refs["Label_ResourceName"].GetComponent<UILabel>().text);
+                Assert.Contains(refs["WayItems"].transform.Cast<Transform>(), way => way.gameObject.activeSelf);
+                behaviour.Dispose();
+                Assert.Equal(0, behaviour.MultipleInstanceTimes);
             }
         }
     }
