@@ -53,4 +53,15 @@ public class UILabel : UIWidget
 			return new Vector2(widest, lines.Length * fontSize);
 		}
 	}
+
+	/// <summary>
+	/// As NGUI's label (resizing freely): whole units, and the widget takes its printed size.
+	/// </summary>
+	public override void MakePixelPerfect()
+	{
+		base.MakePixelPerfect();
+		Vector2 size = printedSize;
+		width = Mathf.RoundToInt(size.x);
+		height = Mathf.RoundToInt(size.y);
+	}
 }
