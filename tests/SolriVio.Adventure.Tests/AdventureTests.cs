@@ -224,7 +224,7 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void TheGodTrialOfTheDayComesAtLoginAndAFightCountsItsDamage()
+        public void TheGodTrialOfTheDayComesAtLoginAndAFightCountsItsDamageWithTheFirstFree()
         {
             Login("adv-godtrial", c => c.Vitality = 20);
             Assert.Equal(1, Me.GodTrialGoddessId);
@@ -239,6 +239,11 @@ namespace SolriVio.Tests
             Assert.Equal(14, Me.Vitality);
         }
 
+            // The day's first fight is free (IsFirstGodTrialChallenge); the next costs GodTrialCommon.VitalityCost.
+            Assert.Equal(20, Me.Vitality);
+            Request(VerifyGodTrialCombatResult.Build((int)CombatResult.AttackerWin, 999, 0, 3), CharacterInfo.Build());
+            Assert.Equal(2, Me.GodTrialChallengeTimes);
+            Assert.Equal(1234, Me.GodTrialTopDamage);
         [Fact]
         public void TitanInfoPlacesTheCharacterOnTheMapsFirstStepAndOnlyBeatenStepsAreHeld()
         {

@@ -348,7 +348,7 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// VerifyGodTrialCombatResult(result, damage, deaths, round): a fight within
-        /// GodTrialCommon.GodTrialChallengeTimes costs its VitalityCost and pays experience for
+        /// GodTrialCommon.GodTrialChallengeTimes costs its VitalityCost (the first of the day none) and pays experience for
         /// the damage (Formulas.CalcGodTrialRewardExp); GodTrialCombatEnd(damage) follows.
         /// </summary>
         private void onVerifyGodTrialCombatResult(object[] args)
@@ -356,9 +356,9 @@ namespace SolriVio.GameServer
             verify((int)args[0], GodTrialCombatVerifyResult.Build);
             int damage = (int)args[1];
             if (Character == null || Character.GodTrialTimes >= world.Configs.Value("GodTrialCommon", "GodTrialChallengeTimes", 0)) return;
-            Character.GodTrialTimes++;
+            // The day's first fight is free, as GodTrialInfo tells the client (IsFirstGodTrialChallenge).
+            if (Character.GodTrialTimes++ > 0) Character.Vitality -= Math.Min(Character.Vitality, world.Configs.Value("GodTrialCommon", "VitalityCost", 0));
             Character.GodTrialTopDamage = Math.Max(Character.GodTrialTopDamage, damage);
-            Character.Vitality -= Math.Min(Character.Vitality, world.Configs.Value("GodTrialCommon", "VitalityCost", 0));
             Character.Exp += Formulas.CalcGodTrialRewardExp(damage);
             Send(GodTrialCombatEnd.Build(damage));
             info("Vitality", Character.Vitality, "Exp", Character.Exp);
