@@ -188,12 +188,13 @@ namespace SolriVio.Tests
             Login("adv-expedition", c => { });
             Request(ExpeditionStart.Build(), ExpeditionStart.Build());
             Assert.Equal(0, Me.CurrentExpedition);
-            Assert.Equal("Forest01", Me.CurrentExpeditionMap);
+            Assert.Equal("Expedition02", Me.CurrentExpeditionMap);
 
             int faith = -1;
             Me.OnExpeditionBonus += f => faith = f;
-            // Step 3 is Forest01's final step; the bonus before it has no answer.
-            Request(RequestExpeditionBonus.Build(), null);
+            // Step 3 is Expedition02's final step; the bonus before it is none.
+            Request(RequestExpeditionBonus.Build(), ExpeditionBonus.Build(0));
+            Assert.Equal(0, faith);
             Request(ExpeditionMoveStep.Build(3), null);
             Request(RequestExpeditionBonus.Build(), CharacterInfo.Build());
             Assert.Equal(100, faith);

@@ -220,13 +220,18 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// RequestExpeditionBonus: once the map's final step is held, the stage's strength of faith
-        /// (Expedition.ExpeditionRewardTimes x the step reward) is given and the next stage opens.
+        /// (Expedition.ExpeditionRewardTimes x the step reward) is given and the next stage opens;
+        /// before it, the bonus is none (ExpeditionBonus(0) ends the client's operation).
         /// </summary>
         private void onRequestExpeditionBonus(object[] args)
         {
             if (Character == null || Character.CurrentExpedition <= Character.MaxRewardedExpedition) return;
             JsonElement? mapRow = world.Configs.Rows("MissionMaps").Where(r => GameConfigs.Str(r, "MapName") == Character.CurrentExpeditionMap).Cast<JsonElement?>().FirstOrDefault();
-            if (!mapRow.HasValue || !Character.OccupiedExpeditionSteps.Contains(GameConfigs.Int(mapRow.Value, "FinalStep", -1))) return;
+            if (!mapRow.HasValue || !Character.OccupiedExpeditionSteps.Contains(GameConfigs.Int(mapRow.Value, "FinalStep", -1)))
+            {
+                Send(ExpeditionBonus.Build(0));
+                return;
+            }
             int faith = world.Configs.Value("Expedition", "ExpeditionRewardTimes", 1)
                 * (world.Configs.Value("Expedition", "StepRewardBase", 0) + Character.CurrentExpedition * world.Configs.Value("Expedition", "StepRewardTimes", 0));
             Character.StrengthOfFaith += faith;
