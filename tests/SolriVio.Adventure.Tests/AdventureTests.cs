@@ -37,12 +37,12 @@ namespace SolriVio.Tests
         }
 
         // The login tests' start: configs and cores that a logged-in Character reads, message registries,
-        // and the cores the titan fields read (the map's steps, the unlocks), from the shipped tables.
+        // and the cores the titan fields read (the map's steps, the unlocks, the opponent's role), from the shipped tables.
         static AdventureTests()
         {
             TestStart.Login();
             if (TitanCore.Instance.TitanConfig != null) return;
-            foreach (string table in new[] { "Missions", "MissionMaps", "MissionEnemyGroups", "MissionGoalTypes", "MissionEvents", "Titan", "TitanEvents", "ModuleUnlocks", "DragonCommon", "DragonInfos", "GodTrialCommon" })
+            foreach (string table in new[] { "Missions", "MissionMaps", "MissionEnemyGroups", "MissionGoalTypes", "MissionEvents", "Titan", "TitanEvents", "ModuleUnlocks", "DragonCommon", "DragonInfos", "GodTrialCommon", "CharacterRoles", "AbilityTemplates" })
             {
                 TestConfig.Use(table, System.IO.File.ReadAllText(System.IO.Path.Combine(TestConfig.Dir, table + ".json")));
             }
@@ -51,6 +51,8 @@ namespace SolriVio.Tests
             ModuleUnlockCore.Instance.Init();
             DragonCore.Instance.Init();
             GodTrialCore.Instance.Init();
+            RoleCore.Instance.Init();
+            AbilityCore.Instance.Init();
         }
 
         private readonly NetworkStream stream;
@@ -237,14 +239,14 @@ namespace SolriVio.Tests
             Assert.Equal(1234, damage);
             Assert.Equal(1, Me.GodTrialChallengeTimes);
             Assert.Equal(1234, Me.GodTrialTopDamage);
-            Assert.Equal(14, Me.Vitality);
-        }
-
             // The day's first fight is free (IsFirstGodTrialChallenge); the next costs GodTrialCommon.VitalityCost.
             Assert.Equal(20, Me.Vitality);
             Request(VerifyGodTrialCombatResult.Build((int)CombatResult.AttackerWin, 999, 0, 3), CharacterInfo.Build());
             Assert.Equal(2, Me.GodTrialChallengeTimes);
             Assert.Equal(1234, Me.GodTrialTopDamage);
+            Assert.Equal(14, Me.Vitality);
+        }
+
         [Fact]
         public void TitanInfoPlacesTheCharacterOnTheMapsFirstStepAndOnlyBeatenStepsAreHeld()
         {
@@ -263,6 +265,31 @@ namespace SolriVio.Tests
             Request(VerifyTitanCombatResult.Build(2, (int)CombatResult.DrawGame, 3, 3, 5, consumes), TitanCombatVerifyResult.Build(true));
             Request(RequestTitanInfo.Build(), TitanInfoEnd.Build());
             Assert.Equal(new[] { 0, 2 }, Me.OccupiedTitanSteps);
+        }
+
+        [Fact]
+        public void ATitanOpponentIsAnotherCharacterAndBeatingItPaysOnItsStep()
+        {
+            Login("adv-titan-fight", c => { c.Money = 0; world.Create("adv-titan-other", "adv-titan-other", (int)RoleType.Assassin, out _); });
+            Request(RequestTitanInfo.Build(), TitanInfoEnd.Build());
+            Assert.True(Me.TitanConsume.Alive);
+            Assert.NotNull(Me.FormationForTitan);
+
+            Request(RequestTitanOpponent.Build(), TitanOpponentConsumeInfo.Build("", new SolriVio.Base.TitanConsumeInfo()));
+            TitanCharacter opponent = Me.TitanOpponent;
+            Assert.NotEqual(Me.UID, opponent.UID);
+            Assert.Equal(2, opponent.FormationForPVPGuard[opponent.UID]);
+            Assert.NotEmpty(opponent.SkillsInfo);
+            Assert.True(opponent.TotalHp > 0 && opponent.TitanConsume.Alive);
+
+            // The first opponent beaten is told its reward (Formulas.CalcTitanMoneyReward(1), 20000 +- 10%) before the verify
+            // result, and the server pays it when the hero reaches the step, as the client does.
+            var consumes = new System.Collections.Generic.Dictionary<string, SolriVio.Base.TitanConsumeInfo> { { opponent.UID, new SolriVio.Base.TitanConsumeInfo { LostHp = opponent.TotalHp, Alive = false } } };
+            Request(VerifyTitanCombatResult.Build(1, (int)CombatResult.AttackerWin, 0, 1, 4, consumes), TitanCombatVerifyResult.Build(true));
+            int reward = Me.TitanPropRewards[RewardType.Money];
+            Assert.InRange(reward, 18000, 22000);
+            Request(TitanMoveStep.Build(1), CharacterInfo.Build());
+            Assert.Equal(reward, Me.Money);
         }
 
         [Fact]

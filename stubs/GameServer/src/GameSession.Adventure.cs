@@ -37,6 +37,11 @@ namespace SolriVio.GameServer
         public int CurrentTitanStep = -1;
         public List<int> OccupiedTitanSteps = new List<int>();
         public int TitanResetTimes;
+        /// <summary>The UID of the opponent met on the titan map (null: none), the HP and rage left of both sides' fighters, the reward of the last beaten opponent until its step is reached.</summary>
+        public string TitanOpponent;
+        public Dictionary<string, Base.TitanConsumeInfo> TitanConsumes = new Dictionary<string, Base.TitanConsumeInfo>();
+        public Dictionary<RewardType, int> TitanRewards = new Dictionary<RewardType, int>();
+        public int Feat;
         public int MaxEliteMission;
         public Dictionary<int, int> EliteChallengeRecords = new Dictionary<int, int>();
         public Dictionary<int, int> EliteResetTimes = new Dictionary<int, int>();
@@ -375,7 +380,9 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// RequestTitanInfo: the titan fields, the character on the first step of Titan.MapName
-        /// until the progress is reset, then TitanInfoEnd.
+        /// until the progress is reset; the titan formation, what its own side has left
+        /// (TitanConsumeInfo of the character and its pets) and the opponent met on the map, if
+        /// any; then TitanInfoEnd.
         /// </summary>
         private void onRequestTitanInfo(object[] args)
         {
@@ -383,7 +390,12 @@ namespace SolriVio.GameServer
             if (Character.CurrentTitanStep < 0) startTitan();
             info("MaxTitanResetTimes", world.Configs.Value("Titan", "MaxResetTimesPerDay", 0), "TitanResetTimes", Character.TitanResetTimes,
                 "CurrentTitanStep", Character.CurrentTitanStep, "OccupiedTitanSteps", Character.OccupiedTitanSteps.ToArray(),
-                "TitanRewardTakenSteps", new int[0], "IsFirstTitanCombat", Character.OccupiedTitanSteps.Count <= 1, "TitanProgress", Character.OccupiedTitanSteps.Count - 1);
+                "TitanRewardTakenSteps", new int[0], "IsFirstTitanCombat", Character.OccupiedTitanSteps.Count <= 1, "TitanProgress", Character.OccupiedTitanSteps.Count - 1,
+                "Feat", Character.Feat);
+            Send(FormationForTitan.Build(formation("titan")));
+            foreach (string uid in new[] { Character.UID }.Concat(Character.Pets.Select(p => p.UID))) Send(Message.TitanConsumeInfo.Build(uid, titanConsume(uid)));
+            CharacterState opponent = Character.TitanOpponent == null ? null : byUID(Character.TitanOpponent);
+            if (opponent != null) sendTitanOpponent(opponent);
             Send(TitanInfoEnd.Build());
             trace("TitanInfoEnd");
         }
@@ -394,6 +406,17 @@ namespace SolriVio.GameServer
             JsonElement? mapRow = world.Configs.Rows("MissionMaps").Where(r => GameConfigs.Str(r, "MapName") == map).Cast<JsonElement?>().FirstOrDefault();
             Character.CurrentTitanStep = mapRow.HasValue ? GameConfigs.Int(mapRow.Value, "FirstStep", 0) : 0;
             Character.OccupiedTitanSteps = new List<int> { Character.CurrentTitanStep };
+            Character.TitanOpponent = null;
+            Character.TitanConsumes.Clear();
+            Character.TitanRewards.Clear();
+            Character.Formations.Remove("titan");
+        }
+
+        /// <summary>The HP and rage a titan fighter has left (untouched until its first fight).</summary>
+        private Base.TitanConsumeInfo titanConsume(string uid)
+        {
+            Base.TitanConsumeInfo consume;
+            return Character.TitanConsumes.TryGetValue(uid, out consume) ? consume : new Base.TitanConsumeInfo();
         }
 
         /// <summary>ResetTitanProgress: back to the first step, Titan.MaxResetTimesPerDay times.</summary>
@@ -406,31 +429,96 @@ namespace SolriVio.GameServer
             onRequestTitanInfo(args);
         }
 
-        /// <summary>TitanMoveStep / TitanJumpStep(step), offline operations: the step is held.</summary>
+        /// <summary>
+        /// TitanMoveStep / TitanJumpStep(step), offline operations: the step is held; reaching a
+        /// beaten opponent's step pays its reward, as the client pays it (Character.takeTitanStepReward).
+        /// </summary>
         private void onTitanStep(object[] args)
         {
             if (Character == null || Character.CurrentTitanStep < 0) return;
             Character.CurrentTitanStep = (int)args[0];
+            if (Character.TitanRewards.Count == 0 || !Character.OccupiedTitanSteps.Contains(Character.CurrentTitanStep)) return;
+            int feat;
+            if (Character.TitanRewards.TryGetValue(RewardType.Feat, out feat)) Character.Feat += feat;
+            give(Character.TitanRewards);
+            info("Feat", Character.Feat);
+            Character.TitanRewards.Clear();
         }
 
         /// <summary>
         /// VerifyTitanCombatResult(step, result, attackerDeaths, defenderDeaths, round, consumes): the
-        /// opponent on the step is beaten by a win or by a draw (both sides fallen, as TitanCore
-        /// counts it), and the step is held; leaving the fight beats no one.
+        /// fighters' HP and rage left are kept; the opponent on the step is beaten by a win or by a
+        /// draw (both sides fallen, as TitanCore counts it), the step is held and the reward of the
+        /// n-th beaten opponent (Formulas.CalcTitanMoneyReward, CalcTitanFeatReward) is told before
+        /// the verify result, to be paid on the step; a loss or leaving the fight beats no one.
         /// </summary>
         private void onVerifyTitanCombatResult(object[] args)
         {
-            verify((int)args[1], TitanCombatVerifyResult.Build);
             int step = (int)args[0], result = (int)args[1];
-            if (Character == null || Character.CurrentTitanStep < 0 || (result != (int)CombatResult.AttackerWin && result != (int)CombatResult.DrawGame)) return;
-            if (!Character.OccupiedTitanSteps.Contains(step)) Character.OccupiedTitanSteps.Add(step);
+            if (Character != null && Character.CurrentTitanStep >= 0)
+            {
+                foreach (var consume in (Dictionary<string, Base.TitanConsumeInfo>)args[5]) Character.TitanConsumes[consume.Key] = consume.Value;
+                if ((result == (int)CombatResult.AttackerWin || result == (int)CombatResult.DrawGame) && !Character.OccupiedTitanSteps.Contains(step))
+                {
+                    Character.OccupiedTitanSteps.Add(step);
+                    Character.TitanOpponent = null;
+                    // The first step holds no opponent.
+                    int beaten = Character.OccupiedTitanSteps.Count - 1;
+                    Character.TitanRewards[RewardType.Money] = Formulas.CalcTitanMoneyReward(beaten);
+                    if (Formulas.CalcTitanFeatReward(beaten) > 0) Character.TitanRewards[RewardType.Feat] = Formulas.CalcTitanFeatReward(beaten);
+                    Send(TitanPropRewardsInfo.Build(Character.TitanRewards));
+                }
+            }
+            verify(result, TitanCombatVerifyResult.Build);
         }
 
-        /// <summary>RequestTitanOpponent: the stand-in keeps no player copies to fight, so none is found.</summary>
+        /// <summary>
+        /// RequestTitanOpponent: the opponent met on the map is another character of the World,
+        /// fresh (a new copy per step), kept until beaten or reset; RequestTitanOpponentFailed when
+        /// there is no other.
+        /// </summary>
         private void onRequestTitanOpponent(object[] args)
         {
-            Send(RequestTitanOpponentFailed.Build());
-            trace("RequestTitanOpponentFailed");
+            if (Character == null) return;
+            CharacterState opponent = Character.TitanOpponent == null ? null : byUID(Character.TitanOpponent);
+            if (opponent == null)
+            {
+                opponent = pickOpponents(1, c => true).FirstOrDefault();
+                if (opponent == null)
+                {
+                    Send(RequestTitanOpponentFailed.Build());
+                    trace("RequestTitanOpponentFailed");
+                    return;
+                }
+                Character.TitanOpponent = opponent.UID;
+                Character.TitanConsumes.Remove(opponent.UID);
+            }
+            sendTitanOpponent(opponent);
+        }
+
+        /// <summary>
+        /// The opponent as the client builds its combatant: its fields (as PVP sends them, with the
+        /// critical damage and force), its role's skills at its levels, its PVP guard formation (alone in
+        /// cell 2, as the PVP opponent; no pets, so no pet infos) and what it has left.
+        /// </summary>
+        private void sendTitanOpponent(CharacterState opponent)
+        {
+            Send(TitanOpponentInfo.Build(opponentFields(opponent).Concat(new object[] { "CriticalHitDamage", Formulas.CalcCharacterCriticalHitDamage(), "Force", force(opponent) }).ToArray()));
+            Dictionary<int, int> skills = world.Configs.Rows("CharacterSkills").Where(r => GameConfigs.Int(r, "Role", -1) == (int)opponent.Role)
+                .SelectMany(r => new[] { "NormalSkills", "UniqueSkills", "PassiveSkills" }.SelectMany(key => r.GetProperty(key).EnumerateArray()))
+                .Select(id => id.GetInt32()).Distinct().ToDictionary(id => id, opponent.SkillLevel);
+            Send(TitanOpponentSkillsInfo.Build(opponent.UID, skills));
+            Send(TitanOpponentFormationForPVPGuard.Build(new Dictionary<string, int> { { opponent.UID, 2 } }));
+            Send(TitanOpponentConsumeInfo.Build(opponent.UID, titanConsume(opponent.UID)));
+            trace("TitanOpponentInfo, TitanOpponentSkillsInfo, TitanOpponentFormationForPVPGuard, TitanOpponentConsumeInfo", opponent.Name);
+        }
+
+        /// <summary>ChangeTitanFormation({heroUID: cell}), an offline operation: kept and confirmed.</summary>
+        private void onChangeTitanFormation(object[] args)
+        {
+            if (Character == null) return;
+            changeFormation("titan", (Dictionary<string, int>)args[0]);
+            Send(ChangeTitanFormationSucceeded.Build());
         }
 
         #endregion

@@ -83,6 +83,14 @@ namespace SolriVio.GameServer
             return t[0] / 10 + t[1] + t[2] + t[3] + t[4];
         }
 
+        /// <summary>The fields an opponent's info carries (PVPOpponentInfo, TitanOpponentInfo).</summary>
+        private object[] opponentFields(CharacterState opponent)
+        {
+            int[] t = totals(opponent);
+            return new object[] { "UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
+                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface };
+        }
+
         /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation (alone in cell 2, front middle: cells count from 1), then the end mark.</summary>
         private void onRequestPVPOppoentInfo(object[] args)
         {
@@ -90,9 +98,7 @@ namespace SolriVio.GameServer
             if (Character == null || opponent == null) return;
             // A slave is fought for against the one who holds it.
             if (((CombatSource)args[1] == CombatSource.Slave || (CombatSource)args[1] == CombatSource.SlaveRob) && opponent.Owner != null) opponent = opponent.Owner;
-            int[] t = totals(opponent);
-            Send(PVPOpponentInfo.Build("UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
-                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface));
+            Send(PVPOpponentInfo.Build(opponentFields(opponent)));
             // A sanctuary match has three rounds, each against a formation of its own.
             for (int round = 0; round < ((CombatSource)args[1] == CombatSource.Sanctuary ? 3 : 1); round++)
                 Send(PVPOpponentFormationInfo.Build(round, new Dictionary<string, int> { { opponent.UID, 2 } }));

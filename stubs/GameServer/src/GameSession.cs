@@ -108,6 +108,7 @@ namespace SolriVio.GameServer
                 { typeof(TitanMoveStep), onTitanStep },
                 { typeof(TitanJumpStep), onTitanStep },
                 { typeof(RequestTitanOpponent), onRequestTitanOpponent },
+                { typeof(ChangeTitanFormation), onChangeTitanFormation },
                 { typeof(BuyEliteMissionChallengeTimes), onBuyEliteMissionChallengeTimes },
                 { typeof(CleanUpMission), onCleanUpMission },
                 { typeof(CleanUpEliteMission), onCleanUpEliteMission },
