@@ -235,8 +235,10 @@ namespace SolriVio.Tests
 
             int damage = -1;
             Me.OnGodTrialCombatEndChanged += d => damage = d;
-            Request(VerifyGodTrialCombatResult.Build((int)CombatResult.DefenserWin, 1234, 5, 10), CharacterInfo.Build());
+            Request(VerifyGodTrialCombatResult.Build((int)CombatResult.DefenserWin, 1234, 5, 10), UpdateItem.Build(0, 0));
             Assert.Equal(1234, damage);
+            // The tears of goddess the panel shows (Formulas.CalcGodTrialRewardTear) come as the first TearOfGoddess item.
+            Assert.Equal(Formulas.CalcGodTrialRewardTear(1234), Me.GetItemCount(1));
             Assert.Equal(1, Me.GodTrialChallengeTimes);
             Assert.Equal(1234, Me.GodTrialTopDamage);
             // The day's first fight is free (IsFirstGodTrialChallenge); the next costs GodTrialCommon.VitalityCost.

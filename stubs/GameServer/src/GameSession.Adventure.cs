@@ -358,8 +358,9 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// VerifyGodTrialCombatResult(result, damage, deaths, round): a fight within
-        /// GodTrialCommon.GodTrialChallengeTimes costs its VitalityCost (the first of the day none) and pays experience for
-        /// the damage (Formulas.CalcGodTrialRewardExp); GodTrialCombatEnd(damage) follows.
+        /// GodTrialCommon.GodTrialChallengeTimes costs its VitalityCost (the first of the day none) and pays experience and
+        /// tears of goddess for the damage (Formulas.CalcGodTrialRewardExp, CalcGodTrialRewardTear, as the panel shows
+        /// them); GodTrialCombatEnd(damage) follows.
         /// </summary>
         private void onVerifyGodTrialCombatResult(object[] args)
         {
@@ -372,6 +373,8 @@ namespace SolriVio.GameServer
             Character.Exp += Formulas.CalcGodTrialRewardExp(damage);
             Send(GodTrialCombatEnd.Build(damage));
             info("Vitality", Character.Vitality, "Exp", Character.Exp);
+            JsonElement? tear = configRow("Items", "Type", (int)ItemType.TearOfGoddess);
+            if (tear.HasValue) setItem(prop(tear.Value, "Id"), Character.Count(prop(tear.Value, "Id")) + Formulas.CalcGodTrialRewardTear(damage));
         }
 
         #endregion
