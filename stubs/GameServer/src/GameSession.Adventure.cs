@@ -41,6 +41,7 @@ namespace SolriVio.GameServer
         public string TitanOpponent;
         public Dictionary<string, Base.TitanConsumeInfo> TitanConsumes = new Dictionary<string, Base.TitanConsumeInfo>();
         public Dictionary<RewardType, int> TitanRewards = new Dictionary<RewardType, int>();
+        public List<int> TitanRewardTakenSteps = new List<int>();
         public int Feat;
         public int MaxEliteMission;
         public Dictionary<int, int> EliteChallengeRecords = new Dictionary<int, int>();
@@ -393,7 +394,7 @@ namespace SolriVio.GameServer
             if (Character.CurrentTitanStep < 0) startTitan();
             info("MaxTitanResetTimes", world.Configs.Value("Titan", "MaxResetTimesPerDay", 0), "TitanResetTimes", Character.TitanResetTimes,
                 "CurrentTitanStep", Character.CurrentTitanStep, "OccupiedTitanSteps", Character.OccupiedTitanSteps.ToArray(),
-                "TitanRewardTakenSteps", new int[0], "IsFirstTitanCombat", Character.OccupiedTitanSteps.Count <= 1, "TitanProgress", Character.OccupiedTitanSteps.Count - 1,
+                "TitanRewardTakenSteps", Character.TitanRewardTakenSteps.ToArray(), "IsFirstTitanCombat", Character.OccupiedTitanSteps.Count <= 1, "TitanProgress", Character.OccupiedTitanSteps.Count - 1,
                 "Feat", Character.Feat);
             Send(FormationForTitan.Build(formation("titan")));
             foreach (string uid in new[] { Character.UID }.Concat(Character.Pets.Select(p => p.UID))) Send(Message.TitanConsumeInfo.Build(uid, titanConsume(uid)));
@@ -412,6 +413,7 @@ namespace SolriVio.GameServer
             Character.TitanOpponent = null;
             Character.TitanConsumes.Clear();
             Character.TitanRewards.Clear();
+            Character.TitanRewardTakenSteps.Clear();
             Character.Formations.Remove("titan");
         }
 
@@ -446,21 +448,28 @@ namespace SolriVio.GameServer
             give(Character.TitanRewards);
             info("Feat", Character.Feat);
             Character.TitanRewards.Clear();
+            Character.TitanRewardTakenSteps.Add(Character.CurrentTitanStep);
         }
 
         /// <summary>
         /// VerifyTitanCombatResult(step, result, attackerDeaths, defenderDeaths, round, consumes): the
-        /// fighters' HP and rage left are kept; the opponent on the step is beaten by a win or by a
-        /// draw (both sides fallen, as TitanCore counts it), the step is held and the reward of the
-        /// n-th beaten opponent (Formulas.CalcTitanMoneyReward, CalcTitanFeatReward) is told before
-        /// the verify result, to be paid on the step; a loss or leaving the fight beats no one.
+        /// fighters' HP and rage left are kept (a fallen one leaves the formation); the opponent on
+        /// the step is beaten by a win or by a draw (both sides fallen, as TitanCore counts it), the
+        /// step is held and the reward of the n-th beaten opponent (Formulas.CalcTitanMoneyReward,
+        /// CalcTitanFeatReward) is told before the verify result, to be paid on the step; a loss or
+        /// leaving the fight beats no one.
         /// </summary>
         private void onVerifyTitanCombatResult(object[] args)
         {
             int step = (int)args[0], result = (int)args[1];
             if (Character != null && Character.CurrentTitanStep >= 0)
             {
-                foreach (var consume in (Dictionary<string, Base.TitanConsumeInfo>)args[5]) Character.TitanConsumes[consume.Key] = consume.Value;
+                foreach (var consume in (Dictionary<string, Base.TitanConsumeInfo>)args[5])
+                {
+                    Character.TitanConsumes[consume.Key] = consume.Value;
+                    // A fallen fighter leaves the titan formation, as the client takes it out (Character.UpdateTitanConsume).
+                    if (!consume.Value.Alive) formation("titan").Remove(consume.Key);
+                }
                 if ((result == (int)CombatResult.AttackerWin || result == (int)CombatResult.DrawGame) && !Character.OccupiedTitanSteps.Contains(step))
                 {
                     Character.OccupiedTitanSteps.Add(step);
