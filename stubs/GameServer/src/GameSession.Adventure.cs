@@ -372,9 +372,9 @@ namespace SolriVio.GameServer
             // The day's first fight is free, as GodTrialInfo tells the client (IsFirstGodTrialChallenge).
             if (Character.GodTrialTimes++ > 0) Character.Vitality -= Math.Min(Character.Vitality, world.Configs.Value("GodTrialCommon", "VitalityCost", 0));
             Character.GodTrialTopDamage = Math.Max(Character.GodTrialTopDamage, damage);
-            Character.Exp += Formulas.CalcGodTrialRewardExp(damage);
             Send(GodTrialCombatEnd.Build(damage));
-            info("Vitality", Character.Vitality, "Exp", Character.Exp);
+            info("Vitality", Character.Vitality);
+            give(new Dictionary<RewardType, int> { { RewardType.Exp, Formulas.CalcGodTrialRewardExp(damage) } });
             JsonElement? tear = configRow("Items", "Type", (int)ItemType.TearOfGoddess);
             if (tear.HasValue) setItem(prop(tear.Value, "Id"), Character.Count(prop(tear.Value, "Id")) + Formulas.CalcGodTrialRewardTear(damage));
         }
@@ -446,7 +446,7 @@ namespace SolriVio.GameServer
             if (Character.TitanRewards.Count == 0 || !Character.OccupiedTitanSteps.Contains(Character.CurrentTitanStep)) return;
             int feat;
             if (Character.TitanRewards.TryGetValue(RewardType.Feat, out feat)) Character.Feat += feat;
-            give(Character.TitanRewards);
+            give(Character.TitanRewards, true);
             info("Feat", Character.Feat);
             Character.TitanRewards.Clear();
             Character.TitanRewardTakenSteps.Add(Character.CurrentTitanStep);
