@@ -239,7 +239,9 @@ namespace SolriVio.Tests
             Assert.Equal(10, outputs.Count);
             int money = outputs.Where(o => o.Type == ConjureOutputType.Money).Count() * 500;
             Assert.Equal(100 - 90 + money, character.Money);
-            Assert.Equal(10 - money / 500, character.GetItemCount(101));
+            // Souls are held as the monster's SoulOfHeroMapping item, the other outputs as themselves.
+            foreach (var held in outputs.OfType<ConjureOutputNotAttr>().GroupBy(o => o.Type == ConjureOutputType.SoulOfHero ? ItemCore.Instance.GetSoulOfHeroItemID(o.Id) : o.Id))
+                Assert.Equal(held.Sum(o => o.Amount), character.GetItemCount(held.Key));
         }
 
         [Fact]
