@@ -146,6 +146,28 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void AGoddessQualityRisesOnceItsLevelIsReachedForItsTears()
+        {
+            // One experience short of level 10, the quality's level (Formulas.CalcGoddessUpgradeQualityLvNeedLevel(1)).
+            Client.Character character = LoginAs("heroes-quality", c =>
+            {
+                c.Items[1] = 20;
+                c.Goddesses.Add(new GoddessState { UID = "heroes-quality-G", ID = 1, Level = 9, Exp = Formulas.CalcLevelUpExpForGoddess(9) - 1 });
+            });
+            Client.Goddess goddess = character.GetGoddessByID(1);
+            NetworkCore.Instance.Send(UpgradeGoddessQualityLv.Build(goddess.UID));
+            NetworkCore.Instance.Send(UpgradeGoddess.Build(goddess.UID));
+            PumpUntil(() => goddess.Level == 10);
+            // The promote sent at level 9 was refused: only the tear of the experience is gone.
+            Assert.Equal(1, goddess.QualityLv);
+            Assert.Equal(19, character.GetItemCount(1));
+
+            NetworkCore.Instance.Send(UpgradeGoddessQualityLv.Build(goddess.UID));
+            PumpUntil(() => goddess.QualityLv == 2);
+            Assert.Equal(19 - Formulas.CalcGoddessUpgradeQualityCostTearOfGoddess(1), character.GetItemCount(1));
+        }
+
+        [Fact]
         public void DivinityRisesForStrengthOfFaithUpToTheStarLevelsRank()
         {
             Client.Character character = LoginAs("heroes-divinity", c => c.StrengthOfFaith = 6000);
