@@ -126,10 +126,12 @@ namespace SolriVio.Tests
 
             // Node 3 is not the next one and has no answer; the next answer is node 2's.
             Request(ActivateGalaxyNode.Build(3), null);
-            Request(ActivateGalaxyNode.Build(2), CharacterInfo.Build());
+            // Node 2 is a Common.GalaxyUpgradeInterval-th node: the character's star rises with it.
+            Request(ActivateGalaxyNode.Build(2), CharacterStarLevelChanged.Build(0));
             Assert.Equal(2, Me.GalaxyLevel);
             Assert.Equal(10, Me.GalaxyDef);
             Assert.Equal(0, Me.Potential);
+            Assert.Equal(2, Me.StarLevel);
         }
 
         [Fact]

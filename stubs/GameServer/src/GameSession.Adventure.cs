@@ -56,14 +56,17 @@ namespace SolriVio.GameServer
         /// ActivateGalaxyNode(nodeLevel): the next node of GalaxyNodes, paid with Potential
         /// (Formulas.CalcPotentialCostForGalaxyLevel); its bonus joins the stat of its BonusType
         /// (PropBonusType: Attack, Defense, Hp, Speed, MagicDef). The result comes back only as fields.
+        /// Every Common.GalaxyUpgradeInterval-th node also raises the character's star (GalaxyPanel's
+        /// rise-star button); nothing is activated once the star level is at its maximum.
         /// </summary>
         private void onActivateGalaxyNode(object[] args)
         {
             if (Character == null) return;
-            int level = (int)args[0];
+            int level = (int)args[0], interval = world.Configs.Value("Common", "GalaxyUpgradeInterval", 1);
             JsonElement? node = world.Configs.Rows("GalaxyNodes").Where(r => GameConfigs.Int(r, "Level", -1) == level).Cast<JsonElement?>().FirstOrDefault();
-            int cost = Formulas.CalcPotentialCostForGalaxyLevel(level, world.Configs.Value("Common", "GalaxyUpgradeInterval", 1));
-            if (level != Character.GalaxyLevel + 1 || !node.HasValue || Character.Potential < cost) return;
+            int cost = Formulas.CalcPotentialCostForGalaxyLevel(level, interval);
+            if (level != Character.GalaxyLevel + 1 || !node.HasValue || Character.Potential < cost
+                || Character.StarLevel >= common("MaxCharacterStarLevel", 5)) return;
             Character.Potential -= cost;
             int type = GameConfigs.Int(node.Value, "BonusType", -1);
             if (type >= 0 && type < Character.GalaxyBonus.Length) Character.GalaxyBonus[type] += GameConfigs.Int(node.Value, "BonusValue", 0);
@@ -72,6 +75,7 @@ namespace SolriVio.GameServer
             info("Potential", Character.Potential, "GalaxyAtk", b[(int)PropBonusType.Attack], "GalaxyDef", b[(int)PropBonusType.Defense],
                 "GalaxyHp", b[(int)PropBonusType.Hp], "GalaxySpeed", b[(int)PropBonusType.Speed], "GalaxyMagicDef", b[(int)PropBonusType.MagicDef],
                 "GalaxyLevel", level);
+            if (level % interval == 0) Send(CharacterStarLevelChanged.Build(++Character.StarLevel));
         }
 
         /// <summary>UpgradeHonorLevel: Formulas.CalcHonorLvUpgradeCost honor, up to Common.MaxHonorLevel.</summary>

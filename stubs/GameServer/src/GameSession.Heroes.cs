@@ -106,7 +106,7 @@ namespace SolriVio.GameServer
             return row.HasValue ? prop(row.Value, "Id") : -1;
         }
 
-        /// <summary>What the client needs at login (the items come with the economy's push): divinity, demon soul state, hallow power, pets, goddesses.</summary>
+        /// <summary>What the client needs at login (the items come with the economy's push): divinity, demon soul state, potential, honor, galaxy, hallow power, pets, goddesses.</summary>
         private void pushHeroes(CharacterState c)
         {
             JsonElement? config = world.Configs.Rows("SynthesizeDemonSoul").Cast<JsonElement?>().FirstOrDefault();
@@ -118,7 +118,10 @@ namespace SolriVio.GameServer
                 "BlueDemonSoul", c.BlueDemonSoul, "HasDemonSoulProgress", c.DemonSoulNodes != null,
                 "DemonSoulTimes", Math.Max(0, c.DemonSoulTimes), "SelectBlueDemonSoulFreeTimes", c.SelectBlueDemonSoulFreeTimes,
                 "GrowDemonSoulRandomlyFreeTimes", c.GrowDemonSoulRandomlyFreeTimes,
-                "CurrentSelectDemonSoulCost", selectDemonSoulCost(c), "CurrentGrowDemonSoulCost", growDemonSoulCost(c)));
+                "CurrentSelectDemonSoulCost", selectDemonSoulCost(c), "CurrentGrowDemonSoulCost", growDemonSoulCost(c),
+                "Potential", c.Potential, "Honor", c.Honor, "GalaxyAtk", c.GalaxyBonus[(int)PropBonusType.Attack], "GalaxyDef", c.GalaxyBonus[(int)PropBonusType.Defense],
+                "GalaxyHp", c.GalaxyBonus[(int)PropBonusType.Hp], "GalaxySpeed", c.GalaxyBonus[(int)PropBonusType.Speed],
+                "GalaxyMagicDef", c.GalaxyBonus[(int)PropBonusType.MagicDef], "GalaxyLevel", c.GalaxyLevel));
             Send(SolriVio.Message.HallowPowerInfo.Build(c.HallowPowerLv, c.HallowPositions.ToArray()));
             if (c.DemonSoulNodes != null)
             {

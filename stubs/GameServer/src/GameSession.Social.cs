@@ -80,6 +80,7 @@ namespace SolriVio.GameServer
                     case RewardType.Vitality: Character.Vitality += reward.Value; fields.AddRange(new object[] { "Vitality", Character.Vitality }); break;
                     case RewardType.Honor: Character.Honor += reward.Value; fields.AddRange(new object[] { "Honor", Character.Honor }); break;
                     case RewardType.StrengthOfFaith: Character.StrengthOfFaith += reward.Value; fields.AddRange(new object[] { "StrengthOfFaith", Character.StrengthOfFaith }); break;
+                    case RewardType.Potential: Character.Potential += reward.Value; fields.AddRange(new object[] { "Potential", Character.Potential }); break;
                 }
             }
             if (fields.Count > 0) Send(SolriVio.Message.CharacterInfo.Build(fields.ToArray()));
