@@ -164,6 +164,8 @@ namespace SolriVio.Tests
             AssertFought(CombatSource.Sanctuary, 2);
             Assert.Equal(new[] { 1, 1, -1 }, character.SanctuaryRounds);
             Assert.Equal(1, character.SanctuaryPoint);
+            // The match's honor reward is credited, not only shown.
+            Assert.Equal(1, character.Honor);
         }
 
         [Fact]

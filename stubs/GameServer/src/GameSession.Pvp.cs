@@ -357,7 +357,9 @@ namespace SolriVio.GameServer
                 opponent.SanctuaryRanking = mine;
             }
             if (wins >= 2) Character.SanctuaryPoint++;
-            Send(SanctuaryReward.Build(new Dictionary<RewardType, int> { { RewardType.Honor, wins >= 2 ? 1 : 0 } }));
+            Dictionary<RewardType, int> reward = new Dictionary<RewardType, int> { { RewardType.Honor, wins >= 2 ? 1 : 0 } };
+            give(reward);
+            Send(SanctuaryReward.Build(reward));
             Send(SolriVio.Message.CharacterInfo.Build("SanctuaryRanking", Character.SanctuaryRanking, "SanctuaryPoint", Character.SanctuaryPoint,
                 "SanctuaryChallengeTimes", world.Configs.Value("Sanctuary", "MaxChallengeTimes", 5) - Character.SanctuaryChallenges));
         }
