@@ -211,6 +211,24 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void UpgradingEquipmentQualityPaysItsMaterialsForTheNextQualitysRow()
+        {
+            World world = Start();
+            Seed(world, "eco-upgrade", 1000, 0).Items[101] = 5;
+            string uid = Play(world, "eco-upgrade").GetEquipment(EquipmentType.Weapon).UID;
+
+            Client.Character character = Play(world, "eco-upgrade", UpgradeEquipmentQuality.Build(uid), UpgradeEquipmentQuality.Build(uid));
+
+            // Quality 1 to 2: 100 money and two whetstones (EquipmentMatConsume Lv 1 at BaseCost). Quality 2 to 3
+            // also asks for a fine whetstone, which is not held: refused, nothing taken.
+            Equipment weapon = character.GetEquipment(EquipmentType.Weapon);
+            Assert.Equal(1010, weapon.ID);
+            Assert.Equal(2, weapon.QualityLv);
+            Assert.Equal(900, character.Money);
+            Assert.Equal(3, character.GetItemCount(101));
+        }
+
+        [Fact]
         public void ComposingTakesTheRecipesIngredients()
         {
             World world = Start();

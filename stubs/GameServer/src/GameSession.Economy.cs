@@ -308,6 +308,63 @@ namespace SolriVio.GameServer
             send(EquipmentLevelInfo.Build(e.Key, level), "EquipmentLevelInfo", uid + " level " + level);
         }
 
+        /// <summary>
+        /// UpgradeEquipmentQuality(uid), an offline operation the client has already applied: the
+        /// piece becomes the Equipments row of the next quality (same role, template and type), for
+        /// the current quality's EquipmentUpgradeInfo MoneyCost and its materials (upgradeMaterials).
+        /// </summary>
+        private void onUpgradeEquipmentQuality(object[] args)
+        {
+            if (Character == null) return;
+            var e = Character.Equipments.FirstOrDefault(kv => kv.Value.Item1 == (string)args[0]);
+            List<JsonElement> rows = world.Configs.Rows("Equipments").ToList();
+            JsonElement? row = e.Value == null ? null : rows.Where(r => GameConfigs.Int(r, "ID", -1) == e.Value.Item2).Cast<JsonElement?>().FirstOrDefault();
+            if (row == null) return;
+            int quality = GameConfigs.Int(row.Value, "QualityLv", 1);
+            JsonElement? next = rows.Where(r => new[] { "RoleRequire", "TemplateID", "Type" }.All(k => GameConfigs.Int(r, k, -1) == GameConfigs.Int(row.Value, k, -2))
+                && GameConfigs.Int(r, "QualityLv", 0) == quality + 1).Cast<JsonElement?>().FirstOrDefault();
+            int money = world.Configs.Rows("EquipmentUpgradeInfo").Where(r => GameConfigs.Int(r, "QualityLv", -1) == quality).Select(r => GameConfigs.Int(r, "MoneyCost", 0)).FirstOrDefault();
+            Dictionary<int, int> mats = upgradeMaterials(e.Key, quality);
+            if (next == null || quality >= world.Configs.Value("Common", "MaxEquipmentQualityLevel", 0) || mats == null || mats.Any(m => Character.Count(m.Key) < m.Value)
+                || !pay("Money", money))
+            {
+                trace("UpgradeEquipmentQuality refused", args[0]);
+                return;
+            }
+            foreach (var m in mats) setItem(m.Key, Character.Count(m.Key) - m.Value);
+            int id = GameConfigs.Int(next.Value, "ID", 0);
+            Character.Equipments[e.Key] = Tuple.Create(e.Value.Item1, id, e.Value.Item3);
+            send(EquipmentIDInfo.Build(e.Key, id), "EquipmentIDInfo", args[0] + " quality " + (quality + 1));
+        }
+
+        /// <summary>
+        /// The materials of an upgrade from the quality, as EquipmentCore counts them: the EquipMatType of
+        /// the role's fighting mode and the piece's type (EquipmentMatTypeMapping), whose EquipmentMatConsume
+        /// rows up to that Lv take each material at its BaseCost the first time and one more at each later
+        /// row; the quality's row lists the materials. Null when it has no row.
+        /// </summary>
+        private Dictionary<int, int> upgradeMaterials(int equipmentType, int quality)
+        {
+            JsonElement? role = configRow("CharacterRoles", "Role", (int)Character.Role);
+            FightingMode mode;
+            if (!role.HasValue || !Enum.TryParse(GameConfigs.Str(role.Value, "FightingMode"), out mode)) return null;
+            int matType = world.Configs.Rows("EquipmentMatTypeMapping").Where(r => GameConfigs.Int(r, "FightingMode", -1) == (int)mode && GameConfigs.Int(r, "EquipmentType", -1) == equipmentType)
+                .Select(r => GameConfigs.Int(r, "EquipMatType", -1)).FirstOrDefault(-1);
+            Dictionary<int, int> counts = new Dictionary<int, int>(), mats = null;
+            foreach (JsonElement r in world.Configs.Rows("EquipmentMatConsume").Where(r => GameConfigs.Int(r, "EquipMatType", -1) == matType && GameConfigs.Int(r, "Lv", 0) <= quality).OrderBy(r => GameConfigs.Int(r, "Lv", 0)))
+            {
+                Dictionary<int, int> row = new Dictionary<int, int>();
+                foreach (int id in r.GetProperty("MatList").EnumerateArray().Select(v => v.GetInt32()))
+                {
+                    JsonElement? mat = configRow("EquipmentUpgradeMaterial", "Id", id);
+                    counts[id] = counts.ContainsKey(id) ? counts[id] + 1 : mat.HasValue ? prop(mat.Value, "BaseCost") : 0;
+                    if (!row.ContainsKey(id)) row[id] = counts[id];
+                }
+                if (GameConfigs.Int(r, "Lv", 0) == quality) mats = row;
+            }
+            return mats;
+        }
+
         /// <summary>ComposeItem(itemId, times): the ItemComposes row's ingredients times the runs.</summary>
         private void onComposeItem(object[] args)
         {

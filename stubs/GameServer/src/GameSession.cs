@@ -87,6 +87,7 @@ namespace SolriVio.GameServer
                 { typeof(ReportTencentPayInfo), onReportPay },
                 { typeof(StrengthenEquipment), args => onStrengthenEquipment((string)args[0], false) },
                 { typeof(StrengthenEquipmentByOneKey), args => onStrengthenEquipment((string)args[0], true) },
+                { typeof(UpgradeEquipmentQuality), onUpgradeEquipmentQuality },
                 { typeof(ComposeItem), onComposeItem },
                 { typeof(CommonConjure), args => conjure(false, 1) },
                 { typeof(GemConjure), args => conjure(true, 1) },
