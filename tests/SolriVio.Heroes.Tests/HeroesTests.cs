@@ -218,6 +218,31 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void AGemGrowthBelowItsVipLevelIsAnsweredWithTheNodesAsTheyAre()
+        {
+            Client.Character character = LoginAs("heroes-gemgrowth", c => { c.Money = 100; c.Gem = 100; });
+            int times = character.DemonSoulTimes;
+            NetworkCore.Instance.Send(StartSynthesizeDemonSoul.Build());
+            PumpUntil(() => character.HasDemonSoulProgress && character.DemonSoulTimes == times - 1);
+            int[] levels = character.DemonSoulNodes.Select(node => node.Lv).ToArray();
+            int answered = 0;
+            Action<DemonSoulNode, int> onNode = (node, index) => answered++;
+            character.OnDemonSoulNodeChanged += onNode;
+            try
+            {
+                // VIP 0 is below MaxGrowthRequireVipLv: the panel, which waits for a node, gets every node unchanged.
+                NetworkCore.Instance.Send(GrowDemonSoulByGem.Build());
+                PumpUntil(() => answered == levels.Length);
+            }
+            finally
+            {
+                character.OnDemonSoulNodeChanged -= onNode;
+            }
+            Assert.Equal(levels, character.DemonSoulNodes.Select(node => node.Lv));
+            Assert.Equal(100, character.Gem);
+        }
+
+        [Fact]
         public void ASkillLevelIsBoughtWithBlueSoulUpToTheCharactersLevel()
         {
             Client.Character character = LoginAs("heroes-skill", c => c.BlueDemonSoul = 100000);
