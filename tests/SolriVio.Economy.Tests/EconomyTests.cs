@@ -133,6 +133,24 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void TheSanctuaryShopTakesSanctuaryPointsAndTheNextRefreshIsAnHourOfTheDay()
+        {
+            World world = Start();
+            Seed(world, "eco-sanctuary", 0, 0).SanctuaryPoint = 1;
+            // ShopCommon.ShopRefreshInterval is an hour: the offers are drawn anew at the next full hour.
+            int hour = DateTime.Now.AddHours(1).Hour;
+
+            Client.Character character = Play(world, "eco-sanctuary", BuyItem.Build(0, (int)ShopType.Sanctuary), BuyItem.Build(0, (int)ShopType.Titan));
+
+            Assert.Equal(0, character.SanctuaryPoint);
+            Assert.Equal(1, character.GetItemCount(101));
+            Assert.Equal(new List<int> { 0 }, character.ShopBuyItems[ShopType.Sanctuary]);
+            // The titan shop's offer costs feat, which the character has none of.
+            Assert.Empty(character.ShopBuyItems[ShopType.Titan]);
+            Assert.Equal(hour, character.ShopNextRefreshTime[ShopType.Normal]);
+        }
+
+        [Fact]
         public void RefreshingTheNormalShopCostsGemsOnlyWithinTheVipTimes()
         {
             World world = Start();

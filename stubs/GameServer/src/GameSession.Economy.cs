@@ -18,6 +18,8 @@ namespace SolriVio.GameServer
         /// <summary>ShopType → the Shops row ids on sale, by slot index; and the slots bought.</summary>
         public Dictionary<int, List<int>> ShopSlots = new Dictionary<int, List<int>>();
         public Dictionary<int, List<int>> ShopOwned = new Dictionary<int, List<int>>();
+        /// <summary>ShopType → when its offers are drawn anew.</summary>
+        public Dictionary<int, DateTime> ShopRefreshAt = new Dictionary<int, DateTime>();
         public int VipShopResetTimes;
         public bool HasShopOpened;
         public int ExchangeMoneyTimes;
@@ -84,7 +86,7 @@ namespace SolriVio.GameServer
             foreach (var e in c.Equipments) Send(EquipmentInfo.Build(e.Key, e.Value.Item1, e.Value.Item2, e.Value.Item3));
             foreach (int shopType in world.Configs.Rows("Shops").Select(r => GameConfigs.Int(r, "ShopType", 0)).Distinct())
             {
-                if (!c.ShopSlots.ContainsKey(shopType)) drawShop(shopType);
+                if (!c.ShopSlots.ContainsKey(shopType) || DateTime.Now >= c.ShopRefreshAt[shopType]) drawShop(shopType);
                 else sendShop(shopType);
             }
             sendVipData();
@@ -96,11 +98,16 @@ namespace SolriVio.GameServer
 
         #region Shop
 
-        /// <summary>ShopCommon.ShopItemAmount offers drawn from the shop's Shops rows; nothing bought yet.</summary>
+        /// <summary>
+        /// ShopCommon.ShopItemAmount offers drawn from the shop's Shops rows; nothing bought yet. They are
+        /// drawn anew at the next multiple of ShopCommon.ShopRefreshInterval seconds of the day (seen at login).
+        /// </summary>
         private void drawShop(int shopType)
         {
             List<int> rows = world.Configs.Rows("Shops").Where(r => GameConfigs.Int(r, "ShopType", 0) == shopType).Select(r => GameConfigs.Int(r, "ShopId", 0)).ToList();
             int amount = Math.Min(rows.Count, world.Configs.Value("ShopCommon", "ShopItemAmount", 6));
+            int interval = Math.Max(1, world.Configs.Value("ShopCommon", "ShopRefreshInterval", 3600));
+            Character.ShopRefreshAt[shopType] = DateTime.Today.AddSeconds(((int)DateTime.Now.TimeOfDay.TotalSeconds / interval + 1) * interval);
             Character.ShopSlots[shopType] = rows.OrderBy(r => random.Next()).Take(amount).ToList();
             Character.ShopOwned[shopType] = new List<int>();
             sendShop(shopType);
@@ -115,7 +122,8 @@ namespace SolriVio.GameServer
                 Send(RefreshShopInfos.Build(shopType, i, slots[i], GameConfigs.Int(row, "ValueType", 0), GameConfigs.Int(row, "ItemAmount", 1)));
             }
             Send(ShopItemsOwned.Build(shopType, Character.ShopOwned[shopType].ToArray()));
-            Send(RefreshNextRefreshTime.Build(world.Configs.Value("ShopCommon", "ShopRefreshInterval", 3600), shopType));
+            // The client reads the hour of the day of the next refresh.
+            Send(RefreshNextRefreshTime.Build(Character.ShopRefreshAt[shopType].Hour, shopType));
             trace("RefreshShopInfos x" + slots.Count + ", ShopItemsOwned, RefreshNextRefreshTime", "shop " + shopType);
         }
 
@@ -128,7 +136,7 @@ namespace SolriVio.GameServer
             return null;
         }
 
-        /// <summary>BuyItem(slot index, shopType): price Value × ItemAmount in MoneyType, paid in money or gems.</summary>
+        /// <summary>BuyItem(slot index, shopType): price Value × ItemAmount in MoneyType, paid in money, gems or sanctuary points.</summary>
         private void onBuyItem(object[] args)
         {
             if (Character == null) return;
@@ -142,24 +150,25 @@ namespace SolriVio.GameServer
             JsonElement row = shopRow(slots[index]).Value;
             int amount = GameConfigs.Int(row, "ItemAmount", 1), price = GameConfigs.Int(row, "Value", 0) * amount;
             ShopCostType costType = (ShopCostType)GameConfigs.Int(row, "MoneyType", 0);
-            if (!pay(costType == ShopCostType.Gem ? "Gem" : costType == ShopCostType.Money ? "Money" : null, price)) return;
+            if (!pay(costType == ShopCostType.Gem ? "Gem" : costType == ShopCostType.Money ? "Money" : costType == ShopCostType.Sanctuary ? "SanctuaryPoint" : null, price)) return;
             Character.ShopOwned[shopType].Add(index);
             int itemId = GameConfigs.Int(row, "ValueType", 0);
             setItem(itemId, Character.Count(itemId) + amount);
             send(BuyItem.Build(index, shopType), "BuyItem", "slot " + index + " of shop " + shopType);
         }
 
-        /// <summary>Takes money or gems when there are enough and pushes the new balance.</summary>
+        /// <summary>Takes money, gems or sanctuary points when there are enough and pushes the new balance.</summary>
         private bool pay(string currency, int price)
         {
-            int have = currency == "Gem" ? Character.Gem : currency == "Money" ? Character.Money : -1;
+            int have = currency == "Gem" ? Character.Gem : currency == "Money" ? Character.Money : currency == "SanctuaryPoint" ? Character.SanctuaryPoint : -1;
             if (have < price)
             {
                 trace("refused", (currency ?? "unsupported currency") + " " + have + " < " + price);
                 return false;
             }
             if (currency == "Gem") Character.Gem -= price;
-            else Character.Money -= price;
+            else if (currency == "Money") Character.Money -= price;
+            else Character.SanctuaryPoint -= price;
             send(SolriVio.Message.CharacterInfo.Build(currency, have - price), "CharacterInfo", currency + " " + (have - price));
             return true;
         }
