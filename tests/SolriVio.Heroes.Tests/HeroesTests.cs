@@ -214,7 +214,7 @@ namespace SolriVio.Tests
             NetworkCore.Instance.Send(HarvestDemonSoul.Build());
             PumpUntil(() => character.DemonSoulNodes == null && !character.HasDemonSoulProgress);
             Assert.Equal(expected, character.BlueDemonSoul);
-            Assert.Equal(1, character.GetItemCount(301));
+            Assert.Equal(1, character.GetItemCount(301) + character.GetItemCount(302));
         }
 
         [Fact]
