@@ -133,6 +133,24 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void TheSanctuaryShopTakesSanctuaryPointsAndTheNextRefreshIsAnHourOfTheDay()
+        {
+            World world = Start();
+            Seed(world, "eco-sanctuary", 0, 0).SanctuaryPoint = 1;
+            // ShopCommon.ShopRefreshInterval is an hour: the offers are drawn anew at the next full hour.
+            int hour = DateTime.Now.AddHours(1).Hour;
+
+            Client.Character character = Play(world, "eco-sanctuary", BuyItem.Build(0, (int)ShopType.Sanctuary), BuyItem.Build(0, (int)ShopType.Titan));
+
+            Assert.Equal(0, character.SanctuaryPoint);
+            Assert.Equal(1, character.GetItemCount(101));
+            Assert.Equal(new List<int> { 0 }, character.ShopBuyItems[ShopType.Sanctuary]);
+            // The titan shop's offer costs feat, which the character has none of.
+            Assert.Empty(character.ShopBuyItems[ShopType.Titan]);
+            Assert.Equal(hour, character.ShopNextRefreshTime[ShopType.Normal]);
+        }
+
+        [Fact]
         public void RefreshingTheNormalShopCostsGemsOnlyWithinTheVipTimes()
         {
             World world = Start();
@@ -211,6 +229,24 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void UpgradingEquipmentQualityPaysItsMaterialsForTheNextQualitysRow()
+        {
+            World world = Start();
+            Seed(world, "eco-upgrade", 1000, 0).Items[101] = 5;
+            string uid = Play(world, "eco-upgrade").GetEquipment(EquipmentType.Weapon).UID;
+
+            Client.Character character = Play(world, "eco-upgrade", UpgradeEquipmentQuality.Build(uid), UpgradeEquipmentQuality.Build(uid));
+
+            // Quality 1 to 2: 100 money and two whetstones (EquipmentMatConsume Lv 1 at BaseCost). Quality 2 to 3
+            // also asks for a fine whetstone, which is not held: refused, nothing taken.
+            Equipment weapon = character.GetEquipment(EquipmentType.Weapon);
+            Assert.Equal(1010, weapon.ID);
+            Assert.Equal(2, weapon.QualityLv);
+            Assert.Equal(900, character.Money);
+            Assert.Equal(3, character.GetItemCount(101));
+        }
+
+        [Fact]
         public void ComposingTakesTheRecipesIngredients()
         {
             World world = Start();
@@ -239,7 +275,9 @@ namespace SolriVio.Tests
             Assert.Equal(10, outputs.Count);
             int money = outputs.Where(o => o.Type == ConjureOutputType.Money).Count() * 500;
             Assert.Equal(100 - 90 + money, character.Money);
-            Assert.Equal(10 - money / 500, character.GetItemCount(101));
+            // Souls are held as the monster's SoulOfHeroMapping item, the other outputs as themselves.
+            foreach (var held in outputs.OfType<ConjureOutputNotAttr>().GroupBy(o => o.Type == ConjureOutputType.SoulOfHero ? ItemCore.Instance.GetSoulOfHeroItemID(o.Id) : o.Id))
+                Assert.Equal(held.Sum(o => o.Amount), character.GetItemCount(held.Key));
         }
 
         [Fact]

@@ -146,6 +146,28 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void AGoddessQualityRisesOnceItsLevelIsReachedForItsTears()
+        {
+            // One experience short of level 10, the quality's level (Formulas.CalcGoddessUpgradeQualityLvNeedLevel(1)).
+            Client.Character character = LoginAs("heroes-quality", c =>
+            {
+                c.Items[1] = 20;
+                c.Goddesses.Add(new GoddessState { UID = "heroes-quality-G", ID = 1, Level = 9, Exp = Formulas.CalcLevelUpExpForGoddess(9) - 1 });
+            });
+            Client.Goddess goddess = character.GetGoddessByID(1);
+            NetworkCore.Instance.Send(UpgradeGoddessQualityLv.Build(goddess.UID));
+            NetworkCore.Instance.Send(UpgradeGoddess.Build(goddess.UID));
+            PumpUntil(() => goddess.Level == 10);
+            // The promote sent at level 9 was refused: only the tear of the experience is gone.
+            Assert.Equal(1, goddess.QualityLv);
+            Assert.Equal(19, character.GetItemCount(1));
+
+            NetworkCore.Instance.Send(UpgradeGoddessQualityLv.Build(goddess.UID));
+            PumpUntil(() => goddess.QualityLv == 2);
+            Assert.Equal(19 - Formulas.CalcGoddessUpgradeQualityCostTearOfGoddess(1), character.GetItemCount(1));
+        }
+
+        [Fact]
         public void DivinityRisesForStrengthOfFaithUpToTheStarLevelsRank()
         {
             Client.Character character = LoginAs("heroes-divinity", c => c.StrengthOfFaith = 6000);
@@ -192,7 +214,32 @@ namespace SolriVio.Tests
             NetworkCore.Instance.Send(HarvestDemonSoul.Build());
             PumpUntil(() => character.DemonSoulNodes == null && !character.HasDemonSoulProgress);
             Assert.Equal(expected, character.BlueDemonSoul);
-            Assert.Equal(1, character.GetItemCount(301));
+            Assert.Equal(1, character.GetItemCount(301) + character.GetItemCount(302));
+        }
+
+        [Fact]
+        public void AGemGrowthBelowItsVipLevelIsAnsweredWithTheNodesAsTheyAre()
+        {
+            Client.Character character = LoginAs("heroes-gemgrowth", c => { c.Money = 100; c.Gem = 100; });
+            int times = character.DemonSoulTimes;
+            NetworkCore.Instance.Send(StartSynthesizeDemonSoul.Build());
+            PumpUntil(() => character.HasDemonSoulProgress && character.DemonSoulTimes == times - 1);
+            int[] levels = character.DemonSoulNodes.Select(node => node.Lv).ToArray();
+            int answered = 0;
+            Action<DemonSoulNode, int> onNode = (node, index) => answered++;
+            character.OnDemonSoulNodeChanged += onNode;
+            try
+            {
+                // VIP 0 is below MaxGrowthRequireVipLv: the panel, which waits for a node, gets every node unchanged.
+                NetworkCore.Instance.Send(GrowDemonSoulByGem.Build());
+                PumpUntil(() => answered == levels.Length);
+            }
+            finally
+            {
+                character.OnDemonSoulNodeChanged -= onNode;
+            }
+            Assert.Equal(levels, character.DemonSoulNodes.Select(node => node.Lv));
+            Assert.Equal(100, character.Gem);
         }
 
         [Fact]

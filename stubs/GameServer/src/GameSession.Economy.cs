@@ -18,6 +18,8 @@ namespace SolriVio.GameServer
         /// <summary>ShopType → the Shops row ids on sale, by slot index; and the slots bought.</summary>
         public Dictionary<int, List<int>> ShopSlots = new Dictionary<int, List<int>>();
         public Dictionary<int, List<int>> ShopOwned = new Dictionary<int, List<int>>();
+        /// <summary>ShopType → when its offers are drawn anew.</summary>
+        public Dictionary<int, DateTime> ShopRefreshAt = new Dictionary<int, DateTime>();
         public int VipShopResetTimes;
         public bool HasShopOpened;
         public int ExchangeMoneyTimes;
@@ -84,7 +86,7 @@ namespace SolriVio.GameServer
             foreach (var e in c.Equipments) Send(EquipmentInfo.Build(e.Key, e.Value.Item1, e.Value.Item2, e.Value.Item3));
             foreach (int shopType in world.Configs.Rows("Shops").Select(r => GameConfigs.Int(r, "ShopType", 0)).Distinct())
             {
-                if (!c.ShopSlots.ContainsKey(shopType)) drawShop(shopType);
+                if (!c.ShopSlots.ContainsKey(shopType) || DateTime.Now >= c.ShopRefreshAt[shopType]) drawShop(shopType);
                 else sendShop(shopType);
             }
             sendVipData();
@@ -96,11 +98,16 @@ namespace SolriVio.GameServer
 
         #region Shop
 
-        /// <summary>ShopCommon.ShopItemAmount offers drawn from the shop's Shops rows; nothing bought yet.</summary>
+        /// <summary>
+        /// ShopCommon.ShopItemAmount offers drawn from the shop's Shops rows; nothing bought yet. They are
+        /// drawn anew at the next multiple of ShopCommon.ShopRefreshInterval seconds of the day (seen at login).
+        /// </summary>
         private void drawShop(int shopType)
         {
             List<int> rows = world.Configs.Rows("Shops").Where(r => GameConfigs.Int(r, "ShopType", 0) == shopType).Select(r => GameConfigs.Int(r, "ShopId", 0)).ToList();
             int amount = Math.Min(rows.Count, world.Configs.Value("ShopCommon", "ShopItemAmount", 6));
+            int interval = Math.Max(1, world.Configs.Value("ShopCommon", "ShopRefreshInterval", 3600));
+            Character.ShopRefreshAt[shopType] = DateTime.Today.AddSeconds(((int)DateTime.Now.TimeOfDay.TotalSeconds / interval + 1) * interval);
             Character.ShopSlots[shopType] = rows.OrderBy(r => random.Next()).Take(amount).ToList();
             Character.ShopOwned[shopType] = new List<int>();
             sendShop(shopType);
@@ -115,7 +122,8 @@ namespace SolriVio.GameServer
                 Send(RefreshShopInfos.Build(shopType, i, slots[i], GameConfigs.Int(row, "ValueType", 0), GameConfigs.Int(row, "ItemAmount", 1)));
             }
             Send(ShopItemsOwned.Build(shopType, Character.ShopOwned[shopType].ToArray()));
-            Send(RefreshNextRefreshTime.Build(world.Configs.Value("ShopCommon", "ShopRefreshInterval", 3600), shopType));
+            // The client reads the hour of the day of the next refresh.
+            Send(RefreshNextRefreshTime.Build(Character.ShopRefreshAt[shopType].Hour, shopType));
             trace("RefreshShopInfos x" + slots.Count + ", ShopItemsOwned, RefreshNextRefreshTime", "shop " + shopType);
         }
 
@@ -128,7 +136,7 @@ namespace SolriVio.GameServer
             return null;
         }
 
-        /// <summary>BuyItem(slot index, shopType): price Value × ItemAmount in MoneyType, paid in money or gems.</summary>
+        /// <summary>BuyItem(slot index, shopType): price Value × ItemAmount in MoneyType, paid in money, gems or sanctuary points.</summary>
         private void onBuyItem(object[] args)
         {
             if (Character == null) return;
@@ -142,24 +150,25 @@ namespace SolriVio.GameServer
             JsonElement row = shopRow(slots[index]).Value;
             int amount = GameConfigs.Int(row, "ItemAmount", 1), price = GameConfigs.Int(row, "Value", 0) * amount;
             ShopCostType costType = (ShopCostType)GameConfigs.Int(row, "MoneyType", 0);
-            if (!pay(costType == ShopCostType.Gem ? "Gem" : costType == ShopCostType.Money ? "Money" : null, price)) return;
+            if (!pay(costType == ShopCostType.Gem ? "Gem" : costType == ShopCostType.Money ? "Money" : costType == ShopCostType.Sanctuary ? "SanctuaryPoint" : null, price)) return;
             Character.ShopOwned[shopType].Add(index);
             int itemId = GameConfigs.Int(row, "ValueType", 0);
             setItem(itemId, Character.Count(itemId) + amount);
             send(BuyItem.Build(index, shopType), "BuyItem", "slot " + index + " of shop " + shopType);
         }
 
-        /// <summary>Takes money or gems when there are enough and pushes the new balance.</summary>
+        /// <summary>Takes money, gems or sanctuary points when there are enough and pushes the new balance.</summary>
         private bool pay(string currency, int price)
         {
-            int have = currency == "Gem" ? Character.Gem : currency == "Money" ? Character.Money : -1;
+            int have = currency == "Gem" ? Character.Gem : currency == "Money" ? Character.Money : currency == "SanctuaryPoint" ? Character.SanctuaryPoint : -1;
             if (have < price)
             {
                 trace("refused", (currency ?? "unsupported currency") + " " + have + " < " + price);
                 return false;
             }
             if (currency == "Gem") Character.Gem -= price;
-            else Character.Money -= price;
+            else if (currency == "Money") Character.Money -= price;
+            else Character.SanctuaryPoint -= price;
             send(SolriVio.Message.CharacterInfo.Build(currency, have - price), "CharacterInfo", currency + " " + (have - price));
             return true;
         }
@@ -306,6 +315,63 @@ namespace SolriVio.GameServer
             pay("Money", total);
             Character.Equipments[e.Key] = Tuple.Create(uid, e.Value.Item2, level);
             send(EquipmentLevelInfo.Build(e.Key, level), "EquipmentLevelInfo", uid + " level " + level);
+        }
+
+        /// <summary>
+        /// UpgradeEquipmentQuality(uid), an offline operation the client has already applied: the
+        /// piece becomes the Equipments row of the next quality (same role, template and type), for
+        /// the current quality's EquipmentUpgradeInfo MoneyCost and its materials (upgradeMaterials).
+        /// </summary>
+        private void onUpgradeEquipmentQuality(object[] args)
+        {
+            if (Character == null) return;
+            var e = Character.Equipments.FirstOrDefault(kv => kv.Value.Item1 == (string)args[0]);
+            List<JsonElement> rows = world.Configs.Rows("Equipments").ToList();
+            JsonElement? row = e.Value == null ? null : rows.Where(r => GameConfigs.Int(r, "ID", -1) == e.Value.Item2).Cast<JsonElement?>().FirstOrDefault();
+            if (row == null) return;
+            int quality = GameConfigs.Int(row.Value, "QualityLv", 1);
+            JsonElement? next = rows.Where(r => new[] { "RoleRequire", "TemplateID", "Type" }.All(k => GameConfigs.Int(r, k, -1) == GameConfigs.Int(row.Value, k, -2))
+                && GameConfigs.Int(r, "QualityLv", 0) == quality + 1).Cast<JsonElement?>().FirstOrDefault();
+            int money = world.Configs.Rows("EquipmentUpgradeInfo").Where(r => GameConfigs.Int(r, "QualityLv", -1) == quality).Select(r => GameConfigs.Int(r, "MoneyCost", 0)).FirstOrDefault();
+            Dictionary<int, int> mats = upgradeMaterials(e.Key, quality);
+            if (next == null || quality >= world.Configs.Value("Common", "MaxEquipmentQualityLevel", 0) || mats == null || mats.Any(m => Character.Count(m.Key) < m.Value)
+                || !pay("Money", money))
+            {
+                trace("UpgradeEquipmentQuality refused", args[0]);
+                return;
+            }
+            foreach (var m in mats) setItem(m.Key, Character.Count(m.Key) - m.Value);
+            int id = GameConfigs.Int(next.Value, "ID", 0);
+            Character.Equipments[e.Key] = Tuple.Create(e.Value.Item1, id, e.Value.Item3);
+            send(EquipmentIDInfo.Build(e.Key, id), "EquipmentIDInfo", args[0] + " quality " + (quality + 1));
+        }
+
+        /// <summary>
+        /// The materials of an upgrade from the quality, as EquipmentCore counts them: the EquipMatType of
+        /// the role's fighting mode and the piece's type (EquipmentMatTypeMapping), whose EquipmentMatConsume
+        /// rows up to that Lv take each material at its BaseCost the first time and one more at each later
+        /// row; the quality's row lists the materials. Null when it has no row.
+        /// </summary>
+        private Dictionary<int, int> upgradeMaterials(int equipmentType, int quality)
+        {
+            JsonElement? role = configRow("CharacterRoles", "Role", (int)Character.Role);
+            FightingMode mode;
+            if (!role.HasValue || !Enum.TryParse(GameConfigs.Str(role.Value, "FightingMode"), out mode)) return null;
+            int matType = world.Configs.Rows("EquipmentMatTypeMapping").Where(r => GameConfigs.Int(r, "FightingMode", -1) == (int)mode && GameConfigs.Int(r, "EquipmentType", -1) == equipmentType)
+                .Select(r => GameConfigs.Int(r, "EquipMatType", -1)).FirstOrDefault(-1);
+            Dictionary<int, int> counts = new Dictionary<int, int>(), mats = null;
+            foreach (JsonElement r in world.Configs.Rows("EquipmentMatConsume").Where(r => GameConfigs.Int(r, "EquipMatType", -1) == matType && GameConfigs.Int(r, "Lv", 0) <= quality).OrderBy(r => GameConfigs.Int(r, "Lv", 0)))
+            {
+                Dictionary<int, int> row = new Dictionary<int, int>();
+                foreach (int id in r.GetProperty("MatList").EnumerateArray().Select(v => v.GetInt32()))
+                {
+                    JsonElement? mat = configRow("EquipmentUpgradeMaterial", "Id", id);
+                    counts[id] = counts.ContainsKey(id) ? counts[id] + 1 : mat.HasValue ? prop(mat.Value, "BaseCost") : 0;
+                    if (!row.ContainsKey(id)) row[id] = counts[id];
+                }
+                if (GameConfigs.Int(r, "Lv", 0) == quality) mats = row;
+            }
+            return mats;
         }
 
         /// <summary>ComposeItem(itemId, times): the ItemComposes row's ingredients times the runs.</summary>
