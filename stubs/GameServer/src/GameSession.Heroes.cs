@@ -106,7 +106,7 @@ namespace SolriVio.GameServer
             return row.HasValue ? prop(row.Value, "Id") : -1;
         }
 
-        /// <summary>What the client needs at login (the items come with the economy's push): divinity, demon soul state, hallow power, pets, goddesses.</summary>
+        /// <summary>What the client needs at login (the items come with the economy's push): divinity, demon soul state, potential, honor, galaxy, hallow power, pets, goddesses.</summary>
         private void pushHeroes(CharacterState c)
         {
             JsonElement? config = world.Configs.Rows("SynthesizeDemonSoul").Cast<JsonElement?>().FirstOrDefault();
@@ -118,7 +118,10 @@ namespace SolriVio.GameServer
                 "BlueDemonSoul", c.BlueDemonSoul, "HasDemonSoulProgress", c.DemonSoulNodes != null,
                 "DemonSoulTimes", Math.Max(0, c.DemonSoulTimes), "SelectBlueDemonSoulFreeTimes", c.SelectBlueDemonSoulFreeTimes,
                 "GrowDemonSoulRandomlyFreeTimes", c.GrowDemonSoulRandomlyFreeTimes,
-                "CurrentSelectDemonSoulCost", selectDemonSoulCost(c), "CurrentGrowDemonSoulCost", growDemonSoulCost(c)));
+                "CurrentSelectDemonSoulCost", selectDemonSoulCost(c), "CurrentGrowDemonSoulCost", growDemonSoulCost(c),
+                "Potential", c.Potential, "Honor", c.Honor, "GalaxyAtk", c.GalaxyBonus[(int)PropBonusType.Attack], "GalaxyDef", c.GalaxyBonus[(int)PropBonusType.Defense],
+                "GalaxyHp", c.GalaxyBonus[(int)PropBonusType.Hp], "GalaxySpeed", c.GalaxyBonus[(int)PropBonusType.Speed],
+                "GalaxyMagicDef", c.GalaxyBonus[(int)PropBonusType.MagicDef], "GalaxyLevel", c.GalaxyLevel));
             Send(SolriVio.Message.HallowPowerInfo.Build(c.HallowPowerLv, c.HallowPositions.ToArray()));
             if (c.DemonSoulNodes != null)
             {
@@ -537,17 +540,25 @@ namespace SolriVio.GameServer
             trace("DemonSoulNodeInfo, CharacterInfo", index + " -> " + Character.DemonSoulNodes[index]);
         }
 
-        /// <summary>GrowDemonSoulByGem: from VIP level MaxGrowthRequireVipLv, MaxGrowthCostBlue gems fill every node to MaxDemonSoul.</summary>
+        /// <summary>
+        /// GrowDemonSoulByGem: from VIP level MaxGrowthRequireVipLv, MaxGrowthCostBlue gems fill every node to
+        /// MaxDemonSoul. A refusal answers with the nodes as they are: the panel waits for a node's effect
+        /// after a gem growth (then harvests, as after any gem growth), and no other message ends that wait.
+        /// </summary>
         private void onGrowDemonSoulByGem(object[] args)
         {
             if (Character == null || Character.DemonSoulNodes == null) return;
             JsonElement config = demonSoulConfig();
             int cost = prop(config, "MaxGrowthCostBlue");
-            if (Character.VipLevel < prop(config, "MaxGrowthRequireVipLv") || Character.Gem < cost) return;
-            Character.Gem -= cost;
-            for (int i = 0; i < Character.DemonSoulNodes.Length; i++) growNode(i, prop(config, "MaxDemonSoul") - Character.DemonSoulNodes[i]);
+            bool refused = Character.VipLevel < prop(config, "MaxGrowthRequireVipLv") || Character.Gem < cost;
+            if (!refused) Character.Gem -= cost;
+            for (int i = 0; i < Character.DemonSoulNodes.Length; i++)
+            {
+                if (refused) Send(DemonSoulNodeInfo.Build((int)DemonSoulType.Blue, Character.DemonSoulNodes[i], i));
+                else growNode(i, prop(config, "MaxDemonSoul") - Character.DemonSoulNodes[i]);
+            }
             sendDemonSoulState();
-            trace("DemonSoulNodeInfo x" + Character.DemonSoulNodes.Length + ", CharacterInfo", "Gem " + Character.Gem);
+            trace("DemonSoulNodeInfo x" + Character.DemonSoulNodes.Length + ", CharacterInfo", (refused ? "refused, " : "") + "Gem " + Character.Gem);
         }
 
         /// <summary>

@@ -89,7 +89,7 @@ namespace SolriVio.GameServer
         {
             int[] t = totals(opponent);
             return new object[] { "UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
-                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Force", ServerFighter.ForceOf(t), "Surface", opponent.Surface };
+                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface };
         }
 
         /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation (alone in cell 2, front middle: cells count from 1), then the end mark.</summary>
@@ -99,7 +99,7 @@ namespace SolriVio.GameServer
             if (Character == null || opponent == null) return;
             // A slave is fought for against the one who holds it.
             if (((CombatSource)args[1] == CombatSource.Slave || (CombatSource)args[1] == CombatSource.SlaveRob) && opponent.Owner != null) opponent = opponent.Owner;
-            Send(PVPOpponentInfo.Build(opponentFields(opponent)));
+            Send(PVPOpponentInfo.Build(opponentFields(opponent).Concat(new object[] { "Force", force(opponent) }).ToArray()));
             // A sanctuary match has three rounds, each against a formation of its own.
             for (int round = 0; round < ((CombatSource)args[1] == CombatSource.Sanctuary ? 3 : 1); round++)
                 Send(PVPOpponentFormationInfo.Build(round, new Dictionary<string, int> { { opponent.UID, 2 } }));
@@ -397,7 +397,9 @@ namespace SolriVio.GameServer
                 opponent.SanctuaryRanking = mine;
             }
             if (wins >= 2) Character.SanctuaryPoint++;
-            Send(SanctuaryReward.Build(new Dictionary<RewardType, int> { { RewardType.Honor, wins >= 2 ? 1 : 0 } }));
+            Dictionary<RewardType, int> reward = new Dictionary<RewardType, int> { { RewardType.Honor, wins >= 2 ? 1 : 0 } };
+            give(reward);
+            Send(SanctuaryReward.Build(reward));
             Send(SolriVio.Message.CharacterInfo.Build("SanctuaryRanking", Character.SanctuaryRanking, "SanctuaryPoint", Character.SanctuaryPoint,
                 "SanctuaryChallengeTimes", world.Configs.Value("Sanctuary", "MaxChallengeTimes", 5) - Character.SanctuaryChallenges));
             onRequestTotalSanctuaryPoint(args);
