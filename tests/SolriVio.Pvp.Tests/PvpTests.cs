@@ -235,7 +235,7 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void SanctuaryMatchIsWonInTwoRoundsAndScoresAPointThatTheRankingRewardPays()
+        public void SanctuaryMatchIsWonInTwoRoundsAndScoresAPointAndTheRankingRewardPaysItsHours()
         {
             CharacterState opponent = Seed("pvp-sanctuary-opponent", 2);
             CharacterState me = Seed("pvp-sanctuary-player", 10);
@@ -250,10 +250,11 @@ namespace SolriVio.Tests
             Assert.Equal(1, character.SanctuaryPoint);
             // The match's honor reward is credited, not only shown.
             Assert.Equal(1, character.Honor);
-            Assert.Equal(1, character.TotalSanctuaryPoint);
-            character = Play("pvp-sanctuary-player", RecieveSanctuaryRankReward.Build(1));
+            // Two hours at ranking 1 bring the ranking reward's points, which go to the champion points.
+            me.SanctuaryRankPointsSince = DateTime.Now.AddHours(-2);
+            character = Play("pvp-sanctuary-player", RecieveSanctuaryRankReward.Build(0));
             Assert.Equal(0, character.TotalSanctuaryPoint);
-            Assert.Equal(10, me.Gem);
+            Assert.Equal(1 + 2 * Formulas.CalcAddSanctuaryPointByRank(1), character.SanctuaryPoint);
         }
 
         [Fact]

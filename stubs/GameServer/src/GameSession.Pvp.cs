@@ -25,6 +25,9 @@ namespace SolriVio.GameServer
         /// <summary>Guard formations by kind ("pvp", "slave:UID", "sanctuary-guard:round", "sanctuary:round").</summary>
         public Dictionary<string, Dictionary<string, int>> Formations = new Dictionary<string, Dictionary<string, int>>();
         public int SanctuaryPoint;
+        /// <summary>The ranking reward's points counted so far, and when they were last counted.</summary>
+        public double SanctuaryRankPoints;
+        public DateTime SanctuaryRankPointsSince;
         public CharacterState SanctuaryOpponent;
         public int[] SanctuaryRounds;
         /// <summary>Slaves by cage index (UIDs), and the money each has brought.</summary>
@@ -378,7 +381,7 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// RequestSanctuaryCombat: the next round's combat (1 won, 0 lost). Two won or two lost
-        /// ends the match: a win takes a better ranking and scores a point, which the panel's total shows.
+        /// ends the match: a win takes a better ranking (both rankings' points counted up to then) and scores a point.
         /// </summary>
         private void onRequestSanctuaryCombat(object[] args)
         {
@@ -393,6 +396,8 @@ namespace SolriVio.GameServer
             int mine = rank(Character, true), theirs = rank(opponent, true);
             if (wins >= 2 && theirs < mine)
             {
+                sanctuaryRankPoints(Character);
+                sanctuaryRankPoints(opponent);
                 Character.SanctuaryRanking = theirs;
                 opponent.SanctuaryRanking = mine;
             }
@@ -405,10 +410,22 @@ namespace SolriVio.GameServer
             onRequestTotalSanctuaryPoint(args);
         }
 
+        /// <summary>
+        /// The ranking reward's points (the panel's TotalSanctuaryPoint): Formulas.CalcAddSanctuaryPointByRank an
+        /// hour at the ranking held, counted up to now; counting starts when first asked with a ranking.
+        /// </summary>
+        private double sanctuaryRankPoints(CharacterState c)
+        {
+            if (c.SanctuaryRankPointsSince > DateTime.MinValue)
+                c.SanctuaryRankPoints += Formulas.CalcAddSanctuaryPointByRank(c.SanctuaryRanking) * (DateTime.Now - c.SanctuaryRankPointsSince).TotalHours;
+            c.SanctuaryRankPointsSince = DateTime.Now;
+            return c.SanctuaryRankPoints;
+        }
+
         private void onRequestTotalSanctuaryPoint(object[] args)
         {
             if (Character == null) return;
-            Send(TotalSanctuaryPoint.Build(Character.SanctuaryPoint));
+            Send(TotalSanctuaryPoint.Build((int)sanctuaryRankPoints(Character)));
         }
 
         // ---- Guard formations, coolings, challenge times, rank rewards ----
@@ -515,13 +532,14 @@ namespace SolriVio.GameServer
             Send(RecieveArenaRankRewardReturn.Build(24 * 3600));
         }
 
-        /// <summary>RecieveSanctuaryRankReward(points): the points the character holds become gems (the table's AddGem each); the total is 0.</summary>
+        /// <summary>RecieveSanctuaryRankReward(points): the whole points the ranking has brought go to the champion points the shop takes.</summary>
         private void onRecieveSanctuaryRankReward(object[] args)
         {
             if (Character == null) return;
-            Character.Gem += Character.SanctuaryPoint * world.Configs.Value("Sanctuary", "AddGem", 0);
-            Character.SanctuaryPoint = 0;
-            Send(SolriVio.Message.CharacterInfo.Build("Gem", Character.Gem, "SanctuaryPoint", 0));
+            int points = (int)sanctuaryRankPoints(Character);
+            Character.SanctuaryRankPoints -= points;
+            Character.SanctuaryPoint += points;
+            Send(SolriVio.Message.CharacterInfo.Build("SanctuaryPoint", Character.SanctuaryPoint));
             onRequestTotalSanctuaryPoint(args);
             Send(RecieveSanctuaryRankRewardReturn.Build());
         }
