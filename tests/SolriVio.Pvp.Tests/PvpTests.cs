@@ -100,7 +100,7 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void ASlaveOfAnotherAsksForConfirmThenRobbingItMovesItToTheRobber()
+        public void ASlaveOfAnotherAsksForConfirmThenTheConfirmedCaptureRobsItIntoTheCage()
         {
             CharacterState owner = Seed("pvp-owner", 1);
             CharacterState slave = Seed("pvp-slave", 1);
@@ -108,16 +108,53 @@ namespace SolriVio.Tests
             owner.Slaves[1] = slave.UID;
             slave.Owner = owner;
 
-            Play("pvp-robber", RequestCandidateSlaves.Build(), StartCaptureSlave.Build(slave.UID, 0, false));
-            Assert.Contains(typeof(RequireConfirmRobSlave), received);
-            Assert.DoesNotContain(typeof(CombatStart), received);
-            received.Clear();
-            receivedValues.Clear();
-            Client.Character character = Play("pvp-robber", RequestRobSlaves.Build(), StartRobSlave.Build(slave.UID, 2, true));
+            // The capture, then what the confirmation sends (SlaveStage.handleOnConfirmRob): the candidate, the tapped cage.
+            Client.Character character = Play("pvp-robber", RequestCandidateSlaves.Build(), StartCaptureSlave.Build(slave.UID, 0, false),
+                StartRobSlave.Build(slave.UID, 0, true));
+
+            Assert.InRange(received.IndexOf(typeof(RequireConfirmRobSlave)), 0, received.IndexOf(typeof(CombatStart)));
+            AssertFought(CombatSource.Slave);
+            Assert.Equal(slave.UID, character.Slaves[0].UID);
+            Assert.Null(owner.Slaves[1]);
+        }
+
+        [Fact]
+        public void TheRobEntryNamesNoCageAndTheSlaveGoesToTheFirstFreeCageTheLevelUnlocked()
+        {
+            CharacterState owner = Seed("pvp-rob-owner", 1);
+            CharacterState slave = Seed("pvp-rob-slave", 1);
+            CharacterState robber = Seed("pvp-rob-robber", 30);
+            CharacterState kept = Seed("pvp-rob-kept", 1);
+            owner.Slaves[0] = slave.UID;
+            slave.Owner = owner;
+            robber.Slaves[0] = kept.UID;
+            kept.Owner = robber;
+            robber.SlaveSince[0] = DateTime.Now;
+
+            Client.Character character = Play("pvp-rob-robber", RequestRobSlaves.Build(), StartRobSlave.Build(slave.UID, -1, true));
 
             AssertFought(CombatSource.Slave);
-            Assert.Equal(slave.UID, character.Slaves[2].UID);
-            Assert.Null(owner.Slaves[1]);
+            Assert.Equal(slave.UID, character.Slaves[1].UID);
+            Assert.Null(robber.Slaves[2]);
+        }
+
+        [Fact]
+        public void HarvestPaysWhatTheCageMadeByTheServersClockUpToTheServicePeriod()
+        {
+            CharacterState me = Seed("pvp-harvester", 20);
+            CharacterState slave = Seed("pvp-harvested", 5);
+            me.Slaves[0] = slave.UID;
+            me.SlaveServicePeriods[0] = 2;
+            me.SlaveSince[0] = DateTime.Now.AddHours(-5);
+
+            Client.Character character = Play("pvp-harvester", RequestSlaves.Build(), HarvestMoneyFromSlave.Build(slave.UID, 999999),
+                HarvestMoneyFromSlave.Build(slave.UID, 999999));
+
+            int made = (int)(Formulas.CalcSlaveProductMoney(character.SlaveRecords[0].TotalForce, 5) * 2 * 3600);
+            Assert.Equal(new object[] { slave.UID, made }, receivedValues[received.IndexOf(typeof(HarvestMoneyFromSlave))]);
+            Assert.Equal(new object[] { slave.UID, 0 }, receivedValues[received.LastIndexOf(typeof(HarvestMoneyFromSlave))]);
+            Assert.Equal(made, me.Money);
+            Assert.Equal(0, character.SlaveRecords[0].CurrentProductMoney());
         }
 
         [Fact]
@@ -135,26 +172,73 @@ namespace SolriVio.Tests
             AssertFought(CombatSource.Arena, 2);
             Assert.Equal(1, character.Ranking);
             Assert.Equal(2, champion.ArenaRanking);
+            Assert.Equal(20, character.BuyArenaChallengeTimeNeedGem);
+            Assert.False(character.IsInArenaCooling);
         }
 
         [Fact]
-        public void DefeatingATrialSiteOpponentMarksItAndPays()
+        public void ALostArenaChallengeCoolsTheArenaAndTheNextIsRefusedUntilTheCoolingIsPaidOff()
+        {
+            CharacterState champion = Seed("pvp-arena-strong", 40);
+            champion.ArenaRanking = 1;
+            CharacterState me = Seed("pvp-arena-weak", 1);
+            me.ArenaRanking = 2;
+            me.Gem = 10;
+
+            Client.Character character = Play("pvp-arena-weak", RefreshArenaOpponents.Build(), ArenaChallengeStart.Build(champion.UID, 2, 1),
+                ArenaChallengeStart.Build(champion.UID, 2, 1));
+
+            Assert.Equal(1, received.Count(t => t == typeof(CombatStart)));
+            Assert.Contains(typeof(ArenaChallengeInvalid), received);
+            Assert.True(character.IsInArenaCooling);
+            Assert.InRange(character.ArenaCoolingDuration.TotalSeconds, 590, 600);
+            character = Play("pvp-arena-weak", EliminateArenaCooling.Build(), RefreshArenaOpponents.Build());
+            Assert.False(character.IsInArenaCooling);
+            Assert.Equal(0, me.Gem);
+        }
+
+        [Fact]
+        public void TheArenaRankingRewardPaysByTheRankingOnceADay()
+        {
+            CharacterState me = Seed("pvp-arena-rewarded", 10);
+            me.ArenaRanking = 3;
+
+            Client.Character character = Play("pvp-arena-rewarded", RefreshArenaOpponents.Build(), RecieveArenaRankReward.Build(),
+                RecieveArenaRankReward.Build());
+
+            Assert.Equal(3, character.RankingForReward);
+            Assert.Equal(1, received.Count(t => t == typeof(RecieveArenaRankRewardReturn)));
+            Assert.Equal(Formulas.CalcArenaMoneyReward(3), me.Money);
+            Assert.Equal(Formulas.CalcArenaGemReward(3), me.Gem);
+            character = Play("pvp-arena-rewarded", RefreshArenaOpponents.Build());
+            Assert.True(character.IsArenaRankRewardRecieved);
+        }
+
+        [Fact]
+        public void DefeatingATrialSiteOpponentMarksItPaysAndCountsTheDailyTask()
         {
             CharacterState opponent = Seed("pvp-trial-opponent", 3);
             Seed("pvp-trial-player", 10);
+            TeamForce theirs = null;
+            Action<TeamForce, TeamForce> compared = (attacker, defender) => theirs = defender;
+            Client.Command.NoticeTeamForce.OnExecute += compared;
 
             Client.Character character = Play("pvp-trial-player", RequestChallengeOpponents.Build(), ChallengeStart.Build(opponent.UID));
+            Client.Command.NoticeTeamForce.OnExecute -= compared;
 
             AssertFought(CombatSource.TrialSite);
             Assert.Contains(opponent.UID, character.DefeatedChallengeOpponentUIDs);
             Assert.Equal(30, character.Money);
+            Assert.Equal(1, character.DailyTasks[DailyTaskType.ChallengeTrialSiteTimes].Progress);
+            // The force comparison panel's totals: the defender's is the force the opponent list showed.
+            Assert.Equal(character.ChallengeOpponents[0].Force, theirs.TotalForce);
         }
 
         [Fact]
-        public void SanctuaryMatchIsWonInTwoRoundsAndScoresAPoint()
+        public void SanctuaryMatchIsWonInTwoRoundsAndScoresAPointAndTheRankingRewardPaysItsHours()
         {
             CharacterState opponent = Seed("pvp-sanctuary-opponent", 2);
-            Seed("pvp-sanctuary-player", 10);
+            CharacterState me = Seed("pvp-sanctuary-player", 10);
 
             Client.Character character = Play("pvp-sanctuary-player", OpenSanctuarySystem.Build(), RefreshSanctuaryOpponents.Build(),
                 SanctuaryChallengeStart.Build(opponent.UID, 1, 2), RequestSanctuaryCombat.Build(), RequestSanctuaryCombat.Build(),
@@ -166,6 +250,11 @@ namespace SolriVio.Tests
             Assert.Equal(1, character.SanctuaryPoint);
             // The match's honor reward is credited, not only shown.
             Assert.Equal(1, character.Honor);
+            // Two hours at ranking 1 bring the ranking reward's points, which go to the champion points.
+            me.SanctuaryRankPointsSince = DateTime.Now.AddHours(-2);
+            character = Play("pvp-sanctuary-player", RecieveSanctuaryRankReward.Build(0));
+            Assert.Equal(0, character.TotalSanctuaryPoint);
+            Assert.Equal(1 + 2 * Formulas.CalcAddSanctuaryPointByRank(1), character.SanctuaryPoint);
         }
 
         [Fact]

@@ -20,9 +20,14 @@ namespace SolriVio.GameServer
         public int ArenaChallenges;
         public int SanctuaryChallenges;
         public int TrialSiteChallenges;
+        /// <summary>The end of the arena cooling a lost challenge starts, and when the arena ranking reward was last taken.</summary>
+        public DateTime ArenaCoolingEnd, ArenaRewardTaken;
         /// <summary>Guard formations by kind ("pvp", "slave:UID", "sanctuary-guard:round", "sanctuary:round").</summary>
         public Dictionary<string, Dictionary<string, int>> Formations = new Dictionary<string, Dictionary<string, int>>();
         public int SanctuaryPoint;
+        /// <summary>The ranking reward's points counted so far, and when they were last counted.</summary>
+        public double SanctuaryRankPoints;
+        public DateTime SanctuaryRankPointsSince;
         public CharacterState SanctuaryOpponent;
         public int[] SanctuaryRounds;
         /// <summary>Slaves by cage index (UIDs), and the money each has brought.</summary>
@@ -79,8 +84,7 @@ namespace SolriVio.GameServer
 
         private int force(CharacterState c)
         {
-            int[] t = totals(c);
-            return t[0] / 10 + t[1] + t[2] + t[3] + t[4];
+            return ServerFighter.ForceOf(totals(c));
         }
 
         /// <summary>The fields an opponent's info carries (PVPOpponentInfo, TitanOpponentInfo).</summary>
@@ -98,7 +102,7 @@ namespace SolriVio.GameServer
             if (Character == null || opponent == null) return;
             // A slave is fought for against the one who holds it.
             if (((CombatSource)args[1] == CombatSource.Slave || (CombatSource)args[1] == CombatSource.SlaveRob) && opponent.Owner != null) opponent = opponent.Owner;
-            Send(PVPOpponentInfo.Build(opponentFields(opponent)));
+            Send(PVPOpponentInfo.Build(opponentFields(opponent).Concat(new object[] { "Force", force(opponent) }).ToArray()));
             // A sanctuary match has three rounds, each against a formation of its own.
             for (int round = 0; round < ((CombatSource)args[1] == CombatSource.Sanctuary ? 3 : 1); round++)
                 Send(PVPOpponentFormationInfo.Build(round, new Dictionary<string, int> { { opponent.UID, 2 } }));
@@ -130,8 +134,11 @@ namespace SolriVio.GameServer
             }
             int maxRound = world.Configs.Rows("CombatMaxRound").Where(r => GameConfigs.Int(r, "CombatSource", -1) == (int)source)
                 .Select(r => GameConfigs.Int(r, "MaxRound", 100)).DefaultIfEmpty(100).First();
-            var combat = new ServerCombat(new List<CombatActor> { fighter(Character, CampType.Attacker) },
-                new List<CombatActor> { defender }, source, width, height, maxRound, Send);
+            var attackers = new List<CombatActor> { fighter(Character, CampType.Attacker) };
+            var defenders = new List<CombatActor> { defender };
+            // The two sides' forces, which the force comparison panel shows after the combat.
+            Send(NoticeTeamForce.Build(CombatActor.GetTeamForce(attackers), CombatActor.GetTeamForce(defenders)));
+            var combat = new ServerCombat(attackers, defenders, source, width, height, maxRound, Send);
             CombatResult result = CombatResult.DrawGame;
             combat.OnCombatFinished += summary => result = summary.Result;
             combat.StartCombat();
@@ -171,18 +178,34 @@ namespace SolriVio.GameServer
 
         // ---- Arena ----
 
+        /// <summary>A lost arena challenge cools the arena down for this long (the Arena table has no such value).</summary>
+        private const int ArenaCoolingSeconds = 600;
+
+        /// <summary>
+        /// The arena fields its screen reads: ranking, challenges left and the gems one more costs, the
+        /// cooling left (milliseconds), and the ranking reward (the ranking held; taken once a day).
+        /// </summary>
+        private void sendArenaInfo()
+        {
+            double cooling = Math.Max(0, (Character.ArenaCoolingEnd - DateTime.Now).TotalMilliseconds);
+            Send(SolriVio.Message.CharacterInfo.Build("Ranking", Character.ArenaRanking, "ArenaChallengeTimes",
+                world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges, "BuyArenaChallengeTimeNeedGem",
+                world.Configs.Value("Arena", "BuyChallengeTimeCost", 0), "ArenaCoolingDuration", (float)cooling, "IsInArenaCooling", cooling > 0,
+                "RankingForReward", Character.ArenaRanking, "IsArenaRankRewardRecieved", DateTime.Now < Character.ArenaRewardTaken.AddDays(1)));
+        }
+
         private void onRequestArenaGuard(object[] args)
         {
             CombatActor g = guard();
             if (Character == null || g == null) return;
-            Send(SolriVio.Message.CharacterInfo.Build("ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
             if (Character.ArenaRanking > 0)
             {
                 // Rankings are not in the login fields: one already won is told, with its opponents, instead of the guard.
                 onRefreshArenaOpponents(args);
                 return;
             }
-            Send(ArenaGuardInfo.Build(int.Parse(g.UID.Substring(1)), g.Level, g.MaxHp / 10 + g.BaseAttack + g.BaseDefense + g.Speed + g.BaseMagicDefense));
+            sendArenaInfo();
+            Send(ArenaGuardInfo.Build(int.Parse(g.UID.Substring(1)), g.Level, g.Force));
         }
 
         /// <summary>ChallengeArenaGuard: a character with no ranking fights the guard; a win gives it the next ranking.</summary>
@@ -200,7 +223,7 @@ namespace SolriVio.GameServer
             int mine = Character.ArenaRanking;
             List<CharacterState> opponents = world.Characters.Where(c => c != Character && c.ArenaRanking > 0).OrderBy(c => Math.Abs(c.ArenaRanking - mine + 1))
                 .Take(opponentNum("Arena")).OrderBy(c => c.ArenaRanking).ToList();
-            Send(SolriVio.Message.CharacterInfo.Build("Ranking", mine, "ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
+            sendArenaInfo();
             Send(ResetArenaOpponents.Build());
             for (int i = 0; i < opponents.Count; i++)
             {
@@ -210,12 +233,15 @@ namespace SolriVio.GameServer
             trace("ResetArenaOpponents, ArenaOpponentInfo", opponents.Count + " opponents");
         }
 
-        /// <summary>ArenaChallengeStart(uid, selfRanking, opponentRanking): the combat; a win over a better ranking swaps the two.</summary>
+        /// <summary>
+        /// ArenaChallengeStart(uid, selfRanking, opponentRanking): the combat; a win over a better ranking swaps
+        /// the two, a loss starts the cooling. None is taken while cooling or with no challenges left.
+        /// </summary>
         private void onArenaChallengeStart(object[] args)
         {
             CharacterState opponent = byUID((string)args[0]);
             if (Character == null || opponent == null || Character.ArenaRanking == 0) return;
-            if (Character.ArenaChallenges >= world.Configs.Value("Arena", "MaxChallengeTimes", 5))
+            if (Character.ArenaChallenges >= world.Configs.Value("Arena", "MaxChallengeTimes", 5) || DateTime.Now < Character.ArenaCoolingEnd)
             {
                 Send(ArenaChallengeInvalid.Build(0));
                 return;
@@ -228,11 +254,20 @@ namespace SolriVio.GameServer
                 Character.ArenaRanking = theirs;
                 opponent.ArenaRanking = mine;
             }
+            if (!won) Character.ArenaCoolingEnd = DateTime.Now.AddSeconds(ArenaCoolingSeconds);
             int money = won ? world.Configs.Value("Arena", "WinningStreakInitRewardMoney", 0) : 0;
             Character.Money += money;
             Send(ArenaReward.Build(new Dictionary<RewardType, int> { { RewardType.Money, money } }));
-            Send(SolriVio.Message.CharacterInfo.Build("Ranking", Character.ArenaRanking, "Money", Character.Money, "ArenaChallengeTimes",
-                world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
+            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            sendArenaInfo();
+        }
+
+        /// <summary>ArenaCoolingDelay(seconds): after a lost combat the client reports the seconds it played; the cooling starts that much later.</summary>
+        private void onArenaCoolingDelay(object[] args)
+        {
+            if (Character == null || DateTime.Now >= Character.ArenaCoolingEnd) return;
+            Character.ArenaCoolingEnd = Character.ArenaCoolingEnd.AddSeconds((int)args[0]);
+            Send(ArenaCoolingDelay.Build((int)args[0]));
         }
 
         // ---- Trial site ----
@@ -278,8 +313,9 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// ChallengeStart(uid): the combat; a win marks the opponent defeated and pays its level in
-        /// money; with all defeated the client is told to refresh the list.
+        /// ChallengeStart(uid): the combat, which counts for the trial-site daily task; a win marks the
+        /// opponent defeated and pays its level in money; with all defeated the client is told to refresh
+        /// the list.
         /// </summary>
         private void onChallengeStart(object[] args)
         {
@@ -288,6 +324,7 @@ namespace SolriVio.GameServer
                 || Character.DefeatedOpponents.Contains(opponent.UID)
                 || Character.TrialSiteChallenges >= world.Configs.Value("TrialSite", "MaxChallengeTimes", 5)) return;
             Character.TrialSiteChallenges++;
+            CountDailyTask(DailyTaskType.ChallengeTrialSiteTimes);
             sendTrialSiteChallengeTimes();
             if (!fight(opponent, CombatSource.TrialSite)) return;
             Character.DefeatedOpponents.Add(opponent.UID);
@@ -344,7 +381,7 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// RequestSanctuaryCombat: the next round's combat (1 won, 0 lost). Two won or two lost
-        /// ends the match: a win takes a better ranking and scores a point.
+        /// ends the match: a win takes a better ranking (both rankings' points counted up to then) and scores a point.
         /// </summary>
         private void onRequestSanctuaryCombat(object[] args)
         {
@@ -359,6 +396,8 @@ namespace SolriVio.GameServer
             int mine = rank(Character, true), theirs = rank(opponent, true);
             if (wins >= 2 && theirs < mine)
             {
+                sanctuaryRankPoints(Character);
+                sanctuaryRankPoints(opponent);
                 Character.SanctuaryRanking = theirs;
                 opponent.SanctuaryRanking = mine;
             }
@@ -368,12 +407,25 @@ namespace SolriVio.GameServer
             Send(SanctuaryReward.Build(reward));
             Send(SolriVio.Message.CharacterInfo.Build("SanctuaryRanking", Character.SanctuaryRanking, "SanctuaryPoint", Character.SanctuaryPoint,
                 "SanctuaryChallengeTimes", world.Configs.Value("Sanctuary", "MaxChallengeTimes", 5) - Character.SanctuaryChallenges));
+            onRequestTotalSanctuaryPoint(args);
+        }
+
+        /// <summary>
+        /// The ranking reward's points (the panel's TotalSanctuaryPoint): Formulas.CalcAddSanctuaryPointByRank an
+        /// hour at the ranking held, counted up to now; counting starts when first asked with a ranking.
+        /// </summary>
+        private double sanctuaryRankPoints(CharacterState c)
+        {
+            if (c.SanctuaryRankPointsSince > DateTime.MinValue)
+                c.SanctuaryRankPoints += Formulas.CalcAddSanctuaryPointByRank(c.SanctuaryRanking) * (DateTime.Now - c.SanctuaryRankPointsSince).TotalHours;
+            c.SanctuaryRankPointsSince = DateTime.Now;
+            return c.SanctuaryRankPoints;
         }
 
         private void onRequestTotalSanctuaryPoint(object[] args)
         {
             if (Character == null) return;
-            Send(TotalSanctuaryPoint.Build(Character.SanctuaryPoint));
+            Send(TotalSanctuaryPoint.Build((int)sanctuaryRankPoints(Character)));
         }
 
         // ---- Guard formations, coolings, challenge times, rank rewards ----
@@ -457,7 +509,7 @@ namespace SolriVio.GameServer
         {
             if (!pay("Arena", "BuyChallengeTimeCost")) return;
             Character.ArenaChallenges--;
-            Send(SolriVio.Message.CharacterInfo.Build("ArenaChallengeTimes", world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges));
+            sendArenaInfo();
             Send(BuyArenaChallengeTime.Build());
         }
 
@@ -469,22 +521,26 @@ namespace SolriVio.GameServer
             Send(BuySanctuaryChallengeTime.Build());
         }
 
-        /// <summary>RecieveArenaRankReward: money by ranking (the table's reward money over the ranking); next reward in a day.</summary>
+        /// <summary>RecieveArenaRankReward: money and gems by ranking (Formulas.CalcArenaMoneyReward, CalcArenaGemReward), once a day.</summary>
         private void onRecieveArenaRankReward(object[] args)
         {
-            if (Character == null || Character.ArenaRanking == 0) return;
-            Character.Money += world.Configs.Value("Arena", "WinningStreakInitRewardMoney", 0) / Character.ArenaRanking;
-            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            if (Character == null || Character.ArenaRanking == 0 || DateTime.Now < Character.ArenaRewardTaken.AddDays(1)) return;
+            Character.ArenaRewardTaken = DateTime.Now;
+            Character.Money += Formulas.CalcArenaMoneyReward(Character.ArenaRanking);
+            Character.Gem += Formulas.CalcArenaGemReward(Character.ArenaRanking);
+            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money, "Gem", Character.Gem));
             Send(RecieveArenaRankRewardReturn.Build(24 * 3600));
         }
 
-        /// <summary>RecieveSanctuaryRankReward(points): the points the character holds become gems (the table's AddGem each).</summary>
+        /// <summary>RecieveSanctuaryRankReward(points): the whole points the ranking has brought go to the champion points the shop takes.</summary>
         private void onRecieveSanctuaryRankReward(object[] args)
         {
             if (Character == null) return;
-            Character.Gem += Character.SanctuaryPoint * world.Configs.Value("Sanctuary", "AddGem", 0);
-            Character.SanctuaryPoint = 0;
-            Send(SolriVio.Message.CharacterInfo.Build("Gem", Character.Gem, "SanctuaryPoint", 0));
+            int points = (int)sanctuaryRankPoints(Character);
+            Character.SanctuaryRankPoints -= points;
+            Character.SanctuaryPoint += points;
+            Send(SolriVio.Message.CharacterInfo.Build("SanctuaryPoint", Character.SanctuaryPoint));
+            onRequestTotalSanctuaryPoint(args);
             Send(RecieveSanctuaryRankRewardReturn.Build());
         }
 
@@ -497,13 +553,30 @@ namespace SolriVio.GameServer
                 CharacterState s = Character.Slaves[i] == null ? null : byUID(Character.Slaves[i]);
                 if (s == null) continue;
                 Send(Message.SlaveAttribute.Build(i, s.UID, s.Name, s.Level, s.Surface));
-                Send(SlaveRecordInfo.Build(s.UID, i, Character.SlaveMoney[i], 0, force(s), (int)(DateTime.Now - Character.SlaveSince[i]).TotalSeconds,
-                    s.Level, Character.SlaveServicePeriods[i]));
+                Send(slaveRecord(i));
             }
             // Each cage's clock (-1: empty, not running) and the money harvested from it, which the harvest button counts from.
             info("ElapsedSecondsSinceCapture", Enumerable.Range(0, Character.Slaves.Length)
                 .Select(i => Character.Slaves[i] == null ? -1 : (int)(DateTime.Now - Character.SlaveSince[i]).TotalSeconds).ToArray(),
                 "HarvestedMoneyFromSlaves", (int[])Character.SlaveMoney.Clone(), "Energy", energy());
+        }
+
+        /// <summary>
+        /// The money a cage has made and not yet given: its rate (Formulas.CalcSlaveProductMoney of the slave's force
+        /// and level, a second) over the time since the capture, up to the service period (hours), less the harvested.
+        /// </summary>
+        private int harvestable(int cage)
+        {
+            CharacterState s = byUID(Character.Slaves[cage]);
+            double seconds = Math.Min((DateTime.Now - Character.SlaveSince[cage]).TotalSeconds, Character.SlaveServicePeriods[cage] * 3600);
+            return Math.Max(0, (int)(Formulas.CalcSlaveProductMoney(force(s), s.Level) * seconds) - Character.SlaveMoney[cage]);
+        }
+
+        /// <summary>The cage's record as of now: the money it holds, which the cage then counts on from at its rate.</summary>
+        private byte[] slaveRecord(int cage)
+        {
+            CharacterState s = byUID(Character.Slaves[cage]);
+            return SlaveRecordInfo.Build(s.UID, cage, harvestable(cage), 0, force(s), 0, s.Level, Character.SlaveServicePeriods[cage]);
         }
 
         private int energy()
@@ -529,8 +602,8 @@ namespace SolriVio.GameServer
             {
                 CharacterState s = byUID(Character.CandidateSlaves[i]);
                 Send(CandidateSlaveAttribute.Build(i, s.UID, s.Name, s.Level, force(s), s.Surface));
-                Send(s.Owner == null ? CandidateSlaveOwnerAttribute.Build(i, (int)SlaveOwnerType.None)
-                    : CandidateSlaveOwnerAttribute.Build(i, (int)SlaveOwnerType.Others, s.Owner.Name, s.Owner.Level, force(s.Owner)));
+                // Only an owner has fields to send; without one the panel shows the candidate's own level and force.
+                if (s.Owner != null) Send(CandidateSlaveOwnerAttribute.Build(i, (int)SlaveOwnerType.Others, s.Owner.Name, s.Owner.Level, force(s.Owner)));
             }
             trace("ResetCandidateSlaves, CandidateSlaveAttribute", Character.CandidateSlaves.Count + " candidates");
         }
@@ -554,15 +627,19 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// StartCaptureSlave / StartRobSlave(uid, cage, confirm): a slave of another needs the
-        /// player's confirm first; then the combat against the one who holds it (its owner, else the
-        /// character itself). A win puts it in the cage.
+        /// player's confirm first (then it is robbed, from the rob list or the candidates); then the
+        /// combat against the one who holds it (its owner, else the character itself). A win puts it
+        /// in the cage; the rob entry names none (its -1 comes as 255 in the index byte): the rob takes
+        /// the first free one the level has unlocked (Slave.SlaveSlotUnlockLevels).
         /// </summary>
         private void onStartSlaveCombat(object[] args, bool rob)
         {
             CharacterState slave = byUID((string)args[0]);
             int cage = (int)args[1];
             if (Character == null) return;
-            int index = (rob ? Character.RobSlaves : Character.CandidateSlaves).IndexOf((string)args[0]);
+            int index = (rob && Character.RobSlaves.Contains((string)args[0]) ? Character.RobSlaves : Character.CandidateSlaves).IndexOf((string)args[0]);
+            if (rob && cage >= Character.Slaves.Length) cage = Enumerable.Range(0, Character.Slaves.Length).FirstOrDefault(i => Character.Slaves[i] == null
+                && world.Configs.Rows("Slave").All(r => r.GetProperty("SlaveSlotUnlockLevels")[i].GetInt32() <= Character.Level), -1);
             if (slave == null || index < 0 || cage < 0 || cage >= Character.Slaves.Length || Character.Slaves[cage] != null)
             {
                 Send(rob ? RobSlaveInvalid.Build(index) : CaptureSlaveInvalid.Build(index));
@@ -602,17 +679,18 @@ namespace SolriVio.GameServer
             Send(rob ? RobSlaveSucceeded.Build(slave.UID, cage) : CaptureSlaveSucceeded.Build(slave.UID, cage));
         }
 
-        /// <summary>HarvestMoneyFromSlave(uid, money): the asked money goes to the character and is counted on the slave.</summary>
+        /// <summary>HarvestMoneyFromSlave(uid, money): what the cage has made by the server's clock goes to the character (not the asked money).</summary>
         private void onHarvestMoneyFromSlave(object[] args)
         {
             if (Character == null) return;
             int cage = Array.IndexOf(Character.Slaves, (string)args[0]);
-            int money = Math.Max(0, (int)args[1]);
             if (cage < 0) return;
+            int money = harvestable(cage);
             Character.SlaveMoney[cage] += money;
             Character.Money += money;
             Send(HarvestMoneyFromSlave.Build((string)args[0], money));
             Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            Send(slaveRecord(cage));
         }
 
         private void onSetSlaveServicePeriod(object[] args)
@@ -671,6 +749,12 @@ namespace SolriVio.GameServer
     /// <summary>A character (or the arena's guard) as a combatant: totals as PVPOpponentInfo gives them, the row's skills.</summary>
     internal class ServerFighter : CombatActorCharacter
     {
+        /// <summary>The force the opponent lists show: a tenth of the hp plus attack, defense, speed and magic defense.</summary>
+        public static int ForceOf(int[] totals)
+        {
+            return totals[0] / 10 + totals[1] + totals[2] + totals[3] + totals[4];
+        }
+
         public ServerFighter(string uid, string name, int level, uint surface, CampType camp, int[] totals, JsonElement? skills, float x) : base(camp)
         {
             UID = uid;
@@ -682,6 +766,7 @@ namespace SolriVio.GameServer
             BaseDefense = totals[2];
             Speed = totals[3];
             BaseMagicDefense = totals[4];
+            Force = ForceOf(totals);
             MaxRage = 100;
             CriticalHitDamage = 1.5f;
             AttackType = AttackType.PhysicalAttack;
