@@ -210,6 +210,7 @@ namespace SolriVio.Tests
             Assert.Equal(1, received.Count(t => t == typeof(RecieveArenaRankRewardReturn)));
             Assert.Equal(Formulas.CalcArenaMoneyReward(3), me.Money);
             Assert.Equal(Formulas.CalcArenaGemReward(3), me.Gem);
+            Assert.Equal(Formulas.CalcArenaHonorReward(3), me.Honor);
             character = Play("pvp-arena-rewarded", RefreshArenaOpponents.Build());
             Assert.True(character.IsArenaRankRewardRecieved);
         }

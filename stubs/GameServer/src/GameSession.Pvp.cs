@@ -521,14 +521,15 @@ namespace SolriVio.GameServer
             Send(BuySanctuaryChallengeTime.Build());
         }
 
-        /// <summary>RecieveArenaRankReward: money and gems by ranking (Formulas.CalcArenaMoneyReward, CalcArenaGemReward), once a day.</summary>
+        /// <summary>RecieveArenaRankReward: money, gems and honor by ranking (Formulas.CalcArenaMoneyReward, CalcArenaGemReward, CalcArenaHonorReward), once a day.</summary>
         private void onRecieveArenaRankReward(object[] args)
         {
             if (Character == null || Character.ArenaRanking == 0 || DateTime.Now < Character.ArenaRewardTaken.AddDays(1)) return;
             Character.ArenaRewardTaken = DateTime.Now;
             Character.Money += Formulas.CalcArenaMoneyReward(Character.ArenaRanking);
             Character.Gem += Formulas.CalcArenaGemReward(Character.ArenaRanking);
-            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money, "Gem", Character.Gem));
+            Character.Honor += Formulas.CalcArenaHonorReward(Character.ArenaRanking);
+            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money, "Gem", Character.Gem, "Honor", Character.Honor));
             Send(RecieveArenaRankRewardReturn.Build(24 * 3600));
         }
 
