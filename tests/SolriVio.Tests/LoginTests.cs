@@ -1,10 +1,12 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using SolriVio.Base;
 using SolriVio.Client;
+using Olympus = SolriVio.Client.Olympus;
 using SolriVio.GameServer;
 using SolriVio.Message;
 using Xunit;
@@ -139,6 +141,46 @@ namespace SolriVio.Tests
 
             Assert.Equal(CreateCharacterErrorCode.DuplicatedName, result);
             Assert.Null(GameWorld.Instance.CurrentCharacter);
+        }
+
+        /// <summary>
+        /// The newbie guides as the start joins them (NewbieGuideMonitor on the Core object, the
+        /// guide arrows of the GUI root): at login one script per NewbieGuides row; a step tapped
+        /// before the step chained after it waits for it, a finished step finishes the steps
+        /// chained before it, each one reported to the server, and at the next login they stay off.
+        /// </summary>
+        [Fact]
+        public void FinishedGuidesFinishTheirChainAndStayOffAtTheNextLogin()
+        {
+            TestConfig.Use("NewbieGuides", File.ReadAllText(Path.Combine(TestConfig.Dir, "NewbieGuides.json")));
+            NewbieGuideCore.Instance.Init();
+            new UnityEngine.GameObject("NewbieGuidePanel").AddComponent<Olympus.GameObjectRef>().gameObject.AddComponent<Olympus.NewbieGuideDisplayer>();
+            Olympus.NewbieGuideMonitor monitor = new UnityEngine.GameObject("Core").AddComponent<Olympus.NewbieGuideMonitor>();
+            Func<string, Olympus.NewbieGuide> guide = script => (Olympus.NewbieGuide)monitor.GetComponent(script);
+            Seed("guide-newcomer", "Rowenna", 10);
+            Connect();
+            Assert.Equal(LoginErrorCode.Success, Login("guide-newcomer"));
+            PumpUntil(() => guide("Guide_Click_Adventure_Expedition") != null);
+            Assert.All(NewbieGuideCore.Instance.GetAllNewbieGuideIDs(), id => Assert.True(guide(NewbieGuideCore.Instance.GetNewbieGuideScript(id)).enabled));
+
+            // The adventure panel shows: the guides pointing at its NPC wait for the panel's own steps.
+            Olympus.NewbieGuideMonitor.Instance.FireGUIPanelAppearedEvent(Olympus.GUIPanel.Adventure);
+            Assert.True(guide("Guide_Click_Adventure_Expedition").enabled);
+            Olympus.NewbieGuideMonitor.Instance.FireRequestExpeditionBonusEvent();
+            string[] expedition = { "Guide_Click_Adventure_Expedition", "Guide_Click_Expedition", "Guide_Expedition_Combat", "Guide_Request_Expedition_Bouns" };
+            Assert.All(expedition, script => Assert.False(guide(script).enabled));
+            Assert.True(guide("Guide_Click_Adventure_Dragon").enabled);
+            PumpUntil(() => GameWorld.Instance.CurrentCharacter.CompletedNewbieGuides.Count == 4);
+
+            // The next start makes its character and its guide scripts anew from what the server kept.
+            GameWorld.Instance.CurrentCharacter.Dispose();
+            foreach (int id in NewbieGuideCore.Instance.GetAllNewbieGuideIDs())
+                UnityEngine.Object.DestroyImmediate(guide(NewbieGuideCore.Instance.GetNewbieGuideScript(id)));
+            Connect();
+            Assert.Equal(LoginErrorCode.Success, Login("guide-newcomer"));
+            PumpUntil(() => guide("Guide_Click_Adventure_Dragon") != null);
+            Assert.All(expedition, script => Assert.False(guide(script).enabled));
+            Assert.True(guide("Guide_Click_Adventure_Dragon").enabled);
         }
     }
 }
