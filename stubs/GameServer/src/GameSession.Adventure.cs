@@ -448,10 +448,7 @@ namespace SolriVio.GameServer
             if (Character == null || Character.CurrentTitanStep < 0) return;
             Character.CurrentTitanStep = (int)args[0];
             if (Character.TitanRewards.Count == 0 || !Character.OccupiedTitanSteps.Contains(Character.CurrentTitanStep)) return;
-            int feat;
-            if (Character.TitanRewards.TryGetValue(RewardType.Feat, out feat)) Character.Feat += feat;
             give(Character.TitanRewards, true);
-            info("Feat", Character.Feat);
             Character.TitanRewards.Clear();
             Character.TitanRewardTakenSteps.Add(Character.CurrentTitanStep);
         }
@@ -580,8 +577,11 @@ namespace SolriVio.GameServer
             bool counted = Character != null && (int)args[1] == (int)CombatResult.AttackerWin && done < world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0);
             // The bonus comes first: the battlefield's reward panel opens on the verification with the bonus it holds.
             var props = new Dictionary<RewardType, int> { { RewardType.Exp, Formulas.CalcEliteMissionRewardExp(stage) } };
-            if (counted) Send(EliteMissionBonus.Build(props, new Dictionary<int, int>()));
-            if (counted) give(props, true);
+            if (counted)
+            {
+                Send(EliteMissionBonus.Build(props, new Dictionary<int, int>()));
+                give(props, true);
+            }
             verify((int)args[1], EliteMissionCombatVerifyResult.Build);
             if (!counted) return;
             Character.EliteChallengeRecords[stage] = done + 1;

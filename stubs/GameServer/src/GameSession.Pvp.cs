@@ -526,10 +526,8 @@ namespace SolriVio.GameServer
         {
             if (Character == null || Character.ArenaRanking == 0 || DateTime.Now < Character.ArenaRewardTaken.AddDays(1)) return;
             Character.ArenaRewardTaken = DateTime.Now;
-            Character.Money += Formulas.CalcArenaMoneyReward(Character.ArenaRanking);
-            Character.Gem += Formulas.CalcArenaGemReward(Character.ArenaRanking);
-            Character.Honor += Formulas.CalcArenaHonorReward(Character.ArenaRanking);
-            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money, "Gem", Character.Gem, "Honor", Character.Honor));
+            give(new Dictionary<RewardType, int> { { RewardType.Money, Formulas.CalcArenaMoneyReward(Character.ArenaRanking) },
+                { RewardType.Gem, Formulas.CalcArenaGemReward(Character.ArenaRanking) }, { RewardType.Honor, Formulas.CalcArenaHonorReward(Character.ArenaRanking) } });
             Send(RecieveArenaRankRewardReturn.Build(24 * 3600));
         }
 

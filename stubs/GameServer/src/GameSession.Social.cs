@@ -84,6 +84,7 @@ namespace SolriVio.GameServer
                     case RewardType.Honor: Character.Honor += reward.Value; fields.AddRange(new object[] { "Honor", Character.Honor }); break;
                     case RewardType.StrengthOfFaith: Character.StrengthOfFaith += reward.Value; fields.AddRange(new object[] { "StrengthOfFaith", Character.StrengthOfFaith }); break;
                     case RewardType.Potential: Character.Potential += reward.Value; fields.AddRange(new object[] { "Potential", Character.Potential }); break;
+                    case RewardType.Feat: Character.Feat += reward.Value; fields.AddRange(new object[] { "Feat", Character.Feat }); break;
                 }
             }
             if (fields.Count > 0) Send(SolriVio.Message.CharacterInfo.Build(fields.ToArray()));
