@@ -77,6 +77,8 @@ public class Initializer : MonoBehaviour
     {
         // ThreadStart config initialize procedure
         #if !CONFIG_CANCEL
+        // Paused here, before the thread runs, so the first loader cannot start ahead of the configs.
+        PauseInit();
         Thread initializeThread = new Thread(() =>
             {
                 initConfigs();
@@ -111,7 +113,7 @@ public class Initializer : MonoBehaviour
 
         foreach (InitFunc initFunc in initFuncs)
         {
-            // A frame at least, so the config thread has paused the start before the first loader.
+            // A frame at least, then until the configs and the loader before are in.
             do
             {
                 yield return null;
@@ -146,8 +148,6 @@ public class Initializer : MonoBehaviour
 
     private void initConfigs()
     {
-        PauseInit();
-
         ResourceLoader.LoadAll("ConfigFiles", (UnityEngine.Object obj) =>
         {
             if (obj == null)

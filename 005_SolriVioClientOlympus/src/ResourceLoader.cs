@@ -31,7 +31,9 @@ namespace SolriVio.Client.Olympus
         public static void Process()
         {
             // Loops so that a bundle finishing this frame lets the next downloaded bundle start in
-            // the same call; it stops when nothing is ready or assets are still pending.
+            // the same call; it stops when nothing is ready or assets are still pending. It takes turns
+            // with LoadAll, which the config thread calls.
+            lock (loadList)
             while (true)
             {
                 if (currentBundle == null)
@@ -99,6 +101,7 @@ namespace SolriVio.Client.Olympus
         {
             OlympusDebug.Log("Resource", string.Format("Load All {0}", bundle));
             // The name "*" stands for all assets of the bundle.
+            lock (loadList)
             ResourceLoader.Load(bundle, "*", todo);
         }
 
