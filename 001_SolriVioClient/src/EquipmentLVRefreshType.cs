@@ -7,6 +7,7 @@ namespace SolriVio.Client
     {
         Normal,
         Strengthen,
-        OneKeyStrengthen
+        OneKeyStrengthen,
+        None = -1
     }
 }

@@ -715,7 +715,9 @@ namespace SolriVio.Base
         /// <summary>
         /// 法术攻击
         /// </summary>
-        MagicAttack = 1
+        MagicAttack = 1,
+        All = 2,//任意（没有女神时的占位）
+        Unknown = -1//未知
     }
 
     //统计属性定义
@@ -757,7 +759,8 @@ namespace SolriVio.Base
         /// <summary>
         /// Implicit value 5.
         /// </summary>
-        Speed
+        Speed,
+        None = -1//无（未定）
     }
 
      /// <summary>

@@ -253,6 +253,12 @@ namespace SolriVio.Message
 	
 	public static class EnterBattlefield
 	{
+		public static byte[] Build( string sourceUID, string name, CampType camp, CombatantType combatantType, bool isBoss, uint surface, int hp, int maxHp,
+			int rage, int maxRage, int hallowPowerLv, int starLevel, int formation, float x, float y )
+		{
+			return Build( sourceUID, name, camp, combatantType, isBoss, surface, hp, maxHp, rage, maxRage, hallowPowerLv, starLevel, formation, new float[] { x, y } );
+		}
+
 		/// <summary>
 		/// Payload: ASCII UID, UTF-8 name, int camp, int combatant type, one bool byte, uint
 		/// surface, then seven ints, and finally the position floats with no count. For a position

@@ -1478,7 +1478,8 @@ namespace SolriVio.RoundCombat
                                                         HallowPowerLv,
                                                         StarLevel,
                                                         FormationIndex,
-                                                        new float[2] { Position.X, Position.Y });
+                                                        Position.X,
+                                                        Position.Y);
             CombatOb.SendCombatMessageToClient(msg);
         }
         #endregion

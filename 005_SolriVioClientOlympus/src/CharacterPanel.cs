@@ -1370,7 +1370,7 @@ namespace SolriVio.Client.Olympus
             {
                 return AttributeType.Attack;
             }
-            FightingMode fightingMode = FightingMode.MeleeAttack;
+            FightingMode fightingMode = FightingMode.None;
             if (this.currentPetID == -1 && this.currentUnconjuredPetID == -1)
             {
                 fightingMode = character.FightingMode;
@@ -1380,7 +1380,7 @@ namespace SolriVio.Client.Olympus
                 Pet curPet = character.GetPetByID(this.currentPetID);
                 fightingMode = curPet.FightingMode;
             }
-            // With no mode resolved, for example for an unconjured pet, FightingMode.MeleeAttack is
+            // With no mode resolved, for example for an unconjured pet, FightingMode.None is
             // passed through.
             return Utils.GetAttackAttributeTypeByFightingMode(fightingMode);
         }

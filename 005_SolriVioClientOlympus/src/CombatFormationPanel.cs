@@ -252,7 +252,7 @@ namespace SolriVio.Client.Olympus
                 MessageBox.Instance.Show("■ 喂！还有英雄可以参战啊 ■", MessageBoxButtons.Combat, delegate()
                 {
                     startCombat();
-                }, MessageBoxButtons.Formation, null);
+                }, MessageBoxButtons.Formation);
             }
             else
             {
@@ -354,7 +354,7 @@ namespace SolriVio.Client.Olympus
 
                 GameObjectRef goItemRef = goItem.GetComponent<GameObjectRef>();
                 GameObject goPortrait = goItemRef["Sprite_Portrait"];
-                guiPortraitItem.RedrawMonsterPortraitItem(m, false, false);
+                guiPortraitItem.RedrawMonsterPortraitItem(m);
 
                 // Maps each portrait to its monster so tooltips can be anchored. The same portrait
                 // object added twice would throw.

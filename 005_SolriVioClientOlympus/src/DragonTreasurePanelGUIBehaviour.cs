@@ -281,7 +281,7 @@ namespace SolriVio.Client.Olympus
                 {
                     Dictionary<RewardType, int> temp = new Dictionary<RewardType, int>();
                     temp.Add(RewardType.Gem,character.DragonTotalGem);
-                    commonReward.SetRewardInfo(temp, null);
+                    commonReward.SetRewardInfo(temp);
                     goFinishCoolDown.SetActive(false);
                     goFinish.SetActive(true);
                     goGetReward.SetActive(true);

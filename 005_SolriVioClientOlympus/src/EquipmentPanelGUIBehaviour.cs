@@ -1628,7 +1628,7 @@ namespace SolriVio.Client.Olympus
         private void handleEquipmentLevelChanged(Equipment equipment, EquipmentLVRefreshType freshType)
         {
             // None means no visible change, so neither the effect nor the notice is shown.
-            if (!Enum.IsDefined(typeof(EquipmentLVRefreshType), freshType))
+            if (freshType == EquipmentLVRefreshType.None)
                 return;
 
             if (equipment == currentEquipment && currentTab == Tab.Strengthen)
@@ -1652,7 +1652,7 @@ namespace SolriVio.Client.Olympus
 
         private void handlePetEquipmentLevelChanged(string petUID, Equipment equipment, EquipmentLVRefreshType refreshType)
         {
-            if (!Enum.IsDefined(typeof(EquipmentLVRefreshType), refreshType))
+            if (refreshType == EquipmentLVRefreshType.None)
                 return;
             
             if (equipment == currentEquipment && currentTab == Tab.Strengthen)

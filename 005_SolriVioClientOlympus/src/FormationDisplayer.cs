@@ -38,7 +38,6 @@ namespace SolriVio.Client.Olympus
         private GameObject srcAttackerFormationRoot;
         private Pet[] petList;
         private List<string> unuseableUIDs;
-        private Goddess[] goddessList;
 
         private List<GameObject> attackerFormationCells;
         private GameObject attackerGoddessFormationCell;
@@ -85,7 +84,6 @@ namespace SolriVio.Client.Olympus
             this.srcAttackerFormationRoot = attackerFormationRoot;
             this.petList = petList ?? new Pet[0];
             this.unuseableUIDs = unuseableUIDs;
-            this.goddessList = goddessList ?? new Goddess[0];
         }
 
         /// <summary>

@@ -121,6 +121,11 @@ namespace SolriVio.Client.Olympus
             portraitInfo.HpPercent = -1;
             return portraitInfo;
         }
+        public void RedrawCharacterPortraitItem()
+        {
+            RedrawCharacterPortraitItem(false, false);
+        }
+
         // in Guild RoundCombat,using PortraitItemInfo, new interface 
         public void RedrawCharacterPortraitItem(bool isSelected, bool isUpgradeTipsDisplay, bool isCanBattleDisplay = false, int rage = -1, float hpPercent = -1f)
         {
@@ -254,6 +259,11 @@ namespace SolriVio.Client.Olympus
             return portraitInfo;
         }
 
+        public void RedrawPetPortraitItem(Client.Pet pet)
+        {
+            RedrawPetPortraitItem(pet, false, false);
+        }
+
         // in Guild RoundCombat,using PortraitItemInfo, new interface 
         public void RedrawPetPortraitItem(Client.Pet pet, bool isSelected, bool isUpgradeTipsDisplay, bool isCanBattleDisplay = false, int rage = -1, float hpPercent = -1f)
         {
@@ -356,6 +366,11 @@ namespace SolriVio.Client.Olympus
             RedrawPortraitItem(portraitInfo);
         }
 
+        public void RedrawMonsterPortraitItem(Client.Monster monster)
+        {
+            RedrawMonsterPortraitItem(monster, false, false);
+        }
+
         public void RedrawMonsterPortraitItem(Client.Monster monster, bool isSelected, bool isUpgradeTipsDisplay)
         {
             tooltipDesc = Utils.GenerateMonsterTooltipDesc(monster);
@@ -377,6 +392,11 @@ namespace SolriVio.Client.Olympus
             portraitInfo.IsEnergyDisplay = false;
             portraitInfo.IsHPDisplay = false;
             RedrawPortraitItem(portraitInfo);
+        }
+
+        public void RedrawGoddessPortraitItem(int goddessId, bool isConjureDisplay, bool isSelected)
+        {
+            RedrawGoddessPortraitItem(goddessId, isConjureDisplay, isSelected, false, false);
         }
 
         // in Guild RoundCombat,using PortraitItemInfo, new interface 

@@ -1238,7 +1238,7 @@ namespace SolriVio.Client.Olympus
 
             if (beforeLv < 0)
             {
-                uiPortraitItem.RedrawGoddessPortraitItem(selectedGoddessID, false, false, false, false);
+                uiPortraitItem.RedrawGoddessPortraitItem(selectedGoddessID, false, false);
             }
             else
             {

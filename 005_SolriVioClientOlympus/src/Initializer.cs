@@ -88,8 +88,7 @@ public class Initializer : MonoBehaviour
 
         List<UnityEngine.Object> objsForLoad = new List<UnityEngine.Object>
         {
-            // The splash root is an object of the first scene, so it is loaded once it is set.
-            splashRoot,
+            ResourceLoader.Load(splashRoot, false),
         };
 
         bool canGo = false;

@@ -232,11 +232,11 @@ public class LoginCharacter : MonoBehaviour
 
         if (type == KickoutType.Replaced)
         {
-            MessageBox.Instance.Show("■ 您的账号已经在其他设备登录，请注意账号安全! ■", MessageBoxButtons.OK, null);
+            MessageBox.Instance.Show("■ 您的账号已经在其他设备登录，请注意账号安全! ■");
         }
         else if (type == KickoutType.TokenPastDue)
         {
-            MessageBox.Instance.Show("■ 登录过期，请重新登录 ■", MessageBoxButtons.OK, null);
+            MessageBox.Instance.Show("■ 登录过期，请重新登录 ■");
         }
     }
 

@@ -98,6 +98,16 @@ namespace SolriVio.Client.Olympus
             goSure.SetActive(false);
 		}
 
+        public void Show(string message, MessageBoxButtons firstButton, Action firstCallback, MessageBoxButtons secondButton)
+        {
+            Show(message, firstButton, firstCallback, secondButton, null);
+        }
+
+        public void Show(string message)
+        {
+            Show(message, MessageBoxButtons.OK, null);
+        }
+
         /// <summary>
         /// One-button form: thirdCallback runs once and is then cleared.
         /// </summary>

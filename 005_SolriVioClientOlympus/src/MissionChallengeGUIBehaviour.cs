@@ -220,14 +220,14 @@ namespace SolriVio.Client.Olympus
                     if (goalState == MissionGoalState.Success || mainCharacter.IsMissionGoalCompleted(curMissionId, i))
                     {
                         label.text = goalDesc + "----★";
-                        label.color = GlobalColorInfo.Instance.GetColorByIndex(1);
-                        label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex(1);
+                        label.color = GlobalColorInfo.Instance.GetColorByIndex((int)GlobalColorInfo.ColorImportantText);
+                        label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex((int)GlobalColorInfo.ColorImportantText);
                     }
                     else
                     {
                         label.text = goalDesc;
-                        label.color = GlobalColorInfo.Instance.GetColorByIndex(7);
-                        label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex(7);
+                        label.color = GlobalColorInfo.Instance.GetColorByIndex((int)GlobalColorInfo.ColorUnAchieveTask);
+                        label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex((int)GlobalColorInfo.ColorUnAchieveTask);
                     }
                 }
             }

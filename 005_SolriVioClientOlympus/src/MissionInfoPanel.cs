@@ -182,14 +182,14 @@ namespace SolriVio.Client.Olympus
                 if (!complete)
                 {
                     label.text = goalDesc;
-                    label.color = GlobalColorInfo.Instance.GetColorByIndex(7);
-                    label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex(7);
+                    label.color = GlobalColorInfo.Instance.GetColorByIndex((int)GlobalColorInfo.ColorUnAchieveTask);
+                    label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex((int)GlobalColorInfo.ColorUnAchieveTask);
                 }
                 else
                 {
                     label.text = goalDesc + "----★";
-                    label.color = GlobalColorInfo.Instance.GetColorByIndex(1);
-                    label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex(1);
+                    label.color = GlobalColorInfo.Instance.GetColorByIndex((int)GlobalColorInfo.ColorImportantText);
+                    label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex((int)GlobalColorInfo.ColorImportantText);
                 }
             }
             else
@@ -256,7 +256,7 @@ namespace SolriVio.Client.Olympus
         {
             dropItem.SetActive(true);
 
-            UIDropItem.RedrawDropItem(dropItem, itemId, 1);
+            UIDropItem.RedrawDropItem(dropItem, itemId);
         }
 
         void redrawControls()

@@ -140,7 +140,7 @@ namespace SolriVio.Client.Olympus
                     MessageBox.Instance.Show("■ 喂！还有英雄可以参战啊 ■", MessageBoxButtons.Combat, () =>
                     {
                         startCombat();
-                    }, MessageBoxButtons.Formation, null);
+                    }, MessageBoxButtons.Formation);
                 }
                 else
                 {
@@ -154,7 +154,7 @@ namespace SolriVio.Client.Olympus
             PVPCharacter host = GameWorld.Instance.CurrentCharacter.PVPOpponent;
             PVPGoddess defaultGoddess = null;
             // Only the opponent's first goddess feeds the aura display. With none, zero values and
-            // AttackType.PhysicalAttack (the default) are passed instead.
+            // AttackType.All are passed instead.
             if ((host.Goddesses != null) && (host.Goddesses.Count > 0))
             {
                 defaultGoddess = host.Goddesses[0];
@@ -166,7 +166,7 @@ namespace SolriVio.Client.Olympus
             }
             else
             {
-                redrawGoddessAuraSkillEffects(goGoddessSkillDefender, hasGoddess, 0, 0, AttackType.PhysicalAttack, 0);
+                redrawGoddessAuraSkillEffects(goGoddessSkillDefender, hasGoddess, 0, 0, AttackType.All, 0);
             }
         }
 

@@ -230,7 +230,7 @@ namespace SolriVio.Client.Olympus
         {
 			var matItem = go.transform.Find(matItemName);
 			var dropItem = matItem.GetComponent<UIDropItem>();
-			dropItem.SetItemInfo(matId, 1);
+			dropItem.SetItemInfo(matId);
         }
 
 		private void redrawMatsInfo()
@@ -283,7 +283,7 @@ namespace SolriVio.Client.Olympus
 				var matItem = goCompose.transform.Find(matItemName);
 				var dropItem = matItem.GetComponent<UIDropItem>();
 
-				dropItem.SetItemInfo(composeMats[i].Id, 1);
+				dropItem.SetItemInfo(composeMats[i].Id);
 
 
 				var goNameLabel = goRef["Label"].GetComponent<UILabel>();

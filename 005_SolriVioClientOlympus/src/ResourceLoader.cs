@@ -106,6 +106,15 @@ namespace SolriVio.Client.Olympus
         }
 
         /// <summary>
+        /// An object of the scene (the splash root) is loaded once it is set, so it is handed back
+        /// as it is; the flag is not read.
+        /// </summary>
+        public static UnityEngine.Object Load(UnityEngine.Object obj, bool flag)
+        {
+            return obj;
+        }
+
+        /// <summary>
         /// 加载一个指定的资源.
         /// </summary>
         /// <param name="bundle">资源AssetBundle名称.</param>

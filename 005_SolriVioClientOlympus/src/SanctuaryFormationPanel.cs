@@ -156,7 +156,7 @@ namespace SolriVio.Client.Olympus
             else
             {
                 hasGoddess = false;
-                redrawGoddessAuraSkillEffects(goGoddessSkillDefender, hasGoddess, 0, 0, AttackType.PhysicalAttack, 0);
+                redrawGoddessAuraSkillEffects(goGoddessSkillDefender, hasGoddess, 0, 0, AttackType.Unknown, 0);
             }
 
         }

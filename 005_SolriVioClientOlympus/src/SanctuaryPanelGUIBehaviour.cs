@@ -1297,7 +1297,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawPetPortraitItem(pet, false, false);
+                            pi.RedrawPetPortraitItem(pet);
                             ++attackCounter;
                             attackForce += pet.Force;
                             break;
@@ -1313,7 +1313,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true, false, false);
+                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true);
                             ++attackCounter;
                             attackForce += goddess.GoddessForce;
                             break;
@@ -1327,7 +1327,7 @@ namespace SolriVio.Client.Olympus
                         {
                             pi = goAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                         }
-                        pi.RedrawCharacterPortraitItem(false, false);
+                        pi.RedrawCharacterPortraitItem();
                         attackForce += character.Force;
                         ++attackCounter;
                     }
@@ -1393,7 +1393,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goDefAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawPetPortraitItem(pet, false, false);
+                            pi.RedrawPetPortraitItem(pet);
                             ++attackCounter;
                             attackForce += pet.Force;
                             break;
@@ -1409,7 +1409,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goDefAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true, false, false);
+                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true);
                             ++attackCounter;
                             attackForce += goddess.GoddessForce;
                             break;
@@ -1423,7 +1423,7 @@ namespace SolriVio.Client.Olympus
                         {
                             pi = goDefAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                         }
-                        pi.RedrawCharacterPortraitItem(false, false);
+                        pi.RedrawCharacterPortraitItem();
                         attackForce += character.Force;
                         ++attackCounter;
                     }
@@ -1605,7 +1605,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goResultAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawPetPortraitItem(pet, false, false);
+                            pi.RedrawPetPortraitItem(pet);
                             ++attackCounter;
                             attackForce += pet.Force;
                             break;
@@ -1621,7 +1621,7 @@ namespace SolriVio.Client.Olympus
                             {
                                 pi = goResultAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                             }
-                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true, false, false);
+                            pi.RedrawGoddessPortraitItem(goddess.ID, false, true);
                             ++attackCounter;
                             attackForce += goddess.GoddessForce;
                             break;
@@ -1635,7 +1635,7 @@ namespace SolriVio.Client.Olympus
                         {
                             pi = goResultAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
                         }
-                        pi.RedrawCharacterPortraitItem(false, false);
+                        pi.RedrawCharacterPortraitItem();
                         attackForce += character.Force;
                         ++attackCounter;
                     }

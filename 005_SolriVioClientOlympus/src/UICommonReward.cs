@@ -46,6 +46,11 @@ namespace SolriVio.Client.Olympus
             isInited = true;
         }
 
+        public void SetRewardInfo(Dictionary<RewardType, int> propRewards)
+        {
+            SetRewardInfo(propRewards, null);
+        }
+
         public void SetRewardInfo(Dictionary<RewardType, int> propRewards, Dictionary<int, int> itemRewards)
         {
             // Null means no rewards of that kind, so every existing slot of that kind gets hidden.

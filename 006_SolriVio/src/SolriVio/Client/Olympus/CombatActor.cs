@@ -459,8 +459,13 @@ namespace SolriVio.Client.Olympus {
             player.FireHpBarDisplay(UID, isVisible);
         }
 
+        public void AddHp(int value)
+        {
+            AddHp(value, null);
+        }
+
         // 恢复生命
-        public void AddHp(int value, String sourceUID = null)
+        public void AddHp(int value, String sourceUID)
         {
             // Healing past MaxHp is clamped, yet the event reports the raw value.
             Hp = Math.Min(MaxHp, Hp + value);
@@ -468,8 +473,13 @@ namespace SolriVio.Client.Olympus {
             Debug.Log("Scenario", String.Format("({0}/{1})恢复血量:{2}, 当前血量:{3}", Name, UID, value, Hp));
         }
 
+        public void SubHp(int value, String sourceUID = null)
+        {
+            SubHp(value, sourceUID, null);
+        }
+
         // 扣除生命
-        public void SubHp(int value, String sourceUID = null, String damageReason = null)
+        public void SubHp(int value, String sourceUID, String damageReason)
         {
             // Clamped at 0 so IsDead holds, but the event still reports the full requested amount
             // as -value.

@@ -8,6 +8,10 @@ namespace SolriVio.Client.Olympus
     /// </summary>
     public class GlobalColorInfo : MonoBehaviour
     {
+        // Colour indexes of the mission goals: a reached goal and one not yet reached.
+        public const int ColorImportantText = 1;
+        public const int ColorUnAchieveTask = 7;
+
         public Color color1 = Color.red;
         public Color color1_Outline = Color.blue;
         public Color color2 = Color.yellow;
