@@ -1,6 +1,6 @@
-// Player (the program that plays the engine's part, DESIGN.md "The start"): the first scene. Unity would
-// load it from the game's scene file; here its objects and their components are made in code, as
-// maps/jobs.md §1.1 lists them, and each frame is run at the frame rate the scripts ask for.
+// Player (the program that plays the engine's part): the first scene. Unity would load it from the game's
+// scene file; here its objects (Splash, and Core with the start's scripts) and their components are made
+// in code, and each frame is run at the frame rate the scripts ask for.
 using System;
 using System.Collections.Generic;
 using System.IO;

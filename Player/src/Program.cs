@@ -1,4 +1,4 @@
-// Player (the program that plays the engine's part, DESIGN.md "The start"): starts the first scene and runs
+// Player (the program that plays the engine's part): starts the first scene and runs
 // frames in real time at the scripts' frame rate until the application quits, taking the lines of standard
 // input (Touch.Usage) as they come; `wait` holds the following lines back.
 using System;

@@ -1,4 +1,4 @@
-// Player (the program that plays the engine's part, DESIGN.md "The start"): the phone's screen and touch.
+// Player (the program that plays the engine's part): the phone's screen and touch.
 // Each input line is delivered as NGUI delivers a tap or a key, and `screen` prints the active UI as text.
 using System;
 using System.Globalization;

@@ -6,7 +6,7 @@ public class EventDelegate
 {
 	public delegate void Callback();
 
-	public bool oneShot;
+	bool oneShot;
 	Callback mCallback;
 
 	public EventDelegate(Callback call)

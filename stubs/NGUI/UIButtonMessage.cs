@@ -8,11 +8,8 @@ public class UIButtonMessage : MonoBehaviour
 	public enum Trigger
 	{
 		OnClick,
-		OnMouseOver,
-		OnMouseOut,
 		OnPress,
 		OnRelease,
-		OnDoubleClick,
 	}
 
 	public GameObject target;
@@ -23,16 +20,6 @@ public class UIButtonMessage : MonoBehaviour
 	void OnClick()
 	{
 		if (enabled && trigger == Trigger.OnClick) Send();
-	}
-
-	void OnDoubleClick()
-	{
-		if (enabled && trigger == Trigger.OnDoubleClick) Send();
-	}
-
-	void OnHover(bool isOver)
-	{
-		if (enabled && trigger == (isOver ? Trigger.OnMouseOver : Trigger.OnMouseOut)) Send();
 	}
 
 	void OnPress(bool isPressed)

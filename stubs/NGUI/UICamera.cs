@@ -1,6 +1,6 @@
-// Stand-in for NGUI's UICamera (stubs/NGUI). It casts no rays: the host says which object a tap or
-// drag hit, through Click, Press and Drag, and UICamera delivers OnPress, OnClick, OnDrag and
-// OnSelect to that object's scripts by name, as NGUI's event messages.
+// Stand-in for NGUI's UICamera (stubs/NGUI). It casts no rays: the host says which object a tap
+// hit, through Click and Press, and UICamera delivers OnPress, OnClick and OnSelect to that
+// object's scripts by name, as NGUI's event messages.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,22 +10,16 @@ public class UICamera : MonoBehaviour
 	{
 		World_3D,
 		UI_3D,
-		World_2D,
-		UI_2D,
 	}
 
 	public enum ClickNotification
 	{
 		None,
 		Always,
-		BasedOnDelta,
 	}
 
 	public class MouseOrTouch
 	{
-		public GameObject current;
-		public GameObject pressed;
-		public Vector2 pos;
 		public Vector2 delta;
 		public ClickNotification clickNotification = ClickNotification.Always;
 	}
@@ -98,8 +92,6 @@ public class UICamera : MonoBehaviour
 		if (pressed || currentTouch == null)
 		{
 			currentTouch = new MouseOrTouch();
-			currentTouch.current = go;
-			currentTouch.pressed = go;
 			hoveredObject = go;
 			// The ray of the touch hits the object's collider, as the event camera's raycast does.
 			Collider c = go == null ? null : go.GetComponent<Collider>();
@@ -107,20 +99,6 @@ public class UICamera : MonoBehaviour
 		}
 		if (pressed) selectedObject = go;
 		Notify(go, "OnPress", pressed);
-	}
-
-	/// <summary>
-	/// A drag on go by delta in screen pixels: pressed, dragged, released; no click follows. The
-	/// touch's pos moves by delta from where the press began.
-	/// </summary>
-	public static void Drag(GameObject go, Vector2 delta)
-	{
-		Press(go, true);
-		currentTouch.delta = delta;
-		currentTouch.pos = new Vector2(currentTouch.pos.x + delta.x, currentTouch.pos.y + delta.y);
-		currentTouch.clickNotification = ClickNotification.None;
-		Notify(go, "OnDrag", delta);
-		Press(go, false);
 	}
 
 	/// <summary>

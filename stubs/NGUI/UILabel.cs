@@ -9,7 +9,6 @@ public class UILabel : UIWidget
 	public enum Effect
 	{
 		None,
-		Shadow,
 		Outline,
 	}
 

@@ -10,7 +10,6 @@ public class UIPanel : UIRect
 	{
 		Automatic,
 		StartAt,
-		Explicit,
 	}
 
 	public RenderQueue renderQueue = RenderQueue.Automatic;

@@ -52,22 +52,15 @@ public class UIAtlas : MonoBehaviour
 public class UISpriteData
 {
 	public string name = "Sprite";
-	public int x, y, width, height;
-	public int borderLeft, borderRight, borderTop, borderBottom;
+	public int width, height;
 
 	public void SetRect(int x, int y, int width, int height)
 	{
-		this.x = x;
-		this.y = y;
 		this.width = width;
 		this.height = height;
 	}
 
 	public void SetBorder(int left, int bottom, int right, int top)
 	{
-		borderLeft = left;
-		borderBottom = bottom;
-		borderRight = right;
-		borderTop = top;
 	}
 }

@@ -14,7 +14,6 @@ public class UITable : UIWidgetContainer
 		Alphabetic,
 		Horizontal,
 		Vertical,
-		Custom,
 	}
 
 	public int columns = 0;

@@ -54,7 +54,6 @@ namespace UnityEngine
     public enum FilterMode
     {
         Point,
-        Bilinear,
         Trilinear,
     }
 
@@ -66,9 +65,6 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
-        RGBA32 = 4,
         ARGB32 = 5,
     }
 
@@ -155,7 +151,6 @@ namespace UnityEngine
     public enum LightmapsMode
     {
         NonDirectional = 0,
-        CombinedDirectional = 1,
     }
 
     public sealed class LightmapData
@@ -192,10 +187,6 @@ namespace UnityEngine
     {
         None = 0,
         HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSave = 4,
-        NotEditable = 8,
-        HideAndDontSave = 13,
     }
 
     [System.AttributeUsage(System.AttributeTargets.Class)]

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (plain replacement written from the callers' use): components, behaviours
 // that can be switched on and off, and scripts (MonoBehaviour) that receive the engine's messages by name.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -32,22 +31,11 @@ namespace UnityEngine
         }
 
         public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_GameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_GameObject.BroadcastMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component

@@ -17,9 +17,7 @@ namespace UnityEngine
     {
         Default = 0,
         Once = 1,
-        Clamp = 1,
         Loop = 2,
-        PingPong = 4,
         ClampForever = 8,
     }
 
@@ -45,7 +43,6 @@ namespace UnityEngine
 
     public class AnimationState
     {
-        internal Animation owner;
         private float m_Time;
 
         public AnimationClip clip { get; internal set; }
@@ -120,7 +117,7 @@ namespace UnityEngine
                 clip = copy;
             }
             states.RemoveAll(s => s.name == newName);
-            states.Add(new AnimationState { owner = this, clip = clip, name = newName, wrapMode = m_WrapMode, weight = 1f });
+            states.Add(new AnimationState { clip = clip, name = newName, wrapMode = m_WrapMode, weight = 1f });
         }
 
         public AnimationClip GetClip(string name)
@@ -278,24 +275,13 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float volume { get; set; } = 1f;
-        internal bool isPlaying { get; private set; }
 
         public void Play()
         {
-            isPlaying = clip != null;
         }
 
         public void Stop()
         {
-            isPlaying = false;
-        }
-
-        private void OnEnable()
-        {
-            if (playOnAwake)
-            {
-                Play();
-            }
         }
     }
 
@@ -368,9 +354,7 @@ namespace UnityEngine
     {
         Skybox = 1,
         Color = 2,
-        SolidColor = 2,
         Depth = 3,
-        Nothing = 4,
     }
 
     /// <summary>A perspective camera at its transform, looking along its forward axis.</summary>

@@ -40,11 +40,5 @@ namespace UnityEngine
             get { return Application.streamingAssetsPath; }
             set { Application.streamingAssetsPath = value; }
         }
-
-        public static void SetScreenSize(int width, int height)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
     }
 }

@@ -231,20 +231,6 @@ namespace UnityEngine
                 Debug.LogWarning(string.Format("SendMessage {0} has no receiver on {1}", methodName, name));
             }
         }
-
-        /// <summary>SendMessage to this object and all its active descendants.</summary>
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            foreach (Transform t in GetComponentsInChildren<Transform>(false))
-            {
-                received |= Engine.SendToObject(t.gameObject, methodName, value);
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogWarning(string.Format("BroadcastMessage {0} has no receiver under {1}", methodName, name));
-            }
-        }
     }
 
     public enum SendMessageOptions

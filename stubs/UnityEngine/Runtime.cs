@@ -29,10 +29,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
         Android = 11,
         LinuxPlayer = 13,
     }
@@ -98,23 +95,16 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 1280;
-        public static int height { get; internal set; } = 720;
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
         public static int sleepTimeout { get; set; }
     }
 
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        F1 = 282,
-        F2 = 283,
         F3 = 284,
-        F4 = 285,
     }
 
     /// <summary>Input as the host hands it in (EngineHost.PressKey, EngineHost.SetMouseButton).</summary>

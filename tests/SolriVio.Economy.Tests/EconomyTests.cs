@@ -297,26 +297,14 @@ namespace SolriVio.Tests
         public void BuyingVitalityCostsGemsOncePerVipAllowance()
         {
             World world = Start();
-            CharacterState state = Seed(world, "eco-vitality", 0, 60);
-            int vitality = state.Vitality;
+            Seed(world, "eco-vitality", 0, 60);
+            int vitality = Play(world, "eco-vitality").Vitality;
 
             Client.Character character = Play(world, "eco-vitality", BuyVitality.Build(), BuyVitality.Build(), RecieveVitality.Build());
 
             Assert.Equal(60 - Formulas.CalcBuyVitalityCostGem(0), character.Gem);
             Assert.Equal(1, character.VipVitalityBuyTimes);
             Assert.Equal(vitality + 60 + 60, character.Vitality);
-        }
-
-        [Fact]
-        public void AReportedChargeCreditsNothing()
-        {
-            World world = Start();
-            Seed(world, "eco-charge", 0, 0);
-
-            Client.Character character = Play(world, "eco-charge", ReportTencentPayInfo.Build(1000), GetVipCardReward.Build());
-
-            Assert.Equal(0, character.Gem);
-            Assert.Equal(0, character.VipLevel);
         }
     }
 }

@@ -99,7 +99,9 @@ namespace SolriVio.Tests
             Connect();
             Assert.Equal(LoginErrorCode.Success, Login("login-resident"));
             NetworkCore.Instance.Send(EnterCityTown.Build(0, 0f, 0f, 0f, 0f, 0f, 0f, 1f));
-            string visitorUID = Program.World.FindUID("login-visitor");
+            string visitorUID = null;
+            Action<string> onAppear = uid => visitorUID = uid;
+            GameWorld.Instance.OnOtherCharacterAppear += onAppear;
 
             // The visitor is a second phone: its own connection, frames written as Connection does.
             using (TcpClient visitor = new TcpClient("127.0.0.1", port))
@@ -115,8 +117,9 @@ namespace SolriVio.Tests
                     Buffer.BlockCopy(message, 0, frame, 4, message.Length);
                     stream.Write(frame, 0, frame.Length);
                 }
-                PumpUntil(() => GameWorld.Instance.GetOtherCharacter(visitorUID) != null);
+                PumpUntil(() => visitorUID != null);
             }
+            GameWorld.Instance.OnOtherCharacterAppear -= onAppear;
 
             Assert.Equal("Maelis", GameWorld.Instance.GetOtherCharacter(visitorUID).Name);
         }

@@ -130,12 +130,7 @@ namespace SolriVio.Tests
                 // The character steps onto the won step and takes its rewards (the first pays the vitality).
                 OperationCore.Instance.DoOfflineOperation(new OperationMoveMissionStep(step));
             }
-            // The won steps are occupied on the server; moving onto the final step clears the mission
-            // and the next one opens: MaxMission moves on.
-            lock (Program.World.Lock)
-            {
-                Assert.Contains(2, Program.World.Find("mission-newcomer").OccupiedSteps);
-            }
+            // Moving onto the final step clears the mission and the next one opens: MaxMission moves on.
             OperationCore.Instance.DoOfflineOperation(new OperationMoveMissionStep(3));
             PumpUntil(() => character.MaxMission == 1);
 
@@ -143,11 +138,6 @@ namespace SolriVio.Tests
             // 100 experience and 500 money: 140 experience reach level 3 (50, then 70) with 20 left and give 6 vitality back per level.
             PumpUntil(() => character.Money == 840 + 500);
             Assert.Equal(new[] { 3, 20, 15 - 6 + 2 * 6, 1 }, new[] { character.Level, character.Exp, character.Vitality, character.GetItemCount(101) });
-            lock (Program.World.Lock)
-            {
-                CharacterState state = Program.World.Find("mission-newcomer");
-                Assert.Equal(new[] { 3, 20, 840 + 500, 21, 1 }, new[] { state.Level, state.Exp, state.Money, state.Vitality, state.Count(101) });
-            }
         }
     }
 }

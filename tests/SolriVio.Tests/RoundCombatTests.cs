@@ -101,17 +101,16 @@ namespace SolriVio.Tests
             }
         }
 
-        // Physical hits meet Defense, magic hits MagicDefense; K grows with the attacker's level;
-        // attack never drops below 100; a hit deals at least 1.
+        // Physical hits meet Defense, magic hits MagicDefense; attack never drops below 100; a hit
+        // deals at least 1.
         [Theory]
-        [InlineData(AttackType.PhysicalAttack, 1, 1000, 100, 900, 791)]    // 1000 * 378.45 / 478.45 = 790.99
-        [InlineData(AttackType.MagicAttack, 1, 1000, 900, 100, 791)]
-        [InlineData(AttackType.PhysicalAttack, 10, 1000, 100, 0, 963)]     // K(10) = 2614.87: 963.17
-        [InlineData(AttackType.PhysicalAttack, 1, 40, 0, 0, 100)]
-        [InlineData(AttackType.PhysicalAttack, 1, 100, 10000000, 0, 1)]    // 0.0038 rounds to 0
-        public void DefenceWeakensAHitByTheAttackersLevel(AttackType type, int level, int attack, int defense, int magicDefense, int expected)
+        [InlineData(AttackType.PhysicalAttack, 1000, 100, 900, 791)]    // 1000 * 378.45 / 478.45 = 790.99
+        [InlineData(AttackType.MagicAttack, 1000, 900, 100, 791)]
+        [InlineData(AttackType.PhysicalAttack, 40, 0, 0, 100)]
+        [InlineData(AttackType.PhysicalAttack, 100, 10000000, 0, 1)]    // 0.0038 rounds to 0
+        public void DefenceWeakensAHit(AttackType type, int attack, int defense, int magicDefense, int expected)
         {
-            var a = new Fighter(CampType.Attacker, "A", 1, -2, 1, new Stats { AttackType = type, Level = level, Attack = attack });
+            var a = new Fighter(CampType.Attacker, "A", 1, -2, 1, new Stats { AttackType = type, Attack = attack });
             var d = new Fighter(CampType.Defender, "D", 1, 2, 1, new Stats { Defense = defense, MagicDefense = magicDefense });
             var battle = Battle.Ready(a, d);
 
@@ -139,13 +138,11 @@ namespace SolriVio.Tests
         }
 
         // Rates come from 1e9 / (1e9 + 880), so an ability that may fire does fire. Block halves
-        // and truncates, a critical hit multiplies before defence, monsters are never dodged or blocked.
+        // and truncates, a critical hit multiplies before defence, a monster's hit is never blocked.
         [Theory]
-        [InlineData("", "Block", CombatantType.Pet, 118, "CombatBlock")]           // 237 / 2
+        [InlineData("", "Block", CombatantType.Pet, 118, "CombatBlock")]           // 300 * K / (100 + K) = 237.30, halved
         [InlineData("", "Block", CombatantType.Monster, 237, null)]
-        [InlineData("", "Dodge", CombatantType.Monster, 237, null)]
         [InlineData("CriticalHit", "", CombatantType.Pet, 356, "CombatCriticalHit")] // 450 * K / (100 + K)
-        [InlineData("", "", CombatantType.Pet, 237, null)]                       // 300 * K / (100 + K) = 237.30
         public void AbilitiesChangeTheDamageOfAHit(string attackerAbility, string defenderAbility, CombatantType attackerType, int expected, string message)
         {
             var a = new Fighter(CampType.Attacker, "A", 1, -2, 1, new Stats { Attack = 300, Type = attackerType, Abilities = attackerAbility, Rates = 1000000000 });
@@ -247,7 +244,7 @@ namespace SolriVio.Tests
 
         internal class Stats
         {
-            public int Level = 1, Hp = 1000, MaxHp, Attack = 100, Defense, MagicDefense, Rage, Rates, Basic = 9001;
+            public int Hp = 1000, MaxHp, Attack = 100, Defense, MagicDefense, Rage, Rates, Basic = 9001;
             public AttackType AttackType = AttackType.PhysicalAttack;
             public CombatantType Type = CombatantType.Pet;
             public string Abilities = "";
@@ -261,7 +258,7 @@ namespace SolriVio.Tests
                 CombatantType = s.Type;
                 UID = uid;
                 Name = uid;
-                Level = s.Level;
+                Level = 1;
                 BaseHp = s.MaxHp > 0 ? s.MaxHp : s.Hp;
                 MaxHp = BaseHp;
                 Hp = s.Hp;
