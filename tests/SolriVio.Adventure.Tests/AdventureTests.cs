@@ -226,6 +226,10 @@ namespace SolriVio.Tests
             Assert.Equal(5 + reward, Me.Gem);
             Assert.Equal(1, Me.DragonChallengeTimes);
             Assert.True(Me.DragonIsCooling);
+            // The cooling paid off (DragonCommon.DragonClearCoolTimeGemCost 10): the panel redraws on DragonClearCoolingTime with the gems already paid.
+            Request(DragonClearCoolingTime.Build(), DragonClearCoolingTime.Build());
+            Assert.False(Me.DragonIsCooling);
+            Assert.Equal(5 + reward - 10, Me.Gem);
         }
 
         [Fact]
@@ -329,6 +333,8 @@ namespace SolriVio.Tests
             Assert.Equal(112 - 2 * 6 - 3 * 12 + Formulas.CalcRecoverVitalityWhenUpgrade(6) + Formulas.CalcRecoverVitalityWhenUpgrade(7), Me.Vitality);
             Assert.False(Me.EliteMissionChallengeRecords.ContainsKey(0));
             Assert.Equal(0, Me.Gem);
+            // Main-line task 1, done at login, gave two items 101, each run of mission 0 its drop, one more.
+            Assert.Equal(2 + 2, Me.GetItemCount(101));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -218,27 +219,29 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void AGemGrowthBelowItsVipLevelIsAnsweredWithTheNodesAsTheyAre()
+        public void AGemGrowthBelowItsVipLevelIsRefusedAndTheSynthesisGoesOn()
         {
             Client.Character character = LoginAs("heroes-gemgrowth", c => { c.Money = 100; c.Gem = 100; });
             int times = character.DemonSoulTimes;
             NetworkCore.Instance.Send(StartSynthesizeDemonSoul.Build());
             PumpUntil(() => character.HasDemonSoulProgress && character.DemonSoulTimes == times - 1);
-            int[] levels = character.DemonSoulNodes.Select(node => node.Lv).ToArray();
-            int answered = 0;
-            Action<DemonSoulNode, int> onNode = (node, index) => answered++;
+            List<int> changed = new List<int>();
+            Action<DemonSoulNode, int> onNode = (node, index) => changed.Add(index);
             character.OnDemonSoulNodeChanged += onNode;
             try
             {
-                // VIP 0 is below MaxGrowthRequireVipLv: the panel, which waits for a node, gets every node unchanged.
+                // VIP 0 is below MaxGrowthRequireVipLv: no node comes back (a node would end the panel's wait with a
+                // harvest); the money growth after it is the first answer.
                 NetworkCore.Instance.Send(GrowDemonSoulByGem.Build());
-                PumpUntil(() => answered == levels.Length);
+                NetworkCore.Instance.Send(GrowDemonSoulByMoney.Build(2));
+                PumpUntil(() => changed.Count > 0);
             }
             finally
             {
                 character.OnDemonSoulNodeChanged -= onNode;
             }
-            Assert.Equal(levels, character.DemonSoulNodes.Select(node => node.Lv));
+            Assert.Equal(new[] { 2 }, changed);
+            Assert.True(character.HasDemonSoulProgress);
             Assert.Equal(100, character.Gem);
         }
 

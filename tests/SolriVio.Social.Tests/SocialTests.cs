@@ -115,6 +115,9 @@ namespace SolriVio.Tests
                 phone.Request(TakeAchievementReward.Build((int)AchievementTaskType.UpLevelToValue));
                 Assert.Empty(taken);
 
+                // Above Common.MaxCharacterLevel (60) the level is refused.
+                phone.Request(GMCommand.Build("level 61"));
+                Assert.Equal(1, Me.Level);
                 phone.Request(GMCommand.Build("level 5"));
                 Assert.Equal(5, Me.Level);
                 Assert.Equal(AchievementCompleteType.CanRecieve, Me.Achievements[AchievementTaskType.UpLevelToValue].CompleteType);
@@ -145,11 +148,13 @@ namespace SolriVio.Tests
                 Assert.Equal(new[] { 1 }, completed);
                 Assert.Equal(2, Me.CurrentMainlineTask);
                 Assert.Equal(500, Me.Money);
+                Assert.Equal(2, Me.GetItemCount(101));
                 Assert.Equal(1, Me.CurrentStoryTask);
 
                 phone.Request(SubmitStoryTask.Build());
                 Assert.Equal(-1, Me.CurrentStoryTask);
                 Assert.Equal(10, Me.Gem);
+                Assert.Equal(1, Me.GetItemCount(1));
 
                 // The last task stays current, completed, so the one before it counts as done.
                 phone.State.MaxMission = 3;
@@ -266,18 +271,20 @@ namespace SolriVio.Tests
             phone.Request(CompleteNewbieGuide.Build(3));
             Assert.Contains(3, Me.CompletedNewbieGuides);
 
-            RedeemErrorCode? redeem = null;
-            Action<RedeemErrorCode, Dictionary<RewardType, int>, Dictionary<int, int>> onRedeem = (r, p, i) => redeem = r;
+            List<RedeemErrorCode> redeem = new List<RedeemErrorCode>();
+            Action<RedeemErrorCode, Dictionary<RewardType, int>, Dictionary<int, int>> onRedeem = (r, p, i) => redeem.Add(r);
             Client.Command.RedeemCodeUseResult.OnExecute += onRedeem;
             try
             {
-                phone.Request(UseRedeemCode.Build("ANYCODE"));
+                // WELCOME (RedeemCodes.json) pays 50 gems and 1000 money once to each character.
+                foreach (string code in new[] { "WELCOME", "WELCOME", "ANYCODE" }) phone.Request(UseRedeemCode.Build(code));
             }
             finally
             {
                 Client.Command.RedeemCodeUseResult.OnExecute -= onRedeem;
             }
-            Assert.Equal(RedeemErrorCode.NotExist, redeem);
+            Assert.Equal(new[] { RedeemErrorCode.Success, RedeemErrorCode.AlreadyUsed, RedeemErrorCode.NotExist }, redeem);
+            Assert.Equal(50, Me.Gem);
         }
     }
 }

@@ -135,9 +135,9 @@ namespace SolriVio.Tests
             PumpUntil(() => character.MaxMission == 1);
 
             // Steps 1 and 2 share 40 experience and 840 money, the drop is one item 101, task 1 pays
-            // 100 experience and 500 money: 140 experience reach level 3 (50, then 70) with 20 left and give 6 vitality back per level.
+            // 100 experience, 500 money and two items 101: 140 experience reach level 3 (50, then 70) with 20 left and give 6 vitality back per level.
             PumpUntil(() => character.Money == 840 + 500);
-            Assert.Equal(new[] { 3, 20, 15 - 6 + 2 * 6, 1 }, new[] { character.Level, character.Exp, character.Vitality, character.GetItemCount(101) });
+            Assert.Equal(new[] { 3, 20, 15 - 6 + 2 * 6, 3 }, new[] { character.Level, character.Exp, character.Vitality, character.GetItemCount(101) });
         }
     }
 }

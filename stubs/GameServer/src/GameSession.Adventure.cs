@@ -327,7 +327,8 @@ namespace SolriVio.GameServer
             info("Gem", Character.Gem);
         }
 
-        /// <summary>DragonClearCoolingTime: ends the cooling for DragonCommon.DragonClearCoolTimeGemCost gems.</summary>
+        /// <summary>DragonClearCoolingTime: ends the cooling for DragonCommon.DragonClearCoolTimeGemCost gems; the gems go
+        /// first, as the panel redraws its gem count on DragonClearCoolingTime.</summary>
         private void onDragonClearCoolingTime(object[] args)
         {
             if (Character == null || dragonCoolingSeconds() == 0) return;
@@ -335,8 +336,8 @@ namespace SolriVio.GameServer
             if (Character.Gem < cost) return;
             Character.Gem -= cost;
             Character.DragonCoolingEnd = DateTime.MinValue;
-            Send(DragonClearCoolingTime.Build());
             info("Gem", Character.Gem);
+            Send(DragonClearCoolingTime.Build());
         }
 
         #endregion
@@ -597,7 +598,7 @@ namespace SolriVio.GameServer
         /// <summary>
         /// CleanUpMission(mission, times): a passed mission swept times times for
         /// Common.VitalityCostPerMission each; the step rewards (Formulas.CalcTotalMissionStepReward)
-        /// are given per run.
+        /// and the mission's Drop items (one of each, as its final step gives them) are given per run.
         /// </summary>
         private void onCleanUpMission(object[] args)
         {
@@ -611,10 +612,14 @@ namespace SolriVio.GameServer
                 { RewardType.Exp, times * Formulas.CalcTotalMissionStepReward(RewardType.Exp, mission) },
                 { RewardType.Money, times * Formulas.CalcTotalMissionStepReward(RewardType.Money, mission) }
             };
+            JsonElement? row = world.Configs.Mission(mission);
+            Dictionary<int, int> items = (row.HasValue ? row.Value.GetProperty("Drop").EnumerateArray().Select(d => d.GetInt32()) : new int[0])
+                .GroupBy(item => item).ToDictionary(g => g.Key, g => g.Count() * times);
             info("Vitality", Character.Vitality);
-            Send(CleanUpMissionResult.Build(mission, props, new Dictionary<int, int>()));
+            Send(CleanUpMissionResult.Build(mission, props, items));
             trace("CleanUpMissionResult", mission + " x" + times);
             give(props);
+            giveItems(items);
         }
 
         /// <summary>

@@ -542,23 +542,19 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// GrowDemonSoulByGem: from VIP level MaxGrowthRequireVipLv, MaxGrowthCostBlue gems fill every node to
-        /// MaxDemonSoul. A refusal answers with the nodes as they are: the panel waits for a node's effect
-        /// after a gem growth (then harvests, as after any gem growth), and no other message ends that wait.
+        /// MaxDemonSoul. A refusal has no answer: the client has no refusal message for it, and a node sent would
+        /// end the panel's wait with a harvest (onDemonSoulNodeAnimEnd); the panel's next opening (Init) ends the wait.
         /// </summary>
         private void onGrowDemonSoulByGem(object[] args)
         {
             if (Character == null || Character.DemonSoulNodes == null) return;
             JsonElement config = demonSoulConfig();
             int cost = prop(config, "MaxGrowthCostBlue");
-            bool refused = Character.VipLevel < prop(config, "MaxGrowthRequireVipLv") || Character.Gem < cost;
-            if (!refused) Character.Gem -= cost;
-            for (int i = 0; i < Character.DemonSoulNodes.Length; i++)
-            {
-                if (refused) Send(DemonSoulNodeInfo.Build((int)DemonSoulType.Blue, Character.DemonSoulNodes[i], i));
-                else growNode(i, prop(config, "MaxDemonSoul") - Character.DemonSoulNodes[i]);
-            }
+            if (Character.VipLevel < prop(config, "MaxGrowthRequireVipLv") || Character.Gem < cost) return;
+            Character.Gem -= cost;
+            for (int i = 0; i < Character.DemonSoulNodes.Length; i++) growNode(i, prop(config, "MaxDemonSoul") - Character.DemonSoulNodes[i]);
             sendDemonSoulState();
-            trace("DemonSoulNodeInfo x" + Character.DemonSoulNodes.Length + ", CharacterInfo", (refused ? "refused, " : "") + "Gem " + Character.Gem);
+            trace("DemonSoulNodeInfo x" + Character.DemonSoulNodes.Length + ", CharacterInfo", "Gem " + Character.Gem);
         }
 
         /// <summary>

@@ -90,6 +90,12 @@ namespace SolriVio.GameServer
             if (fields.Count > 0) Send(SolriVio.Message.CharacterInfo.Build(fields.ToArray()));
         }
 
+        /// <summary>Adds the items (id to count) to the package, each sent as UpdateItem.</summary>
+        private void giveItems(Dictionary<int, int> items)
+        {
+            foreach (KeyValuePair<int, int> item in items) setItem(item.Key, Character.Count(item.Key) + item.Value);
+        }
+
         /// <summary>
         /// Experience: each time it reaches MaxExp, below Common.MaxCharacterLevel, that much is spent
         /// and the level rises by setLevel, announced unless the client raised it itself (credited).
@@ -195,7 +201,7 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// The current main-line task is done when its rule "CompleteMission(n)" holds (mission n
-        /// cleared, MaxMission above n): TaskCompleted with its Bonus, then the next task; the last one
+        /// cleared, MaxMission above n): TaskCompleted with its Bonus and ItemBonus, then the next task; the last one
         /// stays current, completed (the client counts a task done once a later one is current).
         /// </summary>
         public void CheckMainlineTask()
@@ -207,8 +213,10 @@ namespace SolriVio.GameServer
                 Match rule = Regex.Match(GameConfigs.Str(tasks[index], "CompleteRule") ?? string.Empty, @"CompleteMission\((\d+)\)");
                 if (!rule.Success || Character.MaxMission <= int.Parse(rule.Groups[1].Value)) return;
                 Dictionary<RewardType, int> bonus = bonusOf(tasks[index]);
+                Dictionary<int, int> items = itemBonusOf(tasks[index]);
+                giveItems(items);
                 give(bonus);
-                Send(TaskCompleted.Build(Character.CurrentMainlineTask, bonus, new Dictionary<int, int>()));
+                Send(TaskCompleted.Build(Character.CurrentMainlineTask, bonus, items));
                 Character.IsMainlineTaskCompleted = ++index >= tasks.Count;
                 if (!Character.IsMainlineTaskCompleted) Character.CurrentMainlineTask = GameConfigs.Int(tasks[index], "ID", -1);
                 Send(TaskInfoUpdated.Build(Character.CurrentMainlineTask, Character.IsMainlineTaskCompleted));
@@ -226,13 +234,25 @@ namespace SolriVio.GameServer
             return bonus;
         }
 
-        /// <summary>SubmitStoryTask: the current story task's Bonus, then the next story task is active.</summary>
+        /// <summary>A row's ItemBonus ([{Id, Amount}]) as item id to count.</summary>
+        private static Dictionary<int, int> itemBonusOf(JsonElement row)
+        {
+            Dictionary<int, int> items = new Dictionary<int, int>();
+            JsonElement b;
+            if (row.TryGetProperty("ItemBonus", out b) && b.ValueKind == JsonValueKind.Array)
+                foreach (JsonElement item in b.EnumerateArray())
+                    items[GameConfigs.Int(item, "Id", -1)] = items.GetValueOrDefault(GameConfigs.Int(item, "Id", -1)) + GameConfigs.Int(item, "Amount", 0);
+            return items;
+        }
+
+        /// <summary>SubmitStoryTask: the current story task's Bonus and ItemBonus, then the next story task is active.</summary>
         private void onSubmitStoryTask(object[] args)
         {
             List<JsonElement> stories = world.Configs.Rows("StoryTasks").ToList();
             int index = stories.FindIndex(r => GameConfigs.Int(r, "ID", -1) == Character.CurrentStoryTask);
             if (index < 0) return;
             give(bonusOf(stories[index]));
+            giveItems(itemBonusOf(stories[index]));
             Character.CurrentStoryTask = index + 1 < stories.Count ? GameConfigs.Int(stories[index + 1], "ID", -1) : -1;
             Send(ActivateStoryTask.Build(Character.CurrentStoryTask));
             trace("ActivateStoryTask", Character.CurrentStoryTask);
@@ -397,7 +417,7 @@ namespace SolriVio.GameServer
                     reply = reply ?? string.Format("money {0}, gem {1}", Character.Money, Character.Gem);
                     break;
                 case "level":
-                    if (!int.TryParse(rest, out n) || n < 1) { reply = "usage: level N"; break; }
+                    if (!int.TryParse(rest, out n) || n < 1 || n > world.Configs.Value("Common", "MaxCharacterLevel", n)) { reply = "usage: level N"; break; }
                     setLevel(n, true);
                     reply = "level " + n;
                     break;

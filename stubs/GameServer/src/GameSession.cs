@@ -676,11 +676,30 @@ namespace SolriVio.GameServer
             trace("CharacterInfo", "CompletedNewbieGuides " + string.Join(",", Character.CompletedNewbieGuides));
         }
 
-        /// <summary>UseRedeemCode(code): the stand-in holds no redeem codes, so none exists.</summary>
+        /// <summary>
+        /// UseRedeemCode(code): a code of World.RedeemCodes gives its Bonus and ItemBonus, once in all when
+        /// Normal and once to each character when Shared (AlreadyUsed after); any other code does not exist.
+        /// </summary>
         private void onUseRedeemCode(object[] args)
         {
-            Send(RedeemCodeUseResult.Build(RedeemErrorCode.NotExist, new Dictionary<RewardType, int>(), new Dictionary<int, int>()));
-            trace("RedeemCodeUseResult", RedeemErrorCode.NotExist);
+            if (Character == null) return;
+            string code = (string)args[0];
+            JsonElement row = world.RedeemCodes.FirstOrDefault(r => GameConfigs.Str(r, "Code") == code);
+            HashSet<string> users;
+            RedeemErrorCode result = row.ValueKind != JsonValueKind.Object ? RedeemErrorCode.NotExist
+                : world.RedeemedBy.TryGetValue(code, out users) && (Enum.Parse<RedeemType>(GameConfigs.Str(row, "RedeemType")) == RedeemType.Normal || users.Contains(Character.UID))
+                ? RedeemErrorCode.AlreadyUsed : RedeemErrorCode.Success;
+            Dictionary<RewardType, int> props = result == RedeemErrorCode.Success ? bonusOf(row) : new Dictionary<RewardType, int>();
+            Dictionary<int, int> items = result == RedeemErrorCode.Success ? itemBonusOf(row) : new Dictionary<int, int>();
+            if (result == RedeemErrorCode.Success)
+            {
+                if (!world.RedeemedBy.ContainsKey(code)) world.RedeemedBy[code] = new HashSet<string>();
+                world.RedeemedBy[code].Add(Character.UID);
+                give(props);
+                giveItems(items);
+            }
+            Send(RedeemCodeUseResult.Build(result, props, items));
+            trace("RedeemCodeUseResult", code + " " + result);
         }
 
         #endregion

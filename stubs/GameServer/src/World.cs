@@ -3,7 +3,9 @@
 // disk. Every member is called under the World's lock (GameSession takes it for each message).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using SolriVio.Base;
 
 namespace SolriVio.GameServer
@@ -103,9 +105,15 @@ namespace SolriVio.GameServer
         /// <summary>The latest world chat messages, each as BroadcastWorldChatMessage built it.</summary>
         public readonly Queue<byte[]> WorldChat = new Queue<byte[]>();
 
+        /// <summary>The redeem codes (RedeemCodes.json beside the program: Code, RedeemType, Bonus, ItemBonus), read at start,
+        /// and the UIDs of the characters that used each code.</summary>
+        public readonly JsonElement[] RedeemCodes;
+        public readonly Dictionary<string, HashSet<string>> RedeemedBy = new Dictionary<string, HashSet<string>>();
+
         public World(GameConfigs configs)
         {
             Configs = configs;
+            RedeemCodes = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "RedeemCodes.json"))).RootElement.EnumerateArray().ToArray();
         }
 
         public int CharacterCount
