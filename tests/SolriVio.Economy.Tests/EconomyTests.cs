@@ -133,34 +133,40 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void TheSanctuaryShopTakesSanctuaryPointsAndTheNextRefreshIsAnHourOfTheDay()
+        public void TheSanctuaryAndTitanShopsTakeTheirPointsAndTheNextRefreshIsAnHourOfTheDay()
         {
             World world = Start();
-            Seed(world, "eco-sanctuary", 0, 0).SanctuaryPoint = 1;
+            CharacterState me = Seed(world, "eco-sanctuary", 0, 0);
+            me.SanctuaryPoint = 1;
+            me.Feat = 10;
             // ShopCommon.ShopRefreshInterval is an hour: the offers are drawn anew at the next full hour.
             int hour = DateTime.Now.AddHours(1).Hour;
 
             Client.Character character = Play(world, "eco-sanctuary", BuyItem.Build(0, (int)ShopType.Sanctuary), BuyItem.Build(0, (int)ShopType.Titan));
 
             Assert.Equal(0, character.SanctuaryPoint);
-            Assert.Equal(1, character.GetItemCount(101));
+            // The titan shop's offer costs feat.
+            Assert.Equal(0, character.Feat);
+            Assert.Equal(2, character.GetItemCount(101));
             Assert.Equal(new List<int> { 0 }, character.ShopBuyItems[ShopType.Sanctuary]);
-            // The titan shop's offer costs feat, which the character has none of.
-            Assert.Empty(character.ShopBuyItems[ShopType.Titan]);
+            Assert.Equal(new List<int> { 0 }, character.ShopBuyItems[ShopType.Titan]);
             Assert.Equal(hour, character.ShopNextRefreshTime[ShopType.Normal]);
         }
 
         [Fact]
-        public void RefreshingTheNormalShopCostsGemsOnlyWithinTheVipTimes()
+        public void RefreshingTheNormalShopCostsGemsOnlyWithinTheVipTimesAndTheTitanShopFeat()
         {
             World world = Start();
-            Seed(world, "eco-refresh", 0, 100);
+            Seed(world, "eco-refresh", 0, 100).Feat = 20;
 
-            // VIP 0 may refresh once: 20 gems, then a refusal.
-            Client.Character character = Play(world, "eco-refresh", RefreshShopItems.Build((int)ShopType.Normal), RefreshShopItems.Build((int)ShopType.Normal));
+            // VIP 0 may refresh once: 20 gems, then a refusal. The titan shop's first refresh: 20 feat.
+            Client.Character character = Play(world, "eco-refresh", RefreshShopItems.Build((int)ShopType.Normal), RefreshShopItems.Build((int)ShopType.Normal),
+                RefreshShopItems.Build((int)ShopType.Titan));
 
             Assert.Equal(80, character.Gem);
             Assert.Equal(1, character.VipShopResetTimes);
+            Assert.Equal(0, character.Feat);
+            Assert.Equal(1, character.TitanShopBuyTimes);
         }
 
         [Fact]

@@ -160,17 +160,23 @@ namespace SolriVio.Tests
         {
             CharacterState champion = Seed("pvp-champion", 1);
             champion.ArenaRanking = 1;
-            Seed("pvp-challenger", 10);
+            CharacterState me = Seed("pvp-challenger", 10);
+            me.ArenaWinningStreak = 2;
+            me.Gem = 20;
 
             Client.Character character = Play("pvp-challenger", RequestArenaGuard.Build(), ChallengeArenaGuard.Build(),
-                RefreshArenaOpponents.Build(), ArenaChallengeStart.Build(champion.UID, 2, 1));
+                RefreshArenaOpponents.Build(), ArenaChallengeStart.Build(champion.UID, 2, 1), BuyArenaChallengeTime.Build());
 
             Assert.Contains(typeof(ArenaGuardInfo), received);
             Assert.Equal(champion.UID, character.ArenaOpponents[0].UID);
             AssertFought(CombatSource.Arena, 2);
             Assert.Equal(1, character.Ranking);
-            Assert.Equal(20, character.BuyArenaChallengeTimeNeedGem);
             Assert.False(character.IsInArenaCooling);
+            // The third win in a row pays the row's winning-streak rewards once (5 gems); a bought challenge
+            // costs BuyChallengeTimeCost (20), the next one AddGem (10) more.
+            Assert.Equal(3, character.ArenaWinningStreak);
+            Assert.Equal(5, character.Gem);
+            Assert.Equal(30, character.BuyArenaChallengeTimeNeedGem);
         }
 
         [Fact]
@@ -226,7 +232,8 @@ namespace SolriVio.Tests
 
             AssertFought(CombatSource.TrialSite);
             Assert.Contains(opponent.UID, character.DefeatedChallengeOpponentUIDs);
-            Assert.Equal(30, character.Money);
+            // Formulas.CalcTrialSiteReward: the opponent's level plus 20, in blue soul.
+            Assert.Equal(23, character.BlueDemonSoul);
             Assert.Equal(1, character.DailyTasks[DailyTaskType.ChallengeTrialSiteTimes].Progress);
             // The force comparison panel's totals: the defender's is the force the opponent list showed.
             Assert.Equal(character.ChallengeOpponents[0].Force, theirs.TotalForce);

@@ -136,7 +136,7 @@ namespace SolriVio.GameServer
             return null;
         }
 
-        /// <summary>BuyItem(slot index, shopType): price Value × ItemAmount in MoneyType, paid in money, gems or sanctuary points.</summary>
+        /// <summary>BuyItem(slot index, shopType): price Value × ItemAmount in MoneyType (money, gems, exploit, feat or sanctuary points).</summary>
         private void onBuyItem(object[] args)
         {
             if (Character == null) return;
@@ -150,17 +150,18 @@ namespace SolriVio.GameServer
             JsonElement row = shopRow(slots[index]).Value;
             int amount = GameConfigs.Int(row, "ItemAmount", 1), price = GameConfigs.Int(row, "Value", 0) * amount;
             ShopCostType costType = (ShopCostType)GameConfigs.Int(row, "MoneyType", 0);
-            if (!pay(costType == ShopCostType.Gem ? "Gem" : costType == ShopCostType.Money ? "Money" : costType == ShopCostType.Sanctuary ? "SanctuaryPoint" : null, price)) return;
+            if (!pay(costType == ShopCostType.Sanctuary ? "SanctuaryPoint" : costType.ToString(), price)) return;
             Character.ShopOwned[shopType].Add(index);
             int itemId = GameConfigs.Int(row, "ValueType", 0);
             setItem(itemId, Character.Count(itemId) + amount);
             send(BuyItem.Build(index, shopType), "BuyItem", "slot " + index + " of shop " + shopType);
         }
 
-        /// <summary>Takes money, gems or sanctuary points when there are enough and pushes the new balance.</summary>
+        /// <summary>Takes money, gems, exploit, feat or sanctuary points when there are enough and pushes the new balance.</summary>
         private bool pay(string currency, int price)
         {
-            int have = currency == "Gem" ? Character.Gem : currency == "Money" ? Character.Money : currency == "SanctuaryPoint" ? Character.SanctuaryPoint : -1;
+            int have = currency == "Gem" ? Character.Gem : currency == "Money" ? Character.Money : currency == "SanctuaryPoint" ? Character.SanctuaryPoint
+                : currency == "Exploit" ? Character.Exploit : currency == "Feat" ? Character.Feat : -1;
             if (have < price)
             {
                 trace("refused", (currency ?? "unsupported currency") + " " + have + " < " + price);
@@ -168,23 +169,38 @@ namespace SolriVio.GameServer
             }
             if (currency == "Gem") Character.Gem -= price;
             else if (currency == "Money") Character.Money -= price;
+            else if (currency == "Exploit") Character.Exploit -= price;
+            else if (currency == "Feat") Character.Feat -= price;
             else Character.SanctuaryPoint -= price;
             send(SolriVio.Message.CharacterInfo.Build(currency, have - price), "CharacterInfo", currency + " " + (have - price));
             return true;
         }
 
-        /// <summary>RefreshShopItems(Normal): within the VIP's ShopResetTimes, Formulas.CalcRefreshShopCostGem gems; new offers.</summary>
+        /// <summary>
+        /// The arena, titan and sanctuary shops' refreshes, counted from 0 at each login as the client counts them
+        /// (Character.RefreshShopItems; no message tells it another count), so both price the next one alike.
+        /// </summary>
+        private readonly Dictionary<int, int> shopRefreshes = new Dictionary<int, int>();
+
+        /// <summary>
+        /// RefreshShopItems(shopType), priced as its panel prices it: Normal within the VIP's ShopResetTimes for
+        /// Formulas.CalcRefreshShopCostGem gems, Arena CalcRefreshArenaShopCostExploit exploit, Titan
+        /// CalcRefreshTitanShopCostFeat feat, Sanctuary CalcRefreshSanctuaryShopCostSanctuaryPoint points; new offers.
+        /// </summary>
         private void onRefreshShopItems(object[] args)
         {
             if (Character == null) return;
-            int shopType = (int)args[0];
-            if (shopType != (int)ShopType.Normal || Character.VipShopResetTimes >= vip("ShopResetTimes")
-                || !pay("Gem", Formulas.CalcRefreshShopCostGem(Character.VipShopResetTimes)))
+            int shopType = (int)args[0], times = shopType == (int)ShopType.Normal ? Character.VipShopResetTimes : shopRefreshes.GetValueOrDefault(shopType);
+            if (shopType == (int)ShopType.Normal ? times >= vip("ShopResetTimes") || !pay("Gem", Formulas.CalcRefreshShopCostGem(times))
+                : shopType == (int)ShopType.Arena ? !pay("Exploit", Formulas.CalcRefreshArenaShopCostExploit(times))
+                : shopType == (int)ShopType.Titan ? !pay("Feat", Formulas.CalcRefreshTitanShopCostFeat(times))
+                : shopType != (int)ShopType.Sanctuary || !pay("SanctuaryPoint", Formulas.CalcRefreshSanctuaryShopCostSanctuaryPoint(times)))
             {
                 trace("RefreshShopItems refused", "shop " + shopType);
                 return;
             }
-            Character.VipShopResetTimes++;
+            if (shopType == (int)ShopType.Normal) Character.VipShopResetTimes++;
+            else shopRefreshes[shopType] = times + 1;
             drawShop(shopType);
             send(RefreshShopItems.Build(shopType), "RefreshShopItems", shopType);
         }

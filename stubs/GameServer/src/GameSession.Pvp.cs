@@ -20,6 +20,8 @@ namespace SolriVio.GameServer
         public int ArenaChallenges;
         public int SanctuaryChallenges;
         public int TrialSiteChallenges;
+        /// <summary>Arena challenges bought, arena wins in a row and the exploit they brought.</summary>
+        public int ArenaChallengesBought, ArenaWinningStreak, Exploit;
         /// <summary>The end of the arena cooling a lost challenge starts, and when the arena ranking reward was last taken.</summary>
         public DateTime ArenaCoolingEnd, ArenaRewardTaken;
         /// <summary>Guard formations by kind ("pvp", "slave:UID", "sanctuary-guard:round", "sanctuary:round").</summary>
@@ -178,20 +180,31 @@ namespace SolriVio.GameServer
 
         // ---- Arena ----
 
-        /// <summary>A lost arena challenge cools the arena down for this long (the Arena table has no such value).</summary>
+        /// <summary>A lost arena challenge cools the arena down for this long: the stand-in's own (no table or formula of the project holds it).</summary>
         private const int ArenaCoolingSeconds = 600;
 
         /// <summary>
         /// The arena fields its screen reads: ranking, challenges left and the gems one more costs, the
-        /// cooling left (milliseconds), and the ranking reward (the ranking held; taken once a day).
+        /// cooling left (milliseconds), the ranking reward (the ranking held; taken once a day) and the wins in a row.
         /// </summary>
         private void sendArenaInfo()
         {
             double cooling = Math.Max(0, (Character.ArenaCoolingEnd - DateTime.Now).TotalMilliseconds);
             Send(SolriVio.Message.CharacterInfo.Build("Ranking", Character.ArenaRanking, "ArenaChallengeTimes",
                 world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges, "BuyArenaChallengeTimeNeedGem",
-                world.Configs.Value("Arena", "BuyChallengeTimeCost", 0), "ArenaCoolingDuration", (float)cooling, "IsInArenaCooling", cooling > 0,
-                "RankingForReward", Character.ArenaRanking, "IsArenaRankRewardRecieved", DateTime.Now < Character.ArenaRewardTaken.AddDays(1)));
+                arenaChallengePrice(), "ArenaCoolingDuration", (float)cooling, "IsInArenaCooling", cooling > 0,
+                "RankingForReward", Character.ArenaRanking, "IsArenaRankRewardRecieved", DateTime.Now < Character.ArenaRewardTaken.AddDays(1),
+                "ArenaWinningStreak", Character.ArenaWinningStreak));
+        }
+
+        /// <summary>
+        /// The gems one more challenge costs (the Arena row, as Config/Arena.cs describes it): BuyChallengeTimeCost
+        /// first, AddGem more for each one bought, no more than BuyChallengeTimeMaxCost.
+        /// </summary>
+        private int arenaChallengePrice()
+        {
+            return Math.Min(world.Configs.Value("Arena", "BuyChallengeTimeCost", 0) + world.Configs.Value("Arena", "AddGem", 0) * Character.ArenaChallengesBought,
+                world.Configs.Value("Arena", "BuyChallengeTimeMaxCost", int.MaxValue));
         }
 
         private void onRequestArenaGuard(object[] args)
@@ -235,7 +248,9 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// ArenaChallengeStart(uid, selfRanking, opponentRanking): the combat; a win over a better ranking swaps
-        /// the two, a loss starts the cooling. None is taken while cooling or with no challenges left.
+        /// the two, a loss starts the cooling and ends the wins in a row. The row's winning-streak rewards are paid
+        /// Formulas.CalcArenaWinningStreakRewardTimes times (none below three wins in a row). None is taken while
+        /// cooling or with no challenges left.
         /// </summary>
         private void onArenaChallengeStart(object[] args)
         {
@@ -255,10 +270,12 @@ namespace SolriVio.GameServer
                 opponent.ArenaRanking = mine;
             }
             if (!won) Character.ArenaCoolingEnd = DateTime.Now.AddSeconds(ArenaCoolingSeconds);
-            int money = won ? world.Configs.Value("Arena", "WinningStreakInitRewardMoney", 0) : 0;
-            Character.Money += money;
-            Send(ArenaReward.Build(new Dictionary<RewardType, int> { { RewardType.Money, money } }));
-            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
+            Character.ArenaWinningStreak = won ? Character.ArenaWinningStreak + 1 : 0;
+            int times = Formulas.CalcArenaWinningStreakRewardTimes(Character.ArenaWinningStreak);
+            Dictionary<RewardType, int> reward = new[] { RewardType.Gem, RewardType.Money, RewardType.Honor, RewardType.Exploit }.Where(t => times > 0)
+                .ToDictionary(t => t, t => world.Configs.Value("Arena", "WinningStreakInitReward" + t, 0) * times);
+            give(reward);
+            Send(ArenaReward.Build(reward));
             sendArenaInfo();
         }
 
@@ -313,9 +330,10 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// ChallengeStart(uid): the combat, which counts for the trial-site daily task; a win marks the
-        /// opponent defeated and pays its level in money; with all defeated the client is told to refresh
-        /// the list.
+        /// ChallengeStart(uid): the combat, which counts for the trial-site daily task; won or lost it pays
+        /// Formulas.CalcTrialSiteReward of the opponent's level in blue soul (what the client's ChallengeReward
+        /// carries, Character.DoChallengeReward); a win marks the opponent defeated; with all defeated the client
+        /// is told to refresh the list.
         /// </summary>
         private void onChallengeStart(object[] args)
         {
@@ -326,12 +344,13 @@ namespace SolriVio.GameServer
             Character.TrialSiteChallenges++;
             CountDailyTask(DailyTaskType.ChallengeTrialSiteTimes);
             sendTrialSiteChallengeTimes();
-            if (!fight(opponent, CombatSource.TrialSite)) return;
+            bool won = fight(opponent, CombatSource.TrialSite);
+            int blueSoul = Formulas.CalcTrialSiteReward(opponent.Level, won);
+            give(new Dictionary<RewardType, int> { { RewardType.BlueSoul, blueSoul } });
+            Send(ChallengeReward.Build(blueSoul));
+            if (!won) return;
             Character.DefeatedOpponents.Add(opponent.UID);
-            Character.Money += opponent.Level * 10;
             Send(ChallengeSucceeded.Build(opponent.UID));
-            Send(ChallengeReward.Build(opponent.Level * 10));
-            Send(SolriVio.Message.CharacterInfo.Build("Money", Character.Money));
             if (Character.DefeatedOpponents.Count == Character.ChallengeOpponents.Count) Send(ShouldRefreshChallengeOpponents.Build());
         }
 
@@ -507,8 +526,9 @@ namespace SolriVio.GameServer
 
         private void onBuyArenaChallengeTime(object[] args)
         {
-            if (!pay("Arena", "BuyChallengeTimeCost")) return;
+            if (Character == null || !pay("Gem", arenaChallengePrice())) return;
             Character.ArenaChallenges--;
+            Character.ArenaChallengesBought++;
             sendArenaInfo();
             Send(BuyArenaChallengeTime.Build());
         }

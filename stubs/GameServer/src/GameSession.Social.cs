@@ -85,6 +85,8 @@ namespace SolriVio.GameServer
                     case RewardType.StrengthOfFaith: Character.StrengthOfFaith += reward.Value; fields.AddRange(new object[] { "StrengthOfFaith", Character.StrengthOfFaith }); break;
                     case RewardType.Potential: Character.Potential += reward.Value; fields.AddRange(new object[] { "Potential", Character.Potential }); break;
                     case RewardType.Feat: Character.Feat += reward.Value; fields.AddRange(new object[] { "Feat", Character.Feat }); break;
+                    case RewardType.Exploit: Character.Exploit += reward.Value; fields.AddRange(new object[] { "Exploit", Character.Exploit }); break;
+                    case RewardType.BlueSoul: Character.BlueDemonSoul += reward.Value; fields.AddRange(new object[] { "BlueDemonSoul", Character.BlueDemonSoul }); break;
                 }
             }
             if (fields.Count > 0) Send(SolriVio.Message.CharacterInfo.Build(fields.ToArray()));
