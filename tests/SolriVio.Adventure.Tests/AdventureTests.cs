@@ -212,7 +212,7 @@ namespace SolriVio.Tests
         [Fact]
         public void ARefreshedDragonBeatenPaysItsGemsAndStartsTheCooling()
         {
-            Login("adv-dragon", c => c.Gem = 15);
+            Login("adv-dragon", c => { c.Gem = 15; c.FormationForMission = new System.Collections.Generic.Dictionary<string, int> { { c.UID, 2 } }; });
             Request(DragonRequireData.Build(), DragonRecieveData.Build(false, 0, 0, 0, 0, 0));
             Assert.Equal(0, Me.DragonChallengeTimes);
             Assert.False(Me.DragonIsCooling);
@@ -222,8 +222,14 @@ namespace SolriVio.Tests
             // Five gems pay no second refresh (DragonCommon.DragonRefreshGemCost 10).
             Request(DragonRequireRefresh.Build(), null);
             int reward = DragonCore.Instance.GetRewardGem(Me.DragonType);
+            TeamForce ours = null, theirs = null;
+            Action<TeamForce, TeamForce> compared = (attacker, defender) => { ours = attacker; theirs = defender; };
+            Client.Command.NoticeTeamForce.OnExecute += compared;
             Request(VerifyDragonCombatResult.Build((int)CombatResult.AttackerWin, 0, 3), CharacterInfo.Build());
+            Client.Command.NoticeTeamForce.OnExecute -= compared;
             Assert.Equal(5 + reward, Me.Gem);
+            // The town's force comparison after the win has both sides' totals: the mission formation's and the dragon group's.
+            Assert.True(ours.TotalForce > 0 && theirs.TotalForce > 0);
             Assert.Equal(1, Me.DragonChallengeTimes);
             Assert.True(Me.DragonIsCooling);
             // The cooling paid off (DragonCommon.DragonClearCoolTimeGemCost 10): the panel redraws on DragonClearCoolingTime with the gems already paid.

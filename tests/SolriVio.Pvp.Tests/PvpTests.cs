@@ -24,6 +24,11 @@ namespace SolriVio.Tests
         static PvpTests()
         {
             TestStart.Login();
+            // The opponent's role, which PVPOpponentInfo's Surface reads (RoleCore, AbilityCore), from the shipped tables.
+            foreach (string table in new[] { "CharacterRoles", "AbilityTemplates" })
+                TestConfig.Use(table, File.ReadAllText(Path.Combine(TestConfig.Dir, table + ".json")));
+            RoleCore.Instance.Init();
+            AbilityCore.Instance.Init();
         }
 
         // The shipped rows of the tables the PVP cores read, and of the demon-soul table the character reads at each
@@ -244,12 +249,16 @@ namespace SolriVio.Tests
         {
             CharacterState opponent = Seed("pvp-sanctuary-opponent", 2);
             CharacterState me = Seed("pvp-sanctuary-player", 10);
+            opponent.Formations["sanctuary-guard:1"] = new Dictionary<string, int> { { opponent.UID, 5 } };
 
+            // Each round's formation as the panel sets it (they start empty), the opponent's as the panel asks for it.
             Client.Character character = Play("pvp-sanctuary-player", OpenSanctuarySystem.Build(), RefreshSanctuaryOpponents.Build(),
-                SanctuaryChallengeStart.Build(opponent.UID, 1, 2), RequestSanctuaryCombat.Build(), RequestSanctuaryCombat.Build(),
-                RequestSanctuaryCombat.Build());
+                ChangeSanctuaryFormation.Build(0, new Dictionary<string, int> { { me.UID, 2 } }), ChangeSanctuaryFormation.Build(1, new Dictionary<string, int> { { me.UID, 2 } }),
+                RequestPVPOppoentInfo.Build(opponent.UID, CombatSource.Sanctuary), SanctuaryChallengeStart.Build(opponent.UID, 1, 2),
+                RequestSanctuaryCombat.Build(), RequestSanctuaryCombat.Build(), RequestSanctuaryCombat.Build());
 
             Assert.Equal(opponent.UID, character.SanctuaryOpponents[0].UID);
+            Assert.Equal(5, character.PVPOpponent.Formations[1][opponent.UID]);
             AssertFought(CombatSource.Sanctuary, 2);
             Assert.Equal(new[] { 1, 1, -1 }, character.SanctuaryRounds);
             Assert.Equal(1, character.SanctuaryPoint);

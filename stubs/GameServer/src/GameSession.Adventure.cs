@@ -289,12 +289,15 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// VerifyDragonCombatResult(result, attackerDeaths, round): a win pays the dragon's
+        /// VerifyDragonCombatResult(result, attackerDeaths, round): a win (its forces noticed first) pays the dragon's
         /// DragonInfos.Gem and counts a challenge; a new dragon comes with the cooling
         /// (DragonCombatEnd) while challenges are left, else DragonGetReward.
         /// </summary>
         private void onVerifyDragonCombatResult(object[] args)
         {
+            JsonElement? dragon = Character == null ? null : configRow("DragonInfos", "Type", Character.DragonType);
+            if ((int)args[0] == (int)CombatResult.AttackerWin && dragon.HasValue)
+                noticeMonsterForce(Character.DragonMonsterGroup, Character.Level, (float)dragon.Value.GetProperty("StarLevelFactor").GetDouble(), dragon);
             verify((int)args[0], DragonCombatVerifyResult.Build);
             if (Character == null || (int)args[0] != (int)CombatResult.AttackerWin || Character.DragonUsedTimes < 0) return;
             int type = Character.DragonType;
@@ -364,13 +367,18 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// VerifyGodTrialCombatResult(result, damage, deaths, round): a fight within
+        /// VerifyGodTrialCombatResult(result, damage, deaths, round): a win's forces noticed; a fight within
         /// GodTrialCommon.GodTrialChallengeTimes costs its VitalityCost (the first of the day none) and pays experience and
         /// tears of goddess for the damage (Formulas.CalcGodTrialRewardExp, CalcGodTrialRewardTear, as the panel shows
         /// them); GodTrialCombatEnd(damage) follows.
         /// </summary>
         private void onVerifyGodTrialCombatResult(object[] args)
         {
+            // The day's goddess's group at GodTrialCommon.MonsterLv, its star factor by Formulas.CalcMonsterStarLevelFactor.
+            int level = world.Configs.Value("GodTrialCommon", "MonsterLv", 1);
+            if (Character != null && (int)args[0] == (int)CombatResult.AttackerWin)
+                foreach (JsonElement g in world.Configs.Rows("GodTrialCommon").SelectMany(r => r.GetProperty("MonsterGroups").EnumerateArray()).Where(g => prop(g, "GoddessId") == godTrialGoddess()))
+                    noticeMonsterForce(prop(g, "MonsterGroup"), level, Formulas.CalcMonsterStarLevelFactor(level), null);
             verify((int)args[0], GodTrialCombatVerifyResult.Build);
             int damage = (int)args[1];
             if (Character == null || Character.GodTrialTimes >= world.Configs.Value("GodTrialCommon", "GodTrialChallengeTimes", 0)) return;
@@ -564,7 +572,7 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// VerifyEliteMissionCombatResult(stage, result, deaths, round): a win within the stage's
+        /// VerifyEliteMissionCombatResult(stage, result, deaths, round): a win's forces noticed; a win within the stage's
         /// Common.ChallengeTimesPerEliteMission costs Common.VitalityCostPerEliteMission, counts a
         /// challenge, passes the stage (MaxEliteMission), meets its CompleteEliteMission goal (Goal1-3
         /// of its EliteMissions row are indexes of EliteMission.goalType, that one 9; goal i is bit i
@@ -574,6 +582,13 @@ namespace SolriVio.GameServer
         private void onVerifyEliteMissionCombatResult(object[] args)
         {
             int stage = (int)args[0], done = 0;
+            // The stage's boss group (MissionEnemyGroups) at its EliteMissions level and star factor (else Formulas.CalcMonsterStarLevelFactor).
+            JsonElement? elite = configRow("EliteMissions", "Stage", stage), enemies = configRow("MissionEnemyGroups", "MissionStage", stage);
+            if (Character != null && (int)args[1] == (int)CombatResult.AttackerWin && elite.HasValue && enemies.HasValue)
+            {
+                float star = (float)elite.Value.GetProperty("StarLevelFactor").GetDouble();
+                noticeMonsterForce(prop(enemies.Value, "BossGroup"), prop(elite.Value, "Level"), star > 0 ? star : Formulas.CalcMonsterStarLevelFactor(prop(elite.Value, "Level")), elite);
+            }
             if (Character != null) Character.EliteChallengeRecords.TryGetValue(stage, out done);
             bool counted = Character != null && (int)args[1] == (int)CombatResult.AttackerWin && done < world.Configs.Value("Common", "ChallengeTimesPerEliteMission", 0);
             // The bonus comes first: the battlefield's reward panel opens on the verification with the bonus it holds.

@@ -1,8 +1,9 @@
 // Part of the plain stand-in for the game's server: the player-against-player jobs (arena, trial site,
 // sanctuary, slaves). Opponents are the other characters of the World. Their combats are
-// server-driven: the project's own RoundCombat (004) runs between the two characters, their stats
-// from the CharacterInitAttrs/CharacterGrowthFactors rows and skills from CharacterSkills, and
-// every combat message it produces goes to the client as it is built.
+// server-driven: the project's own RoundCombat (004) runs between the two characters (a sanctuary
+// round between the two formations of the round), their totals and forces as the client's Character,
+// Pet and Monster compute them from the shipped tables with the project's Formulas, skills from
+// CharacterSkills, and every combat message it produces goes to the client as it is built.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,32 +73,23 @@ namespace SolriVio.GameServer
             return sanctuary ? c.SanctuaryRanking : c.ArenaRanking;
         }
 
-        /// <summary>TotalHp, TotalAtk, TotalDef, TotalSpeed, TotalMagicDef: the role's init row plus its growth per level.</summary>
-        private int[] totals(CharacterState c)
-        {
-            string[] names = { "HP", "Attack", "Defense", "Speed", "MagicDef" };
-            int[] result = new int[names.Length];
-            foreach (JsonElement row in world.Configs.Rows("CharacterInitAttrs").Where(r => GameConfigs.Int(r, "Role", -1) == (int)c.Role).Take(1))
-                for (int i = 0; i < names.Length; i++) result[i] = GameConfigs.Int(row, names[i], 0);
-            foreach (JsonElement row in world.Configs.Rows("CharacterGrowthFactors").Where(r => GameConfigs.Int(r, "Role", -1) == (int)c.Role).Take(1))
-                for (int i = 0; i < names.Length; i++) result[i] += GameConfigs.Int(row, names[i] + "Factor", 0) * (c.Level - 1);
-            return result;
-        }
-
         private int force(CharacterState c)
         {
-            return ServerFighter.ForceOf(totals(c));
+            return stats(c).Force;
         }
 
         /// <summary>The fields an opponent's info carries (PVPOpponentInfo, TitanOpponentInfo).</summary>
         private object[] opponentFields(CharacterState opponent)
         {
-            int[] t = totals(opponent);
+            int[] t = stats(opponent).Totals;
             return new object[] { "UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
                 "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface };
         }
 
-        /// <summary>RequestPVPOppoentInfo(uid, source): the opponent's fields and formation (alone in cell 2, front middle: cells count from 1), then the end mark.</summary>
+        /// <summary>
+        /// RequestPVPOppoentInfo(uid, source): the opponent's fields and formation (alone in cell 2, front middle: cells count
+        /// from 1; a sanctuary match's three rounds its sanctuary guard formations, with the pets and goddesses they name), then the end mark.
+        /// </summary>
         private void onRequestPVPOppoentInfo(object[] args)
         {
             CharacterState opponent = byUID((string)args[0]);
@@ -105,20 +97,33 @@ namespace SolriVio.GameServer
             // A slave is fought for against the one who holds it.
             if (((CombatSource)args[1] == CombatSource.Slave || (CombatSource)args[1] == CombatSource.SlaveRob) && opponent.Owner != null) opponent = opponent.Owner;
             Send(PVPOpponentInfo.Build(opponentFields(opponent).Concat(new object[] { "Force", force(opponent) }).ToArray()));
-            // A sanctuary match has three rounds, each against a formation of its own.
-            for (int round = 0; round < ((CombatSource)args[1] == CombatSource.Sanctuary ? 3 : 1); round++)
-                Send(PVPOpponentFormationInfo.Build(round, new Dictionary<string, int> { { opponent.UID, 2 } }));
+            bool sanctuary = (CombatSource)args[1] == CombatSource.Sanctuary;
+            List<string> guards = sanctuary ? Enumerable.Range(0, 3).SelectMany(round => formation("sanctuary-guard:" + round, opponent).Keys).ToList() : new List<string>();
+            foreach (PetState p in opponent.Pets.Where(p => guards.Contains(p.UID)))
+            {
+                HeroStats s = stats(opponent, p);
+                Send(PVPOpponentPetInfo.Build("UID", p.UID, "ID", p.ID, "Level", opponent.Level, "Divinity", p.Divinity, "TotalHp", s.Totals[0], "TotalAtk", s.Totals[1],
+                    "TotalDef", s.Totals[2], "TotalSpeed", s.Totals[3], "TotalMagicDef", s.Totals[4], "HallowPowerLv", p.HallowPowerLv, "StarLevel", p.StarLevel,
+                    "EquipmentForce", s.EquipmentForce, "SkillForce", s.SkillForce, "HallowPowerForce", s.HallowPowerForce, "DivinityForce", s.DivinityForce,
+                    "StarLevelForce", s.StarLevelForce, "Force", s.Force));
+            }
+            foreach (GoddessState g in opponent.Goddesses.Where(g => guards.Contains(g.UID)))
+                Send(PVPOpponentGoddessInfo.Build("UID", g.UID, "ID", g.ID, "Level", g.Level, "QualityLv", g.QualityLv, "Atk", Formulas.CalcGoddessAttack(g.Level),
+                    "CriticalHit", Formulas.CalcGoddessCriticalHit(g.Level), "CriticalHitDamage", Formulas.CalcGoddessCriticalHitDamage(g.Level),
+                    "GoddessForce", Formulas.CalcGoddessForce(g.Level)));
+            for (int round = 0; round < (sanctuary ? 3 : 1); round++)
+                Send(PVPOpponentFormationInfo.Build(round, sanctuary ? formation("sanctuary-guard:" + round, opponent) : new Dictionary<string, int> { { opponent.UID, 2 } }));
             Send(PVPOppoentInfoEnd.Build());
             trace("PVPOpponentInfo, PVPOpponentFormationInfo, PVPOppoentInfoEnd", opponent.Name + " for " + args[1]);
         }
 
-        /// <summary>Runs the combat between the character (attacker) and the opponent; true when the attacker wins.</summary>
+        /// <summary>Runs the combat between the character (attacker) and the opponent, each alone; true when the attacker wins.</summary>
         private bool fight(CharacterState opponent, CombatSource source)
         {
-            return fight(fighter(opponent, CampType.Defender), source);
+            return fight(new List<CombatActor> { fighter(Character, CampType.Attacker) }, new List<CombatActor> { fighter(opponent, CampType.Defender) }, source);
         }
 
-        private bool fight(CombatActor defender, CombatSource source)
+        private bool fight(List<CombatActor> attackers, List<CombatActor> defenders, CombatSource source)
         {
             foreach (string table in new[] { "Common", "Skills", "SkillEffects", "BuffStatus", "SkillOffsets", "AuraSkillEffects" })
             {
@@ -136,41 +141,303 @@ namespace SolriVio.GameServer
             }
             int maxRound = world.Configs.Rows("CombatMaxRound").Where(r => GameConfigs.Int(r, "CombatSource", -1) == (int)source)
                 .Select(r => GameConfigs.Int(r, "MaxRound", 100)).DefaultIfEmpty(100).First();
-            var attackers = new List<CombatActor> { fighter(Character, CampType.Attacker) };
-            var defenders = new List<CombatActor> { defender };
-            // The two sides' forces, which the force comparison panel shows after the combat.
-            Send(NoticeTeamForce.Build(CombatActor.GetTeamForce(attackers), CombatActor.GetTeamForce(defenders)));
+            noticeTeamForce(attackers, defenders);
             var combat = new ServerCombat(attackers, defenders, source, width, height, maxRound, Send);
             CombatResult result = CombatResult.DrawGame;
             combat.OnCombatFinished += summary => result = summary.Result;
             combat.StartCombat();
-            trace("combat " + source, Character.Name + " against " + defender.Name + ": " + result);
+            trace("combat " + source, string.Join(", ", attackers.Select(a => a.Name)) + " against " + string.Join(", ", defenders.Select(d => d.Name)) + ": " + result);
             return result == CombatResult.AttackerWin;
         }
 
-        private CombatActor fighter(CharacterState c, CampType camp)
+        /// <summary>The two sides' forces (CombatActor.GetTeamForce), which the force comparison panel shows after a won combat.</summary>
+        private void noticeTeamForce(List<CombatActor> attackers, List<CombatActor> defenders)
         {
-            int[] t = totals(c);
-            JsonElement? skills = world.Configs.Rows("CharacterSkills").Where(r => GameConfigs.Int(r, "Role", -1) == (int)c.Role).Cast<JsonElement?>().FirstOrDefault();
-            float x = camp == CampType.Attacker ? -3 : 3;
-            foreach (JsonElement row in world.Configs.Rows("FormationPositions").Where(r => GameConfigs.Int(r, "CampType", -1) == (int)camp && GameConfigs.Int(r, "Index", -1) == 1))
-                x = (float)row.GetProperty("PosX").GetDouble();
-            return new ServerFighter(c.UID, c.Name, c.Level, c.Surface, camp, t, skills, x);
+            Send(NoticeTeamForce.Build(CombatActor.GetTeamForce(attackers), CombatActor.GetTeamForce(defenders)));
         }
 
-        /// <summary>The arena's guard: the first Monsters row, its MonsterInitAttrs row and growth per level.</summary>
+        /// <summary>
+        /// After a won fight the client played (elite stage, dragon, god trial), NoticeTeamForce for the town's force comparison: the
+        /// mission formation, which Character.GetCombatants takes for them, against the monster group as the client makes it (level,
+        /// star factor, the boss adjusted by the adjust row's BossAttackAdjustFactor and BossHpAdjustFactor, 1 where not above 0).
+        /// </summary>
+        private void noticeMonsterForce(int group, int level, float star, JsonElement? adjust)
+        {
+            Func<string, float> factor = name => adjust.HasValue && adjust.Value.TryGetProperty(name, out JsonElement v) && v.GetDouble() > 0 ? (float)v.GetDouble() : 1;
+            noticeTeamForce(fighters(Character, Character.FormationForMission, CampType.Attacker),
+                monsters(group, level, star, factor("BossAttackAdjustFactor"), factor("BossHpAdjustFactor")));
+        }
+
+        /// <summary>A formation cell's place on the battlefield (FormationPositions, as CombatCore.GetCombatantPosition: (0, 0) for none).</summary>
+        private PointF position(CampType camp, int cell)
+        {
+            foreach (JsonElement row in world.Configs.Rows("FormationPositions").Where(r => prop(r, "CampType") == (int)camp && prop(r, "Index") == cell))
+                return new PointF((float)row.GetProperty("PosX").GetDouble(), (float)row.GetProperty("PosY").GetDouble());
+            return new PointF(0, 0);
+        }
+
+        /// <summary>The character as a combatant, alone in cell 2 (front middle) unless a formation names its cell.</summary>
+        private CombatActor fighter(CharacterState c, CampType camp, int cell = 2)
+        {
+            JsonElement? skills = world.Configs.Rows("CharacterSkills").Where(r => GameConfigs.Int(r, "Role", -1) == (int)c.Role).Cast<JsonElement?>().FirstOrDefault();
+            return new ServerFighter(c.UID, c.Name, c.Level, c.Surface, camp, CombatantType.Character, stats(c), skills, cell, position(camp, cell));
+        }
+
+        /// <summary>
+        /// The heroes of a formation as the client's Character.GetCombatants builds them: by UID the character,
+        /// its pets (their monster's skills, at the character's level) and its goddesses, each in its cell.
+        /// </summary>
+        private List<CombatActor> fighters(CharacterState c, Dictionary<string, int> formation, CampType camp)
+        {
+            var team = new List<CombatActor>();
+            foreach (var member in formation ?? new Dictionary<string, int>())
+            {
+                PetState p = c.Pets.FirstOrDefault(x => x.UID == member.Key);
+                GoddessState g = c.Goddesses.FirstOrDefault(x => x.UID == member.Key);
+                if (member.Key == c.UID) team.Add(fighter(c, camp, member.Value));
+                else if (p != null)
+                {
+                    JsonElement m = configRow("Monsters", "ID", p.ID).Value;
+                    team.Add(new ServerFighter(p.UID, GameConfigs.Str(m, "Name"), c.Level, monsterSurface(p.ID), camp, CombatantType.Pet, stats(c, p), m,
+                        member.Value, position(camp, member.Value)));
+                }
+                else if (g != null) team.Add(new ServerGoddess(g, configRow("Goddesses", "ID", g.ID).Value, camp, member.Value, position(camp, member.Value)));
+            }
+            return team;
+        }
+
+        /// <summary>The surface of a monster's model: its index among the Monsters rows by ID (MonsterCore.GetMonsterIndex).</summary>
+        private uint monsterSurface(int id)
+        {
+            return SurfaceHelper.BuildMonsterSurface(world.Configs.Rows("Monsters").Select(r => prop(r, "ID")).OrderBy(x => x).ToList().IndexOf(id));
+        }
+
+        /// <summary>
+        /// A monster group's fighters as MonsterCore.GenerateBossGroupMonsters makes them: MonsterID1-5 in Pos1-5, all of
+        /// the level and star factor, the first the boss, whose attack and HP the fight's factors adjust.
+        /// </summary>
+        private List<CombatActor> monsters(int group, int level, float star, float attack, float hp)
+        {
+            var team = new List<CombatActor>();
+            JsonElement? row = configRow("MonsterGroups", "GroupID", group);
+            for (int n = 1; row.HasValue && n <= 5; n++)
+            {
+                JsonElement? m = configRow("Monsters", "ID", prop(row.Value, "MonsterID" + n));
+                if (!m.HasValue) continue;
+                int cell = prop(row.Value, "Pos" + n);
+                team.Add(new ServerFighter(UIDUTIL.CreateUID(), GameConfigs.Str(m.Value, "Name"), level, monsterSurface(prop(m.Value, "ID")), CampType.Defender,
+                    CombatantType.Monster, monsterStats(m.Value, level, star, team.Count == 0 ? attack : 1, team.Count == 0 ? hp : 1), m, cell, position(CampType.Defender, cell)));
+            }
+            return team;
+        }
+
+        /// <summary>The arena's guard: the first Monsters row at its level, its star factor by Formulas.CalcMonsterStarLevelFactor.</summary>
         private CombatActor guard()
         {
             foreach (JsonElement monster in world.Configs.Rows("Monsters").Take(1))
             {
-                int id = GameConfigs.Int(monster, "ID", 0), level = GameConfigs.Int(monster, "Level", 1);
-                string[] names = { "HP", "Attack", "Defense", "Speed", "MagicDef" };
-                int[] t = new int[names.Length];
-                foreach (JsonElement row in world.Configs.Rows("MonsterInitAttrs").Where(r => GameConfigs.Int(r, "ID", -1) == id).Take(1))
-                    for (int i = 0; i < names.Length; i++) t[i] = GameConfigs.Int(row, names[i], 0);
-                return new ServerFighter("G" + id, GameConfigs.Str(monster, "Name"), level, 0, CampType.Defender, t, monster, 3);
+                int id = prop(monster, "ID"), level = GameConfigs.Int(monster, "Level", 1);
+                return new ServerFighter("G" + id, GameConfigs.Str(monster, "Name"), level, monsterSurface(id), CampType.Defender, CombatantType.Monster,
+                    monsterStats(monster, level, Formulas.CalcMonsterStarLevelFactor(level), 1, 1), monster, 2, position(CampType.Defender, 2));
             }
             return null;
+        }
+
+        // ---- Forces: the totals and forces the client's Character, Pet and Monster (001) compute, so every list shows what the hero's own screen does ----
+
+        private static readonly string[] attributeNames = { "HP", "Attack", "Defense", "Speed", "MagicDef" };
+
+        /// <summary>A growth row for the level: of the matching rows, the one of the highest Level not above it (LevelCore, EquipmentCore, MonsterCore).</summary>
+        private JsonElement? grown(string table, Func<JsonElement, bool> matches, int level)
+        {
+            return world.Configs.Rows(table).Where(r => matches(r) && prop(r, "Level") <= level).OrderBy(r => prop(r, "Level")).Cast<JsonElement?>().LastOrDefault();
+        }
+
+        private float starFactor(string table, string key, int value)
+        {
+            JsonElement? row = configRow(table, key, value);
+            return row.HasValue ? (float)row.Value.GetProperty("StarLevelFactor").GetDouble() : 0f;
+        }
+
+        /// <summary>Formulas.CalcBaseAttributes of each attribute from the init row, the growth row's factors and the star factor.</summary>
+        private static void addBase(HeroStats s, JsonElement? init, JsonElement? growth, int level, float star)
+        {
+            for (int i = 0; i < attributeNames.Length; i++)
+                s.Totals[i] += Formulas.CalcBaseAttributes(init.HasValue ? prop(init.Value, attributeNames[i]) : 0, level,
+                    growth.HasValue ? prop(growth.Value, attributeNames[i] + "Factor") : 0, star);
+        }
+
+        /// <summary>AbilityCore.GetAbilityValue of critical hit, hit back, dodge and block: InitValue, and AddValue a level above the first.</summary>
+        private void addAbilities(HeroStats s, int template, int level)
+        {
+            JsonElement? row = configRow("AbilityTemplates", "ID", template);
+            string[] names = { "CriticalHit", "HitBack", "Dodge", "Block" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                JsonElement v;
+                if (row.HasValue && row.Value.TryGetProperty(names[i], out v)) s.Totals[5 + i] += prop(v, "InitValue") + Math.Max(0, level - 1) * prop(v, "AddValue");
+            }
+        }
+
+        /// <summary>
+        /// An equipment piece (Equipment): its role, template and type's init row grown to its level, scaled by its quality's
+        /// EquipmentStarLevels factor (attack and HP then by a boss's factors); Formulas.CalcEquipmentForce of its level.
+        /// </summary>
+        private void addEquipment(HeroStats s, JsonElement e, int level, float attack = 1, float hp = 1)
+        {
+            Func<JsonElement, bool> same = r => prop(r, "Role") == prop(e, "RoleRequire") && prop(r, "TemplateID") == prop(e, "TemplateID") && prop(r, "Type") == prop(e, "Type");
+            HeroStats piece = new HeroStats();
+            addBase(piece, world.Configs.Rows("EquipmentInitAttrs").Where(same).Cast<JsonElement?>().FirstOrDefault(), grown("EquipmentGrowthFactors", same, level), level,
+                starFactor("EquipmentStarLevels", "QualityLv", prop(e, "QualityLv")));
+            s.Totals[0] += (int)(piece.Totals[0] * hp);
+            s.Totals[1] += (int)(piece.Totals[1] * attack);
+            for (int i = 2; i < attributeNames.Length; i++) s.Totals[i] += piece.Totals[i];
+            s.EquipmentForce += Formulas.CalcEquipmentForce(level);
+        }
+
+        /// <summary>DivinityCore's totals: for each point i its template's Props entry Formulas.CalcDivinityLevel(i), InitValue and AddValue a rank (CalcDivinityRank(i)) above the first.</summary>
+        private void addDivinity(HeroStats s, int template, int divinity)
+        {
+            string[] names = { "Hp", "Attack", "Defense", "Speed", "MagicDef", "CriticalHit", "HitBack", "Dodge", "Block" };
+            JsonElement? row = configRow("DivinityTemplates", "ID", template);
+            for (int i = 1; row.HasValue && i <= divinity; i++)
+            {
+                JsonElement p = row.Value.GetProperty("Props")[Formulas.CalcDivinityLevel(i) - 1];
+                int at = Array.IndexOf(names, GameConfigs.Str(p, "PropName"));
+                if (at >= 0) s.Totals[at] += prop(p, "InitValue") + prop(p, "AddValue") * Math.Max(0, Formulas.CalcDivinityRank(i) - 1);
+            }
+            s.DivinityForce = Formulas.CalcDivinityForce(divinity);
+        }
+
+        /// <summary>
+        /// HallowPowerCore: every item of the levels below (HallowPowerTemplates Item1-6, their HallowPowerInfos Type and Addition) with
+        /// the level's ExtraAdditionAttrs (Formulas.CalcHallowPowerExtra*), and the level's installed positions; Formulas.CalcHallowPowerForce.
+        /// </summary>
+        private void addHallowPower(HeroStats s, int template, int lv, List<int> installed)
+        {
+            int[] at = { 1, 2, 0, 4, 6, 5, 7, 8, 1 }; // AttributeType (Attack .. MagicAttack) → Totals
+            Func<int, int>[] extra = { Formulas.CalcHallowPowerExtraAttack, Formulas.CalcHallowPowerExtraDefense, Formulas.CalcHallowPowerExtraHp,
+                Formulas.CalcHallowPowerExtraDefense, Formulas.CalcHallowPowerExtraHitBack, Formulas.CalcHallowPowerExtraCriticalHit,
+                Formulas.CalcHallowPowerExtraDodge, Formulas.CalcHallowPowerExtraBlock, Formulas.CalcHallowPowerExtraAttack };
+            int upgradeItems = 0;
+            foreach (JsonElement row in world.Configs.Rows("HallowPowerTemplates").Where(r => prop(r, "ID") == template && prop(r, "Lv") <= lv))
+            {
+                int level = prop(row, "Lv");
+                if (level == lv) upgradeItems = 6;
+                for (int pos = 0; pos < 6; pos++)
+                {
+                    JsonElement? info = configRow("HallowPowerInfos", "Id", prop(row, "Item" + (pos + 1)));
+                    if (info.HasValue && (level < lv || installed.Contains(pos))) s.Totals[at[prop(info.Value, "Type")]] += prop(info.Value, "Addition");
+                }
+                JsonElement attrs;
+                if (level < lv && row.TryGetProperty("ExtraAdditionAttrs", out attrs) && attrs.ValueKind == JsonValueKind.Array)
+                    foreach (JsonElement a in attrs.EnumerateArray()) s.Totals[at[prop(a, "Attribute")]] += extra[prop(a, "Attribute")](level);
+            }
+            s.HallowPowerForce = Formulas.CalcHallowPowerForce(lv, installed.Count, upgradeItems);
+        }
+
+        private static void addHonor(HeroStats s, int honorLv)
+        {
+            s.Totals[0] += Formulas.CalcHonorLvUpgradeHp(honorLv);
+            s.Totals[1] += Formulas.CalcHonorLvUpgradeAttack(honorLv);
+            s.Totals[2] += Formulas.CalcHonorLvUpgradeDefense(honorLv);
+            s.Totals[4] += Formulas.CalcHonorLvUpgradeDefense(honorLv);
+        }
+
+        /// <summary>SkillForce, the whole average skill level; a hero's force also has Formulas.CalcSkillForce of each skill (its RequiredQualityLevel, its level).</summary>
+        private void addSkills(HeroStats s, Dictionary<int, int> skills, bool force)
+        {
+            foreach (var skill in skills)
+            {
+                JsonElement? row = configRow("Skills", "ID", skill.Key);
+                if (force) s.Force += Formulas.CalcSkillForce(row.HasValue ? prop(row.Value, "RequiredQualityLevel") : 0, skill.Value);
+            }
+            if (skills.Count > 0) s.SkillForce = skills.Values.Sum() / skills.Count;
+        }
+
+        /// <summary>Formulas.CalcForce of the totals at the level, added to the skills' force.</summary>
+        private static HeroStats finish(HeroStats s, int level)
+        {
+            int[] t = s.Totals;
+            s.Force += Formulas.CalcForce(t[1], t[2], t[4], t[0], t[5], t[6], t[7], t[8], level);
+            return s;
+        }
+
+        /// <summary>
+        /// The character as Character (001) has it: the role's init row grown to the level and scaled by CharacterStarLevels, its
+        /// abilities, equipment, divinity, honor, galaxy and hallow power (CharacterRoles' templates), its role's skills at their levels.
+        /// </summary>
+        private HeroStats stats(CharacterState c)
+        {
+            HeroStats s = new HeroStats { HonorForce = c.HonorLv, StarLevelForce = c.StarLevel };
+            JsonElement? role = configRow("CharacterRoles", "Role", (int)c.Role);
+            Func<string, int> template = name => role.HasValue ? prop(role.Value, name) : 0;
+            addBase(s, configRow("CharacterInitAttrs", "Role", (int)c.Role), grown("CharacterGrowthFactors", r => prop(r, "Role") == (int)c.Role, c.Level), c.Level,
+                starFactor("CharacterStarLevels", "StarLevel", c.StarLevel));
+            addAbilities(s, template("AbilityTemplate"), c.Level);
+            foreach (var e in c.Equipments.Values)
+            {
+                JsonElement? row = configRow("Equipments", "ID", e.Item2);
+                if (row.HasValue) addEquipment(s, row.Value, e.Item3);
+            }
+            addDivinity(s, template("DivinityTemplate"), c.Divinity);
+            addHonor(s, c.HonorLv);
+            int[] galaxy = { 1, 2, 0, 3, 4 }; // PropBonusType (Attack, Defense, Hp, Speed, MagicDef) → Totals
+            for (int i = 0; i < galaxy.Length; i++) s.Totals[galaxy[i]] += c.GalaxyBonus[i];
+            addHallowPower(s, template("HallowPowerTemplate"), c.HallowPowerLv, c.HallowPositions);
+            addSkills(s, roleSkills(c.Role).Distinct().ToDictionary(id => id, c.SkillLevel), true);
+            return finish(s, c.Level);
+        }
+
+        /// <summary>A pet as Pet (001) has it: its monster's init row grown to the owner's level and scaled by PetStarLevels, its abilities, divinity and hallow power, the owner's honor, its skills.</summary>
+        private HeroStats stats(CharacterState owner, PetState p)
+        {
+            HeroStats s = new HeroStats { StarLevelForce = p.StarLevel };
+            JsonElement m = configRow("Monsters", "ID", p.ID).Value;
+            int template = prop(m, "GrowthFactorTemplate");
+            addBase(s, configRow("MonsterInitAttrs", "ID", template), grown("MonsterGrowthFactorTemplates", r => prop(r, "ID") == template, owner.Level), owner.Level,
+                starFactor("PetStarLevels", "StarLevel", p.StarLevel));
+            addAbilities(s, prop(m, "AbilityTemplate"), owner.Level);
+            addDivinity(s, prop(m, "DivinityTemplate"), p.Divinity);
+            addHonor(s, owner.HonorLv);
+            addHallowPower(s, prop(m, "HallowPowerTemplate"), p.HallowPowerLv, p.HallowPositions);
+            addSkills(s, p.Skills, true);
+            return finish(s, owner.Level);
+        }
+
+        /// <summary>
+        /// A monster of a fight as Monster (001) has it: its init row grown to the level and scaled by the star factor (the boss's attack and HP
+        /// adjusted), its abilities, its six pieces of the level's quality (PetEquipmentUnlockInfos' star unlocks them), its skills' whole
+        /// average level (those its hallow power level, Formulas.CalcMonsterHallowPowerLv, unlocks); no skill force.
+        /// </summary>
+        private HeroStats monsterStats(JsonElement m, int level, float star, float attack, float hp)
+        {
+            int template = prop(m, "GrowthFactorTemplate"), maxStar = common("MaxPetStarLevel", 5), maxQuality = common("MaxEquipmentQualityLevel", 1);
+            int starLevel = Formulas.CalcMonsterStarLevel(star, starFactor("PetStarLevels", "StarLevel", 1), starFactor("PetStarLevels", "StarLevel", maxStar), maxStar);
+            HeroStats s = new HeroStats { HallowPowerForce = Formulas.CalcMonsterHallowPowerLv(level), StarLevelForce = starLevel };
+            addBase(s, configRow("MonsterInitAttrs", "ID", template), grown("MonsterGrowthFactorTemplates", r => prop(r, "ID") == template, level), level, star);
+            s.Totals[0] = (int)(s.Totals[0] * hp);
+            s.Totals[1] = (int)(s.Totals[1] * attack);
+            addAbilities(s, prop(m, "AbilityTemplate"), level);
+            JsonElement? upgrade = configRow("EquipmentUpgradeInfo", "QualityLv", maxQuality);
+            int equipmentLevel = Math.Min(Math.Max(level - 5, 1), upgrade.HasValue ? prop(upgrade.Value, "MaxStrengthenLv") : 0);
+            JsonElement? unlocks = configRow("PetEquipmentUnlockInfos", "TemplateID", template);
+            foreach (JsonElement e in world.Configs.Rows("Equipments").Where(r => prop(r, "RoleRequire") == (int)RoleType.Monster && prop(r, "TemplateID") == template
+                && prop(r, "QualityLv") == Math.Min(level / 10 + 1, maxQuality)))
+            {
+                if (unlocks.HasValue && unlocks.Value.GetProperty("UnlockInfo").EnumerateArray().Any(u => prop(u, "Type") == prop(e, "Type") && prop(u, "StarLevelRequired") <= starLevel))
+                    addEquipment(s, e, equipmentLevel, attack, hp);
+            }
+            var skills = new Dictionary<int, int>();
+            foreach (JsonElement id in new[] { "NormalSkills", "UniqueSkill", "PassiveSkills" }.Select(k => m.GetProperty(k))
+                .SelectMany(v => v.ValueKind == JsonValueKind.Array ? v.EnumerateArray().ToArray() : new[] { v }))
+            {
+                JsonElement? skill = configRow("Skills", "ID", id.GetInt32());
+                int quality = skill.HasValue ? prop(skill.Value, "RequiredQualityLevel") : 0;
+                if (quality <= s.HallowPowerForce) skills[id.GetInt32()] = Formulas.CalcMonsterSkillLevel(Formulas.CalcMaxSkillLevel(quality, level), level);
+            }
+            addSkills(s, skills, false);
+            return finish(s, level);
         }
 
         private int opponentNum(string table)
@@ -226,7 +493,7 @@ namespace SolriVio.GameServer
         {
             CombatActor g = guard();
             if (Character == null || g == null || Character.ArenaRanking > 0) return;
-            if (fight(g, CombatSource.Arena)) Send(SolriVio.Message.CharacterInfo.Build("Ranking", rank(Character, false)));
+            if (fight(new List<CombatActor> { fighter(Character, CampType.Attacker) }, new List<CombatActor> { g }, CombatSource.Arena)) Send(SolriVio.Message.CharacterInfo.Build("Ranking", rank(Character, false)));
         }
 
         /// <summary>RefreshArenaOpponents: the ranking, then the ranked characters just above (or below) it.</summary>
@@ -399,7 +666,7 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// RequestSanctuaryCombat: the next round's combat (1 won, 0 lost). Two won or two lost
+        /// RequestSanctuaryCombat: the next round's combat (1 won, 0 lost), the round's formations against each other. Two won or two lost
         /// ends the match: a win takes a better ranking (both rankings' points counted up to then) and scores a point.
         /// </summary>
         private void onRequestSanctuaryCombat(object[] args)
@@ -407,7 +674,9 @@ namespace SolriVio.GameServer
             CharacterState opponent = Character == null ? null : Character.SanctuaryOpponent;
             if (opponent == null) return;
             int round = Array.IndexOf(Character.SanctuaryRounds, -1);
-            Character.SanctuaryRounds[round] = fight(opponent, CombatSource.Sanctuary) ? 1 : 0;
+            // Each round the character's formation for it against the opponent's guard formation for it.
+            Character.SanctuaryRounds[round] = fight(fighters(Character, formation("sanctuary:" + round), CampType.Attacker),
+                fighters(opponent, formation("sanctuary-guard:" + round, opponent), CampType.Defender), CombatSource.Sanctuary) ? 1 : 0;
             Send(SanctuaryRoundInfo.Build(Character.SanctuaryRounds, round + 1));
             int wins = Character.SanctuaryRounds.Count(r => r == 1), losses = Character.SanctuaryRounds.Count(r => r == 0);
             if (wins < 2 && losses < 2) return;
@@ -449,14 +718,19 @@ namespace SolriVio.GameServer
 
         // ---- Guard formations, coolings, challenge times, rank rewards ----
 
-        /// <summary>The stored formation of that kind, else the mission formation, else the character alone in cell 0.</summary>
-        private Dictionary<string, int> formation(string kind)
+        /// <summary>
+        /// The stored formation of that kind (of c, else of the session's character), else the mission formation, else the
+        /// character alone in cell 2; a sanctuary round's starts empty, as the client's (Character.FormationForSanctuary).
+        /// </summary>
+        private Dictionary<string, int> formation(string kind, CharacterState c = null)
         {
+            c = c ?? Character;
             Dictionary<string, int> f;
-            if (!Character.Formations.TryGetValue(kind, out f))
+            if (!c.Formations.TryGetValue(kind, out f))
             {
-                f = new Dictionary<string, int>(Character.FormationForMission ?? new Dictionary<string, int> { { Character.UID, 0 } });
-                Character.Formations[kind] = f;
+                f = kind.StartsWith("sanctuary:") ? new Dictionary<string, int>()
+                    : new Dictionary<string, int>(c.FormationForMission ?? new Dictionary<string, int> { { c.UID, 2 } });
+                c.Formations[kind] = f;
             }
             return f;
         }
@@ -765,27 +1039,37 @@ namespace SolriVio.GameServer
         }
     }
 
-    /// <summary>A character (or the arena's guard) as a combatant: totals as PVPOpponentInfo gives them, the row's skills.</summary>
+    /// <summary>A hero's or monster's totals (Hp, Atk, Def, Speed, MagicDef, CriticalHit, HitBack, Dodge, Block) and forces, as the client computes them.</summary>
+    internal class HeroStats
+    {
+        public readonly int[] Totals = new int[9];
+        public int EquipmentForce, SkillForce, HallowPowerForce, DivinityForce, HonorForce, StarLevelForce, Force;
+    }
+
+    /// <summary>A character, pet or monster as a combatant: its totals and forces, the row's skills, in its formation cell.</summary>
     internal class ServerFighter : CombatActorCharacter
     {
-        /// <summary>The force the opponent lists show: a tenth of the hp plus attack, defense, speed and magic defense.</summary>
-        public static int ForceOf(int[] totals)
-        {
-            return totals[0] / 10 + totals[1] + totals[2] + totals[3] + totals[4];
-        }
-
-        public ServerFighter(string uid, string name, int level, uint surface, CampType camp, int[] totals, JsonElement? skills, float x) : base(camp)
+        public ServerFighter(string uid, string name, int level, uint surface, CampType camp, CombatantType type, HeroStats stats, JsonElement? skills,
+            int cell, PointF position) : base(camp)
         {
             UID = uid;
             Name = name;
             Level = level;
             Surface = surface;
-            BaseHp = MaxHp = Hp = Math.Max(1, totals[0]);
-            BaseAttack = totals[1];
-            BaseDefense = totals[2];
-            Speed = totals[3];
-            BaseMagicDefense = totals[4];
-            Force = ForceOf(totals);
+            CombatantType = type;
+            int[] t = stats.Totals;
+            BaseHp = MaxHp = Hp = Math.Max(1, t[0]);
+            BaseAttack = t[1];
+            BaseDefense = t[2];
+            Speed = t[3];
+            BaseMagicDefense = t[4];
+            EquipmentForce = stats.EquipmentForce;
+            SkillForce = stats.SkillForce;
+            HallowPowerForce = stats.HallowPowerForce;
+            DivinityForce = stats.DivinityForce;
+            HonorForce = stats.HonorForce;
+            StarLevelForce = stats.StarLevelForce;
+            Force = stats.Force;
             MaxRage = 100;
             CriticalHitDamage = 1.5f;
             AttackType = AttackType.PhysicalAttack;
@@ -811,8 +1095,38 @@ namespace SolriVio.GameServer
                     DefaultUniqueSkill.Add(id.GetInt32());
                 }
             }
-            FormationIndex = 0;
-            InitialPos = new PointF(x, 0);
+            FormationIndex = cell;
+            InitialPos = position;
+        }
+    }
+
+    /// <summary>A goddess as CombatActorGoddessClient makes her: no HP, her attack through the goddess skill formula, her aura and unique skill, the goddess force.</summary>
+    internal class ServerGoddess : CombatActorGoddess
+    {
+        public ServerGoddess(GoddessState g, JsonElement row, CampType camp, int cell, PointF position)
+            : base(camp, GameConfigs.Int(row, "AuraSkill", 0), Formulas.CalcAuraSkillQualityLvOfGoddess(g.QualityLv))
+        {
+            UID = g.UID;
+            Name = GameConfigs.Str(row, "Name");
+            Level = g.Level;
+            Surface = SurfaceHelper.BuildGoddessSurface(g.ID);
+            MaxRage = 100;
+            BaseAttack = Formulas.CalcBaseSkillAttackForGoddess(Formulas.CalcGoddessAttack(g.Level), 1);
+            BaseDefense = BaseMagicDefense = int.MaxValue;
+            BaseCriticalHit = Formulas.CalcGoddessCriticalHit(g.Level);
+            CriticalHitDamage = Formulas.CalcGoddessCriticalHitDamage(g.Level);
+            MaxAttackRange = float.MaxValue;
+            ModelOrRole = GameConfigs.Str(row, "Model");
+            NormalSkills = new Dictionary<int, int>();
+            PassiveSkills = new Dictionary<int, int>();
+            UniqueSkills = new Dictionary<int, int> { { GameConfigs.Int(row, "UniqueSkill", 0), 1 } };
+            DefaultUniqueSkill = new List<int>(UniqueSkills.Keys);
+            HitBackSkill = RushSkill = -1;
+            Abilities = row.GetProperty("Abilities").EnumerateObject().Where(a => a.Value.GetInt32() > 0).Select(a => a.Name).ToArray();
+            AttackType = (AttackType)GameConfigs.Int(row, "AttackType", 0);
+            FormationIndex = cell;
+            InitialPos = position;
+            GoddessForce = Formulas.CalcGoddessForce(g.Level);
         }
     }
 }
