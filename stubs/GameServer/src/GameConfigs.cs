@@ -79,6 +79,13 @@ namespace SolriVio.GameServer
             return null;
         }
 
+        /// <summary>The item ids of the mission's Drop, none for an unknown mission.</summary>
+        public int[] Drops(int stage)
+        {
+            JsonElement? mission = Mission(stage);
+            return mission.HasValue ? mission.Value.GetProperty("Drop").EnumerateArray().Select(d => d.GetInt32()).ToArray() : new int[0];
+        }
+
         /// <summary>FirstStep of the mission's map (MissionCore.GetFirstStep), -1 for an unknown mission.</summary>
         public int FirstStep(int stage)
         {

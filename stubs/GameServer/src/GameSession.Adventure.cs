@@ -526,7 +526,7 @@ namespace SolriVio.GameServer
         /// </summary>
         private void sendTitanOpponent(CharacterState opponent)
         {
-            Send(TitanOpponentInfo.Build(opponentFields(opponent).Concat(new object[] { "CriticalHitDamage", Formulas.CalcCharacterCriticalHitDamage(), "Force", force(opponent) }).ToArray()));
+            Send(TitanOpponentInfo.Build(opponentFields(opponent).Concat(new object[] { "CriticalHitDamage", Formulas.CalcCharacterCriticalHitDamage() }).ToArray()));
             Dictionary<int, int> skills = world.Configs.Rows("CharacterSkills").Where(r => GameConfigs.Int(r, "Role", -1) == (int)opponent.Role)
                 .SelectMany(r => new[] { "NormalSkills", "UniqueSkills", "PassiveSkills" }.SelectMany(key => r.GetProperty(key).EnumerateArray()))
                 .Select(id => id.GetInt32()).Distinct().ToDictionary(id => id, opponent.SkillLevel);
@@ -627,9 +627,7 @@ namespace SolriVio.GameServer
                 { RewardType.Exp, times * Formulas.CalcTotalMissionStepReward(RewardType.Exp, mission) },
                 { RewardType.Money, times * Formulas.CalcTotalMissionStepReward(RewardType.Money, mission) }
             };
-            JsonElement? row = world.Configs.Mission(mission);
-            Dictionary<int, int> items = (row.HasValue ? row.Value.GetProperty("Drop").EnumerateArray().Select(d => d.GetInt32()) : new int[0])
-                .GroupBy(item => item).ToDictionary(g => g.Key, g => g.Count() * times);
+            Dictionary<int, int> items = world.Configs.Drops(mission).GroupBy(item => item).ToDictionary(g => g.Key, g => g.Count() * times);
             info("Vitality", Character.Vitality);
             Send(CleanUpMissionResult.Build(mission, props, items));
             trace("CleanUpMissionResult", mission + " x" + times);

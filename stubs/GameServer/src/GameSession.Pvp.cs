@@ -78,12 +78,13 @@ namespace SolriVio.GameServer
             return stats(c).Force;
         }
 
-        /// <summary>The fields an opponent's info carries (PVPOpponentInfo, TitanOpponentInfo).</summary>
+        /// <summary>The fields an opponent's info carries (PVPOpponentInfo, TitanOpponentInfo), its force among them.</summary>
         private object[] opponentFields(CharacterState opponent)
         {
-            int[] t = stats(opponent).Totals;
+            HeroStats s = stats(opponent);
+            int[] t = s.Totals;
             return new object[] { "UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
-                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface };
+                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface, "Force", s.Force };
         }
 
         /// <summary>
@@ -96,7 +97,7 @@ namespace SolriVio.GameServer
             if (Character == null || opponent == null) return;
             // A slave is fought for against the one who holds it.
             if (((CombatSource)args[1] == CombatSource.Slave || (CombatSource)args[1] == CombatSource.SlaveRob) && opponent.Owner != null) opponent = opponent.Owner;
-            Send(PVPOpponentInfo.Build(opponentFields(opponent).Concat(new object[] { "Force", force(opponent) }).ToArray()));
+            Send(PVPOpponentInfo.Build(opponentFields(opponent)));
             bool sanctuary = (CombatSource)args[1] == CombatSource.Sanctuary;
             List<string> guards = sanctuary ? Enumerable.Range(0, 3).SelectMany(round => formation("sanctuary-guard:" + round, opponent).Keys).ToList() : new List<string>();
             foreach (PetState p in opponent.Pets.Where(p => guards.Contains(p.UID)))

@@ -433,8 +433,7 @@ namespace SolriVio.GameServer
             Character.OccupiedSteps.Clear();
             Character.GoalProgress.Clear();
             if (Character.CurrentStep >= 0) Character.OccupiedSteps.Add(Character.CurrentStep);
-            JsonElement? row = world.Configs.Mission(stage);
-            Character.MissionDropRewards = row.HasValue ? row.Value.GetProperty("Drop").EnumerateArray().Select(d => d.GetInt32()).ToArray() : new int[0];
+            Character.MissionDropRewards = world.Configs.Drops(stage);
             Character.IsStepRewardTaken = false;
             Character.StepRewards.Clear();
             List<int> steps = world.Configs.MonsterSteps(stage);
