@@ -1,6 +1,7 @@
 // Player (the program that plays the engine's part): the phone's screen and touch.
-// Each input line is delivered as NGUI delivers a tap or a key, and `screen` prints the active UI as text.
+// Each input line is delivered as NGUI delivers a tap, a drag or a key, and `screen` prints the active UI as text.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -10,7 +11,7 @@ namespace SolriVio.Player
 {
     public static class Touch
     {
-        public const string Usage = "click PATH | type PATH TEXT | key KEYCODE | wait SECONDS | screen | quit";
+        public const string Usage = "click PATH | drag PATH DX DY | type PATH TEXT | key KEYCODE | wait SECONDS | screen | quit";
 
         /// <summary>Carries out one input line; returns the seconds to let pass before the next one.</summary>
         public static float Execute(string line, TextWriter output)
@@ -30,6 +31,21 @@ namespace SolriVio.Player
                         // The finger stays down for the next frame, where scenes read the held button.
                         EngineHost.SetMouseButton(0, true);
                         UICamera.Click(target);
+                    }
+                    break;
+                case "drag":
+                    string[] deltas = words.Length > 2 ? words[2].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+                    float dx, dy;
+                    if (deltas.Length != 2 || !float.TryParse(deltas[0], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+                        || !float.TryParse(deltas[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+                    {
+                        output.WriteLine("drag PATH DX DY");
+                        break;
+                    }
+                    GameObject dragged = find(argument, output);
+                    if (dragged != null)
+                    {
+                        UICamera.Drag(dragged, new Vector2(dx, dy));
                     }
                     break;
                 case "type":
@@ -115,22 +131,32 @@ namespace SolriVio.Player
                 }
                 output.WriteLine(line);
             }
+            // The second and later children of one name are NAME#2, NAME#3, ..., as find takes them.
+            Dictionary<string, int> seen = new Dictionary<string, int>();
             foreach (Transform child in t)
             {
-                print(child, path + "/" + child.gameObject.name, output);
+                string name = child.gameObject.name;
+                int n;
+                seen.TryGetValue(name, out n);
+                seen[name] = ++n;
+                print(child, path + "/" + (n == 1 ? name : name + "#" + n), output);
             }
         }
 
-        /// <summary>The active object at a path of names from a root of the scene.</summary>
+        /// <summary>The active object at a path of names from a root of the scene; NAME#N is the N-th child
+        /// named NAME.</summary>
         private static GameObject find(string path, TextWriter output)
         {
             if (path != null)
             {
-                string[] names = path.Split('/', 2);
+                string[] names = path.Split('/');
                 foreach (GameObject root in EngineHost.Roots)
                 {
-                    Transform found = root.name != names[0] ? null
-                        : names.Length == 1 ? root.transform : root.transform.Find(names[1]);
+                    Transform found = root.name != names[0] ? null : root.transform;
+                    for (int i = 1; i < names.Length && found != null; i++)
+                    {
+                        found = child(found, names[i]);
+                    }
                     if (found != null && found.gameObject.activeInHierarchy)
                     {
                         return found.gameObject;
@@ -138,6 +164,28 @@ namespace SolriVio.Player
                 }
             }
             output.WriteLine("no active object " + path);
+            return null;
+        }
+
+        private static Transform child(Transform parent, string name)
+        {
+            int n = 1;
+            int mark = name.LastIndexOf('#');
+            if (mark > 0 && int.TryParse(name.Substring(mark + 1), out n))
+            {
+                name = name.Substring(0, mark);
+            }
+            else
+            {
+                n = 1;
+            }
+            foreach (Transform t in parent)
+            {
+                if (t.gameObject.name == name && --n == 0)
+                {
+                    return t;
+                }
+            }
             return null;
         }
     }

@@ -1,6 +1,6 @@
-// Stand-in for NGUI's UICamera (stubs/NGUI). It casts no rays: the host says which object a tap
-// hit, through Click and Press, and UICamera delivers OnPress, OnClick and OnSelect to that
-// object's scripts by name, as NGUI's event messages.
+// Stand-in for NGUI's UICamera (stubs/NGUI). It casts no rays: the host says which object a tap or
+// drag hit, through Click, Press and Drag, and UICamera delivers OnPress, OnClick, OnDrag and
+// OnSelect to that object's scripts by name, as NGUI's event messages.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -99,6 +99,18 @@ public class UICamera : MonoBehaviour
 		}
 		if (pressed) selectedObject = go;
 		Notify(go, "OnPress", pressed);
+	}
+
+	/// <summary>
+	/// A drag on go by delta in screen pixels: pressed, dragged, released; no click follows.
+	/// </summary>
+	public static void Drag(GameObject go, Vector2 delta)
+	{
+		Press(go, true);
+		currentTouch.delta = delta;
+		currentTouch.clickNotification = ClickNotification.None;
+		Notify(go, "OnDrag", delta);
+		Press(go, false);
 	}
 
 	/// <summary>

@@ -1,5 +1,5 @@
-// Stand-in for NGUI's UIDragScrollView (stubs/NGUI): hands the presses it receives on to its scroll
-// view (by default the one above it).
+// Stand-in for NGUI's UIDragScrollView (stubs/NGUI): hands the presses and drags it receives on to
+// its scroll view (by default the one above it).
 using UnityEngine;
 
 public class UIDragScrollView : MonoBehaviour
@@ -14,5 +14,10 @@ public class UIDragScrollView : MonoBehaviour
 	void OnPress(bool pressed)
 	{
 		if (scrollView != null && enabled) scrollView.Press(pressed);
+	}
+
+	void OnDrag(Vector2 delta)
+	{
+		if (scrollView != null && enabled) scrollView.Drag(delta);
 	}
 }

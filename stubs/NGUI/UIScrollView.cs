@@ -1,6 +1,6 @@
 // Stand-in for NGUI's UIScrollView (stubs/NGUI): scrolls the widgets under it inside the clip
-// region of the UIPanel on the same object. SetDragAmount moves the content along its movement; a
-// released press springs it back within the view. Drag amounts run from 0 (left/top) to 1 (right/bottom).
+// region of the UIPanel on the same object. Drags move the content along its movement; letting go
+// springs the content back within the view. Drag amounts run from 0 (left/top) to 1 (right/bottom).
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
@@ -83,6 +83,11 @@ public class UIScrollView : MonoBehaviour
 		}
 		RestrictWithinBounds();
 		if (onDragFinished != null) onDragFinished();
+	}
+
+	internal void Drag(Vector2 delta)
+	{
+		SpringPanel.Move(gameObject, new Vector3(MovesX ? delta.x : 0f, MovesY ? delta.y : 0f, 0f));
 	}
 
 	/// <summary>
