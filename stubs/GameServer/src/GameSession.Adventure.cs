@@ -398,18 +398,24 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// RequestTitanInfo: the titan fields, the character on the first step of Titan.MapName
-        /// until the progress is reset; the titan formation, what its own side has left
-        /// (TitanConsumeInfo of the character and its pets) and the opponent met on the map, if
-        /// any; then TitanInfoEnd.
+        /// until the progress is reset, the progress the teleports taken (the targets held, as the
+        /// client counts jumps: Character.JumpTitanStep); the map's teleporters (its EventSteps, the
+        /// TitanEvents row of type Teleport, open: the stage shows them and jumps from them); the
+        /// titan formation, what its own side has left (TitanConsumeInfo of the character and its
+        /// pets) and the opponent met on the map, if any; then TitanInfoEnd.
         /// </summary>
         private void onRequestTitanInfo(object[] args)
         {
             if (Character == null) return;
             if (Character.CurrentTitanStep < 0) startTitan();
+            Dictionary<int, int> teleports = titanTeleports();
             info("MaxTitanResetTimes", world.Configs.Value("Titan", "MaxResetTimesPerDay", 0), "TitanResetTimes", Character.TitanResetTimes,
                 "CurrentTitanStep", Character.CurrentTitanStep, "OccupiedTitanSteps", Character.OccupiedTitanSteps.ToArray(),
-                "TitanRewardTakenSteps", Character.TitanRewardTakenSteps.ToArray(), "IsFirstTitanCombat", Character.OccupiedTitanSteps.Count <= 1, "TitanProgress", Character.OccupiedTitanSteps.Count - 1,
+                "TitanRewardTakenSteps", Character.TitanRewardTakenSteps.ToArray(), "IsFirstTitanCombat", Character.OccupiedTitanSteps.Count <= 1, "TitanProgress", Character.OccupiedTitanSteps.Count(teleports.ContainsValue),
                 "Feat", Character.Feat);
+            int teleport = world.Configs.Rows("TitanEvents").Where(r => GameConfigs.Int(r, "EventType", -1) == (int)MissionEventType.Teleport).Select(r => GameConfigs.Int(r, "ID", -1)).FirstOrDefault();
+            Send(TitanEventsInfo.Build(teleports.Keys.ToDictionary(step => step, step => teleport)));
+            Send(TitanEventStatusesInfo.Build(teleports.Keys.ToDictionary(step => step, step => MissionEventStatus.Opened)));
             Send(FormationForTitan.Build(formation("titan")));
             foreach (string uid in new[] { Character.UID }.Concat(Character.Pets.Select(p => p.UID))) Send(Message.TitanConsumeInfo.Build(uid, titanConsume(uid)));
             CharacterState opponent = Character.TitanOpponent == null ? null : byUID(Character.TitanOpponent);
@@ -418,10 +424,24 @@ namespace SolriVio.GameServer
             trace("TitanInfoEnd");
         }
 
-        private void startTitan()
+        /// <summary>The MissionMaps row of Titan.MapName.</summary>
+        private JsonElement? titanMap()
         {
             string map = world.Configs.Rows("Titan").Select(r => GameConfigs.Str(r, "MapName")).FirstOrDefault();
-            JsonElement? mapRow = world.Configs.Rows("MissionMaps").Where(r => GameConfigs.Str(r, "MapName") == map).Cast<JsonElement?>().FirstOrDefault();
+            return world.Configs.Rows("MissionMaps").Where(r => GameConfigs.Str(r, "MapName") == map).Cast<JsonElement?>().FirstOrDefault();
+        }
+
+        /// <summary>The titan map's teleporters: event step -> teleport target (its EventSteps).</summary>
+        private Dictionary<int, int> titanTeleports()
+        {
+            JsonElement? mapRow = titanMap();
+            return mapRow.HasValue ? mapRow.Value.GetProperty("EventSteps").EnumerateArray()
+                .ToDictionary(e => GameConfigs.Int(e, "EventStep", -1), e => GameConfigs.Int(e, "TeleportTarget", -1)) : new Dictionary<int, int>();
+        }
+
+        private void startTitan()
+        {
+            JsonElement? mapRow = titanMap();
             Character.CurrentTitanStep = mapRow.HasValue ? GameConfigs.Int(mapRow.Value, "FirstStep", 0) : 0;
             Character.OccupiedTitanSteps = new List<int> { Character.CurrentTitanStep };
             Character.TitanOpponent = null;
@@ -449,8 +469,8 @@ namespace SolriVio.GameServer
         }
 
         /// <summary>
-        /// TitanMoveStep / TitanJumpStep(step), offline operations: the step is held; reaching a
-        /// beaten opponent's step pays its reward, as the client pays it (Character.takeTitanStepReward).
+        /// TitanMoveStep(step), an offline operation: the step is held; reaching a beaten opponent's
+        /// step pays its reward, as the client pays it (Character.takeTitanStepReward).
         /// </summary>
         private void onTitanStep(object[] args)
         {
@@ -460,6 +480,18 @@ namespace SolriVio.GameServer
             give(Character.TitanRewards, true);
             Character.TitanRewards.Clear();
             Character.TitanRewardTakenSteps.Add(Character.CurrentTitanStep);
+        }
+
+        /// <summary>
+        /// TitanJumpStep(step), an offline operation: from a teleporter the hero lands on its target,
+        /// which is held.
+        /// </summary>
+        private void onTitanJumpStep(object[] args)
+        {
+            int target;
+            if (Character == null || Character.CurrentTitanStep < 0 || !titanTeleports().TryGetValue((int)args[0], out target)) return;
+            Character.CurrentTitanStep = target;
+            if (!Character.OccupiedTitanSteps.Contains(target)) Character.OccupiedTitanSteps.Add(target);
         }
 
         /// <summary>

@@ -107,7 +107,7 @@ namespace SolriVio.GameServer
                 { typeof(RequestTitanInfo), onRequestTitanInfo },
                 { typeof(ResetTitanProgress), onResetTitanProgress },
                 { typeof(TitanMoveStep), onTitanStep },
-                { typeof(TitanJumpStep), onTitanStep },
+                { typeof(TitanJumpStep), onTitanJumpStep },
                 { typeof(RequestTitanOpponent), onRequestTitanOpponent },
                 { typeof(ChangeTitanFormation), onChangeTitanFormation },
                 { typeof(BuyEliteMissionChallengeTimes), onBuyEliteMissionChallengeTimes },
