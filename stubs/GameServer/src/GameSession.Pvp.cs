@@ -98,8 +98,11 @@ namespace SolriVio.GameServer
             // A slave is fought for against the one who holds it.
             if (((CombatSource)args[1] == CombatSource.Slave || (CombatSource)args[1] == CombatSource.SlaveRob) && opponent.Owner != null) opponent = opponent.Owner;
             Send(PVPOpponentInfo.Build(opponentFields(opponent)));
-            bool sanctuary = (CombatSource)args[1] == CombatSource.Sanctuary;
-            List<string> guards = sanctuary ? Enumerable.Range(0, 3).SelectMany(round => formation("sanctuary-guard:" + round, opponent).Keys).ToList() : new List<string>();
+            // A sanctuary match's three rounds, each its guard formation; otherwise the opponent alone.
+            List<Dictionary<string, int>> rounds = (CombatSource)args[1] == CombatSource.Sanctuary
+                ? Enumerable.Range(0, 3).Select(round => formation("sanctuary-guard:" + round, opponent)).ToList()
+                : new List<Dictionary<string, int>> { new Dictionary<string, int> { { opponent.UID, 2 } } };
+            List<string> guards = rounds.SelectMany(f => f.Keys).ToList();
             foreach (PetState p in opponent.Pets.Where(p => guards.Contains(p.UID)))
             {
                 HeroStats s = stats(opponent, p);
@@ -112,8 +115,7 @@ namespace SolriVio.GameServer
                 Send(PVPOpponentGoddessInfo.Build("UID", g.UID, "ID", g.ID, "Level", g.Level, "QualityLv", g.QualityLv, "Atk", Formulas.CalcGoddessAttack(g.Level),
                     "CriticalHit", Formulas.CalcGoddessCriticalHit(g.Level), "CriticalHitDamage", Formulas.CalcGoddessCriticalHitDamage(g.Level),
                     "GoddessForce", Formulas.CalcGoddessForce(g.Level)));
-            for (int round = 0; round < (sanctuary ? 3 : 1); round++)
-                Send(PVPOpponentFormationInfo.Build(round, sanctuary ? formation("sanctuary-guard:" + round, opponent) : new Dictionary<string, int> { { opponent.UID, 2 } }));
+            for (int round = 0; round < rounds.Count; round++) Send(PVPOpponentFormationInfo.Build(round, rounds[round]));
             Send(PVPOppoentInfoEnd.Build());
             trace("PVPOpponentInfo, PVPOpponentFormationInfo, PVPOppoentInfoEnd", opponent.Name + " for " + args[1]);
         }
@@ -121,7 +123,13 @@ namespace SolriVio.GameServer
         /// <summary>Runs the combat between the character (attacker) and the opponent, each alone; true when the attacker wins.</summary>
         private bool fight(CharacterState opponent, CombatSource source)
         {
-            return fight(new List<CombatActor> { fighter(Character, CampType.Attacker) }, new List<CombatActor> { fighter(opponent, CampType.Defender) }, source);
+            return fight(fighter(opponent, CampType.Defender), source);
+        }
+
+        /// <summary>The character alone against one defender (another character or the arena's guard).</summary>
+        private bool fight(CombatActor defender, CombatSource source)
+        {
+            return fight(new List<CombatActor> { fighter(Character, CampType.Attacker) }, new List<CombatActor> { defender }, source);
         }
 
         private bool fight(List<CombatActor> attackers, List<CombatActor> defenders, CombatSource source)
@@ -494,7 +502,7 @@ namespace SolriVio.GameServer
         {
             CombatActor g = guard();
             if (Character == null || g == null || Character.ArenaRanking > 0) return;
-            if (fight(new List<CombatActor> { fighter(Character, CampType.Attacker) }, new List<CombatActor> { g }, CombatSource.Arena)) Send(SolriVio.Message.CharacterInfo.Build("Ranking", rank(Character, false)));
+            if (fight(g, CombatSource.Arena)) Send(SolriVio.Message.CharacterInfo.Build("Ranking", rank(Character, false)));
         }
 
         /// <summary>RefreshArenaOpponents: the ranking, then the ranked characters just above (or below) it.</summary>
