@@ -558,7 +558,7 @@ namespace SolriVio.Client
 
             NoticeType maxNoteType = NoticeType.Game;
             // This picks the highest NoticeType that still has queued notices and ranks above
-            // Game. If none qualifies, it falls back to Game.
+            // Game. If none qualifies, it falls back to Game, and to no notice once Game's are all deleted.
             foreach (KeyValuePair<NoticeType, List<NoticeInfo>> kvp in allNotices)
             {
                 if (kvp.Key > maxNoteType && kvp.Value.Count > 0)
@@ -567,7 +567,7 @@ namespace SolriVio.Client
                 }
             }
 
-            if (allNotices.ContainsKey(maxNoteType))
+            if (allNotices.ContainsKey(maxNoteType) && allNotices[maxNoteType].Count > 0)
             {
                 // Within a type, the oldest notice is shown first. It stays queued until DelNotice
                 // removes it.

@@ -35,7 +35,7 @@ namespace SolriVio.Tests
         // money change, as the program caches them (the combat tables the server stand-in loads).
         public PvpTests()
         {
-            foreach (string table in new[] { "Slave", "Arena", "TrialSite", "Sanctuary", "SynthesizeDemonSoul" })
+            foreach (string table in new[] { "Slave", "Arena", "TrialSite", "Sanctuary", "SynthesizeDemonSoul", "GameNotices" })
             {
                 TestConfig.Use(table, File.ReadAllText(Path.Combine(TestConfig.Dir, table + ".json")));
             }
@@ -43,6 +43,7 @@ namespace SolriVio.Tests
             ArenaCore.Instance.Init();
             TrialSiteCore.Instance.Init();
             SanctuaryCore.Instance.Init();
+            NoticeCore.Instance.Init();
             Dispose();
             GameWorld.Instance.Init();
         }
@@ -182,6 +183,12 @@ namespace SolriVio.Tests
             Assert.Equal(3, character.ArenaWinningStreak);
             Assert.Equal(5, character.Gem);
             Assert.Equal(30, character.BuyArenaChallengeTimeNeedGem);
+            // The arena stage then posts the streak's notice; once the banner has shown and deleted it, none is left.
+            NoticeCore.Instance.AddArenaWinningStreakNotice();
+            NoticeInfo notice = character.GetDisplayNotice();
+            Assert.Equal("pvp-challenger has won 3 arena challenges in a row!", notice.Msg);
+            character.DelNotice(notice);
+            Assert.Null(character.GetDisplayNotice());
         }
 
         [Fact]
