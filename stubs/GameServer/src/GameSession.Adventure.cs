@@ -375,9 +375,9 @@ namespace SolriVio.GameServer
         private void onVerifyGodTrialCombatResult(object[] args)
         {
             // The day's goddess's group at GodTrialCommon.MonsterLv, its star factor by Formulas.CalcMonsterStarLevelFactor.
-            int level = world.Configs.Value("GodTrialCommon", "MonsterLv", 1);
+            int level = world.Configs.Value("GodTrialCommon", "MonsterLv", 1), goddess = godTrialGoddess();
             if (Character != null && (int)args[0] == (int)CombatResult.AttackerWin)
-                foreach (JsonElement g in world.Configs.Rows("GodTrialCommon").SelectMany(r => r.GetProperty("MonsterGroups").EnumerateArray()).Where(g => prop(g, "GoddessId") == godTrialGoddess()))
+                foreach (JsonElement g in world.Configs.Rows("GodTrialCommon").SelectMany(r => r.GetProperty("MonsterGroups").EnumerateArray()).Where(g => prop(g, "GoddessId") == goddess))
                     noticeMonsterForce(prop(g, "MonsterGroup"), level, Formulas.CalcMonsterStarLevelFactor(level), null);
             verify((int)args[0], GodTrialCombatVerifyResult.Build);
             int damage = (int)args[1];
