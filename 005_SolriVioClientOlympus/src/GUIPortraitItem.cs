@@ -121,6 +121,7 @@ namespace SolriVio.Client.Olympus
             portraitInfo.HpPercent = -1;
             return portraitInfo;
         }
+
         public void RedrawCharacterPortraitItem()
         {
             RedrawCharacterPortraitItem(false, false);

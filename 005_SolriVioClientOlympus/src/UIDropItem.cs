@@ -89,15 +89,15 @@ namespace SolriVio.Client.Olympus
         //类方法：直正需要该功能
         //某段UI界面上：所有物品统一：点击事件：那不合适，物品各自有自己的功能。
         //预留功能点击后的OnDropItemclicked接口，由外层Binding这事件
-        public static void RedrawDropItem(GameObject dropItem, int itemId)
-        {
-            RedrawDropItem(dropItem, itemId, 1);
-        }
-
         public static void RedrawDropItem(GameObject dropItem, int itemId, int itemCount)
         {
             RedrawDropItem(dropItem, itemId, itemCount, 0, null);
         }   
+
+        public static void RedrawDropItem(GameObject dropItem, int itemId)
+        {
+            RedrawDropItem(dropItem, itemId, 1);
+        }
         
         public static void RedrawDropItem(GameObject dropItem, int itemId, int itemCount,Action<GameObject> onDropItemClicked)
         {

@@ -11,7 +11,7 @@ using Xunit;
 namespace SolriVio.Tests
 {
     /// <summary>
-    /// The adventure jobs against the server stand-in: each test is one phone, its own connection
+    /// The adventure features against the server stand-in: each test is one phone, its own connection
     /// to a GameSession of a world of these tests; the reply frames go through CommandCore as
     /// the client's Connection hands them on.
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace SolriVio.Tests
 {
     /// <summary>
-    /// The economy jobs: the client's requests go through one server stand-in session, its reply
+    /// The economy features: the client's requests go through one server stand-in session, its reply
     /// frames through CommandCore.ExecuteCommandFromMessage as NetworkCore hands them on, and the
     /// shipped config tables feed both sides.
     /// </summary>

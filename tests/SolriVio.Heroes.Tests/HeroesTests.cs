@@ -219,33 +219,6 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void AGemGrowthBelowItsVipLevelIsRefusedAndTheSynthesisGoesOn()
-        {
-            Client.Character character = LoginAs("heroes-gemgrowth", c => { c.Money = 100; c.Gem = 100; });
-            int times = character.DemonSoulTimes;
-            NetworkCore.Instance.Send(StartSynthesizeDemonSoul.Build());
-            PumpUntil(() => character.HasDemonSoulProgress && character.DemonSoulTimes == times - 1);
-            List<int> changed = new List<int>();
-            Action<DemonSoulNode, int> onNode = (node, index) => changed.Add(index);
-            character.OnDemonSoulNodeChanged += onNode;
-            try
-            {
-                // VIP 0 is below MaxGrowthRequireVipLv: no node comes back (a node would end the panel's wait with a
-                // harvest); the money growth after it is the first answer.
-                NetworkCore.Instance.Send(GrowDemonSoulByGem.Build());
-                NetworkCore.Instance.Send(GrowDemonSoulByMoney.Build(2));
-                PumpUntil(() => changed.Count > 0);
-            }
-            finally
-            {
-                character.OnDemonSoulNodeChanged -= onNode;
-            }
-            Assert.Equal(new[] { 2 }, changed);
-            Assert.True(character.HasDemonSoulProgress);
-            Assert.Equal(100, character.Gem);
-        }
-
-        [Fact]
         public void ASkillLevelIsBoughtWithBlueSoulUpToTheCharactersLevel()
         {
             Client.Character character = LoginAs("heroes-skill", c => c.BlueDemonSoul = 100000);

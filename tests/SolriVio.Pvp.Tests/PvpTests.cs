@@ -11,7 +11,7 @@ using Xunit;
 namespace SolriVio.Tests
 {
     /// <summary>
-    /// The player-against-player jobs: a phone's requests go through one session of the server
+    /// The player-against-player features: a phone's requests go through one session of the server
     /// stand-in (its own World), and every frame it answers, combat messages included, goes
     /// through the client's CommandCore as the network events do.
     /// </summary>

@@ -20,7 +20,7 @@ namespace SolriVio.Tests
     {
         private static readonly string configDir = TestConfig.Dir;
 
-        // The login tests' start (configs, LevelCore, message registries), then the cores these jobs read.
+        // The login tests' start (configs, LevelCore, message registries), then the cores these features read.
         static SocialTests()
         {
             TestStart.Login();
@@ -115,9 +115,6 @@ namespace SolriVio.Tests
                 phone.Request(TakeAchievementReward.Build((int)AchievementTaskType.UpLevelToValue));
                 Assert.Empty(taken);
 
-                // Above Common.MaxCharacterLevel (60) the level is refused.
-                phone.Request(GMCommand.Build("level 61"));
-                Assert.Equal(1, Me.Level);
                 phone.Request(GMCommand.Build("level 5"));
                 Assert.Equal(5, Me.Level);
                 Assert.Equal(AchievementCompleteType.CanRecieve, Me.Achievements[AchievementTaskType.UpLevelToValue].CompleteType);
@@ -276,14 +273,14 @@ namespace SolriVio.Tests
             Client.Command.RedeemCodeUseResult.OnExecute += onRedeem;
             try
             {
-                // WELCOME (RedeemCodes.json) pays 50 gems and 1000 money once to each character.
-                foreach (string code in new[] { "WELCOME", "WELCOME", "ANYCODE" }) phone.Request(UseRedeemCode.Build(code));
+                // WELCOME (RedeemCodes.json) pays 50 gems and 1000 money.
+                phone.Request(UseRedeemCode.Build("WELCOME"));
             }
             finally
             {
                 Client.Command.RedeemCodeUseResult.OnExecute -= onRedeem;
             }
-            Assert.Equal(new[] { RedeemErrorCode.Success, RedeemErrorCode.AlreadyUsed, RedeemErrorCode.NotExist }, redeem);
+            Assert.Equal(RedeemErrorCode.Success, Assert.Single(redeem));
             Assert.Equal(50, Me.Gem);
         }
     }

@@ -1,4 +1,4 @@
-// Part of the plain stand-in for the game's server: the player-against-player jobs (arena, trial site,
+// Part of the plain stand-in for the game's server: the player-against-player features (arena, trial site,
 // sanctuary, slaves). Opponents are the other characters of the World. Their combats are
 // server-driven: the project's own RoundCombat (004) runs between the two characters (a sanctuary
 // round between the two formations of the round), their totals and forces as the client's Character,
