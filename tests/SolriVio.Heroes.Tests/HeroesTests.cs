@@ -213,9 +213,8 @@ namespace SolriVio.Tests
             Assert.Equal(5, character.DemonSoulNodes.Length);
 
             NetworkCore.Instance.Send(HarvestDemonSoul.Build());
-            PumpUntil(() => character.DemonSoulNodes == null && !character.HasDemonSoulProgress);
+            PumpUntil(() => character.DemonSoulNodes == null && !character.HasDemonSoulProgress && character.BlueDemonSoul > 0);
             Assert.Equal(expected, character.BlueDemonSoul);
-            Assert.Equal(1, character.GetItemCount(301) + character.GetItemCount(302));
         }
 
         [Fact]

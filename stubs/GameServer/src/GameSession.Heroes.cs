@@ -559,14 +559,16 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// HarvestDemonSoul: the nodes give blue soul (Formulas.CalcOutputDemonSoul), and one soul of a
-        /// hero when any SoulOfHeroMapping row exists (-1 otherwise).
+        /// hero with the chance the panel shows (Formulas.CalcDemonSoulHarvestOutputSoulOfHero of the nodes' levels,
+        /// all blue) when any SoulOfHeroMapping row exists (-1 otherwise).
         /// </summary>
         private void onHarvestDemonSoul(object[] args)
         {
             if (Character == null || Character.DemonSoulNodes == null) return;
             int total = Character.DemonSoulNodes.Sum(lv => Formulas.CalcOutputDemonSoul(DemonSoulType.Blue, lv));
             List<int> souls = world.Configs.Rows("SoulOfHeroMapping").Select(r => prop(r, "ItemId")).ToList();
-            int itemId = souls.Count > 0 ? souls[random.Next(souls.Count)] : -1;
+            int rate = Formulas.CalcDemonSoulHarvestOutputSoulOfHero(Character.DemonSoulNodes.Sum(), 0);
+            int itemId = souls.Count > 0 && random.Next(100) < rate ? souls[random.Next(souls.Count)] : -1;
             Character.DemonSoulNodes = null;
             Character.BlueDemonSoul += total;
             if (itemId >= 0) setItem(itemId, Character.Count(itemId) + 1);

@@ -415,7 +415,7 @@ namespace SolriVio.GameServer
                 case "money":
                 case "gem":
                     reply = int.TryParse(rest, out n) ? null : "usage: " + words[0] + " N";
-                    if (reply == null) give(new Dictionary<RewardType, int> { { words[0] == "money" ? RewardType.Money : RewardType.Gem, n } });
+                    if (reply == null) give(new Dictionary<RewardType, int> { { words[0].ToLowerInvariant() == "money" ? RewardType.Money : RewardType.Gem, n } });
                     reply = reply ?? string.Format("money {0}, gem {1}", Character.Money, Character.Gem);
                     break;
                 case "level":
