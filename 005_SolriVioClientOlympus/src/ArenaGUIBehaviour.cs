@@ -9,7 +9,7 @@ namespace SolriVio.Client.Olympus
     /// <summary>
     /// Arena screen: the player's ranking and challenge attempts, the opponent slots (one is
     /// selected at a time and its model is shown by ArenaStage), the guard fought while the player
-    /// has no ranking yet, the cooldown with its paid skip, and the ranking reward chest.
+    /// has no ranking yet, the cooldown with its paid skip, the ranking reward chest and the arena shop.
     /// Challenging an opponent first asks for its formation info, then opens the arena formation;
     /// that panel calls StartChallenge when the player confirms.
     /// </summary>
@@ -19,7 +19,7 @@ namespace SolriVio.Client.Olympus
         public event Action<int> OnSelectedOpponentChanged;
         public event Action OnPreClosePanel;
         public event Action<bool> OnShowBuyChallengeTimesDialog;
-        /// <summary>Raised with true when the ranking reward panel opens and false when it closes.</summary>
+        /// <summary>Raised with true when the ranking reward panel or the shop opens and false when it closes.</summary>
         public event Action<bool> hasPanelOpened;
 
         private GameObject goGuard;
@@ -35,6 +35,8 @@ namespace SolriVio.Client.Olympus
         private GameObject goRankingReward;
         private GameObject goRewardChest;
         private UILabel labelRankingForReward;
+        private GameObject shopPanel;
+        private ArenaShopPanel arenaShopPanel;
 
         public int SelectedOpponentIndex { get; private set; }
 
@@ -65,6 +67,12 @@ namespace SolriVio.Client.Olympus
             goRankingReward = reference["RankingReward"];
             goRewardChest = reference["Sprite_Reward"];
             labelRankingForReward = reference["Label_RankingForReward"].GetComponent<UILabel>();
+            shopPanel = reference["ShopPanel"];
+            if (arenaShopPanel == null)
+            {
+                arenaShopPanel = shopPanel.transform.Find("Anim").Find("Shop").gameObject.AddComponent<ArenaShopPanel>();
+            }
+            arenaShopPanel.gameObject.SetActive(true);
 
             goRankingReward.SetActive(false);
             HideOpponents();
@@ -74,6 +82,7 @@ namespace SolriVio.Client.Olympus
         {
             SelectedOpponentIndex = 0;
             goRankingReward.SetActive(false);
+            shopPanel.SetActive(false);
             registerEventHandlers();
             redraw();
         }
@@ -255,6 +264,26 @@ namespace SolriVio.Client.Olympus
                 return;
             }
             OperationCore.Instance.DoOnlineOperation(OperationType.RecieveArenaRankReward, RecieveArenaRankReward.Build(), false);
+        }
+
+        public void OnClickShopButton()
+        {
+            shopPanel.SetActive(true);
+            arenaShopPanel.Init();
+            if (hasPanelOpened != null)
+            {
+                hasPanelOpened(true);
+            }
+        }
+
+        public void OnClickCloseShopButton()
+        {
+            arenaShopPanel.Dispose();
+            shopPanel.SetActive(false);
+            if (hasPanelOpened != null)
+            {
+                hasPanelOpened(false);
+            }
         }
         #endregion
 

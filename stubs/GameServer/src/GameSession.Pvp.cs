@@ -84,7 +84,7 @@ namespace SolriVio.GameServer
             HeroStats s = stats(opponent);
             int[] t = s.Totals;
             return new object[] { "UID", opponent.UID, "Name", opponent.Name, "Level", opponent.Level, "TotalHp", t[0],
-                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface, "Force", s.Force };
+                "TotalAtk", t[1], "TotalDef", t[2], "TotalSpeed", t[3], "TotalMagicDef", t[4], "Surface", opponent.Surface, "HallowPowerLv", opponent.HallowPowerLv, "Force", s.Force };
         }
 
         /// <summary>
@@ -343,6 +343,7 @@ namespace SolriVio.GameServer
                     foreach (JsonElement a in attrs.EnumerateArray()) s.Totals[at[prop(a, "Attribute")]] += extra[prop(a, "Attribute")](level);
             }
             s.HallowPowerForce = Formulas.CalcHallowPowerForce(lv, installed.Count, upgradeItems);
+            s.HallowPowerLv = lv;
         }
 
         private static void addHonor(HeroStats s, int honorLv)
@@ -423,7 +424,7 @@ namespace SolriVio.GameServer
         {
             int template = prop(m, "GrowthFactorTemplate"), maxStar = common("MaxPetStarLevel", 5), maxQuality = common("MaxEquipmentQualityLevel", 1);
             int starLevel = Formulas.CalcMonsterStarLevel(star, starFactor("PetStarLevels", "StarLevel", 1), starFactor("PetStarLevels", "StarLevel", maxStar), maxStar);
-            HeroStats s = new HeroStats { HallowPowerForce = Formulas.CalcMonsterHallowPowerLv(level), StarLevelForce = starLevel };
+            HeroStats s = new HeroStats { HallowPowerForce = Formulas.CalcMonsterHallowPowerLv(level), HallowPowerLv = Formulas.CalcMonsterHallowPowerLv(level), StarLevelForce = starLevel };
             addBase(s, configRow("MonsterInitAttrs", "ID", template), grown("MonsterGrowthFactorTemplates", r => prop(r, "ID") == template, level), level, star);
             s.Totals[0] = (int)(s.Totals[0] * hp);
             s.Totals[1] = (int)(s.Totals[1] * attack);
@@ -461,7 +462,8 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// The arena fields its screen reads: ranking, challenges left and the gems one more costs, the
-        /// cooling left (milliseconds), the ranking reward (the ranking held; taken once a day) and the wins in a row.
+        /// cooling left (milliseconds), the ranking reward (the ranking held; taken once a day), the wins in a row and
+        /// the exploit they brought (the arena shop's currency, in no login field).
         /// </summary>
         private void sendArenaInfo()
         {
@@ -470,7 +472,7 @@ namespace SolriVio.GameServer
                 world.Configs.Value("Arena", "MaxChallengeTimes", 5) - Character.ArenaChallenges, "BuyArenaChallengeTimeNeedGem",
                 arenaChallengePrice(), "ArenaCoolingDuration", (float)cooling, "IsInArenaCooling", cooling > 0,
                 "RankingForReward", Character.ArenaRanking, "IsArenaRankRewardRecieved", DateTime.Now < Character.ArenaRewardTaken.AddDays(1),
-                "ArenaWinningStreak", Character.ArenaWinningStreak));
+                "ArenaWinningStreak", Character.ArenaWinningStreak, "Exploit", Character.Exploit));
         }
 
         /// <summary>
@@ -1053,6 +1055,8 @@ namespace SolriVio.GameServer
     {
         public readonly int[] Totals = new int[9];
         public int EquipmentForce, SkillForce, HallowPowerForce, DivinityForce, HonorForce, StarLevelForce, Force;
+        /// <summary>The hallow-power level the fight shows (a monster's Formulas.CalcMonsterHallowPowerLv).</summary>
+        public int HallowPowerLv;
     }
 
     /// <summary>A character, pet or monster as a combatant: its totals and forces, the row's skills, in its formation cell.</summary>
@@ -1075,6 +1079,7 @@ namespace SolriVio.GameServer
             EquipmentForce = stats.EquipmentForce;
             SkillForce = stats.SkillForce;
             HallowPowerForce = stats.HallowPowerForce;
+            HallowPowerLv = stats.HallowPowerLv;
             DivinityForce = stats.DivinityForce;
             HonorForce = stats.HonorForce;
             StarLevelForce = stats.StarLevelForce;
