@@ -517,8 +517,8 @@ namespace SolriVio.GameServer
                 {
                     Character.OccupiedTitanSteps.Add(step);
                     Character.TitanOpponent = null;
-                    // The first step holds no opponent.
-                    int beaten = Character.OccupiedTitanSteps.Count - 1;
+                    // The first step and the teleporters' targets (held by a jump) hold no opponent.
+                    int beaten = Character.OccupiedTitanSteps.Count - 1 - Character.OccupiedTitanSteps.Count(titanTeleports().ContainsValue);
                     Character.TitanRewards[RewardType.Money] = Formulas.CalcTitanMoneyReward(beaten);
                     if (Formulas.CalcTitanFeatReward(beaten) > 0) Character.TitanRewards[RewardType.Feat] = Formulas.CalcTitanFeatReward(beaten);
                     Send(TitanPropRewardsInfo.Build(Character.TitanRewards));
