@@ -760,6 +760,8 @@ namespace SolriVio.Base
         /// Implicit value 5.
         /// </summary>
         Speed,
+        //女神
+        Goddess = 6,
         None = -1//无（未定）
     }
 

@@ -408,7 +408,7 @@ namespace SolriVio.Client.Olympus
 
             PortraitItemInfo portraitInfo = new PortraitItemInfo();
             portraitInfo.StrPortrait = Utils.GetGoddessPortraitName(goddessId);
-            portraitInfo.StrFightingMode = Utils.GetFightingModeSpriteName(FightingMode.SpellAttack);
+            portraitInfo.StrFightingMode = Utils.GetFightingModeSpriteName(FightingMode.Goddess);
             portraitInfo.StarLevel = 1;
             // Goddesses the player does not own fall back to level 1. A hallowPowerLv argument
             // other than -1 then overrides either value.
@@ -439,7 +439,7 @@ namespace SolriVio.Client.Olympus
 
             PortraitItemInfo portraitInfo = new PortraitItemInfo();
             portraitInfo.StrPortrait = Utils.GetGoddessPortraitName(goddess.ID);
-            portraitInfo.StrFightingMode = Utils.GetFightingModeSpriteName(FightingMode.SpellAttack);
+            portraitInfo.StrFightingMode = Utils.GetFightingModeSpriteName(FightingMode.Goddess);
             portraitInfo.StarLevel = 1;
             portraitInfo.HallowPowerLv = goddess.QualityLv;
             portraitInfo.IsLightPortraitDisplay = true;
