@@ -424,7 +424,8 @@ namespace SolriVio.GameServer
         {
             int template = prop(m, "GrowthFactorTemplate"), maxStar = common("MaxPetStarLevel", 5), maxQuality = common("MaxEquipmentQualityLevel", 1);
             int starLevel = Formulas.CalcMonsterStarLevel(star, starFactor("PetStarLevels", "StarLevel", 1), starFactor("PetStarLevels", "StarLevel", maxStar), maxStar);
-            HeroStats s = new HeroStats { HallowPowerForce = Formulas.CalcMonsterHallowPowerLv(level), HallowPowerLv = Formulas.CalcMonsterHallowPowerLv(level), StarLevelForce = starLevel };
+            int hallowPowerLv = Formulas.CalcMonsterHallowPowerLv(level);
+            HeroStats s = new HeroStats { HallowPowerForce = hallowPowerLv, HallowPowerLv = hallowPowerLv, StarLevelForce = starLevel };
             addBase(s, configRow("MonsterInitAttrs", "ID", template), grown("MonsterGrowthFactorTemplates", r => prop(r, "ID") == template, level), level, star);
             s.Totals[0] = (int)(s.Totals[0] * hp);
             s.Totals[1] = (int)(s.Totals[1] * attack);
