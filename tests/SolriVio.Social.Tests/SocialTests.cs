@@ -259,6 +259,24 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void TheGMCombatWordReachesTheClientWhichSaysNoFightIsOn()
+        {
+            Phone phone = new Phone();
+            string console = null;
+            GMCore.RefreshContent onContent = c => console = c;
+            GMCore.Instance.OnRefreshContent += onContent;
+            try
+            {
+                phone.Request(GMCommand.Build("combat 1"));
+            }
+            finally
+            {
+                GMCore.Instance.OnRefreshContent -= onContent;
+            }
+            Assert.Equal("当前不在战斗中", console);
+        }
+
+        [Fact]
         public void ChatNewbieGuideAndRedeemCodeAreAnsweredForTheCharacter()
         {
             Phone phone = new Phone();

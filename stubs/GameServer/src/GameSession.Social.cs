@@ -402,7 +402,8 @@ namespace SolriVio.GameServer
 
         /// <summary>
         /// GMCommand(text), answered with GMCommand(reply) for the GM panel:
-        /// money N, gem N, level N, mail TITLE|CONTENT|MONEY|GEM (to oneself), notice TEXT (to everyone online), help.
+        /// money N, gem N, level N, mail TITLE|CONTENT|MONEY|GEM (to oneself), notice TEXT (to everyone online),
+        /// combat N (GMCombatResult: ends the client's fight with CombatResult N, 0-2; the client answers itself), help.
         /// </summary>
         private void onGMCommand(object[] args)
         {
@@ -435,8 +436,13 @@ namespace SolriVio.GameServer
                     foreach (GameSession session in world.Online) session.Send(BackGroundNotice.Build((int)NoticeType.Background, rest, 1));
                     reply = "notice sent to " + world.Online.Count() + " online";
                     break;
+                case "combat":
+                    if (!int.TryParse(rest, out n) || n < 0 || n > 2) { reply = "usage: combat N"; break; }
+                    Send(GMCombatResult.Build(n));
+                    reply = string.Empty;
+                    break;
                 default:
-                    reply = "commands: money N, gem N, level N, mail TITLE|CONTENT|MONEY|GEM, notice TEXT, cls";
+                    reply = "commands: money N, gem N, level N, mail TITLE|CONTENT|MONEY|GEM, notice TEXT, combat N, cls";
                     break;
             }
             Send(GMCommand.Build(reply));
