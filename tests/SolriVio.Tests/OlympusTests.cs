@@ -91,5 +91,25 @@ namespace SolriVio.Tests
                 Assert.Equal(0, behaviour.MultipleInstanceTimes);
             }
         }
+
+        /// <summary>
+        /// The shipped pet panel: what CharacterPanel.redraw hides for a pet still to synthesize (Force_And_Level,
+        /// Anchor_Conjured) holds the force, level, attributes and skills it draws only for the hero or a pet, and
+        /// QualityPanel's Button_Confirm lies in the slot info (SoulAttribute) that only a picked slot shows.
+        /// </summary>
+        [Fact]
+        public void ThePetPanelShowsStatsAndConfirmOnlyWhereTheyAreDrawn()
+        {
+            string bundle = Path.Combine(Path.GetDirectoryName(TestConfig.Dir), "GUIs", "MainGame.unity3d");
+            var mainGame = (GameObject)new WWW("file://" + bundle).assetBundle.Load("MainGame", typeof(GameObject));
+            GameObjectRef character = mainGame.transform.Find("PetPanel/CharacterPanel").GetComponent<GameObjectRef>();
+            foreach (string name in new[] { "Label_Force", "Label_Lv" })
+                Assert.True(character[name].transform.IsChildOf(character["Force_And_Level"].transform), name);
+            foreach (string name in new[] { "Label_Num_HP", "Label_Num_ATK", "Label_Num_DEF", "Label_Num_MagicDef", "Label_Crit",
+                "Label_Dodge", "Label_Block", "Label_HitBack", "Label_Atk", "Sprite_Atk", "SkillItems" })
+                Assert.True(character[name].transform.IsChildOf(character["Anchor_Conjured"].transform), name);
+            GameObjectRef quality = mainGame.transform.Find("PetPanel/QualityPanel").GetComponent<GameObjectRef>();
+            Assert.True(quality["Button_Confirm"].transform.IsChildOf(quality["SoulAttribute"].transform));
+        }
     }
 }
