@@ -300,17 +300,22 @@ namespace SolriVio.Tests
         }
 
         [Fact]
-        public void BuyingVitalityCostsGemsOncePerVipAllowance()
+        public void BuyingVitalityCostsGemsOncePerVipAllowanceAndThePresentPaysOncePerWindow()
         {
             World world = Start();
             Seed(world, "eco-vitality", 0, 60);
             int vitality = Play(world, "eco-vitality").Vitality;
+            Client.Config.VitalityCommon config = VitalityCore.Instance.VitalityCommonConfig;
+            bool open = config.RefreshPresentedTime.Any(h => h <= DateTime.Now.Hour && DateTime.Now.Hour < h + config.PresentDelay);
 
-            Client.Character character = Play(world, "eco-vitality", BuyVitality.Build(), BuyVitality.Build(), RecieveVitality.Build());
+            Client.Character character = Play(world, "eco-vitality", BuyVitality.Build(), BuyVitality.Build(), RecieveVitality.Build(), RecieveVitality.Build());
 
             Assert.Equal(60 - Formulas.CalcBuyVitalityCostGem(0), character.Gem);
             Assert.Equal(1, character.VipVitalityBuyTimes);
-            Assert.Equal(vitality + 60 + 60, character.Vitality);
+            // The present's window (12:00-14:00 or 18:00-20:00) pays once; outside one nothing, and the countdown runs to the next.
+            Assert.Equal(vitality + 60 + (open ? 60 : 0), character.Vitality);
+            Assert.False(character.CanRecieveVitality);
+            Assert.True(character.RecieveVitalityDeltaTime > TimeSpan.Zero);
         }
     }
 }

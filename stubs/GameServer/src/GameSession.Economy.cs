@@ -25,7 +25,8 @@ namespace SolriVio.GameServer
         public int ExchangeMoneyTimes;
         public int ExchangeFaithTimes;
         public int VipVitalityBuyTimes;
-        public bool HasRecieveVitality;
+        /// <summary>The start of the present-vitality window whose present was taken last.</summary>
+        public DateTime VitalityPresentTaken = DateTime.MinValue;
         public int CommonConjureFreeTimes;
         /// <summary>A single gem conjure is free once a day: the time the next free one comes.</summary>
         public DateTime GemConjureFreeAt = DateTime.MinValue;
@@ -45,6 +46,9 @@ namespace SolriVio.GameServer
 
     public partial class GameSession
     {
+        /// <summary>When the present vitality's window next opens or closes: the vitality timer sends RecieveVitalityInfo then.</summary>
+        private DateTime vitalityPresentChange = DateTime.MaxValue;
+
         private void send(byte[] message, string name, object detail = null)
         {
             Send(message);
@@ -92,8 +96,8 @@ namespace SolriVio.GameServer
             sendVipData();
             Send(SolriVio.Message.CharacterInfo.Build("CommonConjureFreeTimes", c.CommonConjureFreeTimes, "GemConjureCoolingDuration", c.GemConjureCooling,
                 "HasShopOpened", c.HasShopOpened));
-            Send(RecieveVitalityInfo.Build(c.HasRecieveVitality, 0));
-            trace("EquipmentInfo x" + c.Equipments.Count + ", shops, RefreshVipData, RecieveVitalityInfo");
+            trace("EquipmentInfo x" + c.Equipments.Count + ", shops, RefreshVipData");
+            sendVitalityPresent();
         }
 
         #region Shop
@@ -289,15 +293,39 @@ namespace SolriVio.GameServer
             send(BuyVitalitySuccessful.Build(), "CharacterInfo, RefreshVipVitalityBuyTimes, BuyVitalitySuccessful", "Vitality " + Character.Vitality);
         }
 
-        /// <summary>RecieveVitality: VitalityCommon.PresentVitality once.</summary>
+        /// <summary>
+        /// The start of the first present-vitality window not yet over whose present is not taken: the
+        /// windows open at VitalityCommon.RefreshPresentedTime's hours of the day (local time, as the
+        /// reward panel reads it) for PresentDelay hours.
+        /// </summary>
+        private DateTime vitalityPresentWindow(int delay)
+        {
+            JsonElement config = world.Configs.Rows("VitalityCommon").First();
+            return new[] { 0, 1 }.SelectMany(day => config.GetProperty("RefreshPresentedTime").EnumerateArray().Select(h => DateTime.Today.AddDays(day).AddHours(h.GetInt32())))
+                .First(start => start.AddHours(delay) > DateTime.Now && start != Character.VitalityPresentTaken);
+        }
+
+        /// <summary>RecieveVitalityInfo: taken in the window now open, and the seconds until the next window to take opens (0 while it is open).</summary>
+        private void sendVitalityPresent()
+        {
+            int delay = world.Configs.Value("VitalityCommon", "PresentDelay", 0);
+            DateTime window = vitalityPresentWindow(delay);
+            int seconds = (int)Math.Ceiling(Math.Max(0, (window - DateTime.Now).TotalSeconds));
+            vitalityPresentChange = seconds > 0 ? window : window.AddHours(delay);
+            send(RecieveVitalityInfo.Build(Character.VitalityPresentTaken.AddHours(delay) > DateTime.Now, seconds), "RecieveVitalityInfo", seconds + " s");
+        }
+
+        /// <summary>RecieveVitality: VitalityCommon.PresentVitality once per window, only inside one.</summary>
         private void onRecieveVitality(object[] args)
         {
-            if (Character == null || Character.HasRecieveVitality) return;
-            Character.HasRecieveVitality = true;
+            if (Character == null) return;
+            DateTime window = vitalityPresentWindow(world.Configs.Value("VitalityCommon", "PresentDelay", 0));
+            if (window > DateTime.Now) return;
+            Character.VitalityPresentTaken = window;
             Character.Vitality += world.Configs.Value("VitalityCommon", "PresentVitality", 0);
             Send(SolriVio.Message.CharacterInfo.Build("Vitality", Character.Vitality));
-            Send(RecieveVitality.Build());
-            send(RecieveVitalityInfo.Build(true, 0), "CharacterInfo, RecieveVitality, RecieveVitalityInfo", "Vitality " + Character.Vitality);
+            send(RecieveVitality.Build(), "CharacterInfo, RecieveVitality", "Vitality " + Character.Vitality);
+            sendVitalityPresent();
         }
 
         /// <summary>ReportTencentPayInfo(amount): no payment is confirmed here, so nothing is credited.</summary>

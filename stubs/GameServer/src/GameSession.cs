@@ -354,7 +354,7 @@ namespace SolriVio.GameServer
             if (pingTimer == null)
             {
                 pingTimer = new Timer(_ => ping(), null, PingSeconds * 1000, PingSeconds * 1000);
-                vitalityTimer = new Timer(_ => { lock (world.Lock) recoverVitality(false); }, null, 1000, 1000);
+                vitalityTimer = new Timer(_ => { lock (world.Lock) { recoverVitality(false); if (Character != null && DateTime.Now >= vitalityPresentChange) sendVitalityPresent(); } }, null, 1000, 1000);
             }
         }
 
