@@ -270,6 +270,12 @@ namespace SolriVio.Client.Olympus
         {
             shopPanel.SetActive(true);
             arenaShopPanel.Init();
+            // As the titan and sanctuary screens: the arena's other controls hide while the shop is open
+            // (Button_Close would leave it undisposed); closing it shows them again, as far as redraw lets them.
+            foreach (Transform control in transform)
+            {
+                control.gameObject.SetActive(control.gameObject == shopPanel);
+            }
             if (hasPanelOpened != null)
             {
                 hasPanelOpened(true);
@@ -280,6 +286,11 @@ namespace SolriVio.Client.Olympus
         {
             arenaShopPanel.Dispose();
             shopPanel.SetActive(false);
+            foreach (Transform control in transform)
+            {
+                control.gameObject.SetActive(control.gameObject != shopPanel && control.gameObject != goRankingReward);
+            }
+            redraw();
             if (hasPanelOpened != null)
             {
                 hasPanelOpened(false);
@@ -314,7 +325,8 @@ namespace SolriVio.Client.Olympus
             Character character = GameWorld.Instance.CurrentCharacter;
             TimeSpan duration = character.ArenaCoolingDuration;
             bool cooling = character.IsInArenaCooling || duration > TimeSpan.Zero;
-            goCoolingRoot.SetActive(cooling);
+            // As the sanctuary's banner: hidden while the shop is open, though the cooldown ticks on.
+            goCoolingRoot.SetActive(cooling && !shopPanel.activeSelf);
             if (cooling)
             {
                 labelCoolingDuration.text = string.Format("{0:00}:{1:00}", Math.Max(0, (int)duration.TotalMinutes), Math.Max(0, duration.Seconds));

@@ -32,10 +32,11 @@ namespace SolriVio.Tests
         }
 
         // The shipped rows of the tables the PVP cores read, and of the demon-soul table the character reads at each
-        // money change, as the program caches them (the combat tables the server stand-in loads).
+        // money change and of the shops the arena shop draws, as the program caches them (the combat tables the server
+        // stand-in loads).
         public PvpTests()
         {
-            foreach (string table in new[] { "Slave", "Arena", "TrialSite", "Sanctuary", "SynthesizeDemonSoul", "GameNotices" })
+            foreach (string table in new[] { "Slave", "Arena", "TrialSite", "Sanctuary", "SynthesizeDemonSoul", "GameNotices", "Shops" })
             {
                 TestConfig.Use(table, File.ReadAllText(Path.Combine(TestConfig.Dir, table + ".json")));
             }
@@ -44,6 +45,7 @@ namespace SolriVio.Tests
             TrialSiteCore.Instance.Init();
             SanctuaryCore.Instance.Init();
             NoticeCore.Instance.Init();
+            ShopCore.Instance.Init();
             Dispose();
             GameWorld.Instance.Init();
         }
@@ -228,6 +230,30 @@ namespace SolriVio.Tests
             Assert.Equal(Formulas.CalcArenaHonorReward(3), character.Honor);
             character = Play("pvp-arena-rewarded", RefreshArenaOpponents.Build());
             Assert.True(character.IsArenaRankRewardRecieved);
+        }
+
+        /// <summary>The shipped MainGame view's arena with the behaviours GUIResource puts on it: while its shop is open the
+        /// arena's controls are gone (its Button_Close would leave the shop undisposed), and closing the shop brings them back.</summary>
+        [Fact]
+        public void TheArenaShopHidesTheArenasControlsUntilItCloses()
+        {
+            Seed("pvp-arena-shopper", 10);
+            Play("pvp-arena-shopper");
+            string bundle = Path.Combine(Path.GetDirectoryName(TestConfig.Dir), "GUIs", "MainGame.unity3d");
+            var mainGame = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(new UnityEngine.WWW("file://" + bundle).assetBundle.Load("MainGame", typeof(UnityEngine.GameObject)));
+            mainGame.AddComponent<Client.Olympus.MainGameGUIBehaviour>();
+            UnityEngine.Transform arena = mainGame.transform.Find("Arena");
+            var behaviour = arena.gameObject.AddComponent<Client.Olympus.ArenaGUIBehaviour>();
+            arena.gameObject.SetActive(true);
+            behaviour.Init();
+
+            behaviour.OnClickShopButton();
+            Assert.True(arena.Find("ShopPanel").gameObject.activeSelf);
+            Assert.DoesNotContain(arena.Cast<UnityEngine.Transform>(), control => control.name != "ShopPanel" && control.gameObject.activeSelf);
+            behaviour.OnClickCloseShopButton();
+            Assert.False(arena.Find("ShopPanel").gameObject.activeSelf);
+            Assert.True(arena.Find("Button_Close").gameObject.activeSelf && arena.Find("Button_Shop").gameObject.activeSelf);
+            behaviour.Dispose();
         }
 
         [Fact]
