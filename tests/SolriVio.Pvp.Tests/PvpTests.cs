@@ -62,6 +62,8 @@ namespace SolriVio.Tests
             CharacterState character;
             world.Create(account, account, (int)RoleType.Warrior, out character);
             character.Level = level;
+            // The mission formation the PVP formation panels ask for before a fight: the character alone.
+            character.FormationForMission = new Dictionary<string, int> { { character.UID, 2 } };
             return character;
         }
 
@@ -85,11 +87,11 @@ namespace SolriVio.Tests
             return GameWorld.Instance.CurrentCharacter;
         }
 
-        private void AssertFought(CombatSource source, int combats = 1)
+        private void AssertFought(CombatSource source, int combats = 1, int fighters = 2)
         {
             Assert.Equal(Enumerable.Repeat(new object[] { (int)RoundCombatType.Auto, (int)source }, combats),
                 Enumerable.Range(0, received.Count).Where(i => received[i] == typeof(CombatStart)).Select(i => receivedValues[i]));
-            Assert.Equal(2 * combats, received.Count(t => t == typeof(EnterBattlefield)));
+            Assert.Equal(fighters * combats, received.Count(t => t == typeof(EnterBattlefield)));
             Assert.Equal(Enumerable.Repeat(new object[] { (int)CombatResult.AttackerWin }, combats),
                 Enumerable.Range(0, received.Count).Where(i => received[i] == typeof(CombatEnd)).Select(i => receivedValues[i]));
         }
@@ -260,7 +262,9 @@ namespace SolriVio.Tests
         public void DefeatingATrialSiteOpponentMarksItPaysAndCountsTheDailyTask()
         {
             CharacterState opponent = Seed("pvp-trial-opponent", 3);
-            Seed("pvp-trial-player", 10);
+            CharacterState me = Seed("pvp-trial-player", 10);
+            me.Pets.Add(new PetState { UID = "pvp-trial-P", ID = 1, StarLevel = 1 });
+            me.FormationForMission["pvp-trial-P"] = 3;
             TeamForce theirs = null;
             Action<TeamForce, TeamForce> compared = (attacker, defender) => theirs = defender;
             Client.Command.NoticeTeamForce.OnExecute += compared;
@@ -268,7 +272,8 @@ namespace SolriVio.Tests
             Client.Character character = Play("pvp-trial-player", RequestChallengeOpponents.Build(), ChallengeStart.Build(opponent.UID));
             Client.Command.NoticeTeamForce.OnExecute -= compared;
 
-            AssertFought(CombatSource.TrialSite);
+            // The mission formation fights: the pet with the character.
+            AssertFought(CombatSource.TrialSite, 1, 3);
             Assert.Contains(opponent.UID, character.DefeatedChallengeOpponentUIDs);
             // Formulas.CalcTrialSiteReward: the opponent's level plus 20, in blue soul.
             Assert.Equal(23, character.BlueDemonSoul);

@@ -120,16 +120,16 @@ namespace SolriVio.GameServer
             trace("PVPOpponentInfo, PVPOpponentFormationInfo, PVPOppoentInfoEnd", opponent.Name + " for " + args[1]);
         }
 
-        /// <summary>Runs the combat between the character (attacker) and the opponent, each alone; true when the attacker wins.</summary>
+        /// <summary>Runs the combat between the character's mission formation (attacker) and the opponent alone; true when the attacker wins.</summary>
         private bool fight(CharacterState opponent, CombatSource source)
         {
             return fight(fighter(opponent, CampType.Defender), source);
         }
 
-        /// <summary>The character alone against one defender (another character or the arena's guard).</summary>
+        /// <summary>The mission formation, which the PVP formation panels change, against one defender (another character or the arena's guard).</summary>
         private bool fight(CombatActor defender, CombatSource source)
         {
-            return fight(new List<CombatActor> { fighter(Character, CampType.Attacker) }, new List<CombatActor> { defender }, source);
+            return fight(fighters(Character, Character.FormationForMission, CampType.Attacker), new List<CombatActor> { defender }, source);
         }
 
         private bool fight(List<CombatActor> attackers, List<CombatActor> defenders, CombatSource source)
