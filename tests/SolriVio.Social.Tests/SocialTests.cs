@@ -71,22 +71,28 @@ namespace SolriVio.Tests
 
         private static Client.Character Me { get { return GameWorld.Instance.CurrentCharacter; } }
 
-        [Fact]
-        public void MailFromTheGMConsoleArrivesAndItsRewardsAreTakenOnce()
+        /// <summary>What the GM panel's console shows last after the command is answered.</summary>
+        private static string GMConsole(Phone phone, string command)
         {
-            Phone phone = new Phone();
             string console = null;
             GMCore.RefreshContent onContent = c => console = c;
             GMCore.Instance.OnRefreshContent += onContent;
             try
             {
-                phone.Request(GMCommand.Build("mail Welcome|Your supplies|500|0"));
+                phone.Request(GMCommand.Build(command));
             }
             finally
             {
                 GMCore.Instance.OnRefreshContent -= onContent;
             }
-            Assert.Equal("mail sent: Welcome", console);
+            return console;
+        }
+
+        [Fact]
+        public void MailFromTheGMConsoleArrivesAndItsRewardsAreTakenOnce()
+        {
+            Phone phone = new Phone();
+            Assert.Equal("mail sent: Welcome", GMConsole(phone, "mail Welcome|Your supplies|500|0"));
             Mail mail = Assert.Single(Me.Mails.Values);
             Assert.Equal(MailStatus.Unread, mail.Status);
             Assert.True(Me.HasUnfinishedMails);
@@ -261,19 +267,7 @@ namespace SolriVio.Tests
         [Fact]
         public void TheGMCombatWordReachesTheClientWhichSaysNoFightIsOn()
         {
-            Phone phone = new Phone();
-            string console = null;
-            GMCore.RefreshContent onContent = c => console = c;
-            GMCore.Instance.OnRefreshContent += onContent;
-            try
-            {
-                phone.Request(GMCommand.Build("combat 1"));
-            }
-            finally
-            {
-                GMCore.Instance.OnRefreshContent -= onContent;
-            }
-            Assert.Equal("当前不在战斗中", console);
+            Assert.Equal("当前不在战斗中", GMConsole(new Phone(), "combat 1"));
         }
 
         [Fact]
