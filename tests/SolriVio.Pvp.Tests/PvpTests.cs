@@ -241,8 +241,7 @@ namespace SolriVio.Tests
         {
             Seed("pvp-arena-shopper", 10);
             Play("pvp-arena-shopper");
-            string bundle = Path.Combine(Path.GetDirectoryName(TestConfig.Dir), "GUIs", "MainGame.unity3d");
-            var mainGame = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(new UnityEngine.WWW("file://" + bundle).assetBundle.Load("MainGame", typeof(UnityEngine.GameObject)));
+            var mainGame = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(TestConfig.MainGameView());
             mainGame.AddComponent<Client.Olympus.MainGameGUIBehaviour>();
             UnityEngine.Transform arena = mainGame.transform.Find("Arena");
             var behaviour = arena.gameObject.AddComponent<Client.Olympus.ArenaGUIBehaviour>();

@@ -74,8 +74,7 @@ namespace SolriVio.Tests
         {
             TestConfig.Use("ResourceAcquireWay", File.ReadAllText(Path.Combine(TestConfig.Dir, "ResourceAcquireWay.json")));
             ResourceAcquireCore.Instance.Init();
-            string bundle = Path.Combine(Path.GetDirectoryName(TestConfig.Dir), "GUIs", "MainGame.unity3d");
-            var mainGame = (GameObject)new WWW("file://" + bundle).assetBundle.Load("MainGame", typeof(GameObject));
+            GameObject mainGame = TestConfig.MainGameView();
             var panel = (GameObject)UnityEngine.Object.Instantiate(mainGame.transform.Find("ResourceAcquirePanel").gameObject);
             panel.transform.parent = new GameObject("GUI").AddComponent<UIRoot>().transform;
             var behaviour = panel.AddComponent<ResourceAcquirePanelGUIBehaviour>();
@@ -100,8 +99,7 @@ namespace SolriVio.Tests
         [Fact]
         public void ThePetPanelShowsStatsAndConfirmOnlyWhereTheyAreDrawn()
         {
-            string bundle = Path.Combine(Path.GetDirectoryName(TestConfig.Dir), "GUIs", "MainGame.unity3d");
-            var mainGame = (GameObject)new WWW("file://" + bundle).assetBundle.Load("MainGame", typeof(GameObject));
+            GameObject mainGame = TestConfig.MainGameView();
             GameObjectRef character = mainGame.transform.Find("PetPanel/CharacterPanel").GetComponent<GameObjectRef>();
             foreach (string name in new[] { "Label_Force", "Label_Lv" })
                 Assert.True(character[name].transform.IsChildOf(character["Force_And_Level"].transform), name);

@@ -33,6 +33,13 @@ namespace SolriVio.Tests
             }
             ConfigManager.Instance.CacheConfigContent(name, json);
         }
+
+        /// <summary>The shipped MainGame view (bundle GUIs/MainGame), as GUIResource loads it.</summary>
+        public static UnityEngine.GameObject MainGameView()
+        {
+            string bundle = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Dir), "GUIs", "MainGame.unity3d");
+            return (UnityEngine.GameObject)new UnityEngine.WWW("file://" + bundle).assetBundle.Load("MainGame", typeof(UnityEngine.GameObject));
+        }
     }
 
     internal static class TestMessages
