@@ -22,9 +22,12 @@ namespace SolriVio.Tests
         {
             if (GameWorld.Instance.CurrentCharacter != null) GameWorld.Instance.CurrentCharacter.Dispose();
             GameWorld.Instance.Init();
+            if (configCopy != null) Directory.Delete(configCopy, true);
         }
 
         private static readonly string configDir = TestConfig.Dir;
+        /// <summary>The copy of the config folder that a test's world reads, if it has one.</summary>
+        private string configCopy;
 
         /// <summary>
         /// As the start does, once: every shipped config table cached, then the cores that read
@@ -48,12 +51,17 @@ namespace SolriVio.Tests
                 init();
         }
 
-        private World Start()
+        /// <summary>A new world on the shipped tables, or on a copy of them with the VitalityCommon table given.</summary>
+        private World Start(string vitalityCommon = null)
         {
             MessageCore.Instance.Init();
             CommandCore.Instance.Init();
             Dispose();
-            return new World(new GameConfigs(configDir));
+            if (vitalityCommon == null) return new World(new GameConfigs(configDir));
+            configCopy = Directory.CreateTempSubdirectory().FullName;
+            foreach (string file in Directory.GetFiles(configDir)) File.Copy(file, Path.Combine(configCopy, Path.GetFileName(file)));
+            File.WriteAllText(Path.Combine(configCopy, "VitalityCommon.json"), vitalityCommon);
+            return new World(new GameConfigs(configCopy));
         }
 
         private static CharacterState Seed(World world, string account, int money, int gem)
@@ -299,20 +307,24 @@ namespace SolriVio.Tests
             Assert.Equal(300 - ConjureCore.Instance.ConjureConfig.GemConjureCost, character.Gem);
         }
 
-        [Fact]
-        public void BuyingVitalityCostsGemsOncePerVipAllowanceAndThePresentPaysOncePerWindow()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void BuyingVitalityCostsGemsOncePerVipAllowanceAndThePresentPaysOncePerWindow(bool open)
         {
-            World world = Start();
+            // The window is the table's: one from this hour for a day (listed a day earlier too, as the
+            // server dates the hours from today, it stays the open one past midnight), or none (they last no time).
+            int hour = DateTime.Now.Hour;
+            string windows = open ? "[" + (hour - 24) + ", " + hour + "], \"PresentDelay\": 24" : "[12, 18], \"PresentDelay\": 0";
+            World world = Start("{\"PresentVitality\": 60, \"RefreshPresentedTime\": " + windows + "}");
             Seed(world, "eco-vitality", 0, 60);
             int vitality = Play(world, "eco-vitality").Vitality;
-            Client.Config.VitalityCommon config = VitalityCore.Instance.VitalityCommonConfig;
-            bool open = config.RefreshPresentedTime.Any(h => h <= DateTime.Now.Hour && DateTime.Now.Hour < h + config.PresentDelay);
 
             Client.Character character = Play(world, "eco-vitality", BuyVitality.Build(), BuyVitality.Build(), RecieveVitality.Build(), RecieveVitality.Build());
 
             Assert.Equal(60 - Formulas.CalcBuyVitalityCostGem(0), character.Gem);
             Assert.Equal(1, character.VipVitalityBuyTimes);
-            // The present's window (12:00-14:00 or 18:00-20:00) pays once; outside one nothing, and the countdown runs to the next.
+            // The open window pays once; outside one nothing. Either way the countdown runs to the next.
             Assert.Equal(vitality + 60 + (open ? 60 : 0), character.Vitality);
             Assert.False(character.CanRecieveVitality);
             Assert.True(character.RecieveVitalityDeltaTime > TimeSpan.Zero);
