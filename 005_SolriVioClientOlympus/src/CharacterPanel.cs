@@ -682,12 +682,12 @@ namespace SolriVio.Client.Olympus
             if (this.goGetHeroConjured != null)
             {
                 this.goGetHeroConjured.SetActive(isShow);
+                // The conjured "where to get" list reuses the unconjured anchor and hides its
+                // description label while it shows. onCloseGetHeroConjuredWay undoes both changes.
+                this.goHeroDesc.SetActive(!isShow);
                 if (isShow)
                 {
-                    // The conjured "where to get" list reuses the unconjured anchor and hides its
-                    // description label. onCloseGetHeroConjuredWay undoes both changes.
                     this.anchorUnconjured.SetActive(true);
-                    this.goHeroDesc.SetActive(false);
 
                     this.showGetConjuredSource();
                 }

@@ -93,8 +93,10 @@ namespace SolriVio.Tests
 
         /// <summary>
         /// The shipped pet panel: what CharacterPanel.redraw hides for a pet still to synthesize (Force_And_Level,
-        /// Anchor_Conjured) holds the force, level, attributes and skills it draws only for the hero or a pet, and
-        /// QualityPanel's Button_Confirm lies in the slot info (SoulAttribute) that only a picked slot shows.
+        /// Anchor_Conjured) holds the force, level, attributes and skills it draws only for the hero or a pet, what it
+        /// shows only for that pet (Anchor_Unconjured's Label_Prompt, which a hero's "where to get" list hides) holds
+        /// the description it draws only for it, and every button
+        /// that sends QualityPanel onClickConfirm lies in the slot info (SoulAttribute) that only a picked slot shows.
         /// </summary>
         [Fact]
         public void ThePetPanelShowsStatsAndConfirmOnlyWhereTheyAreDrawn()
@@ -106,8 +108,13 @@ namespace SolriVio.Tests
             foreach (string name in new[] { "Label_Num_HP", "Label_Num_ATK", "Label_Num_DEF", "Label_Num_MagicDef", "Label_Crit",
                 "Label_Dodge", "Label_Block", "Label_HitBack", "Label_Atk", "Sprite_Atk", "SkillItems" })
                 Assert.True(character[name].transform.IsChildOf(character["Anchor_Conjured"].transform), name);
+            GameObject unconjuredDescription = character["Anchor_Unconjured"].GetComponent<GameObjectRef>()["Label_Prompt"];
+            Assert.True(character["Label_Description"].transform.IsChildOf(unconjuredDescription.transform), "Label_Description");
             GameObjectRef quality = mainGame.transform.Find("PetPanel/QualityPanel").GetComponent<GameObjectRef>();
-            Assert.True(quality["Button_Confirm"].transform.IsChildOf(quality["SoulAttribute"].transform));
+            var confirms = mainGame.GetComponentsInChildren<UIButtonMessage>(true)
+                .Where(b => b.target == quality.gameObject && b.functionName == "onClickConfirm").ToList();
+            Assert.NotEmpty(confirms);
+            Assert.All(confirms, b => Assert.True(b.transform.IsChildOf(quality["SoulAttribute"].transform), b.name));
         }
     }
 }
