@@ -366,6 +366,9 @@ namespace SolriVio.Client
 			OnSanctuaryCoolingEliminated += delegate {
 				refreshCanChallengeInSanctuary();
 			};
+			OnSanctuaryRankingChanged += delegate {
+				refreshCanChallengeInSanctuary();
+			};
 		}
 
 		/// <summary>
