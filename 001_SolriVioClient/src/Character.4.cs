@@ -175,10 +175,11 @@ namespace SolriVio.Client
             }
             private set
             {
-                // The event fires before the field is assigned, so handlers reading VipLevel still
-                // see the old level; it fires only on a real change.
-                if (vipLevel != value && OnVipLevelChanged != null) OnVipLevelChanged();
+                // The event fires after the field is assigned, so handlers reading VipLevel
+                // see the new level; it fires only on a real change.
+                bool changed = vipLevel != value;
                 vipLevel = value;
+                if (changed && OnVipLevelChanged != null) OnVipLevelChanged();
             }
         }
 
