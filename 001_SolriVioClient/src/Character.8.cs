@@ -8,12 +8,12 @@ namespace SolriVio.Client {
     public partial class Character {
         #region property
         /// <summary>
-        /// Server push for one owned slave. Slaves is sized from CandidateSlaveNum here but from
-        /// MaxSlaveNum in obtainSlave, so whichever path runs first fixes the array length and
+        /// Server push for one owned slave. Slaves is sized from MaxSlaveNum here as in
+        /// obtainSlave, so whichever path runs first gives the same array length and
         /// slaveIndex must fit it.
         /// </summary>
         public void RefreshSlave(int slaveIndex, string uid, string name, int level, uint surface) {
-            int maxSlaveNum = SlaveCore.Instance.SlaveConfig.CandidateSlaveNum;
+            int maxSlaveNum = SlaveCore.Instance.SlaveConfig.MaxSlaveNum;
             if (Slaves == null) {
                 Slaves = new SlaveAttribute[maxSlaveNum];
             }
@@ -39,11 +39,11 @@ namespace SolriVio.Client {
 
         /// <summary>
         /// Stores the server's production record for a slot; SlaveRecords is also sized from
-        /// CandidateSlaveNum on first use.
+        /// MaxSlaveNum on first use.
         /// </summary>
         public void RefreshSlaveRecord(int slaveIndex, string uid, int producedMoney, int robbedMoney,
             int totalForce, int deltaTime, int lv, int servicePeriod) {
-            int maxSlaveNum = SlaveCore.Instance.SlaveConfig.CandidateSlaveNum;
+            int maxSlaveNum = SlaveCore.Instance.SlaveConfig.MaxSlaveNum;
             if (SlaveRecords == null) {
                 SlaveRecords = new SlaveRecord[maxSlaveNum];
             }
@@ -479,7 +479,7 @@ namespace SolriVio.Client {
 
         /// <summary>
         /// True when at least one owned slave still has output left. If nothing has been harvested
-        /// yet, the array is null and every slave is skipped.
+        /// yet, the array is null and each slave counts its full output as left.
         /// </summary>
         private void refreshCanHarvest() {
             if (!ModuleUnlockCore.Instance.IsModuleUnlocked("Slave")) {
@@ -494,11 +494,8 @@ namespace SolriVio.Client {
                 if (null == Slaves[i]) {
                     continue;
                 }
-                if (null == HarvestedMoneyFromSlaves) {
-                    continue;
-                }
                 int totalMoneyOutputFromSlave = Formulas.CalcTotalMoneyOutputFromSlave(Slaves[i].Level);
-                int moneyRest = totalMoneyOutputFromSlave - HarvestedMoneyFromSlaves[i];
+                int moneyRest = totalMoneyOutputFromSlave - (null == HarvestedMoneyFromSlaves ? 0 : HarvestedMoneyFromSlaves[i]);
                 if (moneyRest > 0) {
                     CanHarvest = true;
                     return;
