@@ -62,8 +62,8 @@ namespace SolriVio.Client
     }
 
     /// <summary>
-    /// deltaTime is the seconds already passed since cooling began; the rest of DragonCoolTime is
-    /// the remaining cooldown, clamped at zero.
+    /// deltaTime is the seconds already passed since cooling began; while cooling, the rest of
+    /// DragonCoolTime is the remaining cooldown, clamped at zero.
     /// </summary>
     public void RefreshDragonData(int challengeTimes, int deltaTime, int totalGem, DragonType type, bool isCooling, int monsterGroup)
     {
@@ -74,8 +74,8 @@ namespace SolriVio.Client
       DragonCanRequire = false;
       DragonMonsterGroup = monsterGroup;
       deltaTime = DragonCore.Instance.DragonCoolTime - deltaTime;
-      DragonCoolDuration = deltaTime > 0 ? TimeSpan.FromSeconds(deltaTime) : TimeSpan.Zero;
-      // A positive remaining time forces cooling on even when the server sent isCooling false.
+      DragonCoolDuration = isCooling && deltaTime > 0 ? TimeSpan.FromSeconds(deltaTime) : TimeSpan.Zero;
+      // A positive remaining time keeps cooling on.
       if (DragonCoolDuration > TimeSpan.Zero)
         DragonIsCooling = true;
       if (OnDragonDataRecieved != null)
