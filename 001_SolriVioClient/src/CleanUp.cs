@@ -45,9 +45,10 @@ namespace SolriVio.Client
             Character player = GameWorld.Instance.CurrentCharacter;
             int missionProgress = player.GetMissionGoalProgress(mission, GetType().Name);
 
-            // Counts as achieved after any progress at all, even though the state needs the full
-            // count.
-            return missionProgress != 0;
+            int mosterCount = MissionCore.Instance.GetEnemyStepsCount(mission) - MissionCore.Instance.GetBossCount(mission);
+
+            // Counts as achieved only once the progress reaches the full count, matching the state.
+            return missionProgress >= mosterCount;
         }
     }
 }
