@@ -386,10 +386,28 @@ namespace SolriVio.Client
         private void GetHostEntryCallback(IAsyncResult ar)
         {
             ResolveState ds = (ResolveState)ar.AsyncState;
-            ds.IPs = Dns.EndGetHostEntry(ar);
-            // Only the first resolved address is tried. A failed lookup throws from
-            // EndGetHostEntry.
-            this.StartConnect(ds.IPs.AddressList[0]);
+            try
+            {
+                ds.IPs = Dns.EndGetHostEntry(ar);
+                // Only the first resolved IPv4 address is tried, since the socket is IPv4. A failed
+                // lookup throws from EndGetHostEntry.
+                IPAddress ip = ds.IPs.AddressList.FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork);
+                this.StartConnect(ip ?? ds.IPs.AddressList[0]);
+            }
+            catch (Exception)
+            {
+                lock (this)
+                {
+                    if (this._status == CONNECTING)
+                    {
+                        this._status = UNCONNECTED;
+                        Event evt;
+                        evt.type = NetworkCore.EVENT_OPEN;
+                        evt.data = false;
+                        this._eventQueue.Enqueue(evt);
+                    }
+                }
+            }
         }
 
         /// <summary>

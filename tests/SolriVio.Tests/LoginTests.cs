@@ -92,6 +92,23 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void AServerHostThatDoesNotResolveReportsAFailedOpen()
+        {
+            // A host name goes through the DNS lookup; a name that cannot resolve ends the attempt as a failed open.
+            Connection conn = new Connection("nohost.invalid", port);
+            conn.Connect();
+            bool? opened = null;
+            Stopwatch watch = Stopwatch.StartNew();
+            while (opened == null && watch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                conn.PeekEvent((type, data) => { if (type == NetworkCore.EVENT_OPEN) opened = (bool)data; });
+                Thread.Sleep(10);
+            }
+            Assert.False(opened ?? true, "no open event for the unresolved host");
+            Assert.Equal(Connection.UNCONNECTED, conn.Status);
+        }
+
+        [Fact]
         public void AnotherCharacterEnteringTheTownAppearsInTheWorld()
         {
             Seed("login-resident", "Oswin", 2);
