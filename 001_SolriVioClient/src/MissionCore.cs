@@ -796,7 +796,7 @@ namespace SolriVio.Client
             {
                 //第三参数是小怪等级
                 int normalMonsterLevel = GetMonsterLevel(mission, step, false);
-                float minionStarLevelFactor = getMonsterStarLevelFactor(mission, step, monsterLevel, false);
+                float minionStarLevelFactor = getMonsterStarLevelFactor(mission, step, normalMonsterLevel, false);
                 float minionAttackAdjustFactor = getMonsterAttackAdjustFactor(mission, step, false);
                 float minionHpAdjustFactor = getMonsterHpAdjustFactor(mission, step, false);
                 newMonsters = MonsterCore.Instance.GenerateBossGroupMonsters(groupID, monsterLevel, normalMonsterLevel, monsterStarLevelFactor, minionStarLevelFactor);
