@@ -121,6 +121,7 @@ namespace SolriVio.Client
             // One slot per host, all null. AssureConnect fills them in, and every host is tried in
             // parallel.
             allConns = new Connection[hosts.Length];
+            currentConn = null;
         }
 
         /// <summary>
@@ -177,6 +178,7 @@ namespace SolriVio.Client
                 allConns[i].Close();
                 allConns[i] = null;
             }
+            currentConn = null;
         }
 
         /// <summary>
@@ -294,8 +296,10 @@ namespace SolriVio.Client
                                 {
                                     allConns[i].Close();
                                     allConns[i] = null;
-                                    continue;
                                 }
+                            }
+                            for (int i = 0; i < allConns.Length; i++)
+                            {
                                 if (allConns[i] != null)
                                 {
                                     return;
