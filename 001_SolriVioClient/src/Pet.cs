@@ -298,6 +298,8 @@ namespace SolriVio.Client
 			#region UIDUTIL
 			UIDUTIL.Instance.RemoveUIDObject(this);
 			#endregion
+
+			unregisterOwnerEventHandlers ();
 		}
 
 		public void SetLoadCompleted(){
@@ -996,8 +998,8 @@ namespace SolriVio.Client
 
 		#region Event Handlers
 		/// <summary>
-		/// Handlers are never unsubscribed from Owner, so the owner's events keep this pet
-		/// reachable after Dispose.
+		/// Handlers on Owner's events are removed again in Dispose by
+		/// unregisterOwnerEventHandlers.
 		/// </summary>
 		private void registerEventHandlers()
 		{
@@ -1006,21 +1008,21 @@ namespace SolriVio.Client
 			this.onEquipmentLevelChanged += () => refreshEquipmentUpgradeType();
 			this.onEquipmentInited += ()=> refreshEquipmentUpgradeType();
 			this.onStarLevelChanged += ()=> refreshEquipmentUpgradeType();
-			Owner.OnMoneyChanged += ()=> refreshEquipmentUpgradeType ();
-			Owner.OnEquipMatsChanged += ()=>refreshEquipmentUpgradeType ();
-			Owner.OnItemComposed +=(itemId) => refreshEquipmentUpgradeType ();
-			Owner.OnTaskDataChanged += ()=> refreshEquipmentUpgradeType ();
-			Owner.OnItemChanged += ()=> refreshEquipmentUpgradeType ();
-			Owner.OnLevelChanged += (info)=> refreshEquipmentUpgradeType();
+			Owner.OnMoneyChanged += refreshEquipmentUpgradeType;
+			Owner.OnEquipMatsChanged += refreshEquipmentUpgradeType;
+			Owner.OnItemComposed += refreshEquipmentUpgradeTypeFor;
+			Owner.OnTaskDataChanged += refreshEquipmentUpgradeType;
+			Owner.OnItemChanged += refreshEquipmentUpgradeType;
+			Owner.OnLevelChanged += refreshEquipmentUpgradeTypeFor;
 			#endregion
 
 			#region refreshSkillMats
-			Owner.OnDemonSoulChanged += () => refreshCanUpgradeSkill ();
+			Owner.OnDemonSoulChanged += refreshCanUpgradeSkill;
 			#endregion
 
 			#region refreshCanInstallItemForCurrent
-			Owner.OnItemChanged += () => refreshCanInstallItemForCurrent();
-			Owner.OnLevelChanged += (obj) => refreshCanInstallItemForCurrent();
+			Owner.OnItemChanged += refreshCanInstallItemForCurrent;
+			Owner.OnLevelChanged += refreshCanInstallItemForCurrentFor;
 			onHallowPowerItemInstalled += () => refreshCanInstallItemForCurrent ();
 			onHallowPowerLvUpgraded += () => refreshCanInstallItemForCurrent ();
 			onHallowPowerRefreshed += () => refreshCanInstallItemForCurrent ();
@@ -1028,14 +1030,14 @@ namespace SolriVio.Client
 			#endregion
 
 			#region refreshCanUpgradeStarLevelForCurrent
-			Owner.OnItemChanged += () => refreshCanUpgradeStarLevelForCurrent ();
+			Owner.OnItemChanged += refreshCanUpgradeStarLevelForCurrent;
 			onPetIncreased += () => refreshCanUpgradeStarLevelForCurrent();
-			Owner.OnPetStarLevelChanged += (uid)=> refreshCanUpgradeStarLevelForCurrent();
+			Owner.OnPetStarLevelChanged += refreshCanUpgradeStarLevelForCurrentFor;
 			#endregion
 
 			#region refreshCanUpgradeHallowPowerForCurrent
 			onHallowPowerRefreshed += () => refreshCanUpgradeHallowPowerForCurrent ();
-			Owner.OnItemChanged += () => refreshCanUpgradeHallowPowerForCurrent ();
+			Owner.OnItemChanged += refreshCanUpgradeHallowPowerForCurrent;
 			onHallowPowerLvUpgraded += () => refreshCanUpgradeHallowPowerForCurrent ();
 			onHallowPowerItemInstalled += () => refreshCanUpgradeHallowPowerForCurrent ();
 
@@ -1050,9 +1052,9 @@ namespace SolriVio.Client
 
 			// Owner-driven changes and some pet changes only move the baseline. Item installs,
 			// equipment level, divinity and skill changes notify with the delta.
-			Owner.OnHonorLevelChanged += () => RefreshForceWithoutNotify();
-			Owner.OnLevelChanged += (obj) => RefreshForceWithoutNotify();
-			Owner.OnPetStarLevelChanged += (obj) => RefreshForceWithoutNotify();
+			Owner.OnHonorLevelChanged += RefreshForceWithoutNotify;
+			Owner.OnLevelChanged += refreshForceWithoutNotifyFor;
+			Owner.OnPetStarLevelChanged += refreshForceWithoutNotifyFor;
 
 			onHallowPowerItemInstalled += () => RefreshForceWithNotify();
 			onHallowPowerLvUpgraded += () => RefreshForceWithoutNotify ();
@@ -1061,6 +1063,45 @@ namespace SolriVio.Client
 			onDivinityChanged += () => RefreshForceWithNotify ();
 			onSkillLevelChanged += () => RefreshForceWithNotify ();
 			#endregion
+		}
+
+		private void unregisterOwnerEventHandlers()
+		{
+			Owner.OnMoneyChanged -= refreshEquipmentUpgradeType;
+			Owner.OnEquipMatsChanged -= refreshEquipmentUpgradeType;
+			Owner.OnItemComposed -= refreshEquipmentUpgradeTypeFor;
+			Owner.OnTaskDataChanged -= refreshEquipmentUpgradeType;
+			Owner.OnItemChanged -= refreshEquipmentUpgradeType;
+			Owner.OnLevelChanged -= refreshEquipmentUpgradeTypeFor;
+			Owner.OnDemonSoulChanged -= refreshCanUpgradeSkill;
+			Owner.OnItemChanged -= refreshCanInstallItemForCurrent;
+			Owner.OnLevelChanged -= refreshCanInstallItemForCurrentFor;
+			Owner.OnItemChanged -= refreshCanUpgradeStarLevelForCurrent;
+			Owner.OnPetStarLevelChanged -= refreshCanUpgradeStarLevelForCurrentFor;
+			Owner.OnItemChanged -= refreshCanUpgradeHallowPowerForCurrent;
+			Owner.OnHonorLevelChanged -= RefreshForceWithoutNotify;
+			Owner.OnLevelChanged -= refreshForceWithoutNotifyFor;
+			Owner.OnPetStarLevelChanged -= refreshForceWithoutNotifyFor;
+		}
+
+		private void refreshEquipmentUpgradeTypeFor<T>(T arg)
+		{
+			refreshEquipmentUpgradeType ();
+		}
+
+		private void refreshCanInstallItemForCurrentFor<T>(T arg)
+		{
+			refreshCanInstallItemForCurrent ();
+		}
+
+		private void refreshCanUpgradeStarLevelForCurrentFor<T>(T arg)
+		{
+			refreshCanUpgradeStarLevelForCurrent ();
+		}
+
+		private void refreshForceWithoutNotifyFor<T>(T arg)
+		{
+			RefreshForceWithoutNotify ();
 		}
 		#endregion
 	}
