@@ -92,6 +92,10 @@ namespace SolriVio.Client
 			}
 
 			string trigger = storyTaskConfig.DialogTriggerCondition;
+			if (trigger == null) 
+			{
+				return;
+			}
 			string[] triggerItems = trigger.Split (new char[]{ ':' });
 			if (triggerItems.Length != 2) 
 			{
