@@ -103,7 +103,7 @@ namespace SolriVio.Base
                 obj = JsonReader.Deserialize(content);
             }
 
-            this.configs.Add(name, obj);
+            this.configs[name] = obj;
             // Drops the raw text so that GetConfig does not parse it again.
             nameToContent.Remove(name);
         }
