@@ -1538,25 +1538,25 @@ namespace SolriVio.Base
             if (damage <= 100000)
             {
                 // The dividers grow by tier: 4, 6, 8, 9, 10. Each constant roughly continues the
-                // tier before it; for example at 100000 the first tier gives 8750, while the
-                // second starts at 25000.
+                // tier before it; for example at 100000 the first tier gives 8750, and the
+                // second also starts at 8750.
                 return damage / 4 * 7/ 20;
             }
             else if (damage <= 158000)
             {
-                return 25000 + (damage - 100000) / 6 * 7 / 20;
+                return (25000 + (damage - 100000) / 6) * 7 / 20;
             }
             else if (damage <= 230000)
             {
-                return 34667 + (damage - 158000) / 8 * 7 / 20;
+                return (34667 + (damage - 158000) / 8) * 7 / 20;
             }
             else if (damage <= 330000)
             {
-                return 43667 + (damage - 230000) / 9 * 7 / 20;
+                return (43667 + (damage - 230000) / 9) * 7 / 20;
             }
             else
             {
-                return 54778 + (damage - 330000) / 10 * 7 / 20;
+                return (54778 + (damage - 330000) / 10) * 7 / 20;
             }
         }
         
