@@ -34,7 +34,7 @@ namespace SolriVio.Base
         /// <returns>unix time</returns>
         public static int ToUnixTime()
         {
-            return Utils.ToUnixTime(DateTime.Now);
+            return Utils.ToUnixTime(DateTime.UtcNow);
         }
 
         public static int ToLocalUnixTime()
