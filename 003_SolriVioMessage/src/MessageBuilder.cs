@@ -919,8 +919,12 @@ namespace SolriVio.Message
 		/// </summary>
 		public static byte[] Build(int slaveIndex, int ownerType, string ownerName, int ownerLevel, int ownerForce)
 		{
-			// Unlike the rob variant, a null ownerName is not replaced here and reaches
-			// GetByteCount as is.
+			// As in the rob variant, a null name becomes empty and is sent with a 0 prefix.
+			if (ownerName == null)
+			{
+				ownerName = string.Empty;
+			}
+
 			int nameByteLength = System.Text.Encoding.UTF8.GetByteCount(ownerName);
 
 			int length = sizeof(byte) * 2;
