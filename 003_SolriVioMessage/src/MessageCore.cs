@@ -890,10 +890,10 @@ namespace SolriVio.Message
 
         internal byte[] BuildWithCode(Type type, byte[] data)
         {
-            // The length is truncated to a short, which only fits payloads up to 32767 bytes. It
+            // The length is kept as an int so any payload size fits. It
             // is used only as the stream's starting capacity.
-            short dataLenght = (short)data.Length;
-            short sendDataLenght = (short)(dataLenght + 2);
+            int dataLenght = data.Length;
+            int sendDataLenght = dataLenght + 2;
 
             short code = _allMessages[type];
 
