@@ -1291,9 +1291,10 @@ namespace SolriVio.RoundCombat
 
         public void RefreshHp()
         {
-            // Unlike attack, defense and crit, the Hp, dodge, block and hit-back tables are not
-            // cleared first. An entry whose refresher has unsubscribed keeps its last value in the
+            // Like attack, defense and crit, the Hp, dodge, block and hit-back tables are
+            // cleared first. An entry whose refresher has unsubscribed no longer counts in the
             // sum.
+            extraHp.Clear();
             if (ExtraHpRefreshers != null)
             {
                 foreach (Func<int> handler in ExtraHpRefreshers.GetInvocationList())
@@ -1346,6 +1347,7 @@ namespace SolriVio.RoundCombat
 
         public void RefreshDodge()
         {
+            extraDodge.Clear();
             if (ExtraDodgeRefreshers != null)
             {
                 foreach (Func<int> handler in ExtraDodgeRefreshers.GetInvocationList())
@@ -1367,6 +1369,7 @@ namespace SolriVio.RoundCombat
 
         public void RefreshBlock()
         {
+            extraBlock.Clear();
             if (ExtraBlockRefreshers != null)
             {
                 foreach (Func<int> handler in ExtraBlockRefreshers.GetInvocationList())
@@ -1388,6 +1391,7 @@ namespace SolriVio.RoundCombat
 
         public void RefreshHitBack()
         {
+            extraHitBack.Clear();
             if (ExtraHitBackRefreshers != null)
             {
                 foreach (Func<int> handler in ExtraHitBackRefreshers.GetInvocationList())
