@@ -60,6 +60,8 @@ namespace SolriVio.RoundCombat
 
             // Next(0,100) gives 0 to 99, so ActivePercent 30 triggers on 30 of 100 values; 0
             // never, 100 always.
+            var hitUIDs = new List<string>(targetUIDs);
+            targetUIDs.Clear();
             int rand = Utils.GetRandom().Next(0, 100);
             if (rand >= activePercent)
             {
@@ -69,7 +71,7 @@ namespace SolriVio.RoundCombat
             // Stays null when every recorded target is dead.
             List<CombatActor> targets = null;
 
-            foreach (var uid in targetUIDs)
+            foreach (var uid in hitUIDs)
             {
                 var target = skill.Owner.CombatOb.GetCombatActor(uid);
                 if (target.IsDead)
@@ -86,6 +88,11 @@ namespace SolriVio.RoundCombat
                 {
                     targets.Add(target);
                 }
+            }
+
+            if (targets == null)
+            {
+                return;
             }
 
             // The override handler is attached only for the duration of the rush, so the skill's
