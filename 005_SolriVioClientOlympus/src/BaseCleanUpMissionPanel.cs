@@ -104,7 +104,7 @@ namespace SolriVio.Client.Olympus
 		}
 		
         /// <summary>
-        /// Cell n sits at n * cellWidth, and the snap formula maps offset k cells to count k + 1.
+        /// Cell n sits at (n - 1) * cellWidth, since the snap formula maps offset k cells to count k + 1.
         /// </summary>
         protected void createNumberLabel(int number)
         {
@@ -113,7 +113,7 @@ namespace SolriVio.Client.Olympus
             newGameObject.name = string.Format("Number{0}", number);
             newGameObject.layer = this.gameObject.layer;
             newGameObject.transform.parent = goGrid.transform;
-            newGameObject.transform.localPosition = new Vector3(number * cellWidth, 0f, 0f);
+            newGameObject.transform.localPosition = new Vector3((number - 1) * cellWidth, 0f, 0f);
             newGameObject.transform.localScale = Vector3.one;
 
             // Each number gets a collider and a drag forwarder so dragging on a label scrolls the
