@@ -125,9 +125,15 @@ namespace SolriVio.Client.Olympus
 		protected virtual void redrawMissionSection()
 		{
 			OlympusDebug.Assert(stageListBySection != null);
-			// Guards only the range; section 0 or Count+1 still slip past this check and fail at
-			// the list lookup below.
-			if (CurrentMissionSection < 0 || CurrentMissionSection > stageListBySection.Count)
+			// Both maps are rebuilt on every redraw; redrawCellMapType uses Add, so clearing first
+			// avoids duplicate-key exceptions. They are cleared before the range guard, so the
+			// subclasses' cell loops see no cells of a section outside the range.
+			cell2MissionIndex.Clear();
+			missionIndex2Cell.Clear();
+			
+			// Guards the 1-based range; sections outside 1..Count return here before the list
+			// lookup below.
+			if (CurrentMissionSection < 1 || CurrentMissionSection > stageListBySection.Count)
 				return;
 			
 			redrawMissionElementInfo();
@@ -135,11 +141,6 @@ namespace SolriVio.Client.Olympus
 			//Redraw Section
 			GameObjectRef goRef = goSectionTemplate.GetComponent<GameObjectRef>();
 			GameObject goMissions = goRef["Missions"];
-			
-			// Both maps are rebuilt on every redraw; redrawCellMapType uses Add, so clearing first
-			// avoids duplicate-key exceptions.
-			cell2MissionIndex.Clear();
-			missionIndex2Cell.Clear();
 			
 			foreach (Transform missionCell in goMissions.transform) 
 			{
