@@ -134,9 +134,8 @@ namespace SolriVio.Client.Olympus
             var sell = getShopSellItems();
             var buy = getShopBuyItems();
 
-            // The sold offers are a dictionary keyed by slot, so this count check does not prove
-            // the key exists.
-            if (sell == null || sell.Count <= selectIndex)
+            // The sold offers are a dictionary keyed by slot, so the key itself is checked.
+            if (sell == null || !sell.ContainsKey(selectIndex))
                 return;
 
             ShopItemInfo item = sell[selectIndex];
@@ -236,6 +235,7 @@ namespace SolriVio.Client.Olympus
             }
 
 
+            goShopItems[index].SetActive(true);
             ShopItemInfo sii = shopItemsInfo[index];
             Shop shopItem = ShopCore.Instance.GetShopConfig(sii.ShopId);
             GameObjectRef objRef = goShopItems[index].GetComponent<GameObjectRef>();
