@@ -153,6 +153,7 @@ namespace SolriVio.Client.Olympus {
          // scene and the screen without null checks.
          battlefieldScene.SetActive( false );
          Object.Destroy( battlefieldScene );
+         gui.GetComponent<BattlefieldPanelGUIBehaviour>().CombatBeginTweenFinished -= this.onBattleBeginTweenFinished;
          gui.SetActive( false );
       }
 
