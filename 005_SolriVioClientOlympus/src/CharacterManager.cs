@@ -387,6 +387,8 @@ namespace SolriVio.Client.Olympus
 			OlympusDebug.Assert(otherCharacterResources.ContainsKey(other.UID));
 			GameObject go = otherCharacterResources[other.UID].Resource;
 			OlympusDebug.Assert(go != null);
+			if (go == null)
+				return;
 			CharacterBehaviour runningState = go.GetComponent<CharacterBehaviour>();
 			SolriVio.Base.Vector3 pos = other.Position;
 			SolriVio.Base.Vector4 rot = other.Direction;
