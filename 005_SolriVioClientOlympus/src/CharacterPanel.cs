@@ -602,6 +602,7 @@ namespace SolriVio.Client.Olympus
         {
             this.goSpriteExp.SetActive(true);
             this.sliderExp.gameObject.SetActive(true);
+            this.labelExp.gameObject.SetActive(true);
             this.goExpBar.SetActive(true);
 			this.goSoulStone.SetActive(true);
 			this.goButtons.SetActive(true);
