@@ -242,7 +242,7 @@ namespace SolriVio.Client.Olympus
                 nameResource = new MiscResource("CharacterName");
                 nameResource.OnComplete += handleOnDisplayNameComplete;
             }
-            else if (nameResource.Resource != null)
+            else if (nameResource.Resource != null && Resource != null)
             {
                 RefreshDisplayName();
             }
@@ -252,28 +252,31 @@ namespace SolriVio.Client.Olympus
         {
             needShowShadow = show;
 
+            // The handler is added once; later calls reapply visibility to an attached shadow.
             if (shadowResource == null)
             {
                 shadowResource = new EffectResource("Effect_Character_Shadow");
+                shadowResource.OnComplete += handleOnShadowComplete;
             }
-
-            // The handler is added on every call, so repeated calls attach it again to the same
-            // shadow resource.
-            shadowResource.OnComplete += handleOnShadowComplete;
+            else if (shadowResource.Resource != null && Resource != null)
+            {
+                shadowResource.Resource.SetActive(show);
+            }
         }
 
         /// <summary>
-        /// Does nothing until the weapon has loaded; the hang choice is otherwise applied when
+        /// The hang choice is stored; it is applied now once assembled, otherwise when
         /// assembly finishes.
         /// </summary>
         public void RehangWeapon(bool hangToBody = false)
         {
-            if (weaponResource == null || weaponResource.Resource == null)
+            isWeaponHangToBody = hangToBody;
+
+            if (Resource == null || weaponResource == null || weaponResource.Resource == null)
             {
                 return;
             }
 
-            isWeaponHangToBody = hangToBody;
             hangWeapon();
         }
 
@@ -296,6 +299,7 @@ namespace SolriVio.Client.Olympus
             }
             if (weaponResource != null && weaponResource.Name == weaponName)
             {
+                newestWeaponResource = weaponResource;
                 return;
             }
             OlympusDebug.Log("Character", "Update weapon {0} for character {1}", weaponName, Name);
