@@ -92,6 +92,10 @@ namespace SolriVio.Client.Olympus
 
             // If the defender source root was null no cells were built, so defenderFormationRoot
             // may still be null at this point.
+            if (this.defenderFormationRoot == null)
+            {
+                return;
+            }
             FormationCellsAdapter defenderAdapter =
                 this.defenderFormationRoot.GetComponent<FormationCellsAdapter>();
             if (defenderAdapter == null)
