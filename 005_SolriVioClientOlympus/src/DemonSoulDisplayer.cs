@@ -463,7 +463,7 @@ namespace SolriVio.Client.Olympus
                 }
                 else
                 {
-                    nodeEffect.gameObject.SetActive(true);
+                    t.gameObject.SetActive(true);
                 }
             }
 
@@ -528,12 +528,14 @@ namespace SolriVio.Client.Olympus
                 UnityEngine.Object.Destroy(go);
             }
             this.demonSoulGrows.Clear();
+            this.demonSoulGrowParticleSystems.Clear();
 
             foreach (var go in this.demonSoulOverflows)
             {
                 UnityEngine.Object.Destroy(go);
             }
             this.demonSoulOverflows.Clear();
+            this.demonSoulOverflowParticleSystems.Clear();
 
             // The plane field is not reset, so it still refers to the destroyed plane afterwards.
             if (this.demonSoulPlane != null)
