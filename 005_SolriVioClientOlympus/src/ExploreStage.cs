@@ -135,6 +135,7 @@ namespace SolriVio.Client.Olympus
         #region Functions
 		public void StartExplore()
 		{
+			loadModel();
 			PlaySceneAnimation(true);
 		}
 		
