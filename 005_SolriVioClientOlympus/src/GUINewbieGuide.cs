@@ -163,8 +163,9 @@ namespace SolriVio.Client.Olympus
         // 将第一个对象的OnClick绑定到这个方法上，用以切换下一步的引导
         void onClickNewbieGuideTarget()
         {
-            // call next frame
-            Main.Instance.PerformOnMainUpdate(() => showNextGuide());
+            // call next frame; a guide reset meanwhile (panel disabled) finishes only if this was its last step
+            bool lastStep = guideIndex == guideInfos.Count - 1;
+            Main.Instance.PerformOnMainUpdate(() => { if (guideInfos.Count > 0 || lastStep) showNextGuide(); });
         }
 
         #endregion
