@@ -138,8 +138,11 @@ namespace SolriVio.Client.Olympus
             character.OnGalaxyLevelChanged -= handleOnGalaxyLevelChanged;
             character.OnStarLevelChanged -= handleOnStarLevelChanged;
             starActiveEffect.SetActive(false);
-            characterResource.Release();
-            modelView.Dispose();
+            if (characterResource != null)
+            {
+                characterResource.Release();
+                modelView.Dispose();
+            }
         }
 
         private void onClickCloseButton()
@@ -402,6 +405,11 @@ namespace SolriVio.Client.Olympus
 
         private void loadCharacterResource()
         {
+            if (divinityEffectModelConfig == null)
+            {
+                return;
+            }
+
             string modelPath, weaponName;
             Character character = GameWorld.Instance.CurrentCharacter;
             uint surfaceNumber = character.Surface;
