@@ -15,6 +15,7 @@ namespace SolriVio.Client.Olympus
 		
 		private Dictionary<StageTag, Type> stageTagToType;
 		private IGameStage loadingStage;
+		private int changeStageCount;
 		private List<IGameStage> stages;
 		private Dictionary<IGameStage, LightmapData[]> lmDataSetForStages;
 		private Dictionary<StageTag, ShowCharacterNameAttribute> allShowCharacterNameAttributes;
@@ -122,6 +123,7 @@ namespace SolriVio.Client.Olympus
 				this.loadingStage.Dispose();
 				UnityEngine.Object.Destroy(this.loadingStage.gameObject);
 				this.loadingStage = null;
+				this.changeStageCount++;
 			}
 			
 			// Dispose all stages and destory their game objects
@@ -158,9 +160,9 @@ namespace SolriVio.Client.Olympus
 			newStage.enabled = false;
 			OlympusDebug.Assert(this.CurrentStage != null);
 			// The lightmaps of the stage being covered are saved so RemoveOverlayStage can restore
-			// them; Add throws if the same stage is already a key.
+			// them; a repeated request for the same stage overwrites its entry.
 			LightmapData[] lmData = LightmapSettings.lightmaps;
-			this.lmDataSetForStages.Add(this.CurrentStage, lmData);
+			this.lmDataSetForStages[this.CurrentStage] = lmData;
 			newStage.StartInit();
 			
 			GUIResource.ShowLoading(true);
@@ -219,9 +221,8 @@ namespace SolriVio.Client.Olympus
 			UnityEngine.Object.Destroy(stageGO);
 			
 			this.stages.Remove(removeStage);
-			// Returns the tag to the one saved before the overlay; LastTag only covers one level,
-			// so after two nested overlays it does not name the stage below.
-			this.changeTag(this.LastTag);
+			// Returns the tag to the one of the stage now on top of the stack.
+			this.changeTag(this.getStageTag(this.stages[this.stages.Count - 1]));
 
 			// The stage below becomes current and must be overlayable, since it received the
 			// overlay.
@@ -307,12 +308,16 @@ namespace SolriVio.Client.Olympus
 			float curProcess = this.loadingStage.GetInitProcess();
 			GUIResource.UpdateLoadingProcess(curProcess);
 			
+			int requestId = this.changeStageCount;
 			if (this.loadingStage.InitOK == false)
 			{
 				Main.Instance.PerformOnMainUpdate(
 					() =>
 					{
-						this.checkForSwitchStage(todo);
+						if (requestId == this.changeStageCount)
+						{
+							this.checkForSwitchStage(todo);
+						}
 					}
 				);
 				return;
@@ -320,6 +325,9 @@ namespace SolriVio.Client.Olympus
 			GUIResource.UpdateLoadingProcess(1);
 			GUIResource.PerformWhenFinishLoading (
 				() => {
+					if (requestId != this.changeStageCount) {
+						return;
+					}
 					if (todo != null) {
 						todo ();
 					}
@@ -449,6 +457,19 @@ namespace SolriVio.Client.Olympus
 					this.allShowOtherCharactersAttributes.Add(kv.Key, showOtherCharactersAttribute);
 				}
 			}
+		}
+		
+		// Return the tag of the given stage
+		private StageTag getStageTag(IGameStage stage)
+		{
+			foreach (var kv in this.stageTagToType)
+			{
+				if (this.match(kv.Key, stage))
+				{
+					return kv.Key;
+				}
+			}
+			return this.LastTag;
 		}
 		
 		// Return the stage type
