@@ -64,9 +64,9 @@ namespace SolriVio.Client.Olympus
                 return false;
             }
             PetPanelGUIBehaviour petPanelGUI = GUIResource.GetGUIBehaviour(GUIPanel.Pet) as PetPanelGUIBehaviour;
-            // Asks the Pet panel whether an upgrade is possible, so the panel must already have
-            // been created at this point.
-            if (!petPanelGUI.CanUpgradeCharacterOrPet()) {
+            // Asks the Pet panel whether an upgrade is possible; a panel not yet created blocks
+            // the prompt.
+            if (petPanelGUI == null || !petPanelGUI.CanUpgradeCharacterOrPet()) {
                 return false;
             }
             return true;
