@@ -98,7 +98,7 @@ namespace SolriVio.Client.Olympus
 
 
         /// <summary>
-        /// Clears the cell to transparent and frees its index. The sprite entry stays in
+        /// Clears the cell to transparent and frees its index. The sprite entry is removed from
         /// spriteList.
         /// </summary>
         private static void RemoveIconFromAtlas(string name)
@@ -113,6 +113,7 @@ namespace SolriVio.Client.Olympus
             texture.SetPixels(columnStart, rowStart, ICON_SIZE, ICON_SIZE, color);
             texture.Apply();
             iconIndexes.Remove(name);
+            iconAtlas.spriteList.RemoveAll(s => s.name == name);
         }
 
         /// <summary>
@@ -206,7 +207,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         protected override void onRelease()
         {
-            if (ReferenceCount <= 1)
+            if (ReferenceCount <= 1 && iconIndexes.ContainsKey(Name))
             {
                 RemoveIconFromAtlas(Name);
             }
