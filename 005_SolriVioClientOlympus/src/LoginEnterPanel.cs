@@ -114,7 +114,7 @@ namespace SolriVio.Client.Olympus
     private void Update()
     {
       // check test enter
-      if (Input.GetKeyDown(KeyCode.F3))
+      if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.F3))
       {
         string account;
 
@@ -558,7 +558,7 @@ namespace SolriVio.Client.Olympus
       { return true; }
       
       string serverVersion = (string)this.currentServer["Version"];
-      if (ClientVersion.Instance.Version.CompareTo(serverVersion) >= 0)
+      if (compareVersions(ClientVersion.Instance.Version, serverVersion) >= 0)
       { return true; }
       
       string updateURL = string.Empty;
@@ -572,6 +572,31 @@ namespace SolriVio.Client.Olympus
       });
       
       return false;
+    }
+    
+    private static int compareVersions(string a, string b)
+    {
+      string[] pa = a.Split('.');
+      string[] pb = b.Split('.');
+      int n = Math.Max(pa.Length, pb.Length);
+      for (int i = 0; i < n; i++)
+      {
+        string sa = i < pa.Length ? pa[i] : "0";
+        string sb = i < pb.Length ? pb[i] : "0";
+        int va, vb;
+        if (int.TryParse(sa, out va) && int.TryParse(sb, out vb))
+        {
+          if (va != vb)
+          { return va.CompareTo(vb); }
+        }
+        else
+        {
+          int c = sa.CompareTo(sb);
+          if (c != 0)
+          { return c; }
+        }
+      }
+      return 0;
     }
   }
 }

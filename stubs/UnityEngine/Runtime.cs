@@ -154,6 +154,9 @@ namespace UnityEngine
 
     public static class Debug
     {
+        /// <summary>False: the stand-in runs as the phone's release build, not a development build.</summary>
+        public static bool isDebugBuild { get { return false; } }
+
         public static void Log(object message)
         {
             Console.WriteLine(message);
