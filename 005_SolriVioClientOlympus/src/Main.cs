@@ -80,8 +80,8 @@ public class Main : MonoBehaviour
     /// <summary>
     /// The queue is snapshotted and cleared first, so actions enqueued while it runs wait for the
     /// next frame. The lock is held while actions run; this works on the main thread because
-    /// Monitor locks are reentrant. An exception stops the rest of the snapshot, and those
-    /// remaining actions are lost because the queue was already cleared.
+    /// Monitor locks are reentrant. An exception from one action is logged, and the rest of the
+    /// snapshot still runs.
     /// </summary>
     private void MainUpdateProc()
     {
@@ -94,7 +94,14 @@ public class Main : MonoBehaviour
             while (n-- > 0)
             {
                 Action action = (q.Dequeue() as Action);
-                action();
+                try
+                {
+                    action();
+                }
+                catch (Exception exc)
+                {
+                    OlympusDebug.LogError("Main", exc);
+                }
             }
         }
     }
