@@ -483,8 +483,8 @@ namespace SolriVio.Client.Olympus
         /// <summary>
         /// Unfolds the grid only if at least one pending module sits on a grid button. Then, after
         /// one length of the fold clip, it plays each module's unlock effect at that button's final
-        /// position. The names are copied first because unlockingModuleNames is cleared right away,
-        /// before the timer fires.
+        /// position. The button names are copied first because they are removed from
+        /// unlockingModuleNames right away, before the timer fires.
         /// </summary>
         private void playMainButtonModuleUnlock()
         {
@@ -498,7 +498,7 @@ namespace SolriVio.Client.Olympus
                 }
             }
 
-            List<string> names = new List<string>(unlockingModuleNames);
+            List<string> names = unlockingModuleNames.FindAll(module2Buttons.ContainsKey);
             // The clip length is in seconds and the timer takes milliseconds. For example, a 0.5 s
             // clip waits 500 ms.
             Timer.SetTimer(foldAnim[foldClipName].length * 1000, delegate(object sender, ElapsedEventArgs e) 
@@ -510,7 +510,7 @@ namespace SolriVio.Client.Olympus
                 }
             }, false);
 
-            unlockingModuleNames.Clear();
+            unlockingModuleNames.RemoveAll(module2Buttons.ContainsKey);
         }
 
         private void playCityTownModuleUnlock()
