@@ -86,6 +86,7 @@ namespace SolriVio.Client.Olympus
             background.SetActive(true);
             if (smooth)
             {
+                EventDelegate.Remove(tweener.onFinished, disableBackground);
                 tweener.PlayForward();
             }
             else
