@@ -180,13 +180,15 @@ namespace SolriVio.Client.Olympus
             // hide undoing it.
             showMessageBox(false);
 
+			Action sharedCallback = callback;
+			callback = null;
+
 			if (firstCallback != null)
 				firstCallback();
 
-			if (callback != null)
+			if (sharedCallback != null)
 			{
-				callback();
-				callback = null;
+				sharedCallback();
 			}
 		}
 
@@ -194,13 +196,15 @@ namespace SolriVio.Client.Olympus
 		{
             showMessageBox(false);
 
+			Action sharedCallback = callback;
+			callback = null;
+
 			if (secondCallback != null)
 				secondCallback();
 
-			if (callback != null)
+			if (sharedCallback != null)
 			{
-				callback();
-				callback = null;
+				sharedCallback();
 			}
 		}
 
@@ -208,16 +212,18 @@ namespace SolriVio.Client.Olympus
 		{
             showMessageBox(false);
 
-			if (thirdCallback != null)
+			Action sureCallback = thirdCallback;
+			thirdCallback = null;
+			Action sharedCallback = callback;
+			callback = null;
+			if (sureCallback != null)
 			{
-				thirdCallback();
-				thirdCallback = null;
+				sureCallback();
 			}
 
-			if (callback != null)
+			if (sharedCallback != null)
 			{
-				callback();
-				callback = null;
+				sharedCallback();
 			}
 		}
 
