@@ -29,6 +29,8 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
+            base.Init();
+
             // Tweeners are cached on Init so Dispose can reset them. Stopping and then playing
             // restarts the intro animation from the beginning.
             tweeners = staticSprites.GetComponentsInChildren<UITweener>(true);
