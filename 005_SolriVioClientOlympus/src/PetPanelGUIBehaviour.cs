@@ -70,6 +70,7 @@ namespace SolriVio.Client.Olympus
         private bool isObtainedPet;
         private EffectResource effectSoulOfPetResource;
         private GameObject effectSoulOfPetObj;
+        private Transform effectSoulOfPetParent;
         #endregion
 
         #region Property
@@ -1148,10 +1149,19 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
-            // The object is reused once loaded. Until then, every call starts another load.
+            // The object is reused once loaded. While a load is pending (no object yet; a loaded
+            // object destroyed since is not pending), a call only changes the parent that the
+            // effect is attached to when the load completes.
+            effectSoulOfPetParent = parentTran;
+            if (effectSoulOfPetResource != null && ReferenceEquals(effectSoulOfPetResource.Resource, null))
+            {
+                return;
+            }
+
             effectSoulOfPetResource = new EffectResource(effectName);
             effectSoulOfPetResource.OnComplete += delegate
             {
+                parentTran = effectSoulOfPetParent;
                 // Without a parent the loaded effect is never assigned, so the next call loads it
                 // again.
                 if (parentTran != null)
