@@ -169,13 +169,13 @@ namespace SolriVio.Client.Olympus
             }
 
             // If this bundle is already being extracted, the asset is queued now, because
-            // checkWWWIsDone has already walked the load list. A "*" request here would be queued
-            // as a literal asset name.
+            // checkWWWIsDone has already walked the load list. A "*" request here is delivered
+            // right away.
             if (bundle == currentBundle)
             {
                 OlympusDebug.Log("Resource", "bundle is current bundle");
                 AssetBundle assetBundle = loadingWWWs[currentBundle].assetBundle;
-                loadingAssets.Add(asset, assetBundle.LoadAsync(asset, typeof(UnityEngine.Object)));
+                AddLoadingAssetForBundle(assetBundle, asset, todo);
             }
         }
 
@@ -236,7 +236,17 @@ namespace SolriVio.Client.Olympus
             }
 
             AssetBundle assetBundle = loadingWWWs[currentBundle].assetBundle;
-            foreach (KeyValuePair<string, Action<UnityEngine.Object>> pair in loadList[currentBundle])
+            if (assetBundle == null)
+            {
+                OlympusDebug.Log("Resource", "bundle {0} failed to load, removed", currentBundle);
+                loadingWWWs.Remove(currentBundle);
+                loadList.Remove(currentBundle);
+                loadingBundleNames.Remove(currentBundle);
+                currentBundle = null;
+                return;
+            }
+
+            foreach (KeyValuePair<string, Action<UnityEngine.Object>> pair in new List<KeyValuePair<string, Action<UnityEngine.Object>>>(loadList[currentBundle]))
             {
                 AddLoadingAssetForBundle(assetBundle, pair.Key, pair.Value);
             }

@@ -92,6 +92,21 @@ namespace SolriVio.Tests
         }
 
         /// <summary>
+        /// A bundle that has no folder under StreamingAssets (a missing or failed download) is dropped, and a bundle
+        /// asked for after it still loads.
+        /// </summary>
+        [Fact]
+        public void AMissingBundleDoesNotStopTheBundlesAfterIt()
+        {
+            UnityEngine.Object dists = null;
+            ResourceLoader.Load("NoSuchBundle", "Nothing", o => { });
+            ResourceLoader.Load("ConfigFiles", "Dists", o => dists = o);
+            for (int i = 0; i < 3; i++)
+                ResourceLoader.Process();
+            Assert.NotNull(dists);
+        }
+
+        /// <summary>
         /// The shipped pet panel: what CharacterPanel.redraw hides for a pet still to synthesize (Force_And_Level,
         /// Anchor_Conjured) holds the force, level, attributes and skills it draws only for the hero or a pet, what it
         /// shows only for that pet (Anchor_Unconjured's Label_Prompt, which a hero's "where to get" list hides) holds
