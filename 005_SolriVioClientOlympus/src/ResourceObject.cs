@@ -145,6 +145,7 @@ namespace SolriVio.Client.Olympus
                 loaded = true;
                 Main.Instance.PerformOnMainUpdate(() => 
                 {
+                    if (released) { return; }
                     duplicateResource(loadedAsset);
                     doOnComplete();
                 });
@@ -181,6 +182,10 @@ namespace SolriVio.Client.Olympus
             {
                 assetCaches[UniName] = initialResource(asset);
                 if (!referencings.ContainsKey(UniName)) { referencings.Add(UniName, new List<ResourceObject>()); }
+                referencings[UniName].Add(this);
+                loaded = true;
+                duplicateResource(assetCaches[UniName]);
+                doOnComplete();
             }
         }
     }
