@@ -71,9 +71,9 @@ namespace SolriVio.Client.Olympus
             // Opponent entries with value 0 are read as the goddess and the rest as units, so only
             // the last zero-valued key is kept as the goddess.
             Dictionary<string, int> formationInfo = chr.PVPOpponent.Formations[round] as Dictionary<string, int>;
-            // The goddess UID is not cleared here, so with no zero-valued entry it keeps the value
-            // from an earlier Init.
+            // The goddess UID is cleared here, so with no zero-valued entry it stays empty.
             opponentUIDs.Clear();
+            opponentGoddessUID = null;
             foreach (var pair in formationInfo)
             {
                 if (pair.Value == 0)
