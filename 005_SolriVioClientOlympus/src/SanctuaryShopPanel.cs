@@ -78,9 +78,9 @@ namespace SolriVio.Client.Olympus
             Character currentCharacter = GameWorld.Instance.CurrentCharacter;
             spriteRes.spriteName = "Icon_SanctuaryPoint";
             labelRemainRefresh.gameObject.SetActive( false );
-            // The shown cost comes from the arena formula, while the gate in onClickRefresh uses
-            // the sanctuary formula.
-            labelShopCostGem.text = Formulas.CalcRefreshArenaShopCostExploit( currentCharacter.SanctuaryShopBuyTimes ).ToString();
+            // The shown cost comes from the sanctuary formula, the same one the gate in
+            // onClickRefresh uses.
+            labelShopCostGem.text = Formulas.CalcRefreshSanctuaryShopCostSanctuaryPoint( currentCharacter.SanctuaryShopBuyTimes ).ToString();
             labelShopRemainGem.text = string.Format( "(现有{0})", currentCharacter.SanctuaryPoint );
             labelShopCostGem.transform.parent.gameObject.GetComponent<ResourceAlignment>().Reposition();
         }
