@@ -118,6 +118,7 @@ namespace SolriVio.Client.Olympus
         {
             if (released)
             {
+                if (scene != null) { UnityEngine.Object.Destroy(scene); scene = null; }
                 return;
             }
 
