@@ -204,13 +204,14 @@ namespace SolriVio.Client {
         }
 
         /// <summary>
-        /// Only the record is updated here. The slave stays owned, and a missing record is skipped
+        /// The record is updated, then the slave is lost as on expiry; a missing record is skipped
         /// without error.
         /// </summary>
         public void SlaveIsRobbed(int slaveIndex, string slaveName, string robberName, int robbedMoney) {
             if (null != SlaveRecords && null != SlaveRecords[slaveIndex]) {
                 SlaveRecords[slaveIndex].UpdateRobbedMoney(robbedMoney);
             }
+            loseSlave(slaveIndex);
 
             // trigger event
             if (null != OnSlaveIsRobbed) {

@@ -1032,8 +1032,9 @@ namespace SolriVio.Client.Olympus
         {
             NotifyCore.DisplayTextNotify(string.Format("■ 不好啦！{0}抢走了您的奴隶{1} ■\n您只获得金钱{2}", robberName, slaveName, harvestMoney));
             redrawMoney();
-            // Unlike the other loss handlers, this one does not call loseSlave, so the cage status
-            // and model are left as they were.
+            // Like the other loss handlers, this one calls loseSlave to empty the cage and drop
+            // the model.
+            loseSlave(slaveIndex);
             redrawHarvestAndBleedWhiteButtons();
         }
 

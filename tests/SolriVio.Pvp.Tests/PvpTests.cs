@@ -147,6 +147,24 @@ namespace SolriVio.Tests
         }
 
         [Fact]
+        public void ARobbedSlaveLeavesItsOwnersCage()
+        {
+            CharacterState owner = Seed("pvp-robbed-owner", 20);
+            CharacterState slave = Seed("pvp-robbed-slave", 1);
+            owner.Slaves[0] = slave.UID;
+            slave.Owner = owner;
+            owner.SlaveSince[0] = DateTime.Now;
+
+            Client.Character character = Play("pvp-robbed-owner", RequestSlaves.Build());
+            Assert.Equal(slave.UID, character.Slaves[0].UID);
+
+            // What the server sends the owner when another character robs the slave (GameSession.Pvp onStartSlaveCombat).
+            CommandCore.Instance.ExecuteCommandFromMessage(TestMessages.Frame(SolriVio.Message.SlaveIsRobbed.Build(0, slave.Name, "pvp-robber", 0)));
+
+            Assert.Null(character.Slaves[0]);
+        }
+
+        [Fact]
         public void HarvestPaysWhatTheCageMadeByTheServersClockUpToTheServicePeriod()
         {
             CharacterState me = Seed("pvp-harvester", 20);
