@@ -337,6 +337,7 @@ namespace SolriVio.Client.Olympus
                 // handleOnBuyDemonSoulTimeSuccesseed calls onClickOpen again and clears the flag.
                 // Cancelling or a failed purchase check clears it at once.
                 openAfterBuyTime = true;
+                return;
             }
 
             NetworkCore.Instance.Send(StartSynthesizeDemonSoul.Build());
@@ -842,9 +843,9 @@ namespace SolriVio.Client.Olympus
             redrawStartDemonSoulMoney();
             
             // This handler is subscribed to both the purchase-success event and the times-changed
-            // event. The deferred open therefore runs on whichever of the two fires first, and the
-            // flag is then cleared.
-            if (openAfterBuyTime)
+            // event. The deferred open runs on the first of the two that finds the bought time
+            // counted, and the flag is then cleared.
+            if (openAfterBuyTime && GameWorld.Instance.CurrentCharacter.DemonSoulTimes > 0)
             {
                 onClickOpen();
                 openAfterBuyTime = false;
