@@ -583,11 +583,14 @@ namespace SolriVio.Client.Olympus
                 GameObject go = achievementMappingGo[achievementTypeList[i]];
                 go.name = string.Format("Achievement{0}", i < 10 ? "0" + i.ToString() : i.ToString());
             }
-            // This indexer throws if the refreshed type has no row or no achievement entry, unlike
+            // The refreshed type is redrawn only if it has a row and an achievement entry, like
             // the loop above it, which skips those cases.
-            AchievementInfo info = character.Achievements[taskType];
-            GameObject target = achievementMappingGo[taskType];
-            this.redrawAchievement(target, info);
+            if (character.Achievements.ContainsKey(taskType) && achievementMappingGo.ContainsKey(taskType))
+            {
+                AchievementInfo info = character.Achievements[taskType];
+                GameObject target = achievementMappingGo[taskType];
+                this.redrawAchievement(target, info);
+            }
             //效率优化，还是说我只需要排list就好了，数据实际就是出现在list中
             UIGrid gridComponent = grid.GetComponent<UIGrid>();
             // Setting repositionNow together with calling Reposition lays out the grid right away
