@@ -80,7 +80,7 @@ namespace SolriVio.Client.Olympus
             var currCharacter = GameWorld.Instance.CurrentCharacter;
             if (currCharacter.IsTitanOpponent(uid))
             {
-                return (currCharacter.TitanOpponent != null && !currCharacter.TitanOpponent.TitanConsume.Alive);
+                return (currCharacter.TitanOpponent != null && currCharacter.TitanOpponent.TitanConsume != null && !currCharacter.TitanOpponent.TitanConsume.Alive);
             }
             TitanPet titanPet = null;
             if (currCharacter.IsTitanOpponentPet(uid, ref titanPet))
