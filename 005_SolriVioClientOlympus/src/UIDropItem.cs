@@ -29,6 +29,7 @@ namespace SolriVio.Client.Olympus
         private int itemCount;
         private int costCount; //item所需要的数量
         private int monsterID;
+        private bool redrawPending;
         /// <summary>
         /// Every effect load started by redraw is held here so it can be released on the next
         /// redraw or on destroy.
@@ -57,6 +58,12 @@ namespace SolriVio.Client.Olympus
         private void OnDestroy()
         {
             releaseHallowPowerEffects();
+        }
+
+        private void OnEnable()
+        {
+            // A redraw skipped while the slot was hidden is done once it shows again.
+            if(redrawPending) { redraw(); }
         }
 
         private void OnDisable()
@@ -164,7 +171,8 @@ namespace SolriVio.Client.Olympus
         private void redraw()
         {
             //不启用时不刷新，防止刷新特效闪烁bug
-            if(!gameObject.activeInHierarchy) { return; }
+            if(!gameObject.activeInHierarchy) { redrawPending = true; return; }
+            redrawPending = false;
 
             // Loads started for an earlier item are released before new ones start.
             releaseHallowPowerEffects();
