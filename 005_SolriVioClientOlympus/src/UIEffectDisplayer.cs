@@ -13,6 +13,7 @@ namespace SolriVio.Client.Olympus
         private event Action doAfterInit;
         private AnimationTriggerDelegate triggerDelegate;
         private EffectResource effectResource;
+        private bool effectLoaded;
 
         private void Awake()
         {
@@ -72,9 +73,14 @@ namespace SolriVio.Client.Olympus
         private void init(Action doAfterInit)
         {
             // The resource is set as soon as loading starts, so a second call before completion
-            // runs its callback at once, before the effect is ready.
+            // waits for the load to finish before running its callback.
             if(effectResource != null)
             {
+                if(!effectLoaded)
+                {
+                    effectResource.OnComplete += () => { if(effectResource != null && doAfterInit != null) { doAfterInit(); } };
+                    return;
+                }
                 if(doAfterInit != null) { doAfterInit(); }
                 return;
             }
@@ -85,6 +91,7 @@ namespace SolriVio.Client.Olympus
         {
             UIEffectInfo effectInfo = GetComponent<UIEffectInfo>();
             OlympusDebug.Assert(effectInfo != null);
+            effectLoaded = false;
             effectResource = new EffectResource(effectInfo.EffectName);
             effectResource.OnComplete += () =>
             {
@@ -92,6 +99,7 @@ namespace SolriVio.Client.Olympus
                 // used and the callback never runs.
                 if (effectResource != null)
                 {
+                    effectLoaded = true;
                     GameObject effect = effectResource.Resource;
                     initRenderQueue(effect, effectInfo.RenderQueue);
                     initEffectAttribute(effect);
@@ -120,9 +128,8 @@ namespace SolriVio.Client.Olympus
                 // affect rendering.
                 particle.renderer.material.renderQueue = renderQueue;
             }
-            // Searches this object's children, not the effect's, so it only reaches meshes already
-            // parented here.
-            MeshRenderer[] meshRenderers = GetComponentsInChildren<MeshRenderer>(true);
+            // Searches the effect's children for its mesh renderers.
+            MeshRenderer[] meshRenderers = goEffect.GetComponentsInChildren<MeshRenderer>(true);
             foreach(MeshRenderer mesh in meshRenderers)
             {
                 if(mesh.material == null) { continue; }
