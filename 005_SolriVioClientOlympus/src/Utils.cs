@@ -913,7 +913,7 @@ namespace SolriVio.Client.Olympus
                 }
                 else
                 {
-                    return index[pet1] > index[pet2] ? -1 : 1;
+                    return index[pet1].CompareTo(index[pet2]);
                 }
             });
         }
