@@ -18,7 +18,7 @@ public class AirDistort : MonoBehaviour {
         else
             return;
         // The helper camera is only built when a mesh or particle material was found; otherwise
-        // Update would dereference a null camera and material.
+        // Update does nothing.
         extraCamera = new GameObject("extraCamera");
         Camera extraCameraComp = extraCamera.AddComponent<Camera>();
         extraCameraComp.fieldOfView = Camera.main.fieldOfView;
@@ -33,6 +33,8 @@ public class AirDistort : MonoBehaviour {
     {
         // The helper camera copies the main camera's pose every frame, so the sampled image lines
         // up with the on-screen view.
+        if (extraCamera == null || material == null)
+            return;
         extraCamera.transform.position = Camera.main.transform.position;
         extraCamera.transform.rotation = Camera.main.transform.rotation;
         material.SetTexture("_RenderTex", this.texture);
