@@ -79,9 +79,9 @@ public class CombatCameraLookat : MonoBehaviour
 		{
 			return;
 		}
-		// Adds localPosition once more before transforming, so the point is not simply the target
-		// plus the offset.
-		Vector3 lookAt = target.transform.TransformPoint(target.transform.localPosition + new Vector3(offsetX, offsetY, offsetZ));
+		// Transforms the offset from the target's local space, so the point is the target plus the
+		// offset.
+		Vector3 lookAt = target.transform.TransformPoint(new Vector3(offsetX, offsetY, offsetZ));
 		float wantAngle = target.transform.eulerAngles.y + yaw;
 		float currentAngle = transform.eulerAngles.y;
 		currentAngle = Mathf.LerpAngle(currentAngle, wantAngle, rotationDamping * deltaTime);
