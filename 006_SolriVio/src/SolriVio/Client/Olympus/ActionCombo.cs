@@ -23,6 +23,7 @@ namespace SolriVio.Client.Olympus
 		ResourceLoadProcess normalEffectsLoadProcess;
 		ResourceLoadProcess sceneEffectsLoadProcess;
 		ResourceLoadProcess soundsLoadProcess;
+		bool loadTotalsPending;
 
 		Dictionary<string, GameObject> normalEffects;
 		Dictionary<string, GameObject> sceneEffects;
@@ -142,6 +143,8 @@ namespace SolriVio.Client.Olympus
 				childAction.PreloadResource();
 			}
 
+			loadTotalsPending = true;
+
 			PreloadCharacterAnimations();
 
 			PreloadCameraAnimations();
@@ -153,6 +156,7 @@ namespace SolriVio.Client.Olympus
 
 			// Needed for the case where every load count is zero or every callback already fired,
 			// since only a callback would otherwise complete preloading.
+			loadTotalsPending = false;
 			CheckResourceLoadProcess();
 		}
 
@@ -690,7 +694,8 @@ namespace SolriVio.Client.Olympus
 		{
 			// Only counts during preloading; callbacks after preloading is done do not finish it a
 			// second time.
-			if(CurrentState != ActionState.ResourcePreloadStart)
+			if(CurrentState != ActionState.ResourcePreloadStart
+			   || loadTotalsPending)
 			{
 				return;
 			}
