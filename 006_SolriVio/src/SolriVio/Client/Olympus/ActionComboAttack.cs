@@ -67,7 +67,7 @@ namespace SolriVio.Client.Olympus
                 targetActor.SetHighlight(true);
                 // Expected HP is clamped at 0, so overkill damage never yields a negative target.
                 // Example: HP 30 taking 50 gives 0.
-                this.targetHps.Add(pair.Key, Math.Max(0, targetActor.Hp - pair.Value));
+                this.targetHps[pair.Key] = Math.Max(0, targetActor.Hp - pair.Value);
 
                 // Totals start from zero in each Startup, so a replayed combo does not add to the
                 // previous run's totals.
@@ -229,7 +229,7 @@ namespace SolriVio.Client.Olympus
 
             // Attack points are percentages of total damage; a sum other than 100 only logs a
             // warning, because the last attack step takes the remainder anyway.
-            if (points.Sum() != 100)
+            if (points != null && points.Sum() != 100)
             {
                 OlympusDebug.LogWarning("Scenario", string.Format("{0}'s combo {1} config error, total attack points not equal to 100!",
                     ca.gameObject.name, this.comboName));
@@ -237,8 +237,8 @@ namespace SolriVio.Client.Olympus
 
             // Steps with 0 points deal no damage; the first and last steps with points above 0
             // mark where damage starts and ends.
-            int firstAttackPoint = points.FindIndex(x => x > 0);
-            int lastAttackPoint = points.FindLastIndex(x => x > 0);
+            int firstAttackPoint = points != null ? points.FindIndex(x => x > 0) : -1;
+            int lastAttackPoint = points != null ? points.FindLastIndex(x => x > 0) : -1;
 
             var grids = new List<Dictionary<string, int>>();
             var gridsExtra = new List<Dictionary<string, int>>();

@@ -36,7 +36,7 @@ namespace SolriVio.Client.Olympus
             {
                 CombatActor targetActor = Player.GetCombatActorByActorUID(pair.Key);
                 // Expected HP is capped at MaxHp. Example: HP 90 of 100 healed by 30 gives 100.
-                this.targetHps.Add(pair.Key, Math.Min(targetActor.MaxHp, targetActor.Hp + pair.Value));
+                this.targetHps[pair.Key] = Math.Min(targetActor.MaxHp, targetActor.Hp + pair.Value);
 
                 OlympusDebug.Log("Scenario", string.Format("({0}/{1})即将回复血量{2}.",
                                                            targetActor.Name,
