@@ -83,9 +83,12 @@ namespace SolriVio.Client.Olympus
 			}
 			
 			animationLoadProcess = new ResourceLoadProcess();
-			// If none of the aliases resolve, no load is started and DidResourcePreloaded is never
-			// called from here.
+			// If none of the aliases resolve, no load is started and DidResourcePreloaded is
+			// called at once.
 			animationLoadProcess.NumTobeLoad = loadedAnimations.Count;
+			if (loadedAnimations.Count == 0) {
+				DidResourcePreloaded();
+			}
 			foreach (string loadedAnimation in loadedAnimations) {
 				CombatResourceProvider.Instance.LoadAnimation(loadedAnimation, actor.Model, (AnimationClip clip) => {
 					didAnimationLoaded(clip);
