@@ -44,6 +44,11 @@ namespace SolriVio.Client.Olympus
         Queue<Vector3> moveTargets = new Queue<Vector3>();
 
         /// <summary>
+        /// Incremented each time the MoveTarget setter replaces the queue
+        /// </summary>
+        int targetSetCount;
+
+        /// <summary>
         /// 角色当前的移动状态
         /// </summary>
         CharacterMoveState currentMoveState;
@@ -78,6 +83,7 @@ namespace SolriVio.Client.Olympus
 
                 moveTargets.Clear();
                 moveTargets.Enqueue(value);
+                ++targetSetCount;
 
                 if (!needUpdateMoveDirection)
                     return;
@@ -131,14 +137,15 @@ namespace SolriVio.Client.Olympus
                 //重设当前角色位置（水平）
                 this.transform.position = new Vector3(MoveTarget.x, this.transform.position.y, MoveTarget.z);
 
+                int setCountBeforeHandler = targetSetCount;
                 if (OnTargetReached != null)
                     OnTargetReached();
 
                 //调整目标指向、方向
-                if (moveTargets.Count > 0)
+                if (moveTargets.Count > 0 && targetSetCount == setCountBeforeHandler)
                 {
-                    // The handler above may have replaced the queue through the MoveTarget setter,
-                    // so the count is checked again before dequeuing.
+                    // The handler above may have replaced the queue through the MoveTarget setter;
+                    // in that case the newly set target is kept rather than dequeued.
                     moveTargets.Dequeue();
                     if (moveTargets.Count <= 0)
                     {
