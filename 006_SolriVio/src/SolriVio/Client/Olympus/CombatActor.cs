@@ -786,7 +786,7 @@ namespace SolriVio.Client.Olympus {
                 return;
             }
 
-            Vector3 offsetPosInWorld = ModelRoot.transform.rotation * offsetPosInLocal;
+            Vector3 offsetPosInWorld = ModelRoot.transform.rotation * Vector3.Scale(Model.transform.localScale, offsetPosInLocal);
             ModelRoot.transform.localPosition += offsetPosInWorld;
             baseBone.localPosition = pos;
         }
