@@ -28,8 +28,8 @@ namespace SolriVio.Client.Olympus
 			this.elapseTime += Time.deltaTime;
 			float speed = this.initSpeed + this.elapseTime * this.acceleration;
 			float distance = speed * Time.deltaTime;
-			// A fast step can overshoot the target and then move back.
-			this.transform.position += (target.position - this.transform.position).normalized * distance;
+			// A fast step stops at the target rather than passing it.
+			this.transform.position = Vector3.MoveTowards(this.transform.position, target.position, distance);
 		}
 
 		public void FlyTo(Transform target)
