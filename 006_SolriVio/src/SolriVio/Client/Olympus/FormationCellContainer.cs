@@ -24,8 +24,7 @@ namespace SolriVio.Client.Olympus
         }
 
         /// <summary>
-        /// Must be set before Awake, otherwise no clips are gathered and state changes play
-        /// nothing.
+        /// If set after Awake, the clips are gathered on the first state change.
         /// </summary>
         public GameObject GoDragEffect { get; set; }
 
@@ -217,6 +216,11 @@ namespace SolriVio.Client.Olympus
             if (GoDragEffect == null)
             {
                 return;
+            }
+
+            if (animInfos.Count == 0)
+            {
+                collectStateAnimations();
             }
 
             AnimationClipInfo animClipInfo = animInfos[fromState][toState];
