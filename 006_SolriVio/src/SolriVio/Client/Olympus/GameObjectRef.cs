@@ -47,7 +47,7 @@ namespace SolriVio.Client.Olympus
 		{
 			get 
 			{
-				// The first read builds the map; before that, enumeration and Remove see nothing.
+				// The first read builds the map; before that, Remove sees nothing.
 				if (null == refMaps)
 				{
 					Init();
@@ -63,9 +63,8 @@ namespace SolriVio.Client.Olympus
 
 				if (null == refMaps)
 				{
-					// Before Init the map starts empty, so setting an existing name adds it to the
-					// arrays a second time.
-					refMaps = new Dictionary<string, GameObject>(Refs != null ? Refs.Length : 0);
+					// Before the first write the map is built from the serialized arrays.
+					Init();
 				}
 
 				if (refMaps.ContainsKey(key)) 
@@ -103,7 +102,11 @@ namespace SolriVio.Client.Olympus
         
 		public System.Collections.Generic.IEnumerator<KeyValuePair<string, GameObject>> GetEnumerator() 
 		{
-			// Throws while the map is still null, i.e. before Init or any indexer use.
+			// Builds the map on first use, like the indexer.
+			if (null == refMaps)
+			{
+				Init();
+			}
 			return refMaps.GetEnumerator();
 		}
         
