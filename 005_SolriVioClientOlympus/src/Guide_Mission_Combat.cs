@@ -84,10 +84,8 @@ public class Guide_Mission_Combat : NewbieGuide
         List<int> monsterSteps = MissionCore.Instance.GetMonsterSteps(missionID);
         int firstMonsterStep = monsterSteps[0];
         GridSceneConfig sceneConfig = stage.Scene.GetComponent<GridSceneConfig>();
-        // The monster step doubles as an index into gridCells, so the scene needs more cells than
-        // that step number.
-        OlympusDebug.Assert(sceneConfig.gridCells.Length > firstMonsterStep);
-        NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, sceneConfig.gridCells[firstMonsterStep], GuideDirection.Up, Vector3.zero, "戳这只怪物进入战斗");
+        OlympusDebug.Assert(sceneConfig.StepToGridCell.ContainsKey(firstMonsterStep));
+        NewbieGuideDisplayer.Instance.DisplayNewbieGuide(ID, sceneConfig.StepToGridCell[firstMonsterStep], GuideDirection.Up, Vector3.zero, "戳这只怪物进入战斗");
         return;
     }
 

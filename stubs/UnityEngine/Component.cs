@@ -56,6 +56,8 @@ namespace UnityEngine
                 }
             }
         }
+
+        public bool isActiveAndEnabled { get { return m_Live; } }
     }
 
     public class MonoBehaviour : Behaviour

@@ -82,8 +82,8 @@ namespace SolriVio.Client.Olympus
         public event Action<int> OnMeetEvent;
     	void OnEnable()
 	    {
-		    // On the first enable characterBehaviour is still null, so Init does not subscribe;
-		    // only RefreshCharacter and later re-enables add the handler.
+		    // On the first enable characterBehaviour is still null; Init subscribes when it runs
+		    // while enabled, and RefreshCharacter and later re-enables also add the handler.
 		    if (characterBehaviour != null) {
 			    characterBehaviour.OnTargetReached += handleGridCellCenterReached;
 		    }
@@ -98,6 +98,10 @@ namespace SolriVio.Client.Olympus
 		{
 			character = theChar;
 			characterBehaviour = character.GetComponent<CharacterBehaviour>();
+			if (characterBehaviour != null && isActiveAndEnabled) {
+				characterBehaviour.OnTargetReached -= handleGridCellCenterReached;
+				characterBehaviour.OnTargetReached += handleGridCellCenterReached;
+			}
 			currentStep = getCurrentStep();
 		}
 
@@ -164,6 +168,7 @@ namespace SolriVio.Client.Olympus
             {
                 return;
             }
+			bool picked = false;
 			foreach (var step in sceneConfig.steps) {
 				GameObject gridCell = sceneConfig.StepToGridCell[step];
 				// Matches the hit collider against each cell's hierarchy, so a tap on any child of
@@ -178,11 +183,12 @@ namespace SolriVio.Client.Olympus
 						return ;
 					}
 					targetStep = step ;
+					picked = true;
 					break ;
 				} 
 			}
 			
-			if (targetStep != -1) {
+			if (picked && targetStep != -1) {
 				if (OnTargetStepChanged != null) {
 					OnTargetStepChanged(targetStep) ;
 				}
@@ -228,7 +234,7 @@ namespace SolriVio.Client.Olympus
 		
 		public Vector3 GetCellTopCenterPosFromStep(int step)
 		{
-			var c = sceneConfig.gridCells[step].collider;
+			var c = sceneConfig.StepToGridCell[step].collider;
 			var pos = c.bounds.center;
 			// Starts at the top of the cell bounds, then casts down from one unit above onto the
 			// "Scene" layer so the point sits on the visible ground. If nothing is hit, the bounds
@@ -299,7 +305,7 @@ namespace SolriVio.Client.Olympus
 		    List<Vector3> pathPoses = new List<Vector3>();
             for (int i = 0; i < path.Count; i++)
             {
-                GameObject gridCell = sceneConfig.gridCells[path[i]];
+                GameObject gridCell = sceneConfig.StepToGridCell[path[i]];
 
                 //如果有事件，只走到事件点
                 Transform tranEvent = gridCell.transform.Find("EventStepFlag");
