@@ -44,13 +44,15 @@ namespace SolriVio.Client.Olympus
         }
 
         /// <summary>
-        /// Releases the temporary texture and destroys the camera, but does not clear cameraOb or
+        /// Releases the temporary texture and destroys the camera, and clears cameraOb and
         /// rt.
         /// </summary>
         public void Dispose()
         {
             Destroy(cameraOb);
+            cameraOb = null;
             RenderTexture.ReleaseTemporary(rt);
+            rt = null;
             model = null;
             prevModel = null;
         }
