@@ -73,7 +73,8 @@ namespace SolriVio.Client.Olympus {
             currentGuideGo = guideGos [direction];
             
             // 设置箭头下的板子的激活状态
-            GameObject boardGo = currentGuideGo.transform.Find("Compel").gameObject;
+            Transform boardTransform = currentGuideGo.transform.Find("Compel");
+            GameObject boardGo = boardTransform != null ? boardTransform.gameObject : null;
             if (boardGo != null)
             {
                 boardGo.SetActive(showBackground);
