@@ -143,10 +143,10 @@ namespace SolriVio.Client.Olympus
         private GameObject getGoAvaible(GameObject goParent, GameObject template)
         {
             GameObject goAvaible = null;
-            // The template itself can be chosen here if it is an inactive child of the parent.
+            // The template itself is never chosen here, even if it is an inactive child of the parent.
             foreach (Transform trans in goParent.transform)
             {
-                if (trans.gameObject.activeSelf == false)
+                if (trans.gameObject.activeSelf == false && trans.gameObject != template)
                 {
                     goAvaible = trans.gameObject;
                     break;
