@@ -272,8 +272,8 @@ namespace SolriVio.RoundCombat
 
 			//计算移动方向上和矩形的交点
 			List<PointF> outPoint = new List<PointF>();
-			// This rectangle starts at (0,0), while InBattlefieldRange uses a centred field. The
-			// clipped point is still filtered by InBattlefieldRange below.
+			// Rect takes its centre, so this rectangle is centred on the origin, matching
+			// InBattlefieldRange. The clipped point is still filtered by InBattlefieldRange below.
 			Rect battlefieldRect = new Rect(0.0f, 0.0f, BattlefieldWidth, BattlefieldHeight);
 			if (GeometryHelper.LineIntersectRectangle(srcPos, expectDstPos, battlefieldRect, outPoint))
 				expectDstPos = outPoint[0];

@@ -164,8 +164,8 @@ namespace SolriVio.Client.Olympus
 			
 			goArrowLeft.SetActive(CurrentMissionSection > 1);
 
-			// The right arrow stops at the section of MaxEliteMission, which is narrower than the
-			// unlocked bound used for stages.
+			// The right arrow stops at the section of MaxEliteMission, which is never below the
+			// section of the unlocked bound used for stages (that bound is capped by it).
 			int maxMissionSection = getMissionSection(currentChar.MaxEliteMission);
 			goArrowRight.SetActive(CurrentMissionSection < maxMissionSection);
 		}
