@@ -30,7 +30,7 @@ namespace SolriVio.Message
 
             string UID = MessageCore.UnpackASCIIString(data, ref offset);
             string name = MessageCore.UnpackUTF8String(data, ref offset);
-            uint surfaceIndex = BitConverter.ToUInt32(data, offset);
+            uint surface = BitConverter.ToUInt32(data, offset);
             offset += 4;
             uint honorLv = BitConverter.ToUInt32(data, offset);
             offset += 4;
@@ -49,8 +49,7 @@ namespace SolriVio.Message
             float rotW = BitConverter.ToSingle(data, offset);
             offset += 4;
 
-            // surfaceIndex here is the surface value written by Build.
-            return new object[] { UID, name, surfaceIndex, honorLv, posX, posY, posZ, rotX, rotY, rotZ, rotW };
+            return new object[] { UID, name, surface, honorLv, posX, posY, posZ, rotX, rotY, rotZ, rotW };
         }
     }
 

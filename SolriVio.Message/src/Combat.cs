@@ -367,8 +367,7 @@ namespace SolriVio.Message
 			int hallowPowerLv = BitConverter.ToInt32( data, index );
 			index += 4;			
 
-			// The value read as level is the one written as starLevel.
-			int level = BitConverter.ToInt32( data, index );
+			int starLevel = BitConverter.ToInt32( data, index );
 			index += 4;			
 			
 			int formation = BitConverter.ToInt32( data, index );
@@ -379,7 +378,7 @@ namespace SolriVio.Message
 			float[] pos = new float[(data.Length - index)/4];
 			Buffer.BlockCopy( data, index, pos, 0, data.Length - index );
 
-			return new object[] { sourceUID, name, camp, combatantType, isBoss, surface, hp, maxHp, rage, maxRage, hallowPowerLv, level, formation, pos };
+			return new object[] { sourceUID, name, camp, combatantType, isBoss, surface, hp, maxHp, rage, maxRage, hallowPowerLv, starLevel, formation, pos };
 		}
 	}
 

@@ -20,9 +20,9 @@ namespace SolriVio.Message
         public static object[] Unpack(byte[] data)
         {
             int position = 0;
-            // The value read is the goddess id Build wrote, though the local is named nodeLevel.
-            int nodeLevel = BitConverter.ToInt32(data, 0); position += Message.MessageCore.kInt32Size;
-            return new object[] { nodeLevel };
+            // Reads the 4-byte goddess id from offset 0.
+            int goddessID = BitConverter.ToInt32(data, 0); position += Message.MessageCore.kInt32Size;
+            return new object[] { goddessID };
         }
     }
 }

@@ -225,8 +225,7 @@ namespace SolriVio.Message
 	}
 
 	/// <summary>
-	/// Build names its int sanctuaryPoint and Unpack names it templateID, but both are the same
-	/// single int at offset 0.
+	/// Payload: the sanctuary points as a single int at offset 0.
 	/// </summary>
 	public static class RecieveSanctuaryRankReward
 	{
@@ -245,9 +244,9 @@ namespace SolriVio.Message
 		public static object[] Unpack( byte[] data )
 		{
 			int index = 0;
-			int templateID = BitConverter.ToInt32( data, index );
+			int sanctuaryPoint = BitConverter.ToInt32( data, index );
 
-			return new object[] { templateID };
+			return new object[] { sanctuaryPoint };
 		}		
 	}
 

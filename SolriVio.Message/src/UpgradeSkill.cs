@@ -17,10 +17,9 @@ namespace SolriVio.Message
         public static object[] Unpack(byte[] data)
         {
             int offset = 0;
-            // The local is named divinity but holds the skill id written by Build.
-            int divinity = BitConverter.ToInt32(data, offset);
+            int skillID = BitConverter.ToInt32(data, offset);
             offset += 4;
-            return new object[] { divinity };
+            return new object[] { skillID };
         }
     }
 
