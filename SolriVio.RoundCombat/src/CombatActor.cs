@@ -1586,8 +1586,8 @@ namespace SolriVio.RoundCombat
                     PointF chosenPos = new PointF();
                     // If no valid position within range is found, the action is dropped without
                     // spending rage.
-                    bool need = ChooseNearestAttackPos(firstTarget, ref chosenPos);
-                    if (!need)
+                    bool found = ChooseNearestAttackPos(firstTarget, ref chosenPos);
+                    if (!found)
                     {
                         return;
                     }
@@ -1812,10 +1812,10 @@ namespace SolriVio.RoundCombat
                     continue;
                 }
                 float dis = PointF.SqrDistance(actor.Position, dummyPos);
-                // Despite its name, this value is not squared; it is squared in the comparison
-                // below. Dead actors and the actor itself never block a cell.
-                float sqrMinSafeDis = actor.ModelRadius + ModelRadius;
-                if (dis < sqrMinSafeDis * sqrMinSafeDis)
+                // The safe distance is squared in the comparison below. Dead actors and the actor
+                // itself never block a cell.
+                float minSafeDis = actor.ModelRadius + ModelRadius;
+                if (dis < minSafeDis * minSafeDis)
                 {
                     overlaped = true;
                     break;
