@@ -43,7 +43,7 @@ namespace SolriVio.RoundCombat
             
         }
 
-        protected virtual bool handleFixReceivedDamage(ref int damage, string targetUID)
+        protected virtual bool handleFixReceivedDamage(ref int damage, string sourceUID)
         {
             // Excess passes through and empties the pool: pool 50 against 80 damage leaves 30
             // damage and pool 0. Pool 50 against 20 leaves pool 30 and damage 0.

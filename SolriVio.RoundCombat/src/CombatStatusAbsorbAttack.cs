@@ -29,9 +29,9 @@ namespace SolriVio.RoundCombat
             
         }
 
-        protected override bool handleFixReceivedDamage(ref int damage, string targetUID)
+        protected override bool handleFixReceivedDamage(ref int damage, string sourceUID)
         {
-            CombatActor target = owner.CombatOb.GetCombatActor(targetUID);
+            CombatActor attacker = owner.CombatOb.GetCombatActor(sourceUID);
             List<string> abilities = new List<string>(owner.Abilities);
             // Returning true without calling the base leaves the damage and the pool unchanged.
             if (abilities.Contains("PhysicalImmune"))
@@ -39,11 +39,11 @@ namespace SolriVio.RoundCombat
                 return true;
             }
             // Magic attackers pass through without draining the pool.
-            if (target.AttackType == Base.AttackType.MagicAttack)
+            if (attacker.AttackType == Base.AttackType.MagicAttack)
             {
                 return true;
             }
-            return base.handleFixReceivedDamage(ref damage, targetUID);
+            return base.handleFixReceivedDamage(ref damage, sourceUID);
         }
 
         protected override void handleRoundEnded(int round)

@@ -30,7 +30,7 @@ namespace SolriVio.RoundCombat
 
         }
 
-        protected override bool handleFixReceivedDamage(ref int damage, string targetUID)
+        protected override bool handleFixReceivedDamage(ref int damage, string sourceUID)
         {
             List<string> abilities = new List<string>(owner.Abilities);
             // When the owner is immune to the attack's type, the pool is left untouched.
@@ -42,7 +42,7 @@ namespace SolriVio.RoundCombat
             {
                 return true;
             }
-            return base.handleFixReceivedDamage(ref damage, targetUID);
+            return base.handleFixReceivedDamage(ref damage, sourceUID);
         }
 
         protected override void handleRoundEnded(int round)

@@ -27,20 +27,20 @@ namespace SolriVio.RoundCombat
         {
         }
 
-        protected override bool handleFixReceivedDamage(ref int damage, string targetUID)
+        protected override bool handleFixReceivedDamage(ref int damage, string sourceUID)
         {
-            CombatActor target = owner.CombatOb.GetCombatActor(targetUID);
+            CombatActor attacker = owner.CombatOb.GetCombatActor(sourceUID);
             List<string> abilities = new List<string>(owner.Abilities);
             if (abilities.Contains("MagicImmune"))
             {
                 return true;
             }
             // Physical attackers pass through without draining the pool.
-            if (target.AttackType == Base.AttackType.PhysicalAttack)
+            if (attacker.AttackType == Base.AttackType.PhysicalAttack)
             {
                 return true;
             }
-            return base.handleFixReceivedDamage(ref damage, targetUID);
+            return base.handleFixReceivedDamage(ref damage, sourceUID);
         }
 
         protected override void handleRoundEnded(int round)

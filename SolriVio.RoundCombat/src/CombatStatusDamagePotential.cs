@@ -36,12 +36,11 @@ namespace SolriVio.RoundCombat
         {
         }
 
-        bool HandleFixAppliedDamage(ref int damage, string sourceUID, int skillID)
+        bool HandleFixAppliedDamage(ref int damage, string targetUID, int skillID)
         {
-            // The second argument is the target of the applied damage, so the target's Hp sets the
-            // bonus.
-            var source = owner.CombatOb.GetCombatActor(sourceUID);
-            float hpRate = (float)source.Hp / (float)source.MaxHp * 100;
+            // The target's Hp sets the bonus.
+            var target = owner.CombatOb.GetCombatActor(targetUID);
+            float hpRate = (float)target.Hp / (float)target.MaxHp * 100;
             // Example: target at 25/100 Hp gives rateFix 75; with EffectValue 3, damage rises by
             // 225.
             int rateFix = 100 - (int)hpRate;
