@@ -12,7 +12,7 @@ namespace SolriVio.RoundCombat
     public class CombatStatusDecreaseMagicDef : CombatStatus
     {
         // 魔防减少数值
-        private int magicDefIncrease;
+        private int magicDefDecrease;
 
         /// <summary>
         /// 构造函数
@@ -22,7 +22,7 @@ namespace SolriVio.RoundCombat
             : base(statusInfo, owner)
         {
             // Throws if "EffectValue" is missing.
-            magicDefIncrease = Convert.ToInt32(statusInfo["EffectValue"]);
+            magicDefDecrease = Convert.ToInt32(statusInfo["EffectValue"]);
 
             owner.ExtraMagicDefRefreshers += refreshExtraMagicDefense;
             // Defence is recalculated at once after hooking, so the drop takes effect immediately.
@@ -77,7 +77,7 @@ namespace SolriVio.RoundCombat
         private int refreshExtraMagicDefense()
         {
             // Negated, so a positive EffectValue lowers magic defence.
-            return -magicDefIncrease;
+            return -magicDefDecrease;
         }
         #endregion
     }
