@@ -33,12 +33,12 @@ namespace SolriVio.RoundCombat
         {
             // Needs a Damage effect on the same skill; without one nothing is healed and no
             // message is sent.
-            SkillEffectDamage document = skill.GetSkillEffect("Damage") as SkillEffectDamage;
-            if (document == null)
+            SkillEffectDamage damageEffect = skill.GetSkillEffect("Damage") as SkillEffectDamage;
+            if (damageEffect == null)
             {
                 return;
             }
-            int totalDamage = document.TotalDamage;
+            int totalDamage = damageEffect.TotalDamage;
 
             // Example: total damage 500 with BloodRate 20 heals 100; the fraction is truncated.
             int value = (int)(totalDamage * bloodRate * 0.01f);
