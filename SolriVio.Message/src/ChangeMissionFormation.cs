@@ -30,7 +30,7 @@ namespace SolriVio.Message
 
                 Buffer.BlockCopy(new byte[] { (byte)formationChangeInfo[heroUID] },
                     0, buffer, currentLength, 1);
-                currentLength += (int)1;
+                currentLength += 1;
             }
             return MessageCore.Instance.BuildWithCode(typeof(ChangeMissionFormation), buffer);
         }
@@ -141,7 +141,7 @@ namespace SolriVio.Message
 
                 Buffer.BlockCopy(new byte[] { (byte)heroFormation[heroUID] },
                     0, buffer, currentLength, 1);
-                currentLength += (int)1;
+                currentLength += 1;
             }
             return MessageCore.Instance.BuildWithCode(typeof(FormationForPVPGuard), buffer);
         }
@@ -192,7 +192,7 @@ namespace SolriVio.Message
 
                 Buffer.BlockCopy(new byte[] { (byte)formationChangeInfo[heroUID] },
                     0, buffer, currentLength, 1);
-                currentLength += (int)1;
+                currentLength += 1;
             }
             return MessageCore.Instance.BuildWithCode(typeof(ChangePVPGuardFormation), buffer);
         }
@@ -602,7 +602,7 @@ namespace SolriVio.Message
 
                 Buffer.BlockCopy(new byte[] { (byte)heroFormation[heroUID] },
                     0, buffer, currentLength, 1);
-                currentLength += (int)1;
+                currentLength += 1;
             }
             return MessageCore.Instance.BuildWithCode(typeof(PVPOpponentFormationInfo), buffer);
         }

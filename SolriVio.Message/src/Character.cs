@@ -157,7 +157,7 @@ namespace SolriVio.Message
             // order.
             foreach (KeyValuePair<byte, object> pair in items)
             {
-                Buffer.BlockCopy(new byte[] { (byte)pair.Key }, 0, data, dataIndex, 1);
+                Buffer.BlockCopy(new byte[] { pair.Key }, 0, data, dataIndex, 1);
                 dataIndex += 1;
                 dataIndex = MessageCore.BuildValueObject(pair.Value, data, dataIndex);
             }

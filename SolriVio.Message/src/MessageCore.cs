@@ -761,7 +761,7 @@ namespace SolriVio.Message
                 Buffer.BlockCopy(new byte[] { key }, 0, buffer, index, 1);
                 index++;
 
-                int value = (int)kvp.Value;
+                int value = kvp.Value;
 
                 Buffer.BlockCopy(new int[] { value }, 0, buffer, index, 4);
 
