@@ -53,7 +53,7 @@ namespace SolriVio.RoundCombat
                 return;
             }
             // 执行光环
-            DoAction(AuraSkill, (List<CombatActor>)null, true, (Action)null);
+            DoAction(AuraSkill, null, true, null);
         }
 
         /// <summary>
