@@ -1849,7 +1849,7 @@ namespace SolriVio.Base
             {
                 // This spreads the money ±10% around the linear mean. Next's upper bound is
                 // exclusive, so the +1 makes m + range a possible result.
-                int m = 20000 + ((int)index - 1) * 4480;
+                int m = 20000 + (index - 1) * 4480;
                 int range = (int)(m * 0.1f);
                 return Utils.GetRandom().Next(m - range, m + range + 1);
             }
