@@ -28,8 +28,7 @@ namespace SolriVio.RoundCombat
 			//给定技能源不为空
 			if (source != null)
 			{
-				int sourceNormalAttack = source.NormalAttack;
-				damage = Formulas.CalcStatusOverTimeDamage(source.Level, sourceNormalAttack, owner.Defense, effectValue);
+				damage = Formulas.CalcStatusOverTimeDamage(source.Level, source.NormalAttack, owner.Defense, effectValue);
 			}
 			//不同的tigger对应的事件不同
 			owner.ActionStarted += handleActionStarted;

@@ -131,8 +131,7 @@ namespace SolriVio.RoundCombat
 				combatActors.Add(actor.UID, actor);
 
 				//给定出战对象初始位置
-				PointF initialPos = actor.InitialPos;
-				actor.MoveTo(initialPos);
+				actor.MoveTo(actor.InitialPos);
 
 				// A goddess is kept apart from the hero lists, so she never counts toward death
 				// counts, win checks or aura targets. If a side has several goddesses, the last
@@ -150,8 +149,7 @@ namespace SolriVio.RoundCombat
 				combatActors.Add(defender.UID, defender);
 
 				//确定出战对象初始位置
-				PointF initialPos = defender.InitialPos;
-				defender.MoveTo(initialPos);
+				defender.MoveTo(defender.InitialPos);
 
 				if(defender.CombatantType == CombatantType.Goddess)
 				{
