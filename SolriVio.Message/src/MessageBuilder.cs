@@ -980,7 +980,7 @@ namespace SolriVio.Message
 
 			// For any type other than 2 only two bytes are expected. Name, level and force default
 			// to an empty string and zeros, so callers always get five elements.
-			if (ownerType != 2)
+			if (ownerType != (int)SlaveOwnerType.Others)
 			{
 				return new object[] { slaveIndex, ownerType, string.Empty, 0, 0 };
 			}
@@ -1086,7 +1086,7 @@ namespace SolriVio.Message
 
 			// Same branching as CandidateSlaveOwnerAttribute: only type 2 carries name, level and
 			// force.
-			if (ownerType != 2)
+			if (ownerType != (int)SlaveOwnerType.Others)
 			{
 				return new object[] { slaveIndex, ownerType, string.Empty, 0, 0 };
 			}
