@@ -54,7 +54,7 @@ namespace SolriVio.Base
             else if (n < 40)
             {
                 // For n from 23 through 39, n = 23 gives 160*529 - 29900 + 2000 = 56740. The first
-                // branch at n = 22 gives 109*784 - 1451*28 + 5536 = 50368, so the curve jumps up
+                // branch at n = 22 gives 109*784 - 1451*28 + 5536 = 50364, so the curve jumps up
                 // at the boundary.
                 return (int)(160 * Math.Pow(n, 2) - 1300 * n + 2000);
             }
@@ -643,13 +643,12 @@ namespace SolriVio.Base
             // The base polynomial is evaluated at level + 4.
             int lv2 = level + 4;
 
-            // This is a quadratic in lv2 multiplied by four scaling factors close to 1, one of
-            // them squared.
+            // This is a quadratic in lv2 multiplied by three scaling factors, the first of them
+            // squared.
             double f1 = (100 + (lv2 - 1.0) * lv2 * 10) * ((lv2 + 100) / 100.0) * ((lv2 + 100) / 100.0) * ((lv2 + 300) / 100.0) * ((lv2 + 20) / 100.0);
             double t1 = 0.193 + 0.007 * (level);
-            // This quadratic multiplier replaces the linear t1 above level 27. The two are close
-            // at the boundary: at level 28, t1 would be 0.389 and t2 is about 0.472 - 0.42 + 0.6 =
-            // 0.4315.
+            // This quadratic multiplier replaces the linear t1 above level 27. At level 28, t1
+            // would be 0.389 and t2 is about -0.172 + 1.064 - 0.42 = 0.472.
             double t2 = ((-0.00022) * (level * level)) + (0.038 * level) - 0.42;
             if (level <= 27)
             {
@@ -1170,8 +1169,8 @@ namespace SolriVio.Base
             else if (ranking >= 205 && ranking <= 224)
             {
                 // The offset ramps linearly from 1 up toward the next flat band: 205 gives 1 and
-                // 224 gives 4.8, which rounds to 5. The ramps that follow work the same way, each
-                // starting 5 ranks above its hundred-mark.
+                // 224 gives 4.8, which rounds to 5. The ramps that follow work the same way from
+                // 500, 1000, 2000 and 5000, each starting at the value of the flat band before it.
                 return CalcRoundedInteger((ranking - 200) / 5.0F);
             }
             else if (ranking >= 225 && ranking <= 524)
@@ -1277,7 +1276,8 @@ namespace SolriVio.Base
             if (characterLevel <= 10)
             {
                 // Base experience is flat up to level 10, adds 50 per level up to 42, and adds 150
-                // per level from 43. The two higher formulas meet: level 43 gives 3800 in each.
+                // per level from 43. The two higher formulas do not meet: level 42 gives 3550 and
+                // level 43 gives 3800.
                 baseExpForOwner = 1950;
             }
             else if (characterLevel < 43)
@@ -2032,12 +2032,12 @@ namespace SolriVio.Base
             }
             if (rank <= 7)
             {
-                //52,50,48,46,44,42,40
+                //50,48,46,44,42,40,38
                 return 52 - rank * 2;
             }
             else if(rank <= 10)
             {
-                //38,37,36,35
+                //37,36,35
                 return 38 - (rank - 7);
             }
             else if(rank <=50)
@@ -2199,8 +2199,8 @@ namespace SolriVio.Base
         private static int getCeilingInteger(int num, int mod)
         {
             // This rounds up to a multiple of mod, not to hundreds. For example 41 with mod 5
-            // gives 45, and 40 stays 40. A num of 0 or below gives 0 or less, because integer
-            // division truncates toward zero.
+            // gives 45, and 40 stays 40. Because integer division truncates toward zero, a num
+            // from 2 - mod up to 0 gives mod, so 0 with mod 5 gives 5.
             return ((num - 1) / mod + 1) * mod;
         }
         
