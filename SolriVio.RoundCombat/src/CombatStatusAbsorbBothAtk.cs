@@ -33,7 +33,9 @@ namespace SolriVio.RoundCombat
         protected override bool handleFixReceivedDamage(ref int damage, string sourceUID)
         {
             List<string> abilities = new List<string>(owner.Abilities);
-            // When the owner is immune to the attack's type, the pool is left untouched.
+            // The attack type checked is that of the status's source (the actor who applied the
+            // barrier), not the attacker's; when the owner is immune to it, the pool is left
+            // untouched.
             if (abilities.Contains("PhysicalImmune") && source.AttackType == Base.AttackType.PhysicalAttack)
             {
                 return true;

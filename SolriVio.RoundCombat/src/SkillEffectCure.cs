@@ -53,7 +53,7 @@ namespace SolriVio.RoundCombat
             // 3. 应用治疗
             foreach (CombatActor target in targets)
             {
-                // Add on line 492 throws on a duplicate UID, so each target appears once here.
+                // The Add above throws on a duplicate UID, so each target appears once here.
                 target.ReceiveCure(cureInfo[target.UID]);
             }
         }

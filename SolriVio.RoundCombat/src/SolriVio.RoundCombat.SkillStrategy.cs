@@ -299,8 +299,8 @@ namespace SolriVio.RoundCombat
 
         private static List<CombatActor> chooseRandomTargetsExceptSelf(CombatActor actor, int range)
         {
-            // Enemies and teammates are pooled together. GetAliveTeammates(false) presumably
-            // leaves out the actor, matching the method name.
+            // Enemies and teammates are pooled together. GetAliveTeammates(false) leaves out the
+            // actor, matching the method name.
             List<CombatActor> nearEnemies = new List<CombatActor>(actor.GetAttackableEnemies());
             nearEnemies.AddRange(actor.GetAliveTeammates(false));
 

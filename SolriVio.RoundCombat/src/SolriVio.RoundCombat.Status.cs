@@ -146,8 +146,8 @@ namespace SolriVio.RoundCombat
     }
 
     /// <summary>
-    /// Registers no hooks and does nothing on apply. Its only effect is being present, for example
-    /// to the Frantic targeting strategy.
+    /// Registers no hooks and does nothing on apply. Its only effect is being present (CheckStatus
+    /// and GetBuffNames see it); the FranticFirst targeting strategy ranks by rage, not by it.
     /// </summary>
     public class CombatStatusFrantic : CombatStatus
     {
