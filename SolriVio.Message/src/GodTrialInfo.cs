@@ -8,7 +8,7 @@ namespace SolriVio.Message {
             int offset = 0;
             Buffer.BlockCopy(new int[] { challenge, damage, goddessId }, 0, data, offset, 12);
             offset += 12;
-            // The bool comes last on the wire, even though it is the last parameter too.
+            // The bool comes last on the wire, as it does in the parameter list.
             Buffer.BlockCopy(new bool[] { isFirstChallenge }, 0, data, offset, 1);
 
             return MessageCore.Instance.BuildWithCode(typeof(GodTrialInfo), data);

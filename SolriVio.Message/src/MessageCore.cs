@@ -912,9 +912,9 @@ namespace SolriVio.Message
 
                 writer.Flush();
 
-                // GetBuffer returns the stream's whole internal array, which can be longer than
-                // the 2-byte code plus the data. The bytes past the written length are unused
-                // capacity.
+                // GetBuffer returns the stream's whole internal array. Its capacity was set to
+                // exactly the 2-byte code plus the data and nothing more is written, so the array
+                // holds the message and no unused bytes.
                 return stream.GetBuffer();
             }
 

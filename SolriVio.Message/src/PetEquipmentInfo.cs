@@ -3,8 +3,8 @@ using System;
 namespace SolriVio.Message
 {
     /// <summary>
-    /// Layout: pet UID, 1-byte type, equipment UID, 4-byte id, 1-byte level; two variable-length
-    /// strings precede the fixed fields.
+    /// Layout: pet UID, 1-byte type, equipment UID, 4-byte id, 1-byte level; the type byte sits
+    /// between the two variable-length strings.
     /// </summary>
     public static class PetEquipmentInfo
     {
