@@ -11,7 +11,7 @@ namespace SolriVio.Client
     /// </summary>
     public partial class Character : SimpleCharacter, IDisposable
     {
-        private bool pq;
+        private bool isStepRewardTakenForTask;
         /// <summary>
         /// Whether the step reward of the current task has already been taken; only this class can
         /// change it.
@@ -20,11 +20,11 @@ namespace SolriVio.Client
         {
             get
             {
-                return pq;
+                return isStepRewardTakenForTask;
             }
             private set
             {
-                pq = value;
+                isStepRewardTakenForTask = value;
             }
         }
 
@@ -48,53 +48,53 @@ namespace SolriVio.Client
         #endregion
         #region
 
-        private Equipment pr;
+        private Equipment armour;
         /// <summary>
         /// Each worn slot may be null when nothing is equipped there; readers should check before
         /// use. Assignments happen inside this class and are announced through OnEquipmentAssigned.
         /// </summary>
         public Equipment Armour
         {
-            get { return pr; }
-            private set { pr = value; }
+            get { return armour; }
+            private set { armour = value; }
         }
 
-        private Equipment ps;
+        private Equipment helmet;
         public Equipment Helmet
         {
-            get { return ps; }
-            private set { ps = value; }
+            get { return helmet; }
+            private set { helmet = value; }
         }
 
-        private Equipment pt;
+        private Equipment gloves;
         public Equipment Gloves
         {
-            get { return pt; }
-            private set { pt = value; }
+            get { return gloves; }
+            private set { gloves = value; }
         }
 
-        private Equipment pu;
+        private Equipment boots;
         public Equipment Boots
         {
-            get { return pu; }
-            private set { pu = value; }
+            get { return boots; }
+            private set { boots = value; }
         }
 
-        private Equipment pv;
+        private Equipment _weapon;
         public Equipment Weapon
         {
-            get { return pv; }
-            private set { pv = value; }
+            get { return _weapon; }
+            private set { _weapon = value; }
         }
 
-        private Equipment pw;
+        private Equipment ring;
         public Equipment Ring
         {
-            get { return pw; }
-            private set { pw = value; }
+            get { return ring; }
+            private set { ring = value; }
         }
 
-        private EquipmentUpgradeType px;
+        private EquipmentUpgradeType equipmentUpgradeType;
         /// <summary>
         /// Current upgrade mode for equipment; changes are signalled through the private
         /// onCharacterEquipmentUpgradeTypeChanged event, so outside code cannot subscribe to them
@@ -102,8 +102,8 @@ namespace SolriVio.Client
         /// </summary>
         public EquipmentUpgradeType EquipmentUpgradeType
         {
-            get { return px; }
-            private set { px = value; }
+            get { return equipmentUpgradeType; }
+            private set { equipmentUpgradeType = value; }
         }
 
         public int EquipmentHp
@@ -154,130 +154,130 @@ namespace SolriVio.Client
 
         #region Arena
 
-        private int py;
+        private int ranking;
         /// <summary>
         /// Current arena rank; OnRankingChanged accompanies changes. RankingForReward is kept apart
         /// because the rank used for rewards can differ from the live rank.
         /// </summary>
         public int Ranking
         {
-            get { return py; }
-            private set { py = value; }
+            get { return ranking; }
+            private set { ranking = value; }
         }
 
-        private int pz;
+        private int rankingForReward;
         public int RankingForReward
         {
-            get { return pz; }
-            private set { pz = value; }
+            get { return rankingForReward; }
+            private set { rankingForReward = value; }
         }
 
-        private Guard qa;
+        private Guard arenaGuard;
         public Guard ArenaGuard
         {
-            get { return qa; }
-            private set { qa = value; }
+            get { return arenaGuard; }
+            private set { arenaGuard = value; }
         }
 
-        private int qb;
+        private int arenaChallengeTimes;
         public int ArenaChallengeTimes
         {
-            get { return qb; }
+            get { return arenaChallengeTimes; }
             private set
             {
-                qb = value;
+                arenaChallengeTimes = value;
             }
         }
 
-        private ChallengeCharacter[] qc;
+        private ChallengeCharacter[] arenaOpponents;
         /// <summary>
         /// Opponent list for the arena; a whole-list replacement raises OnArenaOpponentsReset, a
         /// single slot change raises OnArenaOpponentChanged with the slot index.
         /// </summary>
         public ChallengeCharacter[] ArenaOpponents
         {
-            get { return qc; }
-            private set { qc = value; }
+            get { return arenaOpponents; }
+            private set { arenaOpponents = value; }
         }
 
-        private bool qd;
+        private bool isInArenaCooling;
         public bool IsInArenaCooling
         {
-            get { return qd; }
-            private set { qd = value; }
+            get { return isInArenaCooling; }
+            private set { isInArenaCooling = value; }
         }
 
-        private TimeSpan qe;
+        private TimeSpan arenaCoolingDuration;
         /// <summary>
         /// Remaining arena cooldown; meaningful only while IsInArenaCooling is true.
         /// </summary>
         public TimeSpan ArenaCoolingDuration
         {
-            get { return qe; }
-            private set { qe = value; }
+            get { return arenaCoolingDuration; }
+            private set { arenaCoolingDuration = value; }
         }
 
-        private bool qf;
+        private bool canChallengeInArena;
         public bool CanChallengeInArena
         {
-            get { return qf; }
-            private set { qf = value; }
+            get { return canChallengeInArena; }
+            private set { canChallengeInArena = value; }
         }
 
-        private int qg;
+        private int buyArenaChallengeTimeNeedGem;
         public int BuyArenaChallengeTimeNeedGem
         {
-            get { return qg; }
+            get { return buyArenaChallengeTimeNeedGem; }
             private set
             {
-                qg = value;
+                buyArenaChallengeTimeNeedGem = value;
             }
         }
 
-        private bool qh;
+        private bool isArenaRankRewardRecieved;
         public bool IsArenaRankRewardRecieved
         {
-            get { return qh; }
+            get { return isArenaRankRewardRecieved; }
             private set
             {
-                qh = value;
+                isArenaRankRewardRecieved = value;
             }
         }
 
-        private TimeSpan qi;
+        private TimeSpan recieveRewardDeltaTime;
         public TimeSpan RecieveRewardDeltaTime
         {
-            get { return qi; }
+            get { return recieveRewardDeltaTime; }
             private set
             {
-                qi = value;
+                recieveRewardDeltaTime = value;
             }
         }
 
-        private TimeSpan qj;
+        private TimeSpan recieveRewardTimeForClient;
         /// <summary>
         /// Reward time kept for the client side, distinct from the server-sent delta in
         /// RecieveRewardDeltaTime.
         /// </summary>
         public TimeSpan RecieveRewardTimeForClient
         {
-            get { return qj; }
+            get { return recieveRewardTimeForClient; }
             private set
             {
-                qj = value;
+                recieveRewardTimeForClient = value;
             }
         }
 
-        private int qk;
+        private int arenaWinningStreak;
         public int ArenaWinningStreak
         {
             get
             {
-                return qk;
+                return arenaWinningStreak;
             }
             private set
             {
-                qk = value;
+                arenaWinningStreak = value;
             }
         }
         #endregion
@@ -301,7 +301,7 @@ namespace SolriVio.Client
         public event Action OnArenaWinningStreakChanged;
         #endregion
         #region Conjure
-        private int ql;
+        private int commonConjureFreeTimes;
         /// <summary>
         /// Remaining free common summons; IsCommonConjureFree and CanConjureFreely are stored
         /// flags, not derived from this count, so they must be kept in step with it when set.
@@ -310,142 +310,142 @@ namespace SolriVio.Client
         {
             get
             {
-                return ql;
+                return commonConjureFreeTimes;
             }
             private set
             {
-                ql = value;
+                commonConjureFreeTimes = value;
             }
         }
 
-        private bool qm;
+        private bool isInCommonConjureCooling;
         public bool IsInCommonConjureCooling
         {
             get
             {
-                return qm;
+                return isInCommonConjureCooling;
             }
             private set
             {
-                qm = value;
+                isInCommonConjureCooling = value;
             }
         }
 
-        private bool qn;
+        private bool isInGemConjureCooling;
         public bool IsInGemConjureCooling
         {
             get
             {
-                return qn;
+                return isInGemConjureCooling;
             }
             private set
             {
-                qn = value;
+                isInGemConjureCooling = value;
             }
         }
 
-        private TimeSpan qo;
+        private TimeSpan commonConjureCoolingDuration;
         public TimeSpan CommonConjureCoolingDuration
         {
             get
             {
-                return qo;
+                return commonConjureCoolingDuration;
             }
             private set
             {
-                qo = value;
+                commonConjureCoolingDuration = value;
             }
         }
 
-        private TimeSpan qp;
+        private TimeSpan gemConjureCoolingDuration;
         public TimeSpan GemConjureCoolingDuration
         {
             get
             {
-                return qp;
+                return gemConjureCoolingDuration;
             }
             private set
             {
-                qp = value;
+                gemConjureCoolingDuration = value;
             }
         }
 
-        private bool qq;
+        private bool isCommonConjureFree;
         public bool IsCommonConjureFree
         {
             get
             {
-                return qq;
+                return isCommonConjureFree;
             }
             private set
             {
-                qq = value;
+                isCommonConjureFree = value;
             }
         }
 
-        private bool qr;
+        private bool isGemConjureFree;
         public bool IsGemConjureFree
         {
             get
             {
-                return qr;
+                return isGemConjureFree;
             }
             private set
             {
-                qr = value;
+                isGemConjureFree = value;
             }
         }
 
-        private bool qs;
+        private bool canConjureFreely;
         public bool CanConjureFreely
         {
             get
             {
-                return qs;
+                return canConjureFreely;
             }
             private set
             {
-                qs = value;
+                canConjureFreely = value;
             }
         }
 
-        private int qt;
+        private int commonConjureTimes;
         public int CommonConjureTimes
         {
             get
             {
-                return qt;
+                return commonConjureTimes;
             }
             private set
             {
-                qt = value;
+                commonConjureTimes = value;
             }
         }
 
-        private int qu;
+        private int gemConjureTimes;
         public int GemConjureTimes
         {
             get
             {
-                return qu;
+                return gemConjureTimes;
             }
             private set
             {
-                qu = value;
+                gemConjureTimes = value;
             }
         }
 
-        private List<ConjureOutputBase> qv;
+        private List<ConjureOutputBase> conjureRewardList;
         /// <summary>
         /// Items produced by the latest summon; OnTenConjureFinished hands the same type of list to
         /// listeners for a batch summon.
         /// </summary>
         public List<ConjureOutputBase> ConjureRewardList
         {
-            get { return qv; }
+            get { return conjureRewardList; }
             private set
             {
-                qv = value;
+                conjureRewardList = value;
             }
         }
 
@@ -469,101 +469,101 @@ namespace SolriVio.Client
         #endregion
 
         #region Expedition
-        private int qw;
+        private int maxExpedition;
         public int MaxExpedition
         {
-            get { return qw; }
+            get { return maxExpedition; }
             private set
             {
-                qw = value;
+                maxExpedition = value;
             }
         }
 
-        private int qx;
+        private int maxRewardedExpedition;
         /// <summary>
         /// Highest expedition whose reward was taken; MaxExpedition is the highest reached, so the
         /// two differ while rewards are pending.
         /// </summary>
         public int MaxRewardedExpedition
         {
-            get { return qx; }
+            get { return maxRewardedExpedition; }
             private set
             {
-                qx = value;
+                maxRewardedExpedition = value;
             }
         }
 
-        private bool qy;
+        private bool canStartExpedition;
         public bool CanStartExpedition
         {
-            get { return qy; }
+            get { return canStartExpedition; }
             private set
             {
-                qy = value;
+                canStartExpedition = value;
             }
         }
 
-        private bool qz;
+        private bool canHarvestExpeditionReward;
         public bool CanHarvestExpeditionReward
         {
-            get { return qz; }
+            get { return canHarvestExpeditionReward; }
             private set
             {
-                qz = value;
+                canHarvestExpeditionReward = value;
             }
         }
 
-        private int ra;
+        private int currentExpedition;
         public int CurrentExpedition
         {
-            get { return ra; }
+            get { return currentExpedition; }
             private set
             {
-                ra = value;
+                currentExpedition = value;
             }
         }
 
-        private string rb;
+        private string currentExpeditionMap;
         public string CurrentExpeditionMap
         {
-            get { return rb; }
+            get { return currentExpeditionMap; }
             private set
             {
-                rb = value;
+                currentExpeditionMap = value;
             }
         }
 
-        private int rc;
+        private int currentExpeditionStep;
         public int CurrentExpeditionStep
         {
-            get { return rc; }
+            get { return currentExpeditionStep; }
             private set
             {
-                rc = value;
+                currentExpeditionStep = value;
             }
         }
 
-        private int rd;
+        private int maxRewardedExpeditionStep;
         public int MaxRewardedExpeditionStep
         {
-            get { return rd; }
+            get { return maxRewardedExpeditionStep; }
             private set
             {
-                rd = value;
+                maxRewardedExpeditionStep = value;
             }
         }
 
-        private int[] re;
+        private int[] occupiedExpeditionSteps;
         /// <summary>
         /// Step indices already occupied on the current expedition map; may be null before data
         /// arrives. OnOccupiedExpeditionStepsChanged signals replacement.
         /// </summary>
         public int[] OccupiedExpeditionSteps
         {
-            get { return re; }
+            get { return occupiedExpeditionSteps; }
             private set
             {
-                re = value;
+                occupiedExpeditionSteps = value;
             }
         }
 
@@ -579,80 +579,80 @@ namespace SolriVio.Client
         #endregion
         #region TrialSite
 
-        private int rf;
+        private int challengeTimes;
         public int ChallengeTimes
         {
-            get { return rf; }
+            get { return challengeTimes; }
             private set
             {
-                rf = value;
+                challengeTimes = value;
             }
         }
 
-        private ChallengeCharacter[] rg;
+        private ChallengeCharacter[] challengeOpponents;
         public ChallengeCharacter[] ChallengeOpponents
         {
-            get { return rg; }
-            private set { rg = value; }
+            get { return challengeOpponents; }
+            private set { challengeOpponents = value; }
         }
 
-        private string[] rh;
+        private string[] challengeOpponentUIDs;
         /// <summary>
         /// UIDs of the trial site opponents; DefeatedChallengeOpponentUIDs lists those beaten, and
         /// OnChallengeSucceeded passes the UID of each new win.
         /// </summary>
         public string[] ChallengeOpponentUIDs
         {
-            get { return rh; }
-            private set { rh = value; }
+            get { return challengeOpponentUIDs; }
+            private set { challengeOpponentUIDs = value; }
         }
 
-        private string[] ri;
+        private string[] defeatedChallengeOpponentUIDs;
         public string[] DefeatedChallengeOpponentUIDs
         {
-            get { return ri; }
-            private set { ri = value; }
+            get { return defeatedChallengeOpponentUIDs; }
+            private set { defeatedChallengeOpponentUIDs = value; }
         }
 
-        private bool rj;
+        private bool isInChallengeCooling;
         public bool IsInChallengeCooling
         {
-            get { return rj; }
-            private set { rj = value; }
+            get { return isInChallengeCooling; }
+            private set { isInChallengeCooling = value; }
         }
 
-        private TimeSpan rk;
+        private TimeSpan challengeCoolingDuration;
         public TimeSpan ChallengeCoolingDuration
         {
-            get { return rk; }
-            private set { rk = value; }
+            get { return challengeCoolingDuration; }
+            private set { challengeCoolingDuration = value; }
         }
 
-        private bool rl;
+        private bool canChallengeInTrialSite;
         public bool CanChallengeInTrialSite
         {
-            get { return rl; }
-            private set { rl = value; }
+            get { return canChallengeInTrialSite; }
+            private set { canChallengeInTrialSite = value; }
         }
 
-        private bool rm;
+        private bool canChallenge;
         /// <summary>
         /// Stored separately from CanChallengeInTrialSite; both are plain flags with no shared
         /// derivation here.
         /// </summary>
         public bool CanChallenge
         {
-            get { return rm; }
-            private set { rm = value; }
+            get { return canChallenge; }
+            private set { canChallenge = value; }
         }
 
-        private TimeSpan rn;
+        private TimeSpan trialSiteChallengeRecoverDuration;
         public TimeSpan TrialSiteChallengeRecoverDuration
         {
-            get { return rn; }
+            get { return trialSiteChallengeRecoverDuration; }
             private set
             {
-                rn = value;
+                trialSiteChallengeRecoverDuration = value;
             }
         }
         #endregion
@@ -670,61 +670,61 @@ namespace SolriVio.Client
         #endregion
         #region Goddess
 
-        private List<Goddess> ro;
+        private List<Goddess> _goddesses;
         /// <summary>
         /// Goddess companions owned by the character; updates to a single entry are announced with
         /// OnGoddessInfoUpdated carrying that goddess.
         /// </summary>
         public List<Goddess> Goddesses
         {
-            get { return ro; }
+            get { return _goddesses; }
             private set
             {
-                ro = value;
+                _goddesses = value;
             }
         }
 
-        private bool rp;
+        private bool canUpgradedOrRecruited;
         /// <summary>
         /// Summary flag kept alongside the recruit, level and quality flags; it is not computed
         /// from them here.
         /// </summary>
         public bool CanUpgradedOrRecruited
         {
-            get { return rp; }
+            get { return canUpgradedOrRecruited; }
             private set
             {
-                rp = value;
+                canUpgradedOrRecruited = value;
             }
         }
 
-        private bool rq;
+        private bool canRecruiteGoddess;
         public bool CanRecruiteGoddess
         {
-            get { return rq; }
+            get { return canRecruiteGoddess; }
             private set
             {
-                rq = value;
+                canRecruiteGoddess = value;
             }
         }
 
-        private bool rr;
+        private bool canUpgradedGoddess;
         public bool CanUpgradedGoddess
         {
-            get { return rr; }
+            get { return canUpgradedGoddess; }
             private set
             {
-                rr = value;
+                canUpgradedGoddess = value;
             }
         }
 
-        private bool rs;
+        private bool canUpgradedGoddessQualityLv;
         public bool CanUpgradedGoddessQualityLv
         {
-            get { return rs; }
+            get { return canUpgradedGoddessQualityLv; }
             private set
             {
-                rs = value;
+                canUpgradedGoddessQualityLv = value;
             }
         }
         #endregion
@@ -736,171 +736,171 @@ namespace SolriVio.Client
 
         #region Task
 
-        private int rt;
+        private int currentMainlineTask;
         public int CurrentMainlineTask
         {
             get
             {
-                return rt;
+                return currentMainlineTask;
             }
             private set
             {
-                rt = value;
+                currentMainlineTask = value;
             }
         }
 
-        private bool ru;
+        private bool isTaskCompleted;
         public bool IsTaskCompleted
         {
             get
             {
-                return ru;
+                return isTaskCompleted;
             }
             private set
             {
-                ru = value;
+                isTaskCompleted = value;
             }
         }
 
-        private int rv;
+        private int currentStoryTask;
         public int CurrentStoryTask
         {
-            get { return rv; }
-            private set { rv = value; }
+            get { return currentStoryTask; }
+            private set { currentStoryTask = value; }
         }
         #endregion
         #region Task Events
         public event Action OnTaskDataChanged;
         #endregion
         #region Divinity
-        private int rw;
+        private int divinityTemplate;
         /// <summary>
         /// Template id for divinity; the individual Divinity stat bonuses below are stored values
         /// rather than computed from it.
         /// </summary>
         public int DivinityTemplate
         {
-            get { return rw; }
-            private set { rw = value; }
+            get { return divinityTemplate; }
+            private set { divinityTemplate = value; }
         }
 
-        private int rx;
+        private int divinity;
         public int Divinity
         {
-            get { return rx; }
-            private set { rx = value; }
+            get { return divinity; }
+            private set { divinity = value; }
         }
 
-        private int ry;
+        private int divinityAtk;
         public int DivinityAtk
         {
-            get { return ry; }
-            private set { ry = value; }
+            get { return divinityAtk; }
+            private set { divinityAtk = value; }
         }
 
-        private int rz;
+        private int divinityDef;
         public int DivinityDef
         {
-            get { return rz; }
-            private set { rz = value; }
+            get { return divinityDef; }
+            private set { divinityDef = value; }
         }
 
-        private int sa;
+        private int divinityHp;
         public int DivinityHp
         {
-            get { return sa; }
-            private set { sa = value; }
+            get { return divinityHp; }
+            private set { divinityHp = value; }
         }
 
-        private int sb;
+        private int divinitySpeed;
         public int DivinitySpeed
         {
-            get { return sb; }
-            private set { sb = value; }
+            get { return divinitySpeed; }
+            private set { divinitySpeed = value; }
         }
 
-        private int sc;
+        private int divinityMagicDef;
         public int DivinityMagicDef
         {
-            get { return sc; }
-            private set { sc = value; }
+            get { return divinityMagicDef; }
+            private set { divinityMagicDef = value; }
         }
 
-        private int sd;
+        private int divinityCriticalHit;
         public int DivinityCriticalHit
         {
-            get { return sd; }
-            private set { sd = value; }
+            get { return divinityCriticalHit; }
+            private set { divinityCriticalHit = value; }
         }
 
-        private int se;
+        private int divinityDodge;
         public int DivinityDodge
         {
-            get { return se; }
-            private set { se = value; }
+            get { return divinityDodge; }
+            private set { divinityDodge = value; }
         }
 
-        private int sf;
+        private int divinityBlock;
         public int DivinityBlock
         {
-            get { return sf; }
-            private set { sf = value; }
+            get { return divinityBlock; }
+            private set { divinityBlock = value; }
         }
 
-        private int sg;
+        private int divinityHitBack;
         public int DivinityHitBack
         {
-            get { return sg; }
-            private set { sg = value; }
+            get { return divinityHitBack; }
+            private set { divinityHitBack = value; }
         }
 
-        private string[] sh;
+        private string[] abilities;
         public string[] Abilities
         {
-            get { return sh; }
-            private set { sh = value; }
+            get { return abilities; }
+            private set { abilities = value; }
         }
 
-        private int si;
+        private int criticalHit;
         public int CriticalHit
         {
-            get { return si; }
-            private set { si = value; }
+            get { return criticalHit; }
+            private set { criticalHit = value; }
         }
 
-        private int sj;
+        private int dodge;
         public int Dodge
         {
-            get { return sj; }
-            private set { sj = value; }
+            get { return dodge; }
+            private set { dodge = value; }
         }
 
-        private int sk;
+        private int hitBack;
         public int HitBack
         {
-            get { return sk; }
-            private set { sk = value; }
+            get { return hitBack; }
+            private set { hitBack = value; }
         }
 
-        private int sl;
+        private int block;
         public int Block
         {
-            get { return sl; }
-            private set { sl = value; }
+            get { return block; }
+            private set { block = value; }
         }
 
-        private float sm;
+        private float criticalHitDamage;
         public float CriticalHitDamage
         {
-            get { return sm; }
-            private set { sm = value; }
+            get { return criticalHitDamage; }
+            private set { criticalHitDamage = value; }
         }
 
-        private int sn;
+        private int divinityRage;
         public int DivinityRage
         {
-            get { return sn; }
-            private set { sn = value; }
+            get { return divinityRage; }
+            private set { divinityRage = value; }
         }
 
         public int DivinityForce
@@ -912,13 +912,13 @@ namespace SolriVio.Client
         }
 
 
-        private bool so;
+        private bool _canUpgradeDivinity;
         public bool CanUpgradeDivinity
         {
-            get { return so; }
+            get { return _canUpgradeDivinity; }
             private set
             {
-                so = value;
+                _canUpgradeDivinity = value;
             }
         }
         #endregion
@@ -928,25 +928,25 @@ namespace SolriVio.Client
         #endregion
         #region Honor
 
-        private int sp;
+        private int honorLv;
         public int HonorLv
         {
-            get { return sp; }
-            private set { sp = value; }
+            get { return honorLv; }
+            private set { honorLv = value; }
         }
 
-        private int sq;
+        private int honor;
         public int Honor
         {
-            get { return sq; }
-            private set { sq = value; }
+            get { return honor; }
+            private set { honor = value; }
         }
 
-        private bool sr;
+        private bool canTakeHonorReward;
         public bool CanTakeHonorReward
         {
-            get { return sr; }
-            private set { sr = value; }
+            get { return canTakeHonorReward; }
+            private set { canTakeHonorReward = value; }
         }
 
         /// <summary>
@@ -968,17 +968,17 @@ namespace SolriVio.Client
             get { return Formulas.CalcHonorLvUpgradeDefense(HonorLv); }
         }
 
-        private int ss;
+        private int honorSpeed;
         /// <summary>
         /// Unlike the other honor stats this one is a stored field, so it does not follow HonorLv
         /// automatically and is only as current as its last assignment.
         /// </summary>
         public int HonorSpeed
         {
-            get { return ss; }
+            get { return honorSpeed; }
             private set
             {
-                ss = value;
+                honorSpeed = value;
             }
         }
 
@@ -998,13 +998,13 @@ namespace SolriVio.Client
             get { return HonorLv; }
         }
 
-        private bool st;
+        private bool canUpgradeHonor;
         public bool CanUpgradeHonor
         {
-            get { return st; }
+            get { return canUpgradeHonor; }
             private set
             {
-                st = value;
+                canUpgradeHonor = value;
             }
         }
         #endregion
@@ -1015,55 +1015,55 @@ namespace SolriVio.Client
         #endregion
         #region Galaxy 银河系
 
-        private int su;
+        private int galaxyLevel;
         public int GalaxyLevel
         {
-            get { return su; }
-            private set { su = value; }
+            get { return galaxyLevel; }
+            private set { galaxyLevel = value; }
         }
 
-        private int sv;
+        private int galaxyAtk;
         public int GalaxyAtk
         {
-            get { return sv; }
-            private set { sv = value; }
+            get { return galaxyAtk; }
+            private set { galaxyAtk = value; }
         }
 
-        private int sw;
+        private int galaxyDef;
         public int GalaxyDef
         {
-            get { return sw; }
-            private set { sw = value; }
+            get { return galaxyDef; }
+            private set { galaxyDef = value; }
         }
 
-        private int sx;
+        private int galaxyHp;
         public int GalaxyHp
         {
-            get { return sx; }
-            private set { sx = value; }
+            get { return galaxyHp; }
+            private set { galaxyHp = value; }
         }
 
-        private int sy;
+        private int galaxySpeed;
         public int GalaxySpeed
         {
-            get { return sy; }
-            private set { sy = value; }
+            get { return galaxySpeed; }
+            private set { galaxySpeed = value; }
         }
 
-        private int sz;
+        private int galaxyMagicDef;
         public int GalaxyMagicDef
         {
-            get { return sz; }
-            private set { sz = value; }
+            get { return galaxyMagicDef; }
+            private set { galaxyMagicDef = value; }
         }
 
-        private bool ta;
+        private bool canUpgradeGalaxy;
         public bool CanUpgradeGalaxy
         {
-            get { return ta; }
+            get { return canUpgradeGalaxy; }
             private set
             {
-                ta = value;
+                canUpgradeGalaxy = value;
             }
         }
         #endregion
@@ -1073,84 +1073,84 @@ namespace SolriVio.Client
 
         #region Exchange
 
-        private int tb;
+        private int gem;
         /// <summary>
         /// Gem balance used by the exchange costs below; a CostGem value above Gem means the
         /// exchange cannot be paid.
         /// </summary>
         public int Gem
         {
-            get { return tb; }
-            private set { tb = value; }
+            get { return gem; }
+            private set { gem = value; }
         }
 
-        private int tc;
+        private int exchangeMoneyCostGem;
         public int ExchangeMoneyCostGem
         {
-            get { return tc; }
-            private set { tc = value; }
+            get { return exchangeMoneyCostGem; }
+            private set { exchangeMoneyCostGem = value; }
         }
 
-        private int td;
+        private int exchangeMoneyGained;
         public int ExchangeMoneyGained
         {
-            get { return td; }
-            private set { td = value; }
+            get { return exchangeMoneyGained; }
+            private set { exchangeMoneyGained = value; }
         }
 
-        private int te;
+        private int exchangeMoneyRemainTimes;
         /// <summary>
         /// Remaining exchange uses; CanExchange and CanExchangeMoneyFree are stored flags and are
         /// not derived from these counts here.
         /// </summary>
         public int ExchangeMoneyRemainTimes
         {
-            get { return te; }
+            get { return exchangeMoneyRemainTimes; }
             private set
             {
-                te = value;
+                exchangeMoneyRemainTimes = value;
             }
         }
 
-        private int tf;
+        private int exchangeStrengthOfFaithCostGem;
         public int ExchangeStrengthOfFaithCostGem
         {
-            get { return tf; }
-            private set { tf = value; }
+            get { return exchangeStrengthOfFaithCostGem; }
+            private set { exchangeStrengthOfFaithCostGem = value; }
         }
 
-        private int tg;
+        private int exchangeStrengthOfFaithGained;
         public int ExchangeStrengthOfFaithGained
         {
-            get { return tg; }
-            private set { tg = value; }
+            get { return exchangeStrengthOfFaithGained; }
+            private set { exchangeStrengthOfFaithGained = value; }
         }
 
-        private int th;
+        private int exchangeStrengthOfFaithRemainTimes;
         public int ExchangeStrengthOfFaithRemainTimes
         {
-            get { return th; }
+            get { return exchangeStrengthOfFaithRemainTimes; }
             private set
             {
-                th = value;
+                exchangeStrengthOfFaithRemainTimes = value;
             }
         }
 
-        private bool ti;
+        private bool canExchange;
         public bool CanExchange
         {
-            get { return ti; }
+            get { return canExchange; }
             private set
             {
-                ti = value;
+                canExchange = value;
             }
         }
 
-        private bool tj;
+        private bool canExchangeMoneyFree;
         public bool CanExchangeMoneyFree
         {
-            get { return tj; }
-            private set { tj = value; }
+            get { return canExchangeMoneyFree; }
+            private set { canExchangeMoneyFree = value; }
         }
 
 
@@ -1162,99 +1162,99 @@ namespace SolriVio.Client
         #endregion
         #region DemonSoul
 
-        private int tk;
+        private int blueDemonSoul;
         public int BlueDemonSoul
         {
             get
             {
-                return tk;
+                return blueDemonSoul;
             }
             private set
             {
-                tk = value;
+                blueDemonSoul = value;
             }
         }
 
-        private DemonSoulNode[] tl;
+        private DemonSoulNode[] _demonSoulNodes;
         /// <summary>
         /// Demon soul nodes; may be null before data arrives. HasDemonSoulProgress is a separate
         /// stored flag.
         /// </summary>
         public DemonSoulNode[] DemonSoulNodes
         {
-            get { return tl; }
+            get { return _demonSoulNodes; }
             private set
             {
-                tl = value;
+                _demonSoulNodes = value;
             }
         }
 
-        private bool tm;
+        private bool hasDemonSoulProgress;
         public bool HasDemonSoulProgress
         {
-            get { return tm; }
+            get { return hasDemonSoulProgress; }
             private set
             {
-                tm = value;
+                hasDemonSoulProgress = value;
             }
         }
 
-        private int tn;
+        private int selectBlueDemonSoulFreeTimes;
         public int SelectBlueDemonSoulFreeTimes
         {
             get
             {
-                return tn;
+                return selectBlueDemonSoulFreeTimes;
             }
             private set
             {
-                tn = value;
+                selectBlueDemonSoulFreeTimes = value;
             }
         }
 
-        private int to;
+        private int growDemonSoulRandomlyFreeTimes;
         public int GrowDemonSoulRandomlyFreeTimes
         {
             get
             {
-                return to;
+                return growDemonSoulRandomlyFreeTimes;
             }
             private set
             {
-                to = value;
+                growDemonSoulRandomlyFreeTimes = value;
             }
         }
 
-        private bool tp;
+        private bool canSelectDemonSoulFreely;
         public bool CanSelectDemonSoulFreely
         {
-            get { return tp; }
+            get { return canSelectDemonSoulFreely; }
             private set
             {
-                tp = value;
+                canSelectDemonSoulFreely = value;
             }
         }
 
-        private int tq;
+        private int demonSoulTimes;
         public int DemonSoulTimes
         {
-            get { return tq; }
+            get { return demonSoulTimes; }
             private set
             {
-                tq = value;
+                demonSoulTimes = value;
             }
         }
 
-        private TimeSpan tr;
+        private TimeSpan demonSoulTimesRecoveringDuration;
         /// <summary>
         /// Time until DemonSoulTimes next recovers a use.
         /// </summary>
         public TimeSpan DemonSoulTimesRecoveringDuration
         {
-            get { return tr; }
+            get { return demonSoulTimesRecoveringDuration; }
             private set
             {
-                tr = value;
+                demonSoulTimesRecoveringDuration = value;
             }
         }
         #endregion
