@@ -10,10 +10,10 @@ namespace SolriVio.Client
 {
 	public partial class Character : SimpleCharacter, IDisposable
 	{
-        private int ts;
-        public int CurrentSelectDemonSoulCost { get { return ts; } private set { ts = value; } }
-        private int tt;
-        public int CurrentGrowDemonSoulCost { get { return tt; } private set { tt = value; } }
+        private int currentSelectDemonSoulCost;
+        public int CurrentSelectDemonSoulCost { get { return currentSelectDemonSoulCost; } private set { currentSelectDemonSoulCost = value; } }
+        private int currentGrowDemonSoulCost;
+        public int CurrentGrowDemonSoulCost { get { return currentGrowDemonSoulCost; } private set { currentGrowDemonSoulCost = value; } }
         public event Action OnDemonSoulProgressChanged;
         public event Action OnDemonSoulChanged;
         public event Action<DemonSoulNode, int> OnDemonSoulNodeChanged;
@@ -26,18 +26,18 @@ namespace SolriVio.Client
         public event Action OnBuyDemonSoulTimesSuccessed;
         public event Action OnDemonSoulSelectionCostChanged;
         public event Action OnDemonSoulGrowCostChanged;
-        private bool tu;
+        private bool canTakeDailyReward;
         /// <summary>
         /// 能否领取每日奖励
         /// </summary>
-        public bool CanTakeDailyReward { get { return tu; } private set { tu = value; } }
-        private TimeSpan tv;
+        public bool CanTakeDailyReward { get { return canTakeDailyReward; } private set { canTakeDailyReward = value; } }
+        private TimeSpan canTakeDailyRewardDuration;
         /// <summary>
         /// 领取每日奖励时间
         /// </summary>
-        public TimeSpan CanTakeDailyRewardDuration { get { return tv; } private set { tv = value; } }
-        private int tw;
-        public int CanTakeDailyRewardMinute { get { return tw; } private set { tw = value; } }
+        public TimeSpan CanTakeDailyRewardDuration { get { return canTakeDailyRewardDuration; } private set { canTakeDailyRewardDuration = value; } }
+        private int canTakeDailyRewardMinute;
+        public int CanTakeDailyRewardMinute { get { return canTakeDailyRewardMinute; } private set { canTakeDailyRewardMinute = value; } }
         public event Action OnCanTakeDailyRewardChanged;
         public event Action OnDailyRewardDurationSet;
         static Character()
@@ -97,61 +97,61 @@ namespace SolriVio.Client
             // disposed.
             TimerCore.Instance.OnElapsed += handleOnTimeElapsed;
         }
-        private bool tx;
+        private bool online;
         /// <summary>
         /// 角色是否上线（只在查看好友或者敌人时有用）
         /// </summary>
-        public bool Online { get { return tx; } set { tx = value; } }
-        private RoleType ty;
-        public RoleType Role { get { return ty; } private set { ty = value; } }
-        private FightingMode tz;
-        public FightingMode FightingMode { get { return tz; } private set { tz = value; } }
-        private int ua;
-        public int AbilityTemplate { get { return ua; } private set { ua = value; } }
-        private int ub;
-        public int Atk { get { return ub; } private set { ub = value; } }
-        private int uc;
-        public int Def { get { return uc; } private set { uc = value; } }
-        private int ud;
-        public int MagicDef { get { return ud; } private set { ud = value; } }
-        private int ue;
-        public int Hp { get { return ue; } private set { ue = value; } }
-        private int uf;
-        public int Exp { get { return uf; } private set { uf = value; } }
-        private int ug;
-        public int MaxExp { get { return ug; } private set { ug = value; } }
-        private int uh;
-        public int Money { get { return uh; } private set { uh = value; } }
-        private int ui;
-        public int Vitality { get { return ui; } private set { ui = value; } }
-        private int uj;
-        public int StrengthOfFaith { get { return uj; } private set { uj = value; } }
-        private int uk;
-        public int Potential { get { return uk; } private set { uk = value; } }
-        private int ul;
-        public int MaxCombatHeroNumber { get { return ul; } private set { ul = value; } }
-        private TimeSpan um;
-        public TimeSpan VitalityRecoveringDuration { get { return um; } private set { um = value; } }
-        private GrowthFactor un;
-        public GrowthFactor GrowthFactor { get { return un; } private set { un = value; } }
-        private float uo;
-        public float StarLevelFactor { get { return uo; } private set { uo = value; } }
-        private bool up;
-        public bool HasRecieveVitality { get { return up; } private set { up = value; } }
-        private TimeSpan uq;
-        public TimeSpan RecieveVitalityDeltaTime { get { return uq; } private set { uq = value; } }
-        private bool ur;
-        public bool CanRecieveVitality { get { return ur; } private set { ur = value; } }
-        private int us;
-        public int Feat { get { return us; } private set { us = value; } }
-        private int ut;
-        public int Exploit { get { return ut; } private set { ut = value; } }
-        private Dictionary<int, int> uu;
-        public Dictionary<int, int> SkillsInfo { get { return uu; } private set { uu = value; } }
-        private bool uv;
-        public bool CanUpgradeSkill { get { return uv; } private set { uv = value; } }
-        private bool uw;
-        public bool CanUpgradeStarLevelForCurrent { get { return uw; } private set { uw = value; } }
+        public bool Online { get { return online; } set { online = value; } }
+        private RoleType role;
+        public RoleType Role { get { return role; } private set { role = value; } }
+        private FightingMode _fightingMode;
+        public FightingMode FightingMode { get { return _fightingMode; } private set { _fightingMode = value; } }
+        private int abilityTemplate;
+        public int AbilityTemplate { get { return abilityTemplate; } private set { abilityTemplate = value; } }
+        private int atk;
+        public int Atk { get { return atk; } private set { atk = value; } }
+        private int def;
+        public int Def { get { return def; } private set { def = value; } }
+        private int magicDef;
+        public int MagicDef { get { return magicDef; } private set { magicDef = value; } }
+        private int hp;
+        public int Hp { get { return hp; } private set { hp = value; } }
+        private int exp;
+        public int Exp { get { return exp; } private set { exp = value; } }
+        private int maxExp;
+        public int MaxExp { get { return maxExp; } private set { maxExp = value; } }
+        private int money;
+        public int Money { get { return money; } private set { money = value; } }
+        private int vitality;
+        public int Vitality { get { return vitality; } private set { vitality = value; } }
+        private int strengthOfFaith;
+        public int StrengthOfFaith { get { return strengthOfFaith; } private set { strengthOfFaith = value; } }
+        private int potential;
+        public int Potential { get { return potential; } private set { potential = value; } }
+        private int maxCombatHeroNumber;
+        public int MaxCombatHeroNumber { get { return maxCombatHeroNumber; } private set { maxCombatHeroNumber = value; } }
+        private TimeSpan vitalityRecoveringDuration;
+        public TimeSpan VitalityRecoveringDuration { get { return vitalityRecoveringDuration; } private set { vitalityRecoveringDuration = value; } }
+        private GrowthFactor _growthFactor;
+        public GrowthFactor GrowthFactor { get { return _growthFactor; } private set { _growthFactor = value; } }
+        private float starLevelFactor;
+        public float StarLevelFactor { get { return starLevelFactor; } private set { starLevelFactor = value; } }
+        private bool hasRecieveVitality;
+        public bool HasRecieveVitality { get { return hasRecieveVitality; } private set { hasRecieveVitality = value; } }
+        private TimeSpan recieveVitalityDeltaTime;
+        public TimeSpan RecieveVitalityDeltaTime { get { return recieveVitalityDeltaTime; } private set { recieveVitalityDeltaTime = value; } }
+        private bool canRecieveVitality;
+        public bool CanRecieveVitality { get { return canRecieveVitality; } private set { canRecieveVitality = value; } }
+        private int feat;
+        public int Feat { get { return feat; } private set { feat = value; } }
+        private int exploit;
+        public int Exploit { get { return exploit; } private set { exploit = value; } }
+        private Dictionary<int, int> skillsInfo;
+        public Dictionary<int, int> SkillsInfo { get { return skillsInfo; } private set { skillsInfo = value; } }
+        private bool canUpgradeSkill;
+        public bool CanUpgradeSkill { get { return canUpgradeSkill; } private set { canUpgradeSkill = value; } }
+        private bool canUpgradeStarLevelForCurrent;
+        public bool CanUpgradeStarLevelForCurrent { get { return canUpgradeStarLevelForCurrent; } private set { canUpgradeStarLevelForCurrent = value; } }
         /// <summary>
         /// Total attributes are sums over every source. Each read adds the parts again, so a change
         /// in any source is seen at once. An int sum can overflow if the parts are very large.
@@ -175,8 +175,8 @@ namespace SolriVio.Client
         public int TotalHitBack { get { return this.HitBack + HallowPowerHitBack + DivinityHitBack; } }
         public int TotalDodge { get { return this.Dodge + HallowPowerDodge + DivinityDodge; } }
         public int TotalBlock { get { return this.Block + HallowPowerBlock + DivinityBlock; } }
-        private bool ux;
-        public bool CharacterInfoReceived { get { return ux; } private set { ux = value; } }
+        private bool characterInfoReceived;
+        public bool CharacterInfoReceived { get { return characterInfoReceived; } private set { characterInfoReceived = value; } }
         public int Level
         {
             get
@@ -353,22 +353,22 @@ namespace SolriVio.Client
         public event Action<int> OnForceChanged;
         public event Action OnCharacterInfoReceived;
         #region EliteMission Related
-        private List<int> uy;
+        private List<int> completedNewbieGuides;
         public List<int> CompletedNewbieGuides
         {
-            get { return uy; }
+            get { return completedNewbieGuides; }
             private set 
             {
-                uy = value;
+                completedNewbieGuides = value;
             }
         }
         public event Action OnCompletedNewbieGuidesChanged;
-        private int uz;
-        public int MaxEliteMission { get { return uz; } private set { uz = value; } }
-        private Dictionary<int, int> va;
-        public Dictionary<int, int> EliteMissionChallengeRecords {get{return va;}private set{va = value;}}
-        private Dictionary<int, int> vb;
-        public Dictionary<int, int> EliteMissionResetTimes { get { return vb; } private set { vb = value; } }
+        private int maxEliteMission;
+        public int MaxEliteMission { get { return maxEliteMission; } private set { maxEliteMission = value; } }
+        private Dictionary<int, int> eliteMissionChallengeRecords;
+        public Dictionary<int, int> EliteMissionChallengeRecords {get{return eliteMissionChallengeRecords;}private set{eliteMissionChallengeRecords = value;}}
+        private Dictionary<int, int> eliteMissionResetTimes;
+        public Dictionary<int, int> EliteMissionResetTimes { get { return eliteMissionResetTimes; } private set { eliteMissionResetTimes = value; } }
         //试练目标完成状态
         //所有目标完成时服务器自动更新
         //7位数，高位在前，次高位在前
@@ -379,8 +379,8 @@ namespace SolriVio.Client
         //第5位：开服竞赛完成度>=X%,[0:未达成 1:已达成]
         //第6位：试练只能扫荡已试练的关卡，[0:未达成 1:已达成]
         //第7位：已完成竞技场50次，[0:未达成 1:已达成]
-        private int[] vc;
-        public int[] EliteMissionGoalsCompleteInfo { get { return vc; } private set { vc = value; } }
+        private int[] eliteMissionGoalsCompleteInfo;
+        public int[] EliteMissionGoalsCompleteInfo { get { return eliteMissionGoalsCompleteInfo; } private set { eliteMissionGoalsCompleteInfo = value; } }
         public event Action OnMaxEliteMissionChanged;
         public event Action<int> OnEliteMissionChallengeRecordChanged;
         public event Action OnEliteMissionChallengeRecordsChanged;
@@ -390,62 +390,62 @@ namespace SolriVio.Client
         public event Action<int, bool> OnBuyEliteMissionChallengeTimesResult;
         #endregion
         #region Item related
-        private Dictionary<int, int> vd;
-        public Dictionary<int, int> Items { get { return vd; } private set { vd = value; } }
+        private Dictionary<int, int> items;
+        public Dictionary<int, int> Items { get { return items; } private set { items = value; } }
         public event Action<int> OnItemComposed;
         public event Action OnItemChanged;
         #endregion
                 
-        private int[] ve;
+        private int[] unlockedSlaveSlots;
         /// <summary>
         /// 不同位置的战斗英雄
         /// 0 slot为空，-1表示不存在，其他的就是hero的位置
         /// </summary>
-        public int[] UnlockedSlaveSlots { get { return ve; } private set { ve = value; } }
-        private SlaveAttribute[] vf;
+        public int[] UnlockedSlaveSlots { get { return unlockedSlaveSlots; } private set { unlockedSlaveSlots = value; } }
+        private SlaveAttribute[] candidateSlaves;
         /// <summary>
         /// 可俘虏的奴隶的索引（出了上阵外的伙伴）
         /// </summary>
-        public SlaveAttribute[] CandidateSlaves { get { return vf; } private set { vf = value; } }
-        private SlaveAttribute[] vg;
+        public SlaveAttribute[] CandidateSlaves { get { return candidateSlaves; } private set { candidateSlaves = value; } }
+        private SlaveAttribute[] slaves;
         /// <summary>
         /// 雇佣庄园中所有伙伴的信息
         /// 当作为主角的时候，starLevel, level, equipment用于后续的战斗，其余参数保留；此时其他slave用于抢夺；
         /// 当作为奴隶时，有用的参数包括starLevel，level， equipment， name;所有的equipment初始化为zero
         /// </summary>
-        public SlaveAttribute[] Slaves { get { return vg; } private set { vg = value; } }
-        private RobSlaveAttribute[] vh;
+        public SlaveAttribute[] Slaves { get { return slaves; } private set { slaves = value; } }
+        private RobSlaveAttribute[] _robSlaves;
         /// <summary>
         /// 抢夺伙伴的信息
         /// </summary>
-        public RobSlaveAttribute[] RobSlaves { get { return vh; } private set { vh = value; } }
-        private int[] vi;
+        public RobSlaveAttribute[] RobSlaves { get { return _robSlaves; } private set { _robSlaves = value; } }
+        private int[] harvestedMoneyFromSlaves;
         /// <summary>
         /// <para>存储每个奴隶, 收获了多少钱</para>
         /// <para>存储的是保存的时候，给玩家的钱，可能已经被保存在本地，但是不给玩家</para>
         /// </summary>
-        public int[] HarvestedMoneyFromSlaves { get { return vi; } private set { vi = value; } }
-        private TimeSpan[] vj;
+        public int[] HarvestedMoneyFromSlaves { get { return harvestedMoneyFromSlaves; } private set { harvestedMoneyFromSlaves = value; } }
+        private TimeSpan[] elapsedTimeSpansSinceCapture;
         /// <summary>
         /// 捕获或抢夺后，已经过去的时间
         /// 采用TimeSpan的原因是由服务器保证时间的准确性
         /// </summary>
-        public TimeSpan[] ElapsedTimeSpansSinceCapture { get { return vj; } private set { vj = value; } }
-        private DateTime[] vk;
-        public DateTime[] SlavesCaptureTimeForClient { get { return vk; } private set { vk = value; } }
-        private bool vl;
-        public bool CanCaptureSlaves { get { return vl; } private set { vl = value; } }
-        private bool vm;
-        public bool CanHarvest { get { return vm; } private set { vm = value; } }
-        private int vn;
-        public int Energy { get { return vn; } private set { vn = value; } }
-        private TimeSpan vo;
-        public TimeSpan EnergyRecoveringDuration { get { return vo; } private set { vo = value; } }
-        private SlaveRecord[] vp;
+        public TimeSpan[] ElapsedTimeSpansSinceCapture { get { return elapsedTimeSpansSinceCapture; } private set { elapsedTimeSpansSinceCapture = value; } }
+        private DateTime[] slavesCaptureTimeForClient;
+        public DateTime[] SlavesCaptureTimeForClient { get { return slavesCaptureTimeForClient; } private set { slavesCaptureTimeForClient = value; } }
+        private bool canCaptureSlaves;
+        public bool CanCaptureSlaves { get { return canCaptureSlaves; } private set { canCaptureSlaves = value; } }
+        private bool canHarvest;
+        public bool CanHarvest { get { return canHarvest; } private set { canHarvest = value; } }
+        private int energy;
+        public int Energy { get { return energy; } private set { energy = value; } }
+        private TimeSpan energyRecoveringDuration;
+        public TimeSpan EnergyRecoveringDuration { get { return energyRecoveringDuration; } private set { energyRecoveringDuration = value; } }
+        private SlaveRecord[] _slaveRecords;
         /// <summary>
         /// 保存主世界捕获/抢夺伙伴的记录
         /// </summary>
-        public SlaveRecord[] SlaveRecords { get { return vp; } private set { vp = value; } }
+        public SlaveRecord[] SlaveRecords { get { return _slaveRecords; } private set { _slaveRecords = value; } }
         public event Action OnCandidateSlavesReset;
         public event Action OnRobSlavesReset;
         public event Action<int> OnCandidateSlaveChanged;
@@ -476,38 +476,38 @@ namespace SolriVio.Client
         public event Action OnEnergyChanged;
         public event Action OnEnergyRecoveringDurationSet;
         public event Action<int> OnSlaveIsExpired;
-        private int vq;
-        public int HallowPowerLv { get { return vq; } private set { vq = value; } }
-        private Dictionary<int, SolriVio.Client.Config.HallowPowerInfo> vr;
-        public Dictionary<int, SolriVio.Client.Config.HallowPowerInfo> HallowPowerItems { get { return vr; } private set { vr = value; } }
-        private int vs;
-        public int HallowPowerTemplate { get { return vs; } private set { vs = value; } }
-        private int vt;
-        public int HallowPowerAttack { get { return vt; } private set { vt = value; } }
-        private int vu;
-        public int HallowPowerDefence { get { return vu; } private set { vu = value; } }
-        private int vv;
-        public int HallowPowerHp { get { return vv; } private set { vv = value; } }
-        private int vw;
-        public int HallowPowerMagicDefence { get { return vw; } private set { vw = value; } }
-        private int vx;
-        public int HallowPowerMagicAttack { get { return vx; } private set { vx = value; } }
-        private int vy;
-        public int HallowPowerHitBack { get { return vy; } private set { vy = value; } }
-        private int vz;
-        public int HallowPowerCriticalHit { get { return vz; } private set { vz = value; } }
-        private int wa;
-        public int HallowPowerDodge { get { return wa; } private set { wa = value; } }
-        private int wb;
-        public int HallowPowerBlock { get { return wb; } private set { wb = value; } }
-        private bool wc;
-        public bool CanInstallItem { get { return wc; } private set { wc = value; } }
-        private bool wd;
-        public bool CanInstallItemForSelfOrPet { get { return wd; } private set { wd = value; } }
-        private bool we;
-        public bool CanUpgradeHallowPower { get { return we; } private set { we = value; } }
-        private bool wf;
-        public bool CanUpgradeHallowPowerForCurrent { get { return wf; } private set { wf = value; } }
+        private int hallowPowerLv;
+        public int HallowPowerLv { get { return hallowPowerLv; } private set { hallowPowerLv = value; } }
+        private Dictionary<int, SolriVio.Client.Config.HallowPowerInfo> hallowPowerItems;
+        public Dictionary<int, SolriVio.Client.Config.HallowPowerInfo> HallowPowerItems { get { return hallowPowerItems; } private set { hallowPowerItems = value; } }
+        private int hallowPowerTemplate;
+        public int HallowPowerTemplate { get { return hallowPowerTemplate; } private set { hallowPowerTemplate = value; } }
+        private int hallowPowerAttack;
+        public int HallowPowerAttack { get { return hallowPowerAttack; } private set { hallowPowerAttack = value; } }
+        private int hallowPowerDefence;
+        public int HallowPowerDefence { get { return hallowPowerDefence; } private set { hallowPowerDefence = value; } }
+        private int hallowPowerHp;
+        public int HallowPowerHp { get { return hallowPowerHp; } private set { hallowPowerHp = value; } }
+        private int hallowPowerMagicDefence;
+        public int HallowPowerMagicDefence { get { return hallowPowerMagicDefence; } private set { hallowPowerMagicDefence = value; } }
+        private int hallowPowerMagicAttack;
+        public int HallowPowerMagicAttack { get { return hallowPowerMagicAttack; } private set { hallowPowerMagicAttack = value; } }
+        private int hallowPowerHitBack;
+        public int HallowPowerHitBack { get { return hallowPowerHitBack; } private set { hallowPowerHitBack = value; } }
+        private int hallowPowerCriticalHit;
+        public int HallowPowerCriticalHit { get { return hallowPowerCriticalHit; } private set { hallowPowerCriticalHit = value; } }
+        private int hallowPowerDodge;
+        public int HallowPowerDodge { get { return hallowPowerDodge; } private set { hallowPowerDodge = value; } }
+        private int hallowPowerBlock;
+        public int HallowPowerBlock { get { return hallowPowerBlock; } private set { hallowPowerBlock = value; } }
+        private bool _canInstallItem;
+        public bool CanInstallItem { get { return _canInstallItem; } private set { _canInstallItem = value; } }
+        private bool canInstallItemForSelfOrPet;
+        public bool CanInstallItemForSelfOrPet { get { return canInstallItemForSelfOrPet; } private set { canInstallItemForSelfOrPet = value; } }
+        private bool canUpgradeHallowPower;
+        public bool CanUpgradeHallowPower { get { return canUpgradeHallowPower; } private set { canUpgradeHallowPower = value; } }
+        private bool canUpgradeHallowPowerForCurrent;
+        public bool CanUpgradeHallowPowerForCurrent { get { return canUpgradeHallowPowerForCurrent; } private set { canUpgradeHallowPowerForCurrent = value; } }
         public int HallowPowerForce
         {
             get
@@ -543,11 +543,11 @@ namespace SolriVio.Client
                 pets = new List<Pet>(value);
             }
         }
-        private bool wg;
+        private bool canUpgradedOrConjured;
         public bool CanUpgradedOrConjured
         {
-            get { return wg; }
-            private set { wg = value; }
+            get { return canUpgradedOrConjured; }
+            private set { canUpgradedOrConjured = value; }
         }
 
         public int SkillForce
@@ -600,18 +600,18 @@ namespace SolriVio.Client
         /// Private event, so it can only be raised or subscribed to from inside Character.
         /// </summary>
         private event Action onPetsEquipmentUpgradeTypeChanged;
-		private bool wh;
-		public bool DragonCanRequire { get { return wh; } private set { wh = value; } }
-		private int wi;
-		public int DragonChallengeTimes { get { return wi; } private set { wi = value; } }
-		private DateTime wj;
-		public DateTime DragonCoolTime { get { return wj; } private set { wj = value; } }
-		private int wk;
-		public int DragonTotalGem { get { return wk; } private set { wk = value; } }
-		private DragonType wl;
-		public DragonType DragonType { get { return wl; } private set { wl = value; } }
-		private bool wm;
-		public bool DragonIsCooling { get { return wm; } private set { wm = value; } }
+		private bool dragonCanRequire;
+		public bool DragonCanRequire { get { return dragonCanRequire; } private set { dragonCanRequire = value; } }
+		private int dragonChallengeTimes;
+		public int DragonChallengeTimes { get { return dragonChallengeTimes; } private set { dragonChallengeTimes = value; } }
+		private DateTime dragonCoolTime;
+		public DateTime DragonCoolTime { get { return dragonCoolTime; } private set { dragonCoolTime = value; } }
+		private int dragonTotalGem;
+		public int DragonTotalGem { get { return dragonTotalGem; } private set { dragonTotalGem = value; } }
+		private DragonType dragonType;
+		public DragonType DragonType { get { return dragonType; } private set { dragonType = value; } }
+		private bool dragonIsCooling;
+		public bool DragonIsCooling { get { return dragonIsCooling; } private set { dragonIsCooling = value; } }
 	}
 }
 #endregion
