@@ -112,8 +112,7 @@ namespace SolriVio.Client
                 return -1;
             }
 
-            int monsterGroup = getMonsterGroup(stage, mapName, step);
-            return monsterGroup;
+            return getMonsterGroup(stage, mapName, step);
         }
 
         /// <summary>

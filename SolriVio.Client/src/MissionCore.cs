@@ -250,8 +250,7 @@ namespace SolriVio.Client
             if (!allEnemyGroups.ContainsKey(missionStage))
                 return new List<int>();
 
-            List<int> ret = new List<int>(allEnemyGroups[missionStage].Keys);
-            return ret;
+            return new List<int>(allEnemyGroups[missionStage].Keys);
         }
 
         /// <summary>
@@ -655,8 +654,7 @@ namespace SolriVio.Client
         public int GetMaxChallengeSection(int characterLevel)
         {
             int mission = GetMaxChallengeMission(characterLevel);
-            int section = GetMissionSection(mission);
-            return section;
+            return GetMissionSection(mission);
         }
 
         public List<int> GetSectionList()

@@ -370,9 +370,8 @@ namespace SolriVio.Client
 			// this lookup throws.
 			MonsterGrowthFactorTemplate mgft = allGrowthFactorConfigs [templateID] [targetSearchLevel];
 
-			GrowthFactor gfact = new GrowthFactor(mgft.HPFactor, mgft.AttackFactor, mgft.DefenseFactor, 
-			                                      mgft.SpeedFactor, mgft.MagicDefFactor);
-			return gfact;
+			return new GrowthFactor(mgft.HPFactor, mgft.AttackFactor, mgft.DefenseFactor, 
+			                        mgft.SpeedFactor, mgft.MagicDefFactor);
 		}
 
 		/// <summary>
@@ -400,10 +399,8 @@ namespace SolriVio.Client
 			
 			MonsterGrowthFactorTemplate mgft = allGrowthFactorConfigs [templateID] [maxLevel];
 			
-			GrowthFactor gfact = new GrowthFactor(mgft.HPFactor, mgft.AttackFactor, mgft.DefenseFactor, 
-			                                      mgft.SpeedFactor, mgft.MagicDefFactor);
-			
-			return gfact;
+			return new GrowthFactor(mgft.HPFactor, mgft.AttackFactor, mgft.DefenseFactor, 
+			                        mgft.SpeedFactor, mgft.MagicDefFactor);
 		}
 
 		/// <summary>

@@ -82,9 +82,7 @@ namespace SolriVio.Client
         public string GetTaskMissionName(int taskID)
         {
             int mission = GetTaskMissionID(taskID);
-            string missionName = MissionCore.Instance.GetMissionNameByStage(mission);
-
-            return missionName;
+            return MissionCore.Instance.GetMissionNameByStage(mission);
         }
 
         public string GetTaskGoal(int taskID, bool isComplete = false)
