@@ -1,12 +1,12 @@
 namespace SolriVio.Client.Command
 {
     /// <summary>
-    /// Flag the next FlashChallengeOpponents operation should reset the challenge opponents.
+    /// Server notice that the trial site's challenge opponents should be refreshed.
     /// </summary>
     public class ShouldRefreshChallengeOpponents
     {
         /// <summary>
-        /// Only sets a flag; the reset takes effect on the next FlashChallengeOpponents.
+        /// Sets no flag: it only raises the character's OnShouldRefreshChallengeOpponents.
         /// </summary>
         public static void Execute ()
         {
