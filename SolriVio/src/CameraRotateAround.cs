@@ -9,7 +9,7 @@ public class CameraRotateAround : MonoBehaviour
 	void Update () 
     {
         // Orbits the look point around world up at speed degrees per second; the negative default
-        // turns clockwise seen from above.
+        // turns anticlockwise seen from above.
         transform.RotateAround(lookPoint, Vector3.up, speed * Time.deltaTime);
 	}
 }
