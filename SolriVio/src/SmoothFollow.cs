@@ -77,8 +77,8 @@ public class SmoothFollow : MonoBehaviour
 
     public void AdjustImmediately()
     {
-        // Uses one step of 1/min(damping), so at least one lerp factor reaches 1 and snaps. With
-        // 1.8 and 2.9, distance snaps fully and rotation overshoots to a factor of about 1.6.
+        // Uses one step of 1/min(damping), so both lerp factors reach at least 1 and both snap:
+        // with 1.8 and 2.9 the rotation factor is about 1.6, and LerpAngle clamps it to 1.
         doFollow(1f / Mathf.Min(distanceDamping, rotationDamping));
     }
 
