@@ -19,7 +19,7 @@ namespace SolriVio.Client.Olympus
 
         void Awake()
         {
-            slider = (UISlider)base.gameObject.GetComponentInChildren<UISlider>();
+            slider = base.gameObject.GetComponentInChildren<UISlider>();
         }
 
         // Use this for initialization

@@ -44,8 +44,8 @@ namespace SolriVio.Client.Olympus
 
 		    Vector2 size = new Vector2(1.0f / uvAnimationTileX, 1.0f / uvAnimationTileY);
 
-            int u = (int)(frame % uvAnimationTileX);
-            int v = (int)(frame / uvAnimationTileX);
+            int u = frame % uvAnimationTileX;
+            int v = frame / uvAnimationTileX;
 
             // V is flipped so row 0 is the top of the sheet. In a 24x1 sheet, frame 5 gives offset
             // (5/24, 0).
