@@ -52,10 +52,9 @@ public class CameraShakeQuake : MonoBehaviour {
     private float GetDeltaX(float deltaTime)
     {
         float delta = 0;
-        System.Random r = random;
         // Uniform in [-limit, limit], where limit = min(maxDeltaX, t*amplitude). Example: at t =
         // 0.1 the limit is 0.02, and it reaches the 0.05 cap at t = 0.25.
-        delta = ((float)r.NextDouble() * 2 - 1) * Mathf.Min(maxDeltaX, deltaTime * amplitude);
+        delta = ((float)random.NextDouble() * 2 - 1) * Mathf.Min(maxDeltaX, deltaTime * amplitude);
 
         return delta;
     }
@@ -63,8 +62,7 @@ public class CameraShakeQuake : MonoBehaviour {
     private float GetDeltaY(float deltaTime)
     {
         float delta = 0;
-        System.Random r = random;
-        delta = ((float)r.NextDouble() * 2 - 1) * Mathf.Min(maxDeltaY, deltaTime * amplitude);
+        delta = ((float)random.NextDouble() * 2 - 1) * Mathf.Min(maxDeltaY, deltaTime * amplitude);
 
         return delta;
     }
@@ -73,9 +71,8 @@ public class CameraShakeQuake : MonoBehaviour {
     {
         float delta = 0;
 
-        System.Random r = random;
         // Z only ever moves in the positive local direction, between 0 and the limit.
-        delta = (float)r.NextDouble() * Mathf.Min(maxDeltaZ, deltaTime * amplitude);
+        delta = (float)random.NextDouble() * Mathf.Min(maxDeltaZ, deltaTime * amplitude);
 
         return delta;
     }
