@@ -100,36 +100,27 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         void Awake()
         {
-            AnimationCurve normalOffsetCur = normalOffsetCurve;
-            Keyframe[] normalOffsetKey = normalOffsetCur.keys;
-            AnimationCurve normalAlphaCur = normalAlphaCurve;
-            Keyframe[] normalAlphaKey = normalAlphaCur.keys;
-            AnimationCurve normalScaleCur = normalScaleCurve;
-            Keyframe[] normalScaleKey = normalScaleCur.keys;
+            Keyframe[] normalOffsetKey = normalOffsetCurve.keys;
+            Keyframe[] normalAlphaKey = normalAlphaCurve.keys;
+            Keyframe[] normalScaleKey = normalScaleCurve.keys;
             float normalOffsetT = normalOffsetKey[normalOffsetKey.Length -1].time;
             float normalAlphaT = normalAlphaKey[normalAlphaKey.Length - 1].time;
             float normalScaleT = normalScaleKey[normalScaleKey.Length - 1].time;
 
             normalPeriod = Mathf.Max(normalScaleT, Mathf.Max(normalOffsetT, normalAlphaT));
 
-            AnimationCurve criticalOffsetCur = criticalOffsetCurve;
-            Keyframe[] criticalOffsetKey = criticalOffsetCur.keys;
-            AnimationCurve criticalAlphaCur = criticalAlphaCurve;
-            Keyframe[] criticalAlphaKey = criticalAlphaCur.keys;
-            AnimationCurve criticalScaleCur = criticalScaleCurve;
-            Keyframe[] criticalScaleKey = criticalScaleCur.keys;
+            Keyframe[] criticalOffsetKey = criticalOffsetCurve.keys;
+            Keyframe[] criticalAlphaKey = criticalAlphaCurve.keys;
+            Keyframe[] criticalScaleKey = criticalScaleCurve.keys;
             float criticalOffsetT = criticalOffsetKey[criticalOffsetKey.Length - 1].time;
             float criticalAlphaT = criticalAlphaKey[criticalAlphaKey.Length - 1].time;
             float criticalScaleT = criticalScaleKey[criticalScaleKey.Length - 1].time;
 
             criticalPeriod = Mathf.Max(criticalScaleT, Mathf.Max(criticalOffsetT, criticalAlphaT));
 
-            AnimationCurve auraOffsetCur = auraOffsetCurve;
-            Keyframe[] auraOffsetKey = auraOffsetCur.keys;
-            AnimationCurve auraAlphaCur = auraAlphaCurve;
-            Keyframe[] auraAlphaKey = auraAlphaCur.keys;
-            AnimationCurve auraScaleCur = auraScaleCurve;
-            Keyframe[] auraScaleKey = auraScaleCur.keys;
+            Keyframe[] auraOffsetKey = auraOffsetCurve.keys;
+            Keyframe[] auraAlphaKey = auraAlphaCurve.keys;
+            Keyframe[] auraScaleKey = auraScaleCurve.keys;
             float auraOffsetT = auraOffsetKey[auraOffsetKey.Length - 1].time;
             float auraAlphaT = auraAlphaKey[auraAlphaKey.Length - 1].time;
             float auraScaleT = auraScaleKey[auraScaleKey.Length - 1].time;
@@ -200,8 +191,7 @@ namespace SolriVio.Client.Olympus
                 // NGUI camera, so the UI element tracks a 3D world point.
                 Vector3 tmp = Camera.main.WorldToViewportPoint(entry.targetPos + new Vector3(0, entry.offset, 0));
                 Vector3 world = UICamera.mainCamera.ViewportToWorldPoint(tmp);
-                Vector3 localPosition = new Vector3(world.x, world.y, 0);
-                entry.spriteRoot.transform.position = localPosition;
+                entry.spriteRoot.transform.position = new Vector3(world.x, world.y, 0);
 
                 float scaleRatio = currScaleCurve.Evaluate(now - entry.time);
                 // Clamps to a small positive value, so the scale never reaches zero.
