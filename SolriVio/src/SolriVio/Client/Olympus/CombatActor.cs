@@ -286,8 +286,7 @@ namespace SolriVio.Client.Olympus {
 
         public String GetAnimationNameByAlias(String aniAlias)
         {
-            var idle = Model.GetComponent<CharacterAnimations>()[aniAlias];
-            return idle;
+            return Model.GetComponent<CharacterAnimations>()[aniAlias];
         }
 
         public void SetHighlight(bool highlight)

@@ -409,8 +409,7 @@ namespace SolriVio.Client.Olympus
 		        return -1;
 		    }
 		    // gridCells and steps are parallel arrays, so a cell's index maps to its step ID.
-		    int step = sceneConfig.steps [index];  		    
-		    return step;
+		    return sceneConfig.steps [index];
 		}
 		
         /// <summary>
