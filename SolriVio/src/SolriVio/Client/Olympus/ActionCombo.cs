@@ -460,13 +460,12 @@ namespace SolriVio.Client.Olympus
 			// 加载动画片段
 			foreach(KeyValuePair<string, List<string>> kvp in needLoadingAnimationsDictionary)
 			{
-				// The key is the actor UID, not an animation name.
-				string animName = kvp.Key;
+				string actorUID = kvp.Key;
 
 				// 一般需要加载的动画不会超过10个，循环访问也不会有影响.
 				foreach (string aniName in kvp.Value)
 				{ 
-					LoadCharacterAnimationImp(animName, aniName);
+					LoadCharacterAnimationImp(actorUID, aniName);
 				}
 			}
 		}
