@@ -18,7 +18,7 @@ namespace SolriVio.Client.Olympus
     {
         public delegate void ActorEnteredHandler(string actorUID);
         // actor uid, sourceUID, change value, false damage true cure
-        public delegate void ActorHPChangedHandler(string actorUID, string sourceUID, int changeValue, bool isAddHp, string statusName);
+        public delegate void ActorHPChangedHandler(string actorUID, string sourceUID, int changeValue, bool isAddHp, string damageReason);
         public delegate void ActorReceivedExtraDamageHandle(string sourceUID, int extraDamageValue);
         public delegate void ActorApplyStatusHandler(string actorUID, string statusName);
         public delegate void ActorClearStatusHandler(string actorUID, string statusName);
@@ -642,13 +642,12 @@ namespace SolriVio.Client.Olympus
             {
                 action.Update();
             }
-            bool combatEnded = false;
+            bool actionFinished = false;
             if (action.CurrentState == ActionState.Finished)
             {
                 actionsTobePlayed.Remove(action);
                 actionsTobeDisposed.Add(action);
-                // The flag only means an action finished this call, not that the combat is over.
-                combatEnded = true;
+                actionFinished = true;
             }
             var actionToBeRemoved = new List<BaseAction>();
             // Actions that cannot be disposed yet keep getting updated, so their trailing effects
@@ -670,7 +669,7 @@ namespace SolriVio.Client.Olympus
                 actionsTobeDisposed.Remove(item);
             }
             actionToBeRemoved.Clear();
-            if (combatEnded)
+            if (actionFinished)
                 this.UpdateImmediately();
         }
 
