@@ -53,21 +53,21 @@ namespace SolriVio.Client.Olympus
 			
     		sceneConfig = gameObject.GetComponentInChildren<GridSceneConfig>();
     	    npcs = new List<GameObject>();
-    	    GameObjectRef bagobjectRefs = this.GetComponent<GameObjectRef>();
-		    if(bagobjectRefs != null)
+    	    GameObjectRef refs = this.GetComponent<GameObjectRef>();
+		    if(refs != null)
 		    {
-		        foreach (string str in bagobjectRefs.Names)
+		        foreach (string str in refs.Names)
 		        {
 		            // Any reference whose name contains "NPC" is collected, so taps on those
 		            // objects are not treated as floor taps.
 		            if (str.Contains("NPC"))
 		            {
-		                GameObject go = bagobjectRefs[str];
+		                GameObject go = refs[str];
 		                if (go == null)
 		                {
 		                    // Falls back to the raw Refs array at the same index when the name
 		                    // lookup returns null.
-		                    go = bagobjectRefs.Refs[Array.IndexOf(bagobjectRefs.Names, str)];
+		                    go = refs.Refs[Array.IndexOf(refs.Names, str)];
 		                }
 		                npcs.Add(go);
 		            }
@@ -427,20 +427,20 @@ namespace SolriVio.Client.Olympus
 
 		    int index = 0;
 		    List<int> processed = new List<int>();
-		    // sthRanks[k] holds the cells first reached after k moves; sthRanks[0] holds only the
+		    // ranks[k] holds the cells first reached after k moves; ranks[0] holds only the
 		    // start.
-		    List<List<int>> sthRanks = new List<List<int>>();
+		    List<List<int>> ranks = new List<List<int>>();
 		    processed.Add(currentStep);
 		    List<int> sourceStep = new List<int>();
 		    sourceStep.Add(currentStep);
-		    sthRanks.Add(sourceStep);
+		    ranks.Add(sourceStep);
 		    bool completed = false;
 		    // Ends when a level adds no new cells, which is also how an unreachable target is
 		    // detected.
-		    while (sthRanks[index].Count > 0) {
+		    while (ranks[index].Count > 0) {
 			    List<int> rank = new List<int>();
-			    sthRanks.Add(rank);
-			    foreach (var node in sthRanks[index]) {
+			    ranks.Add(rank);
+			    foreach (var node in ranks[index]) {
 				    foreach (var neibour in sceneConfig.StepToConnections[node]) {
 					    if (processed.Contains(neibour)) {
 						    continue;
@@ -475,9 +475,9 @@ namespace SolriVio.Client.Olympus
 		    nodes.Insert(0, targetNode);
 		    // Backtracks one level at a time, taking any linked cell in the previous level; levels
 		    // 0 and the start cell are left out.
-		    index = sthRanks.Count - 2;
+		    index = ranks.Count - 2;
 		    while (index >= 1) {
-			    List<int> currRank = sthRanks[index];
+			    List<int> currRank = ranks[index];
 			    int node = nodes[0];
 			    foreach (var neibour in sceneConfig.StepToConnections[node]) {
 				    if (!currRank.Contains(neibour)) {
