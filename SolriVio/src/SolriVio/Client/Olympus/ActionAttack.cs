@@ -469,8 +469,8 @@ namespace SolriVio.Client.Olympus
                 //计算是否反转角色
                 var direction = target.Position - actor.Position;
                 Vector3 v1 = new Vector3(direction.x, 0, direction.z);
-                Vector3 animatedTargetOriginForword = actor.Model.transform.forward;
-                Vector3 v2 = new Vector3(animatedTargetOriginForword.x, 0, animatedTargetOriginForword.z);
+                Vector3 actorForward = actor.Model.transform.forward;
+                Vector3 v2 = new Vector3(actorForward.x, 0, actorForward.z);
                 var angle = Vector3.Angle(v1, v2);
 
                 // Under 90 degrees means the target lies in front of the attacker's facing; the
