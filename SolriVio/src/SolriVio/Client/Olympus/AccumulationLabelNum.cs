@@ -46,8 +46,8 @@ namespace SolriVio.Client.Olympus
             
             // Progress is clamped to 0..1. For example, going from 10 to 30 with a duration of 1
             // and 0.5 s elapsed gives 10 + floor(20 * 0.5) = 20.
-            float deltaTime = Mathf.Min(1 , Mathf.Max(0 , this.elapseTime / duration));
-            this.currentNum = this.startNum + (int)Mathf.Floor((this.endNum - this.startNum) * deltaTime);
+            float progress = Mathf.Min(1 , Mathf.Max(0 , this.elapseTime / duration));
+            this.currentNum = this.startNum + (int)Mathf.Floor((this.endNum - this.startNum) * progress);
             this.redrawNumValue(this.currentNum);
         }
 

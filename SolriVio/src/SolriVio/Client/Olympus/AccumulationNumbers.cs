@@ -55,10 +55,10 @@ namespace SolriVio.Client.Olympus
 			}
 
 			
-			float deltaTime=Mathf.Min(1,Mathf.Max(0,this.elapseTime/duration));
+			float progress=Mathf.Min(1,Mathf.Max(0,this.elapseTime/duration));
 			// Progress is clamped the same way as in AccumulationLabelNum. For example, 0 to 100
 			// at 0.25 of the duration gives floor(25) = 25.
-			this.currentNum=this.startNum+(int)Mathf.Floor((this.endNum-this.startNum)*deltaTime);
+			this.currentNum=this.startNum+(int)Mathf.Floor((this.endNum-this.startNum)*progress);
 			this.redrawNumValue(this.currentNum);
 		}
 
