@@ -50,7 +50,7 @@ namespace SolriVio.Client.Olympus
 			float                   totalTime;
 		[NonSerialized]
 		private
-			float                   deltaTime;
+			float                   elapsedTime;
 		[NonSerialized]
 		private
 			bool                    inPlaying;
@@ -70,7 +70,7 @@ namespace SolriVio.Client.Olympus
 			this.start = Vector3.zero;
 			this.end = Vector3.zero;
 			this.totalTime = 0;
-			this.deltaTime = 0;
+			this.elapsedTime = 0;
 			this.inPlaying = false;
 			this.EndAnimationPlayed = false;
 			// Requires an Animation component with a default clip.
@@ -98,8 +98,8 @@ namespace SolriVio.Client.Olympus
 				this.transform.position = selfPos;
 				this.inPlaying = true;
 			}
-			this.deltaTime += Time.deltaTime;
-			float lerp = this.deltaTime / this.totalTime;
+			this.elapsedTime += Time.deltaTime;
+			float lerp = this.elapsedTime / this.totalTime;
 			// lerp goes past 1 on the last frame; Vector3.Lerp clamps, so the object stops at the
 			// end.
 			this.transform.position = Vector3.Lerp(this.start, this.end, lerp);
@@ -125,9 +125,9 @@ namespace SolriVio.Client.Olympus
 				return;
 
 			// Run finished: reset so a later playback of the clip can start a new pass.
-			if (this.deltaTime >= this.totalTime)
+			if (this.elapsedTime >= this.totalTime)
 			{
-				this.deltaTime = 0;
+				this.elapsedTime = 0;
 				this.inPlaying = false;
 				return;
 			}
