@@ -491,10 +491,10 @@ namespace SolriVio.Client.Olympus {
          }
          bossInfos.Clear();
 
-         // Each game mode finishes differently. Trial, Arena and DevelopmentDungeon show the
-         // reward panel here. Mission, Expedition, EliteMission, Dragon, GotTrial and Abyss wait
-         // for a server verification callback registered in FinishInit. Every other source reports
-         // the result at once.
+         // Each game mode finishes differently. TrialSite, Arena and Sanctuary show the reward
+         // panel here. Mission, Expedition, EliteMission, Dragon, GodTrial and Titan wait for a
+         // server verification callback registered in FinishInit. Every other source reports the
+         // result at once.
          switch (this.combatSource) {
             case CombatSource.TrialSite:
                gui.SetActive(false);

@@ -947,7 +947,7 @@ namespace SolriVio.Client.Olympus
         /// <summary>
         /// Sorts the missions in place and resizes the row pool to match, then fills each row. For
         /// example, with 2 rows and 5 missions, three clones named Mission_2 to Mission_4 are
-        /// added. With 5 rows and 2 missions, rows 4 and 3 are destroyed from the end.
+        /// added. With 5 rows and 2 missions, rows 4, 3 and 2 are destroyed from the end.
         /// </summary>
         private void showMissions(List<GameObject> goMissions, List<int> missions, GameObject template, GameObject goGrid)
         {
