@@ -318,10 +318,10 @@ namespace SolriVio.Client.Olympus
             if (!SolriVio.Client.ModuleUnlockCore.Instance.IsModuleUnlocked("Slave"))
             {
                 GUIManager.Instance.OpenGUI(GUITab.NPCLock, go.transform.position, null);
-                NPCLockPanelGUIBehaviour nltpg = GUIResource.GetGUIBehaviour(GUIPanel.NPCLock) as NPCLockPanelGUIBehaviour;
+                NPCLockPanelGUIBehaviour npcLockPanel = GUIResource.GetGUIBehaviour(GUIPanel.NPCLock) as NPCLockPanelGUIBehaviour;
                 // The lock panel shows the earliest task that unlocks any module of this NPC.
                 int taskID = getNPCUnlockTaskID("Slave");
-                nltpg.SetNPCUnlockTaskGoal(taskID);
+                npcLockPanel.SetNPCUnlockTaskGoal(taskID);
                 return;
             }
 
@@ -366,9 +366,9 @@ namespace SolriVio.Client.Olympus
             if (!ModuleUnlockCore.Instance.IsModuleUnlocked("Conjure"))
             {
                 GUIManager.Instance.OpenGUI(GUITab.NPCLock, go.transform.position, null);
-                NPCLockPanelGUIBehaviour nltpg = GUIResource.GetGUIBehaviour(GUIPanel.NPCLock) as NPCLockPanelGUIBehaviour;
+                NPCLockPanelGUIBehaviour npcLockPanel = GUIResource.GetGUIBehaviour(GUIPanel.NPCLock) as NPCLockPanelGUIBehaviour;
                 int taskID = getNPCUnlockTaskID("Conjure");
-                nltpg.SetNPCUnlockTaskGoal(taskID);
+                npcLockPanel.SetNPCUnlockTaskGoal(taskID);
                 return;
             }            
 
@@ -399,9 +399,9 @@ namespace SolriVio.Client.Olympus
                 )
             {
                 GUIManager.Instance.OpenGUI(GUITab.NPCLock, go.transform.position, null);
-                NPCLockPanelGUIBehaviour nltpg = GUIResource.GetGUIBehaviour(GUIPanel.NPCLock) as NPCLockPanelGUIBehaviour;
+                NPCLockPanelGUIBehaviour npcLockPanel = GUIResource.GetGUIBehaviour(GUIPanel.NPCLock) as NPCLockPanelGUIBehaviour;
                 int taskID = getNPCUnlockTaskID("Expedition");
-                nltpg.SetNPCUnlockTaskGoal(taskID);
+                npcLockPanel.SetNPCUnlockTaskGoal(taskID);
                 return;
             }
 
@@ -429,9 +429,9 @@ namespace SolriVio.Client.Olympus
                 )
             {
                 GUIManager.Instance.OpenGUI(GUITab.NPCLock, go.transform.position, null);
-                NPCLockPanelGUIBehaviour nltpg = GUIResource.GetGUIBehaviour(GUIPanel.NPCLock) as NPCLockPanelGUIBehaviour;
+                NPCLockPanelGUIBehaviour npcLockPanel = GUIResource.GetGUIBehaviour(GUIPanel.NPCLock) as NPCLockPanelGUIBehaviour;
                 int taskID = getNPCUnlockTaskID("TrialSite");
-                nltpg.SetNPCUnlockTaskGoal(taskID);
+                npcLockPanel.SetNPCUnlockTaskGoal(taskID);
 
                 return;
             }
@@ -455,9 +455,9 @@ namespace SolriVio.Client.Olympus
             if (!ModuleUnlockCore.Instance.IsModuleUnlocked("DemonSoul"))
             {
                 GUIManager.Instance.OpenGUI(GUITab.NPCLock, go.transform.position, null);
-                NPCLockPanelGUIBehaviour nltpg = GUIResource.GetGUIBehaviour(GUIPanel.NPCLock) as NPCLockPanelGUIBehaviour;
+                NPCLockPanelGUIBehaviour npcLockPanel = GUIResource.GetGUIBehaviour(GUIPanel.NPCLock) as NPCLockPanelGUIBehaviour;
                 int taskID = getNPCUnlockTaskID("DemonSoul");
-                nltpg.SetNPCUnlockTaskGoal(taskID);
+                npcLockPanel.SetNPCUnlockTaskGoal(taskID);
                 return;
             }
             
@@ -726,8 +726,8 @@ namespace SolriVio.Client.Olympus
 
         private void handlePlayNPCAudio(AnimationEventBase e)
         {
-            AnimationEventSound cae = e as AnimationEventSound;
-            string sound = cae.sound;
+            AnimationEventSound soundEvent = e as AnimationEventSound;
+            string sound = soundEvent.sound;
 
             AudioSource[] audios = npcAudiosRoot.GetComponents<AudioSource>();
             if(audios.Length == 0)
@@ -748,8 +748,8 @@ namespace SolriVio.Client.Olympus
 
 		private void handlePlayNPCEffect(AnimationEventBase e)
 		{
-            AnimationEventEffect cae = e as AnimationEventEffect;
-            string effectName = cae.effect;
+            AnimationEventEffect effectEvent = e as AnimationEventEffect;
+            string effectName = effectEvent.effect;
 
             // 获取粒子节点
             GameObject npc = this.npcModels[this.getNPCNameByModuleName(this.newModuleName)];
@@ -1013,12 +1013,12 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         private bool moduleUnlocked(string moduleName)
         {
-            MainButtonGUIBehaviour mainButia = GUIResource.GetGUIBehaviour(GUIPanel.MainButton) as MainButtonGUIBehaviour;
+            MainButtonGUIBehaviour mainButton = GUIResource.GetGUIBehaviour(GUIPanel.MainButton) as MainButtonGUIBehaviour;
 
             if(ModuleUnlockCore.Instance.IsModuleUnlocked(moduleName) && (!MessageMonitor.Instance.IsModuleAboutToUnlocked(moduleName)))
             {
-                if(mainButia.NewCityTownModuleName == null
-                    || !mainButia.NewCityTownModuleName.Equals(moduleName))
+                if(mainButton.NewCityTownModuleName == null
+                    || !mainButton.NewCityTownModuleName.Equals(moduleName))
                 {
                     return true; 
                 }
@@ -1182,11 +1182,11 @@ namespace SolriVio.Client.Olympus
 
         private bool isPlayingNpcUnlockEffect(string moduleName)
         {
-            MainButtonGUIBehaviour mainButia = GUIResource.GetGUIBehaviour(GUIPanel.MainButton) as MainButtonGUIBehaviour;
+            MainButtonGUIBehaviour mainButton = GUIResource.GetGUIBehaviour(GUIPanel.MainButton) as MainButtonGUIBehaviour;
             // True while the module's unlock is pending, or while it is the main button panel's
             // new module.
             return (MessageMonitor.Instance.IsModuleAboutToUnlocked(moduleName) 
-                    || (mainButia.NewCityTownModuleName != null && mainButia.NewCityTownModuleName.Equals(moduleName)));
+                    || (mainButton.NewCityTownModuleName != null && mainButton.NewCityTownModuleName.Equals(moduleName)));
         }
 
         private void updateNPCMaterial(GameObject goRender, Material mat)
