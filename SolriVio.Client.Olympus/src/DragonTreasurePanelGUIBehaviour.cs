@@ -378,13 +378,13 @@ namespace SolriVio.Client.Olympus
             for (int i = 0; i < goChallenges.Count; i++)
             {
                 GameObjectRef goRef = goChallenges[i].GetComponent<GameObjectRef>();
-                GameObject used = goRef["Use"];
-                GameObject unuse = goRef["Used"];
+                GameObject goUse = goRef["Use"];
+                GameObject goUsed = goRef["Used"];
 
                 bool isUse = i >= rt ? true : false; 
                 
-                used.SetActive(!isUse);
-                unuse.SetActive(isUse);
+                goUse.SetActive(!isUse);
+                goUsed.SetActive(isUse);
             }
         }
 
