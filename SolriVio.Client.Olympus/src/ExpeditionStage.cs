@@ -213,21 +213,21 @@ namespace SolriVio.Client.Olympus
 			// Movement stays off while the boss tween or formation panel runs.
 			missionDungeonMovement.enabled = false;
 
-			ExpeditionPanelGUIBehaviour missionChallengeGUIBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.Expedition) as ExpeditionPanelGUIBehaviour;
+			ExpeditionPanelGUIBehaviour expeditionPanelGUIBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.Expedition) as ExpeditionPanelGUIBehaviour;
 			
 			if (isBossStep(combatStep))
 			{
-				EventDelegate.Add(missionChallengeGUIBehaviour.GetPlayTweenMeetBoss().onFinished,
+				EventDelegate.Add(expeditionPanelGUIBehaviour.GetPlayTweenMeetBoss().onFinished,
 				                  delegate(){
 
                     // Clearing onFinished keeps the callback from firing again on the next boss
                     // meeting.
-                    missionChallengeGUIBehaviour.GetPlayTweenMeetBoss().onFinished.Clear();
-					missionChallengeGUIBehaviour.GetPlayTweenMeetBoss().gameObject.SetActive(false);
+                    expeditionPanelGUIBehaviour.GetPlayTweenMeetBoss().onFinished.Clear();
+					expeditionPanelGUIBehaviour.GetPlayTweenMeetBoss().gameObject.SetActive(false);
 					openCombatFormation(combatStep);
                 });
 				
-				missionChallengeGUIBehaviour.PlayMeetBoss();
+				expeditionPanelGUIBehaviour.PlayMeetBoss();
 				
 			} 
             else
