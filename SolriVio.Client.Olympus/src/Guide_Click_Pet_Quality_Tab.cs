@@ -25,9 +25,9 @@ namespace SolriVio.Client.Olympus
 
             // The hint component lives on the Pet panel, so the handler is removed there; a
             // missing panel or component means there is nothing to remove.
-            PetPanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.Pet) as PetPanelGUIBehaviour;
-            if (becBehaviour != null) {
-                GUINewbieGuide guiGuide = becBehaviour.gameObject.GetComponent<GUINewbieGuide>();
+            PetPanelGUIBehaviour petPanel = GUIResource.GetGUIBehaviour(GUIPanel.Pet) as PetPanelGUIBehaviour;
+            if (petPanel != null) {
+                GUINewbieGuide guiGuide = petPanel.gameObject.GetComponent<GUINewbieGuide>();
                 if (guiGuide != null) {
                     guiGuide.OnGUIGuideFinished -= handleOnGuideFinished;
                 }
@@ -39,12 +39,12 @@ namespace SolriVio.Client.Olympus
             if (!ModuleUnlockCore.Instance.IsModuleUnlocked("HallowPower")) {
                 return false;
             }
-            PetPanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.Pet) as PetPanelGUIBehaviour;
-            if (becBehaviour == null || !becBehaviour.gameObject.activeSelf) {
+            PetPanelGUIBehaviour petPanel = GUIResource.GetGUIBehaviour(GUIPanel.Pet) as PetPanelGUIBehaviour;
+            if (petPanel == null || !petPanel.gameObject.activeSelf) {
                 return false;
             }
             // Already on the Quality tab, so there is no tab left to point at.
-            if (becBehaviour.CurrentPetListSouce == PetPanelGUIBehaviour.PetPanelTab.Quality) {
+            if (petPanel.CurrentPetListSouce == PetPanelGUIBehaviour.PetPanelTab.Quality) {
                 return false;
             }
             Character character = GameWorld.Instance.CurrentCharacter;
@@ -52,7 +52,7 @@ namespace SolriVio.Client.Olympus
                 return false;
             }
             // Holds the hint back during an upgrade or conjure so it does not cover that flow.
-            if (becBehaviour.IsUpgradeOrConjurePet()) {
+            if (petPanel.IsUpgradeOrConjurePet()) {
                 // 正在 升级/召唤 英雄, 注意屏蔽引导
                 return false;
             }
@@ -61,14 +61,14 @@ namespace SolriVio.Client.Olympus
 
         protected override void displayNewbieGuide()
         {
-            PetPanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.Pet) as PetPanelGUIBehaviour;
-            GUINewbieGuide guiGuide = becBehaviour.gameObject.GetComponent<GUINewbieGuide>();
+            PetPanelGUIBehaviour petPanel = GUIResource.GetGUIBehaviour(GUIPanel.Pet) as PetPanelGUIBehaviour;
+            GUINewbieGuide guiGuide = petPanel.gameObject.GetComponent<GUINewbieGuide>();
             // The hint component is added the first time it is needed and reused after that.
             if (guiGuide == null) {
-                guiGuide = becBehaviour.gameObject.AddComponent<GUINewbieGuide>();
+                guiGuide = petPanel.gameObject.AddComponent<GUINewbieGuide>();
             }
 
-            GameObject toggle = becBehaviour.GetButtonQualityStatic();
+            GameObject toggle = petPanel.GetButtonQualityStatic();
             guiGuide.AddGuideTarget(ID, toggle, GuideDirection.Left, Vector3.zero, "点击神力");
             guiGuide.OnGUIGuideFinished += handleOnGuideFinished;
             guiGuide.StartGuide();

@@ -22,9 +22,9 @@ namespace SolriVio.Client.Olympus
         {
             base.OnDisable();
             // The hint component is attached to the Arena panel, so the handler is removed there.
-            ArenaGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.Arena) as ArenaGUIBehaviour;
-            if (becBehaviour != null) {
-                GUINewbieGuide guiGuide = becBehaviour.gameObject.GetComponent<GUINewbieGuide>();
+            ArenaGUIBehaviour arenaPanel = GUIResource.GetGUIBehaviour(GUIPanel.Arena) as ArenaGUIBehaviour;
+            if (arenaPanel != null) {
+                GUINewbieGuide guiGuide = arenaPanel.gameObject.GetComponent<GUINewbieGuide>();
                 if (guiGuide != null) {
                     guiGuide.OnGUIGuideFinished -= handleOnGuideFinished;
                 }

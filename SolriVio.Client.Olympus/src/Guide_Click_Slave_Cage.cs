@@ -22,9 +22,9 @@ namespace SolriVio.Client.Olympus
         {
             base.OnDisable();
             // Removes the handler from the hint component on the Slave panel, if both still exist.
-            SlavePanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
-            if (becBehaviour != null) {
-                GUINewbieGuide guiGuide = becBehaviour.gameObject.GetComponent<GUINewbieGuide>();
+            SlavePanelGUIBehaviour slavePanel = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
+            if (slavePanel != null) {
+                GUINewbieGuide guiGuide = slavePanel.gameObject.GetComponent<GUINewbieGuide>();
                 if (guiGuide != null) {
                     guiGuide.OnGUIGuideFinished -= handleOnGuideFinished;
                 }
@@ -36,12 +36,12 @@ namespace SolriVio.Client.Olympus
             if (!ModuleUnlockCore.Instance.IsModuleUnlocked("Slave")) {
                 return false;
             }
-            SlavePanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
-            if (becBehaviour == null || !becBehaviour.gameObject.activeSelf) {
+            SlavePanelGUIBehaviour slavePanel = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
+            if (slavePanel == null || !slavePanel.gameObject.activeSelf) {
                 return false;
             }
             // Without a cage there is nothing to point at; the same call then picks the target.
-            if (becBehaviour.GetFirstCage() == null) {
+            if (slavePanel.GetFirstCage() == null) {
                 return false;
             }
             return true;
@@ -49,14 +49,14 @@ namespace SolriVio.Client.Olympus
 
         protected override void displayNewbieGuide()
         {
-            SlavePanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
-            GUINewbieGuide guiGuide = becBehaviour.gameObject.GetComponent<GUINewbieGuide>();
+            SlavePanelGUIBehaviour slavePanel = GUIResource.GetGUIBehaviour(GUIPanel.Slave) as SlavePanelGUIBehaviour;
+            GUINewbieGuide guiGuide = slavePanel.gameObject.GetComponent<GUINewbieGuide>();
             // The hint component is created on first use and reused after that.
             if (guiGuide == null) {
-                guiGuide = becBehaviour.gameObject.AddComponent<GUINewbieGuide>();
+                guiGuide = slavePanel.gameObject.AddComponent<GUINewbieGuide>();
             }
 
-            GameObject goCage = becBehaviour.GetFirstCage();
+            GameObject goCage = slavePanel.GetFirstCage();
             guiGuide.AddGuideTarget(ID, goCage, GuideDirection.DownRight, Vector3.zero, "点击开始抓捕奴隶");
             guiGuide.OnGUIGuideFinished += handleOnGuideFinished;
             guiGuide.StartGuide();

@@ -24,9 +24,9 @@ namespace SolriVio.Client.Olympus
             base.OnDisable();
             // Removes the handler from the hint component on the CombatFormation panel, if both
             // still exist.
-            CombatFormationPanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
-            if (becBehaviour != null) {
-                GUINewbieGuide guiGuide = becBehaviour.gameObject.GetComponent<GUINewbieGuide>();
+            CombatFormationPanelGUIBehaviour formationPanel = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
+            if (formationPanel != null) {
+                GUINewbieGuide guiGuide = formationPanel.gameObject.GetComponent<GUINewbieGuide>();
                 if (guiGuide != null) {
                     guiGuide.OnGUIGuideFinished -= handleOnGuideFinished;
                 }
@@ -35,9 +35,9 @@ namespace SolriVio.Client.Olympus
 
         protected override bool canDisplayNewbieGuide()
         {
-            CombatFormationPanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
+            CombatFormationPanelGUIBehaviour formationPanel = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
             // The only condition is that the formation panel is open; no unlock check is made.
-            if (becBehaviour == null || !becBehaviour.gameObject.activeSelf) {
+            if (formationPanel == null || !formationPanel.gameObject.activeSelf) {
                 return false;
             }
             return true;
@@ -45,14 +45,14 @@ namespace SolriVio.Client.Olympus
 
         protected override void displayNewbieGuide()
         {
-            CombatFormationPanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
-            GUINewbieGuide guiGuide = becBehaviour.gameObject.GetComponent<GUINewbieGuide>();
+            CombatFormationPanelGUIBehaviour formationPanel = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
+            GUINewbieGuide guiGuide = formationPanel.gameObject.GetComponent<GUINewbieGuide>();
             if (guiGuide == null) {
                 // The hint component is added the first time it is needed and reused after that.
-                guiGuide = becBehaviour.gameObject.AddComponent<GUINewbieGuide>();
+                guiGuide = formationPanel.gameObject.AddComponent<GUINewbieGuide>();
             }
 
-            GameObject toggle = becBehaviour.GetButtonStartCombat();
+            GameObject toggle = formationPanel.GetButtonStartCombat();
             guiGuide.AddGuideTarget(ID, toggle, GuideDirection.Down, Vector3.zero, "戳这里进入战斗");
             guiGuide.OnGUIGuideFinished += handleOnGuideFinished;
             guiGuide.StartGuide();

@@ -23,9 +23,9 @@ namespace SolriVio.Client.Olympus
         {
             base.OnDisable();
             // Removes the handler from the hint component on the CombatFormation panel.
-            CombatFormationPanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
-            if (becBehaviour != null) {
-                GUINewbieGuide guiGuide = becBehaviour.gameObject.GetComponent<GUINewbieGuide>();
+            CombatFormationPanelGUIBehaviour formationPanel = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
+            if (formationPanel != null) {
+                GUINewbieGuide guiGuide = formationPanel.gameObject.GetComponent<GUINewbieGuide>();
                 if (guiGuide != null) {
                     guiGuide.OnGUIGuideFinished -= handleOnGuideFinished;
                 }
@@ -34,8 +34,8 @@ namespace SolriVio.Client.Olympus
 
         protected override bool canDisplayNewbieGuide()
         {
-            CombatFormationPanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
-            if (becBehaviour == null || !becBehaviour.gameObject.activeSelf) {
+            CombatFormationPanelGUIBehaviour formationPanel = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
+            if (formationPanel == null || !formationPanel.gameObject.activeSelf) {
                 return false;
             }
             Character character = GameWorld.Instance.CurrentCharacter;
@@ -45,7 +45,7 @@ namespace SolriVio.Client.Olympus
             }
             // While any hero can still be activated, the player should do that before starting
             // combat.
-            if (becBehaviour.CanActivateAnyHero()) {
+            if (formationPanel.CanActivateAnyHero()) {
                 return false;
             }
             return true;
@@ -53,14 +53,14 @@ namespace SolriVio.Client.Olympus
 
         protected override void displayNewbieGuide()
         {
-            CombatFormationPanelGUIBehaviour becBehaviour = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
-            GUINewbieGuide guiGuide = becBehaviour.gameObject.GetComponent<GUINewbieGuide>();
+            CombatFormationPanelGUIBehaviour formationPanel = GUIResource.GetGUIBehaviour(GUIPanel.CombatFormation) as CombatFormationPanelGUIBehaviour;
+            GUINewbieGuide guiGuide = formationPanel.gameObject.GetComponent<GUINewbieGuide>();
             if (guiGuide == null) {
                 // The hint component is created on the panel if needed and reused after that.
-                guiGuide = becBehaviour.gameObject.AddComponent<GUINewbieGuide>();
+                guiGuide = formationPanel.gameObject.AddComponent<GUINewbieGuide>();
             }
 
-            GameObject toggle = becBehaviour.GetButtonStartCombat();
+            GameObject toggle = formationPanel.GetButtonStartCombat();
             guiGuide.AddGuideTarget(ID, toggle, GuideDirection.Down, Vector3.zero, "戳这里进入战斗");
             guiGuide.OnGUIGuideFinished += handleOnGuideFinished;
             guiGuide.StartGuide();
