@@ -75,9 +75,9 @@ namespace SolriVio.Client.Olympus
             }
 
             GameObjectRef objRef = adventureBehaviour.gameObject.GetComponent<GameObjectRef>();
-            GameObject bagButton = objRef["Expedition_Button"];
+            GameObject expeditionButton = objRef["Expedition_Button"];
 
-            guiNewbieGuide.AddGuideTarget(ID, bagButton, GuideDirection.Down, Vector3.zero, "戳这里开启燃烧远征");
+            guiNewbieGuide.AddGuideTarget(ID, expeditionButton, GuideDirection.Down, Vector3.zero, "戳这里开启燃烧远征");
 
             // Each call adds another subscription, so a second display without a disable in
             // between would raise the handler twice.

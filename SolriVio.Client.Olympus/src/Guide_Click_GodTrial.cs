@@ -72,11 +72,11 @@ namespace SolriVio.Client.Olympus
             }
 
             GameObjectRef objRef = adventureBehaviour.gameObject.GetComponent<GameObjectRef>();
-            GameObject bagButton = objRef["GodTrial_Button"];
+            GameObject godTrialButton = objRef["GodTrial_Button"];
 
             // The target is registered under this guide's ID on the shared component, alongside
             // any other guides' targets.
-            guiNewbieGuide.AddGuideTarget(ID, bagButton, GuideDirection.Up, Vector3.zero, "戳这里开启女神试炼");
+            guiNewbieGuide.AddGuideTarget(ID, godTrialButton, GuideDirection.Up, Vector3.zero, "戳这里开启女神试炼");
 
             // Must be removed in OnDisable; repeated display calls stack subscriptions.
             guiNewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;

@@ -82,9 +82,9 @@ namespace SolriVio.Client.Olympus
             GameObjectRef gameObjectRef = adventurePanel.gameObject.GetComponent<GameObjectRef>();
 			
 			
-			GameObject hideCombinationBtn = gameObjectRef["Titan_Button"];
+			GameObject titanButton = gameObjectRef["Titan_Button"];
 			
- 			guiNewbieGuide.AddGuideTarget(ID, hideCombinationBtn, GuideDirection.Down, Vector3.zero, "戳这里开启泰坦战争");
+ 			guiNewbieGuide.AddGuideTarget(ID, titanButton, GuideDirection.Down, Vector3.zero, "戳这里开启泰坦战争");
 			
 			// Subscribed after the target is added and before StartGuide so the finish event
 			// cannot be missed.

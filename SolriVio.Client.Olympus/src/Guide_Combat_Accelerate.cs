@@ -55,10 +55,10 @@ namespace SolriVio.Client.Olympus
                 return false;
             }
 
-            BattlefieldPanelGUIBehaviour qualifyingPanel = GUIResource.GetGUIBehaviour(GUIPanel.Battlefield) as BattlefieldPanelGUIBehaviour;
+            BattlefieldPanelGUIBehaviour battlefieldPanel = GUIResource.GetGUIBehaviour(GUIPanel.Battlefield) as BattlefieldPanelGUIBehaviour;
 
             
-            GameObjectRef gameObjectRef = qualifyingPanel.gameObject.GetComponent<GameObjectRef>();
+            GameObjectRef gameObjectRef = battlefieldPanel.gameObject.GetComponent<GameObjectRef>();
 
             GameObject hideSpeedControlButton = gameObjectRef["Hide_SpeedControl"];
             if (hideSpeedControlButton.activeSelf == false)
@@ -74,11 +74,11 @@ namespace SolriVio.Client.Olympus
         protected override void displayNewbieGuide()
         {
 			
-			BattlefieldPanelGUIBehaviour qualifyingPanel = GUIResource.GetGUIBehaviour(GUIPanel.Battlefield) as BattlefieldPanelGUIBehaviour;
+			BattlefieldPanelGUIBehaviour battlefieldPanel = GUIResource.GetGUIBehaviour(GUIPanel.Battlefield) as BattlefieldPanelGUIBehaviour;
 
 
             
-            GameObjectRef gameObjectRef = qualifyingPanel.gameObject.GetComponent<GameObjectRef>();
+            GameObjectRef gameObjectRef = battlefieldPanel.gameObject.GetComponent<GameObjectRef>();
 			
 			
 			GameObject speedControlBackground = gameObjectRef["SpeedControl_Background"];

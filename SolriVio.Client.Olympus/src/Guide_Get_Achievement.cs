@@ -26,10 +26,10 @@ namespace SolriVio.Client.Olympus
         {
             base.OnDisable();
 
-            TaskPanelGUIBehaviour instancePanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
-            if (instancePanel != null)
+            TaskPanelGUIBehaviour taskPanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
+            if (taskPanel != null)
             {
-                GUINewbieGuide guiNewbieGuide = instancePanel.gameObject.GetComponent<GUINewbieGuide>();
+                GUINewbieGuide guiNewbieGuide = taskPanel.gameObject.GetComponent<GUINewbieGuide>();
                 if (guiNewbieGuide != null)
                 {
                     guiNewbieGuide.OnGUIGuideFinished -= handleOnGuideFinished;
@@ -53,8 +53,8 @@ namespace SolriVio.Client.Olympus
             }
 
             // 必须要当前在TaskPanel上，才能完成认知引导
-            TaskPanelGUIBehaviour instancePanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
-            if (instancePanel == null || instancePanel.gameObject.activeSelf == false)
+            TaskPanelGUIBehaviour taskPanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
+            if (taskPanel == null || taskPanel.gameObject.activeSelf == false)
             {
                 return false;
             }

@@ -23,10 +23,10 @@ namespace SolriVio.Client.Olympus
         {
             base.OnDisable();
 
-            TaskPanelGUIBehaviour instancePanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
-            if (instancePanel != null)
+            TaskPanelGUIBehaviour taskPanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
+            if (taskPanel != null)
             {
-                GUINewbieGuide guiNewbieGuide = instancePanel.gameObject.GetComponent<GUINewbieGuide>();
+                GUINewbieGuide guiNewbieGuide = taskPanel.gameObject.GetComponent<GUINewbieGuide>();
                 if (guiNewbieGuide != null)
                 {
                     guiNewbieGuide.OnGUIGuideFinished -= handleOnGuideFinished;
@@ -46,8 +46,8 @@ namespace SolriVio.Client.Olympus
             }
 
             // 必须要当前在TaskPanel上，才能完成认知引导
-            TaskPanelGUIBehaviour instancePanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
-            if (instancePanel == null || instancePanel.gameObject.activeSelf == false)
+            TaskPanelGUIBehaviour taskPanel = GUIResource.GetGUIBehaviour(GUIPanel.Task) as TaskPanelGUIBehaviour;
+            if (taskPanel == null || taskPanel.gameObject.activeSelf == false)
             {
                 return false;
             }
@@ -69,8 +69,8 @@ namespace SolriVio.Client.Olympus
 
             GameObjectRef gameObjectRef = taskPanel.gameObject.GetComponent<GameObjectRef>();
 			// Button_Background is the target looked up by name; its hint reads as a go-to button.
-			GameObject button_Instance = gameObjectRef["Button_Background"];
-            guiNewbieGuide.AddGuideTarget(ID, button_Instance, GuideDirection.Right, Vector3.zero, "点击前往");
+			GameObject goToButton = gameObjectRef["Button_Background"];
+            guiNewbieGuide.AddGuideTarget(ID, goToButton, GuideDirection.Right, Vector3.zero, "点击前往");
 
             guiNewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;
             guiNewbieGuide.StartGuide();

@@ -81,8 +81,8 @@ public class Guide_Receive_Reward : NewbieGuide
             GUINewbieGuide = arenaPanel.gameObject.AddComponent<GUINewbieGuide>();
         }
         GameObjectRef objRef = arenaPanel.gameObject.GetComponent<GameObjectRef>();
-        GameObject hideButtonObj = objRef["Button_ReceiveReward"];
-        GUINewbieGuide.AddGuideTarget(ID, hideButtonObj, GuideDirection.Right, Vector3.zero, "点击领取奖励");
+        GameObject receiveButtonObj = objRef["Button_ReceiveReward"];
+        GUINewbieGuide.AddGuideTarget(ID, receiveButtonObj, GuideDirection.Right, Vector3.zero, "点击领取奖励");
         // Each call adds the handler again; OnDisable removes one subscription.
         GUINewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;
         GUINewbieGuide.StartGuide();

@@ -58,10 +58,10 @@ public class Guide_Refresh_Dragon : NewbieGuide
         }
         GameObjectRef objRef = dragonTreasurePanel.gameObject.GetComponent<GameObjectRef>();
         // The lookup result is used without a null check, so the panel must register this name.
-        GameObject hideButtonObj = objRef["Button_Refresh_Dragon"];
+        GameObject refreshButtonObj = objRef["Button_Refresh_Dragon"];
         // activeSelf alone is not enough: a hidden parent also hides the button, so
         // activeInHierarchy is checked too.
-        if (hideButtonObj.activeSelf == false || hideButtonObj.activeInHierarchy == false)
+        if (refreshButtonObj.activeSelf == false || refreshButtonObj.activeInHierarchy == false)
         {
             return false;
         }
@@ -78,8 +78,8 @@ public class Guide_Refresh_Dragon : NewbieGuide
             GUINewbieGuide = dragonTreasurePanel.gameObject.AddComponent<GUINewbieGuide>();
         }
         GameObjectRef objRef = dragonTreasurePanel.gameObject.GetComponent<GameObjectRef>();
-        GameObject hideButtonObj = objRef["Button_Refresh_Dragon"];
-        GUINewbieGuide.AddGuideTarget(ID, hideButtonObj, GuideDirection.Right, Vector3.zero, "戳我可以获得更多钻石哦！");
+        GameObject refreshButtonObj = objRef["Button_Refresh_Dragon"];
+        GUINewbieGuide.AddGuideTarget(ID, refreshButtonObj, GuideDirection.Right, Vector3.zero, "戳我可以获得更多钻石哦！");
         // Subscribed on every display; OnDisable removes one subscription.
         GUINewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;
         GUINewbieGuide.StartGuide();

@@ -60,8 +60,8 @@ public class Guide_Rob_Slave : NewbieGuide
             GUINewbieGuide = slaveFunctionPanel.gameObject.AddComponent<GUINewbieGuide>();
         }
         GameObjectRef objRef = slaveFunctionPanel.gameObject.GetComponent<GameObjectRef>();
-        GameObject hideButtonObj = objRef["Button_Rob"];
-        GUINewbieGuide.AddGuideTarget(ID, hideButtonObj, GuideDirection.DownLeft, Vector3.zero, "点击开始抢夺奴隶");
+        GameObject robButtonObj = objRef["Button_Rob"];
+        GUINewbieGuide.AddGuideTarget(ID, robButtonObj, GuideDirection.DownLeft, Vector3.zero, "点击开始抢夺奴隶");
         // Subscribed on each display; OnDisable removes one.
         GUINewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;
         GUINewbieGuide.StartGuide();

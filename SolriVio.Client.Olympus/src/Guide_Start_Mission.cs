@@ -62,10 +62,10 @@ public class Guide_Start_Mission : NewbieGuide
         {
             GUINewbieGuide = missionPanel.gameObject.AddComponent<GUINewbieGuide>();
         }
-        GameObject hideButtonObj = missionPanel.GetSecondMissionCell();
+        GameObject missionCellObj = missionPanel.GetSecondMissionCell();
         GameObject startButtonObj = missionPanel.GetButtonStartMission();
         // Targets are added in this order, so the selection hint comes before the start hint.
-        GUINewbieGuide.AddGuideTarget(ID, hideButtonObj, GuideDirection.Right, Vector3.zero, "■ 戳这里选择副本 ■");
+        GUINewbieGuide.AddGuideTarget(ID, missionCellObj, GuideDirection.Right, Vector3.zero, "■ 戳这里选择副本 ■");
         GUINewbieGuide.AddGuideTarget(ID, startButtonObj, GuideDirection.DownLeft, Vector3.zero, "■ 戳这里进入副本 ■");
         // Added on every display; one subscription is removed in OnDisable.
         GUINewbieGuide.OnGUIGuideFinished += handleOnGuideFinished;
