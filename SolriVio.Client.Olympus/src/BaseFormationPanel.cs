@@ -228,11 +228,11 @@ namespace SolriVio.Client.Olympus
             bool scrollViewShouldMove = false;
             if (currentScrollView.movement == UIScrollView.Movement.Horizontal)
             {
-                scrollViewShouldMove = (bool)currentScrollView.shouldMoveHorizontally;
+                scrollViewShouldMove = currentScrollView.shouldMoveHorizontally;
             }
             else if (currentScrollView.movement == UIScrollView.Movement.Vertical)
             {
-                scrollViewShouldMove = (bool)currentScrollView.shouldMoveVertically;
+                scrollViewShouldMove = currentScrollView.shouldMoveVertically;
             }
             else
             {

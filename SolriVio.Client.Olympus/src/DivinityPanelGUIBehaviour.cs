@@ -773,7 +773,7 @@ namespace SolriVio.Client.Olympus
 				Vector3 scal = goModel.transform.localScale;
 				// This undoes the model's own scale so node effects keep a steady size. A model
 				// scaled 320 gives effects a local scale of 1.
-				float effScal = (float)(320.0f / scal.x);
+				float effScal = 320.0f / scal.x;
 				Vector3 vec3 = new Vector3(effScal, effScal, effScal);
 				eff1tf.localScale = vec3;
 

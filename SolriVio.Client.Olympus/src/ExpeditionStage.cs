@@ -99,7 +99,7 @@ namespace SolriVio.Client.Olympus
 
 		protected override void initSpecificGui()
 		{
-			specificGui = (GUIResource.GetGUIBehaviour(GUIPanel.Expedition) as GUIBehaviour).gameObject;
+			specificGui = GUIResource.GetGUIBehaviour(GUIPanel.Expedition).gameObject;
 		}
 		#endregion
 

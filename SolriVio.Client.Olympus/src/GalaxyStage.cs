@@ -86,7 +86,7 @@ namespace SolriVio.Client.Olympus
 			guiResource = new GUIResource("MainGame");
 			guiResource.OnComplete += () =>
 			{
-                gui = (GUIResource.GetGUIBehaviour(GUIPanel.Galaxy) as GUIBehaviour).gameObject;
+                gui = GUIResource.GetGUIBehaviour(GUIPanel.Galaxy).gameObject;
             };
         }
 		
