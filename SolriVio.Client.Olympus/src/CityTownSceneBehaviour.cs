@@ -289,8 +289,7 @@ namespace SolriVio.Client.Olympus
 
         public Vector3 GetTeleporterPosition()
         {
-            Vector3 tmpVec3 = teleporterMissionPanel.Teleporter.position;
-            return tmpVec3;
+            return teleporterMissionPanel.Teleporter.position;
         }
 
         public override void HandleOnPreGUIPanelAppear()

@@ -340,8 +340,7 @@ namespace SolriVio.Client.Olympus {
         /// Call only after PreloadCommonResources; until then the load record is null.
         /// </summary>
         public float GetCommonResourceLoadProcess() {
-            var process = commonResourceLoadProcess.GetProcess();
-            return process;
+            return commonResourceLoadProcess.GetProcess();
         }
 
         /// <summary>

@@ -32,8 +32,7 @@ namespace SolriVio.Client.Olympus
 			int maxUnlockedEliteMission = EliteMissionCore.Instance.GetUnlockedEliteMission(currentChar.MaxMission, currentChar.MaxEliteMission);
 			// A stage counts as locked only when it is above the unlocked bound, so the bound
 			// itself stays playable.
-			bool locked = stage > maxUnlockedEliteMission;
-			return locked;
+			return stage > maxUnlockedEliteMission;
 		}
 		
 		protected override int getMissionSection (int stage)

@@ -382,15 +382,13 @@ namespace SolriVio.Client.Olympus
             // Keeps a decade-boundary node on the page it was reached from. Without it, node 20
             // would still start at 10, but this holds a stored start of 20 when selection equals
             // it.
-            int startLevel = (currentStartLevel == selectedNodeLevel) ? currentStartLevel : lastIntegerDecade;
-            return startLevel;
+            return (currentStartLevel == selectedNodeLevel) ? currentStartLevel : lastIntegerDecade;
         }
 
         private int getEndLevelRange()
         {
             // Pages span ten levels, so a start of 10 gives 10–20.
-            int endLevel = getStartLevelRange() + 10;
-            return endLevel;
+            return getStartLevelRange() + 10;
         }
 
         private void handleOnSwitchFinished()
