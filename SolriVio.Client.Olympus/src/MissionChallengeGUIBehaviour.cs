@@ -220,14 +220,14 @@ namespace SolriVio.Client.Olympus
                     if (goalState == MissionGoalState.Success || mainCharacter.IsMissionGoalCompleted(curMissionId, i))
                     {
                         label.text = goalDesc + "----★";
-                        label.color = GlobalColorInfo.Instance.GetColorByIndex((int)GlobalColorInfo.ColorImportantText);
-                        label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex((int)GlobalColorInfo.ColorImportantText);
+                        label.color = GlobalColorInfo.Instance.GetColorByIndex(GlobalColorInfo.ColorImportantText);
+                        label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex(GlobalColorInfo.ColorImportantText);
                     }
                     else
                     {
                         label.text = goalDesc;
-                        label.color = GlobalColorInfo.Instance.GetColorByIndex((int)GlobalColorInfo.ColorUnAchieveTask);
-                        label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex((int)GlobalColorInfo.ColorUnAchieveTask);
+                        label.color = GlobalColorInfo.Instance.GetColorByIndex(GlobalColorInfo.ColorUnAchieveTask);
+                        label.effectColor = GlobalColorInfo.Instance.GetOutLineColorByIndex(GlobalColorInfo.ColorUnAchieveTask);
                     }
                 }
             }
