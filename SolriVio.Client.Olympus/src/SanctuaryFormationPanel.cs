@@ -25,7 +25,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         protected override void setFormationInfo()
         {
-            Character chr = GameWorld.Instance.CurrentCharacter as Character;
+            Character chr = GameWorld.Instance.CurrentCharacter;
             List<string> otherFormation = new List<string>();
             if (chr.FormationForSanctuary != null)
             {
@@ -67,10 +67,10 @@ namespace SolriVio.Client.Olympus
         public override void Init(int round)
         {
             CurrentRound = round;
-            Character chr = GameWorld.Instance.CurrentCharacter as Character;
+            Character chr = GameWorld.Instance.CurrentCharacter;
             // Opponent entries with value 0 are read as the goddess and the rest as units, so only
             // the last zero-valued key is kept as the goddess.
-            Dictionary<string, int> formationInfo = chr.PVPOpponent.Formations[round] as Dictionary<string, int>;
+            Dictionary<string, int> formationInfo = chr.PVPOpponent.Formations[round];
             // The goddess UID is cleared here, so with no zero-valued entry it stays empty.
             opponentUIDs.Clear();
             opponentGoddessUID = null;
@@ -94,7 +94,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         protected override void confirmFormationChange()
         {
-            Character chr = GameWorld.Instance.CurrentCharacter as Character;
+            Character chr = GameWorld.Instance.CurrentCharacter;
             OlympusDebug.Assert(chr.FormationForSanctuary != null && CurrentRound < chr.FormationForSanctuary.Length);
             Dictionary<string, int> currentFormation = chr.FormationForSanctuary[CurrentRound];
             OlympusDebug.Assert(currentFormation != null);
@@ -137,7 +137,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         protected override void redrawOpponentAuraSkillEffects()
         {
-            PVPCharacter opponent = (GameWorld.Instance.CurrentCharacter as Character).PVPOpponent;
+            PVPCharacter opponent = GameWorld.Instance.CurrentCharacter.PVPOpponent;
             PVPGoddess oppGoddess = null;
             foreach (PVPGoddess goddess in opponent.Goddesses)
             {

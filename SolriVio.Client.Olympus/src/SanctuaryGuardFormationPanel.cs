@@ -29,7 +29,7 @@ namespace SolriVio.Client.Olympus
         public override void Init()
         {
             base.Init();
-            Character chr = GameWorld.Instance.CurrentCharacter as Character;
+            Character chr = GameWorld.Instance.CurrentCharacter;
             if (chr == null)
                 return;
         }
@@ -37,7 +37,7 @@ namespace SolriVio.Client.Olympus
         public override void Dispose()
         {
             base.Dispose();
-            Character chr = GameWorld.Instance.CurrentCharacter as Character;
+            Character chr = GameWorld.Instance.CurrentCharacter;
             if (chr == null)
                 return;
         }
@@ -74,7 +74,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         protected override void setFormationInfo()
         {
-            Character chr = GameWorld.Instance.CurrentCharacter as Character;
+            Character chr = GameWorld.Instance.CurrentCharacter;
             List<string> otherFormation = new List<string>();
             if (chr.FormationForSanctuaryGuard != null)
             {
@@ -101,7 +101,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         protected override void confirmFormationChange()
         {
-            Character chr = GameWorld.Instance.CurrentCharacter as Character;
+            Character chr = GameWorld.Instance.CurrentCharacter;
             OlympusDebug.Assert(chr.FormationForSanctuaryGuard != null && currentSanctuaryIndex < chr.FormationForSanctuaryGuard.Length);
             Dictionary<string, int> currentFormation = chr.FormationForSanctuaryGuard[currentSanctuaryIndex];
             OlympusDebug.Assert(currentFormation != null);
