@@ -94,7 +94,7 @@ namespace SolriVio.Client.Olympus
         {
             if (Resource == null)
             {
-                Resource = UnityEngine.Object.Instantiate(asset) as UnityEngine.Object;
+                Resource = UnityEngine.Object.Instantiate(asset);
                 Resource.name = asset.name;
             }
         }
