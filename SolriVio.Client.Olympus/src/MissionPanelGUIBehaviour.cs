@@ -384,9 +384,7 @@ namespace SolriVio.Client.Olympus
             }
             section = Math.Min(section, player.MaxChallengeMission);
 
-            int result = EliteMissionCore.Instance.GetEliteMissionSection(section);
-
-            return result;
+            return EliteMissionCore.Instance.GetEliteMissionSection(section);
         }
 
         private int getDefaultEliteMissionStage()

@@ -27,8 +27,7 @@ namespace SolriVio.Client.Olympus
 		{
 			Character cht = GameWorld.Instance.CurrentCharacter;
 			// Stages past the character's maximum challenge mission count as locked.
-			bool result = stage > cht.MaxChallengeMission;
-			return result;
+			return stage > cht.MaxChallengeMission;
 		}
 
 		protected override int getMissionSection(int stage)

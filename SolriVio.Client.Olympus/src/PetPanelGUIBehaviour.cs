@@ -1095,8 +1095,7 @@ namespace SolriVio.Client.Olympus
             OlympusDebug.Assert(smrs.Length == 1);
             SkinnedMeshRenderer smr = smrs[0];
 
-            Shader s = ShadersLoader.GetShader(shaderName);
-            smr.material.shader = s;
+            smr.material.shader = ShadersLoader.GetShader(shaderName);
         }
 
         protected void hideEffectSoudOfPet()

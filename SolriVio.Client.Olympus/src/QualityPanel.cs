@@ -866,8 +866,7 @@ namespace SolriVio.Client.Olympus
 			// The grid holding the new-skill item is repositioned only when the skill state
 			// changes between shown (1) and not shown (0). oldNewSkillState starts at -1, so the
 			// first rank-up always triggers a reposition.
-			bool b = flag != oldNewSkillState;
-			if (b)
+			if (flag != oldNewSkillState)
 			{
 				goNewSkillItem.transform.parent.GetComponent<UIGrid>().repositionNow = true;
 				oldNewSkillState = flag;

@@ -26,8 +26,7 @@ namespace SolriVio.Client.Olympus
                 return;
             }
 
-            var Request = RefreshShopItems.Build( (int)ShopType.Sanctuary );
-            NetworkCore.Instance.Send( Request );
+            NetworkCore.Instance.Send( RefreshShopItems.Build( (int)ShopType.Sanctuary ) );
         }
 
         protected override Dictionary<int, ShopItemInfo> getShopSellItems()

@@ -457,9 +457,8 @@ namespace SolriVio.Client.Olympus
 
         private void onClickAdjustButton()
         {
-            var selectedCageIndexTemp = SelectedCageIndex;
             var character = GameWorld.Instance.CurrentCharacter;
-            var slave = character.GetSlave(selectedCageIndexTemp);//指定第几个奴隶
+            var slave = character.GetSlave(SelectedCageIndex);//指定第几个奴隶
 
             if (slave == null)
             {
