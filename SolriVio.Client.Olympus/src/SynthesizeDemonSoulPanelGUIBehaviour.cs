@@ -132,8 +132,8 @@ namespace SolriVio.Client.Olympus
 
         public override void Init()
         {
-            Character este = GameWorld.Instance.CurrentCharacter;
-            if (este == null)
+            Character mySelf = GameWorld.Instance.CurrentCharacter;
+            if (mySelf == null)
                 return;
 
             IGameStage stage = GameStageManager.Instance.CurrentStage;
@@ -174,7 +174,7 @@ namespace SolriVio.Client.Olympus
             // state before the nodes are shown.
             redraw();
 
-            if (este.HasDemonSoulProgress)
+            if (mySelf.HasDemonSoulProgress)
             {
                 demonSoulDisplayer.PrepareForDisplay();
             }
@@ -183,15 +183,15 @@ namespace SolriVio.Client.Olympus
 
             // Every subscription here must be removed in Dispose, or a disposed panel would keep
             // receiving character events.
-            este.OnDemonSoulProgressChanged += handleOnDemonSoulProgressChanged;
-            este.OnDemonSoulChanged += handleOnDemonSoulChanged;
-            este.OnDemonSoulHarvested += handleOnDemonSoulHarvested;
-            este.OnMoneyChanged += handleOnMoneyChanged;
-            este.OnGemChanged += handleOnGemChanged;
-            este.OnSelectBlueDemonSoulFreeTimesChanged += handleOnSelectBlueDemonSoulFreeTimesChanged;
-            este.OnDemonSoulTimesRecoveringDurationSet += handleOnDemonSoulTimesRecoveringDurationSet;
-            este.OnBuyDemonSoulTimesSuccessed += handleOnBuyDemonSoulTimeSuccesseed;
-            este.OnDemonSoulTimesChanged += handleOnBuyDemonSoulTimeSuccesseed;
+            mySelf.OnDemonSoulProgressChanged += handleOnDemonSoulProgressChanged;
+            mySelf.OnDemonSoulChanged += handleOnDemonSoulChanged;
+            mySelf.OnDemonSoulHarvested += handleOnDemonSoulHarvested;
+            mySelf.OnMoneyChanged += handleOnMoneyChanged;
+            mySelf.OnGemChanged += handleOnGemChanged;
+            mySelf.OnSelectBlueDemonSoulFreeTimesChanged += handleOnSelectBlueDemonSoulFreeTimesChanged;
+            mySelf.OnDemonSoulTimesRecoveringDurationSet += handleOnDemonSoulTimesRecoveringDurationSet;
+            mySelf.OnBuyDemonSoulTimesSuccessed += handleOnBuyDemonSoulTimeSuccesseed;
+            mySelf.OnDemonSoulTimesChanged += handleOnBuyDemonSoulTimeSuccesseed;
 
             CommonRewardPanelGUIBehaviour commonReward = GUIResource.GetGUIBehaviour(GUIPanel.CommonReward) as CommonRewardPanelGUIBehaviour;
             commonReward.OnClosed += handleOnRewardClosed;
