@@ -235,22 +235,22 @@ namespace SolriVio.Client.Olympus
 
                 for (int j = 0; j < goSpriteArray.Count; ++j)
                 {
-                    UnityEngine.GameObject DetailPigItemGO =
+                    UnityEngine.GameObject DetailPetItemGO =
                         (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(goPetItem);
-                    DetailPigItemGO.transform.parent = goSpriteArray[j].transform;
-                    DetailPigItemGO.transform.localPosition = UnityEngine.Vector3.zero;
-                    DetailPigItemGO.transform.localScale = UnityEngine.Vector3.one;
-                    DetailPigItemGO.SetActive(true);
+                    DetailPetItemGO.transform.parent = goSpriteArray[j].transform;
+                    DetailPetItemGO.transform.localPosition = UnityEngine.Vector3.zero;
+                    DetailPetItemGO.transform.localScale = UnityEngine.Vector3.one;
+                    DetailPetItemGO.SetActive(true);
                     // The first half of the twelve slots, Atk1 to Atk6, holds the attack
                     // portraits. The rest, Def1 to Def6, holds the defence portraits. This relies
                     // on the order in which the slots were added above.
                     if (j < goSpriteArray.Count/2)
                     {
-                        goAttackLists[i].Add(DetailPigItemGO);
+                        goAttackLists[i].Add(DetailPetItemGO);
                     }
                     else
                     {
-                        goDefenceLists[i].Add(DetailPigItemGO);
+                        goDefenceLists[i].Add(DetailPetItemGO);
                     }
                 }
                 goTeamInstance.transform.parent = goTeam.transform;
@@ -288,13 +288,13 @@ namespace SolriVio.Client.Olympus
 
                 for (int j = 0; j < goSpriteArray.Count; ++j)
                 {
-                    UnityEngine.GameObject DetailPigItemGO =
+                    UnityEngine.GameObject DetailPetItemGO =
                         (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(goPetItem);
-                    DetailPigItemGO.transform.parent = goSpriteArray[j].transform;
-                    DetailPigItemGO.transform.localPosition = UnityEngine.Vector3.zero;
-                    DetailPigItemGO.transform.localScale = UnityEngine.Vector3.one;
-                    DetailPigItemGO.SetActive(true);
-                    goDefAttackLists[i].Add(DetailPigItemGO);
+                    DetailPetItemGO.transform.parent = goSpriteArray[j].transform;
+                    DetailPetItemGO.transform.localPosition = UnityEngine.Vector3.zero;
+                    DetailPetItemGO.transform.localScale = UnityEngine.Vector3.one;
+                    DetailPetItemGO.SetActive(true);
+                    goDefAttackLists[i].Add(DetailPetItemGO);
                 }
                 goTeamInstance.transform.parent = goTeam.transform;
                 goTeamInstance.transform.localPosition = UnityEngine.Vector3.zero;
@@ -345,19 +345,19 @@ namespace SolriVio.Client.Olympus
                 goResultDefenceLists[i] = new List<UnityEngine.GameObject>();
                 for (int j = 0; j < goSpriteArray.Count; ++j)
                 {
-                    UnityEngine.GameObject DetailPigItemGO =
+                    UnityEngine.GameObject DetailPetItemGO =
                         (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(goPetItem);
-                    DetailPigItemGO.transform.parent = goSpriteArray[j].transform;
-                    DetailPigItemGO.transform.localPosition = UnityEngine.Vector3.zero;
-                    DetailPigItemGO.transform.localScale = UnityEngine.Vector3.one;
-                    DetailPigItemGO.SetActive(true);
+                    DetailPetItemGO.transform.parent = goSpriteArray[j].transform;
+                    DetailPetItemGO.transform.localPosition = UnityEngine.Vector3.zero;
+                    DetailPetItemGO.transform.localScale = UnityEngine.Vector3.one;
+                    DetailPetItemGO.SetActive(true);
                     if (j < goSpriteArray.Count/2)
                     {
-                        goResultAttackLists[i].Add(DetailPigItemGO);
+                        goResultAttackLists[i].Add(DetailPetItemGO);
                     }
                     else
                     {
-                        goResultDefenceLists[i].Add(DetailPigItemGO);
+                        goResultDefenceLists[i].Add(DetailPetItemGO);
                     }
                 }
                 goTeamInstance.transform.parent = goTeam.transform;
