@@ -1147,13 +1147,13 @@ namespace SolriVio.Client.Olympus
         private void redrawTeamInfos()
         {
             Character character = GameWorld.Instance.CurrentCharacter;
-            Int32 temp = 0;
+            Int32 round = 0;
             foreach (UnityEngine.GameObject goTeam in goTeams)
             {
                 UnityEngine.GameObject goTeamInfo = goTeam.transform.Find("TeamInfo").gameObject;
                 GameObjectRef goNewRef = goTeamInfo.GetComponent<GameObjectRef>();
                 UILabel labelNum = goNewRef["Label_Num"].GetComponent<UILabel>();
-                labelNum.text = string.Format("第{0}战", (temp + 1));
+                labelNum.text = string.Format("第{0}战", (round + 1));
                 UILabel labelAtkForce = goNewRef["Atk_Label_Num"].GetComponent<UILabel>();
                 UILabel labelDefForce = goNewRef["Def_Label_Num"].GetComponent<UILabel>();
                 UILabel labelWin = goNewRef["Label_Win"].GetComponent<UILabel>();
@@ -1161,19 +1161,19 @@ namespace SolriVio.Client.Olympus
                 // Round result codes: -1 means not played and hides both labels, 1 means the
                 // attacker won, 0 means the attacker lost. For any other value the labels keep
                 // their earlier state.
-                if (character.SanctuaryRounds[temp] == -1)
+                if (character.SanctuaryRounds[round] == -1)
                 {
                     labelWin.gameObject.SetActive(false);
                     labelLose.gameObject.SetActive(false);
                 }
-                else if (character.SanctuaryRounds[temp] == 1)
+                else if (character.SanctuaryRounds[round] == 1)
                 {
                     labelWin.gameObject.SetActive(true);
                     labelLose.gameObject.SetActive(true);
                     labelWin.text = "胜";
                     labelLose.text = "负";
                 }
-                else if (character.SanctuaryRounds[temp] == 0)
+                else if (character.SanctuaryRounds[round] == 0)
                 {
                     labelWin.gameObject.SetActive(true);
                     labelLose.gameObject.SetActive(true);
@@ -1183,7 +1183,7 @@ namespace SolriVio.Client.Olympus
                 int defenceCounter = 0;
                 int defenceForce = 0;
                 List<String> DefenceIDs = new List<string>();
-                foreach (KeyValuePair<String, int> item in character.PVPOpponent.Formations[temp])
+                foreach (KeyValuePair<String, int> item in character.PVPOpponent.Formations[round])
                 {
                     DefenceIDs.Add(item.Key);
                 }
@@ -1215,11 +1215,11 @@ namespace SolriVio.Client.Olympus
                     {
                         if (pet.UID == id)
                         {
-                            goDefenceLists[temp][defenceCounter].SetActive(true);
-                            GUIPortraitItem pi = goDefenceLists[temp][defenceCounter].GetComponent<GUIPortraitItem>();
+                            goDefenceLists[round][defenceCounter].SetActive(true);
+                            GUIPortraitItem pi = goDefenceLists[round][defenceCounter].GetComponent<GUIPortraitItem>();
                             if (pi == null)
                             {
-                                pi = goDefenceLists[temp][defenceCounter].AddComponent<GUIPortraitItem>();
+                                pi = goDefenceLists[round][defenceCounter].AddComponent<GUIPortraitItem>();
                             }
                             pi.RedrawPVPPetPortraitItem(pet);
                             ++defenceCounter;
@@ -1231,11 +1231,11 @@ namespace SolriVio.Client.Olympus
                     {
                         if (goddess.UID == id)
                         {
-                            goDefenceLists[temp][defenceCounter].SetActive(true);
-                            GUIPortraitItem pi = goDefenceLists[temp][defenceCounter].GetComponent<GUIPortraitItem>();
+                            goDefenceLists[round][defenceCounter].SetActive(true);
+                            GUIPortraitItem pi = goDefenceLists[round][defenceCounter].GetComponent<GUIPortraitItem>();
                             if (pi == null)
                             {
-                                pi = goDefenceLists[temp][defenceCounter].AddComponent<GUIPortraitItem>();
+                                pi = goDefenceLists[round][defenceCounter].AddComponent<GUIPortraitItem>();
                             }
                             pi.RedrawPVPGoddessPortraitItem(goddess);
                             ++defenceCounter;
@@ -1245,11 +1245,11 @@ namespace SolriVio.Client.Olympus
                     }
                     if (character.PVPOpponent.UID == id)
                     {
-                        goDefenceLists[temp][defenceCounter].SetActive(true);
-                        GUIPortraitItem pi = goDefenceLists[temp][defenceCounter].GetComponent<GUIPortraitItem>();
+                        goDefenceLists[round][defenceCounter].SetActive(true);
+                        GUIPortraitItem pi = goDefenceLists[round][defenceCounter].GetComponent<GUIPortraitItem>();
                         if (pi == null)
                         {
-                            pi = goDefenceLists[temp][defenceCounter].AddComponent<GUIPortraitItem>();
+                            pi = goDefenceLists[round][defenceCounter].AddComponent<GUIPortraitItem>();
                         }
                         pi.RedrawPVPCharacterPortraitItem(character.PVPOpponent);
                         defenceForce += character.PVPOpponent.Force;
@@ -1258,15 +1258,15 @@ namespace SolriVio.Client.Olympus
                 }
                 // Slots after the last filled one are hidden, so portraits left from an earlier,
                 // larger formation do not stay on screen.
-                for (int i = defenceCounter; i < goDefenceLists[temp].Count; ++i)
+                for (int i = defenceCounter; i < goDefenceLists[round].Count; ++i)
                 {
-                    goDefenceLists[temp][i].SetActive(false);
+                    goDefenceLists[round][i].SetActive(false);
                 }
 
                 int attackCounter = 0;
                 int attackForce = 0;
                 DefenceIDs.Clear();
-                foreach (KeyValuePair<string, int> item in character.FormationForSanctuary[temp])
+                foreach (KeyValuePair<string, int> item in character.FormationForSanctuary[round])
                 {
                     DefenceIDs.Add(item.Key);
                 }
@@ -1291,11 +1291,11 @@ namespace SolriVio.Client.Olympus
                     {
                         if (pet.UID == id)
                         {
-                            goAttackLists[temp][attackCounter].SetActive(true);
-                            GUIPortraitItem pi = goAttackLists[temp][attackCounter].GetComponent<GUIPortraitItem>();
+                            goAttackLists[round][attackCounter].SetActive(true);
+                            GUIPortraitItem pi = goAttackLists[round][attackCounter].GetComponent<GUIPortraitItem>();
                             if (pi == null)
                             {
-                                pi = goAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
+                                pi = goAttackLists[round][attackCounter].AddComponent<GUIPortraitItem>();
                             }
                             pi.RedrawPetPortraitItem(pet);
                             ++attackCounter;
@@ -1307,11 +1307,11 @@ namespace SolriVio.Client.Olympus
                     {
                         if (goddess.UID == id)
                         {
-                            goAttackLists[temp][attackCounter].SetActive(true);
-                            GUIPortraitItem pi = goAttackLists[temp][attackCounter].GetComponent<GUIPortraitItem>();
+                            goAttackLists[round][attackCounter].SetActive(true);
+                            GUIPortraitItem pi = goAttackLists[round][attackCounter].GetComponent<GUIPortraitItem>();
                             if (pi == null)
                             {
-                                pi = goAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
+                                pi = goAttackLists[round][attackCounter].AddComponent<GUIPortraitItem>();
                             }
                             pi.RedrawGoddessPortraitItem(goddess.ID, false, true);
                             ++attackCounter;
@@ -1321,25 +1321,25 @@ namespace SolriVio.Client.Olympus
                     }
                     if (character.UID == id)
                     {
-                        goAttackLists[temp][attackCounter].SetActive(true);
-                        GUIPortraitItem pi = goAttackLists[temp][attackCounter].GetComponent<GUIPortraitItem>();
+                        goAttackLists[round][attackCounter].SetActive(true);
+                        GUIPortraitItem pi = goAttackLists[round][attackCounter].GetComponent<GUIPortraitItem>();
                         if (pi == null)
                         {
-                            pi = goAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
+                            pi = goAttackLists[round][attackCounter].AddComponent<GUIPortraitItem>();
                         }
                         pi.RedrawCharacterPortraitItem();
                         attackForce += character.Force;
                         ++attackCounter;
                     }
                 }
-                for (int i = attackCounter; i < goAttackLists[temp].Count; ++i)
+                for (int i = attackCounter; i < goAttackLists[round].Count; ++i)
                 {
-                    goAttackLists[temp][i].SetActive(false);
+                    goAttackLists[round][i].SetActive(false);
                 }
 
-                // temp is raised before the force labels are set. The labels are locals already
+                // round is raised before the force labels are set. The labels are locals already
                 // taken for this team, so the totals still go to the right team.
-                ++temp;
+                ++round;
                 labelAtkForce.text = attackForce.ToString();
                 labelDefForce.text = defenceForce.ToString();
             }
@@ -1349,20 +1349,20 @@ namespace SolriVio.Client.Olympus
         {
             Character character = GameWorld.Instance.CurrentCharacter;
 
-            int temp = 0;
+            int team = 0;
             foreach (UnityEngine.GameObject goTeam in goDefTeams)
             {
                 UnityEngine.GameObject goTeamInfo = goTeam.transform.Find("TeamInfo").gameObject;
                 GameObjectRef goNewRef = goTeamInfo.GetComponent<GameObjectRef>();
                 UILabel labelNum = goNewRef["Label_Num"].GetComponent<UILabel>();
-                labelNum.text = string.Format("第{0}队", (temp + 1));
+                labelNum.text = string.Format("第{0}队", (team + 1));
 
                 UILabel labelAtkForce = goNewRef["Atk_Label_Num"].GetComponent<UILabel>();
 
                 int attackCounter = 0;
                 int attackForce = 0;
                 List<String> DefenceIDs = new List<string>();
-                foreach (KeyValuePair<String, int> item in character.FormationForSanctuaryGuard[temp])
+                foreach (KeyValuePair<String, int> item in character.FormationForSanctuaryGuard[team])
                 {
                     DefenceIDs.Add(item.Key);
                 }
@@ -1387,11 +1387,11 @@ namespace SolriVio.Client.Olympus
                     {
                         if (pet.UID == id)
                         {
-                            goDefAttackLists[temp][attackCounter].SetActive(true);
-                            GUIPortraitItem pi = goDefAttackLists[temp][attackCounter].GetComponent<GUIPortraitItem>();
+                            goDefAttackLists[team][attackCounter].SetActive(true);
+                            GUIPortraitItem pi = goDefAttackLists[team][attackCounter].GetComponent<GUIPortraitItem>();
                             if (pi == null)
                             {
-                                pi = goDefAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
+                                pi = goDefAttackLists[team][attackCounter].AddComponent<GUIPortraitItem>();
                             }
                             pi.RedrawPetPortraitItem(pet);
                             ++attackCounter;
@@ -1403,11 +1403,11 @@ namespace SolriVio.Client.Olympus
                     {
                         if (goddess.UID == id)
                         {
-                            goDefAttackLists[temp][attackCounter].SetActive(true);
-                            GUIPortraitItem pi = goDefAttackLists[temp][attackCounter].GetComponent<GUIPortraitItem>();
+                            goDefAttackLists[team][attackCounter].SetActive(true);
+                            GUIPortraitItem pi = goDefAttackLists[team][attackCounter].GetComponent<GUIPortraitItem>();
                             if (pi == null)
                             {
-                                pi = goDefAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
+                                pi = goDefAttackLists[team][attackCounter].AddComponent<GUIPortraitItem>();
                             }
                             pi.RedrawGoddessPortraitItem(goddess.ID, false, true);
                             ++attackCounter;
@@ -1417,23 +1417,23 @@ namespace SolriVio.Client.Olympus
                     }
                     if (character.UID == id)
                     {
-                        goDefAttackLists[temp][attackCounter].SetActive(true);
-                        GUIPortraitItem pi = goDefAttackLists[temp][attackCounter].GetComponent<GUIPortraitItem>();
+                        goDefAttackLists[team][attackCounter].SetActive(true);
+                        GUIPortraitItem pi = goDefAttackLists[team][attackCounter].GetComponent<GUIPortraitItem>();
                         if (pi == null)
                         {
-                            pi = goDefAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
+                            pi = goDefAttackLists[team][attackCounter].AddComponent<GUIPortraitItem>();
                         }
                         pi.RedrawCharacterPortraitItem();
                         attackForce += character.Force;
                         ++attackCounter;
                     }
                 }
-                for (int i = attackCounter; i < goDefAttackLists[temp].Count; ++i)
+                for (int i = attackCounter; i < goDefAttackLists[team].Count; ++i)
                 {
-                    goDefAttackLists[temp][i].SetActive(false);
+                    goDefAttackLists[team][i].SetActive(false);
                 }
 
-                ++temp;
+                ++team;
                 labelAtkForce.text = attackForce.ToString();
             }
         }
@@ -1445,12 +1445,12 @@ namespace SolriVio.Client.Olympus
             goResultWin.SetActive(win);
             goResultLose.SetActive(!win);
 
-            int temp = 0;
+            int round = 0;
             foreach (UnityEngine.GameObject goTeam in goResultTeams)
             {
                 // Only rounds already played are shown. With current round 2, teams 0 and 1 are
                 // visible and team 2 is hidden.
-                if (character.SanctuaryCurrentRound <= temp)
+                if (character.SanctuaryCurrentRound <= round)
                 {
                     goTeam.SetActive(false);
                     continue;
@@ -1459,17 +1459,17 @@ namespace SolriVio.Client.Olympus
                 UnityEngine.GameObject goTeamInfo = goTeam.transform.Find("TeamInfo").gameObject;
                 GameObjectRef goNewRef = goTeamInfo.GetComponent<GameObjectRef>();
                 UILabel labelNum = goNewRef["Label_Num"].GetComponent<UILabel>();
-                labelNum.text = string.Format("第{0}战", (temp + 1));
+                labelNum.text = string.Format("第{0}战", (round + 1));
                 UILabel labelAtkForce = goNewRef["Atk_Label_Num"].GetComponent<UILabel>();
                 UILabel labelDefForce = goNewRef["Def_Label_Num"].GetComponent<UILabel>();
                 UILabel labelWin = goNewRef["Label_Win"].GetComponent<UILabel>();
                 UILabel labelLose = goNewRef["Label_Lose"].GetComponent<UILabel>();
-                if (character.SanctuaryRounds[temp] == -1)
+                if (character.SanctuaryRounds[round] == -1)
                 {
                     labelWin.gameObject.SetActive(false);
                     labelLose.gameObject.SetActive(false);
                 }
-                else if (character.SanctuaryRounds[temp] == 1)
+                else if (character.SanctuaryRounds[round] == 1)
                 {
                     labelWin.gameObject.SetActive(true);
                     labelLose.gameObject.SetActive(true);
@@ -1482,7 +1482,7 @@ namespace SolriVio.Client.Olympus
                     labelLose.gradientBottom = this.colorgradientBottomLose;
                     labelLose.gradientTop = this.colorgradientTopLose;
                 }
-                else if (character.SanctuaryRounds[temp] == 0)
+                else if (character.SanctuaryRounds[round] == 0)
                 {
                     labelWin.gameObject.SetActive(true);
                     labelLose.gameObject.SetActive(true);
@@ -1498,7 +1498,7 @@ namespace SolriVio.Client.Olympus
                 int defenceCounter = 0;
                 int defenceForce = 0;
                 List<String> DefenceIDs = new List<string>();
-                foreach (KeyValuePair<String, int> item in character.PVPOpponent.Formations[temp])
+                foreach (KeyValuePair<String, int> item in character.PVPOpponent.Formations[round])
                 {
                     DefenceIDs.Add(item.Key);
                 }
@@ -1523,12 +1523,12 @@ namespace SolriVio.Client.Olympus
                     {
                         if (pet.UID == id)
                         {
-                            goResultDefenceLists[temp][defenceCounter].SetActive(true);
+                            goResultDefenceLists[round][defenceCounter].SetActive(true);
                             GUIPortraitItem pi =
-                                goResultDefenceLists[temp][defenceCounter].GetComponent<GUIPortraitItem>();
+                                goResultDefenceLists[round][defenceCounter].GetComponent<GUIPortraitItem>();
                             if (pi == null)
                             {
-                                pi = goResultDefenceLists[temp][defenceCounter].AddComponent<GUIPortraitItem>();
+                                pi = goResultDefenceLists[round][defenceCounter].AddComponent<GUIPortraitItem>();
                             }
                             pi.RedrawPVPPetPortraitItem(pet);
                             ++defenceCounter;
@@ -1540,12 +1540,12 @@ namespace SolriVio.Client.Olympus
                     {
                         if (goddess.UID == id)
                         {
-                            goResultDefenceLists[temp][defenceCounter].SetActive(true);
+                            goResultDefenceLists[round][defenceCounter].SetActive(true);
                             GUIPortraitItem pi =
-                                goResultDefenceLists[temp][defenceCounter].GetComponent<GUIPortraitItem>();
+                                goResultDefenceLists[round][defenceCounter].GetComponent<GUIPortraitItem>();
                             if (pi == null)
                             {
-                                pi = goResultDefenceLists[temp][defenceCounter].AddComponent<GUIPortraitItem>();
+                                pi = goResultDefenceLists[round][defenceCounter].AddComponent<GUIPortraitItem>();
                             }
                             pi.RedrawPVPGoddessPortraitItem(goddess);
                             ++defenceCounter;
@@ -1555,26 +1555,26 @@ namespace SolriVio.Client.Olympus
                     }
                     if (character.PVPOpponent.UID == id)
                     {
-                        goResultDefenceLists[temp][defenceCounter].SetActive(true);
-                        GUIPortraitItem pi = goResultDefenceLists[temp][defenceCounter].GetComponent<GUIPortraitItem>();
+                        goResultDefenceLists[round][defenceCounter].SetActive(true);
+                        GUIPortraitItem pi = goResultDefenceLists[round][defenceCounter].GetComponent<GUIPortraitItem>();
                         if (pi == null)
                         {
-                            pi = goResultDefenceLists[temp][defenceCounter].AddComponent<GUIPortraitItem>();
+                            pi = goResultDefenceLists[round][defenceCounter].AddComponent<GUIPortraitItem>();
                         }
                         pi.RedrawPVPCharacterPortraitItem(character.PVPOpponent);
                         defenceForce += character.PVPOpponent.Force;
                         ++defenceCounter;
                     }
                 }
-                for (int i = defenceCounter; i < goResultDefenceLists[temp].Count; ++i)
+                for (int i = defenceCounter; i < goResultDefenceLists[round].Count; ++i)
                 {
-                    goResultDefenceLists[temp][i].SetActive(false);
+                    goResultDefenceLists[round][i].SetActive(false);
                 }
 
                 int attackCounter = 0;
                 int attackForce = 0;
                 DefenceIDs.Clear();
-                foreach (KeyValuePair<string, int> item in character.FormationForSanctuary[temp])
+                foreach (KeyValuePair<string, int> item in character.FormationForSanctuary[round])
                 {
                     DefenceIDs.Add(item.Key);
                 }
@@ -1599,11 +1599,11 @@ namespace SolriVio.Client.Olympus
                     {
                         if (pet.UID == id)
                         {
-                            goResultAttackLists[temp][attackCounter].SetActive(true);
-                            GUIPortraitItem pi = goResultAttackLists[temp][attackCounter].GetComponent<GUIPortraitItem>();
+                            goResultAttackLists[round][attackCounter].SetActive(true);
+                            GUIPortraitItem pi = goResultAttackLists[round][attackCounter].GetComponent<GUIPortraitItem>();
                             if (pi == null)
                             {
-                                pi = goResultAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
+                                pi = goResultAttackLists[round][attackCounter].AddComponent<GUIPortraitItem>();
                             }
                             pi.RedrawPetPortraitItem(pet);
                             ++attackCounter;
@@ -1615,11 +1615,11 @@ namespace SolriVio.Client.Olympus
                     {
                         if (goddess.UID == id)
                         {
-                            goResultAttackLists[temp][attackCounter].SetActive(true);
-                            GUIPortraitItem pi = goResultAttackLists[temp][attackCounter].GetComponent<GUIPortraitItem>();
+                            goResultAttackLists[round][attackCounter].SetActive(true);
+                            GUIPortraitItem pi = goResultAttackLists[round][attackCounter].GetComponent<GUIPortraitItem>();
                             if (pi == null)
                             {
-                                pi = goResultAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
+                                pi = goResultAttackLists[round][attackCounter].AddComponent<GUIPortraitItem>();
                             }
                             pi.RedrawGoddessPortraitItem(goddess.ID, false, true);
                             ++attackCounter;
@@ -1629,23 +1629,23 @@ namespace SolriVio.Client.Olympus
                     }
                     if (character.UID == id)
                     {
-                        goResultAttackLists[temp][attackCounter].SetActive(true);
-                        GUIPortraitItem pi = goResultAttackLists[temp][attackCounter].GetComponent<GUIPortraitItem>();
+                        goResultAttackLists[round][attackCounter].SetActive(true);
+                        GUIPortraitItem pi = goResultAttackLists[round][attackCounter].GetComponent<GUIPortraitItem>();
                         if (pi == null)
                         {
-                            pi = goResultAttackLists[temp][attackCounter].AddComponent<GUIPortraitItem>();
+                            pi = goResultAttackLists[round][attackCounter].AddComponent<GUIPortraitItem>();
                         }
                         pi.RedrawCharacterPortraitItem();
                         attackForce += character.Force;
                         ++attackCounter;
                     }
                 }
-                for (int i = attackCounter; i < goResultAttackLists[temp].Count; ++i)
+                for (int i = attackCounter; i < goResultAttackLists[round].Count; ++i)
                 {
-                    goResultAttackLists[temp][i].SetActive(false);
+                    goResultAttackLists[round][i].SetActive(false);
                 }
 
-                ++temp;
+                ++round;
                 labelAtkForce.text = attackForce.ToString();
                 labelDefForce.text = defenceForce.ToString();
             }
