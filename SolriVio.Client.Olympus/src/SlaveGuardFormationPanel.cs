@@ -67,14 +67,14 @@ namespace SolriVio.Client.Olympus
 		}
 
 		/// <summary>
-		/// Units guarding other servants are passed as opponentUIDs, apparently so they are shown
-		/// as unavailable; the character's own UID is excluded because it may appear in every guard
-		/// lineup.
+		/// Units guarding other servants are passed as the displayer's unusable UIDs, so they are
+		/// shown as unavailable; the character's own UID is excluded because it may appear in every
+		/// guard lineup.
 		/// </summary>
 		protected override void setFormationInfo()
 		{
 			var character = GameWorld.Instance.CurrentCharacter;
-			var opponentUIDs = new List< string >();
+			var otherGuardUIDs = new List< string >();
 			if( character.FormationForSlaveGuard != null )
 			{
 				for( var i = 0; i < character.FormationForSlaveGuard.Length; ++i )
@@ -88,13 +88,13 @@ namespace SolriVio.Client.Olympus
 					{
 						if( !unitUID.Equals( character.UID ) )
 						{
-							opponentUIDs.Add( unitUID );
+							otherGuardUIDs.Add( unitUID );
 						}
 					}
 				}
 			}
 
-			( formationDisplayer as SlaveGuardFormationDisplayer ).SetFormationInfo( attackerFormationRoot, sortedPets, opponentUIDs, sortedGoddesses );
+			( formationDisplayer as SlaveGuardFormationDisplayer ).SetFormationInfo( attackerFormationRoot, sortedPets, otherGuardUIDs, sortedGoddesses );
 		}
 
 		protected override void confirmFormationChange()
@@ -145,11 +145,11 @@ namespace SolriVio.Client.Olympus
 
 			goSpeed.SetActive( true );
 
-			var monthNumLabel = goSpeed.transform.Find( "Label_Money" ).gameObject.GetComponent< UILabel >();
+			var moneyNumLabel = goSpeed.transform.Find( "Label_Money" ).gameObject.GetComponent< UILabel >();
 			var slave = character.GetSlave( currentSlaveIndex );
 			// The formula's result is multiplied by 3600 and truncated to an int; for example 0.5
 			// gives 1800 on the label.
-			monthNumLabel.text = ( ( int )( Formulas.CalcSlaveProductMoney( getTotalForce(), slave.Level ) * 3600 ) ).ToString();
+			moneyNumLabel.text = ( ( int )( Formulas.CalcSlaveProductMoney( getTotalForce(), slave.Level ) * 3600 ) ).ToString();
 		}
 		#endregion
 		private void handleOnChangeSlaveGuardFormationSucceed( string slaveUID )
