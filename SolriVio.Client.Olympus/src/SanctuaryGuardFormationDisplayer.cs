@@ -24,9 +24,9 @@ namespace SolriVio.Client.Olympus
         /// Must be called before any lookup. The index selects the FormationForSanctuaryGuard entry
         /// and is not range-checked.
         /// </summary>
-        public void PrepareDisplay(int currentSalveIndex)
+        public void PrepareDisplay(int sanctuaryIndex)
         {
-          currentIndex = currentSalveIndex;
+          currentIndex = sanctuaryIndex;
         }
 		
         public override Pet[] GetActivePetsBefore()

@@ -46,9 +46,9 @@ namespace SolriVio.Client.Olympus
         /// Must be called before Init, since displayer setup and the formation lookups read the
         /// index.
         /// </summary>
-        public void Prepare(int currentSlaveIndex)
+        public void Prepare(int sanctuaryIndex)
         {
-            currentSanctuaryIndex = currentSlaveIndex;
+            currentSanctuaryIndex = sanctuaryIndex;
         }
 
         /// <summary>

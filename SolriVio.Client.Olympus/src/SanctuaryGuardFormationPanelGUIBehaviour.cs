@@ -51,9 +51,9 @@ namespace SolriVio.Client.Olympus
             sanctuaryGuardFormationPanel.Dispose();
         }
 
-        public void Prepare(int currentSlaveIndex)
+        public void Prepare(int sanctuaryIndex)
         {
-            currentIndex = currentSlaveIndex;
+            currentIndex = sanctuaryIndex;
         }
 
     }
