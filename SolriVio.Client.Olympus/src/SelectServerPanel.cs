@@ -223,9 +223,9 @@ namespace SolriVio.Client.Olympus
             gridServerList.Reposition();
         }
 
-        private void redrawGoServer( GameObject goServer, Dictionary<string, object> currentServerList ) {
-            string serverName = (string)currentServerList[ "ServerName" ];
-            string stateName = (string)currentServerList[ "State" ];
+        private void redrawGoServer( GameObject goServer, Dictionary<string, object> serverInfo ) {
+            string serverName = (string)serverInfo[ "ServerName" ];
+            string stateName = (string)serverInfo[ "State" ];
 
             GameObjectRef reference = goServer.GetComponent<GameObjectRef>();
             UILabel labelServerName = reference[ "ServerName" ].GetComponent<UILabel>();
