@@ -130,19 +130,18 @@ namespace SolriVio.Client.Olympus
 
         void redrawPageInfo()
         {
-            // Despite the name, this is true when there are no pages, and then the page text and
-            // both arrows are hidden.
-            bool showPageButton = currentTabMaxPage == 0;
-            pageText.gameObject.SetActive(!showPageButton);
+            // With no pages, the page text and both arrows are hidden.
+            bool noPages = currentTabMaxPage == 0;
+            pageText.gameObject.SetActive(!noPages);
 
             //是否显示左箭头
-            bool showLeftPageButton = currentTabPage <= 1;
+            bool onFirstPage = currentTabPage <= 1;
 
             //是否显示右箭头
-            bool showRightPageButton = currentTabPage >= currentTabMaxPage;
+            bool onLastPage = currentTabPage >= currentTabMaxPage;
 
-            goLeftArrowBtn.gameObject.SetActive(!showPageButton && !showLeftPageButton);
-            goRightArrowBtn.gameObject.SetActive(!showPageButton && !showRightPageButton);
+            goLeftArrowBtn.gameObject.SetActive(!noPages && !onFirstPage);
+            goRightArrowBtn.gameObject.SetActive(!noPages && !onLastPage);
 
             pageText.text = string.Format("{0}/{1}", currentTabPage, currentTabMaxPage);
         }
