@@ -32,7 +32,7 @@ namespace SolriVio.Client.Olympus
         private GameObject goPrivilegeTab;
 
         private Tab tab;
-        private bool isCharge;
+        private bool isPrivilege;
 
         private GameObject goCharge;
         private GameObject goPrivilege;
@@ -186,7 +186,7 @@ namespace SolriVio.Client.Olympus
 
             // Level 0 has no perk page, so the list starts at level 1.
             this.selectLevel = ch.VipLevel == 0 ? 1 : ch.VipLevel;
-            this.isCharge = false;
+            this.isPrivilege = false;
 
             this.goVipLevelUp.SetActive(false);
 
@@ -251,7 +251,7 @@ namespace SolriVio.Client.Olympus
 
         private void OnClickSwitch()
         {
-            this.isCharge = !this.isCharge;
+            this.isPrivilege = !this.isPrivilege;
 
             Character ch = GameWorld.Instance.CurrentCharacter;
             this.selectLevel = ch.VipLevel == 0 ? 1 : ch.VipLevel;
@@ -289,8 +289,8 @@ namespace SolriVio.Client.Olympus
         #region Private Methods
         private void redraw()
         {
-            // isCharge is false for the top-up view, so the flag reads opposite to its name.
-            if (!this.isCharge)
+            // isPrivilege is false for the top-up view and true for the perk view.
+            if (!this.isPrivilege)
             {
                 this.redrawCharge();
             }
