@@ -154,7 +154,7 @@ namespace SolriVio.Client.Olympus
             }
 
             // These indexers throw KeyNotFoundException if the grid defines no button for Goddess,
-            // Pet, StrengthenEquipment, Divinity or Task.
+            // Pet, StrengthenEquipment or Divinity. Task is always there, from the task button.
             goGoddessUpgradeTips = addUpgradeTips(module2Buttons["Goddess"]);
             goPetUpgradeTips = addUpgradeTips(module2Buttons["Pet"]);
             goEquipmentUpgradeTips = addUpgradeTips(module2Buttons["StrengthenEquipment"]);
@@ -290,7 +290,7 @@ namespace SolriVio.Client.Olympus
             goAchievementUpgradeTips.SetActive(character.CanRecieveAchievement);
             goMailTips.SetActive(character.HasUnfinishedMails);
 
-            // At level 10 and above, the auto-quest guide is hidden and idle time stops counting.
+            // Above level 10, the auto-quest guide is hidden and idle time stops counting.
             // The upgrade badges above are still updated every frame.
             if (character.Level > lastButtonIndex)
             {

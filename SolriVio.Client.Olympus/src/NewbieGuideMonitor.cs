@@ -154,7 +154,7 @@ namespace SolriVio.Client.Olympus
         /// </summary>
         public void FireGUIPanelAppearedEvent(GUIPanel guiPanel)
         {
-            // The panel is passed through unchanged, so a null panel reaches subscribers as null.
+            // The panel is passed through to subscribers unchanged.
             if (GUIPanelAppeared != null)
             {
                 GUIPanelAppeared(guiPanel);

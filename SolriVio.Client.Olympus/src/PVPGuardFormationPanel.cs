@@ -75,8 +75,8 @@ namespace SolriVio.Client.Olympus
 
         protected override void onClickCloseButton()
         {
-            // The base close presumably confirms the change first. This close then follows right
-            // away, without waiting for the server reply.
+            // The base close discards the unconfirmed changes; nothing is sent, and the panel
+            // closes right away.
             base.onClickCloseButton();
 
             

@@ -857,9 +857,9 @@ namespace SolriVio.Client.Olympus
 				flag = 0;
 				UILabel labelskill = goRefs["Label_Skill"].GetComponent<UILabel>();
 				labelskill.text = string.Empty;
-				// Destroy is asynchronous, and newSkillItemObj is not set to null here. A later
-				// unlock in the same session reuses the reference, which by then points at a
-				// destroyed object.
+				// Destroy is asynchronous, and newSkillItemObj is not set to null here. A destroyed
+				// object compares equal to null, so a later unlock instantiates a new skill item
+				// instead of reusing this one.
 				Destroy(newSkillItemObj);
 			}
 			

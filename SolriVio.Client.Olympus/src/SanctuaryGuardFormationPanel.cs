@@ -112,7 +112,7 @@ namespace SolriVio.Client.Olympus
         }
 
         /// <summary>
-        /// Closes after the base close handling; whether that saves depends on the base class.
+        /// Closes after the base close handling, which discards the unconfirmed changes.
         /// </summary>
         protected override void onClickCloseButton()
         {

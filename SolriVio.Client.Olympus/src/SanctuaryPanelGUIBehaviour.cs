@@ -1654,7 +1654,7 @@ namespace SolriVio.Client.Olympus
         private void redrawChallengeTimes()
         {
             Character c = GameWorld.Instance.CurrentCharacter;
-            // This expects the player to already hold an arena rank.
+            // This expects the player to already hold a sanctuary rank.
             OlympusDebug.Assert(c != null && c.SanctuaryRanking > 0);
             labelTimes.text = string.Format("{0}/{1}", c.SanctuaryChallengeTimes.ToString(),
                                             SanctuaryCore.Instance.SanctuaryConfig.MaxChallengeTimes);
