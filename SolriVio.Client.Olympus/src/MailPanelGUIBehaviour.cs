@@ -261,8 +261,8 @@ namespace SolriVio.Client.Olympus
 
         private void redrawTakeRewardsButton(Mail mail) 
         {
-            // The button area shows "taken" only for TAKEN status; any other status shows the take
-            // label.
+            // The button area shows "taken" only for ReadAndRewardsTaken; any other status shows
+            // the take label.
             bool isTaken = (mail.Status == MailStatus.ReadAndRewardsTaken);
 
             this.goLabelTakeRewards.SetActive(!isTaken);
@@ -338,8 +338,8 @@ namespace SolriVio.Client.Olympus
         private void onClickTakeRewardsButton() 
         {
             Mail mail = this.getCurrentMail();
-            // Only UNATTACHED mails send a claim request; pressing the button on a taken mail does
-            // nothing.
+            // Only ReadButRewardsNotTaken mails send a claim request; pressing the button on a taken
+            // mail does nothing.
             if (mail.Status == MailStatus.ReadButRewardsNotTaken) 
             {
                 // 领取.
@@ -390,7 +390,7 @@ namespace SolriVio.Client.Olympus
 
                 Mail mail = this.getCurrentMail();
                 // Only the button area is refreshed; this relies on the mail's status already
-                // being TAKEN by the time this event is raised.
+                // being ReadAndRewardsTaken by the time this event is raised.
                 this.redrawTakeRewardsButton(mail);
             }
             else 

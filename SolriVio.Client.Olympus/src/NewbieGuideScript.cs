@@ -539,7 +539,7 @@ namespace SolriVio.Client.Olympus
     }
 
     /// <summary>
-    /// Two steps: tap a skill, then tap the skill upgrade button.
+    /// Two steps: tap the Skill tab, then tap the skill upgrade button.
     /// </summary>
     public class Guide_Upgrade_PetSkill : NewbieGuide
     {

@@ -7,12 +7,12 @@ namespace SolriVio.Client.Olympus
 {
     public class PackagePanelGUIBehaviour : ModalGUIBehaviour
     {
+        const PackagePanelTab defaultTab = PackagePanelTab.All;
+
         /// <summary>
         /// Fixed page size. Page numbers run from 1, and a value of 0 means the current tab is
         /// empty.
         /// </summary>
-        const PackagePanelTab defaultTab = PackagePanelTab.All;
-
         const int itemPerPage = 20;
 
         List<int> itemsAll;

@@ -7,7 +7,7 @@ using SolriVio.Message;
 namespace SolriVio.Client.Olympus
 {
     /// <summary>
-    /// Shop panel for the sanctuary shop; every lookup is keyed by SSHOP_TYPE_SANCTUARY in the
+    /// Shop panel for the sanctuary shop; every lookup is keyed by ShopType.Sanctuary in the
     /// current character's per-shop dictionaries.
     /// </summary>
     public class SanctuaryShopPanel : BaseShopPanel

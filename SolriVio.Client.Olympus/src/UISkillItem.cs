@@ -77,7 +77,7 @@ namespace SolriVio.Client.Olympus
             SkillType skillType = SkillCore.Instance.GetSkillType(itemInfo.SkillID);
             bool isEndSkill = skillType == SkillType.Unique;
 
-            // Exactly one of the two masks is shown, picked by whether the skill is an END_SKILL.
+            // Exactly one of the two masks is shown, picked by whether the skill is a Unique skill.
             goEndSkillMask.SetActive(isEndSkill);
             goSkillMask.SetActive(!isEndSkill);
 
