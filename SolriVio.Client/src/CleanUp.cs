@@ -42,13 +42,8 @@ namespace SolriVio.Client
 
         public override bool IsAchieveMissionGoal(int mission)
         {
-            Character player = GameWorld.Instance.CurrentCharacter;
-            int missionProgress = player.GetMissionGoalProgress(mission, GetType().Name);
-
-            int mosterCount = MissionCore.Instance.GetEnemyStepsCount(mission) - MissionCore.Instance.GetBossCount(mission);
-
             // Counts as achieved only once the progress reaches the full count, matching the state.
-            return missionProgress >= mosterCount;
+            return GetMissionGoalState(mission) == MissionGoalState.Success;
         }
     }
 }
