@@ -170,23 +170,15 @@ namespace SolriVio.Client.Olympus
                 referencings.Add(UniName, new List<ResourceObject>());
             }
             UnityEngine.Object loadedAsset = assetCaches[UniName];
-            if (loadedAsset != null)
+            if (loadedAsset == null)
             {
-                referencings[UniName].Add(this);
-                loaded = true;
-                duplicateResource(loadedAsset);
-                doOnComplete();
-
-            }
-            else
-            {
-                assetCaches[UniName] = initialResource(asset);
+                loadedAsset = assetCaches[UniName] = initialResource(asset);
                 if (!referencings.ContainsKey(UniName)) { referencings.Add(UniName, new List<ResourceObject>()); }
-                referencings[UniName].Add(this);
-                loaded = true;
-                duplicateResource(assetCaches[UniName]);
-                doOnComplete();
             }
+            referencings[UniName].Add(this);
+            loaded = true;
+            duplicateResource(loadedAsset);
+            doOnComplete();
         }
     }
 }
