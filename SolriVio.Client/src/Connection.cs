@@ -396,17 +396,8 @@ namespace SolriVio.Client
             }
             catch (Exception)
             {
-                lock (this)
-                {
-                    if (this._status == CONNECTING)
-                    {
-                        this._status = UNCONNECTED;
-                        Event evt;
-                        evt.type = NetworkCore.EVENT_OPEN;
-                        evt.data = false;
-                        this._eventQueue.Enqueue(evt);
-                    }
-                }
+                // Reported as a failed connect: the socket never connected.
+                this.OnConnectEvent();
             }
         }
 
