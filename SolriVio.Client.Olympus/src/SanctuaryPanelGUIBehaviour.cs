@@ -625,10 +625,6 @@ namespace SolriVio.Client.Olympus
 
         public void selectOpponent(int index)
         {
-            // The index is stored before any check. handleOnCanSanctuaryCombatRequested uses it
-            // later, even if this call returns early.
-            SelectedOpponentIndex = index;
-
             // 请求太频繁，稍等会
             if (challengeLocked)
             {
@@ -640,6 +636,11 @@ namespace SolriVio.Client.Olympus
             {
                 return;
             }
+
+            // The index is stored only once the lock and panel checks pass, so a refused click
+            // keeps the opponent whose line-up StartChallenge and
+            // handleOnCanSanctuaryCombatRequested go on with.
+            SelectedOpponentIndex = index;
 
             Character character = GameWorld.Instance.CurrentCharacter;
             if (character == null)

@@ -326,6 +326,34 @@ namespace SolriVio.Tests
             Assert.Equal(1 + 2 * Formulas.CalcAddSanctuaryPointByRank(1), character.SanctuaryPoint);
         }
 
+        /// <summary>The shipped MainGame view's sanctuary panel: a second opponent tapped while the first one's line-up is
+        /// open is refused, and the selection the challenge goes to stays on the first.</summary>
+        [Fact]
+        public void ASecondOpponentTappedWhileTheLineUpIsOpenLeavesTheSelectionOnTheFirst()
+        {
+            Seed("pvp-sanctuary-first", 2);
+            Seed("pvp-sanctuary-second", 3);
+            Seed("pvp-sanctuary-picker", 10);
+            Client.Character character = Play("pvp-sanctuary-picker", OpenSanctuarySystem.Build(), RefreshSanctuaryOpponents.Build());
+            var mainGame = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(TestConfig.MainGameView());
+            mainGame.AddComponent<Client.Olympus.MainGameGUIBehaviour>();
+            UnityEngine.GameObject panel = mainGame.transform.Find("SanctuaryPanel").gameObject;
+            var behaviour = panel.AddComponent<Client.Olympus.SanctuaryPanelGUIBehaviour>();
+            panel.SetActive(true);
+            behaviour.Init();
+            behaviour.RedrawOpponent(0);
+            behaviour.RedrawOpponent(1);
+
+            // The first tap asks for the opponent's info, whose answer opens the line-up.
+            behaviour.selectOpponent(0);
+            Play("pvp-sanctuary-picker", RequestPVPOppoentInfo.Build(character.SanctuaryOpponents[0].UID, CombatSource.Sanctuary));
+            Assert.True(behaviour.HasPanelActived());
+            behaviour.selectOpponent(1);
+
+            Assert.Equal(0, behaviour.SelectedOpponentIndex);
+            behaviour.Dispose();
+        }
+
         [Fact]
         public void SanctuaryFormationKeepsTheRoundsHeroAfterThePanelClearsItsChanges()
         {
