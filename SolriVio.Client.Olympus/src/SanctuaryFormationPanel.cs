@@ -109,7 +109,7 @@ namespace SolriVio.Client.Olympus
         protected override void startCombat()
         {
             base.startCombat();
-            SanctuaryPanelGUIBehaviour gui = GUIResource.GetGUIBehaviour(GUIPanel.SanctuaryFormation) as SanctuaryPanelGUIBehaviour;
+            SanctuaryPanelGUIBehaviour gui = GUIResource.GetGUIBehaviour(GUIPanel.Sanctuary) as SanctuaryPanelGUIBehaviour;
             gui.StartChallenge();
         }
 
