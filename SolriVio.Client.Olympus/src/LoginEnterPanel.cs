@@ -330,7 +330,7 @@ namespace SolriVio.Client.Olympus
 
       Uri uri = new Uri(string.Format("http://{0}:{1}/{2}/{3}",
         (this.explicitServerHost != null ? this.explicitServerHost : serverHost), serverAAAPort,
-        this.loginAccount, loginPassword));
+        Uri.EscapeDataString(this.loginAccount), Uri.EscapeDataString(loginPassword)));
       
       HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
       request.Credentials = CredentialCache.DefaultCredentials;

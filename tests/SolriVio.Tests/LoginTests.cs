@@ -202,5 +202,52 @@ namespace SolriVio.Tests
             Assert.All(expedition, script => Assert.False(guide(script).enabled));
             Assert.True(guide("Guide_Click_Adventure_Dragon").enabled);
         }
+
+        /// <summary>
+        /// An account login (the Lab dist's account and password entry, as LoginEnterPanel shows it under
+        /// LoginGUIBehaviour) asks the AAA port for /account/password: a password with a '#' or a '/' reaches
+        /// the server whole in its own path segment, which it reads decoded.
+        /// </summary>
+        [Fact]
+        public void AnAccountLoginSendsThePasswordWholeInItsPathSegment()
+        {
+            TcpListener aaa = new TcpListener(IPAddress.Loopback, 0);
+            aaa.Start();
+            UnityEngine.GameObject core = new UnityEngine.GameObject("Core");
+            core.SetActive(false);
+            core.AddComponent<global::Main>();
+            core.AddComponent<Olympus.ClientVersion>();
+            core.AddComponent<Olympus.LoginCharacter>().enabled = false;
+            core.SetActive(true);
+            string bundle = Path.Combine(Path.GetDirectoryName(TestConfig.Dir), "GUIs", "Login.unity3d");
+            var login = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(new UnityEngine.WWW("file://" + bundle).assetBundle.Load("Login", typeof(UnityEngine.GameObject)));
+            login.SetActive(false);
+            login.AddComponent<Olympus.LoginGUIBehaviour>().enabled = false; // no notice fetch
+            login.SetActive(true);
+            Olympus.LoginEnterPanel enter = login.transform.Find("LoginEnterPanel").GetComponent<Olympus.LoginEnterPanel>();
+            enter.SetDistType(DistType.Lab);
+            enter.gameObject.SetActive(true);
+            try
+            {
+                enter.transform.Find("Account_Login/Input_Account").GetComponent<UIInput>().value = "reader";
+                enter.transform.Find("Account_Login/Input_Password").GetComponent<UIInput>().value = "pa#ss/w0rd";
+                enter.SetCurrentServer(new System.Collections.Generic.Dictionary<string, object>
+                    { { "ServerName", "aaa" }, { "Host", "127.0.0.1" }, { "Port", port }, { "AAAPort", ((IPEndPoint)aaa.LocalEndpoint).Port } });
+                UICamera.Click(enter.transform.Find("Account_Login/Button_Login").gameObject);
+
+                var accepted = aaa.AcceptTcpClientAsync();
+                Assert.True(accepted.Wait(TimeSpan.FromSeconds(10)), "no AAA request");
+                using (TcpClient client = accepted.Result)
+                {
+                    string target = new StreamReader(client.GetStream()).ReadLine().Split(' ')[1];
+                    Assert.Equal(new[] { "", "reader", "pa#ss/w0rd" }, Array.ConvertAll(target.Split('/'), WebUtility.UrlDecode));
+                }
+            }
+            finally
+            {
+                enter.gameObject.SetActive(false);
+                aaa.Stop();
+            }
+        }
     }
 }
