@@ -343,8 +343,8 @@ namespace SolriVio.Client {
             // -1 and no current combat.
             OperationCore.Instance.CompleteOnlineOperation (OperationType.VerifyEliteMissionCombat);
 
-            // The win is applied from the local summary, whether or not verifyResult is true.
-            if (CombatCore.Instance.CurrentCombatOb.CombatSummary.Result == CombatResult.AttackerWin) {
+            // The win is applied from the local summary once the server has verified it.
+            if (verifyResult && CombatCore.Instance.CurrentCombatOb.CombatSummary.Result == CombatResult.AttackerWin) {
                 GameWorld.Instance.CurrentCharacter.DoWhenEliteMissionCombatWon (combatStage);
             }
             combatStage = -1;

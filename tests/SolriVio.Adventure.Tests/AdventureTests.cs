@@ -342,5 +342,45 @@ namespace SolriVio.Tests
             // Main-line task 1, done at login, gave two items 101, each run of mission 0 its drop, one more.
             Assert.Equal(2 + 2, Me.GetItemCount(101));
         }
+
+        /// <summary>
+        /// An elite stage won on the client (EliteMissionCore.StartCombat, the combat run as the battle screen runs it)
+        /// whose verification the server answers false: the win counts no challenge of the stage and costs no vitality.
+        /// </summary>
+        [Fact]
+        public void AnEliteWinTheServerDoesNotVerifyCountsNoChallengeAndCostsNoVitality()
+        {
+            // The shipped tables but the hero's of the login tests' start, then the cores a hero and the stage's monsters read.
+            foreach (string file in System.IO.Directory.GetFiles(TestConfig.Dir, "*.json"))
+            {
+                string table = System.IO.Path.GetFileNameWithoutExtension(file);
+                if (Array.IndexOf(new[] { "CharacterInitAttrs", "CharacterGrowthFactors", "CharacterStarLevels", "Chat" }, table) < 0)
+                    TestConfig.Use(table, System.IO.File.ReadAllText(file));
+            }
+            // Monsters, the boss too, that the login tests' hero (100 HP, 10 attack) can beat, as in the mission tests.
+            TestConfig.Use("MonsterInitAttrs", "[{\"ID\": 1, \"HP\": 20, \"Attack\": 1, \"Defense\": 0, \"Speed\": 1, \"MagicDef\": 0}]");
+            TestConfig.Use("MonsterGrowthFactorTemplates", "[{\"ID\": 1, \"Level\": 1, \"HPFactor\": 0, \"AttackFactor\": 0, \"DefenseFactor\": 0, \"SpeedFactor\": 0, \"MagicDefFactor\": 0}]");
+            foreach (Action init in new Action[] { ConfigCore.Instance.Init, SkillCore.Instance.Init, StatusCore.Instance.Init, ItemCore.Instance.Init,
+                EquipmentCore.Instance.Init, MonsterCore.Instance.Init, PetCore.Instance.Init, GoddessCore.Instance.Init, ConjureCore.Instance.Init,
+                CombatCore.Instance.Init, VitalityCore.Instance.Init, EliteMissionCore.Instance.Init })
+            {
+                init();
+            }
+            Login("adv-elite", c => { c.MaxMission = 1; c.Vitality = 50; });
+            Request(RequestFormationForMission.Build(), FormationForMissionEnd.Build());
+
+            EliteMissionCore.Instance.StartCombat(0);
+            ManualRoundCombat combat = CombatCore.Instance.CurrentCombatOb;
+            for (int action = 0; action < 1000 && !combat.IsFinished; action++)
+            {
+                combat.ExecuteNextAction();
+            }
+            Assert.Equal(CombatResult.AttackerWin, combat.CombatSummary.Result);
+            CommandCore.Instance.ExecuteCommandFromMessage(TestMessages.Frame(EliteMissionCombatVerifyResult.Build(false)));
+
+            Assert.False(Me.EliteMissionChallengeRecords.ContainsKey(0));
+            Assert.Equal(50, Me.Vitality);
+            Assert.Null(CombatCore.Instance.CurrentCombatOb);
+        }
     }
 }
