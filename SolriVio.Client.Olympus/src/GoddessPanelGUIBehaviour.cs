@@ -394,7 +394,7 @@ namespace SolriVio.Client.Olympus
             }
 
             // Blocks further taps until the server result and its animations complete.
-            // handleOnGoddessGainExp does not clear this itself.
+            // handleOnGoddessGainExp clears this itself only when the selected goddess is not owned.
             isPlayingUpgradeAni = true;
 
             OperationCore.Instance.DoOnlineOperation(
@@ -830,6 +830,7 @@ namespace SolriVio.Client.Olympus
 
             if (goddess == null)
             {
+                isPlayingUpgradeAni = false;
                 return;
             }
 
@@ -874,6 +875,7 @@ namespace SolriVio.Client.Olympus
             Goddess goddess = character.GetGoddessByID(this.selectedGoddessID);
             if (goddess == null)
             {
+                isPlayingUpgradeAni = false;
                 return;
             }
 

@@ -168,6 +168,54 @@ namespace SolriVio.Tests
             Assert.Equal(19 - Formulas.CalcGoddessUpgradeQualityCostTearOfGoddess(1), character.GetItemCount(1));
         }
 
+        /// <summary>
+        /// The goddess panel of the shipped MainGame view, with a second goddess in its list: a promote answered while the
+        /// player has turned to the goddess not yet recruited leaves promote open for the recruited one.
+        /// </summary>
+        [Fact]
+        public void APromoteAnsweredWhileAnUnrecruitedGoddessIsShownLeavesPromoteOpen()
+        {
+            string goddesses = File.ReadAllText(Path.Combine(TestConfig.Dir, "Goddesses.json")).TrimEnd().TrimEnd(']');
+            TestConfig.Use("Goddesses", goddesses + ", {\"ID\": 2, \"Name\": \"Dusk\", \"Model\": \"Goddess01\", \"UniqueSkill\": 9003, "
+                + "\"AuraSkill\": 9003, \"Abilities\": {\"Attack\": 1}, \"AchievementType\": \"UpLevelToValue\", \"CompleteValue\": 99, \"Index\": 1}]");
+            GoddessCore.Instance.Init();
+            TestConfig.Use("CharacterAnimations", File.ReadAllText(Path.Combine(TestConfig.Dir, "CharacterAnimations.json")));
+            Client.Character character = LoginAs("heroes-goddess-shown", c =>
+            {
+                c.Items[1] = 3;
+                c.Goddesses.Add(new GoddessState { UID = "heroes-goddess-shown-G", ID = 1, IsActive = true });
+            });
+            // The GUI root's colour table, which the portraits read, and the MainGame screen.
+            new UnityEngine.GameObject("GUI").AddComponent<Client.Olympus.GlobalColorInfo>();
+            var mainGame = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(TestConfig.MainGameView());
+            mainGame.AddComponent<Client.Olympus.MainGameGUIBehaviour>();
+            UnityEngine.GameObject panel = mainGame.transform.Find("GoddessPanel").gameObject;
+            var behaviour = panel.AddComponent<Client.Olympus.GoddessPanelGUIBehaviour>();
+            panel.SetActive(true);
+            behaviour.Init();
+            UnityEngine.Transform portraits = panel.transform.Find("ScrollableArcList/Grid");
+            UnityEngine.GameObject promote = panel.transform.Find("Buttons/Button_Promote").gameObject;
+            int answers = 0;
+            Action<int, int> onGain = (index, exp) => answers++;
+            Client.Command.GoddessGainExp.OnExecute += onGain;
+            try
+            {
+                // The answer comes while the second portrait is picked; back on the first, promote sends again.
+                UICamera.Click(promote);
+                UICamera.Click(portraits.Find("Item2").gameObject);
+                PumpUntil(() => answers == 1);
+                UICamera.Click(portraits.Find("Item1").gameObject);
+                UICamera.Click(promote);
+                PumpUntil(() => answers == 2);
+            }
+            finally
+            {
+                Client.Command.GoddessGainExp.OnExecute -= onGain;
+                behaviour.Dispose();
+            }
+            Assert.Equal(1, character.GetItemCount(1));
+        }
+
         [Fact]
         public void DivinityRisesForStrengthOfFaithUpToTheStarLevelsRank()
         {
