@@ -131,5 +131,24 @@ namespace SolriVio.Tests
             Assert.NotEmpty(confirms);
             Assert.All(confirms, b => Assert.True(b.transform.IsChildOf(quality["SoulAttribute"].transform), b.name));
         }
+
+        /// <summary>
+        /// A move started from a finished move's callback, as an unfocus chained after a focus, runs to its end:
+        /// the camera comes back to where it started.
+        /// </summary>
+        [Fact]
+        public void AnUnfocusStartedWhenTheFocusFinishesRunsToItsEnd()
+        {
+            GameObject camera = new GameObject("Focused Camera");
+            SmoothFocus focus = camera.AddComponent<SmoothFocus>();
+            Vector3 start = new Vector3(0, 2, -6);
+            focus.FocusTarget(start, Quaternion.identity, new Vector3(0, 1, -2), Quaternion.Euler(10, 0, 0), 0.5f,
+                () => focus.UnfocusTarget(null));
+            for (int i = 0; i < 20; i++)
+                EngineHost.RunFrame(0.1f);
+            Assert.Equal(start, camera.transform.position);
+            Assert.Equal(Quaternion.identity, camera.transform.rotation);
+            UnityEngine.Object.Destroy(camera);
+        }
     }
 }

@@ -94,13 +94,13 @@ namespace SolriVio.Client.Olympus
 
             if (fraction >= 1)
             {
+                // inFocus is cleared before onFinished runs, so a new Focus call made inside it
+                // keeps running.
+                inFocus = false;
                 if (onFinished != null)
                 {
                     onFinished();
                 }
-                // onFinished runs before inFocus is cleared, so a new Focus call made inside it is
-                // switched off right away.
-                inFocus = false;
             }
         }
     }
