@@ -114,8 +114,7 @@ namespace SolriVio.Client.Olympus
             missionRootPanel.Init();
             eliteMissionRootPanel.Init();
 
-            // Handlers are added on every Init and removed in Dispose. Dispose returns early when
-            // there is no current character, and then these subscriptions stay in place.
+            // Handlers are added on every Init and removed in Dispose.
             missionRootPanel.OnCurrentMissionSectionChanged += handleOnMissionSectionChanged;
             eliteMissionRootPanel.OnCurrentMissionSectionChanged += handleOnEliteMissionSectionChanged;
 
@@ -161,14 +160,6 @@ namespace SolriVio.Client.Olympus
                 pair.Value.Release();
             }
             backgroundName2EffectGoddessResource.Clear();
-
-            // Cached backdrop resources are released before this check, so they are freed even
-            // when the early return skips the rest of the teardown.
-            Character player = GameWorld.Instance.CurrentCharacter;
-            if (player == null)
-            {
-                return;
-            }
 
             missionRootPanel.Close();
             eliteMissionRootPanel.Close();
