@@ -946,6 +946,9 @@ namespace SolriVio.Client.Olympus
 
         private void handleCombatEnded(CombatSource source, CombatResult result)
         {
+            if (CombatMonitor.Instance.CombatSource != CombatSource.Arena)
+                return;
+
             if (result == CombatResult.DefenserWin)
             {
                 GUIManager.Instance.OpenGUI(GUITab.ForceComparison);
@@ -954,9 +957,6 @@ namespace SolriVio.Client.Olympus
             {
                 NoticeCore.Instance.AddArenaWinningStreakNotice();
             }
-
-            if (CombatMonitor.Instance.CombatSource != CombatSource.Arena)
-                return;
 
             // 挑战结束，请求刷新对手信息
             if (GameWorld.Instance.CurrentCharacter.Ranking > 0)
