@@ -400,11 +400,11 @@ namespace SolriVio.Client.Olympus
         {
             Character character = GameWorld.Instance.CurrentCharacter;
 
-            if (result == CombatResult.DefenserWin)
-                GUIManager.Instance.OpenGUI(GUITab.ForceComparison, true);
-
             if (CombatMonitor.Instance.CombatSource != CombatSource.Titan)
                 return;
+
+            if (result == CombatResult.DefenserWin)
+                GUIManager.Instance.OpenGUI(GUITab.ForceComparison, true);
 
             if (result == CombatResult.AttackerWin ||
                 result == CombatResult.DrawGame)
