@@ -59,6 +59,11 @@ namespace SolriVio.Client.Olympus
 		/// cleared when that player disappears.
 		/// </summary>
 		private string currentLoadingCharacter;
+		/// <summary>
+		/// The model a surface change replaces, keyed by its replacement while that still loads;
+		/// released with the replacement if the player goes first.
+		/// </summary>
+		private Dictionary<CharacterResource, CharacterResource> replacedCharacterResources = new Dictionary<CharacterResource, CharacterResource>();
 		
         private bool needShowSelfMotifyName = false;
         #endregion
@@ -154,8 +159,7 @@ namespace SolriVio.Client.Olympus
 			
 			foreach (var uid in uidsToBeCleard)
 			{
-				otherCharacterResources[uid].Release();
-				otherCharacterResources.Remove(uid);
+				releaseOtherCharacterResource(uid);
 			}
 		}
 
@@ -437,8 +441,10 @@ namespace SolriVio.Client.Olympus
 				go.AddComponent<CharacterBehaviour>();
 
 				resource.Release();
+				replacedCharacterResources.Remove(cr);
 			};
 			otherCharacterResources[other.UID] = cr;
+			replacedCharacterResources[cr] = resource;
 		}
 
 		void handleOtherCharacterAppear(string uid)
@@ -553,6 +559,11 @@ namespace SolriVio.Client.Olympus
                 return;
 
             otherCharacterResources[uid].Release();
+            for (CharacterResource cr = otherCharacterResources[uid], old; replacedCharacterResources.TryGetValue(cr, out old); cr = old)
+            {
+                replacedCharacterResources.Remove(cr);
+                old.Release();
+            }
             otherCharacterResources.Remove(uid);
         }
     }
