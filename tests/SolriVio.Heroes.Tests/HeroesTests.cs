@@ -187,14 +187,9 @@ namespace SolriVio.Tests
             });
             // The GUI root's colour table, which the portraits read, and the MainGame screen.
             new UnityEngine.GameObject("GUI").AddComponent<Client.Olympus.GlobalColorInfo>();
-            var mainGame = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(TestConfig.MainGameView());
-            mainGame.AddComponent<Client.Olympus.MainGameGUIBehaviour>();
-            UnityEngine.GameObject panel = mainGame.transform.Find("GoddessPanel").gameObject;
-            var behaviour = panel.AddComponent<Client.Olympus.GoddessPanelGUIBehaviour>();
-            panel.SetActive(true);
-            behaviour.Init();
-            UnityEngine.Transform portraits = panel.transform.Find("ScrollableArcList/Grid");
-            UnityEngine.GameObject promote = panel.transform.Find("Buttons/Button_Promote").gameObject;
+            var behaviour = TestConfig.MainGamePanel<Client.Olympus.GoddessPanelGUIBehaviour>("GoddessPanel");
+            UnityEngine.Transform portraits = behaviour.transform.Find("ScrollableArcList/Grid");
+            UnityEngine.GameObject promote = behaviour.transform.Find("Buttons/Button_Promote").gameObject;
             int answers = 0;
             Action<int, int> onGain = (index, exp) => answers++;
             Client.Command.GoddessGainExp.OnExecute += onGain;

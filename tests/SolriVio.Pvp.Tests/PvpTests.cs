@@ -259,12 +259,8 @@ namespace SolriVio.Tests
         {
             Seed("pvp-arena-shopper", 10);
             Play("pvp-arena-shopper");
-            var mainGame = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(TestConfig.MainGameView());
-            mainGame.AddComponent<Client.Olympus.MainGameGUIBehaviour>();
-            UnityEngine.Transform arena = mainGame.transform.Find("Arena");
-            var behaviour = arena.gameObject.AddComponent<Client.Olympus.ArenaGUIBehaviour>();
-            arena.gameObject.SetActive(true);
-            behaviour.Init();
+            var behaviour = TestConfig.MainGamePanel<Client.Olympus.ArenaGUIBehaviour>("Arena");
+            UnityEngine.Transform arena = behaviour.transform;
 
             behaviour.OnClickShopButton();
             Assert.True(arena.Find("ShopPanel").gameObject.activeSelf);
@@ -335,12 +331,7 @@ namespace SolriVio.Tests
             Seed("pvp-sanctuary-second", 3);
             Seed("pvp-sanctuary-picker", 10);
             Client.Character character = Play("pvp-sanctuary-picker", OpenSanctuarySystem.Build(), RefreshSanctuaryOpponents.Build());
-            var mainGame = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(TestConfig.MainGameView());
-            mainGame.AddComponent<Client.Olympus.MainGameGUIBehaviour>();
-            UnityEngine.GameObject panel = mainGame.transform.Find("SanctuaryPanel").gameObject;
-            var behaviour = panel.AddComponent<Client.Olympus.SanctuaryPanelGUIBehaviour>();
-            panel.SetActive(true);
-            behaviour.Init();
+            var behaviour = TestConfig.MainGamePanel<Client.Olympus.SanctuaryPanelGUIBehaviour>("SanctuaryPanel");
             behaviour.RedrawOpponent(0);
             behaviour.RedrawOpponent(1);
 

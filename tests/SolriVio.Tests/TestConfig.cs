@@ -40,6 +40,19 @@ namespace SolriVio.Tests
             string bundle = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Dir), "GUIs", "MainGame.unity3d");
             return (UnityEngine.GameObject)new UnityEngine.WWW("file://" + bundle).assetBundle.Load("MainGame", typeof(UnityEngine.GameObject));
         }
+
+        /// <summary>The panel at PATH of a copy of the MainGame view (with its MainGameGUIBehaviour), given the behaviour
+        /// GUIResource puts on it, shown and initialised.</summary>
+        public static T MainGamePanel<T>(string path) where T : Client.Olympus.GUIBehaviour
+        {
+            var mainGame = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(MainGameView());
+            mainGame.AddComponent<Client.Olympus.MainGameGUIBehaviour>();
+            UnityEngine.GameObject panel = mainGame.transform.Find(path).gameObject;
+            T behaviour = panel.AddComponent<T>();
+            panel.SetActive(true);
+            behaviour.Init();
+            return behaviour;
+        }
     }
 
     internal static class TestMessages
